@@ -1,0 +1,86 @@
+using SelreFen.Application.Core;
+using SelreFen.IO.Data.SQLite;
+using SOLVIZA.Documenting.Common;
+using SOLVIZA.Documenting.DataInterface.Error;
+using SOLVIZA.Documenting.DataInterface.FlowModel;
+using SOLVIZA.Documenting.DataInterface.Base;
+using SOLVIZA.Documenting.DataInterface.Search;
+using SOLVIZA.Documenting.DataInterface.XFerFunction;
+using SOLVIZA.Module.ChannelConfigs;
+using SOLVIZA.Module.Common;
+using SOLVIZA.Module.Functions;
+using SOLVIZA.Seriallize.ProtoBuf;
+using SOLVIZA.Documenting.Instruments;
+using ProtoBuf;
+using System;
+
+namespace SOLVIZA.Documenting.DataInterface.Instruments
+{
+    /// <summary>
+    /// 差压流量计定义。
+    /// </summary>
+    [ProtoContract]
+    public class DIDPFlowmeter : DIFlowInstrument
+    {
+        #region Constructor
+
+        /// <summary>
+        /// 构造函数估用于从数据接口对象还原对象。
+        /// </summary>
+        public DIDPFlowmeter()
+        {
+        }
+
+        /// <summary>
+        /// 构造函数估用于从数据接口对象还原对象。
+        /// </summary>
+        /// <param name="id">标识。</param>
+        /// <param name="name">仪表名称。</param>
+        /// <param name="sn">仪表序列号。</param>
+        /// <param name="note">备注。</param>
+        /// <param name="owner">仪表产权。</param>
+        /// <param name="location">仪表位置。</param>
+        /// <param name="model">规格型号。</param>
+        /// <param name="creationFlag">台账生成方式标志（0：导入，1：手动）。</param>
+        /// <param name="category">类别。</param>
+        /// <param name="input">输入数据。</param>
+        /// <param name="output">输出数据。</param>
+        /// <param name="xferFunction">数据接口传统数学函数。</param>
+        /// <param name="error">数据接口误差。</param>
+        /// <param name="testInfo">数据接口检定信息。</param>
+        /// <param name="groupID">检定组ID。</param>
+        /// <param name="resultCount">检定结果数量。</param>
+        /// <param name="searchKey">数据接口检定检索条件。</param>
+        /// <param name="createTime">创建时间。</param>
+        /// <param name="updateTime">更改时间。</param>
+        public DIDPFlowmeter(Guid id, string name, string sn, string note, string owner, string location, string model, CreationFlag creationFlag, InstrumentCategory category,
+            DITRange input, DITRange output, DIXferFunction xferFunction, DITError error, DITTestInfo testInfo, Guid groupID,
+            int resultCount, DITaskFuzzySearchKey searchKey, System.DateTime createTime, System.DateTime updateTime)
+            : base(id, name, sn, note, owner, location, model, creationFlag, category, input, output, xferFunction, error, testInfo, groupID,
+            resultCount, searchKey, createTime, updateTime, 0)
+        {
+        }
+
+        /// <summary>
+        /// 构造函数，目的是用来转成DIDPFlowmeter保存到数据库使用。
+        /// </summary>
+        /// <param name="instrument">差压流量计。</param>
+        public DIDPFlowmeter(DPFlowmeter instrument)
+            : base(instrument)
+        {
+        }
+        #endregion
+
+        #region Method
+        /// <summary>
+        /// Always yields a DPFlowmeter. This record has no members of its own. The full-argument
+        /// constructor passes 0 as the last base argument instead of taking it from the caller, so
+        /// every flowmeter built that way carries 0 there.
+        /// </summary>
+        public override Instrument ConvertToInstrument()
+        {
+            return new DPFlowmeter(this);
+        }
+        #endregion
+    }
+}

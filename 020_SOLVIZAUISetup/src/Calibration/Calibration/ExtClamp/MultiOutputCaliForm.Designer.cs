@@ -1,0 +1,57 @@
+namespace SOLVIZA.UI.Setup.Calibration.Calibration.ExtClamp
+{
+    partial class MultiOutputCaliForm
+    {
+        /// <summary>
+        /// Required designer variable.
+        /// </summary>
+        private System.ComponentModel.IContainer components = null;
+
+        /// <summary>
+        /// Clean up any resources being used.
+        /// </summary>
+        /// <param name="disposing">true if managed resources should be disposed; otherwise, false.</param>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        #region Windows Form Designer generated code
+        private UI.Components.ucTitleBar titleBar;
+
+        /// <summary>
+        /// Required method for Designer support - do not modify
+        /// the contents of this method with the code editor.
+        /// </summary>
+        private void InitializeComponent()
+        {
+            this.titleBar = new SOLVIZA.UI.Components.ucTitleBar();
+            this.SuspendLayout();
+            // 
+            // titleBar
+            // 
+            this.titleBar.Location = new System.Drawing.Point(0, 50);
+            this.titleBar.Name = "titleBar";
+            this.titleBar.Style = UI.Components.TitleBarStyle.DoubleArrow;
+            this.titleBar.TabIndex = 1;
+            // 
+            // MultiClampCaliForm
+            // 
+            this.AutoScaleDimensions = new System.Drawing.SizeF(96F, 96F);
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Dpi;
+            this.ClientSize = new System.Drawing.Size(480, 800);
+            this.Controls.Add(this.titleBar);
+            this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.None;
+            this.Name = "MultiClampCaliForm";
+            this.Text = "MultiClampCaliForm";
+            this.ResumeLayout(false);
+
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,83 @@
+using System;
+
+using System.Windows.Forms;
+
+using SOLVIZA.Windows.Forms;
+using SOLVIZA.Resources;
+using SOLVIZA.Module.Situation;
+using System.Drawing.Drawing2D;
+using XmasCE.Conversion;
+using XmasCE.OS;
+using XmasCE.Application.Core;
+using XmasCE.Properties;
+using XmasCE.Configuration.Unit;
+using XmasCE.IO.Log;
+using SOLVIZA.Core;
+
+namespace SOLVIZA.UI.Components
+{
+	/// <summary>
+	/// The values are explicit and not contiguous (1, 2, 10), so the numeric value does not match
+	/// the declaration position.
+	/// </summary>
+	public enum DateType : int
+	{
+		YearMonthDay = 1,
+		HourMinuteSecond = 2,
+		TimeSpan = 10
+	}
+
+	public delegate bool ValidatedHandle();
+
+	public delegate bool ValidatingHandle();
+
+	public delegate bool ValidatingInputRangeHandler(double inputValue);
+
+	/// <summary>
+	/// None is 0, the default of ucTitleBar's style field. ucTitleBar.Style has no case for it, so
+	/// setting None leaves the buttons as they were.
+	/// </summary>
+	public enum TitleBarStyle : int
+	{
+		None = 0,
+		Back = 1,
+		Cancel = 2,
+		BackOK = 3,
+		CancelOK = 4,
+		BackRightCustom = 5,
+		CancelRightCustom = 6,
+		LeftCustomRightCustom = 7
+	}
+
+	/// <summary>
+	/// 密码验证失败后，触发的事件
+	/// </summary>
+	/// <param name="inputText">用户的输入</param>
+	/// <param name="passwordInMD5">实际的密码</param>
+	/// <param name="passwords">所以符合要求的密码列表</param>
+	/// <returns>true认证成功,false认证失败</returns>
+	public delegate bool PasswordCompareHandle(string inputText, string passwordInMD5, string[] passwords);
+
+	/// <summary>
+	/// MenuPopup菜单弹出方向
+	/// </summary>
+	public enum MenuPopupDirection : int
+	{
+		BottomLeft = 0,
+		BottomRight = 1,
+		TopLeft = 2,
+		TopRight = 3,
+		LeftMiddle = 4,
+		LeftBottom = 5,
+		LeftTop = 6,
+		RightMiddle = 7,
+		RightBottom = 8,
+		RightTop = 9
+	}
+
+	public enum RuningInfoButtonStyle : int
+	{
+		Small = 0,
+		Big = 1,
+	}
+}

@@ -1,0 +1,11 @@
+namespace SOLVIZA.Windows.Forms
+{
+   /// <summary>
+   /// Adds no members; it behaves exactly as ucBaseControl.
+   /// </summary>
+   public  class ucBaseButton:ucBaseControl
+    {
+       public ucBaseButton()
+       { }
+    }
+}

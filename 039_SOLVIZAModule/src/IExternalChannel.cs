@@ -1,0 +1,20 @@
+using SOLVIZA.Module.Base;
+
+namespace SOLVIZA.Module
+{
+    /// <summary>
+    /// These are the steps an external channel implements; each Do method reports success as a
+    /// bool.
+    /// </summary>
+    public interface IExternalChannel
+    {
+        int MaxFailerCount { get; }
+        int RunningPollingInterval { get; }
+        void SetModuleStatus(ModuleStatus status);
+        bool DoHandShake();
+        bool DoInitialize();
+        bool DoConnect();
+        bool DoOnlineWork();
+        bool DoOfflineWork();
+    }
+}

@@ -1,0 +1,105 @@
+using System;
+
+using System.Windows.Forms;
+using SOLVIZA.Windows.Forms;
+using SOLVIZA.Resources;
+
+using SOLVIZA.SDCControls.Resources;
+using SDCModule;
+
+namespace SOLVIZA.SDCControls.Forms
+{
+    public delegate bool SDCTextEditBoxIsInputValidEventHandler(Char key, string editBoxText, bool isEditBoxTextSelected);
+
+    /// <summary>
+    /// SDCTextBox:
+    /// Custom control inherits from and extends the display and functionality of 
+    /// the inherited ucTextKeyPadTextBox class.
+    /// The control is created to be configurable in several place to display the data.
+    /// The control is hosted into the SDC Form panel.
+    /// </summary>
+    public class SDCTextBox : ucTextKeyPadTextBox
+    {
+        #region Events and Handlers
+        public event SDCTextEditBoxIsInputValidEventHandler SDCTextEditBoxIsInputValidEvent = null;
+        #endregion
+
+        #region Methods
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        public SDCTextBox()
+        {
+            OnGetTextHandle += new ucTextBoxInternalEvents(InternalValueCopy);
+        }
+
+        /// <summary>
+        /// Gets the valid characters for text.
+        /// </summary>
+        /// <param name="c">character from user</param>
+        /// <returns></returns>
+        protected bool TextControlIsValid(char c)
+        {
+            bool isValid = false;
+            isValid = ucIsPrintableChar(c);
+
+            return isValid;
+        }
+
+        /// <summary>
+        /// True if the value is printable
+        /// </summary>
+        /// <param name="c"></param>
+        /// <returns>True/False</returns>
+        protected bool ucIsPrintableChar(char c)
+        {
+            // Printable ASCII 0x20 to 0x7E inclusive, so the space character counts as printable.
+            return (c >= (char)0x20 && c <= (char)0x7e);
+        }
+        #endregion
+
+        /// <summary>
+        /// Delete and Back edit directly without consulting the validator.
+        /// </summary>
+        public override bool ProcessDialogKey(Keys keyData)
+        {
+            switch (keyData)
+            {
+                case Keys.Delete:
+                    this.DeleteCharacter();
+                    return true;
+                case Keys.Back:
+                    this.KeyBack();
+                    return true;
+                default:
+                    // The cast keeps only the low 16 bits, dropping modifier flags: Shift+A,
+                    // 0x10041, becomes 'A', 0x41.
+                    Char c = (Char)keyData;
+                    if (TextControlIsValid(c))
+                    {
+                        // With no validator subscribed, no character is inserted.
+                        if (SDCTextEditBoxIsInputValidEvent != null)
+                        {
+                            if (SDCTextEditBoxIsInputValidEvent(c, this.Text, this.TextSelected) == true)
+                            {
+                                InputChar(c.ToString());
+                            }
+                        }
+                    }
+                    else if (c == SDCConsts.SPACE_CHAR)
+                    {
+                        if (SDCTextEditBoxIsInputValidEvent != null)
+                        {
+                            if (SDCTextEditBoxIsInputValidEvent(c, "", false) == true)
+                            {
+                                InputChar(c.ToString());
+                            }
+                        }
+                    }
+                    // Every other key is reported as handled, so base key processing never sees
+                    // it.
+                    return true;
+            }
+        }
+    }
+}
