@@ -76,10 +76,8 @@ namespace SOLVIZA.Resources.Themes
         /// <summary>
         ///   상태바 글씨 색상
         /// </summary>
-        public virtual Color StatusBarForeClr
+        public override Color StatusBarForeClr
         {
-            // Declared virtual here rather than override, so it is a member introduced at this
-            // level that subclasses of LightTeme can override.
             get
             {
 
@@ -1042,10 +1040,9 @@ namespace SOLVIZA.Resources.Themes
         /// <summary>
         /// 메인 폼 조작 버튼 초점 Back 색상
         /// </summary>
-        public virtual Color MainFormControlButtonFocusedBackClr
+        public override Color MainFormControlButtonFocusedBackClr
         {
-            // Also declared virtual rather than override. Its (35, 27, 198) matches clrLightBar,
-            // but as a separate literal.
+            // Its (35, 27, 198) matches clrLightBar, but as a separate literal.
             get
             {
 

@@ -193,26 +193,25 @@ namespace SOLVIZA.Resources.Themes
         }
 
         /// <summary>
-        /// These radio item colours are declared virtual, not override. Code holding only a
-        /// ThemeResource reference does not reach them through this declaration, and a subclass of
-        /// DarkTheme can replace them.
+        /// These radio item colours override the base, so code holding only a ThemeResource
+        /// reference reaches them, and a subclass of DarkTheme can replace them.
         /// </summary>
-        public virtual Color RadioItemBackColor
+        public override Color RadioItemBackColor
         {
             get { return Color.FromArgb(24,24,24); }
         }
 
-        public virtual Color RadioItemTextForeColor
+        public override Color RadioItemTextForeColor
         {
             get { return Color.FromArgb(192, 192, 192); }
         }
 
-        public virtual Color RadioItemActivedBackColor
+        public override Color RadioItemActivedBackColor
         {
             get { return Color.FromArgb(0, 102, 255); }
         }
 
-        public virtual Color RadioItemActivedTextForeColor
+        public override Color RadioItemActivedTextForeColor
         {
             get { return Color.FromArgb(255, 255, 255); }
         }
@@ -409,13 +408,16 @@ namespace SOLVIZA.Resources.Themes
             get { return Color.FromArgb(255, 255, 255); }
         }
 
-        static DarkTheme()
+        public override Color ForeColor
         {
-            ForeColor = Color.FromArgb(255, 255, 255);
-            // Runs once, from the static constructor, before the first DarkTheme exists. Every
-            // getter that returns ForeColor or BackColor reads these values, so a change here also
-            // moves the workspace, dialog, list, text box, title and tool bar backgrounds.
-            BackColor = Color.FromArgb(16, 19, 23);
+            get { return Color.FromArgb(255, 255, 255); }
+        }
+
+        // Every getter that returns ForeColor or BackColor reads these values, so a change here also
+        // moves the workspace, dialog, list, text box, title and tool bar backgrounds.
+        public override Color BackColor
+        {
+            get { return Color.FromArgb(16, 19, 23); }
         }
     }
 }

@@ -4,9 +4,9 @@ using System.Reflection;
 
 namespace SOLVIZA.Resources
 {
-    public class StringsManager
+    public partial class StringsManager
     {
-        public static readonly string LangRootPath = string.Format(@"{0}\lang", Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase));
+        public static readonly string LangRootPath = Path.Combine(Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath), "lang");
 
         /// <summary>
         /// Static initializers run in textual order, so LangRootPath must stay declared above this

@@ -1953,8 +1953,8 @@ namespace SOLVIZA.Resources.Themes
         /// These static fields are initialized after Empty, because static field initializers run
         /// in the order they are written.
         /// </summary>
-        private static Color clrLightBar = Color.FromArgb(248, 241, 244);
-        private static Color clrDarkBar = Color.FromArgb(239, 239, 241);
+        protected static Color clrLightBar = Color.FromArgb(248, 241, 244);
+        protected static Color clrDarkBar = Color.FromArgb(239, 239, 241);
         #endregion
         /// <summary>
         /// 电量显示颜色
