@@ -1,0 +1,54 @@
+// Stand-in for the outside framework's XmasCE.IO.Log.LogHelper: appends "time level type: message"
+// lines to Log/log.txt beside the program while it runs.
+using System;
+using System.IO;
+using XmasCE.OS;
+
+namespace XmasCE.IO.Log
+{
+    public static class LogHelper
+    {
+        private static readonly object FileLock = new object();
+
+        public static string LogFile
+        {
+            get { return Path.Combine(Path.Combine(Utility.StartupPath, "Log"), "log.txt"); }
+        }
+
+        public static bool Run { get; private set; }
+
+        public static void Start()
+        {
+            Run = true;
+        }
+
+        public static void Stop()
+        {
+            Run = false;
+        }
+
+        public static void WriteDebug(Type type, string message) { Write("DEBUG", type, message); }
+        public static void WriteInfo(Type type, string message) { Write("INFO", type, message); }
+        public static void WriteWarn(Type type, string message) { Write("WARN", type, message); }
+        public static void WriteError(Type type, string message) { Write("ERROR", type, message); }
+        public static void WriteFatal(Type type, string message) { Write("FATAL", type, message); }
+
+        private static void Write(string level, Type type, string message)
+        {
+            if (!Run)
+                return;
+            lock (FileLock)
+            {
+                try
+                {
+                    Directory.CreateDirectory(Path.GetDirectoryName(LogFile));
+                    File.AppendAllText(LogFile, string.Format("{0:yyyy-MM-dd HH:mm:ss.fff} {1} {2}: {3}{4}",
+                        DateTime.Now, level, type == null ? string.Empty : type.FullName, message, Environment.NewLine));
+                }
+                catch (IOException)
+                {
+                }
+            }
+        }
+    }
+}
