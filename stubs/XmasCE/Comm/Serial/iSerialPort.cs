@@ -1,0 +1,137 @@
+// Stand-in for the outside framework's XmasCE.Comm.Serial.iSerialPort: a serial port over
+// System.IO.Ports. Windows CE names a port "COM1"; here the environment variable SOLVIZA_COM1, where
+// set, gives the device it stands for (such as a pseudo-terminal of a simulated board). The Win32
+// comm-event calls work on the Handle of an open port.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Ports;
+using System.Runtime.InteropServices;
+using System.Threading;
+
+namespace XmasCE.Comm.Serial
+{
+    public class iSerialPort
+    {
+        public const uint EV_RXCHAR = 0x0001;
+
+        [StructLayout(LayoutKind.Sequential)]
+        public struct COMSTAT
+        {
+            public uint Flags;
+            public uint cbInQue;
+            public uint cbOutQue;
+        }
+
+        private static readonly Dictionary<int, iSerialPort> Opened = new Dictionary<int, iSerialPort>();
+        private static int lastHandle;
+        private readonly SerialPort port;
+
+        public iSerialPort(string portName, int baudRate, Parity parity, int dataBits, StopBits stopBits)
+        {
+            PortName = portName;
+            string device = Environment.GetEnvironmentVariable("SOLVIZA_" + portName.TrimEnd(':'));
+            port = new SerialPort(string.IsNullOrEmpty(device) ? portName : device, baudRate, parity, dataBits, stopBits);
+            Handle = -1;
+        }
+
+        public string PortName { get; private set; }
+        /// <summary>-1 while the port is closed.</summary>
+        public int Handle { get; private set; }
+        public bool isOpen { get { return port.IsOpen; } }
+        public int BaudRate { get { return port.BaudRate; } set { port.BaudRate = value; } }
+        public StopBits StopBits { get { return port.StopBits; } set { port.StopBits = value; } }
+        public int ReadTimeout { get { return port.ReadTimeout; } set { port.ReadTimeout = value; } }
+        public int WriteTimeout { get { return port.WriteTimeout; } set { port.WriteTimeout = value; } }
+        public int BytesToRead { get { return port.IsOpen ? port.BytesToRead : 0; } }
+
+        /// <summary>False where the port can't be opened.</summary>
+        public bool Open()
+        {
+            try
+            {
+                if (!port.IsOpen)
+                    port.Open();
+                lock (Opened)
+                {
+                    Handle = ++lastHandle;
+                    Opened[Handle] = this;
+                }
+                return true;
+            }
+            catch (Exception e) when (e is IOException || e is UnauthorizedAccessException || e is ArgumentException || e is InvalidOperationException)
+            {
+                return false;
+            }
+        }
+
+        public void Close()
+        {
+            lock (Opened)
+                Opened.Remove(Handle);
+            Handle = -1;
+            if (port.IsOpen)
+                port.Close();
+        }
+
+        public void DiscardInBuffer() { port.DiscardInBuffer(); }
+        public void DiscardOutBuffer() { port.DiscardOutBuffer(); }
+        public int Read(byte[] buffer, int offset, int count) { return port.Read(buffer, offset, count); }
+        public void Write(byte[] buffer, int count) { Write(buffer, 0, count); }
+        public void Write(byte[] buffer, int offset, int count) { port.Write(buffer, offset, count); }
+
+        private static iSerialPort Find(int handle)
+        {
+            lock (Opened)
+            {
+                iSerialPort sp;
+                return Opened.TryGetValue(handle, out sp) ? sp : null;
+            }
+        }
+
+        public static bool SetCommMask(int handle, uint mask)
+        {
+            return Find(handle) != null;
+        }
+
+        /// <summary>Waits until bytes have come in (EV_RXCHAR) or the port closes.</summary>
+        public static bool WaitCommEvent(int handle, out uint eventMask, IntPtr overlapped)
+        {
+            eventMask = 0;
+            iSerialPort sp;
+            while ((sp = Find(handle)) != null && sp.isOpen)
+            {
+                if (sp.BytesToRead > 0)
+                {
+                    eventMask = EV_RXCHAR;
+                    return true;
+                }
+                Thread.Sleep(5);
+            }
+            return false;
+        }
+
+        public static bool ClearCommError(IntPtr handle, ref uint errors, ref COMSTAT stat)
+        {
+            iSerialPort sp = Find(handle.ToInt32());
+            errors = 0;
+            if (sp == null)
+                return false;
+            stat.cbInQue = (uint)sp.BytesToRead;
+            return true;
+        }
+
+        /// <summary>Flags 1/4 drop what is being written, 2/8 what has come in.</summary>
+        public static bool PurgeComm(int handle, uint flags)
+        {
+            iSerialPort sp = Find(handle);
+            if (sp == null || !sp.isOpen)
+                return false;
+            if ((flags & 0x5) != 0)
+                sp.DiscardOutBuffer();
+            if ((flags & 0xA) != 0)
+                sp.DiscardInBuffer();
+            return true;
+        }
+    }
+}
