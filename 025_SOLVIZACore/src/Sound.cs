@@ -37,14 +37,14 @@ namespace SOLVIZA.Core
             // the later ones stay null.
             try
             {
-                TouchSound = new XmasCE.Media.Audios.Wave(string.Format(@"{0}\menusel.wav", FilePath.Waves));
-                AlarmSound = new XmasCE.Media.Audios.Wave(string.Format(@"{0}\infbeg.wav", FilePath.Waves));
-                PromptSound = new XmasCE.Media.Audios.Wave(string.Format(@"{0}\question.wav", FilePath.Waves));
-                ErrorSound = new XmasCE.Media.Audios.Wave(string.Format(@"{0}\exclam.wav", FilePath.Waves));
-                CameraSound = new XmasCE.Media.Audios.Wave(string.Format(@"{0}\camera.wav", FilePath.Waves));
+                TouchSound = new XmasCE.Media.Audios.Wave(string.Format(@"{0}/menusel.wav", FilePath.Waves));
+                AlarmSound = new XmasCE.Media.Audios.Wave(string.Format(@"{0}/infbeg.wav", FilePath.Waves));
+                PromptSound = new XmasCE.Media.Audios.Wave(string.Format(@"{0}/question.wav", FilePath.Waves));
+                ErrorSound = new XmasCE.Media.Audios.Wave(string.Format(@"{0}/exclam.wav", FilePath.Waves));
+                CameraSound = new XmasCE.Media.Audios.Wave(string.Format(@"{0}/camera.wav", FilePath.Waves));
                 // Uses the same question.wav as Prompt, but Login ignores PromptBeepEnable.
-                LoginSound = new XmasCE.Media.Audios.Wave(string.Format(@"{0}\question.wav", FilePath.Waves));
-                NotifySound = new Wave(string.Format(@"{0}\notify.wav", FilePath.Waves));
+                LoginSound = new XmasCE.Media.Audios.Wave(string.Format(@"{0}/question.wav", FilePath.Waves));
+                NotifySound = new Wave(string.Format(@"{0}/notify.wav", FilePath.Waves));
             }
             catch
             {

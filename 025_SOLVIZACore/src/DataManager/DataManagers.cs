@@ -31,7 +31,7 @@ namespace SOLVIZA.Core.DataManager
         {
             infos = new List<DataManagerInfo>();
             // The snapshot view is the only registered plug-in, enabled, with sort index 0.
-            infos.Add(new DataManagerInfo(string.Format("{0}\\SOLVIZA.UI.Snapshot.dll", Utility.StartupPath), true, 0));
+            infos.Add(new DataManagerInfo(Path.Combine(Utility.StartupPath, "SOLVIZA.UI.Snapshot.dll"), true, 0));
         }
 
         public static void StartInitializer()

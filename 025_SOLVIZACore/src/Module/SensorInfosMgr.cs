@@ -26,7 +26,7 @@ namespace SOLVIZA.Core.Module
         /// <summary>
         /// With a profile folder P, this is "P\SensorLib\Sensors.db".
         /// </summary>
-        public static readonly string dataFilePath = string.Format("{0}\\SensorLib\\Sensors.db", FilePath.Profiles);
+        public static readonly string dataFilePath = string.Format("{0}/SensorLib/Sensors.db", FilePath.Profiles);
         public static readonly Color HeadTextCustomColor = Color.FromArgb(85, 111, 181);
         public static readonly Color HeadTextIndustyColor = Color.FromArgb(90, 90, 90);
 

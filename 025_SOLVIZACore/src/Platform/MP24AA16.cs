@@ -1,7 +1,7 @@
 using System;
 using XmasCE.OS;
 using SOLVIZA.Core.Platform.TdxAllLibraries;
-using SOLVIZA.Core.Platform.TdxAllLibraries.TdxCommon;
+using static SOLVIZA.Core.Platform.TdxAllLibraries.TdxCommon;
 
 namespace SOLVIZA.Core.Platform
 {
@@ -103,6 +103,35 @@ namespace SOLVIZA.Core.Platform
                 nByteWritten = i2c_imx7.Imx7I2c_Write(Handle, (IntPtr)pSrc, 1);
             }
             return nByteWritten;
+        }
+
+        /// <summary>
+        /// Reads count bytes from address on; a read that crosses a page goes on at the next
+        /// page's device address. False without a handle, past byte 2047, or on a short read.
+        /// </summary>
+        public static unsafe bool Read(UInt16 address, int count, out Byte[] buff)
+        {
+            buff = null;
+            if (!IsHandleValid || count <= 0 || address + count > PAGES * PAGE_BYTES) return false;
+
+            buff = new byte[count];
+            int done = 0;
+            while (done < count)
+            {
+                int addr = address + done;
+                Byte page = (byte)(0x50 | (addr / PAGE_BYTES));
+                Byte offset = (byte)(addr % PAGE_BYTES);
+                int n = Math.Min(count - done, PAGE_BYTES - offset);
+
+                i2c_imx7.Imx7I2c_SetConfigInt(Handle, "SlaveAddr", page, ParamStorageType.StoreVolatile);
+                i2c_imx7.Imx7I2c_SetConfigInt(Handle, "RegisterAddr", offset, ParamStorageType.StoreVolatile);
+                fixed (byte* pDst = &buff[done])
+                {
+                    if (i2c_imx7.Imx7I2c_Read(Handle, (IntPtr)pDst, (uint)n) != n) return false;
+                }
+                done += n;
+            }
+            return true;
         }
     }
 }

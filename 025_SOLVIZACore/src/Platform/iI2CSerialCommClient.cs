@@ -7,8 +7,7 @@ using XmasCE.Comm.Core;
 using SOLVIZA.Core.Platform.TdxAllLibraries;
 using XmasCE.IO;
 using XmasCE.Comm.Serial;
-using SOLVIZA.Resources.Strings;
-using SOLVIZA.Core.Platform.TdxAllLibraries.TdxCommon;
+using static SOLVIZA.Core.Platform.TdxAllLibraries.TdxCommon;
 
 namespace SOLVIZA.Core.Platform
 {
@@ -215,6 +214,14 @@ namespace SOLVIZA.Core.Platform
         /// </summary>
         public void DiscardOutputBuffer()
         {
+        }
+
+        /// <summary>
+        /// Bytes received and not yet read.
+        /// </summary>
+        public int Available
+        {
+            get { lock (_Locker) { return _ReceivedBuffer.Count; } }
         }
 
         public int Read(byte[] buffer)

@@ -14,7 +14,7 @@ namespace SOLVIZA.Core.Settings {
         /// Created when the class is first used. The file is Applications.setting under the
         /// profiles folder.
         /// </summary>
-        static iProfile profile = new iProfile(string.Format("{0}\\Applications.setting", FilePath.Profiles));
+        static iProfile profile = new iProfile(string.Format("{0}/Applications.setting", FilePath.Profiles));
 
         #endregion
 

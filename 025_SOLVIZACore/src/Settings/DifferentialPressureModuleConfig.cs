@@ -42,7 +42,7 @@ namespace SOLVIZA.Core.Settings
         // The profile file is created on first access.
         if (_profile == null)
         {
-          _profile = new iProfile(string.Format("{0}\\DPModuleConfig.Config", FilePath.Profiles_Config));
+          _profile = new iProfile(string.Format("{0}/DPModuleConfig.Config", FilePath.Profiles_Config));
         }
         return _profile;
       }

@@ -28,7 +28,7 @@ namespace SOLVIZA.Core.Settings
       {
         if (_profile == null)
         {
-          _profile = new iProfile(string.Format("{0}\\MultiChannelConfig.Config", FilePath.Profiles_Config));
+          _profile = new iProfile(string.Format("{0}/MultiChannelConfig.Config", FilePath.Profiles_Config));
         }
         return _profile;
       }

@@ -21,7 +21,7 @@ namespace SOLVIZA.Core.Settings
             {
                 // The profile file is opened on first access and then reused.
                 if (_profile == null)
-                    _profile = new iProfile(string.Format("{0}\\OverRange.Config", FilePath.Profiles_Config));
+                    _profile = new iProfile(string.Format("{0}/OverRange.Config", FilePath.Profiles_Config));
                 return _profile;
             }
         }

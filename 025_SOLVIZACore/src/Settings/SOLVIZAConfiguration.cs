@@ -12,7 +12,7 @@ namespace SOLVIZA.Core.Settings
             get
             {
                 if (_profile == null)
-                    _profile = new iProfile(string.Format(@"{0}\SOLVIZA.Configuration.Host", FilePath.Profiles));
+                    _profile = new iProfile(string.Format(@"{0}/SOLVIZA.Configuration.Host", FilePath.Profiles));
 
                 return _profile;
             }

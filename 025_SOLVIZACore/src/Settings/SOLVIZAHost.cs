@@ -22,7 +22,7 @@ namespace SOLVIZA.Core.Settings
             get
             {
                 if (_profile == null)
-                    _profile = new iProfile(string.Format(@"{0}\SOLVIZA.Host", FilePath.Profiles));
+                    _profile = new iProfile(string.Format(@"{0}/SOLVIZA.Host", FilePath.Profiles));
 
                 return _profile;
             }
@@ -210,7 +210,7 @@ namespace SOLVIZA.Core.Settings
                     // Also writes the flag as "True" or "False" to the Visible entry of
                     // SOLVIZA.App.HARTCommunicator in Applications.setting. The result of that write
                     // is not checked.
-                    iProfile p = new iProfile(string.Format(@"{0}\Applications.setting", FilePath.Profiles));
+                    iProfile p = new iProfile(string.Format(@"{0}/Applications.setting", FilePath.Profiles));
                     p.SetValue("SOLVIZA.App.HARTCommunicator", "Visible", value.ToString());
                 }
             }
@@ -339,7 +339,7 @@ namespace SOLVIZA.Core.Settings
                     _FieldbusEnable = value;
 
                     // Writes the same visibility to both SOLVIZA.App.FF and SOLVIZA.App.ProfibusPA.
-                    iProfile p = new iProfile(string.Format(@"{0}\Applications.setting", FilePath.Profiles));
+                    iProfile p = new iProfile(string.Format(@"{0}/Applications.setting", FilePath.Profiles));
 
                     p.SetValue(@"SOLVIZA.App.FF", "Visible", value.ToString());
                     p.SetValue(@"SOLVIZA.App.ProfibusPA", "Visible", value.ToString());
@@ -413,7 +413,7 @@ namespace SOLVIZA.Core.Settings
                 _SerialNumber = Profile.GetValue(GeneralSection, "SerialNumber", "?");
 
                 // The read-only version comes from SOLVIZA.exe in the startup folder.
-                _AppVersion = Native.GetProductVersionCe(string.Format(@"{0}\SOLVIZA.exe", Utility.StartupPath));
+                _AppVersion = Native.GetProductVersionCe(string.Format(@"{0}/SOLVIZA.exe", Utility.StartupPath));
 
                 _Model = Profile.GetValue(GeneralSection, "Model", "?");
 

@@ -2,7 +2,6 @@ using System;
 using XmasCE.IO.Profile;
 using XmasCE.IO.Log;
 using XmasCE.Application.Core;
-using SOLVIZA.Resources.Strings;
 using XmasCE.OS;
 using SOLVIZA.Core.Platform;
 
@@ -34,7 +33,7 @@ namespace SOLVIZA.Core.Settings
                     // Created on first use as SystemSettings.config under
                     // FilePath.Profiles_Config. The static constructor reads through this same
                     // instance.
-                    _profile = new iProfile(string.Format(@"{0}\SystemSettings.config", FilePath.Profiles_Config));
+                    _profile = new iProfile(string.Format(@"{0}/SystemSettings.config", FilePath.Profiles_Config));
                 }
                 return _profile;
             }

@@ -221,6 +221,46 @@ namespace SOLVIZA.Core.Platform.BMP
             }
             return bOk;
         }
+
+        /// <summary>
+        /// 读DATA寄存器，24位压力和温度的原始值（0x04起6字节，低字节在前），读不成功返回false
+        /// </summary>
+        public static bool ReadData(out uint digPress, out uint digTemp)
+        {
+            digPress = digTemp = 0;
+            bool bOk = false;
+            if (IsHandleValid)
+            {
+                if (i2c_imx7.Imx7I2c_SetConfigInt(Handle, "RegisterAddr", 0x04, TdxCommon.ParamStorageType.StoreVolatile))
+                {
+                    var value = new byte[6];
+                    unsafe
+                    {
+                        fixed (byte* ptr = value)
+                        {
+                            if (i2c_imx7.Imx7I2c_Read(Handle, (IntPtr)ptr, (uint)value.Length) == 6)
+                            {
+                                digPress = (uint)(value[0] | value[1] << 8 | value[2] << 16);
+                                digTemp = (uint)(value[3] | value[4] << 8 | value[5] << 16);
+                                bOk = true;
+                            }
+                        }
+                    }
+                }
+            }
+            return bOk;
+        }
+
+        /// <summary>
+        /// 写PWR_CTRL寄存器：压力和温度测量开，连续(normal)模式；false时关闭测量
+        /// </summary>
+        public static bool EnableMeasurement(bool enable)
+        {
+            if (!IsHandleValid) return false;
+            if (!i2c_imx7.Imx7I2c_SetConfigInt(Handle, "RegisterAddr", 0x1B, TdxCommon.ParamStorageType.StoreVolatile)) return false;
+            var value = new byte[] { (byte)(enable ? 0x33 : 0x00) };
+            return i2c_imx7.Imx7I2c_Write(Handle, value, 1) == 1;
+        }
         #endregion
     }
 }

@@ -1,5 +1,4 @@
 using SOLVIZA.Core.Foundation.Extension;
-using SOLVIZA.Resources.Strings;
 using System;
 using XmasCE.Application.Core;
 

@@ -1,4 +1,5 @@
 using System;
+using SOLVIZA.Core.Foundation.Extension;
 namespace SOLVIZA.Core.Platform.BMP {
 
     /// <summary>

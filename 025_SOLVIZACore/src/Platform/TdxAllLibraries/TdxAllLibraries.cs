@@ -14,7 +14,9 @@ namespace SOLVIZA.Core.Platform.TdxAllLibraries {
         /// </summary>
         public enum ParamStorageType {
             StoreToRegistry  ,
-            StoreVolatile
+            StoreVolatile,
+            // The HART driver names the volatile storage ptLocal.
+            ptLocal = StoreVolatile
         };
 
         /// <summary>

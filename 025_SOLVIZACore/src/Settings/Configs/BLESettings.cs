@@ -24,7 +24,7 @@ namespace SOLVIZA.Core.Settings.Configs
       {
         if (_profile == null)
         {
-          _profile = new iProfile(string.Format("{0}\\BLESettings.Config", FilePath.Profiles_Config));
+          _profile = new iProfile(string.Format("{0}/BLESettings.Config", FilePath.Profiles_Config));
         }
         return _profile;
       }
