@@ -1,6 +1,5 @@
 using SOLVIZA.FieldBus.HART;
 using XmasCE.Formulae;
-using BradaTia.FieldBus.HART.Device.Data;
 
 namespace BradaTia.FieldBus.HART.Device.DD
 {

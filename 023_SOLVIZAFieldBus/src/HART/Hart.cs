@@ -203,7 +203,7 @@ namespace SOLVIZA.FieldBus.HART
             // their frames do not interleave on the bus.
             lock (_DeviceLocker)
             {
-                theDevice = DataLink.GetDevice(pollingAddress);
+                theDevice = DataLink.GetDevice(new byte[] { pollingAddress });
 
                 // An address with no known device yields an UnexpectedDeviceError for this
                 // command, and theDevice is left null.
@@ -583,7 +583,7 @@ namespace SOLVIZA.FieldBus.HART
         private static string DD_GetDeviceTypeDirRelativePath(ushort mfcId, ushort devType)
         {
             // Example: mfcId 0x26 and devType 0x1A give "<StartupPath>\Devices\HART\000026\001A".
-            return string.Format("{0}\\{1:X4}", DD_GetManufacturerDirRelativePath(mfcId), devType);
+            return Path.Combine(DD_GetManufacturerDirRelativePath(mfcId), string.Format("{0:X4}", devType));
         }
 
         /// <summary>
@@ -591,7 +591,7 @@ namespace SOLVIZA.FieldBus.HART
         /// </summary>
         private static string DD_GetManufacturerDirRelativePath(ushort mfcId)
         {
-            return string.Format("{0}\\{1:X6}", DD_GetRootDirRelativePath(), mfcId);
+            return Path.Combine(DD_GetRootDirRelativePath(), string.Format("{0:X6}", mfcId));
         }
 
         /// <summary>
@@ -599,25 +599,22 @@ namespace SOLVIZA.FieldBus.HART
         /// </summary>
         private static string DD_GetRootDirRelativePath()
         {
-            return string.Format(@"{0}\Devices\HART", XmasCE.OS.Utility.StartupPath);
+            return Path.Combine(Path.Combine(XmasCE.OS.Utility.StartupPath, "Devices"), "HART");
         }
 
         private static string DD_GetDeviceTypeDirAbsPath(ushort mfcId, ushort devType)
         {
-            Uri relateUri = new Uri(DD_GetDeviceTypeDirRelativePath(mfcId, devType), UriKind.Relative);
-            return relateUri.LocalPath;
+            return DD_GetDeviceTypeDirRelativePath(mfcId, devType);
         }
 
         private static string DD_GetManufacturerDirAbsPath(ushort mfcId)
         {
-            Uri relateUri = new Uri(DD_GetManufacturerDirRelativePath(mfcId), UriKind.Relative);
-            return relateUri.LocalPath;
+            return DD_GetManufacturerDirRelativePath(mfcId);
         }
 
         private static string DD_GetRootDirAbsPath()
         {
-            Uri relateUri = new Uri(DD_GetRootDirRelativePath(), UriKind.Relative);
-            return relateUri.LocalPath;
+            return DD_GetRootDirRelativePath();
         }
 
         /// <summary>
@@ -636,9 +633,7 @@ namespace SOLVIZA.FieldBus.HART
                     relativeFilePath = relativeFilePath.TrimStart(new char[] { '\\' });
                 }
             }
-            string filePath = string.Format(@"{0}\Devices\HART\{1}", XmasCE.OS.Utility.StartupPath, relativeFilePath);
-            Uri relateUri = new Uri(filePath, UriKind.Relative);
-            return relateUri.LocalPath;
+            return Path.Combine(DD_GetRootDirRelativePath(), (relativeFilePath ?? string.Empty).Replace('\\', Path.DirectorySeparatorChar));
         }
 
         /// <summary>
@@ -648,7 +643,7 @@ namespace SOLVIZA.FieldBus.HART
         /// <param name="devType"></param>
         /// <param name="devRev"></param>
         /// <returns></returns>
-        private static XmlDocument GetXMLDeviceDescription(ushort mfcId, ushort devType, byte devRev)
+        internal static XmlDocument GetXMLDeviceDescription(ushort mfcId, ushort devType, byte devRev)
         {
             string devTypeDirPath = DD_GetDeviceTypeDirAbsPath(mfcId, devType);
 
@@ -690,7 +685,7 @@ namespace SOLVIZA.FieldBus.HART
                 }
             }
 
-            string path = devTypeDirPath + "\\" + filter;
+            string path = Path.Combine(devTypeDirPath, filter);
 
             // An unreadable or malformed XML file gives null, as a missing one does.
             try

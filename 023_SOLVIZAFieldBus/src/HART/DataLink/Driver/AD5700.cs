@@ -5,7 +5,6 @@ using System.IO.Ports;
 using System.Threading;
 using System.Runtime.InteropServices;
 using SOLVIZA.Core.Platform.TdxAllLibraries;
-using SOLVIZA.Core.Platform.TdxScanEnabler;
 using gDrv = SOLVIZA.Core.Platform.TdxAllLibraries.gpio;
 using gmoDrv = SOLVIZA.Core.Platform.TdxAllLibraries.MapMem;
 using XmasCE.IO.Log;

@@ -27,7 +27,7 @@ namespace SOLVIZA.FieldBus.HARTDD.Parser.Common
             {
                 // The cast keeps only the low byte. Example: Value 0x0107 is looked up as unit
                 // code 0x07.
-                Units.HUnit unit = Units.HUnits.GetUnitByCode((byte)Value);
+                SOLVIZA.FieldBus.HART.Common.HUnit unit = SOLVIZA.FieldBus.HART.Common.HUnit.GetUnitByCode((byte)Value);
 
                 if (unit != null)
                     return unit.Name;

@@ -1,0 +1,187 @@
+using System;
+using System.Collections.Generic;
+using System.Xml;
+using SOLVIZA.FieldBus.HART;
+using SOLVIZA.FieldBus.HART.Common;
+using SOLVIZA.FieldBus.HART.Device;
+using SOLVIZA.FieldBus.HARTDD.Parser.Common;
+using SOLVIZA.FieldBus.HARTDD.Parser.Xml;
+
+namespace SOLVIZA.FieldBus.HARTDD
+{
+    public delegate void OnParamChangedEventHandler(HartDDDevice device, Param param);
+
+    /// <summary>
+    /// A device driven by its description: the root element's attributes name its category
+    /// ("category"), and its children declare the parameters
+    /// (&lt;param name= type= size= read= write= .../&gt;) and the commands that carry them
+    /// (&lt;command number= request="a,b" response="c,d"/&gt;). Without a description file the
+    /// description of the common device, built into this assembly, is used.
+    /// </summary>
+    public class HartDDDevice : HartCommonDevice
+    {
+        private List<Param> _ParamList = new List<Param>();
+        private Dictionary<ushort, HARTCommand> _Commands = new Dictionary<ushort, HARTCommand>();
+        private HARTCommand _PendingCommand = null;
+
+        public event OnParamChangedEventHandler OnParamChanged;
+
+        public HartDDDevice(Hart hart, UniqueIdentifier uniqIdentifier)
+            : base(hart, uniqIdentifier)
+        {
+        }
+
+        /// <summary>
+        /// The description file of a device: Devices/HART/&lt;manufacturer&gt;/&lt;device type&gt;/&lt;revision&gt;??.xml, or null.
+        /// </summary>
+        public static XmlDocument LoadDeviceDescription(UniqueIdentifier identifier)
+        {
+            return Hart.GetXMLDeviceDescription(identifier.Manufacture_ID, identifier.Device_Type, identifier.Device_Revision);
+        }
+
+        /// <summary>
+        /// Takes the description to parse; null takes the common device's.
+        /// </summary>
+        public void LoadDeviceDescription(XmlDocument dd)
+        {
+            if (dd == null)
+            {
+                dd = new XmlDocument();
+                using (System.IO.Stream stream = typeof(Hart).Assembly.GetManifestResourceStream(
+                    typeof(Hart).Assembly.GetName().Name + ".Device.HartCommonDevcie.xml"))
+                    dd.Load(stream);
+            }
+            DeviceDescription = dd;
+        }
+
+        /// <summary>
+        /// Builds the parameters and commands of the description.
+        /// </summary>
+        public void ParseDeviceDescription()
+        {
+            _ParamList.Clear();
+            _Commands.Clear();
+            XmlElement root = DeviceDescription == null ? null : DeviceDescription.DocumentElement;
+            if (root == null) return;
+
+            foreach (XmlNode node in root.SelectNodes("param"))
+            {
+                XmlParam xmlParam = XmlParam.GetXmlParam(node);
+                Param param = xmlParam == null ? null : xmlParam.Parse();
+                if (param != null) _ParamList.Add(param);
+            }
+
+            foreach (XmlNode node in root.SelectNodes("command"))
+            {
+                ushort number = ushort.Parse(node.Attributes["number"].Value);
+                _Commands[number] = new HARTCommand(number, DataItems(node, "request"), DataItems(node, "response"));
+            }
+
+            foreach (XmlNode node in root.SelectNodes("param"))
+            {
+                Param param = Param.Find(_ParamList, new XmlParam(node).Name);
+                if (param == null) continue;
+                param.ReadCommand = FindCommand(node, "read");
+                param.WriteCommand = FindCommand(node, "write");
+            }
+        }
+
+        private List<DataItem> DataItems(XmlNode node, string attribute)
+        {
+            List<DataItem> items = new List<DataItem>();
+            XmlAttribute names = node.Attributes[attribute];
+            if (names == null) return items;
+            foreach (string name in names.Value.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                Param param = Param.Find(_ParamList, name);
+                if (param != null) items.Add(new DataItem(param));
+            }
+            return items;
+        }
+
+        private HARTCommand FindCommand(XmlNode node, string attribute)
+        {
+            XmlAttribute number = node.Attributes[attribute];
+            HARTCommand command;
+            if (number != null && _Commands.TryGetValue(ushort.Parse(number.Value), out command))
+                return command;
+            return null;
+        }
+
+        public List<Param> ParamList
+        {
+            get { return _ParamList; }
+        }
+
+        public Param FindParam(string name)
+        {
+            return Param.Find(_ParamList, name);
+        }
+
+        public override HDeviceCategory DeviceCategory
+        {
+            get
+            {
+                string category = DeviceDescription == null ? null : DeviceDescription.DocumentElement.GetAttribute("category");
+                if (!string.IsNullOrEmpty(category))
+                    return (HDeviceCategory)Enum.Parse(typeof(HDeviceCategory), category, true);
+                return base.DeviceCategory;
+            }
+        }
+
+        public virtual bool IsSecondSensorEnable
+        {
+            get { return false; }
+        }
+
+        /// <summary>
+        /// Marks every parameter as not read.
+        /// </summary>
+        public void ClearParamStatus()
+        {
+            foreach (Param param in _ParamList)
+                param.Status = HValueStatus.Bad;
+        }
+
+        /// <summary>
+        /// Sends a command of the description; its reply sets the command's reply parameters.
+        /// </summary>
+        public HartError SendCommand(HARTCommand command, byte[] data)
+        {
+            if (command == null) return HartError.NoError;
+            lock (this)
+            {
+                _PendingCommand = command;
+                try
+                {
+                    return SendCommand(command.Number, data);
+                }
+                finally
+                {
+                    _PendingCommand = null;
+                }
+            }
+        }
+
+        public HartError SendCommand(HARTCommand command)
+        {
+            return command == null ? HartError.NoError : SendCommand(command, command.GetRequestData());
+        }
+
+        public override HartError DispatchCommandData(HartFrame frame)
+        {
+            HartError error = base.DispatchCommandData(frame);
+            HARTCommand command = _PendingCommand;
+            ushort number = frame.Command == HartFrame.EXTENDED_COMMAND && frame.ExCommand > 0 ? frame.ExCommand : frame.Command;
+            if (HartError.IsNullOrNoError(error) && command != null && command.Number == number)
+            {
+                foreach (Param param in command.ParseResponse(frame.Data))
+                {
+                    if (OnParamChanged != null)
+                        OnParamChanged(this, param);
+                }
+            }
+            return error;
+        }
+    }
+}
