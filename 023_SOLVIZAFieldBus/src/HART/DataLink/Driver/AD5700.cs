@@ -190,7 +190,8 @@ namespace SOLVIZA.Fieldbus.HART.DataLink.Driver
                 Hart.StopBits = StopBits.One;
                 // 1200 baud, 8 data bits, odd parity, one stop bit.
                 Hart.Parity = Parity.Odd;
-                Hart.ReceivedBytesThreshold = 1;
+                // Mono's SerialPort has no threshold (it throws NotImplementedException); 1 is the default.
+                try { Hart.ReceivedBytesThreshold = 1; } catch (NotImplementedException) { }
                 Hart.Open();
 
 
