@@ -23,6 +23,8 @@ namespace SOLVIZA.FieldBus.HARTDD
         private List<Param> _ParamList = new List<Param>();
         private Dictionary<ushort, HARTCommand> _Commands = new Dictionary<ushort, HARTCommand>();
         private HARTCommand _PendingCommand = null;
+        private HartMenu _Menu = null;
+        private bool _IsCommonDescription = false;
 
         public event OnParamChangedEventHandler OnParamChanged;
 
@@ -44,6 +46,7 @@ namespace SOLVIZA.FieldBus.HARTDD
         /// </summary>
         public void LoadDeviceDescription(XmlDocument dd)
         {
+            _IsCommonDescription = dd == null;
             if (dd == null)
             {
                 dd = new XmlDocument();
@@ -84,6 +87,115 @@ namespace SOLVIZA.FieldBus.HARTDD
                 param.ReadCommand = FindCommand(node, "read");
                 param.WriteCommand = FindCommand(node, "write");
             }
+
+            // <refresh params="a:b,c"/>: b and c are read again after a is written; <unit .../>:
+            // b and c are in the unit a.
+            foreach (XmlNode node in root.SelectNodes("refresh|unit"))
+            {
+                XmlRefreshRelation relation = new XmlRefreshRelation(node);
+                List<Param> related = relation.ParseRelatedParams(_ParamList);
+                List<Param> relations = relation.ParserRelationParams(_ParamList);
+                if (related == null || relations == null) continue;
+                foreach (Param param in relations)
+                {
+                    if (node.Name == "unit")
+                        param.UnitRelatedParams.AddRange(related);
+                    else
+                        param.RefreshRelatedParams.AddRange(related);
+                }
+            }
+
+            _Menu = ParseMenu(root);
+        }
+
+        private static HartMenu ParseMenu(XmlNode node)
+        {
+            XmlAttribute name = node.Attributes["name"];
+            XmlAttribute label = node.Attributes["label"];
+            HartMenu menu = new HartMenu(name == null ? node.Name : name.Value, label == null ? null : label.Value);
+            foreach (XmlNode child in node.SelectNodes("menu"))
+                menu.ChildMenuList.Add(ParseMenu(child));
+            return menu;
+        }
+
+        /// <summary>The description's menus, below a root that stands for the description.</summary>
+        public HartMenu Menu
+        {
+            get { return _Menu; }
+        }
+
+        public HartMenu FindMenu(string name)
+        {
+            return HartMenu.FindChildMenu(name, _Menu);
+        }
+
+        /// <summary>
+        /// Whether the device has a description of its own (not the common one); ddName names the
+        /// description in use.
+        /// </summary>
+        public bool IsExitDD(out string ddName)
+        {
+            ddName = DeviceType;
+            return !_IsCommonDescription && DeviceDescription != null;
+        }
+
+        /// <summary>
+        /// The device variables assigned to PV, SV, TV and QV (universal command 50), or null when
+        /// the device does not give them.
+        /// </summary>
+        public byte[] GetDynamicVariableAssignments
+        {
+            get
+            {
+                byte[] assignments = null;
+                CommandParserHandler parser = frame =>
+                {
+                    if (frame.DataCount >= 4)
+                        assignments = new byte[] { frame.Data[0], frame.Data[1], frame.Data[2], frame.Data[3] };
+                    return HartError.NoError;
+                };
+                CommandParserHandler previous;
+                CommandParsers.TryGetValue(50, out previous);
+                CommandParsers[50] = parser;
+                try
+                {
+                    return HartError.IsNullOrNoError(SendCommand(50, null)) ? assignments : null;
+                }
+                finally
+                {
+                    if (previous != null) CommandParsers[50] = previous; else CommandParsers.Remove(50);
+                }
+            }
+        }
+
+        public ResponseCode GetResponseCode(HartError error, HARTCommand command)
+        {
+            return new ResponseCode(error);
+        }
+
+        /// <summary>
+        /// Sends a command for the DD engine and hands back the reply's data and its two status
+        /// bytes through its buffers. 0 when the reply came, else the error code.
+        /// </summary>
+        public int SendCommandForSDC(byte commandNo, IntPtr sendData, byte sendDataCount, IntPtr receivedData, ref byte receivedDataCount, IntPtr commStatus)
+        {
+            byte[] data = new byte[sendDataCount];
+            if (sendDataCount > 0 && sendData != IntPtr.Zero)
+                System.Runtime.InteropServices.Marshal.Copy(sendData, data, 0, sendDataCount);
+            HartFrame frame = new HartFrame(IdentifierInfo.UniqueAddress, commandNo, data, Math.Max((int)IdentifierInfo.Preambles, 5));
+            byte[] reply;
+            byte count;
+            byte[] status;
+            HartError error = Hart.DataLink.SendFrameForSDC(frame, out reply, out count, out status);
+            receivedDataCount = 0;
+            if (!HartError.IsNullOrNoError(error))
+                return (int)error.ErrorCode;
+            if (reply != null && receivedData != IntPtr.Zero)
+                System.Runtime.InteropServices.Marshal.Copy(reply, 0, receivedData, count);
+            if (status != null && commStatus != IntPtr.Zero)
+                System.Runtime.InteropServices.Marshal.Copy(status, 0, commStatus, status.Length);
+            receivedDataCount = count;
+            return 0;
         }
 
         private List<DataItem> DataItems(XmlNode node, string attribute)

@@ -52,6 +52,24 @@ namespace SOLVIZA.FieldBus.HARTDD.Parser.Common
         public HARTCommand ReadCommand { get; set; }
         public HARTCommand WriteCommand { get; set; }
 
+        private List<Param> refreshRelatedParams = new List<Param>();
+        private List<Param> unitRelatedParams = new List<Param>();
+
+        /// <summary>Parameters to read again once this one is written.</summary>
+        public List<Param> RefreshRelatedParams { get { return refreshRelatedParams; } }
+
+        /// <summary>Parameters whose values are in the unit this one holds.</summary>
+        public List<Param> UnitRelatedParams { get { return unitRelatedParams; } }
+
+        /// <summary>Marks the related parameters as not read.</summary>
+        public void ResetRelatedParamsStatus()
+        {
+            foreach (Param param in refreshRelatedParams)
+                param.Status = HValueStatus.Bad;
+            foreach (Param param in unitRelatedParams)
+                param.Status = HValueStatus.Bad;
+        }
+
         public bool IsGood
         {
             get { return Status == HValueStatus.Good; }
