@@ -63,7 +63,7 @@ namespace SOLVIZA.App.Base
 
         }
 
-        public virtual void FactoryRestore(Roles role)
+        public virtual void FactoryRestore(CalibrationRole role)
         {
 
         }

@@ -38,7 +38,7 @@ namespace SOLVIZA.App.Base
         }
 
 
-        void FactoryRestore(Roles role);
+        void FactoryRestore(CalibrationRole role);
     }
 
 }

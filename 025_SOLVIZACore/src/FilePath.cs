@@ -93,6 +93,15 @@ namespace SOLVIZA.Core
         /// </summary>
         public static readonly string MainBoardProfilePath = string.Format(@"{0}/MainBoardProfilePath", Maintenance);
 
+        /// <summary>
+        /// The card that holds the update tools (AutoRun) and the service packs.
+        /// </summary>
+        public static readonly string AppPath = SDCard;
+        /// <summary>
+        /// Where a service pack for the external modules is unpacked.
+        /// </summary>
+        public static readonly string ExternalModelPath = string.Format(@"{0}/ExternalModel", SDCard);
+
         /// <summary> 升級包ZIP文件路徑。</summary>
         public static readonly string AppUpdateZipPath = string.Format(@"{0}/ZipPath", SDCard);
     }
