@@ -1,10 +1,14 @@
 using System;
 using System.Runtime.InteropServices;
+using System.Linq;
+using SOLVIZA.Core.Module;
 using SOLVIZA.Core.Platform.BMP;
 using SOLVIZA.Core.Power;
 using SOLVIZA.Core.Settings;
 using SOLVIZA.Core.Stability;
 using XmasCE.Application.Core;
+using XmasCE.SensorLib;
+using XmasCE.SensorLib.DataAccess;
 using Xunit;
 
 namespace SOLVIZA.Tests
@@ -146,6 +150,20 @@ namespace SOLVIZA.Tests
 
             data.Add(double.NaN);
             Assert.True(double.IsNaN(data.Statistics.StatisticInfo.Sum));
+        }
+
+        [Fact]
+        public void TheSensorTableIsSeededWithTheUserRTDs()
+        {
+            SensorInfosMgr.InitializeSensorLib();
+            TemperatureSensorInfo record = TableUUTSensor.GetSensorInfo(new SearchCondition())
+                .First(info => info.Name == "Pt100_385");
+
+            // IEC 60751: a Pt100 (α 0.00385) reads 138.5055 Ω at 100 °C and 18.5201 Ω at -200 °C.
+            XmasCE.Formulae.Temperature.TemperatureSensor sensor = SensorInfosMgr.GetSensor(record);
+            Assert.Equal(138.5055, sensor.ConvertToElectrical(100), 4);
+            Assert.Equal(18.5201, sensor.ConvertToElectrical(-200), 4);
+            Assert.Equal("Pt100_385", SensorInfosMgr.GetSensorShowStr(sensor));
         }
     }
 }

@@ -6,6 +6,7 @@ using XmasCE.Application.Core;
 
 namespace XmasCE.Formulae.Temperature.RTDS
 {
+    /// <remarks>A built-in type's official name is its name.</remarks>
     public class RTD : TemperatureSensor
     {
         private enum Kind { Resistance, Platinum, Nickel, CopperGost, CopperLinear, Unknown }
@@ -65,9 +66,9 @@ namespace XmasCE.Formulae.Temperature.RTDS
             }
         }
 
-        private static RTD Pt(string name, double r0, double a, double b, double c) { return new RTD(name, name.Replace('_', ' '), Kind.Platinum, r0, a, b, c, -200, 850); }
-        private static RTD Ni(string name, double r0) { return new RTD(name, name + " DIN 43760", Kind.Nickel, r0, 0, 0, 0, -60, 180); }
-        private static RTD Cu(string name, double r0, double alpha, bool gost) { return new RTD(name, name.Replace('_', ' '), gost ? Kind.CopperGost : Kind.CopperLinear, r0, alpha, -6.2032e-7, 8.5154e-10, -50, 150); }
+        private static RTD Pt(string name, double r0, double a, double b, double c) { return new RTD(name, name, Kind.Platinum, r0, a, b, c, -200, 850); }
+        private static RTD Ni(string name, double r0) { return new RTD(name, name, Kind.Nickel, r0, 0, 0, 0, -60, 180); }
+        private static RTD Cu(string name, double r0, double alpha, bool gost) { return new RTD(name, name, gost ? Kind.CopperGost : Kind.CopperLinear, r0, alpha, -6.2032e-7, 8.5154e-10, -50, 150); }
 
         public static readonly RTD Pt50_385 = Pt("Pt50_385", 50, 3.9083e-3, -5.775e-7, -4.183e-12);
         public static readonly RTD Pt100_385 = Pt("Pt100_385", 100, 3.9083e-3, -5.775e-7, -4.183e-12);
@@ -78,8 +79,8 @@ namespace XmasCE.Formulae.Temperature.RTDS
         public static readonly RTD Ni100_618 = Ni("Ni100_618", 100);
         public static readonly RTD Ni1000 = Ni("Ni1000", 1000);
         /// <summary>Nickel curves whose formula is not known here: their resistance is NaN.</summary>
-        public static readonly RTD Ni100_617 = new RTD("Ni100_617", "Ni100 617", Kind.Unknown, 100, 0, 0, 0, -60, 180);
-        public static readonly RTD Ni120_672 = new RTD("Ni120_672", "Ni120 672", Kind.Unknown, 120, 0, 0, 0, -80, 260);
+        public static readonly RTD Ni100_617 = new RTD("Ni100_617", "Ni100_617", Kind.Unknown, 100, 0, 0, 0, -60, 180);
+        public static readonly RTD Ni120_672 = new RTD("Ni120_672", "Ni120_672", Kind.Unknown, 120, 0, 0, 0, -80, 260);
         public static readonly RTD Cu10_427 = Cu("Cu10_427", 10, 4.27e-3, false);
         public static readonly RTD Cu50_426 = Cu("Cu50_426", 50, 4.26e-3, false);
         public static readonly RTD Cu100_426 = Cu("Cu100_426", 100, 4.26e-3, false);
@@ -87,7 +88,7 @@ namespace XmasCE.Formulae.Temperature.RTDS
         public static readonly RTD Cu100_428 = Cu("Cu100_428", 100, 4.28e-3, true);
         public static readonly RTD Cu100_100M = Cu("Cu100_100M", 100, 4.28e-3, true);
         /// <summary>A plain resistance input up to 4 kΩ (no temperature).</summary>
-        public static readonly RTD RTD_R4k = new RTD("R4k", "Resistance 4 kΩ", Kind.Resistance, 0, 0, 0, 0, 0, 4000);
+        public static readonly RTD RTD_R4k = new RTD("R4k", "R4k", Kind.Resistance, 0, 0, 0, 0, 0, 4000);
 
         /// <summary>The built-in types a user can pick, seeded into the sensor table.</summary>
         public static readonly RTD[] UserRTDs =
