@@ -3,6 +3,7 @@ using System.Threading;
 using SOLVIZA.Core.Platform.BMP;
 using SOLVIZA.Core.Settings;
 using XmasCE.Application.Core;
+using XmasCE.Conversion;
 
 namespace SOLVIZA.Core
 {
@@ -54,6 +55,33 @@ namespace SOLVIZA.Core
                 return double.NaN;
             double atmosphere = Unit.Convert(atm, PressureUnit.kPa, unit);
             return gaugeToAbs ? value + atmosphere : value - atmosphere;
+        }
+
+        /// <summary>
+        /// Calls function at most retries times, pausing intervalMillseconds after each false; true
+        /// at the first true.
+        /// </summary>
+        public static bool ExecuteFunc(int retries, int intervalMillseconds, Func<bool> function)
+        {
+            for (int i = 0; i < retries && function != null; i++)
+            {
+                if (function())
+                    return true;
+                Thread.Sleep(Math.Max(0, intervalMillseconds));
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// True where the range (lrv to urv in rangeUnit) shown in unit needs no more integer digits
+        /// than digitsLimit.
+        /// </summary>
+        public static bool IsAValidUnit(PressureUnit unit, PressureUnit rangeUnit, double lrv, double urv, int digitsLimit)
+        {
+            if (unit == null || rangeUnit == null)
+                return false;
+            double max = Math.Max(Math.Abs(Unit.Convert(lrv, rangeUnit, unit)), Math.Abs(Unit.Convert(urv, rangeUnit, unit)));
+            return TextConverter.Integerbits((long)max) <= digitsLimit;
         }
 
         public static string GetCurrentLanguageName()
