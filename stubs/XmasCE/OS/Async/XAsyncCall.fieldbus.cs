@@ -1,0 +1,30 @@
+// Stand-in for the outside framework's XmasCE.OS.Async.XAsyncCall, written by the fieldbus helper
+// for FieldbusService's worker (the Core helper owns OS.Async; to be joined): a call that an
+// XAsyncWorker runs a number of times (-1: until it is removed), retried on failure.
+namespace XmasCE.OS.Async
+{
+    public partial class XAsyncCall
+    {
+        public XAsyncCall(object param, XAsyncCallBack callBack) : this(param, callBack, 1, 1, null) { }
+        public XAsyncCall(object param, XAsyncCallBack callBack, int times) : this(param, callBack, times, 1, null) { }
+        public XAsyncCall(object param, XAsyncCallBack callBack, int times, object userData) : this(param, callBack, times, 1, userData) { }
+        public XAsyncCall(object param, XAsyncCallBack callBack, int times, int retries) : this(param, callBack, times, retries, null) { }
+
+        public XAsyncCall(object param, XAsyncCallBack callBack, int times, int retries, object userData)
+        {
+            Param = param;
+            CallBack = callBack;
+            Times = times;
+            Retries = retries;
+            UserData = userData;
+        }
+
+        public object Param { get; private set; }
+        public object UserData { get; private set; }
+        public XAsyncCallBack CallBack { get; private set; }
+        /// <summary>Runs still to make; -1 runs until the call is removed.</summary>
+        public int Times { get; internal set; }
+        public int Retries { get; private set; }
+        internal int Failures;
+    }
+}

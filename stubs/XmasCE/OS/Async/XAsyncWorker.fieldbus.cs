@@ -1,0 +1,118 @@
+// Stand-in for the outside framework's XmasCE.OS.Async.XAsyncWorker, written by the fieldbus helper
+// for FieldbusService (the Core helper owns OS.Async; to be joined): one thread that runs the
+// queued calls in turn, can be paused, and drops a call once its runs or retries are used up.
+using System;
+using System.Collections.Generic;
+using System.Threading;
+
+namespace XmasCE.OS.Async
+{
+    public partial class XAsyncWorker
+    {
+        private readonly List<XAsyncCall> calls = new List<XAsyncCall>();
+        private readonly ThreadPriority priority;
+        private Thread thread;
+        private bool paused;
+
+        public XAsyncWorker(ThreadPriority priority)
+        {
+            this.priority = priority;
+        }
+
+        public void Start()
+        {
+            lock (calls)
+            {
+                if (thread != null)
+                    return;
+                thread = new Thread(Run) { IsBackground = true, Priority = priority, Name = "XAsyncWorker" };
+                thread.Start();
+            }
+        }
+
+        public void Add(XAsyncCall call)
+        {
+            lock (calls)
+                calls.Add(call);
+            Start();
+        }
+
+        public void ClearList()
+        {
+            lock (calls)
+                calls.Clear();
+        }
+
+        /// <summary>Holds the queue after the running call until RestartThread.</summary>
+        public void PauseThread()
+        {
+            lock (calls)
+                paused = true;
+        }
+
+        public void RestartThread()
+        {
+            lock (calls)
+                paused = false;
+        }
+
+        private void Run()
+        {
+            while (true)
+            {
+                XAsyncCall call = null;
+                lock (calls)
+                {
+                    if (!paused && calls.Count > 0)
+                    {
+                        call = calls[0];
+                        calls.RemoveAt(0);
+                    }
+                }
+                if (call == null)
+                {
+                    Thread.Sleep(20);
+                    continue;
+                }
+                XAsyncCallResult result;
+                try
+                {
+                    call.CallBack(call, out result);
+                }
+                catch (Exception)
+                {
+                    result = XAsyncCallResult.Error;
+                }
+                if (Again(call, result))
+                    lock (calls)
+                        calls.Add(call);
+            }
+        }
+
+        private static bool Again(XAsyncCall call, XAsyncCallResult result)
+        {
+            switch (result)
+            {
+                case XAsyncCallResult.Stop:
+                case XAsyncCallResult.Abort:
+                case XAsyncCallResult.RemoveFromList:
+                    return false;
+                case XAsyncCallResult.Execute:
+                case XAsyncCallResult.Processing:
+                case XAsyncCallResult.NotExecuted:
+                    return true;
+                case XAsyncCallResult.Error:
+                case XAsyncCallResult.Failed:
+                case XAsyncCallResult.Failure:
+                case XAsyncCallResult.Faliure:
+                case XAsyncCallResult.FAULT:
+                case XAsyncCallResult.NG:
+                case XAsyncCallResult.IncorrectFormat:
+                    return call.Times < 0 || ++call.Failures < call.Retries;
+                default:
+                    call.Failures = 0;
+                    return call.Times < 0 || --call.Times > 0;
+            }
+        }
+    }
+}

@@ -1,0 +1,200 @@
+using System;
+using System.IO;
+using System.Text;
+using FieldbusCommServer;
+using SOLVIZA.Module.Fieldbus;
+using Xunit;
+
+namespace SOLVIZA.Tests
+{
+    /// <summary>
+    /// FieldbusService and its IPC against the comm server stand-in with the segment it ships
+    /// (FieldbusSegment.ini: FF devices PT-101 at 20 and TT-201 at 21, PA device PT-PA-5 at 5).
+    /// </summary>
+    public class FieldbusTests : IDisposable
+    {
+        private readonly CommServer server;
+        private readonly FieldbusService service = FieldbusService.Entity;
+
+        public FieldbusTests()
+        {
+            server = new CommServer(0, Segment.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "FieldbusSegment.ini")));
+            server.Start();
+            service.IpcServerCloseProc(false);
+            service.ClearAllDevices();
+            FieldbusIpcComm.IpcPort = server.Port;
+        }
+
+        public void Dispose()
+        {
+            service.ClearAllDevices();
+            service.IpcServerCloseProc(false);
+            server.Stop();
+        }
+
+        /// <summary>The screens' bring-up: IPC, comm module on its port, stack of the bus.</summary>
+        private void BringUp(FieldbusType type)
+        {
+            Assert.Equal(0, FieldbusService.FieldbusClientIpcCreateProc());
+            Assert.True(FieldbusService.FieldbusCommModuleInit(5));
+            Assert.True(FieldbusService.FieldbusProtocolStackConfig(type));
+        }
+
+        private byte[] Search(FieldbusType type)
+        {
+            byte[] addresses = new byte[31];
+            byte count = 0;
+            Assert.Equal(0, FieldbusIpcApi.SearchDevice(type, ref addresses, ref count));
+            Array.Resize(ref addresses, count);
+            return addresses;
+        }
+
+        private void Connect(FieldbusType type, byte address, string processValue)
+        {
+            Assert.Equal(0, FieldbusIpcApi.ConnectToDevice(type, address));
+            service.dictOnlineDevice[address] = new FieldbusDevice();
+            service.CurrentConnectDeviceAddr = address;
+            service.SetProcessVariableName(processValue);
+        }
+
+        [Fact]
+        public void SearchingTheSegmentFindsTheDevicesWithTheirAddressesAndTags()
+        {
+            BringUp(FieldbusType.FF_H1);
+            Assert.Equal(new byte[] { 20, 21 }, Search(FieldbusType.FF_H1));
+            string id = null, tag = null;
+            Assert.Equal(0, FieldbusIpcApi.GetFFDeviceIdTag(21, ref id, ref tag));
+            Assert.Equal("TT-201", tag);
+            Assert.StartsWith("0011510644", id);
+
+            // The stack's unpolled range hides a device; PA finds only its own devices.
+            FieldbusService.ffStackConfig.firstUnpolledNode = 21;
+            FieldbusService.FFProtocolStackConfigFlag = false;
+            Assert.True(FieldbusService.FieldbusProtocolStackConfig(FieldbusType.FF));
+            Assert.Equal(new byte[] { 20 }, Search(FieldbusType.FF));
+            FieldbusService.ffStackConfig = new FFStackConfig();
+
+            Assert.True(FieldbusService.FieldbusProtocolStackConfig(FieldbusType.PROFIBUS_PA));
+            Assert.Equal(FieldbusType.PA, FieldbusService.fieldbusType);
+            Assert.Equal(new byte[] { 5 }, Search(FieldbusType.PA));
+            ushort manufacturer = 0, ident = 0;
+            Assert.Equal(0, FieldbusIpcApi.GetPADeviceIdTag(5, ref tag, ref manufacturer, ref ident));
+            Assert.Equal("PT-PA-5", tag);
+            Assert.Equal(0x9700, ident);
+        }
+
+        [Fact]
+        public void TheProcessValueIsReadThroughTheServiceAndRoundedOnEachBus()
+        {
+            BringUp(FieldbusType.FF);
+            Connect(FieldbusType.FF, 20, "AI_PV");
+            FieldbusDevice device = null;
+            service.dictOnlineDevice[20] = device = new FieldbusDevice();
+            Assert.True(FieldbusIpcApi.GetDeviceMenu(20, ref device));
+            Assert.Equal("AI_PV", device.processMenu.subMenu[0].strName);
+            Assert.Equal(MenuCode.Block, device.setupMenu.subMenu[1].emMenuCode);
+            Assert.Contains(device.setupMenu.subMenu[1].subMenu, m => m.strName == "AI_CAL_POINT");
+
+            service.SetProcessVariableDeviceType();
+            service.ReadProcessValue();
+            ProcessVariable pv = service.GetProcessVariable();
+            Assert.Equal("101.33", pv.Value);
+            Assert.Equal("kPa", pv.Unit);
+            Assert.Equal("Pressure transmitter", pv.DeviceType);
+            Assert.Equal(DeviceStatus.Ready, device.deviceStatus);
+
+            // PA answers "status,value": the value is the second field.
+            service.ClearConnectedDevices();
+            BringUp(FieldbusType.PA);
+            Connect(FieldbusType.PA, 5, "FUNC1_OUT_VALUE");
+            service.dictProcessVariableResolution["FUNC1_OUT_VALUE"] = 3;
+            service.ReadProcessValue();
+            Assert.Equal("2.500", service.GetProcessVariable().Value);
+            Assert.Equal("bar", service.GetProcessVariable().Unit);
+        }
+
+        [Fact]
+        public void ANewAddressAndTagAreSeenOnTheNextSearch()
+        {
+            BringUp(FieldbusType.FF);
+            byte[] tag = new byte[34];
+            for (int i = 0; i < tag.Length; i++)
+                tag[i] = (byte)' ';
+            tag[0] = 6;
+            Encoding.ASCII.GetBytes("PT-102").CopyTo(tag, 1);
+            Assert.Equal(0, FieldbusIpcApi.SetFFDeviceAddrTag(20, 30, tag));
+            Assert.Equal(new byte[] { 21, 30 }, Search(FieldbusType.FF));
+            string id = null, pdTag = null;
+            Assert.Equal(0, FieldbusIpcApi.GetFFDeviceIdTag(30, ref id, ref pdTag));
+            Assert.Equal("PT-102", pdTag);
+
+            // An address that another device holds is refused; a cleared address becomes temporary.
+            Assert.Equal((short)HCI_ERR_CODE.HCI_ERR_INVALID_PARAM, FieldbusIpcApi.SetFFDeviceAddrTag(30, 21, tag));
+            Assert.Equal(0, FieldbusIpcApi.ClearFFDeviceAddr(30));
+            Assert.Equal(new byte[] { 21, 248 }, Search(FieldbusType.FF));
+        }
+
+        [Fact]
+        public void ErrorAnswersReachTheCallerAsTheServersCodes()
+        {
+            string value = null, info = null;
+            // Without IPC the call fails on the link: a negative code.
+            FieldbusIpcComm.IpcPort = 1;
+            Assert.True(FieldbusIpcApi.GetParamValue(FieldbusType.FF, 20, "AI_PV", ref value) < 0);
+            FieldbusIpcComm.IpcPort = server.Port;
+
+            BringUp(FieldbusType.FF);
+            Assert.Equal((short)HCI_ERR_CODE.HCI_ERR_DEVICE_NOT_CONNECTED, FieldbusIpcApi.GetParamValue(FieldbusType.FF, 20, "AI_PV", ref value));
+            Connect(FieldbusType.FF, 20, "AI_PV");
+            short rc = FieldbusIpcApi.GetParamValue(FieldbusType.FF, 20, "NO_SUCH", ref value);
+            Assert.Equal((short)HCI_ERR_CODE.HCI_ERR_PARAM_NOT_FOUND, rc);
+            Assert.Equal((int)FieldbusModuleErrorID.ErrorReadWrite_RefreshConnect_Error, service.GetParamReadWriteErrorInfo(rc, ref info));
+            Assert.Equal("HCI_ERR_PARAM_NOT_FOUND", info);
+            Assert.Equal((short)HCI_ERR_CODE.HCI_ERR_WRITE_REJECTED, FieldbusIpcApi.SetParamValue(FieldbusType.FF, 20, "RB_BLOCK_ERR", "1"));
+            Assert.Equal((short)HCI_ERR_CODE.HCI_ERR_VALUE_OUT_OF_RANGE, FieldbusIpcApi.SetParamValue(FieldbusType.FF, 20, "RB_MODE_BLK", "9"));
+
+            // A device that stops answering is dropped after the retries, and the screens are told.
+            string offline = null;
+            FieldbusService.OnNotifyDeviceOfflineEvetHandler handler = name => offline = name;
+            service.OnNotifyDeviceOfflineEvent += handler;
+            service.dictOnlineDevice[20].deviceTypeName = "PT";
+            server.Segment.Devices[0].Online = false;
+            for (int i = 0; i <= FieldbusService.ReadParamMaxRetryTimes; i++)
+                service.ReadProcessValue();
+            service.OnNotifyDeviceOfflineEvent -= handler;
+            Assert.Equal("PT", offline);
+            Assert.False(service.DeviceIsConnected());
+            Assert.Equal(DeviceStatus.DeviceStatus_OffLine, service.dictOnlineDevice[20].deviceStatus);
+        }
+
+        [Fact]
+        public void ATrimRunsOnlyBetweenItsBeginAndChangesTheProcessValue()
+        {
+            BringUp(FieldbusType.FF);
+            Connect(FieldbusType.FF, 20, "AI_PV");
+            T_CaliServiceReq all = new T_CaliServiceReq(20, 0xFF, FieldbusType.FF);
+            var items = new System.Collections.Generic.List<T_CalibrationItem>();
+            Assert.Equal(0, FieldbusIpcMethod.GetCalibrationItems(ref all, items));
+            Assert.Equal(MethodType.SensorZeroTrimAsFoundPressure, items[0].GetMethodCode());
+
+            T_CaliServiceReq zero = new T_CaliServiceReq(20, items[0].FuncNum, FieldbusType.FF);
+            T_CaliServiceRes res = new T_CaliServiceRes();
+            FieldbusIpcMethod.SensorTrimProceed(ref zero, ref res);
+            Assert.Equal("Fieldbus_Method_Not_Started", res.GetDetail());
+
+            FieldbusIpcMethod.BeforeSensorTrim(ref zero, ref res);
+            FieldbusIpcMethod.SensorTrimProceed(ref zero, ref res);
+            Assert.Equal(0, res.rc);
+            string value = null;
+            Assert.Equal(0, FieldbusIpcMethod.GetParamValue(FieldbusType.FF, 20, "AI_PV", ref value));
+            Assert.Equal("0", value);
+
+            // The reset takes the zero trim back.
+            T_CaliServiceReq reset = new T_CaliServiceReq(20, items[2].FuncNum, FieldbusType.FF);
+            FieldbusIpcMethod.SensorTrimProceed(ref reset, ref res);
+            FieldbusIpcMethod.AfterSensorTrim(ref reset, ref res);
+            FieldbusIpcMethod.GetParamValue(FieldbusType.FF, 20, "AI_PV", ref value);
+            Assert.Equal("101.3254", value);
+        }
+    }
+}
