@@ -28,6 +28,8 @@ namespace SOLVIZA.Module.Fieldbus
         Pressure = 1,
         PRESSURE = Pressure,
         Instrument = Pressure,
+        /// <summary>022's ucMeasureMenu names Pressure so (the same test as SearchingForm's and MainMenuForm's).</summary>
+        F軟件約定 = Pressure,
         Temperature = 2,
         TEMPERATURE = Temperature,
         Sensor = Temperature,

@@ -399,18 +399,18 @@ namespace SOLVIZA.Module.Fieldbus
             return FieldbusIpcComm.Call("FwInit", type, header);
         }
 
-        /// <summary>Sends one block of the image (at most 136 bytes) at its offset.</summary>
-        public static short CommModuleFirmwareDownload(uint offset, byte[] data, int length)
+        /// <summary>Sends the next block of the image (at most 136 bytes) with its number (or offset).</summary>
+        public static short CommModuleFirmwareDownload(uint number, byte[] data, int length)
         {
             byte[] block = new byte[length];
             Array.Copy(data, block, length);
-            return FieldbusIpcComm.Call("FwBlock", offset, block);
+            return FieldbusIpcComm.Call("FwBlock", number, block);
         }
 
-        /// <summary>Ends the download; size is the image's length, which the module checks.</summary>
-        public static short CommModuleFirmwareTermDownload(uint size)
+        /// <summary>Ends the download after the block with this number (or offset).</summary>
+        public static short CommModuleFirmwareTermDownload(uint number)
         {
-            return FieldbusIpcComm.Call("FwTerm", size);
+            return FieldbusIpcComm.Call("FwTerm", number);
         }
 
         #endregion

@@ -146,12 +146,13 @@ namespace FieldbusCommServer
                 case "HartInfo": return DeviceNotFound;
                 case "FwInit": firmware = new List<byte>(); return Hex(a[2]).Length == 144 ? Ok : FirmwareError;
                 case "FwBlock":
-                    if (firmware == null || uint.Parse(a[1]) != firmware.Count)
+                    // Blocks come in order, numbered (FF) or by offset (PA): the number is not checked.
+                    if (firmware == null)
                         return FirmwareError;
                     firmware.AddRange(Hex(a[2]));
                     return Ok;
                 case "FwTerm":
-                    short result = firmware != null && uint.Parse(a[1]) == firmware.Count ? Ok : FirmwareError;
+                    short result = firmware != null && firmware.Count > 0 ? Ok : FirmwareError;
                     firmware = null;
                     return result;
             }

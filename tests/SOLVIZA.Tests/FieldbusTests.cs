@@ -196,5 +196,22 @@ namespace SOLVIZA.Tests
             FieldbusIpcMethod.GetParamValue(FieldbusType.FF, 20, "AI_PV", ref value);
             Assert.Equal("101.3254", value);
         }
+
+        [Fact]
+        public void AFirmwareImageFromTheFolderIsLoadedIntoTheModule()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "FieldbusFirmwareTest");
+            Directory.CreateDirectory(folder);
+            File.WriteAllBytes(Path.Combine(folder, "2.01.005.bin"), new byte[144 + 300]);
+            File.WriteAllBytes(Path.Combine(folder, "broken.bin"), new byte[100]);
+            var versions = FieldbusFirmwareUpdate.GetFieldbusFirmwareVersionInfo(FieldbusFirmwareUpdate.GetFieldbusFirmwarePathList(folder));
+            Assert.Equal(new[] { "2.01.005", "broken" }, versions.Keys);
+
+            FieldbusFirmwareUpdate.CommModuleSetFirmwareUpdateProgress(0);
+            Assert.Equal(0, FieldbusFirmwareUpdate.CommModuleFirmwareUpdate(5, versions["2.01.005"]));
+            Assert.Equal(100, FieldbusFirmwareUpdate.CommModuleGetFirmwareUpdateProgress());
+            Assert.False(FieldbusService.FFProtocolStackConfigFlag);
+            Assert.Equal((short)HCI_ERR_CODE.HCI_ERR_FIRMWARE, FieldbusFirmwareUpdate.CommModuleFirmwareUpdate(5, versions["broken"]));
+        }
     }
 }
