@@ -56,7 +56,7 @@ namespace SOLVIZA.Module.Fieldbus
     {
         RetErrorNone = 0,
         ErrorReadWrite_RefreshConnect_Error = 0,
-        ErrorUnknown = -1,
+        ErrorUnknown = 0xFF,
     }
 
     /// <summary>Result of the error lookup as the trim screens test it.</summary>

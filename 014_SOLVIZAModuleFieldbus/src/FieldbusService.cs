@@ -258,7 +258,7 @@ namespace SOLVIZA.Module.Fieldbus
             SetupMenuValue.Clear();
             labels.Clear();
             ConfigBlockScheduleFlag = false;
-            processVariable.Name = processVariable.Value = processVariable.Unit = processVariable.DeviceType = string.Empty;
+            processVariable.Name = processVariable.Label = processVariable.Value = processVariable.Unit = processVariable.DeviceType = string.Empty;
         }
 
         /// <summary>Disconnects and forgets every device.</summary>
@@ -300,7 +300,14 @@ namespace SOLVIZA.Module.Fieldbus
         /// <summary>Chooses the process value to read; it keeps its decimals, or gets the default ones.</summary>
         public void SetProcessVariableName(string name)
         {
+            SetProcessVariableName(name, name);
+        }
+
+        /// <summary>Chooses the process value to read, with the label the screens show for it.</summary>
+        public void SetProcessVariableName(string name, string label)
+        {
             processVariable.Name = name;
+            processVariable.Label = label;
             processVariable.Value = string.Empty;
             if (!dictProcessVariableResolution.ContainsKey(name))
                 dictProcessVariableResolution[name] = Decimals;
@@ -401,12 +408,12 @@ namespace SOLVIZA.Module.Fieldbus
 
         /// <summary>
         /// Names a parameter read or write error: 0 (FieldbusModuleErrorID.ErrorReadWrite_RefreshConnect_Error)
-        /// with its text in info for an error of the server or the device, -1 for any other code.
+        /// with its text in info for an error of the server or the device, ErrorUnknown (0xFF) for any other code.
         /// </summary>
-        public int GetParamReadWriteErrorInfo(short code, ref string info)
+        public byte GetParamReadWriteErrorInfo(short code, ref string info)
         {
             info = GetErrorText(code);
-            return Enum.IsDefined(typeof(HCI_ERR_CODE), (int)code) && code != 0 ? (int)FieldbusModuleErrorID.ErrorReadWrite_RefreshConnect_Error : (int)FieldbusModuleErrorID.ErrorUnknown;
+            return (byte)(Enum.IsDefined(typeof(HCI_ERR_CODE), (int)code) && code != 0 ? FieldbusModuleErrorID.ErrorReadWrite_RefreshConnect_Error : FieldbusModuleErrorID.ErrorUnknown);
         }
 
         /// <summary>The text key of a result code of the comm server.</summary>
@@ -489,10 +496,13 @@ namespace SOLVIZA.Module.Fieldbus
 
         #endregion
 
+        /// <summary>Stops the background reads and the comm server this service started.</summary>
         public void Dispose()
         {
             StopToReadProcessInfo();
             AsyncWorker.ClearList();
+            if (serverProcess != null && !serverProcess.HasExited)
+                serverProcess.Kill();
         }
     }
 

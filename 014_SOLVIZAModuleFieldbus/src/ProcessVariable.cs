@@ -4,6 +4,7 @@ namespace SOLVIZA.Module.Fieldbus
     public class ProcessVariable
     {
         public string Name = string.Empty;
+        public string Label = string.Empty;
         public string Value = string.Empty;
         public string Unit = string.Empty;
         /// <summary>The device's description (PHYS_TAG_DESC), or its type name.</summary>

@@ -148,7 +148,7 @@ namespace SOLVIZA.Tests
             Connect(FieldbusType.FF, 20, "AI_PV");
             short rc = FieldbusIpcApi.GetParamValue(FieldbusType.FF, 20, "NO_SUCH", ref value);
             Assert.Equal((short)HCI_ERR_CODE.HCI_ERR_PARAM_NOT_FOUND, rc);
-            Assert.Equal((int)FieldbusModuleErrorID.ErrorReadWrite_RefreshConnect_Error, service.GetParamReadWriteErrorInfo(rc, ref info));
+            Assert.Equal((byte)FieldbusModuleErrorID.ErrorReadWrite_RefreshConnect_Error, service.GetParamReadWriteErrorInfo(rc, ref info));
             Assert.Equal("HCI_ERR_PARAM_NOT_FOUND", info);
             Assert.Equal((short)HCI_ERR_CODE.HCI_ERR_WRITE_REJECTED, FieldbusIpcApi.SetParamValue(FieldbusType.FF, 20, "RB_BLOCK_ERR", "1"));
             Assert.Equal((short)HCI_ERR_CODE.HCI_ERR_VALUE_OUT_OF_RANGE, FieldbusIpcApi.SetParamValue(FieldbusType.FF, 20, "RB_MODE_BLK", "9"));

@@ -14,6 +14,10 @@ namespace XmasCE.OS.Async
         private Thread thread;
         private bool paused;
 
+        public XAsyncWorker() : this(ThreadPriority.Normal)
+        {
+        }
+
         public XAsyncWorker(ThreadPriority priority)
         {
             this.priority = priority;
