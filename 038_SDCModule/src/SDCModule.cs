@@ -1400,44 +1400,44 @@ namespace SDCModule
                     {
                         IsFileSupport = false;
                     }
+                }
 
-                    if (!threadSupportRegisterOk)
-                    {
-                        resultCode |= (uint)SDCModuleOperatingResultCode.ThreadSupport;
-                    }
+                if (!threadSupportRegisterOk)
+                {
+                    resultCode |= (uint)SDCModuleOperatingResultCode.ThreadSupport;
+                }
 
-                    if (!commSupportRegistered)
-                    {
-                        resultCode |= (uint)SDCModuleOperatingResultCode.CommunicationSupport;
-                    }
+                if (!commSupportRegistered)
+                {
+                    resultCode |= (uint)SDCModuleOperatingResultCode.CommunicationSupport;
+                }
 
-                    if (!logSupportRegistered)
-                    {
-                        resultCode |= (uint)SDCModuleOperatingResultCode.LogSupport;
-                    }
+                if (!logSupportRegistered)
+                {
+                    resultCode |= (uint)SDCModuleOperatingResultCode.LogSupport;
+                }
 
-                    if (!methodSupportRegisterOk)
-                    {
-                        resultCode |= (uint)SDCModuleOperatingResultCode.MethodSupport;
-                    }
+                if (!methodSupportRegisterOk)
+                {
+                    resultCode |= (uint)SDCModuleOperatingResultCode.MethodSupport;
+                }
 
-                    if (!fileSupportRegistered)
-                    {
-                        resultCode |= (uint)SDCModuleOperatingResultCode.FileSupport;
-                    }
+                if (!fileSupportRegistered)
+                {
+                    resultCode |= (uint)SDCModuleOperatingResultCode.FileSupport;
+                }
 
-                    if (!allModuleRegisterOk)
-                    {
-                        resultCode |= (uint)SDCModuleOperatingResultCode.NoResponse;
-                    }
+                if (!allModuleRegisterOk)
+                {
+                    resultCode |= (uint)SDCModuleOperatingResultCode.NoResponse;
+                }
 
-                    // moduleRegistered becomes true only when no failure bit was set. If it stays
-                    // false, StartSDCDLL is skipped and the next start repeats the full
-                    // registration.
-                    if (resultCode == 0)
-                    {
-                        moduleRegistered = true;
-                    }
+                // moduleRegistered becomes true only when no failure bit was set. If it stays
+                // false, StartSDCDLL is skipped and the next start repeats the full
+                // registration.
+                if (resultCode == 0)
+                {
+                    moduleRegistered = true;
                 }
 
                 #endregion
@@ -1449,7 +1449,7 @@ namespace SDCModule
                 try
                 {
                     // Frees the previous once-handles before allocating new ones, so repeated
-                    // starts do not pile up pinned delegates.
+                    // starts do not pile up delegate handles.
                     ReleaseOnceDelegateList();
 
                     if (!RegisterOnceFunction())
@@ -1707,7 +1707,7 @@ namespace SDCModule
                 // The engine keeps a raw function pointer to this delegate, so a GCHandle is taken
                 // to keep the delegate alive. The handle goes into the once list, which is freed
                 // and rebuilt on every start after the first.
-                delegateOnceGCHandleList.Add(GCHandle.Alloc(CommunicationSupport.SendCommandSyncEvent, GCHandleType.Pinned));
+                delegateOnceGCHandleList.Add(GCHandle.Alloc(CommunicationSupport.SendCommandSyncEvent, GCHandleType.Normal));
                 isRegisOk &= RegisterSendCommandSyncEventHandler(CommunicationSupport.SendCommandSyncEvent);
             }
             else
@@ -1717,7 +1717,7 @@ namespace SDCModule
             if (SDCModuleOperatingInfo != null
                  && SDCModuleOperatingInfo.GetInvocationList().Length == 1)
             {
-                delegateOnceGCHandleList.Add(GCHandle.Alloc(SDCModuleOperatingInfo, GCHandleType.Pinned));
+                delegateOnceGCHandleList.Add(GCHandle.Alloc(SDCModuleOperatingInfo, GCHandleType.Normal));
                 isRegisOk &= RegisterSDCModuleOperatingInfoEventHandler(SDCModuleOperatingInfo);
             }
             return isRegisOk;
@@ -1741,16 +1741,16 @@ namespace SDCModule
                 // Each delegate handed to the engine gets a GCHandle that keeps it alive while
                 // native code may call it. The handle is freed only in ReleaseDelegateList, after
                 // CloseSDCModule has deregistered the callbacks.
-                delegateGCHandleList.Add(GCHandle.Alloc(IsAppCommunicationEnabledSyncEvent, GCHandleType.Pinned));
+                delegateGCHandleList.Add(GCHandle.Alloc(IsAppCommunicationEnabledSyncEvent, GCHandleType.Normal));
                 isRegisOk &= RegisterIsAppCommunicationEnabledSyncEventHandler(IsAppCommunicationEnabledSyncEvent);
 
-                delegateGCHandleList.Add(GCHandle.Alloc(DisableAppCommunicationRequestSyncEvent, GCHandleType.Pinned));
+                delegateGCHandleList.Add(GCHandle.Alloc(DisableAppCommunicationRequestSyncEvent, GCHandleType.Normal));
                 isRegisOk &= RegisterDisableAppCommunicationRequestSyncEventHandler(DisableAppCommunicationRequestSyncEvent);
 
-                delegateGCHandleList.Add(GCHandle.Alloc(EnableAppCommunicationRequestSyncEvent, GCHandleType.Pinned));
+                delegateGCHandleList.Add(GCHandle.Alloc(EnableAppCommunicationRequestSyncEvent, GCHandleType.Normal));
                 isRegisOk &= RegisterEnableAppCommunicationRequestSyncEventHandler(EnableAppCommunicationRequestSyncEvent);
 
-                delegateGCHandleList.Add(GCHandle.Alloc(SystemSleepEvent, GCHandleType.Pinned));
+                delegateGCHandleList.Add(GCHandle.Alloc(SystemSleepEvent, GCHandleType.Normal));
                 isRegisOk &= RegisterSystemSleepEventHandler(SystemSleepEvent);
             }
             else
@@ -1765,7 +1765,7 @@ namespace SDCModule
                 if (NotifyUIUpdateAsyncEvent != null
                 && NotifyUIUpdateAsyncEvent.GetInvocationList().Length == 1)
                 {
-                    delegateGCHandleList.Add(GCHandle.Alloc(NotifyUIUpdateAsyncEvent, GCHandleType.Pinned));
+                    delegateGCHandleList.Add(GCHandle.Alloc(NotifyUIUpdateAsyncEvent, GCHandleType.Normal));
                     isRegisOk &= RegisterNotifyUIUpdateAsyncEventHandler(NotifyUIUpdateAsyncEvent);
                 }
                 else
@@ -1777,21 +1777,21 @@ namespace SDCModule
                 if (NotifyUIDeviceStatusUpdateExtendTabAsyncEvent != null
                     && NotifyUIDeviceStatusUpdateExtendTabAsyncEvent.GetInvocationList().Length == 1)
                 {
-                    delegateGCHandleList.Add(GCHandle.Alloc(NotifyUIDeviceStatusUpdateExtendTabAsyncEvent, GCHandleType.Pinned));
+                    delegateGCHandleList.Add(GCHandle.Alloc(NotifyUIDeviceStatusUpdateExtendTabAsyncEvent, GCHandleType.Normal));
                     isRegisOk &= RegisterNotifyUIDeviceStatusUpdateExtendTabAsyncEventHandler(NotifyUIDeviceStatusUpdateExtendTabAsyncEvent);
                 }
 
                 if (UpdateUICommStatusAsyncEvent != null
                     && UpdateUICommStatusAsyncEvent.GetInvocationList().Length == 1)
                 {
-                    delegateGCHandleList.Add(GCHandle.Alloc(UpdateUICommStatusAsyncEvent, GCHandleType.Pinned));
+                    delegateGCHandleList.Add(GCHandle.Alloc(UpdateUICommStatusAsyncEvent, GCHandleType.Normal));
                     isRegisOk &= RegisterUpdateUICommStatusAsyncEventHandler(UpdateUICommStatusAsyncEvent);
                 }
 
                 if (UpdateUIDeviceStatusAsyncEvent != null
                     && UpdateUIDeviceStatusAsyncEvent.GetInvocationList().Length == 1)
                 {
-                    delegateGCHandleList.Add(GCHandle.Alloc(UpdateUIDeviceStatusAsyncEvent, GCHandleType.Pinned));
+                    delegateGCHandleList.Add(GCHandle.Alloc(UpdateUIDeviceStatusAsyncEvent, GCHandleType.Normal));
                     isRegisOk &= RegisterUpdateUIDeviceStatusAsyncEventHandler(UpdateUIDeviceStatusAsyncEvent);
                 }
             }
@@ -1817,20 +1817,20 @@ namespace SDCModule
                 && CommunicationSupport.NotifyUIAbnormalDeviceStatusSyncEvent != null
                 && CommunicationSupport.NotifyUIAbnormalDeviceStatusSyncEvent.GetInvocationList().Length == 1)
             {
-                delegateGCHandleList.Add(GCHandle.Alloc(CommunicationSupport.HandleCommRetrySyncEvent, GCHandleType.Pinned));
+                delegateGCHandleList.Add(GCHandle.Alloc(CommunicationSupport.HandleCommRetrySyncEvent, GCHandleType.Normal));
                 isRegisOk &= RegisterHandleCommRetrySyncEventHandler(CommunicationSupport.HandleCommRetrySyncEvent);
 
 
-                delegateGCHandleList.Add(GCHandle.Alloc(CommunicationSupport.NotifyCommErrorResponseCodeSyncEvent, GCHandleType.Pinned));
+                delegateGCHandleList.Add(GCHandle.Alloc(CommunicationSupport.NotifyCommErrorResponseCodeSyncEvent, GCHandleType.Normal));
                 isRegisOk &= RegisterNotifyCommErrorResponseCodeSyncEventHandler(CommunicationSupport.NotifyCommErrorResponseCodeSyncEvent);
 
-                delegateGCHandleList.Add(GCHandle.Alloc(CommunicationSupport.NotifyCommErrorResponseCodeSyncEvent, GCHandleType.Pinned));
+                delegateGCHandleList.Add(GCHandle.Alloc(CommunicationSupport.NotifyCommErrorResponseCodeSyncEvent, GCHandleType.Normal));
                 isRegisOk &= RegisterNotifyErrorResponseCodeSyncEventHandler(CommunicationSupport.NotifyCommErrorResponseCodeSyncEvent);
 
-                delegateGCHandleList.Add(GCHandle.Alloc(CommunicationSupport.NotifyHostNoResponseSyncEvent, GCHandleType.Pinned));
+                delegateGCHandleList.Add(GCHandle.Alloc(CommunicationSupport.NotifyHostNoResponseSyncEvent, GCHandleType.Normal));
                 isRegisOk &= RegisterNotifyHostNoResponseSyncEventHandler(CommunicationSupport.NotifyHostNoResponseSyncEvent);
 
-                delegateGCHandleList.Add(GCHandle.Alloc(CommunicationSupport.NotifyUIAbnormalDeviceStatusSyncEvent, GCHandleType.Pinned));
+                delegateGCHandleList.Add(GCHandle.Alloc(CommunicationSupport.NotifyUIAbnormalDeviceStatusSyncEvent, GCHandleType.Normal));
                 isRegisOk &= RegisterNotifyUIAbnormalDeviceStatusSyncEventHandler(CommunicationSupport.NotifyUIAbnormalDeviceStatusSyncEvent);
             }
             else
@@ -1850,50 +1850,50 @@ namespace SDCModule
             if (MethodSupport.CloseMethodDialogSyncEvent != null
                 && MethodSupport.CloseMethodDialogSyncEvent.GetInvocationList().Length == 1)
             {
-                delegateGCHandleList.Add(GCHandle.Alloc(MethodSupport.CloseMethodDialogSyncEvent, GCHandleType.Pinned));
+                delegateGCHandleList.Add(GCHandle.Alloc(MethodSupport.CloseMethodDialogSyncEvent, GCHandleType.Normal));
                 isRegisOk &= RegisterCloseMethodDialogSyncEventHandler(MethodSupport.CloseMethodDialogSyncEvent);
             }
 
             if (MethodSupport.ConstructMethodMenuSyncEvent != null
                 && MethodSupport.ConstructMethodMenuSyncEvent.GetInvocationList().Length == 1)
             {
-                delegateGCHandleList.Add(GCHandle.Alloc(MethodSupport.ConstructMethodMenuSyncEvent, GCHandleType.Pinned));
+                delegateGCHandleList.Add(GCHandle.Alloc(MethodSupport.ConstructMethodMenuSyncEvent, GCHandleType.Normal));
                 isRegisOk &= RegisterConstructMethodMenuSyncEventHandler(MethodSupport.ConstructMethodMenuSyncEvent);
             }
             if (MethodSupport.ConstructMethodDialogSyncEvent != null
                 && MethodSupport.ConstructMethodDialogSyncEvent.GetInvocationList().Length == 1)
             {
-                delegateGCHandleList.Add(GCHandle.Alloc(MethodSupport.ConstructMethodDialogSyncEvent, GCHandleType.Pinned));
+                delegateGCHandleList.Add(GCHandle.Alloc(MethodSupport.ConstructMethodDialogSyncEvent, GCHandleType.Normal));
                 isRegisOk &= RegisterConstructMethodDialogSyncEventHandler(MethodSupport.ConstructMethodDialogSyncEvent);
             }
             if (MethodSupport.GetUIImageSizeSyncEvent != null
                 && MethodSupport.GetUIImageSizeSyncEvent.GetInvocationList().Length == 1)
             {
-                delegateGCHandleList.Add(GCHandle.Alloc(MethodSupport.GetUIImageSizeSyncEvent, GCHandleType.Pinned));
+                delegateGCHandleList.Add(GCHandle.Alloc(MethodSupport.GetUIImageSizeSyncEvent, GCHandleType.Normal));
                 isRegisOk &= RegisterGetUIImageSizeSyncEventHandler(MethodSupport.GetUIImageSizeSyncEvent);
             }
             if (MethodSupport.GetUIStringSizeSyncEvent != null
                 && MethodSupport.GetUIStringSizeSyncEvent.GetInvocationList().Length == 1)
             {
-                delegateGCHandleList.Add(GCHandle.Alloc(MethodSupport.GetUIStringSizeSyncEvent, GCHandleType.Pinned));
+                delegateGCHandleList.Add(GCHandle.Alloc(MethodSupport.GetUIStringSizeSyncEvent, GCHandleType.Normal));
                 isRegisOk &= RegisterGetUIStringSizeSyncEventHandler(MethodSupport.GetUIStringSizeSyncEvent);
             }
             if (MethodSupport.ShowMethodsDataSyncEvent != null
                 && MethodSupport.ShowMethodsDataSyncEvent.GetInvocationList().Length == 1)
             {
-                delegateGCHandleList.Add(GCHandle.Alloc(MethodSupport.ShowMethodsDataSyncEvent, GCHandleType.Pinned));
+                delegateGCHandleList.Add(GCHandle.Alloc(MethodSupport.ShowMethodsDataSyncEvent, GCHandleType.Normal));
                 isRegisOk &= RegisterShowMethodsDataSyncEventHandler(MethodSupport.ShowMethodsDataSyncEvent);
             }
             if (MethodSupport.VariableChangeWarningSyncEvent != null
                 && MethodSupport.VariableChangeWarningSyncEvent.GetInvocationList().Length == 1)
             {
-                delegateGCHandleList.Add(GCHandle.Alloc(MethodSupport.VariableChangeWarningSyncEvent, GCHandleType.Pinned));
+                delegateGCHandleList.Add(GCHandle.Alloc(MethodSupport.VariableChangeWarningSyncEvent, GCHandleType.Normal));
                 isRegisOk &= RegisterVariableChangeWarningSyncEventHandler(MethodSupport.VariableChangeWarningSyncEvent);
             }
             if (MethodSupport.NotifyMethodExecutingEvent != null
                 && MethodSupport.NotifyMethodExecutingEvent.GetInvocationList().Length == 1)
             {
-                delegateGCHandleList.Add(GCHandle.Alloc(MethodSupport.NotifyMethodExecutingEvent, GCHandleType.Pinned));
+                delegateGCHandleList.Add(GCHandle.Alloc(MethodSupport.NotifyMethodExecutingEvent, GCHandleType.Normal));
                 isRegisOk &= RegisterNotifyMethodExecutingEventHandler(MethodSupport.NotifyMethodExecutingEvent);
             }
 
@@ -1913,7 +1913,7 @@ namespace SDCModule
 
             if (LogSupport != null && LogSupport.GeneralLogEvent.GetInvocationList().Length == 1)
             {
-                delegateGCHandleList.Add(GCHandle.Alloc(LogSupport.GeneralLogEvent, GCHandleType.Pinned));
+                delegateGCHandleList.Add(GCHandle.Alloc(LogSupport.GeneralLogEvent, GCHandleType.Normal));
                 isRegisOk &= RegisterGeneralLogEventHandler(LogSupport.GeneralLogEvent);
             }
             else

@@ -1,0 +1,144 @@
+namespace SDCModule.SDCDrawClass
+{
+    /// <summary>
+    /// How a menu item is drawn. The engine's mds_* names, and the names the screens use for
+    /// the same styles, are one value each.
+    /// </summary>
+    public enum menuItemDrawingStyles
+    {
+        mds_do_not_use = 0,
+        Unknown = mds_do_not_use,
+        INIT_0 = mds_do_not_use,
+        mds_var = 1,
+        Variable = mds_var,
+        Variable_Drawing = mds_var,
+        mds_index = 2,
+        IndexItemArrayElement = mds_index,
+        mds_enum = 3,
+        Enumeration = mds_enum,
+        mds_bitenum = 4,
+        BitEnumeration = mds_bitenum,
+        mds_bit = 5,
+        Bit = mds_bit,
+        mds_constString = 6,
+        SDC_MENU_ITEM_DRAW_TEXT = mds_constString,
+        mds_method = 7,
+        MethodInvoke = mds_method,
+        STYLE_BUILT_METHOD = mds_method,
+        mds_image = 8,
+        Image = mds_image,
+        STYLE_IMAGE = mds_image,
+        mds_grid = 9,
+        Grid = mds_grid,
+        mds_scope = 10,
+        mds_edDisp = 11,
+        EditDisplay = mds_edDisp,
+        STYLE_EDIT = mds_edDisp,
+        mds_separator = 12,
+        mds_newline = 13,
+        mds_template = 14,
+        mds_window = 15,
+        mds_dialog = 16,
+        mds_page = 17,
+        Page = mds_page,
+        mds_group = 18,
+        Group = mds_group,
+        mds_menu = 19,
+        SDC_MENU_ITEM_DRAW_MENU = mds_menu,
+        STYLE_MAIN = mds_menu,
+        mds_table = 20,
+        Table = mds_table,
+        STYLE_LIST = mds_table,
+        mds_tab = 21,
+        SDC_MENU_ITEM_DRAW_TABBEDMENU = mds_tab,
+        mds_parent = 22,
+        mds_methDialog = 23,
+        Method = mds_methDialog,
+    }
+
+    /// <summary>
+    /// Data type of a variable; the engine's as_* names and the screens' names are one value each.
+    /// </summary>
+    public enum variableType
+    {
+        Unknown = 0,
+        Integer = 1,
+        Signed_Integer = Integer,
+        as_Int = Integer,
+        Unsigned = 2,
+        Unsigned_Integer = Unsigned,
+        as_Unsigned = Unsigned,
+        Float = 3,
+        SingleFloat = Float,
+        as_Float = Float,
+        Double = 4,
+        DoubleFloat = Double,
+        as_Double = Double,
+        Enumerated = 5,
+        BitEnumerated = 6,
+        ASCII = 7,
+        Ascii = ASCII,
+        as_Ascii = ASCII,
+        STRING = ASCII,
+        PackedASCII = 8,
+        Packed_Ascii = PackedASCII,
+        Password = 9,
+        as_Password = Password,
+        EUC = 10,
+        as_EUC = EUC,
+        VisibleString = 11,
+        as_VisibleString = VisibleString,
+        ISO_Latin_1 = VisibleString,
+        OctetString = 12,
+        as_OctetString = OctetString,
+        Index = 13,
+        Date = 14,
+    }
+
+    /// <summary>
+    /// The editor a variable takes: an edit box (numbers and text), a single choice, a multiple
+    /// choice (bit enumerations) or a date.
+    /// </summary>
+    public enum VariableEditControlType
+    {
+        None = 0,
+        eEditBox = 1,
+        EDIT_BOX = eEditBox,
+        SimpleEdit = eEditBox,
+        EditNumeric = eEditBox,
+        VariableEditControl_NumericEdit = eEditBox,
+        eComboBox = 2,
+        comboBoxType = eComboBox,
+        ENUM = eComboBox,
+        EditComboBox = eComboBox,
+        SingleSelect = eComboBox,
+        eCheckBox = 3,
+        chkComboType = eCheckBox,
+        MultiSelect = eCheckBox,
+        EditBitEnumeration = eCheckBox,
+        eDateBox = 4,
+        DATE_BOX = eDateBox,
+        EditDate = eDateBox,
+        ConstantAndTimeEdit = 5,
+    }
+
+    /// <summary>
+    /// Where a table is being filled from: the parent's style and the method dialog flags.
+    /// </summary>
+    public class menuHist
+    {
+        public menuItemDrawingStyles parentStyle;
+        public bool inMethDlg;
+        public bool expTblDlg;
+    }
+
+    /// <summary>
+    /// One entry of an enumeration or bit enumeration.
+    /// </summary>
+    public class EnumData
+    {
+        public uint EnumValue { get; set; }
+
+        public string DescriptionString { get; set; }
+    }
+}

@@ -1,0 +1,141 @@
+using System;
+using System.Runtime.InteropServices;
+using SDCModule.SDCDataExchange;
+
+namespace SDCModule.SDCDrawClass
+{
+    /// <summary>
+    /// A container of the DD's menus (menu, table, page, dialog, window): FillSelfForTable draws
+    /// its children into DrawList, Destroy drops them again.
+    /// </summary>
+    public class SDCDrawLayout : SDCDrawBase
+    {
+        public SDCDrawLayout(IntPtr item) : base(item)
+        {
+        }
+
+        public virtual void FillSelfForTable(uint symbolID, menuHist hist)
+        {
+            if (symbolID != SymbolID)
+            {
+                foreach (SDCDrawBase child in DrawList)
+                {
+                    SDCDrawLayout layout = child as SDCDrawLayout;
+                    if (layout != null)
+                    {
+                        layout.FillSelfForTable(symbolID, hist);
+                    }
+                }
+                return;
+            }
+
+            Destroy(SymbolID);
+            int count = SDCItemGetChildCount(item);
+            for (int i = 0; i < count; i++)
+            {
+                IntPtr child = SDCItemGetChild(item, i);
+                if (child != IntPtr.Zero)
+                {
+                    DrawList.Add(Create(child));
+                }
+            }
+        }
+    }
+
+    public class SDCDrawMenu : SDCDrawLayout
+    {
+        public SDCDrawMenu(IntPtr item) : base(item)
+        {
+        }
+    }
+
+    public class SDCDrawTable : SDCDrawLayout
+    {
+        public SDCDrawTable(IntPtr item) : base(item)
+        {
+        }
+    }
+
+    public class SDCDrawPage : SDCDrawLayout
+    {
+        public SDCDrawPage(IntPtr item) : base(item)
+        {
+        }
+    }
+
+    public class SDCDrawDialog : SDCDrawLayout
+    {
+        public SDCDrawDialog(IntPtr item) : base(item)
+        {
+        }
+
+        public int ExternButtonCount { get; set; }
+    }
+
+    public class SDCDrawWindow : SDCDrawLayout
+    {
+        public SDCDrawWindow(IntPtr item) : base(item)
+        {
+        }
+    }
+
+    /// <summary>
+    /// The device's root menu and its upload-variables menu, drawn from the loaded device.
+    /// </summary>
+    public class SDCDrawMainTable : SDCDrawLayout
+    {
+        [DllImport(SDCMacro.DDImport)]
+        private static extern IntPtr SDCDeviceGetRootMenu(IntPtr device);
+
+        [DllImport(SDCMacro.DDImport)]
+        private static extern IntPtr SDCDeviceGetUploadMenu(IntPtr device);
+
+        public SDCDrawMainTable() : base(IntPtr.Zero)
+        {
+        }
+
+        /// <summary>
+        /// The DD's upload-variables menu once GenerateUploadVariableMenu found it.
+        /// </summary>
+        public SDCDrawLayout UploadVariableMenu { get; protected set; }
+
+        /// <summary>
+        /// Draws the root menu of the device the engine has loaded; false without a device.
+        /// </summary>
+        public bool GenerateRootTables()
+        {
+            IntPtr device = SDCModule.SDCInstance.CurrentSDCDLL.CurrentDevice;
+            IntPtr root = device == IntPtr.Zero ? IntPtr.Zero : SDCDeviceGetRootMenu(device);
+            if (root == IntPtr.Zero)
+            {
+                return false;
+            }
+            SetItem(root);
+            FillSelfForTable(SymbolID, new menuHist() { parentStyle = menuItemDrawingStyles.mds_do_not_use });
+            return true;
+        }
+
+        public bool GenerateUploadVariableMenu()
+        {
+            IntPtr device = SDCModule.SDCInstance.CurrentSDCDLL.CurrentDevice;
+            IntPtr menu = device == IntPtr.Zero ? IntPtr.Zero : SDCDeviceGetUploadMenu(device);
+            if (menu == IntPtr.Zero)
+            {
+                return false;
+            }
+            UploadVariableMenu = new SDCDrawLayout(menu);
+            UploadVariableMenu.FillSelfForTable(UploadVariableMenu.SymbolID, new menuHist() { parentStyle = menuItemDrawingStyles.mds_menu });
+            return UploadVariableMenu.DrawList.Count > 0;
+        }
+
+        public void DestroyAllTables()
+        {
+            Destroy(SymbolID);
+            if (UploadVariableMenu != null)
+            {
+                UploadVariableMenu.Dispose();
+                UploadVariableMenu = null;
+            }
+        }
+    }
+}

@@ -1,0 +1,166 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
+using SDCModule.SDCDataExchange;
+
+namespace SDCModule.SDCDrawClass
+{
+    /// <summary>
+    /// A variable drawn as its label with value and unit.
+    /// </summary>
+    public class SDCDrawVariable : SDCDrawBase
+    {
+        public SDCDrawVariable(IntPtr item) : base(item)
+        {
+        }
+
+        public string GetDisplayValueWithoutUnit()
+        {
+            return IsVariable() ? SDChCVarInterface.hCVarGetValidDisplayValueString(item) : string.Empty;
+        }
+
+        public string GetUnit()
+        {
+            return IsVariable() ? SDChCVarInterface.hCVarGetUnit(item) : string.Empty;
+        }
+
+        /// <summary>
+        /// The value the engine holds, without unit.
+        /// </summary>
+        public string ReadValue()
+        {
+            return GetDisplayValueWithoutUnit();
+        }
+    }
+
+    public class SDCDrawEnum : SDCDrawBase
+    {
+        public SDCDrawEnum(IntPtr item) : base(item)
+        {
+        }
+    }
+
+    public class SDCDrawIndex : SDCDrawBase
+    {
+        public SDCDrawIndex(IntPtr item) : base(item)
+        {
+        }
+    }
+
+    public class SDCDrawBitEnum : SDCDrawBase
+    {
+        public SDCDrawBitEnum(IntPtr item) : base(item)
+        {
+        }
+    }
+
+    /// <summary>
+    /// One bit of a bit enumeration, drawn as its label with on or off.
+    /// </summary>
+    public class SDCDrawBit : SDCDrawBase
+    {
+        private readonly EnumData bit;
+
+        public SDCDrawBit(IntPtr bitEnumItem, EnumData bit) : base(bitEnumItem)
+        {
+            this.bit = bit;
+            DisplayType = menuItemDrawingStyles.mds_bit;
+        }
+
+        public override string GetLabel()
+        {
+            return bit.DescriptionString;
+        }
+
+        public bool ReadValue()
+        {
+            return IsVariable() && (SDChCVarInterface.hCVarGetEnumSelection(item) & bit.EnumValue) != 0;
+        }
+    }
+
+    /// <summary>
+    /// Display variables (read-only members) and edit variables (the others) of an edit display.
+    /// </summary>
+    public class SDCDrawEditDisplay : SDCDrawBase
+    {
+        public SDCDrawEditDisplay(IntPtr item) : base(item)
+        {
+        }
+
+        public uint GetDisplayList(out List<IntPtr> displayList)
+        {
+            return GetMembers(true, out displayList);
+        }
+
+        public uint GetEditList(out List<IntPtr> editList)
+        {
+            return GetMembers(false, out editList);
+        }
+
+        private uint GetMembers(bool readOnly, out List<IntPtr> list)
+        {
+            list = new List<IntPtr>();
+            if (item == IntPtr.Zero)
+            {
+                return (uint)ERROR_CODE.SDC_ERR_INVALID_ITEM;
+            }
+            int count = SDCItemGetChildCount(item);
+            for (int i = 0; i < count; i++)
+            {
+                IntPtr member = SDCItemGetChild(item, i);
+                if (SDCItemIsVariable(member) && SDChCVarInterface.hCVarIsReadOnly(member) == readOnly)
+                {
+                    list.Add(member);
+                }
+            }
+            return (uint)ERROR_CODE.SDC_ERR_NONE;
+        }
+    }
+
+    public class SDCDrawImage : SDCDrawBase
+    {
+        public SDCDrawImage(IntPtr item) : base(item)
+        {
+        }
+    }
+
+    public class SDCDrawGrid : SDCDrawBase
+    {
+        public SDCDrawGrid(IntPtr item) : base(item)
+        {
+        }
+    }
+
+    public class SDCDrawScope : SDCDrawBase
+    {
+        public SDCDrawScope(IntPtr item) : base(item)
+        {
+        }
+    }
+
+    public class SDCDrawString : SDCDrawBase
+    {
+        public SDCDrawString(IntPtr item) : base(item)
+        {
+        }
+    }
+
+    /// <summary>
+    /// A DD method; ExecuteMethod has the engine run it on the loaded device.
+    /// </summary>
+    public class SDCDrawMethod : SDCDrawBase
+    {
+        [DllImport(SDCMacro.DDImport)]
+        private static extern RETURNCODE SDCMethodExecute(IntPtr device, IntPtr item);
+
+        public SDCDrawMethod(IntPtr item) : base(item)
+        {
+        }
+
+        public RETURNCODE ExecuteMethod()
+        {
+            IntPtr device = SDCModule.SDCInstance.CurrentSDCDLL.CurrentDevice;
+            return device == IntPtr.Zero ? RETURNCODE.FAILURE : SDCMethodExecute(device, item);
+        }
+    }
+}

@@ -1,0 +1,254 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Threading;
+using System.Xml;
+using SDCModule;
+using SDCModule.SDCDataExchange;
+using SDCModule.SDCDrawClass;
+using SDCModule.SDCSupportModule;
+using Xunit;
+
+namespace SOLVIZA.Tests
+{
+    /// <summary>
+    /// SDCModule over the stand-in engine (stubs/SDCDll), which talks to the HART device below
+    /// through the module's SendCommand callback.
+    /// </summary>
+    public class SDCModuleTests : IDisposable
+    {
+        /// <summary>
+        /// A HART device answering the universal and common-practice commands the engine sends.
+        /// </summary>
+        private class HartDevice : ISDCCommunicationSupport
+        {
+            public bool Answers = true;
+            public float PV = 12.5f, Damping = 0.4f;
+            public byte UnitCode = 12, Status48 = 0x05;
+            public string Tag = "TT-101";
+            public List<byte> Commands = new List<byte>();
+
+            public HartDevice()
+            {
+                SendCommandSyncEvent = Send;
+                HandleCommRetrySyncEvent = delegate { return 0; };
+                NotifyCommErrorResponseCodeSyncEvent = delegate { };
+                NotifyErrorResponseCodeSyncEvent = delegate { };
+                NotifyHostNoResponseSyncEvent = delegate { };
+                NotifyUIAbnormalDeviceStatusSyncEvent = delegate(IntPtr d, ref bool ignore, ref uint count) { };
+            }
+
+            public SendCommandSyncEventHandler SendCommandSyncEvent { get; set; }
+            public HandleCommRetrySyncEventHandler HandleCommRetrySyncEvent { get; set; }
+            public NotifyCommErrorResponseCodeSyncEventHandler NotifyCommErrorResponseCodeSyncEvent { get; set; }
+            public NotifyErrorResponseCodeSyncEventHandler NotifyErrorResponseCodeSyncEvent { get; set; }
+            public NotifyHostNoResponseSyncEventHandler NotifyHostNoResponseSyncEvent { get; set; }
+            public NotifyUIAbnormalDeviceStatusSyncEventHandler NotifyUIAbnormalDeviceStatusSyncEvent { get; set; }
+
+            private static byte[] Float(float value)
+            {
+                byte[] bytes = BitConverter.GetBytes(value);
+                Array.Reverse(bytes);
+                return bytes;
+            }
+
+            private int Send(byte command, IntPtr sendData, byte sendCount, IntPtr received, ref byte receivedCount, IntPtr commStatus)
+            {
+                Commands.Add(command);
+                if (!Answers)
+                {
+                    return -1;
+                }
+                byte[] request = new byte[sendCount];
+                Marshal.Copy(sendData == IntPtr.Zero ? received : sendData, request, 0, sendCount);
+                byte[] response;
+                switch (command)
+                {
+                    case 0: response = new byte[] { 254, 0x26, 0x12, 5, 7, 1, 1, 0, 0, 0x01, 0x02, 0x03 }; break;
+                    case 1: response = new byte[] { UnitCode }.Concat(Float(PV)).ToArray(); break;
+                    case 15: response = new byte[11].Concat(Float(Damping)).ToArray(); break;
+                    case 20: response = System.Text.Encoding.ASCII.GetBytes(Tag.PadRight(32)); break;
+                    case 22: Tag = System.Text.Encoding.ASCII.GetString(request).TrimEnd(); response = request; break;
+                    case 34: Damping = BitConverter.ToSingle(request.Reverse().ToArray(), 0); response = request; break;
+                    case 44: UnitCode = request[0]; response = request; break;
+                    case 48: response = new byte[] { Status48, 0, 0, 0, 0, 0 }; break;
+                    default: response = new byte[0]; break;
+                }
+                Marshal.Copy(response, 0, received, response.Length);
+                receivedCount = (byte)response.Length;
+                Marshal.Copy(new byte[] { 0, 0 }, 0, commStatus, 2);
+                return 0;
+            }
+        }
+
+        private readonly HartDevice device = new HartDevice();
+        private readonly ManualResetEvent done = new ManualResetEvent(false);
+        private uint resultCode;
+
+        private SDCModule.SDCModule Start(bool withCommunication = true)
+        {
+            SDCModule.SDCModule module = SDCModule.SDCModule.SDCInstance;
+            module.CommunicationSupport = withCommunication ? device : null;
+            module.MethodSupport = new SDCMethodSupport();
+            module.SystemSleepEvent = Thread.Sleep;
+            module.NotifyUIUpdateAsyncEvent = delegate { };
+            module.DeviceIdentity = new DeviceIdentity() { wManufacturer = 0x26, wDeviceType = 0x12 };
+            module.SDCModuleOperatingInfo = delegate(uint result, uint warning, uint progress, ref bool cancel, SDCModuleOperatingState state)
+            {
+                if (state == SDCModuleOperatingState.Online || state == SDCModuleOperatingState.Started)
+                {
+                    resultCode = result;
+                    done.Set();
+                }
+            };
+            Assert.True(module.RunStartSDCModuleThread());
+            Assert.True(done.WaitOne(10000));
+            return module;
+        }
+
+        private static SDCDrawMainTable RootMenu()
+        {
+            SDCDrawMainTable root = new SDCDrawMainTable();
+            Assert.True(root.GenerateRootTables());
+            return root;
+        }
+
+        public void Dispose()
+        {
+            SDCModule.SDCModule module = SDCModule.SDCModule.SDCInstance;
+            if (module.SDCModuleState != SDCModuleOperatingState.Closed)
+            {
+                module.CloseSDCModule();
+            }
+            module.Dispose();
+        }
+
+        [Fact]
+        public void StartingBringsTheModuleOnlineAndClosingBackToClosed()
+        {
+            SDCModule.SDCModule module = Start();
+
+            Assert.Equal(0u, resultCode);
+            Assert.Equal(SDCModuleOperatingState.eModuleReady, module.SDCModuleState);
+            Assert.Equal(0, device.Commands[0]);
+            Assert.True(SDCModule.SDCModule.IsDeviceExist(module.DeviceIdentity));
+
+            module.CloseSDCModule();
+            Assert.Equal(SDCModuleOperatingState.Closed, module.SDCModuleState);
+        }
+
+        [Fact]
+        public void ADeviceThatDoesNotAnswerEndsTheStartWithTheEngineError()
+        {
+            device.Answers = false;
+            SDCModule.SDCModule module = Start();
+
+            Assert.Equal(SDCMacro.SDCDLL_GENERATE_DEVICE_ERROR, resultCode);
+            Assert.Equal(SDCModuleOperatingState.Complete, module.SDCModuleState);
+        }
+
+        [Fact]
+        public void AStartWithoutCommunicationSupportReportsTheRegistrationError()
+        {
+            SDCModule.SDCModule module = Start(false);
+
+            Assert.Equal((uint)SDCModuleOperatingResultCode.CommunicationSupport, resultCode);
+            Assert.Equal(SDCModuleOperatingState.Started, module.SDCModuleState);
+            Assert.Equal(IntPtr.Zero, module.CurrentSDCDLL.CurrentDevice);
+        }
+
+        [Fact]
+        public void CallsBeforeTheEngineStartsReturnTheModulesError()
+        {
+            SDCModule.SDCModule module = SDCModule.SDCModule.SDCInstance;
+            string value = "unchanged";
+
+            Assert.False(module.ReadVarValue(1001, ref value));
+            Assert.Equal("unchanged", value);
+            Assert.Equal(RETURNCODE.FAILURE, module.ReadVariables(new List<IntPtr>() { new IntPtr(1) }));
+            Assert.Equal(-1, module.GetStandardCommStatus());
+            Assert.False(new SDCDrawMainTable().GenerateRootTables());
+            Assert.Empty(device.Commands);
+        }
+
+        [Fact]
+        public void TheRootMenuComesBackAsDrawObjects()
+        {
+            Start();
+            SDCDrawMainTable root = RootMenu();
+
+            Assert.Equal(new[] { "PV", "PV Unit", "Long Tag", "Damping", "Device Status", "Self test", "Device info" },
+                root.DrawList.Select(d => d.GetLabel()).ToArray());
+            Assert.IsType<SDCDrawVariable>(root.DrawList[0]);
+            Assert.Equal(menuItemDrawingStyles.Enumeration, root.DrawList[1].DisplayType);
+            Assert.IsType<SDCDrawMethod>(root.DrawList[5]);
+            SDCDrawLayout info = Assert.IsType<SDCDrawPage>(root.DrawList[6]);
+            info.FillSelfForTable(info.SymbolID, new menuHist());
+            Assert.Equal("Device ID", info.DrawList.Single().GetLabel());
+        }
+
+        [Fact]
+        public void ReadingGivesTheDevicesValueAndWritingChangesIt()
+        {
+            SDCModule.SDCModule module = Start();
+            SDCDrawMainTable root = RootMenu();
+            string value = null;
+
+            Assert.True(module.ReadVarValue(root.DrawList[0], ref value));
+            Assert.Equal("12.50", value);
+            Assert.Equal("12.50 kPa", root.DrawList[0].GetDisplayValue());
+
+            SDCVariable unit = new SDCVariable(root.DrawList[1].GetItem());
+            Assert.Equal((uint)ERROR_CODE.SDC_ERR_NONE, unit.InitialVariable());
+            Assert.Equal(VariableEditControlType.comboBoxType, unit.EditControlType);
+            Assert.Equal((int)ERROR_CODE.SDC_ERR_INVALID_VALUE, unit.SetComboBoxValue(99));
+            Assert.Equal(0, unit.SetComboBoxValue(7));
+            Assert.True(module.WriteVarValue(root.DrawList[1]));
+            Assert.Equal(7, device.UnitCode);
+            Assert.Equal("12.50 bar", root.DrawList[0].GetDisplayValue());
+
+            SDCVariable damping = new SDCVariable(root.DrawList[3].GetItem());
+            damping.InitialVariable();
+            Assert.Equal((int)ERROR_CODE.SDC_ERR_INVALID_VALUE, damping.SetEditBoxValue("fast"));
+            Assert.Equal(0, damping.SetEditBoxValue("2.5"));
+            Assert.True(damping.IsValueChanged());
+            Assert.True(module.WriteVarValue(root.DrawList[3]));
+            Assert.Equal(2.5f, device.Damping);
+            Assert.True(module.ReadVarValue(root.DrawList[3], ref value));
+            Assert.Equal("2.50", value);
+
+            device.Answers = false;
+            Assert.False(module.ReadVarValue(root.DrawList[0], ref value));
+            Assert.Equal(instanceDataState.IDS_INVALID, root.DrawList[0].GetVariableStatus());
+        }
+
+        [Fact]
+        public void TheUploaderWritesTheMenuAsXml()
+        {
+            SDCModule.SDCModule module = Start();
+            SDCDrawMainTable root = RootMenu();
+            string value = null;
+            foreach (SDCDrawBase item in root.DrawList.Where(d => d.IsVariable()))
+            {
+                Assert.True(module.ReadVarValue(item, ref value));
+            }
+            string path = Path.Combine(Path.GetTempPath(), "sdc-upload-test.xml");
+
+            Assert.True(SDCDeviceUploader.GenerateDeviceData(root, path));
+
+            XmlDocument xml = new XmlDocument();
+            xml.Load(path);
+            XmlElement pv = (XmlElement)xml.SelectSingleNode("/Device/ITEM[@Item='PV']");
+            Assert.Equal("12.50", pv.GetAttribute("Value"));
+            Assert.Equal("kPa", pv.GetAttribute("Units"));
+            Assert.Equal("kPa", ((XmlElement)xml.SelectSingleNode("/Device/ITEM[@Item='PV Unit']")).GetAttribute("Value"));
+            Assert.Equal("TT-101", ((XmlElement)xml.SelectSingleNode("/Device/ITEM[@Item='Long Tag']")).GetAttribute("Value"));
+            Assert.Equal("Maintenance required|Critical power failure",
+                ((XmlElement)xml.SelectSingleNode("/Device/ITEM[@Item='Device Status']")).GetAttribute("Value"));
+            Assert.Equal("66051", ((XmlElement)xml.SelectSingleNode("/Device/DIRECTORY[@Item='Device info']/ITEM[@Item='Device ID']")).GetAttribute("Value"));
+            Assert.Null(xml.SelectSingleNode("//*[@Item='Self test']"));
+        }
+    }
+}
