@@ -24,7 +24,11 @@ enum { ERR_NONE = 0, ERR_FAILURE = 1, ERR_INVALID_ITEM = 2, ERR_INVALID_VALUE = 
 #define START_SDCDLL_ERROR 4096u
 #define SDCDLL_GENERATE_DEVICE_ERROR 2048u
 #define USER_CANCEL 2147483648u
-#define UPDATE_VALUE 2u /* UpdateType.VALUE */
+#define MSG_DDUPDATE 2u /* MessageList.DDUpdate */
+/* DD classes of a variable (hCVarGetClass) */
+#define CLASS_DIAGNOSTIC 0x1
+#define CLASS_LOOP_WARNING 0x2
+#define CLASS_DYNAMIC 0x4
 
 typedef int (*SendCommandFn)(uint8_t cmd, uint8_t *send, uint8_t sendCount, uint8_t *recv, uint8_t *recvCount, uint8_t *commStatus);
 typedef void (*OperatingInfoFn)(uint32_t result, uint32_t warning, uint32_t progress, int *cancel, int state);
@@ -48,6 +52,7 @@ typedef struct Item {
     const char *defaultValue;
     struct Item *children[8];
     int childCount;
+    int classes;
     /* instance data */
     int state, changed, edited;
     double f;
@@ -61,11 +66,11 @@ typedef struct Item {
 static const EnumVal unitCodes[] = { {6, "psi"}, {7, "bar"}, {12, "kPa"} };
 static const EnumVal statusBits[] = { {0x01, "Maintenance required"}, {0x02, "Device variable alert"}, {0x04, "Critical power failure"} };
 
-static Item pvUnit = { 1002, MDS_ENUM, VT_ENUM, "PV Unit", "Unit of the primary variable", NULL, NULL, 1, 0, 1, 44, unitCodes, 3, "12" };
-static Item pv = { 1001, MDS_VAR, VT_FLOAT, "PV", "Primary variable", NULL, &pvUnit, 1, 1, 4, 0, NULL, 0, "0" };
+static Item pvUnit = { 1002, MDS_ENUM, VT_ENUM, "PV Unit", "Unit of the primary variable", NULL, NULL, 1, 0, 1, 44, unitCodes, 3, "12", {0}, 0, CLASS_LOOP_WARNING };
+static Item pv = { 1001, MDS_VAR, VT_FLOAT, "PV", "Primary variable", NULL, &pvUnit, 1, 1, 4, 0, NULL, 0, "0", {0}, 0, CLASS_DYNAMIC };
 static Item tag = { 1003, MDS_VAR, VT_ASCII, "Long Tag", "Long tag of the device", NULL, NULL, 20, 0, 32, 22, NULL, 0, "" };
 static Item damping = { 1004, MDS_VAR, VT_FLOAT, "Damping", "PV damping value", "s", NULL, 15, 11, 4, 34, NULL, 0, "0.5" };
-static Item status48 = { 1005, MDS_BITENUM, VT_BITENUM, "Device Status", "Extended device status", NULL, NULL, 48, 0, 1, 0, statusBits, 3, "0" };
+static Item status48 = { 1005, MDS_BITENUM, VT_BITENUM, "Device Status", "Extended device status", NULL, NULL, 48, 0, 1, 0, statusBits, 3, "0", {0}, 0, CLASS_DIAGNOSTIC | CLASS_DYNAMIC };
 static Item selfTest = { 1006, MDS_METHOD, 0, "Self test", "Runs the device self test", NULL, NULL, 41, 0, 0, 0, NULL, 0, NULL };
 static Item deviceId = { 1008, MDS_VAR, VT_UNSIGNED, "Device ID", "Unique device identifier", NULL, NULL, 0, 9, 3, 0, NULL, 0, "0" };
 static Item info = { 1007, MDS_PAGE, 0, "Device info", "", NULL, NULL, 0, 0, 0, 0, NULL, 0, NULL, { &deviceId }, 1 };
@@ -229,7 +234,7 @@ static int writeItem(Item *it)
     it->edited = 0;
     it->changed = 1;
     it->state = IDS_VALID;
-    if (notifyUI) notifyUI(UPDATE_VALUE, it->id);
+    if (notifyUI) notifyUI(MSG_DDUPDATE, it->id);
     return RC_SUCCESS;
 }
 
@@ -577,3 +582,12 @@ EXPORT int hCVarSetEditValueString(Item *it, const char *value)
     it->edited = 1;
     return ERR_NONE;
 }
+
+EXPORT int hCVarGetClass(Item *it) { return findItem(it) ? it->classes : 0; }
+EXPORT int hCVarGetSize(Item *it) { return isVariable(findItem(it)) ? it->size : 0; }
+EXPORT int hCVarGetDecimalLimit(Item *it) { return findItem(it) && it->type == VT_FLOAT ? 2 : 0; }
+EXPORT uint32_t hCVarGetUnitVariableID(Item *it) { return findItem(it) && it->unitVar ? it->unitVar->id : 0; }
+/* the description has no write-as-one relations */
+EXPORT uint32_t hCVarGetWAORelationID(Item *it) { (void)it; return 0; }
+/* the description has no pre- and post-edit actions: they succeed for every variable */
+EXPORT int SDCItemDoEditActions(Item *it, int isPreEdit) { (void)isPreEdit; return isVariable(findItem(it)) ? RC_SUCCESS : RC_FAILURE; }

@@ -86,6 +86,7 @@ namespace SOLVIZA.Tests
         private readonly HartDevice device = new HartDevice();
         private readonly ManualResetEvent done = new ManualResetEvent(false);
         private uint resultCode;
+        private readonly List<KeyValuePair<uint, uint>> notifications = new List<KeyValuePair<uint, uint>>();
 
         private SDCModule.SDCModule Start(bool withCommunication = true)
         {
@@ -93,7 +94,7 @@ namespace SOLVIZA.Tests
             module.CommunicationSupport = withCommunication ? device : null;
             module.MethodSupport = new SDCMethodSupport();
             module.SystemSleepEvent = Thread.Sleep;
-            module.NotifyUIUpdateAsyncEvent = delegate { };
+            module.NotifyUIUpdateAsyncEvent = delegate(uint message, uint symbolID) { notifications.Add(new KeyValuePair<uint, uint>(message, symbolID)); };
             module.DeviceIdentity = new DeviceIdentity() { wManufacturer = 0x26, wDeviceType = 0x12 };
             module.SDCModuleOperatingInfo = delegate(uint result, uint warning, uint progress, ref bool cancel, SDCModuleOperatingState state)
             {
@@ -216,6 +217,12 @@ namespace SOLVIZA.Tests
             Assert.True(damping.IsValueChanged());
             Assert.True(module.WriteVarValue(root.DrawList[3]));
             Assert.Equal(2.5f, device.Damping);
+            Assert.Contains(new KeyValuePair<uint, uint>((uint)MessageList.DDUpdate, root.DrawList[3].SymbolID), notifications);
+            List<UpdateType> updates = new List<UpdateType>();
+            root.DrawList[3].SDCControlUpdateEvent = delegate(UpdateType type, int symbolID) { updates.Add(type); return true; };
+            root.DrawList[0].SDCControlUpdateEvent = delegate(UpdateType type, int symbolID) { updates.Add(UpdateType.None); return true; };
+            root.UpdateFromRootTable(UpdateType.VALUE, (int)root.DrawList[3].SymbolID);
+            Assert.Equal(UpdateType.VALUE, Assert.Single(updates));
             Assert.True(module.ReadVarValue(root.DrawList[3], ref value));
             Assert.Equal("2.50", value);
 

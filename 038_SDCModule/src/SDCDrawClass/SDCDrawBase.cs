@@ -5,6 +5,12 @@ using SDCModule.SDCDataExchange;
 
 namespace SDCModule.SDCDrawClass
 {
+    public delegate bool SDCControlUpdateEventHandler(UpdateType updateType, int symbolID);
+
+    public delegate void SDCControlDeleteElementEventHandler(uint symbolID);
+
+    public delegate void SDCContainerRebuildEventHandler(int symbolID);
+
     /// <summary>
     /// One item of the DD's menus as the screens draw it: its style, label and, for containers,
     /// the drawn children in DrawList. A variable's item is also its hCVar handle.
@@ -35,6 +41,33 @@ namespace SDCModule.SDCDrawClass
         [DllImport(SDCMacro.DDImport)]
         protected static extern RETURNCODE SDCItemDoRefreshActions(IntPtr item);
 
+        [DllImport(SDCMacro.DDImport)]
+        protected static extern RETURNCODE SDCItemDoEditActions(IntPtr item, bool isPreEdit);
+
+        [DllImport(SDCMacro.DDImport)]
+        protected static extern int hCVarGetClass(IntPtr item);
+
+        [DllImport(SDCMacro.DDImport)]
+        protected static extern int hCVarGetSize(IntPtr item);
+
+        [DllImport(SDCMacro.DDImport)]
+        protected static extern uint hCVarGetUnitVariableID(IntPtr item);
+
+        [DllImport(SDCMacro.DDImport)]
+        protected static extern uint hCVarGetWAORelationID(IntPtr item);
+
+        // DD classes of a variable (hCVarGetClass)
+        protected const int CLASS_DIAGNOSTIC = 0x1;
+        protected const int CLASS_LOOP_WARNING = 0x2;
+        protected const int CLASS_DYNAMIC = 0x4;
+
+        /// <summary>
+        /// Raised by SDCDrawMainTable.UpdateFromRootTable for this item and the containers above it.
+        /// </summary>
+        public SDCControlUpdateEventHandler SDCControlUpdateEvent;
+
+        public SDCControlDeleteElementEventHandler SDCControlDeleteElementEvent;
+
         protected IntPtr item;
 
         public SDCDrawBase(IntPtr item)
@@ -64,6 +97,96 @@ namespace SDCModule.SDCDrawClass
         public IntPtr GetItem()
         {
             return item;
+        }
+
+        /// <summary>
+        /// A dynamic variable changes by itself and is refreshed while it is shown.
+        /// </summary>
+        public bool IsDynamic
+        {
+            get { return IsVariable() && (hCVarGetClass(item) & CLASS_DYNAMIC) != 0; }
+        }
+
+        public bool IsDiagnosticClass()
+        {
+            return IsVariable() && (hCVarGetClass(item) & CLASS_DIAGNOSTIC) != 0;
+        }
+
+        /// <summary>
+        /// Writing the variable may take the loop out of automatic control.
+        /// </summary>
+        public bool IsLoopWarningVariable()
+        {
+            return IsVariable() && (hCVarGetClass(item) & CLASS_LOOP_WARNING) != 0;
+        }
+
+        public bool IsReadOnlyRealTime()
+        {
+            return !IsVariable() || SDChCVarInterface.hCVarIsReadOnly(item);
+        }
+
+        public bool IsDataBaseDisplayValueChanged()
+        {
+            return IsVariable() && SDChCVarInterface.SDChCVarIsChanged(item);
+        }
+
+        public variableType GetVariableType()
+        {
+            return IsVariable() ? (variableType)SDChCVarInterface.hCVarGetType(item) : variableType.Unknown;
+        }
+
+        public int GetVariableSize()
+        {
+            return IsVariable() ? hCVarGetSize(item) : 0;
+        }
+
+        public string GetUnit()
+        {
+            return IsVariable() ? SDChCVarInterface.hCVarGetUnit(item) : string.Empty;
+        }
+
+        /// <summary>
+        /// Symbol ID of the variable that gives this one its unit, 0 for none.
+        /// </summary>
+        public uint GetUnitVariableID()
+        {
+            return IsVariable() ? hCVarGetUnitVariableID(item) : 0;
+        }
+
+        /// <summary>
+        /// Symbol ID of the write-as-one relation the variable belongs to, 0 for none.
+        /// </summary>
+        public uint GetWAORelationID()
+        {
+            return IsVariable() ? hCVarGetWAORelationID(item) : 0;
+        }
+
+        public RETURNCODE DoPreEditActions()
+        {
+            return item == IntPtr.Zero ? RETURNCODE.FAILURE : SDCItemDoEditActions(item, true);
+        }
+
+        public RETURNCODE DoPostEditActions()
+        {
+            return item == IntPtr.Zero ? RETURNCODE.FAILURE : SDCItemDoEditActions(item, false);
+        }
+
+        /// <summary>
+        /// Raises SDCControlUpdateEvent on the item with this symbol ID and on every container on
+        /// the way to it; -1 reaches every drawn item. Returns whether the item was found.
+        /// </summary>
+        public bool Update(UpdateType updateType, int symbolID)
+        {
+            bool found = symbolID == -1 || SymbolID == (uint)symbolID;
+            foreach (SDCDrawBase child in DrawList.ToArray())
+            {
+                found |= child.Update(updateType, symbolID);
+            }
+            if (found && SDCControlUpdateEvent != null)
+            {
+                SDCControlUpdateEvent(updateType, symbolID);
+            }
+            return found;
         }
 
         public virtual string GetLabel()

@@ -57,45 +57,6 @@ namespace SDCModule.SDCDrawClass
     }
 
     /// <summary>
-    /// Data type of a variable; the engine's as_* names and the screens' names are one value each.
-    /// </summary>
-    public enum variableType
-    {
-        Unknown = 0,
-        Integer = 1,
-        Signed_Integer = Integer,
-        as_Int = Integer,
-        Unsigned = 2,
-        Unsigned_Integer = Unsigned,
-        as_Unsigned = Unsigned,
-        Float = 3,
-        SingleFloat = Float,
-        as_Float = Float,
-        Double = 4,
-        DoubleFloat = Double,
-        as_Double = Double,
-        Enumerated = 5,
-        BitEnumerated = 6,
-        ASCII = 7,
-        Ascii = ASCII,
-        as_Ascii = ASCII,
-        STRING = ASCII,
-        PackedASCII = 8,
-        Packed_Ascii = PackedASCII,
-        Password = 9,
-        as_Password = Password,
-        EUC = 10,
-        as_EUC = EUC,
-        VisibleString = 11,
-        as_VisibleString = VisibleString,
-        ISO_Latin_1 = VisibleString,
-        OctetString = 12,
-        as_OctetString = OctetString,
-        Index = 13,
-        Date = 14,
-    }
-
-    /// <summary>
     /// The editor a variable takes: an edit box (numbers and text), a single choice, a multiple
     /// choice (bit enumerations) or a date.
     /// </summary>
@@ -130,15 +91,5 @@ namespace SDCModule.SDCDrawClass
         public menuItemDrawingStyles parentStyle;
         public bool inMethDlg;
         public bool expTblDlg;
-    }
-
-    /// <summary>
-    /// One entry of an enumeration or bit enumeration.
-    /// </summary>
-    public class EnumData
-    {
-        public uint EnumValue { get; set; }
-
-        public string DescriptionString { get; set; }
     }
 }

@@ -14,6 +14,11 @@ namespace SDCModule.SDCDrawClass
         {
         }
 
+        /// <summary>
+        /// Raised after FillSelfForTable has drawn the children anew.
+        /// </summary>
+        public SDCContainerRebuildEventHandler SDCContainerRebuildEvent;
+
         public virtual void FillSelfForTable(uint symbolID, menuHist hist)
         {
             if (symbolID != SymbolID)
@@ -38,6 +43,10 @@ namespace SDCModule.SDCDrawClass
                 {
                     DrawList.Add(Create(child));
                 }
+            }
+            if (SDCContainerRebuildEvent != null)
+            {
+                SDCContainerRebuildEvent((int)SymbolID);
             }
         }
     }
@@ -82,7 +91,7 @@ namespace SDCModule.SDCDrawClass
     /// <summary>
     /// The device's root menu and its upload-variables menu, drawn from the loaded device.
     /// </summary>
-    public class SDCDrawMainTable : SDCDrawLayout
+    public class SDCDrawMainTable : SDCDrawTable
     {
         [DllImport(SDCMacro.DDImport)]
         private static extern IntPtr SDCDeviceGetRootMenu(IntPtr device);
@@ -126,6 +135,18 @@ namespace SDCModule.SDCDrawClass
             UploadVariableMenu = new SDCDrawLayout(menu);
             UploadVariableMenu.FillSelfForTable(UploadVariableMenu.SymbolID, new menuHist() { parentStyle = menuItemDrawingStyles.mds_menu });
             return UploadVariableMenu.DrawList.Count > 0;
+        }
+
+        /// <summary>
+        /// Passes an engine notification (NotifyUIUpdateAsync) to the drawn items it concerns.
+        /// </summary>
+        public void UpdateFromRootTable(UpdateType updateType, int symbolID)
+        {
+            Update(updateType, symbolID);
+            if (UploadVariableMenu != null)
+            {
+                UploadVariableMenu.Update(updateType, symbolID);
+            }
         }
 
         public void DestroyAllTables()

@@ -19,11 +19,6 @@ namespace SDCModule.SDCDrawClass
             return IsVariable() ? SDChCVarInterface.hCVarGetValidDisplayValueString(item) : string.Empty;
         }
 
-        public string GetUnit()
-        {
-            return IsVariable() ? SDChCVarInterface.hCVarGetUnit(item) : string.Empty;
-        }
-
         /// <summary>
         /// The value the engine holds, without unit.
         /// </summary>

@@ -5,44 +5,100 @@ using SDCModule.SDCDataExchange;
 namespace SDCModule.SDCDrawClass
 {
     /// <summary>
-    /// A variable as its editors see it.
-    /// </summary>
-    public abstract class SDCVariableAbstract
-    {
-        protected IntPtr hCVar;
-
-        protected SDCVariableAbstract(IntPtr hCVar)
-        {
-            this.hCVar = hCVar;
-        }
-
-        public IntPtr GetItem()
-        {
-            return hCVar;
-        }
-
-        public string Label { get; protected set; }
-
-        public variableType CurrentType { get; protected set; }
-
-        public VariableEditControlType EditControlType { get; protected set; }
-
-        public variableType GetVariableType()
-        {
-            return CurrentType;
-        }
-
-        public abstract uint InitialVariable();
-    }
-
-    /// <summary>
     /// A variable of the engine with its editing: an edit is held by the engine until
     /// SDCModule.WriteVarValue sends it, or CancelChange drops it.
     /// </summary>
     public class SDCVariable : SDCVariableAbstract
     {
+        [System.Runtime.InteropServices.DllImport(SDCMacro.DDImport)]
+        private static extern int hCVarGetDecimalLimit(IntPtr hCVar);
+
         public SDCVariable(IntPtr hCVar) : base(hCVar)
         {
+        }
+
+        public IntPtr hCVarPtr
+        {
+            get { return hCVar; }
+        }
+
+        public string Help { get; protected set; }
+
+        /// <summary>
+        /// Decimals the value is edited and shown with (0 for integers and text).
+        /// </summary>
+        public int DecimalLimit { get; protected set; }
+
+        private SDCDrawBase DrawItem
+        {
+            get { return new SDCDrawBase(hCVar); }
+        }
+
+        public RETURNCODE DoPreEditActions()
+        {
+            return DrawItem.DoPreEditActions();
+        }
+
+        public RETURNCODE DoPostEditActions()
+        {
+            return DrawItem.DoPostEditActions();
+        }
+
+        public bool IsLoopWarningVariable()
+        {
+            return DrawItem.IsLoopWarningVariable();
+        }
+
+        public uint GetWAORelationID()
+        {
+            return DrawItem.GetWAORelationID();
+        }
+
+        /// <summary>
+        /// The text to edit with its limits: the byte size for text, the decimals for floats.
+        /// </summary>
+        public RETURNCODE GetEditBoxValue(ref string value, ref int maxLength, ref int decimalLength, ref SDCTextType style, ref bool isPassword)
+        {
+            if (EditControlType != VariableEditControlType.eEditBox)
+            {
+                return RETURNCODE.FAILURE;
+            }
+            value = GetDisplayValue();
+            decimalLength = DecimalLimit;
+            isPassword = CurrentType == variableType.Password;
+            switch (CurrentType)
+            {
+                case variableType.Float:
+                case variableType.Double:
+                    style = SDCTextType.FLOATING;
+                    maxLength = 0;
+                    break;
+                case variableType.Integer:
+                case variableType.Unsigned:
+                    style = SDCTextType.Integer;
+                    maxLength = 0;
+                    break;
+                default:
+                    style = SDCTextType.ASC_II;
+                    maxLength = DrawItem.GetVariableSize();
+                    break;
+            }
+            return RETURNCODE.SUCCESS;
+        }
+
+        public RETURNCODE GetDateBoxValue(ref string value)
+        {
+            if (EditControlType != VariableEditControlType.eDateBox)
+            {
+                return RETURNCODE.FAILURE;
+            }
+            value = GetDisplayValue();
+            return RETURNCODE.SUCCESS;
+        }
+
+        public int SetDateBoxValue(string value)
+        {
+            return SetEditBoxValue(value);
         }
 
         /// <summary>
@@ -56,6 +112,8 @@ namespace SDCModule.SDCDrawClass
                 return (uint)ERROR_CODE.SDC_ERR_INVALID_ITEM;
             }
             Label = drawItem.GetLabel();
+            Help = drawItem.GetHelp();
+            DecimalLimit = hCVarGetDecimalLimit(hCVar);
             CurrentType = (variableType)SDChCVarInterface.hCVarGetType(hCVar);
             switch (CurrentType)
             {
