@@ -173,7 +173,7 @@ namespace SDCModule
 						if (item != IntPtr.Zero)
 						{
 							SDCVariable variable = new SDCVariable(item);
-							if (variable != null && variable.InitialVariable() == (uint)ERROR_CODE.SDC_ERR_NONE)
+							if (variable != null && variable.InitialVariable() == RETURNCODE.SUCCESS)
 							{
 								switch(variable.EditControlType)
 								{
@@ -181,7 +181,7 @@ namespace SDCModule
 										{
 											List<EnumData> enumList = null;
 											uint enumValue = 0;
-											if (variable.GetCheckBoxValue(out enumList, out enumValue) != (uint)ERROR_CODE.SDC_ERR_NONE || enumList == null || enumList.Count <= 0)
+											if (variable.GetCheckBoxValue(ref enumList, ref enumValue) != RETURNCODE.SUCCESS || enumList == null || enumList.Count <= 0)
 											{
 												break;
 											}
@@ -252,14 +252,14 @@ namespace SDCModule
 						break;
 					}
 					List<IntPtr> displayList;
-					if (editDisplay.GetDisplayList(out displayList) == (uint)ERROR_CODE.SDC_ERR_NONE)
+					if (editDisplay.GetDisplayList(out displayList) == RETURNCODE.SUCCESS)
 					{
 						SDCVariable displayVariable = null;
 						foreach (IntPtr item in displayList)
 						{
 							displayVariable = new SDCVariable(item);
 							// Variables that fail to initialise are left out of the file.
-							if (displayVariable.InitialVariable() == (uint)ERROR_CODE.SDC_ERR_NONE)
+							if (displayVariable.InitialVariable() == RETURNCODE.SUCCESS)
 							{
 								AddXmlSubNode(doc, edDispNode, new string[] { displayVariable.Label, displayVariable.GetDisplayValue() });
 							}
@@ -267,7 +267,7 @@ namespace SDCModule
 					}
 
 					List<IntPtr> editList;
-					if (editDisplay.GetEditList(out editList) != (uint)ERROR_CODE.SDC_ERR_NONE)
+					if (editDisplay.GetEditList(out editList) != RETURNCODE.SUCCESS)
 					{
 						break;
 					}
@@ -275,7 +275,7 @@ namespace SDCModule
 					foreach (IntPtr item in editList)
 					{
 						editVariable = new SDCVariable(item);
-						if (editVariable.InitialVariable() == (uint)ERROR_CODE.SDC_ERR_NONE)
+						if (editVariable.InitialVariable() == RETURNCODE.SUCCESS)
 						{
 							AddXmlSubNode(doc, edDispNode, new string[] { editVariable.Label, editVariable.GetDisplayValue() });
 						}

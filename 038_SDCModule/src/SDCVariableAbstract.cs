@@ -31,6 +31,6 @@ namespace SDCModule
             return CurrentType;
         }
 
-        public abstract uint InitialVariable();
+        public abstract RETURNCODE InitialVariable();
     }
 }

@@ -591,3 +591,6 @@ EXPORT uint32_t hCVarGetUnitVariableID(Item *it) { return findItem(it) && it->un
 EXPORT uint32_t hCVarGetWAORelationID(Item *it) { (void)it; return 0; }
 /* the description has no pre- and post-edit actions: they succeed for every variable */
 EXPORT int SDCItemDoEditActions(Item *it, int isPreEdit) { (void)isPreEdit; return isVariable(findItem(it)) ? RC_SUCCESS : RC_FAILURE; }
+
+/* members of a write-as-one relation; -1: the description has no such relation (it has none) */
+EXPORT int SDCWAOGetMembers(uint32_t waoID, Item **members, int size) { (void)waoID; (void)members; (void)size; return -1; }

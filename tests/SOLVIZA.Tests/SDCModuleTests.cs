@@ -202,7 +202,7 @@ namespace SOLVIZA.Tests
             Assert.Equal("12.50 kPa", root.DrawList[0].GetDisplayValue());
 
             SDCVariable unit = new SDCVariable(root.DrawList[1].GetItem());
-            Assert.Equal((uint)ERROR_CODE.SDC_ERR_NONE, unit.InitialVariable());
+            Assert.Equal(RETURNCODE.SUCCESS, unit.InitialVariable());
             Assert.Equal(VariableEditControlType.comboBoxType, unit.EditControlType);
             Assert.Equal((int)ERROR_CODE.SDC_ERR_INVALID_VALUE, unit.SetComboBoxValue(99));
             Assert.Equal(0, unit.SetComboBoxValue(7));

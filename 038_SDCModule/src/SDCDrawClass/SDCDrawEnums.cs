@@ -54,6 +54,35 @@ namespace SDCModule.SDCDrawClass
         mds_parent = 22,
         mds_methDialog = 23,
         Method = mds_methDialog,
+        // Styles of the screens that this engine does not draw.
+        Home = 24,
+        OpenPage = 25,
+        Closepage = 26,
+        Refresh = 27,
+        IndexItemArray = 28,
+        QUEUE = 29,
+        Type2 = 30,
+        UpLoadVar = 31,
+        Enterable_Pulldown = 32,
+        Misc_Enterable_Pulldown = 33,
+        Current_Report_Pulldown = 34,
+        Misc_Enterable_Status_Pulldown = 35,
+        Code_Entry = 36,
+        SDC_MENU_ITEM_DRAW_SLIDINGMENU = 37,
+        SDC_MENU_ITEM_DRAW_ACTION = 38,
+        SDC_MENU_ITEM_DRAW_DYNAMIC_CONTROL = 39,
+        SDC_MENU_ITEM_DRAW_STACKED_BAR = 40,
+        SDC_MENU_ITEM_DRAW_ATTRPAGELIST = 41,
+        SDC_MENU_ITEM_DRAW_COLLECTION = 42,
+        SDC_MENU_ITEM_DRAW_TRENDCURVELIVE = 43,
+        SDC_MENU_ITEM_DRAW_TRENDHISTOGRAM = 44,
+        SDC_MENU_ITEM_DRAW_DIALOG_TIMEPERIOD = 45,
+        SDC_MENU_ITEM_DRAW_TRENDHISTORYDATADYNAMIC = 46,
+        SDC_MENU_ITEM_DRAW_TRENDCURVEXYLIVEDYNAMIC = 47,
+        SDC_MENU_ITEM_DRAW_TRENDCURVEXYHISTORYDYNAMIC = 48,
+        SDC_MENU_ITEM_DRAW_LIST = 49,
+        SDC_MENU_ITEM_DRAW_RECORDHISTORYLIST = 50,
+        SDC_MENU_ITEM_DRAW_EVENTLIST = 51,
     }
 
     /// <summary>
@@ -91,5 +120,9 @@ namespace SDCModule.SDCDrawClass
         public menuItemDrawingStyles parentStyle;
         public bool inMethDlg;
         public bool expTblDlg;
+        public bool dlgInPath;
+        public bool grpDepthHit;
+        public bool inPopMenu;
+        public bool inReview;
     }
 }

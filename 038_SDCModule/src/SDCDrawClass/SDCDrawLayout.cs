@@ -19,6 +19,23 @@ namespace SDCModule.SDCDrawClass
         /// </summary>
         public SDCContainerRebuildEventHandler SDCContainerRebuildEvent;
 
+        /// <summary>
+        /// Draws the layout the way FillSelfForTable does; methodCall is the method whose dialog
+        /// shows it, IntPtr.Zero outside methods.
+        /// </summary>
+        public void FillSelf(uint symbolID, menuHist hist, IntPtr methodCall)
+        {
+            FillSelfForTable(symbolID, hist);
+        }
+
+        /// <summary>
+        /// A menu of one item is shown as a table (menuHist.expTblDlg).
+        /// </summary>
+        public bool IsSingleMenuItem
+        {
+            get { return item != IntPtr.Zero && SDCItemGetChildCount(item) == 1; }
+        }
+
         public virtual void FillSelfForTable(uint symbolID, menuHist hist)
         {
             if (symbolID != SymbolID)

@@ -82,22 +82,22 @@ namespace SDCModule.SDCDrawClass
         {
         }
 
-        public uint GetDisplayList(out List<IntPtr> displayList)
+        public RETURNCODE GetDisplayList(out List<IntPtr> displayList)
         {
             return GetMembers(true, out displayList);
         }
 
-        public uint GetEditList(out List<IntPtr> editList)
+        public RETURNCODE GetEditList(out List<IntPtr> editList)
         {
             return GetMembers(false, out editList);
         }
 
-        private uint GetMembers(bool readOnly, out List<IntPtr> list)
+        private RETURNCODE GetMembers(bool readOnly, out List<IntPtr> list)
         {
             list = new List<IntPtr>();
             if (item == IntPtr.Zero)
             {
-                return (uint)ERROR_CODE.SDC_ERR_INVALID_ITEM;
+                return RETURNCODE.FAILURE;
             }
             int count = SDCItemGetChildCount(item);
             for (int i = 0; i < count; i++)
@@ -108,7 +108,7 @@ namespace SDCModule.SDCDrawClass
                     list.Add(member);
                 }
             }
-            return (uint)ERROR_CODE.SDC_ERR_NONE;
+            return RETURNCODE.SUCCESS;
         }
     }
 

@@ -102,14 +102,14 @@ namespace SDCModule.SDCDrawClass
         }
 
         /// <summary>
-        /// Reads label, type and editor of the variable; SDC_ERR_NONE when the handle is a variable.
+        /// Reads label, type and editor of the variable; SUCCESS when the handle is a variable.
         /// </summary>
-        public override uint InitialVariable()
+        public override RETURNCODE InitialVariable()
         {
             SDCDrawBase drawItem = new SDCDrawBase(hCVar);
             if (!drawItem.IsVariable())
             {
-                return (uint)ERROR_CODE.SDC_ERR_INVALID_ITEM;
+                return RETURNCODE.FAILURE;
             }
             Label = drawItem.GetLabel();
             Help = drawItem.GetHelp();
@@ -130,7 +130,7 @@ namespace SDCModule.SDCDrawClass
                     EditControlType = VariableEditControlType.eEditBox;
                     break;
             }
-            return (uint)ERROR_CODE.SDC_ERR_NONE;
+            return RETURNCODE.SUCCESS;
         }
 
         /// <summary>
@@ -169,7 +169,7 @@ namespace SDCModule.SDCDrawClass
         /// <summary>
         /// The entries of an enumeration and the text of the selected one.
         /// </summary>
-        public uint GetComboBoxValue(out List<EnumData> enumList, out string selected)
+        public RETURNCODE GetComboBoxValue(out List<EnumData> enumList, out string selected)
         {
             uint value;
             enumList = GetEnumList(out value);
@@ -181,16 +181,16 @@ namespace SDCModule.SDCDrawClass
                     selected = enumData.DescriptionString;
                 }
             }
-            return CurrentType == variableType.Enumerated ? (uint)ERROR_CODE.SDC_ERR_NONE : (uint)ERROR_CODE.SDC_ERR_INVALID_ITEM;
+            return CurrentType == variableType.Enumerated ? RETURNCODE.SUCCESS : RETURNCODE.FAILURE;
         }
 
         /// <summary>
         /// The bits of a bit enumeration and the value holding the set ones.
         /// </summary>
-        public uint GetCheckBoxValue(out List<EnumData> enumList, out uint enumValue)
+        public RETURNCODE GetCheckBoxValue(ref List<EnumData> enumList, ref uint enumValue)
         {
             enumList = GetEnumList(out enumValue);
-            return CurrentType == variableType.BitEnumerated ? (uint)ERROR_CODE.SDC_ERR_NONE : (uint)ERROR_CODE.SDC_ERR_INVALID_ITEM;
+            return CurrentType == variableType.BitEnumerated ? RETURNCODE.SUCCESS : RETURNCODE.FAILURE;
         }
 
         private List<EnumData> GetEnumList(out uint value)
