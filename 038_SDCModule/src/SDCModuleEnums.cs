@@ -39,7 +39,8 @@ namespace SDCModule
     }
 
     /// <summary>
-    /// How the engine opens the device: online over HART, or offline from the DD's defaults.
+    /// How the engine opens the device: online over HART, or offline from the DD's defaults;
+    /// LoadConfigure while parameter sets are loaded into an online device.
     /// </summary>
     public enum DeviceEditMode
     {
@@ -50,8 +51,8 @@ namespace SDCModule
         Offline = 1,
         eDeviceOffline = Offline,
         EDITMODE_OFFLINE = Offline,
-        OfflineEdit = 2,
-        SINGLE_EDIT_MODE = OfflineEdit,
+        OfflineEdit = Offline,
+        SINGLE_EDIT_MODE = 2,
         LoadConfigure = 3,
     }
 

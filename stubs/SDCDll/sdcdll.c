@@ -20,6 +20,7 @@ enum { MDS_VAR = 1, MDS_ENUM = 3, MDS_BITENUM = 4, MDS_METHOD = 7, MDS_PAGE = 17
 enum { VT_UNSIGNED = 2, VT_FLOAT = 3, VT_ENUM = 5, VT_BITENUM = 6, VT_ASCII = 7 };
 enum { IDS_INITIAL, IDS_VALID, IDS_STALE, IDS_INVALID };
 enum { RC_SUCCESS = 0, RC_FAILURE = 1 };
+enum { EDIT_OFFLINE = 1 }; /* DeviceEditMode.Offline */
 enum { ERR_NONE = 0, ERR_FAILURE = 1, ERR_INVALID_ITEM = 2, ERR_INVALID_VALUE = 3 };
 #define START_SDCDLL_ERROR 4096u
 #define SDCDLL_GENERATE_DEVICE_ERROR 2048u
@@ -186,7 +187,7 @@ static void setDefault(Item *it)
 static int readItem(Item *it, int retries, int offline)
 {
     if (!isVariable(it)) return RC_FAILURE;
-    if (offline || editMode != 0) {
+    if (offline || !device.online) {
         setDefault(it);
         it->state = IDS_VALID;
         return RC_SUCCESS;
@@ -227,7 +228,7 @@ static int writeItem(Item *it)
     if (it->type == VT_FLOAT) { putFloat(send, (float)f); n = 4; }
     else if (it->type == VT_ASCII) { memset(send, ' ', 32); memcpy(send, s, strlen(s)); n = 32; }
     else { send[0] = (uint8_t)u; n = 1; }
-    if (editMode == 0 && transact(it->writeCmd, send, n, recv, &count) != 0) return RC_FAILURE;
+    if (device.online && transact(it->writeCmd, send, n, recv, &count) != 0) return RC_FAILURE;
     if (it->type == VT_FLOAT) it->f = f;
     else if (it->type == VT_ASCII) snprintf(it->s, sizeof it->s, "%s", s);
     else it->u = u;
@@ -272,7 +273,7 @@ EXPORT uint32_t StartSDCDLL(void **sdcDll, const uint16_t *language, const uint1
         allItems[i]->edited = allItems[i]->changed = 0;
         if (isVariable(allItems[i])) setDefault(allItems[i]);
     }
-    device.online = editMode == 0;
+    device.online = editMode != EDIT_OFFLINE;
     if (device.online) {
         /* identify the device: command 0 must answer */
         if (readItem(&deviceId, 3, 0) != RC_SUCCESS) return SDCDLL_GENERATE_DEVICE_ERROR;

@@ -232,6 +232,20 @@ namespace SOLVIZA.Tests
         }
 
         [Fact]
+        public void AnOfflineSessionShowsTheDescriptionsDefaultsWithoutTheDevice()
+        {
+            SDCModule.SDCModule.SDCInstance.DeviceEditMode = DeviceEditMode.Offline;
+            SDCModule.SDCModule module = Start();
+            SDCDrawMainTable root = RootMenu();
+            string value = null;
+
+            Assert.Equal(SDCModuleOperatingState.Online, module.SDCModuleState);
+            Assert.True(module.ReadVarValue(root.DrawList[3], ref value));
+            Assert.Equal("0.50", value);
+            Assert.Empty(device.Commands);
+        }
+
+        [Fact]
         public void TheUploaderWritesTheMenuAsXml()
         {
             SDCModule.SDCModule module = Start();
