@@ -595,3 +595,8 @@ EXPORT int SDCItemDoEditActions(Item *it, int isPreEdit) { (void)isPreEdit; retu
 
 /* members of a write-as-one relation; -1: the description has no such relation (it has none) */
 EXPORT int SDCWAOGetMembers(uint32_t waoID, Item **members, int size) { (void)waoID; (void)members; (void)size; return -1; }
+
+/* images, image links and grid handling: the description has no images or grids */
+EXPORT int SDCImageGetData(Item *it, uint8_t *buffer, int size) { (void)it; (void)buffer; (void)size; return -1; }
+EXPORT Item *SDCItemGetLink(Item *it) { (void)it; return NULL; }
+EXPORT uint64_t SDCItemGetHandling(Item *it) { (void)it; return 0; }

@@ -112,20 +112,6 @@ namespace SDCModule.SDCDrawClass
         }
     }
 
-    public class SDCDrawImage : SDCDrawBase
-    {
-        public SDCDrawImage(IntPtr item) : base(item)
-        {
-        }
-    }
-
-    public class SDCDrawGrid : SDCDrawBase
-    {
-        public SDCDrawGrid(IntPtr item) : base(item)
-        {
-        }
-    }
-
     public class SDCDrawScope : SDCDrawBase
     {
         public SDCDrawScope(IntPtr item) : base(item)
