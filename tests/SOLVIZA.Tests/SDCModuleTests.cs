@@ -92,7 +92,6 @@ namespace SOLVIZA.Tests
         {
             SDCModule.SDCModule module = SDCModule.SDCModule.SDCInstance;
             module.CommunicationSupport = withCommunication ? device : null;
-            module.MethodSupport = new SDCMethodSupport();
             module.SystemSleepEvent = Thread.Sleep;
             module.NotifyUIUpdateAsyncEvent = delegate(uint message, uint symbolID) { notifications.Add(new KeyValuePair<uint, uint>(message, symbolID)); };
             module.DeviceIdentity = new DeviceIdentity() { wManufacturer = 0x26, wDeviceType = 0x12 };
