@@ -285,7 +285,7 @@ EXPORT uint32_t StartSDCDLL(void **sdcDll, const uint16_t *language, const uint1
     device.loaded = 1;
     loadedIdentity[0] = id.wManufacturer;
     loadedIdentity[1] = id.wDeviceType;
-    logLine(8, "Device description loaded");
+    logLine(0x100, "Device description loaded"); /* CONST_LOG_INFO */
     *sdcDll = &device;
     return 0;
 }

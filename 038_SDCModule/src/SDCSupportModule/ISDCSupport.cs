@@ -57,13 +57,14 @@ namespace SDCModule.SDCSupportModule
     }
 
     /// <summary>
-    /// Bits of the engine's log channel mask; ChannelOff switches logging off.
+    /// Bits of the engine's log channel mask (SDCMacro's UI_LOG, CONST_LOG_INFO and
+    /// CONST_LOG_ERROR); ChannelOff switches logging off.
     /// </summary>
     public enum SDC_GENERAL_LOG
     {
         ChannelOff = 0,
-        ChannelError = 0x01,
-        ChannelDebug = 0x02,
-        ChannelResource = 0x08,
+        ChannelResource = (int)SDCMacro.UI_LOG,
+        ChannelDebug = (int)SDCMacro.CONST_LOG_INFO,
+        ChannelError = (int)SDCMacro.CONST_LOG_ERROR,
     }
 }
