@@ -44,14 +44,14 @@ namespace SOLVIZA.Module.Fieldbus
         }
 
         /// <summary>
-        /// The version part of a version description: the text from its first digit on, at least
-        /// 12 characters long. "FF Stack 1.02.003 (2020)" gives "1.02.003 (20".
+        /// The version part of a version description: the text from its first word that starts
+        /// with a digit, at least 12 characters long. "FF H1 Stack 1.02.003 (2020)" gives "1.02.003 (2020)".
         /// </summary>
         public static string FetchVersionInformation(string description)
         {
             string text = description ?? string.Empty;
             int start = 0;
-            while (start < text.Length && !char.IsDigit(text[start]))
+            while (start < text.Length && !(char.IsDigit(text[start]) && (start == 0 || text[start - 1] == ' ')))
                 start++;
             return text.Substring(start).Trim().PadRight(12);
         }

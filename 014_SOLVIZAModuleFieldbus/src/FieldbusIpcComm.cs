@@ -28,14 +28,12 @@ namespace SOLVIZA.Module.Fieldbus
         private static StreamReader reader;
         private static StreamWriter writer;
 
-        /// <summary>Opens the link to the server; false where the server doesn't answer.</summary>
+        /// <summary>Sets up the client side of the link; it connects to the server on the first call.</summary>
         public static bool IpcCreate(string name, SERVERTYPE serverType)
         {
-            lock (locker)
-            {
-                IpcName = name;
-                return Open();
-            }
+            IpcName = name;
+            IpcClose();
+            return true;
         }
 
         /// <summary>Drops answers still waiting on the link, so none is read as the answer to a new request.</summary>

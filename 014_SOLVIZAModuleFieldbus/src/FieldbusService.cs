@@ -136,11 +136,7 @@ namespace SOLVIZA.Module.Fieldbus
             if (!IpcCreateFlag)
             {
                 if (!FieldbusIpcComm.IpcCreate(FieldbusIpcComm.IpcName, SERVERTYPE.SOLVIZA_FIELDBUS_COM))
-                {
-                    Entity.IpcServerStartProc(true);
-                    if (!FieldbusIpcComm.IpcCreate(FieldbusIpcComm.IpcName, SERVERTYPE.SOLVIZA_FIELDBUS_COM))
-                        return -1;
-                }
+                    return -1;
                 IpcCreateFlag = true;
             }
             FieldbusIpcComm.IpcClearMsg(SERVERTYPE.SOLVIZA_FIELDBUS_COM);

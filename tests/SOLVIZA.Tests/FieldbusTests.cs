@@ -213,5 +213,28 @@ namespace SOLVIZA.Tests
             Assert.False(FieldbusService.FFProtocolStackConfigFlag);
             Assert.Equal((short)HCI_ERR_CODE.HCI_ERR_FIRMWARE, FieldbusFirmwareUpdate.CommModuleFirmwareUpdate(5, versions["broken"]));
         }
+
+        [Fact]
+        public void TheModuleResetStartsTheCommServerThatAnswersTheVersions()
+        {
+            // No server on this port yet: the reset starts the comm server from the program folder.
+            System.Net.Sockets.TcpListener probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            probe.Start();
+            FieldbusIpcComm.IpcPort = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            service.FieldbusModuleReset();
+            try
+            {
+                Assert.True(service.IsServiceProcessStartFlag);
+                string ff;
+                Assert.Equal(0, FieldbusIpcComm.GetFieldbusFFVersionInfo(out ff));
+                Assert.Equal("2.01.004 (FF", FieldbusIpcApi.FetchVersionInformation(ff + " (FF)").Substring(0, 12));
+            }
+            finally
+            {
+                service.IpcServerCloseProc(true);
+            }
+            Assert.False(FieldbusIpcApi.IpcCommTest(IPC_TEST_CODE.IPC_CONNECTION_TEST));
+        }
     }
 }
