@@ -167,7 +167,7 @@ namespace FieldbusCommServer
                 case "Menu": return Menu(device, answer);
                 case "Scheduled": answer.Add(device.Scheduled ? "1" : "0"); return Ok;
                 case "Schedule": device.Scheduled = true; return Ok;
-                case "Get": return Get(device, a[3], p => answer.Add(p.Value));
+                case "Get": return Get(device, a[3], p => answer.Add(Text(p)));
                 case "Unit": return Get(device, a[3], p => { answer.Add(p.Unit); answer.Add(p.UnitCode.ToString()); });
                 case "Set": return Set(device, device.Param(a[3]), a[4]);
                 case "SetMember": return SetMember(device, int.Parse(a[2]), int.Parse(a[3]), a[4]);
@@ -309,6 +309,13 @@ namespace FieldbusCommServer
                 return ParamNotFound;
             read(param);
             return Ok;
+        }
+
+        /// <summary>What a read answers: the label of an enumerated parameter's value, else the value.</summary>
+        private static string Text(SimParam param)
+        {
+            string label = param.Labels.FirstOrDefault(l => l.Split('=')[0] == param.Value);
+            return label != null ? label.Substring(label.IndexOf('=') + 1) : param.Value;
         }
 
         /// <summary>

@@ -152,6 +152,13 @@ namespace SOLVIZA.Tests
             Assert.Equal("HCI_ERR_PARAM_NOT_FOUND", info);
             Assert.Equal((short)HCI_ERR_CODE.HCI_ERR_WRITE_REJECTED, FieldbusIpcApi.SetParamValue(FieldbusType.FF, 20, "RB_BLOCK_ERR", "1"));
             Assert.Equal((short)HCI_ERR_CODE.HCI_ERR_VALUE_OUT_OF_RANGE, FieldbusIpcApi.SetParamValue(FieldbusType.FF, 20, "RB_MODE_BLK", "9"));
+            // An enumerated parameter is written by value and read as its label.
+            Assert.Equal(0, FieldbusIpcApi.SetParamValue(FieldbusType.FF, 20, "RB_MODE_BLK", "3"));
+            FieldbusIpcApi.GetParamValue(FieldbusType.FF, 20, "RB_MODE_BLK", ref value);
+            Assert.Equal("Out of service", value);
+            Param mode = FieldbusIpcApi.GetSubParam(20, FieldbusIpcApi.GetParam(20, "RB_MODE_BLK"));
+            Assert.Equal(FFParmCode.ENUM, mode.emParmCode);
+            Assert.Equal(3u, mode.enumItem[2].valueLower);
 
             // A device that stops answering is dropped after the retries, and the screens are told.
             string offline = null;
