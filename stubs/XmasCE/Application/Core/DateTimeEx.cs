@@ -37,9 +37,14 @@ namespace XmasCE.Application.Core
             }
         }
 
+        /// <summary>The time in the zone the user picked (TimeZoneEx), else the system's local time.</summary>
         public static DateTime Now
         {
-            get { return DateTime.Now; }
+            get
+            {
+                iTimeZoneInfo zone = TimeZoneEx.Applied ? TimeZoneEx.SystemTimeZone : null;
+                return zone == null ? DateTime.Now : TimeZoneInfo.ConvertTimeFromUtc(DateTime.UtcNow, zone.Zone);
+            }
         }
 
         public static string DateFormat
