@@ -221,5 +221,64 @@ namespace XmasCE.OS
                 return false;
             }
         }
+
+        /// <summary>The machine's memory (from /proc/meminfo where there is one), in bytes, each at most 4 GB.</summary>
+        public static void GlobalMemoryStatus(ref OSMemoryStatus status)
+        {
+            Dictionary<string, ulong> info = new Dictionary<string, ulong>();
+            if (File.Exists("/proc/meminfo"))
+                foreach (string line in File.ReadAllLines("/proc/meminfo"))
+                {
+                    string[] parts = line.Split(new[] { ':', ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                    ulong kb;
+                    if (parts.Length >= 2 && ulong.TryParse(parts[1], out kb))
+                        info[parts[0]] = kb * 1024;
+                }
+            Func<string, uint> get = key => { ulong v; return info.TryGetValue(key, out v) ? (uint)Math.Min(v, uint.MaxValue) : 0; };
+            status.dwLength = (uint)System.Runtime.InteropServices.Marshal.SizeOf(typeof(OSMemoryStatus));
+            status.dwTotalPhys = get("MemTotal");
+            status.dwAvailPhys = get("MemAvailable");
+            status.dwTotalPageFile = get("SwapTotal");
+            status.dwAvailPageFile = get("SwapFree");
+            status.dwTotalVirtual = get("VmallocTotal");
+            status.dwAvailVirtual = (uint)Math.Max(0L, (long)get("VmallocTotal") - get("VmallocUsed"));
+            ulong total, available;
+            if (info.TryGetValue("MemTotal", out total) && info.TryGetValue("MemAvailable", out available) && total > 0)
+                status.dwMemoryLoad = (uint)(100 - 100.0 * available / total);
+        }
+
+        /// <summary>The processor's idle share in percent over the next 100 ms (from /proc/stat); 100 where it can't be read.</summary>
+        public static int GetCpuIdelPercent()
+        {
+            Func<ulong[]> sample = () =>
+            {
+                string[] parts = File.ReadAllLines("/proc/stat")[0].Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                ulong total = 0;
+                for (int i = 1; i < parts.Length; i++)
+                    total += ulong.Parse(parts[i]);
+                return new[] { total, ulong.Parse(parts[4]) };
+            };
+            if (!File.Exists("/proc/stat"))
+                return 100;
+            ulong[] a = sample();
+            Thread.Sleep(100);
+            ulong[] b = sample();
+            return b[0] == a[0] ? 100 : (int)(100 * (b[1] - a[1]) / (b[0] - a[0]));
+        }
+
+        /// <summary>The removable disks mounted (USB sticks), by their folder.</summary>
+        public static string[] GetUsbDiskVolumes()
+        {
+            List<string> volumes = new List<string>();
+            foreach (DriveInfo drive in DriveInfo.GetDrives())
+                if (drive.DriveType == DriveType.Removable && drive.IsReady)
+                    volumes.Add(drive.RootDirectory.FullName);
+            return volumes.ToArray();
+        }
+
+        public static int GetUsbDiskCount()
+        {
+            return GetUsbDiskVolumes().Length;
+        }
     }
 }
