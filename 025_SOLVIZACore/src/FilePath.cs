@@ -5,7 +5,7 @@ namespace SOLVIZA.Core
     /// <summary>
     /// Every path is built once when the type initializes. Static initializers run in textual
     /// order, so each field must stay below the field it is built from; above it, a null base would
-    /// format as an empty string and give a path starting with a bare backslash.
+    /// format as an empty string and give a path starting with a bare slash.
     /// </summary>
     public class FilePath
     {
