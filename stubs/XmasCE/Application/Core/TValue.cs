@@ -15,9 +15,9 @@ namespace XmasCE.Application.Core
             Decimals = decimals;
         }
 
-        /// <summary>Decimals as many as the value's shortest text holds.</summary>
+        /// <summary>Decimals as many as the value holds to 15 significant digits.</summary>
         public TValue(double value)
-            : this(value, CountDecimals(value.ToString("R", CultureInfo.InvariantCulture)))
+            : this(value, CountDecimals(value.ToString("G15", CultureInfo.InvariantCulture)))
         {
         }
 
