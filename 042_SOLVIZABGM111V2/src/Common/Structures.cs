@@ -21,7 +21,8 @@ namespace SOLVIZA.BGM111V2.Common
     public enum CharacteristicStatusFlag : byte
     {
         ClientConfig = 0x01,
-        Confirmation = 0x02
+        Confirmation = 0x02,
+        TrueClientConfigChanged = ClientConfig
     }
 
     /// <summary>
