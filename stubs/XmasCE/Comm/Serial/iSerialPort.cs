@@ -26,31 +26,62 @@ namespace XmasCE.Comm.Serial
         private static readonly Dictionary<int, iSerialPort> Opened = new Dictionary<int, iSerialPort>();
         private static int lastHandle;
         private readonly SerialPort port;
+        // A device named by SOLVIZA_<port> is a pseudo-terminal, which Mono's SerialPort can't open
+        // (it sets the DTR line): it is read and written as a file, raw, with these calls.
+        private readonly string device;
+        private int fd = -1;
+        private int baudRate;
+
+        [DllImport("libc", SetLastError = true)] private static extern int open(string path, int flags);
+        [DllImport("libc")] private static extern int close(int fd);
+        [DllImport("libc", SetLastError = true)] private static extern IntPtr read(int fd, byte[] buffer, IntPtr count);
+        [DllImport("libc", SetLastError = true)] private static extern IntPtr write(int fd, byte[] buffer, IntPtr count);
+        [DllImport("libc")] private static extern int ioctl(int fd, int request, out int value);
+        [DllImport("libc")] private static extern int tcflush(int fd, int queue);
+        [DllImport("libc")] private static extern int poll(int[] fds, uint count, int timeout);
+        private const int O_RDWR = 2, O_NOCTTY = 0x100, FIONREAD = 0x541B, POLLIN = 1;
 
         public iSerialPort(string portName, int baudRate, Parity parity, int dataBits, StopBits stopBits)
         {
             PortName = portName;
-            string device = Environment.GetEnvironmentVariable("SOLVIZA_" + portName.TrimEnd(':'));
-            port = new SerialPort(string.IsNullOrEmpty(device) ? portName : device, baudRate, parity, dataBits, stopBits);
+            device = Environment.GetEnvironmentVariable("SOLVIZA_" + portName.TrimEnd(':'));
+            if (string.IsNullOrEmpty(device))
+                device = null;
+            this.baudRate = baudRate;
+            port = new SerialPort(device ?? portName, baudRate, parity, dataBits, stopBits);
             Handle = -1;
         }
 
         public string PortName { get; private set; }
         /// <summary>-1 while the port is closed.</summary>
         public int Handle { get; private set; }
-        public bool isOpen { get { return port.IsOpen; } }
-        public int BaudRate { get { return port.BaudRate; } set { port.BaudRate = value; } }
+        public bool isOpen { get { return device == null ? port.IsOpen : fd >= 0; } }
+        public int BaudRate { get { return device == null ? port.BaudRate : baudRate; } set { if (device == null) port.BaudRate = value; baudRate = value; } }
         public StopBits StopBits { get { return port.StopBits; } set { port.StopBits = value; } }
         public int ReadTimeout { get { return port.ReadTimeout; } set { port.ReadTimeout = value; } }
         public int WriteTimeout { get { return port.WriteTimeout; } set { port.WriteTimeout = value; } }
-        public int BytesToRead { get { return port.IsOpen ? port.BytesToRead : 0; } }
+        public int BytesToRead
+        {
+            get
+            {
+                int count;
+                if (device != null)
+                    return fd >= 0 && ioctl(fd, FIONREAD, out count) == 0 ? count : 0;
+                return port.IsOpen ? port.BytesToRead : 0;
+            }
+        }
 
         /// <summary>False where the port can't be opened.</summary>
         public bool Open()
         {
             try
             {
-                if (!port.IsOpen)
+                if (device != null)
+                {
+                    if (fd < 0 && (fd = open(device, O_RDWR | O_NOCTTY)) < 0)
+                        return false;
+                }
+                else if (!port.IsOpen)
                     port.Open();
                 lock (Opened)
                 {
@@ -70,15 +101,44 @@ namespace XmasCE.Comm.Serial
             lock (Opened)
                 Opened.Remove(Handle);
             Handle = -1;
+            if (fd >= 0)
+                close(fd);
+            fd = -1;
             if (port.IsOpen)
                 port.Close();
         }
 
-        public void DiscardInBuffer() { port.DiscardInBuffer(); }
-        public void DiscardOutBuffer() { port.DiscardOutBuffer(); }
-        public int Read(byte[] buffer, int offset, int count) { return port.Read(buffer, offset, count); }
+        /// <summary>Nothing to drop while the port is closed.</summary>
+        public void DiscardInBuffer() { if (fd >= 0) tcflush(fd, 0); else if (port.IsOpen) port.DiscardInBuffer(); }
+        public void DiscardOutBuffer() { if (fd >= 0) tcflush(fd, 1); else if (port.IsOpen) port.DiscardOutBuffer(); }
+
+        public int Read(byte[] buffer, int offset, int count)
+        {
+            if (device == null)
+                return port.Read(buffer, offset, count);
+            int[] pollfd = { fd, POLLIN };
+            if (fd < 0 || poll(pollfd, 1, ReadTimeout) <= 0)
+                throw new TimeoutException();
+            byte[] data = new byte[count];
+            int n = (int)read(fd, data, (IntPtr)count);
+            if (n <= 0)
+                throw new IOException("the port is closed");
+            Array.Copy(data, 0, buffer, offset, n);
+            return n;
+        }
         public void Write(byte[] buffer, int count) { Write(buffer, 0, count); }
-        public void Write(byte[] buffer, int offset, int count) { port.Write(buffer, offset, count); }
+        public void Write(byte[] buffer, int offset, int count)
+        {
+            if (device == null)
+            {
+                port.Write(buffer, offset, count);
+                return;
+            }
+            byte[] data = new byte[count];
+            Array.Copy(buffer, offset, data, 0, count);
+            if (fd < 0 || (int)write(fd, data, (IntPtr)count) != count)
+                throw new IOException("the port is closed");
+        }
 
         private static iSerialPort Find(int handle)
         {
