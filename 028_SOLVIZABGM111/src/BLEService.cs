@@ -6,6 +6,7 @@ using System.Threading;
 using SOLVIZA.BGM111V2;
 using SOLVIZA.BGM111V2.Common;
 using XmasCE.Comm.Core;
+using XmasCE.Comm.Serial;
 using XmasCE.IO.Log;
 
 namespace SOLVIZA.BGM111

@@ -3,7 +3,6 @@ using XmasCE.OS;
 using XmasCE.OS.Devices;
 using XmasCE.OS.Platform;
 using XmasCE.Protocols.SCPI;
-using XmasCE.Protocols.SCPI.ScpiCommands;
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -138,7 +137,7 @@ namespace SOLVIZA.Communication.Comm
                 iUsbClient.Entity.OnUsbCommandReceived += new iUsbClient.OnUsbCommandReceivedEventHandler(iUsbClient_OnCommandReceived);
 
                 ushort vid = 0, pid = 0;
-                USBFn.GetVIDPID(ref vid, ref pid);//判断USB口是否连接&&USBClient是否准备就绪;
+                USBFn.GetVIDPID(out vid, out pid);//判断USB口是否连接&&USBClient是否准备就绪;
                 if (pid == 221)
                 {
                     iUsbClient.Entity.Open();
@@ -184,7 +183,7 @@ namespace SOLVIZA.Communication.Comm
         }
         private static void BLE_OnStatusChanged(SOLVIZA.BGM111.BLEServiceStatus curStatus, SOLVIZA.BGM111.BLEServiceStatus preStatus)
         {
-            if (curStatus == SOLVIZA.BGM111.BLEServiceStatus.Started && Configs.BLESettings.IsOpened)
+            if (curStatus == SOLVIZA.BGM111.BLEServiceStatus.Started && SOLVIZA.Core.Settings.Configs.BLESettings.IsOpened)
                 BGM111.BLEService.Instance.StartBroadcasting();
 
         }
