@@ -81,5 +81,46 @@ namespace SOLVIZA.Tests
             _Devices.Usb.WriteLine("*ESR?;*ESR?");
             Assert.Equal("32;0", _Devices.Usb.ReadLine(5000));
         }
+
+        [Fact]
+        public void BleClientHandshakesAndSendsACommand()
+        {
+            WaitFor(() => _Devices.Ble.Advertising);
+            Assert.Contains(Encoding.UTF8.GetBytes(BLEService.Instance.BLEName)[0], _Devices.Ble.AdvertisingData);
+
+            _Devices.Ble.Connect();
+            Assert.Equal("CODE?\r\n", _Devices.Ble.ReadNotification(5000));
+            _Devices.Ble.Write("@");
+            // A line may come in pieces; it is run once it is whole.
+            _Devices.Ble.Write("*ID");
+            _Devices.Ble.Write("N?\r\n");
+            Assert.Equal(Identity + "\r\n", ReadBleAnswer());
+
+            _Devices.Ble.Disconnect();
+            WaitFor(() => _Devices.Ble.Advertising);
+        }
+
+        [Fact]
+        public void ClientThatDoesNotHandshakeIsIgnoredAndDropped()
+        {
+            WaitFor(() => _Devices.Ble.Advertising);
+            _Devices.Ble.Connect();
+            Assert.Equal("CODE?\r\n", _Devices.Ble.ReadNotification(5000));
+            _Devices.Ble.Write("*IDN?\r\n");
+            Assert.Null(_Devices.Ble.ReadNotification(1000));
+            WaitFor(() => !_Devices.Ble.Connected && _Devices.Ble.Advertising);
+        }
+
+        [Fact]
+        public void StoppingBroadcastingStopsAdvertising()
+        {
+            // The service takes an operation once it is done with the one before.
+            WaitFor(() => _Devices.Ble.Advertising && BLEService.Instance.Status == BLEServiceStatus.Broadcasting);
+            Thread.Sleep(200);
+            BLEService.Instance.StopBroadcasting();
+            WaitFor(() => !_Devices.Ble.Advertising && BLEService.Instance.Status == BLEServiceStatus.Booted);
+            BLEService.Instance.StartBroadcasting();
+            WaitFor(() => _Devices.Ble.Advertising);
+        }
     }
 }
