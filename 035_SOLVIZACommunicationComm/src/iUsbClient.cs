@@ -5,6 +5,7 @@ using System.Text;
 using System.Threading;
 using XmasCE.Comm.Core;
 using XmasCE.Comm.Serial;
+using XmasCE.IO.Log;
 
 namespace SOLVIZA.Communication.Comm
 {
@@ -75,20 +76,28 @@ namespace SOLVIZA.Communication.Comm
             iSerialPort port = (iSerialPort)state;
             List<byte> line = new List<byte>();
             uint eventMask;
-            while (iSerialPort.WaitCommEvent(port.Handle, out eventMask, IntPtr.Zero))
+            try
             {
-                byte[] buffer = new byte[port.BytesToRead];
-                int count = port.Read(buffer, 0, buffer.Length);
-                for (int i = 0; i < count; i++)
+                while (iSerialPort.WaitCommEvent(port.Handle, out eventMask, IntPtr.Zero))
                 {
-                    line.Add(buffer[i]);
-                    if (buffer[i] == '\n' || buffer[i] == '\r')
+                    byte[] buffer = new byte[port.BytesToRead];
+                    int count = port.Read(buffer, 0, buffer.Length);
+                    for (int i = 0; i < count; i++)
                     {
-                        if (OnUsbCommandReceived != null)
-                            OnUsbCommandReceived(line.ToArray());
-                        line.Clear();
+                        line.Add(buffer[i]);
+                        if (buffer[i] == '\n' || buffer[i] == '\r')
+                        {
+                            if (OnUsbCommandReceived != null)
+                                OnUsbCommandReceived(line.ToArray());
+                            line.Clear();
+                        }
                     }
                 }
+            }
+            catch (Exception ex)
+            {
+                // The port was closed while it was read.
+                LogHelper.WriteInfo(typeof(iUsbClient), ex.Message);
             }
         }
 

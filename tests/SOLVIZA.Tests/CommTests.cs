@@ -86,7 +86,7 @@ namespace SOLVIZA.Tests
         public void BleClientHandshakesAndSendsACommand()
         {
             WaitFor(() => _Devices.Ble.Advertising);
-            Assert.Contains(Encoding.UTF8.GetBytes(BLEService.Instance.BLEName)[0], _Devices.Ble.AdvertisingData);
+            Assert.Contains(BLEService.Instance.BLEName, Encoding.UTF8.GetString(_Devices.Ble.AdvertisingData));
 
             _Devices.Ble.Connect();
             Assert.Equal("CODE?\r\n", _Devices.Ble.ReadNotification(5000));
