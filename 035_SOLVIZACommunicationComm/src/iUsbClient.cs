@@ -1,11 +1,6 @@
-using System;
-using System.Collections.Generic;
 using System.IO.Ports;
-using System.Text;
-using System.Threading;
 using XmasCE.Comm.Core;
-using XmasCE.Comm.Serial;
-using XmasCE.IO.Log;
+using SOLVIZA.Communication.Comm.Clients;
 
 namespace SOLVIZA.Communication.Comm
 {
@@ -19,7 +14,6 @@ namespace SOLVIZA.Communication.Comm
         public event OnUsbCommandReceivedEventHandler OnUsbCommandReceived;
 
         private const string PORT_NAME = "COM0";
-        private const string TERMINATOR = "\r\n";
 
         private static readonly iUsbClient _Entity = new iUsbClient();
         public static iUsbClient Entity
@@ -27,11 +21,11 @@ namespace SOLVIZA.Communication.Comm
             get { return _Entity; }
         }
 
-        private iSerialPort _Port = null;
+        private iSerialClient _Client = null;
 
         public bool IsOpen
         {
-            get { return _Port != null && _Port.isOpen; }
+            get { return _Client != null && _Client.IsOpen; }
         }
 
         private iUsbClient()
@@ -41,79 +35,46 @@ namespace SOLVIZA.Communication.Comm
         /// <summary>Takes the port that the USB serial function gives once it is enumerated.</summary>
         public void InitializeUSBSerial()
         {
-            if (_Port == null)
-                _Port = new iSerialPort(PORT_NAME, 115200, Parity.None, 8, StopBits.One);
+            if (_Client != null)
+                return;
+            _Client = new iSerialClient(PORT_NAME, 115200, Parity.None, 8, StopBits.One);
+            _Client.OnSerialCommandReceived += delegate (byte[] buffer, IClient client)
+            {
+                if (OnUsbCommandReceived != null)
+                    OnUsbCommandReceived(buffer);
+            };
         }
 
         public void UnInitialUSBSerial()
         {
             Close();
-            _Port = null;
+            _Client = null;
         }
 
         public bool Open()
         {
             InitializeUSBSerial();
-            if (IsOpen)
-                return true;
-            if (!_Port.Open())
-                return false;
-            Thread receiving = new Thread(Receiving);
-            receiving.IsBackground = true;
-            receiving.Start(_Port);
-            return true;
+            return _Client.Open();
         }
 
         public void Close()
         {
-            if (_Port != null)
-                _Port.Close();
-        }
-
-        /// <summary>Hands on each line, with its terminator, until the port closes.</summary>
-        private void Receiving(object state)
-        {
-            iSerialPort port = (iSerialPort)state;
-            List<byte> line = new List<byte>();
-            uint eventMask;
-            try
-            {
-                while (iSerialPort.WaitCommEvent(port.Handle, out eventMask, IntPtr.Zero))
-                {
-                    byte[] buffer = new byte[port.BytesToRead];
-                    int count = port.Read(buffer, 0, buffer.Length);
-                    for (int i = 0; i < count; i++)
-                    {
-                        line.Add(buffer[i]);
-                        if (buffer[i] == '\n' || buffer[i] == '\r')
-                        {
-                            if (OnUsbCommandReceived != null)
-                                OnUsbCommandReceived(line.ToArray());
-                            line.Clear();
-                        }
-                    }
-                }
-            }
-            catch (Exception ex)
-            {
-                // The port was closed while it was read.
-                LogHelper.WriteInfo(typeof(iUsbClient), ex.Message);
-            }
+            if (_Client != null)
+                _Client.Close();
         }
 
         public void Send(string message)
         {
-            if (string.IsNullOrEmpty(message))
-                return;
-            Send(Encoding.UTF8.GetBytes(message + TERMINATOR));
+            iSerialClient client = _Client;
+            if (client != null)
+                client.Send(message);
         }
 
         public void Send(byte[] bytes)
         {
-            iSerialPort port = _Port;
-            if (bytes == null || bytes.Length == 0 || port == null || !port.isOpen)
-                return;
-            port.Write(bytes, bytes.Length);
+            iSerialClient client = _Client;
+            if (client != null)
+                client.Send(bytes);
         }
     }
 }
