@@ -4,10 +4,11 @@ namespace SOLVIZA.BGM111
     {
         Unkown,
         Booted,
-        /// <summary>The module has booted and answers commands.</summary>
         Initialized,
-        Started = Initialized,
+        /// <summary>Advertising; the screens and CommClients call it Started or Advertising.</summary>
         Broadcasting,
+        Started = Broadcasting,
+        Advertising = Broadcasting,
         Connected
     }
 }
