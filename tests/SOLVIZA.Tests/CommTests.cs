@@ -6,6 +6,7 @@ using CommDevices;
 using SOLVIZA.BGM111;
 using SOLVIZA.Communication.Comm;
 using SOLVIZA.Core.Settings;
+using XmasCE.OS;
 using Xunit;
 
 namespace SOLVIZA.Tests
@@ -18,6 +19,9 @@ namespace SOLVIZA.Tests
     {
         public readonly UsbHost Usb = new UsbHost();
         public readonly Bgm111Module Ble = new Bgm111Module();
+        // The power manager's events of communication activity, made as it makes them.
+        public readonly IntPtr CommActive = Native.CreateEvent(IntPtr.Zero, true, false, "PowerManager/CommActivity_Active");
+        public readonly IntPtr CommInActive = Native.CreateEvent(IntPtr.Zero, true, true, "PowerManager/CommActivity_InActive");
 
         public CommFixture()
         {
@@ -72,6 +76,17 @@ namespace SOLVIZA.Tests
         {
             _Devices.Usb.WriteLine("*IDN?");
             Assert.Equal(Identity, _Devices.Usb.ReadLine(5000));
+        }
+
+        [Fact]
+        public void CommandsKeepTheDeviceAwake()
+        {
+            Native.ResetEvent(_Devices.CommActive);
+            Native.SetEvent(_Devices.CommInActive);
+            _Devices.Usb.WriteLine("*OPC?");
+            Assert.Equal("1", _Devices.Usb.ReadLine(5000));
+            Assert.Equal(0u, Native.WaitForSingleObject(_Devices.CommActive, 0));
+            Assert.NotEqual(0u, Native.WaitForSingleObject(_Devices.CommInActive, 0));
         }
 
         [Fact]
