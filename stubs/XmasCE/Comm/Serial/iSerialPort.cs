@@ -127,8 +127,11 @@ namespace XmasCE.Comm.Serial
             return n;
         }
         public void Write(byte[] buffer, int count) { Write(buffer, 0, count); }
+        /// <summary>Nothing goes out while the port is closed.</summary>
         public void Write(byte[] buffer, int offset, int count)
         {
+            if (!isOpen)
+                return;
             if (device == null)
             {
                 port.Write(buffer, offset, count);
@@ -136,7 +139,7 @@ namespace XmasCE.Comm.Serial
             }
             byte[] data = new byte[count];
             Array.Copy(buffer, offset, data, 0, count);
-            if (fd < 0 || (int)write(fd, data, (IntPtr)count) != count)
+            if ((int)write(fd, data, (IntPtr)count) != count)
                 throw new IOException("the port is closed");
         }
 
