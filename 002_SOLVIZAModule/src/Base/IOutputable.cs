@@ -1,0 +1,35 @@
+using System.Threading;
+using SOLVIZA.Module.Functions;
+using SOLVIZA.Module.Output;
+
+namespace SOLVIZA.Module.Base
+{
+    /// <summary>
+    /// A channel that sources: OutputManager, TargetArrivalTimer and the auto test drive it.
+    /// </summary>
+    public interface IOutputable
+    {
+        event OnProcessOutputStatusChangedEventHandler OnProcessOutputStatusChanged;
+        event OnTargetArrivalChangedEventHandler OnTargetArrivalChanged;
+        object OutputLocker { get; }
+        OutputManager OutputManagerEntity { get; }
+        AutoResetEvent BoardSlopeStateFresh_ResetEvent { get; }
+        bool TargetArrived { get; }
+        bool IsExitAutoStep { get; set; }
+        bool IsExitSlope { get; set; }
+        bool StartOutput(double tartgetValue);
+        bool StartOutput(double tartgetValue, bool isRawValue);
+        bool StartOutput(double tartgetValue, int delaySec, OnTargetArrivalChangedEventHandler targetDelayArrivedTick);
+        bool StopOutput();
+        bool CloseOutput();
+        bool PauseProcessOutput();
+        bool StopAllOutputs();
+        bool StartSlope(SlopeConfig slopeConfig);
+        bool PauseSlope();
+        bool ContinueSlope();
+        bool StopSlope();
+        void TriggerOnProcessOutputStatusChanged(IOutputable output, OnTargetArrivalChangedEventHandler preAction, OnTargetArrivalChangedEventHandler currentAction);
+        void TriggerOnTargetArrivalChanged(bool isArrived, ref bool isStop);
+        void TriggerOnSlopeStatusChanged(SourceType outputType, byte slopeStage, byte slopeState, uint cycleCount);
+    }
+}
