@@ -2,7 +2,6 @@ using SOLVIZA.Core;
 using SOLVIZA.Module.BaseChannels;
 using SOLVIZA.Module.Base;
 using XmasCE.Application.Core;
-using XmasCE.Comm.CommProtocols;
 using XmasCE.Conversion;
 namespace SOLVIZA.Module
 {

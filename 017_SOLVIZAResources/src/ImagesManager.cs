@@ -409,6 +409,8 @@ namespace SOLVIZA.Resources
             public static Image ExtBSmallAlarm { get { return ThemeResourceManager.Placeholder(24, 24); } }
             public static Image ExtBSmall_Clamp { get { return ThemeResourceManager.Placeholder(24, 24); } }
             public static Image ExtBSmall_output { get { return ThemeResourceManager.Placeholder(24, 24); } }
+            public static Image ExtComA { get { return ThemeResourceManager.Placeholder(24, 24); } }
+            public static Image ExtComB { get { return ThemeResourceManager.Placeholder(24, 24); } }
             public static Image ExtFieldbusSmall { get { return ThemeResourceManager.Placeholder(24, 24); } }
             public static Image ExtFieldbusSmall_Active { get { return ThemeResourceManager.Placeholder(24, 24); } }
             public static Image Lock { get { return ThemeResourceManager.Placeholder(24, 24); } }

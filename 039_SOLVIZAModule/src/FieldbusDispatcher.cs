@@ -1,11 +1,11 @@
 using System;
 using System.Text;
 using System.Threading;
-using SelreFen.Comm.Core;
-using SelreFen.Comm.Dispatcher;
-using SelreFen.Protocols.Universal;
+using XmasCE.Comm.Core;
+using XmasCE.Comm.Dispatcher;
+using XmasCE.Protocols.Universal;
 using SOLVIZA.Module.Fieldbus;
-using SelreFen.IO.Log;
+using XmasCE.IO.Log;
 using SOLVIZA.Module.Base;
 
 namespace SOLVIZA.Module

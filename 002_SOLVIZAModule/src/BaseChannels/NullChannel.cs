@@ -5,7 +5,6 @@ using SOLVIZA.Module.ChannelConfigs;
 using SOLVIZA.Module.Common;
 using SOLVIZA.Module.Base;
 using SOLVIZA.Module.Functions;
-using SOLVIZA.Module.Task;
 using SOLVIZA.Resources;
 
 namespace SOLVIZA.Module.BaseChannels

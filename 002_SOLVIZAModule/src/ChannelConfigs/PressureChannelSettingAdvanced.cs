@@ -4,7 +4,7 @@ using SOLVIZA.Module.Functions;
 using Newtonsoft.Json;
 using System.IO;
 using System.Text;
-using SelreFen.Application.Core;
+using XmasCE.Application.Core;
 
 namespace SOLVIZA.Module.ChannelConfigs
 {

@@ -3,7 +3,7 @@ using Newtonsoft.Json;
 using SOLVIZA.Module.BaseChannels;
 using System.IO;
 using System.Text;
-using SelreFen.Application.Core;
+using XmasCE.Application.Core;
 
 namespace SOLVIZA.Module.ChannelConfigs
 {

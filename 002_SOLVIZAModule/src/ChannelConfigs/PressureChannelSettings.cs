@@ -1,7 +1,7 @@
 using SOLVIZA.Module.Common;
 using SOLVIZA.Module.Base;
 using SOLVIZA.Module.BaseChannels;
-using SelreFen.Application.Core;
+using XmasCE.Application.Core;
 using SOLVIZA.Module.Functions;
 using System;
 using SOLVIZA.Core;

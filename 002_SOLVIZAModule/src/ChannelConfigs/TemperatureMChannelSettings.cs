@@ -6,16 +6,11 @@ using SOLVIZA.Module.BaseChannels;
 using SOLVIZA.Module.Functions;
 using Newtonsoft.Json;
 using SOLVIZA.Module.Base;
-using SOLVIZA.Module.Resources;
 using SOLVIZA.Module.Common;
-using SelreFen.Application.Core;
-using SelreFen.Comm;
-using SelreFen.IO;
-using SelreFen.Comm.Base;
-using SOLVIZA.Module.Devices.InstrumentManagers;
-using SOLVIZA.Module.Commands;
-using SOLVIZA.Module.Devices;
-using SOLVIZA.Module.InstrumentTasks;
+using XmasCE.Application.Core;
+using XmasCE.Comm;
+using XmasCE.IO;
+using XmasCE.Comm.Base;
 
 namespace SOLVIZA.Module.ChannelConfigs
 {

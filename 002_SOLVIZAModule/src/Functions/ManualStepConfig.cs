@@ -1,6 +1,6 @@
 using SOLVIZA.Module.Common;
 using SOLVIZA.Module.Functions;
-using SelreFen.Application.Core;
+using XmasCE.Application.Core;
 
 namespace SOLVIZA.Module.Functions
 {

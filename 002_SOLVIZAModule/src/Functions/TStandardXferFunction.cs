@@ -1,7 +1,7 @@
 using System;
 using SOLVIZA.Module.Common;
-using SelreFen.Application.Core;
-using SelreFen.Conversion;
+using XmasCE.Application.Core;
+using XmasCE.Conversion;
 using SOLVIZA.Module.BaseChannels;
 
 namespace SOLVIZA.Module.Functions

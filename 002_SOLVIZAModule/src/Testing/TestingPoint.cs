@@ -1,9 +1,8 @@
 using SOLVIZA.Module.Base;
 using SOLVIZA.Module.BaseChannels;
 using SOLVIZA.Module.Common;
-using SOLVIZA.Module.Devices;
-using SelreFen.Application.Core;
-using SelreFen.Comm;
+using XmasCE.Application.Core;
+using XmasCE.Comm;
 
 namespace SOLVIZA.Module.Testing
 {

@@ -1,7 +1,7 @@
 using SOLVIZA.Module.ExternalModules;
 using System;
-using SelreFen.Conversion;
-using SelreFen.IO.Log;
+using XmasCE.Conversion;
+using XmasCE.IO.Log;
 
 namespace SOLVIZA.Module.CurrentClamp
 {

@@ -19,7 +19,6 @@ using XmasCE.Comm.Dispatcher;
 
 using XmasCE.Comm.Core;
 using SOLVIZA.Module.Base;
-using XmasCE.Protocols.ModBus;
 using System.Reflection;
 
 namespace SOLVIZA.Module.CurrentClamp

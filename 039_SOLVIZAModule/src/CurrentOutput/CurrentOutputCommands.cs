@@ -2,18 +2,17 @@ using System.Collections.Generic;
 using System.IO.Ports;
 using System.Linq;
 using System.Text;
-using SOLVIZA.Core.Log;
 using SOLVIZA.Core.Power;
 using SOLVIZA.Module.Base;
 using SOLVIZA.Module.Common;
 using SOLVIZA.Module.Functions;
-using SelreFen.Application.Core;
-using SelreFen.Comm;
-using SelreFen.Comm.Core;
-using SelreFen.Comm.Dispatcher;
-using SelreFen.Conversion;
-using SelreFen.IO.Log;
-using SelreFen.Protocols.Cppi;
+using XmasCE.Application.Core;
+using XmasCE.Comm;
+using XmasCE.Comm.Core;
+using XmasCE.Comm.Dispatcher;
+using XmasCE.Conversion;
+using XmasCE.IO.Log;
+using XmasCE.Protocols.Cppi;
 
 namespace SOLVIZA.Module.CurrentOutput
 {

@@ -2,18 +2,18 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using SelreFen.Comm.Dispatcher;
-using SelreFen.Application.Core;
+using XmasCE.Comm.Dispatcher;
+using XmasCE.Application.Core;
 using SOLVIZA.Resources;
 using System.Drawing;
 using SOLVIZA.Module.BaseChannels;
 using SOLVIZA.Module.ExternalModules.Fieldbus;
-using SelreFen.Protocols.Universal;
-using SelreFen.Comm.Core;
-using SelreFen.IO.Log;
+using XmasCE.Protocols.Universal;
+using XmasCE.Comm.Core;
+using XmasCE.IO.Log;
 using SOLVIZA.Core.Settings;
-using SelreFen.Comm;
-using SelreFen.Utilities;
+using XmasCE.Comm;
+using XmasCE.Utilities;
 using SOLVIZA.Module.Base;
 using SOLVIZA.Module.Common;
 
@@ -238,7 +238,7 @@ namespace SOLVIZA.Module.Fieldbus
             }
             catch (System.Exception e)
             {
-                SelreFen.IO.Log.LogHelper.WriteDebug(typeof(FieldbusModule), e.StackTrace);
+                XmasCE.IO.Log.LogHelper.WriteDebug(typeof(FieldbusModule), e.StackTrace);
             }
 
             return true;

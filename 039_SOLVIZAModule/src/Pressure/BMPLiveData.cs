@@ -1,4 +1,4 @@
-using SelreFen.Application.Core;
+using XmasCE.Application.Core;
 using SOLVIZA.Module.Base;
 
 namespace SOLVIZA.Module.Pressure

@@ -1,6 +1,5 @@
 namespace SOLVIZA.Module.Pressure
 {
-    using SOLVIZA.Communication;
     using SOLVIZA.Core;
     using SOLVIZA.Module;
     using SOLVIZA.Module.BaseChannels;

@@ -7,13 +7,10 @@ using System.ComponentModel;
 using XmasCE.Comm.Core;
 using XmasCE.IO.Log;
 using XmasCE.Protocols.Ascii;
-using XmasCE.Conversion.Number;
 using XmasCE.Application.Core;
 using SOLVIZA.Resources;
 using SOLVIZA.Core;
 using SOLVIZA.Core.Settings;
-using SOLVIZA.Core.Data;
-using SOLVIZA.Communication.Comm.Clients;
 
 using SOLVIZA.Module.Base;
 using SOLVIZA.Module.Common;

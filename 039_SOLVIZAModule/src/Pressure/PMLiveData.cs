@@ -1,5 +1,5 @@
-using SelreFen.Application.Core;
-using SelreFen.Conversion;
+using XmasCE.Application.Core;
+using XmasCE.Conversion;
 
 namespace SOLVIZA.Module.Pressure
 {
@@ -31,7 +31,7 @@ namespace SOLVIZA.Module.Pressure
             _Pressure = pv;
             _Unit = pUnit;
             // PressurekPa is NaN when the value is NaN or the unit, viewed as Unit, is null.
-            if (float.IsNaN(pv) || (SelreFen.Application.Core.Unit)_Unit == null)
+            if (float.IsNaN(pv) || (XmasCE.Application.Core.Unit)_Unit == null)
             {
                 _PressurekPa = float.NaN;
             }

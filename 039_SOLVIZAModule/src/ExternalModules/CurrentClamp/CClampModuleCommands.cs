@@ -8,7 +8,6 @@ using XmasCE.Comm.Core;
 using XmasCE.Comm.Dispatcher;
 using XmasCE.Conversion;
 using XmasCE.Protocols.Cppi;
-using XmasCE.Protocols.Ehg;
 using XmasCE.IO.Log;
 using SOLVIZA.Module.CurrentClamp;
 using SOLVIZA.Module.Base;

@@ -1,8 +1,8 @@
-using SelreFen.Protocols.Universal;
-using SelreFen.Comm.Dispatcher;
-using SelreFen.Application.Core;
-using SelreFen.IO.Log;
-using SelreFen.Utilities;
+using XmasCE.Protocols.Universal;
+using XmasCE.Comm.Dispatcher;
+using XmasCE.Application.Core;
+using XmasCE.IO.Log;
+using XmasCE.Utilities;
 using SOLVIZA.Module.Base;
 using SOLVIZA.Module.Common;
 
@@ -10,7 +10,7 @@ namespace SOLVIZA.Module.ExternalModules.Fieldbus
 {
     public class FleldbusCommands
     {
-        public SelreFen.Comm.Dispatcher.IDispatcher Dispatcher { get; private set; }
+        public XmasCE.Comm.Dispatcher.IDispatcher Dispatcher { get; private set; }
 
         public FleldbusCommands(IDispatcher dispatcher)
         {
@@ -27,7 +27,7 @@ namespace SOLVIZA.Module.ExternalModules.Fieldbus
             // response with a non-empty DataStr and exactly 12 data bytes. Anything else,
             // including a null response, gives false.
             byte[] requestStr = { 0x5, 0x4, 0x08, 0x00, 0x02, 0x00, 0x00, 0x10, };
-            iUniversalResponse response = Dispatcher.Execute(new SelreFen.Protocols.Universal.iUniversalCommand(requestStr),
+            iUniversalResponse response = Dispatcher.Execute(new XmasCE.Protocols.Universal.iUniversalCommand(requestStr),
                    new iUniversalPolicy(500)) as iUniversalResponse;
 
             if (response != null && !string.IsNullOrEmpty(response.DataStr))

@@ -5,24 +5,14 @@ using System.Timers;
 using XmasCE.Application.Core;
 using XmasCE.Comm;
 using XmasCE.Comm.Dispatcher;
-using XmasCE.Comm.IO;
 using XmasCE.Conversion;
 using XmasCE.IO;
 using XmasCE.IO.Log;
 using XmasCE.Protocols;
 
 using SOLVIZA.Core;
-using SOLVIZA.Base;
-using SOLVIZA.Communication;
-using SOLVIZA.Communication.Dispatch.ApplicationProtocol;
-using SOLVIZA.Communication.Dispatch.ApplicationProtocol.SOLVIZA_AppLinkProtocolExt;
-using SOLVIZA.Communication.Dispatch.DataLinkProtocol;
-using SOLVIZA.Communication.Dispatch.PhysicalLinkProtocol;
-using SOLVIZA.Log;
 using SOLVIZA.Module.Base;
-using SOLVIZA.Module.Fieldbus.CommunicationPassThrough;
-using XmasCE.Comm.IO.Protocols;
-using SOLVIZA.Resources.ImagesManager;
+using static SOLVIZA.Resources.ImagesManager;
 
 namespace SOLVIZA.Module.ExternalModules.SerialClient {
     /// <summary>
