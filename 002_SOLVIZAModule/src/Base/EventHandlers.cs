@@ -34,6 +34,11 @@ namespace SOLVIZA.Module.Base
     public delegate void OnPressureTypeChangedEventHandler(PressureChannel sender, PressureType type);
     public delegate void OnAutoPressureRangeChangedEventHandler(PressureChannel sender, PressureMultiRangeManager manager);
     /// <summary>
+    /// Gives the present atmosphere (kPa) that a pressure channel shifts by between gauge and
+    /// absolute.
+    /// </summary>
+    public delegate double GetAtmosphereHandler();
+    /// <summary>
     /// Represent the methods that will handle the events of an output.
     /// </summary>
     public delegate void OnOutputTypeChangedEventHandler(IOutputable output, OutputType currentType, OutputType preType);

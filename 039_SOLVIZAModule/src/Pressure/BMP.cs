@@ -96,7 +96,7 @@ namespace SOLVIZA.Module.Pressure
         /// Private, so the only instance comes from Entity. The range set here (300 to 1250 hPa) is
         /// replaced when Initialize runs.
         /// </summary>
-        private BMP() : base(new Guid("00000000-0064-0001-0000-000000000036"), "ATM", FunctionType.InternalAtmosphere, ImagesManager.Channel.Barotemer, ImagesManager.Channel.Barotemer_White)
+        private BMP() : base(new Guid("00000000-0064-0001-0000-000000000036"), "ATM", FunctionType.InternalAtmosphere, ImagesManager.Channel.Barotemer, ImagesManager.Channel.Barotemer_White, null, null, 1, false)
         {
             InnerRange = new TPressureRange(6, 300, 1250, PressureUnit.hPa, string.Empty, PressureType.Atm);
             PRange = new TPressureRange(6, 300, 1250, PressureUnit.hPa, string.Empty, PressureType.Atm);

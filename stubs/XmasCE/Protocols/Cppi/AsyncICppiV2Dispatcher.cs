@@ -1,6 +1,6 @@
 // Stand-in for the outside framework's XmasCE.Protocols.Cppi.AsyncICppiV2Dispatcher: a Cppi
 // dispatcher for a board that also sends telegrams of one code (its live data) on its own. Those
-// are kept apart from answers; ReadLastBurstData gives the latest.
+// are kept as they come; ReadLastBurstData gives the latest.
 using XmasCE.Comm.Core;
 
 namespace XmasCE.Protocols.Cppi
@@ -34,8 +34,9 @@ namespace XmasCE.Protocols.Cppi
 
         protected override iCppiV2Telegram NextTelegram()
         {
-            iCppiV2Telegram t;
-            while ((t = base.NextTelegram()) != null && t.Code == continuousCode)
+            // A telegram of the continuous code is also the answer where that code was asked for.
+            iCppiV2Telegram t = base.NextTelegram();
+            if (t != null && t.Code == continuousCode)
                 lastBurst = t;
             return t;
         }

@@ -15,10 +15,10 @@ namespace XmasCE.Protocols.Cppi
         protected iCppiTelegram()
         {
             Block = new byte[0];
-            Status = iCppiV2TelegramStatus.NONE;
+            Status = iCppiV2TelegramStatus.Timeout;
         }
 
-        /// <summary>A telegram read from its frame; Status stays NONE where the frame is not whole.</summary>
+        /// <summary>A telegram read from its frame; Status stays Timeout where the frame is not whole.</summary>
         public iCppiTelegram(byte[] telegram) : this()
         {
             int used;
@@ -52,7 +52,7 @@ namespace XmasCE.Protocols.Cppi
             frame[1] = Address;
             frame[2] = (byte)(Code >> 8);
             frame[3] = (byte)Code;
-            frame[4] = (byte)(Status == iCppiV2TelegramStatus.NONE ? iCppiV2TelegramStatus.Ok : Status);
+            frame[4] = (byte)(Status == iCppiV2TelegramStatus.Timeout ? iCppiV2TelegramStatus.Ok : Status);
             frame[5] = (byte)(Block.Length >> 8);
             frame[6] = (byte)Block.Length;
             Array.Copy(Block, 0, frame, 7, Block.Length);

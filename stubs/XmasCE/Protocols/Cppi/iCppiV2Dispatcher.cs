@@ -1,6 +1,6 @@
 // Stand-in for the outside framework's XmasCE.Protocols.Cppi.iCppiV2Dispatcher: writes a telegram
 // and waits for the answer of the same address and code. Without an answer it returns a telegram
-// whose Status is NONE.
+// whose Status is Timeout.
 using System;
 using System.Threading;
 using XmasCE.Comm.Core;
