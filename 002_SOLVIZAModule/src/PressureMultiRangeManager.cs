@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using XmasCE.Application.Core;
 using SOLVIZA.Core;
-using SOLVIZA.Core.Settings;
+using Settings = SOLVIZA.Core.Settings;
 using SOLVIZA.Module.Common;
 
 namespace SOLVIZA.Module
@@ -24,7 +24,7 @@ namespace SOLVIZA.Module
             SplitUnit = splitUnit;
             RawRangesInRawUnit = rawRanges;
             RawRangesInFinalPUnit = rawRanges.Select(r => ToAbsoluteIn(r, splitUnit)).ToArray();
-            MultiDisplayRangeCombineInAbs = new TPressureRange(string.Empty, RawRangesInFinalPUnit.Max(r => r.Digits),
+            MultiDisplayRangeCombineInAbs = new TPressureRange(RawRangesInFinalPUnit.Max(r => r.Digits),
                 RawRangesInFinalPUnit.Min(r => r.LRV), RawRangesInFinalPUnit.Max(r => r.URV), splitUnit, string.Empty, PressureType.Absolute);
             SelectIndex = AutoIndex;
             SetOverRangeLimits();

@@ -24,10 +24,6 @@ namespace SOLVIZA.Module.Base
     public delegate void OnUnitChangedEventHandler(IChannel sender, Unit unit);
     public delegate void OnTargetChangedEventHandler(IChannel sender, double target);
     /// <summary>
-    /// Represent the method that will handle the change of a feature's settings.
-    /// </summary>
-    public delegate void OnChannelFeatureSettingsChangedEventHandler(FeatureType type);
-    /// <summary>
     /// Represent the methods that will handle the events of a pressure channel.
     /// </summary>
     public delegate void OnPressureUnitChangedEventHnadler(PressureChannel sender, PressureUnit unit);

@@ -1,6 +1,8 @@
 using System.Threading;
+using SOLVIZA.Module.Common;
 using SOLVIZA.Module.Functions;
 using SOLVIZA.Module.Output;
+using SOLVIZA.Module.Testing;
 
 namespace SOLVIZA.Module.Base
 {
@@ -20,6 +22,7 @@ namespace SOLVIZA.Module.Base
         bool StartOutput(double tartgetValue);
         bool StartOutput(double tartgetValue, bool isRawValue);
         bool StartOutput(double tartgetValue, int delaySec, OnTargetArrivalChangedEventHandler targetDelayArrivedTick);
+        bool StartOutput(TestingPoint testPoints);
         bool StopOutput();
         bool CloseOutput();
         bool PauseProcessOutput();

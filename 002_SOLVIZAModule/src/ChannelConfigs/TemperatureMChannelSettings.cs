@@ -10,7 +10,6 @@ using SOLVIZA.Module.Common;
 using XmasCE.Application.Core;
 using XmasCE.Comm;
 using XmasCE.IO;
-using XmasCE.Comm.Base;
 
 namespace SOLVIZA.Module.ChannelConfigs
 {

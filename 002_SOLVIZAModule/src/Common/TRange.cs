@@ -200,7 +200,7 @@ namespace SOLVIZA.Module.Common
         /// <param name="lrv">量程下限</param>
         /// <param name="urv">量程上限</param>
         /// <param name="unit">单位</param>
-        public TRange(int digits, double lrv, double urv, Unit unit, string accuracy)
+        public TRange(int digits, double lrv, double urv, Unit unit, string accuracy = "")
             : this("", digits, lrv, urv, unit, accuracy, double.MinValue, double.MaxValue, DIGITS_LIMIT)
         {
         }

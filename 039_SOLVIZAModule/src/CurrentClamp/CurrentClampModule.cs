@@ -1103,24 +1103,24 @@ namespace SOLVIZA.Module.CurrentClamp
             while (1 == 1)
             {
                 // 1. 讀出fw版本
-                if (!this.CClampCommands.GetFirmwareVersion(ref this.swVersion))
+                if (!this.CClampCommands.GetFirmwareVersion(out this.swVersion))
                 {
                     LogHelper.WriteDebug(typeof(CurrentClampModule), "GetFirmwareVersion false");
                     return false;
                 }
 
-                if (!this.CClampCommands.GetHardwareVersion(ref this.hwVersion))
+                if (!this.CClampCommands.GetHardwareVersion(out this.hwVersion))
                 {
                     return false;
                 }
 
                 // The serial number must be read before ChannelSettings is first used, because the
                 // settings are loaded by SN.
-                if (!this.CClampCommands.GetSerialNumber(ref this.sn))
+                if (!this.CClampCommands.GetSerialNumber(out this.sn))
                     return false;
 
                 // A failure to read the device type is ignored and leaves deviceType as it was.
-                this.CClampCommands.GetDeviceType(ref this.deviceType);
+                this.CClampCommands.GetDeviceType(out this.deviceType);
 
                 // Initialization always resets the channel to the ±25 mA range, whatever
                 // RangeModule held before. The result of SetRange(0) is not checked.

@@ -121,18 +121,18 @@ namespace SOLVIZA.Module.CurrentOutput
 			if (!StopBurst())
 				return false;
 
-			if (!Commands.GetFirmwareVersion(ref swVersion))
+			if (!Commands.GetFirmwareVersion(out swVersion))
 			{
 				return false;
 			}
 
-			if (!Commands.GetHardwareVersion(ref hwVersion))
+			if (!Commands.GetHardwareVersion(out hwVersion))
 				return false;
 
-			if (!Commands.GetSerialNumber(ref sn))
+			if (!Commands.GetSerialNumber(out sn))
 				return false;
 			
-			Commands.GetDeviceType(ref deviceType);
+			Commands.GetDeviceType(out deviceType);
 
 			// Fixed 0–25 mA range with 6 digits. The process variables are rebuilt from it, and PV
 			// and SV share TaredVar.

@@ -13,7 +13,6 @@ using XmasCE.Comm.Core;
 using XmasCE.IO.Log;
 using SOLVIZA.Core.Settings;
 using XmasCE.Comm;
-using XmasCE.Utilities;
 using SOLVIZA.Module.Base;
 using SOLVIZA.Module.Common;
 

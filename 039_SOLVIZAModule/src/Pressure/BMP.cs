@@ -120,12 +120,12 @@ namespace SOLVIZA.Module.Pressure
             if (string.IsNullOrEmpty(SN))
                 SN = "BMP388";
 
-            InnerRange = new TPressureRange(string.Empty, 6, 100, 1250, PressureUnit.hPa, string.Empty, -1 * 0.032542 * 0.85, 1.2 * 0.85);
+            InnerRange = new TPressureRange(string.Empty, 6, 100, 1250, PressureUnit.hPa, string.Empty, -1 * 0.032542 * 0.85, 1.2 * 0.85, 7, PressureType.Atm);
             // PRange copies InnerRange and then takes the saved unit. This must happen before the
             // vars below are created, because each var is built from PRange.
             PRange = new TPressureRange(InnerRange);
 
-            PRange.SetUnit(Units.GetUnitById(PMChannelSettings.UnitID));
+            TRange.SetUnit(PRange, Units.GetUnitById(PMChannelSettings.UnitID));
             SensorRawVar = new TPressureVar(PRange);
             SensorTrimmedVar = new TPressureVar(PRange);
             TV = new TPressureVar(PRange);
@@ -150,24 +150,24 @@ namespace SOLVIZA.Module.Pressure
 
             PressureType trimmentPtype = (SensorTrimmedVar as TPressureVar).PType;
             if (SensorRawVar != null)
-                SensorRawVar.SetValue(processValues[0], PressureUnit.kPa);
+                TVar.SetValue(SensorRawVar, processValues[0], PressureUnit.kPa);
 
             if (SensorTrimmedVar != null)
-                SensorTrimmedVar.SetValue(processValues[1], PressureUnit.kPa);
+                TVar.SetValue(SensorTrimmedVar, processValues[1], PressureUnit.kPa);
 
             if (TV != null)
-                TV.SetValue(processValues[2], PressureUnit.kPa);
+                TVar.SetValue(TV, processValues[2], PressureUnit.kPa);
 
             if (FV != null)
-                FV.SetValue(processValues[3], PressureUnit.kPa);
+                TVar.SetValue(FV, processValues[3], PressureUnit.kPa);
 
             double targetValue = processValues[4];
             // Only the target value is converted from dataPType to the pressure type of the
             // trimmed var before it is stored.
             targetValue = Helper.PTypeConvert(targetValue, PressureUnit.kPa, dataPType, trimmentPtype);
-            TaredVar.SetValue(targetValue, PressureUnit.kPa);
+            TVar.SetValue(TaredVar, targetValue, PressureUnit.kPa);
 
-            TemperatureVar.SetValue(processValues[5], TemperatureUnit.C);
+            TVar.SetValue(TemperatureVar, processValues[5], TemperatureUnit.C);
 
             // Events are raised only after every value is set, so listeners read one consistent
             // sample.
@@ -180,7 +180,7 @@ namespace SOLVIZA.Module.Pressure
         public void SetTemperatureUnit(TemperatureUnit unit)
         {
             SystemSettings.TempUnitID = unit.Id;
-            TemperatureVar.SetUnit(unit, 4, 2);
+            TVar.SetUnit(TemperatureVar, unit, 4, 2);
         }
 
         public override bool SetUnit(Unit targetUnit)
@@ -201,17 +201,17 @@ namespace SOLVIZA.Module.Pressure
                 ps.UnitID = cf.UnitID;
                 ps.PType = cf.PType;
                 ps.Digits = cf.Digits;
-                PRange.SetPUnitAndPType((PressureUnit)Units.GetUnitById(ps.UnitID), ps.PType, InnerRange);//范围
+                TPressureRange.SetPUnitAndPType(PRange, (PressureUnit)Units.GetUnitById(ps.UnitID), ps.PType, InnerRange);//范围
 
-                PRange.SetDigits(ps.Digits);
+                TRange.SetDigits(PRange, ps.Digits);
 
                 //Tare测量
-                TaredVar.SetUnit(PRange.Unit, PRange.Digits, PRange.Decimals);
+                TVar.SetUnit(TaredVar, PRange.Unit, PRange.Digits, PRange.Decimals);
                 // Uses 100 as the atmosphere value when no GetAtmosphere provider is attached.
                 double atm = 100;
                 if (GetAtmosphere != null)
                     atm = GetAtmosphere.Invoke();
-                (TaredVar as TPressureVar).SetPType(PRange.PType, atm);
+                TPressureVar.SetPType(TaredVar as TPressureVar, PRange.PType, atm);
 
                 TriggerOnChannelConfigChanged(CurrentConfig);
 

@@ -1,6 +1,7 @@
 namespace SOLVIZA.Module.Pressure
 {
     using SOLVIZA.Core;
+    using Settings = SOLVIZA.Core.Settings;
     using SOLVIZA.Module;
     using SOLVIZA.Module.BaseChannels;
     using SOLVIZA.Module.Base;

@@ -10,6 +10,7 @@ using XmasCE.Protocols.Ascii;
 using XmasCE.Application.Core;
 using SOLVIZA.Resources;
 using SOLVIZA.Core;
+using Settings = SOLVIZA.Core.Settings;
 using SOLVIZA.Core.Settings;
 
 using SOLVIZA.Module.Base;

@@ -1,6 +1,6 @@
 using XmasCE.Application.Core;
 
-namespace SOLVIZA.Module.Pressure
+namespace SOLVIZA.Module.Common
 {
     /// <summary>
     /// The values 0 to 2 are fixed, and each description string matches its member name.
@@ -12,6 +12,7 @@ namespace SOLVIZA.Module.Pressure
         [EnumDescription("NormalMode")]
         NormalMode = 1,
         [EnumDescription("LowPowerMode")]
-        LowPowerMode = 2
+        LowPowerMode = 2,
+        Rate_10Hz = NormalMode
     }
 }

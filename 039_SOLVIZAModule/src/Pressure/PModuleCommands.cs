@@ -251,9 +251,13 @@ namespace SOLVIZA.Module.Pressure
             return f != null && int.TryParse(f[0], out count);
         }
 
-        public bool GetMultiRangeInfo(int index, out float lower, out float upper, out PressureUnit unit, out PressureType type, out string accuracy)
+        public bool GetMultiRangeInfo(int index, out double lower, out double upper, out PressureUnit unit, out PressureType type, out string accuracy)
         {
-            return TryRange(Query("R:ORAN:" + index + ":"), out lower, out upper, out unit, out type, out accuracy);
+            float l, u;
+            bool ok = TryRange(Query("R:ORAN:" + index + ":"), out l, out u, out unit, out type, out accuracy);
+            lower = l;
+            upper = u;
+            return ok;
         }
 
         /// <summary>True where the module is a dual-range module that switches its range itself.</summary>

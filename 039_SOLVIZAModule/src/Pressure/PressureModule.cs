@@ -1,4 +1,5 @@
 using SOLVIZA.Core;
+using Settings = SOLVIZA.Core.Settings;
 using SOLVIZA.Module;
 using SOLVIZA.Module.Base;
 using SOLVIZA.Module.BaseChannels;
@@ -34,6 +35,8 @@ namespace SOLVIZA.Module.Pressure
         private Thread _stabilizingUpdateTask;
         private bool firstTem;
         private int temperatureReadCount;
+        private int _retryCount;
+        private int _runnigPollingInterval;
 
         private bool stabilizeUpdateThreadRunning;
         private int updateStabilizeInterval;
@@ -84,7 +87,7 @@ namespace SOLVIZA.Module.Pressure
             if (GetLiveData(out data))
             {
                 Livedata = data;
-                SetProcessValues(this.PType, data.PressurekPa, data.PressurekPa, Unit.Convert(this.BMP.Entity.PV.Value, this.BMP.Entity.PV.Unit, PressureUnit.kPa));
+                SetProcessValues(this.PType, data.PressurekPa, data.PressurekPa, Unit.Convert(BMP.Entity.PV.Value, BMP.Entity.PV.Unit, PressureUnit.kPa));
                 this.TriggerOnProcessValueChanged();
                 return true;
             }
@@ -1303,11 +1306,11 @@ namespace SOLVIZA.Module.Pressure
         {
             if (InnerRange.PType == PressureType.Absolute)
             {
-                double result = Unit.Convert(this.BMP.Entity.PV.Value, PRange.Unit, PressureUnit.kPa);
+                double result = Unit.Convert(BMP.Entity.PV.Value, PRange.Unit, PressureUnit.kPa);
                 result += delta_kPa;
                 return Unit.Convert(result, BMP.Entity.PUnit, PUnit);
             }
-            return Unit.Convert(this.BMP.Entity.PV.Value, BMP.Entity.PUnit, PUnit);
+            return Unit.Convert(BMP.Entity.PV.Value, BMP.Entity.PUnit, PUnit);
         }
 
         /// <summary>

@@ -2,7 +2,6 @@ using XmasCE.Protocols.Universal;
 using XmasCE.Comm.Dispatcher;
 using XmasCE.Application.Core;
 using XmasCE.IO.Log;
-using XmasCE.Utilities;
 using SOLVIZA.Module.Base;
 using SOLVIZA.Module.Common;
 

@@ -28,6 +28,7 @@ namespace XmasCE.Comm.Core
         public Parity Parity { get { return port.Parity; } set { port.Parity = value; } }
         public int DataBits { get { return port.DataBits; } set { port.DataBits = value; } }
         public StopBits StopBits { get { return port.StopBits; } set { port.StopBits = value; } }
+        public bool IsOpen { get { return port.IsOpen; } }
 
         /// <summary>Opens the port and starts reading lines; false where it can't be opened.</summary>
         public bool Open()

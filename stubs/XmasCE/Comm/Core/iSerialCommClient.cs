@@ -7,7 +7,7 @@ using XmasCE.Comm.Serial;
 
 namespace XmasCE.Comm.Core
 {
-    public class iSerialCommClient : IComm
+    public partial class iSerialCommClient : IComm
     {
         private readonly object locker = new object();
 

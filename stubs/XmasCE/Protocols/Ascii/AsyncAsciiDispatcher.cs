@@ -3,6 +3,7 @@
 // Lines that start with '*' are data the device sends on its own (burst); they are kept apart,
 // and ReadLastBurstData gives the latest. AsciiDispatcher is the same for a module without burst.
 using System;
+using System.Collections.Generic;
 using System.Text;
 using System.Threading;
 using XmasCE.Comm.Core;
@@ -13,6 +14,7 @@ namespace XmasCE.Protocols.Ascii
     public class AsyncAsciiDispatcher : IDispatcher
     {
         private readonly StringBuilder received = new StringBuilder();
+        private readonly List<string> bursts = new List<string>();
         private string lastBurst;
 
         public AsyncAsciiDispatcher(IComm client)
@@ -73,6 +75,7 @@ namespace XmasCE.Protocols.Ascii
             lock (received)
             {
                 received.Length = 0;
+                bursts.Clear();
                 lastBurst = null;
             }
         }
@@ -92,6 +95,18 @@ namespace XmasCE.Protocols.Ascii
             if (clear)
                 lastBurst = null;
             return line;
+        }
+
+        /// <summary>Every line the device sent on its own since the last call, oldest first.</summary>
+        public List<string> ReadBurstDataList()
+        {
+            ReadLastBurstData(false);
+            lock (received)
+            {
+                List<string> lines = new List<string>(bursts);
+                bursts.Clear();
+                return lines;
+            }
         }
 
         private int TakeAvailable(IComm client)
@@ -122,7 +137,10 @@ namespace XmasCE.Protocols.Ascii
                     if (line.Length == 0)
                         continue;
                     if (line.StartsWith("*"))
+                    {
                         lastBurst = line;
+                        bursts.Add(line);
+                    }
                     else
                         return line;
                 }

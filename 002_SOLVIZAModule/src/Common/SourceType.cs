@@ -1,4 +1,4 @@
-namespace SOLVIZA.Module.Base
+namespace SOLVIZA.Module.Common
 {
     /// <summary>
     /// What a source board or a current output module reports it is doing: off, a constant output
