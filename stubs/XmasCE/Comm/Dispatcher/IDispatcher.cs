@@ -4,7 +4,7 @@ using XmasCE.Comm.Core;
 
 namespace XmasCE.Comm.Dispatcher
 {
-    public interface IDispatcher
+    public partial interface IDispatcher
     {
         IComm Client { get; }
         IPolicy DefaultPolicy { get; set; }
