@@ -1,13 +1,11 @@
 // Stand-in for the outside framework's XmasCE.Comm.Serial.iSerialPort: a serial port over
 // System.IO.Ports. Windows CE names a port "COM1"; here the environment variable SOLVIZA_COM1, where
-// set, gives the device it stands for: a serial device, or "tcp:<host>:<port>" for a simulated
-// device that listens there (Mono can't open a pseudo-terminal as a serial port: it sets the modem
-// lines, which a pseudo-terminal lacks). The Win32 comm-event calls work on the Handle of an open port.
+// set, gives the device it stands for (such as a pseudo-terminal of a simulated board). The Win32
+// comm-event calls work on the Handle of an open port.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Ports;
-using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using System.Threading;
 
@@ -28,40 +26,31 @@ namespace XmasCE.Comm.Serial
         private static readonly Dictionary<int, iSerialPort> Opened = new Dictionary<int, iSerialPort>();
         private static int lastHandle;
         private readonly SerialPort port;
-        private readonly string tcpDevice;
-        private TcpClient tcp;
 
         public iSerialPort(string portName, int baudRate, Parity parity, int dataBits, StopBits stopBits)
         {
             PortName = portName;
             string device = Environment.GetEnvironmentVariable("SOLVIZA_" + portName.TrimEnd(':'));
-            if (device != null && device.StartsWith("tcp:"))
-                tcpDevice = device.Substring(4);
-            port = new SerialPort(string.IsNullOrEmpty(device) || tcpDevice != null ? portName : device, baudRate, parity, dataBits, stopBits);
+            port = new SerialPort(string.IsNullOrEmpty(device) ? portName : device, baudRate, parity, dataBits, stopBits);
             Handle = -1;
         }
 
         public string PortName { get; private set; }
         /// <summary>-1 while the port is closed.</summary>
         public int Handle { get; private set; }
-        public bool isOpen { get { return tcpDevice != null ? tcp != null && tcp.Connected : port.IsOpen; } }
+        public bool isOpen { get { return port.IsOpen; } }
         public int BaudRate { get { return port.BaudRate; } set { port.BaudRate = value; } }
         public StopBits StopBits { get { return port.StopBits; } set { port.StopBits = value; } }
         public int ReadTimeout { get { return port.ReadTimeout; } set { port.ReadTimeout = value; } }
         public int WriteTimeout { get { return port.WriteTimeout; } set { port.WriteTimeout = value; } }
-        public int BytesToRead { get { return tcpDevice != null ? (isOpen ? tcp.Available : 0) : port.IsOpen ? port.BytesToRead : 0; } }
+        public int BytesToRead { get { return port.IsOpen ? port.BytesToRead : 0; } }
 
         /// <summary>False where the port can't be opened.</summary>
         public bool Open()
         {
             try
             {
-                if (tcpDevice != null && !isOpen)
-                {
-                    int colon = tcpDevice.LastIndexOf(':');
-                    tcp = new TcpClient(tcpDevice.Substring(0, colon), int.Parse(tcpDevice.Substring(colon + 1))) { NoDelay = true };
-                }
-                else if (tcpDevice == null && !port.IsOpen)
+                if (!port.IsOpen)
                     port.Open();
                 lock (Opened)
                 {
@@ -70,7 +59,7 @@ namespace XmasCE.Comm.Serial
                 }
                 return true;
             }
-            catch (Exception e) when (e is IOException || e is UnauthorizedAccessException || e is ArgumentException || e is InvalidOperationException || e is SocketException)
+            catch (Exception e) when (e is IOException || e is UnauthorizedAccessException || e is ArgumentException || e is InvalidOperationException)
             {
                 return false;
             }
@@ -81,18 +70,15 @@ namespace XmasCE.Comm.Serial
             lock (Opened)
                 Opened.Remove(Handle);
             Handle = -1;
-            if (tcp != null)
-                tcp.Close();
-            tcp = null;
             if (port.IsOpen)
                 port.Close();
         }
 
-        public void DiscardInBuffer() { if (tcpDevice == null) port.DiscardInBuffer(); else if (BytesToRead > 0) Read(new byte[BytesToRead], 0, BytesToRead); }
-        public void DiscardOutBuffer() { if (tcpDevice == null) port.DiscardOutBuffer(); }
-        public int Read(byte[] buffer, int offset, int count) { return tcpDevice != null ? tcp.GetStream().Read(buffer, offset, count) : port.Read(buffer, offset, count); }
+        public void DiscardInBuffer() { port.DiscardInBuffer(); }
+        public void DiscardOutBuffer() { port.DiscardOutBuffer(); }
+        public int Read(byte[] buffer, int offset, int count) { return port.Read(buffer, offset, count); }
         public void Write(byte[] buffer, int count) { Write(buffer, 0, count); }
-        public void Write(byte[] buffer, int offset, int count) { if (tcpDevice != null) tcp.GetStream().Write(buffer, offset, count); else port.Write(buffer, offset, count); }
+        public void Write(byte[] buffer, int offset, int count) { port.Write(buffer, offset, count); }
 
         private static iSerialPort Find(int handle)
         {
