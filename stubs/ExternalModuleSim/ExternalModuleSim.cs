@@ -1,5 +1,5 @@
-// Stand-in for the device on an external port (A: COM5, B: COM6). The program reaches it where
-// SOLVIZA_COM5 (or _COM6) is set to DeviceName ("tcp:127.0.0.1:<port>"). It answers what the
+// Stand-in for the device on an external port (A: COM5, B: COM6), behind a pseudo-terminal that
+// stands for the port (CommDevices.Pty sets SOLVIZA_COM5 or _COM6 to it). It answers what the
 // program sends: the "R:OVER::" probe and the text commands of a pressure module, and the Cppi V2
 // telegrams of a current clamp or a current output module, with the readings a test or a run
 // sets. It computes nothing that the program shows; with Kind None it stays silent, as an empty
@@ -7,10 +7,9 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using CommDevices;
 using XmasCE.Protocols.Cppi;
 
 namespace ExternalModuleSim
@@ -19,23 +18,25 @@ namespace ExternalModuleSim
 
     public class ExternalModuleSim : IDisposable
     {
-        private readonly TcpListener listener;
+        private readonly Pty pty;
         private readonly object sync = new object();
         private volatile bool stopped;
+        private int uploadMs;
+        private DateTime nextUpload;
 
-        public ExternalModuleSim(ModuleKind kind)
+        /// <summary>The device on the port (such as "COM5"), from now on until disposed.</summary>
+        public ExternalModuleSim(string portName, ModuleKind kind)
         {
             Kind = kind;
             PressureUnit = "kPa";
             PressureRange = "0KPA:700KPA:G:0.02%";
             SerialNumber = "SIM0001";
-            listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            new Thread(Accept) { IsBackground = true }.Start();
+            pty = new Pty(portName);
+            new Thread(Serve) { IsBackground = true }.Start();
+            new Thread(Upload) { IsBackground = true }.Start();
         }
 
         public ModuleKind Kind { get; set; }
-        public string DeviceName { get { return "tcp:127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port; } }
         public string SerialNumber { get; set; }
         /// <summary>A pressure module's reading, in PressureUnit.</summary>
         public double Pressure { get; set; }
@@ -54,63 +55,35 @@ namespace ExternalModuleSim
             get { return Kind == ModuleKind.CurrentClamp ? "MCC V1.00" : Kind == ModuleKind.CurrentOutput ? "COP V1.00" : "DPI150 V2.01"; }
         }
 
-        private void Accept()
+        private void Serve()
+        {
+            List<byte> buffer = new List<byte>();
+            byte[] chunk = new byte[1024];
+            int n;
+            while ((n = pty.Read(chunk)) > 0)
+            {
+                for (int i = 0; i < n; i++)
+                    buffer.Add(chunk[i]);
+                Handle(buffer);
+            }
+        }
+
+        /// <summary>Sends the live data every period that the program asked for (auto upload).</summary>
+        private void Upload()
         {
             while (!stopped)
             {
-                try
+                if (uploadMs > 0 && DateTime.Now >= nextUpload)
                 {
-                    TcpClient client = listener.AcceptTcpClient();
-                    client.NoDelay = true;
-                    new Thread(() => Serve(client)) { IsBackground = true }.Start();
+                    nextUpload = DateTime.Now.AddMilliseconds(uploadMs);
+                    Send(new iCppiV2Telegram(1, 31, LiveData()));
                 }
-                catch (Exception)
-                {
-                    return;
-                }
+                Thread.Sleep(5);
             }
-        }
-
-        private class Link
-        {
-            public NetworkStream Stream;
-            public int UploadMs;
-            public DateTime NextUpload;
-        }
-
-        private void Serve(TcpClient client)
-        {
-            Link link = new Link { Stream = client.GetStream() };
-            List<byte> buffer = new List<byte>();
-            byte[] chunk = new byte[1024];
-            try
-            {
-                while (!stopped && client.Connected)
-                {
-                    if (client.Available > 0)
-                    {
-                        int n = link.Stream.Read(chunk, 0, chunk.Length);
-                        for (int i = 0; i < n; i++)
-                            buffer.Add(chunk[i]);
-                        Handle(link, buffer);
-                    }
-                    else if (link.UploadMs > 0 && DateTime.Now >= link.NextUpload)
-                    {
-                        link.NextUpload = DateTime.Now.AddMilliseconds(link.UploadMs);
-                        Send(link, new iCppiV2Telegram(1, 31, LiveData()));
-                    }
-                    else
-                        Thread.Sleep(5);
-                }
-            }
-            catch (Exception)
-            {
-            }
-            client.Close();
         }
 
         /// <summary>Answers every whole Cppi telegram or text line in buffer and removes it.</summary>
-        private void Handle(Link link, List<byte> buffer)
+        private void Handle(List<byte> buffer)
         {
             while (buffer.Count > 0)
             {
@@ -122,7 +95,7 @@ namespace ExternalModuleSim
                         return;
                     buffer.RemoveRange(0, used);
                     if (Kind == ModuleKind.CurrentClamp || Kind == ModuleKind.CurrentOutput)
-                        Send(link, Answer(link, t));
+                        Send(Answer(t));
                     continue;
                 }
                 int end = buffer.FindIndex(b => b == '\r' || b == '\n');
@@ -137,18 +110,15 @@ namespace ExternalModuleSim
                 string answer = Answer(line);
                 if (answer != null)
                 {
-                    byte[] bytes = Encoding.ASCII.GetBytes(answer + "\r\n");
-                    link.Stream.Write(bytes, 0, bytes.Length);
+                    pty.Write(Encoding.ASCII.GetBytes(answer + "\r\n"));
                 }
             }
         }
 
-        private static void Send(Link link, iCppiV2Telegram t)
+        private void Send(iCppiV2Telegram t)
         {
-            if (t == null)
-                return;
-            byte[] frame = t.GetBytes();
-            link.Stream.Write(frame, 0, frame.Length);
+            if (t != null && !stopped)
+                pty.Write(t.GetBytes());
         }
 
         private static string Number(double value)
@@ -182,7 +152,7 @@ namespace ExternalModuleSim
         }
 
         /// <summary>The answer to a Cppi telegram of a current clamp or current output module.</summary>
-        private iCppiV2Telegram Answer(Link link, iCppiV2Telegram t)
+        private iCppiV2Telegram Answer(iCppiV2Telegram t)
         {
             byte[] block = null;
             bool ok = true;
@@ -194,7 +164,7 @@ namespace ExternalModuleSim
                 case 7: block = Encoding.ASCII.GetBytes("V1.00"); break;
                 case 30:
                     // Auto upload: enable, two flags, then the period (ms, 4 bytes, high first).
-                    link.UploadMs = t.Block.Length >= 7 && t.Block[0] == 1 ? Math.Max(20, t.Block[t.Length - 4] << 24 | t.Block[t.Length - 3] << 16 | t.Block[t.Length - 2] << 8 | t.Block[t.Length - 1]) : 0;
+                    uploadMs = t.Block.Length >= 7 && t.Block[0] == 1 ? Math.Max(20, t.Block[t.Length - 4] << 24 | t.Block[t.Length - 3] << 16 | t.Block[t.Length - 2] << 8 | t.Block[t.Length - 1]) : 0;
                     break;
                 case 31: block = LiveData(); break;
                 case 40:
@@ -224,7 +194,7 @@ namespace ExternalModuleSim
         public void Dispose()
         {
             stopped = true;
-            listener.Stop();
+            pty.Dispose();
         }
     }
 }

@@ -5,7 +5,7 @@ using XmasCE.IO.Profile;
 
 namespace XmasCE.Application.Core
 {
-    public static class DateTimeEx
+    public partial class DateTimeEx
     {
         private const string Section = "DateTime";
 
