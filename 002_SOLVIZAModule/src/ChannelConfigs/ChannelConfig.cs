@@ -1,6 +1,7 @@
 using System;
 using XmasCE.Formulae.Temperature;
 using XmasCE.Formulae.Temperature.RTDS;
+using TCS = XmasCE.Formulae.Temperature.TCS;
 using XmasCE.Application.Core;
 
 namespace SOLVIZA.Module.ChannelConfigs

@@ -32,7 +32,7 @@ namespace XmasCE.Conversion
         public static ushort ToUInt16(byte[] value, int startIndex, bool isLittleEndian) { return BitConverter.ToUInt16(Take(value, startIndex, 2, isLittleEndian), 0); }
         public static int ToInt32(byte[] value, int startIndex, bool isLittleEndian) { return BitConverter.ToInt32(Take(value, startIndex, 4, isLittleEndian), 0); }
         public static uint ToUInt32(byte[] value, int startIndex, bool isLittleEndian) { return BitConverter.ToUInt32(Take(value, startIndex, 4, isLittleEndian), 0); }
-        public static float ToSingle(byte[] value, int startIndex, bool isLittleEndian) { return BitConverter.ToSingle(Take(value, startIndex, 4, isLittleEndian), 0); }
+        public static float ToSingle(this byte[] value, int startIndex, bool isLittleEndian) { return BitConverter.ToSingle(Take(value, startIndex, 4, isLittleEndian), 0); }
         public static double ToDouble(byte[] value, int startIndex, bool isLittleEndian) { return BitConverter.ToDouble(Take(value, startIndex, 8, isLittleEndian), 0); }
     }
 }

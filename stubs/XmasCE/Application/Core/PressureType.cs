@@ -8,6 +8,7 @@ namespace XmasCE.Application.Core
         Undefined = Invaild,
         Null = Invaild,
         Un = Invaild,
+        Un_Defined = Invaild,
 
         /// <summary>Against the atmosphere around.</summary>
         Gauge = 0,

@@ -5,7 +5,7 @@ using XmasCE.IO.Profile;
 
 namespace XmasCE.Application.Core
 {
-    public class PressureUnit : FactorialUnit
+    public partial class PressureUnit : FactorialUnit
     {
         public PressureUnit(int id, string name, FactorialUnit refUnit, double factor, bool isCustomized = false)
             : base(id, name, name, name, UnitType.Pressure, refUnit, factor, true, isCustomized)

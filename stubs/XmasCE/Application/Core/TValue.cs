@@ -5,7 +5,7 @@ using System.Globalization;
 
 namespace XmasCE.Application.Core
 {
-    public class TValue
+    public partial class TValue
     {
         public static readonly TValue Undefined = new TValue(double.NaN);
 
@@ -37,7 +37,7 @@ namespace XmasCE.Application.Core
             return text.Length - dot - 1;
         }
 
-        public static explicit operator double(TValue value)
+        public static implicit operator double(TValue value)
         {
             return value.Value;
         }

@@ -2,7 +2,7 @@
 // converts values to and from the base unit of its kind (kPa, °C, V, A, Ω, Hz).
 namespace XmasCE.Application.Core
 {
-    public class Unit
+    public partial class Unit
     {
         public static readonly Unit Empty = new Unit(65535, string.Empty, UnitType.None);
 

@@ -5,7 +5,7 @@ using System.Text.RegularExpressions;
 
 namespace XmasCE.Application.Core
 {
-    public class iVersion
+    public partial class iVersion
     {
         public static iVersion Default = new iVersion("XXX V00.00");
 
