@@ -16,7 +16,7 @@ namespace SOLVIZA.Module.Fieldbus
         public FieldbusChannel(Guid id, string name, FunctionType functionType, Image image, Image active)
             : base(id, name, functionType, image, active)
         {
-            this.Range = new TRange(7, double.NaN, double.NaN, Unit.Empty, string.Empty);
+            this.Range = new TRange(TRange.Empty);
             this.SensorRawVar = new TVar(this.Range);
             this.SensorTrimmedVar = new TVar(this.Range);
             this.FilterVar = new TVar(this.Range);
