@@ -145,6 +145,7 @@ namespace ExternalModuleSim
                 case "R:OAUTO": return ok + "0";
                 case "R:OMFR": return ok + "2024-01-15";
                 case "R:OTEMP": return ok + "23.5";
+                case "W:OZERO": return ok;
                 case "W:OBURST":
                     return p.Length > 2 && p[2] == "0" ? ok : "001:E:OBURST:1024";
                 default: return "001:E:" + cmd + ":1018";
@@ -163,8 +164,8 @@ namespace ExternalModuleSim
                 case 6: block = Encoding.ASCII.GetBytes(Version); break;
                 case 7: block = Encoding.ASCII.GetBytes("V1.00"); break;
                 case 30:
-                    // Auto upload: enable, two flags, then the period (ms, 4 bytes, high first).
-                    uploadMs = t.Block.Length >= 7 && t.Block[0] == 1 ? Math.Max(20, t.Block[t.Length - 4] << 24 | t.Block[t.Length - 3] << 16 | t.Block[t.Length - 2] << 8 | t.Block[t.Length - 1]) : 0;
+                    // Auto upload: enable, one or two flags, then the period (ms, 4 bytes, high first).
+                    uploadMs = t.Block.Length >= 5 && t.Block[0] == 1 ? Math.Max(20, t.Block[t.Length - 4] << 24 | t.Block[t.Length - 3] << 16 | t.Block[t.Length - 2] << 8 | t.Block[t.Length - 1]) : 0;
                     break;
                 case 31: block = LiveData(); break;
                 case 40:

@@ -1,20 +1,21 @@
 namespace SOLVIZA.Module.Common
 {
     /// <summary>
-    /// What a source board or a current output module reports it is doing: off, a constant output
-    /// or a ramp (slope).
+    /// What a source board or a current output module reports it is doing: no source (off; the
+    /// slope managers take Normal and Unknown as "the ramp has stopped"), a constant output or a
+    /// ramp (slope).
     /// </summary>
     public enum SourceType
     {
         SourceOff,
-        Normal,
+        Const,
         Slope,
         IRTD,
 
         Unknown = SourceOff,
         NoSource = SourceOff,
-        Const = Normal,
-        AI = Normal,
+        Normal = SourceOff,
+        AI = Const,
         SourceRamp = Slope,
         Sensor = Slope
     }
