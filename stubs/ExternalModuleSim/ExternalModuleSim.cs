@@ -36,7 +36,14 @@ namespace ExternalModuleSim
             new Thread(Upload) { IsBackground = true }.Start();
         }
 
-        public ModuleKind Kind { get; set; }
+        private ModuleKind kind;
+
+        /// <summary>The device plugged in; a new one sends nothing on its own until told to.</summary>
+        public ModuleKind Kind
+        {
+            get { return kind; }
+            set { kind = value; uploadMs = 0; }
+        }
         public string SerialNumber { get; set; }
         /// <summary>A pressure module's reading, in PressureUnit.</summary>
         public double Pressure { get; set; }

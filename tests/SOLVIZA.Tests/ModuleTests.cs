@@ -31,6 +31,7 @@ namespace SOLVIZA.Tests
             SOLVIZAHost.SelmetraEnable = false;
             SOLVIZAHost.PressureEnable = true;
             SOLVIZAHost.CurrentOutputEnable = true;
+            SOLVIZAHost.CurrentClampEnable = true;
             ExternalModules.Entity.Start();
             return true;
         }
@@ -133,6 +134,19 @@ namespace SOLVIZA.Tests
             Assert.False(pm.IsOnline);
             Assert.False(ExternalModules.Entity.ExtB_Online);
             Assert.Equal(FunctionType.Unknown, ExternalModules.Entity.ExtB_Online_Type);
+        }
+
+        [Fact]
+        public void ACurrentClampIsDetectedAndReportsItsCurrent()
+        {
+            PortB.Current = 12.5;
+            PortB.Kind = ModuleKind.CurrentClamp;
+            var clamp = ExternalModules.Entity.ExtCCB;
+            Assert.True(WaitFor(() => clamp.ModuleStatus == ModuleStatus.Online, 15000), "status " + clamp.ModuleStatus);
+            Assert.Equal(FunctionType.ExternalCurrentClampB, ExternalModules.Entity.ExtB_Online_Type);
+            Assert.True(WaitFor(() => Math.Abs(clamp.PV.Value - 12.5) < 1e-6, 5000), "PV " + clamp.PV.Value + " " + clamp.PV.Unit);
+            PortB.Kind = ModuleKind.None;
+            Assert.True(WaitFor(() => clamp.ModuleStatus != ModuleStatus.Online, 10000));
         }
 
         [Fact]

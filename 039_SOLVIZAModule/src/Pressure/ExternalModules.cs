@@ -1066,6 +1066,11 @@ namespace SOLVIZA.Module.Pressure
             Helper.SetThreadAffinity(_moduleBThread);
             _moduleBThread.Start();
 
+            _moduleDiffThread = new Thread(OnModuleDiffPolling);
+            _moduleDiffThread.IsBackground = true;
+            Helper.SetThreadAffinity(_moduleDiffThread);
+            _moduleDiffThread.Start();
+
             commClients[0].Close();
             commClients[1].Close();
             commClients[2].Close();

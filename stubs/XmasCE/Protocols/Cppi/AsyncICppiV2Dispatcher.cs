@@ -16,7 +16,7 @@ namespace XmasCE.Protocols.Cppi
         }
 
         /// <summary>The latest telegram the board sent on its own, null where none came; clear drops it once read.</summary>
-        public iCppiV2Telegram ReadLastBurstData(bool clear = false)
+        public iCppiV2Telegram ReadLastBurstData(bool clear = true)
         {
             if (Client != null)
             {
