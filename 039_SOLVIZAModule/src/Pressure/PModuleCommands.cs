@@ -166,12 +166,17 @@ namespace SOLVIZA.Module.Pressure
         /// <summary>The present reading and the name of its unit.</summary>
         public bool ReadPV(out float pv, out string unitText)
         {
-            string[] f = Query("R:MRMD::");
+            return ReadingOf(Query("R:MRMD::"), out pv, out unitText);
+        }
+
+        /// <summary>"value:unit", a reading.</summary>
+        private static bool ReadingOf(string[] fields, out float pv, out string unitText)
+        {
             pv = float.NaN;
             unitText = string.Empty;
-            if (f == null || f.Length < 2 || !TryFloat(f[0], out pv))
+            if (fields == null || fields.Length < 2 || !TryFloat(fields[0], out pv))
                 return false;
-            unitText = f[1].Trim();
+            unitText = fields[1].Trim();
             return true;
         }
 
@@ -461,13 +466,7 @@ namespace SOLVIZA.Module.Pressure
 
         public bool ReadSelmetra750PV(out float pv, out string unitText)
         {
-            string[] f = QueryOther("PV?");
-            pv = float.NaN;
-            unitText = string.Empty;
-            if (f == null || f.Length < 2 || !TryFloat(f[0], out pv))
-                return false;
-            unitText = f[1].Trim();
-            return true;
+            return ReadingOf(QueryOther("PV?"), out pv, out unitText);
         }
 
         public bool GetSelmetra750Range(out float lower, out float upper, out int pressureUnitId, out PressureType type, out string accuracy)
