@@ -1,11 +1,12 @@
 // Stand-in for the outside framework's XmasCE.Comm.Core.iSerialClient: a serial port on which
 // remote commands come in as lines; each line is handed on by OnSerialCommandReceived, with the
-// client itself to send the answer back. As with iSerialPort, the environment variable
-// SOLVIZA_<port>, where set, gives the device that the port name stands for.
+// client itself to send the answer back. The port is an iSerialPort, opened with the line
+// settings that hold at Open.
 using System;
 using System.IO.Ports;
 using System.Text;
 using System.Threading;
+using XmasCE.Comm.Serial;
 
 namespace XmasCE.Comm.Core
 {
@@ -13,40 +14,37 @@ namespace XmasCE.Comm.Core
     {
         public delegate void OnSerialCommandReceivedEventHandler(byte[] buffer, IClient client);
 
-        private readonly SerialPort port;
+        private readonly string portName;
+        private iSerialPort port;
         private Thread reader;
 
         public iSerialClient(string portName, int baudRate, Parity parity, int dataBits, StopBits stopBits)
         {
-            string device = Environment.GetEnvironmentVariable("SOLVIZA_" + portName);
-            port = new SerialPort(string.IsNullOrEmpty(device) ? portName : device, baudRate, parity, dataBits, stopBits);
+            this.portName = portName;
+            BaudRate = baudRate;
+            Parity = parity;
+            DataBits = dataBits;
+            StopBits = stopBits;
         }
 
         public event OnSerialCommandReceivedEventHandler OnSerialCommandReceived;
 
-        public int BaudRate { get { return port.BaudRate; } set { port.BaudRate = value; } }
-        public Parity Parity { get { return port.Parity; } set { port.Parity = value; } }
-        public int DataBits { get { return port.DataBits; } set { port.DataBits = value; } }
-        public StopBits StopBits { get { return port.StopBits; } set { port.StopBits = value; } }
-        public bool IsOpen { get { return port.IsOpen; } }
+        public int BaudRate { get; set; }
+        public Parity Parity { get; set; }
+        public int DataBits { get; set; }
+        public StopBits StopBits { get; set; }
+        public bool IsOpen { get { return port != null && port.isOpen; } }
 
         /// <summary>Opens the port and starts reading lines; false where it can't be opened.</summary>
         public bool Open()
         {
-            try
-            {
-                if (!port.IsOpen)
-                    port.Open();
-            }
-            catch (Exception)
-            {
+            if (IsOpen)
+                return true;
+            port = new iSerialPort(portName, BaudRate, Parity, DataBits, StopBits);
+            if (!port.Open())
                 return false;
-            }
-            if (reader == null)
-            {
-                reader = new Thread(ReadLines) { IsBackground = true };
-                reader.Start();
-            }
+            reader = new Thread(ReadLines) { IsBackground = true };
+            reader.Start();
             return true;
         }
 
@@ -54,31 +52,32 @@ namespace XmasCE.Comm.Core
         {
             Thread t = reader;
             reader = null;
-            if (port.IsOpen)
+            if (port != null)
                 port.Close();
             if (t != null)
                 t.Join(500);
         }
 
-        public void DiscardInBuffer() { if (port.IsOpen) port.DiscardInBuffer(); }
-        public void DiscardOutBuffer() { if (port.IsOpen) port.DiscardOutBuffer(); }
+        public void DiscardInBuffer() { if (IsOpen) port.DiscardInBuffer(); }
+        public void DiscardOutBuffer() { if (IsOpen) port.DiscardOutBuffer(); }
 
         public void Send(string message) { Send(Encoding.ASCII.GetBytes(message + "\n")); }
-        public void Send(byte[] bytes) { if (port.IsOpen) port.Write(bytes, 0, bytes.Length); }
+        public void Send(byte[] bytes) { if (IsOpen) port.Write(bytes, 0, bytes.Length); }
 
         private void ReadLines()
         {
             StringBuilder line = new StringBuilder();
-            while (reader == Thread.CurrentThread && port.IsOpen)
+            byte[] one = new byte[1];
+            while (reader == Thread.CurrentThread && IsOpen)
             {
                 try
                 {
-                    if (port.BytesToRead == 0)
+                    if (port.BytesToRead == 0 || port.Read(one, 0, 1) != 1)
                     {
                         Thread.Sleep(10);
                         continue;
                     }
-                    char c = (char)port.ReadByte();
+                    char c = (char)one[0];
                     if (c != '\n' && c != '\r')
                         line.Append(c);
                     else if (line.Length > 0)
