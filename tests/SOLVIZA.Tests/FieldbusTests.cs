@@ -148,10 +148,17 @@ namespace SOLVIZA.Tests
             Connect(FieldbusType.FF, 20, "AI_PV");
             short rc = FieldbusIpcApi.GetParamValue(FieldbusType.FF, 20, "NO_SUCH", ref value);
             Assert.Equal((short)HCI_ERR_CODE.HCI_ERR_PARAM_NOT_FOUND, rc);
-            Assert.Equal((int)FieldbusModuleErrorID.ErrorReadWrite_RefreshConnect_Error, service.GetParamReadWriteErrorInfo(rc, ref info));
+            Assert.Equal((byte)FieldbusModuleErrorID.ErrorReadWrite_RefreshConnect_Error, service.GetParamReadWriteErrorInfo(rc, ref info));
             Assert.Equal("HCI_ERR_PARAM_NOT_FOUND", info);
             Assert.Equal((short)HCI_ERR_CODE.HCI_ERR_WRITE_REJECTED, FieldbusIpcApi.SetParamValue(FieldbusType.FF, 20, "RB_BLOCK_ERR", "1"));
             Assert.Equal((short)HCI_ERR_CODE.HCI_ERR_VALUE_OUT_OF_RANGE, FieldbusIpcApi.SetParamValue(FieldbusType.FF, 20, "RB_MODE_BLK", "9"));
+            // An enumerated parameter is written by value and read as its label.
+            Assert.Equal(0, FieldbusIpcApi.SetParamValue(FieldbusType.FF, 20, "RB_MODE_BLK", "3"));
+            FieldbusIpcApi.GetParamValue(FieldbusType.FF, 20, "RB_MODE_BLK", ref value);
+            Assert.Equal("Out of service", value);
+            Param mode = FieldbusIpcApi.GetSubParam(20, FieldbusIpcApi.GetParam(20, "RB_MODE_BLK"));
+            Assert.Equal(FFParmCode.ENUM, mode.emParmCode);
+            Assert.Equal(3u, mode.enumItem[2].valueLower);
 
             // A device that stops answering is dropped after the retries, and the screens are told.
             string offline = null;
@@ -195,6 +202,46 @@ namespace SOLVIZA.Tests
             FieldbusIpcMethod.AfterSensorTrim(ref reset, ref res);
             FieldbusIpcMethod.GetParamValue(FieldbusType.FF, 20, "AI_PV", ref value);
             Assert.Equal("101.3254", value);
+        }
+
+        [Fact]
+        public void AFirmwareImageFromTheFolderIsLoadedIntoTheModule()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "FieldbusFirmwareTest");
+            Directory.CreateDirectory(folder);
+            File.WriteAllBytes(Path.Combine(folder, "2.01.005.bin"), new byte[144 + 300]);
+            File.WriteAllBytes(Path.Combine(folder, "broken.bin"), new byte[100]);
+            var versions = FieldbusFirmwareUpdate.GetFieldbusFirmwareVersionInfo(FieldbusFirmwareUpdate.GetFieldbusFirmwarePathList(folder));
+            Assert.Equal(new[] { "2.01.005", "broken" }, versions.Keys);
+
+            FieldbusFirmwareUpdate.CommModuleSetFirmwareUpdateProgress(0);
+            Assert.Equal(0, FieldbusFirmwareUpdate.CommModuleFirmwareUpdate(5, versions["2.01.005"]));
+            Assert.Equal(100, FieldbusFirmwareUpdate.CommModuleGetFirmwareUpdateProgress());
+            Assert.False(FieldbusService.FFProtocolStackConfigFlag);
+            Assert.Equal((short)HCI_ERR_CODE.HCI_ERR_FIRMWARE, FieldbusFirmwareUpdate.CommModuleFirmwareUpdate(5, versions["broken"]));
+        }
+
+        [Fact]
+        public void TheModuleResetStartsTheCommServerThatAnswersTheVersions()
+        {
+            // No server on this port yet: the reset starts the comm server from the program folder.
+            System.Net.Sockets.TcpListener probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            probe.Start();
+            FieldbusIpcComm.IpcPort = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            service.FieldbusModuleReset();
+            try
+            {
+                Assert.True(service.IsServiceProcessStartFlag);
+                string ff;
+                Assert.Equal(0, FieldbusIpcComm.GetFieldbusFFVersionInfo(out ff));
+                Assert.Equal("2.01.004 (FF", FieldbusIpcApi.FetchVersionInformation(ff + " (FF)").Substring(0, 12));
+            }
+            finally
+            {
+                service.IpcServerCloseProc(true);
+            }
+            Assert.False(FieldbusIpcApi.IpcCommTest(IPC_TEST_CODE.IPC_CONNECTION_TEST));
         }
     }
 }
