@@ -6,6 +6,7 @@ using CommDevices;
 using SOLVIZA.BGM111;
 using SOLVIZA.Communication.Comm;
 using SOLVIZA.Core.Settings;
+using XmasCE.OS;
 using Xunit;
 
 namespace SOLVIZA.Tests
@@ -18,6 +19,9 @@ namespace SOLVIZA.Tests
     {
         public readonly UsbHost Usb = new UsbHost();
         public readonly Bgm111Module Ble = new Bgm111Module();
+        // The power manager's events of communication activity, made as it makes them.
+        public readonly IntPtr CommActive = Native.CreateEvent(IntPtr.Zero, true, false, "PowerManager/CommActivity_Active");
+        public readonly IntPtr CommInActive = Native.CreateEvent(IntPtr.Zero, true, true, "PowerManager/CommActivity_InActive");
 
         public CommFixture()
         {
@@ -75,11 +79,63 @@ namespace SOLVIZA.Tests
         }
 
         [Fact]
+        public void CommandsKeepTheDeviceAwake()
+        {
+            Native.ResetEvent(_Devices.CommActive);
+            Native.SetEvent(_Devices.CommInActive);
+            _Devices.Usb.WriteLine("*OPC?");
+            Assert.Equal("1", _Devices.Usb.ReadLine(5000));
+            Assert.Equal(0u, Native.WaitForSingleObject(_Devices.CommActive, 0));
+            Assert.NotEqual(0u, Native.WaitForSingleObject(_Devices.CommInActive, 0));
+        }
+
+        [Fact]
         public void UnknownHeaderSetsTheCommandErrorEvent()
         {
             _Devices.Usb.WriteLine("*CLS;FOO:BAR 1");
             _Devices.Usb.WriteLine("*ESR?;*ESR?");
             Assert.Equal("32;0", _Devices.Usb.ReadLine(5000));
+        }
+
+        [Fact]
+        public void BleClientHandshakesAndSendsACommand()
+        {
+            WaitFor(() => _Devices.Ble.Advertising);
+            Assert.Contains(BLEService.Instance.BLEName, Encoding.UTF8.GetString(_Devices.Ble.AdvertisingData));
+
+            _Devices.Ble.Connect();
+            Assert.Equal("CODE?\r\n", _Devices.Ble.ReadNotification(5000));
+            _Devices.Ble.Write("@");
+            // A line may come in pieces; it is run once it is whole.
+            _Devices.Ble.Write("*ID");
+            _Devices.Ble.Write("N?\r\n");
+            Assert.Equal(Identity + "\r\n", ReadBleAnswer());
+
+            _Devices.Ble.Disconnect();
+            WaitFor(() => _Devices.Ble.Advertising);
+        }
+
+        [Fact]
+        public void ClientThatDoesNotHandshakeIsIgnoredAndDropped()
+        {
+            WaitFor(() => _Devices.Ble.Advertising);
+            _Devices.Ble.Connect();
+            Assert.Equal("CODE?\r\n", _Devices.Ble.ReadNotification(5000));
+            _Devices.Ble.Write("*IDN?\r\n");
+            Assert.Null(_Devices.Ble.ReadNotification(1000));
+            WaitFor(() => !_Devices.Ble.Connected && _Devices.Ble.Advertising);
+        }
+
+        [Fact]
+        public void StoppingBroadcastingStopsAdvertising()
+        {
+            // The service takes an operation once it is done with the one before.
+            WaitFor(() => _Devices.Ble.Advertising && BLEService.Instance.Status == BLEServiceStatus.Broadcasting);
+            Thread.Sleep(200);
+            BLEService.Instance.StopBroadcasting();
+            WaitFor(() => !_Devices.Ble.Advertising && BLEService.Instance.Status == BLEServiceStatus.Booted);
+            BLEService.Instance.StartBroadcasting();
+            WaitFor(() => _Devices.Ble.Advertising);
         }
     }
 }
