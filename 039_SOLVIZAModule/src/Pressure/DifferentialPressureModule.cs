@@ -1,5 +1,6 @@
 namespace SOLVIZA.Module.Pressure
 {
+    using SOLVIZA.Communication;
     using SOLVIZA.Core;
     using Settings = SOLVIZA.Core.Settings;
     using SOLVIZA.Module;

@@ -12,6 +12,7 @@ using SOLVIZA.Resources;
 using SOLVIZA.Core;
 using Settings = SOLVIZA.Core.Settings;
 using SOLVIZA.Core.Settings;
+using SOLVIZA.Communication.Comm.Clients;
 
 using SOLVIZA.Module.Base;
 using SOLVIZA.Module.Common;

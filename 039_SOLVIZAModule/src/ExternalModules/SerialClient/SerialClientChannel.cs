@@ -11,6 +11,7 @@ using XmasCE.IO.Log;
 using XmasCE.Protocols;
 
 using SOLVIZA.Core;
+using SOLVIZA.Communication;
 using SOLVIZA.Module.Base;
 using static SOLVIZA.Resources.ImagesManager;
 
