@@ -19,6 +19,8 @@ namespace SOLVIZA.Module.Base
         Image ActiveImage { get; }
         bool IsOnline { get; }
         bool ZeroEnable { get; }
+        bool SVVisible { get; }
+        bool TVVisible { get; }
         TVar PV { get; }
         TRange Range { get; }
         Unit Unit { get; }

@@ -1,4 +1,6 @@
 using System.Threading;
+using XmasCE.Application.Core;
+using SOLVIZA.Module.ChannelConfigs;
 using SOLVIZA.Module.Common;
 using SOLVIZA.Module.Functions;
 using SOLVIZA.Module.Output;
@@ -22,6 +24,8 @@ namespace SOLVIZA.Module.Base
         bool StartOutput(double tartgetValue);
         bool StartOutput(double tartgetValue, bool isRawValue);
         bool StartOutput(double tartgetValue, int delaySec, OnTargetArrivalChangedEventHandler targetDelayArrivedTick);
+        bool StartOutput(double targetValue, bool isRawValue, ChannelConfig config, bool noSave);
+        bool StartOutput(double targetValue, Unit unit, int delaySec, OnTargetArrivalChangedEventHandler targetDelayArrivedTick, ChannelConfig config, bool noSave);
         bool StartOutput(TestingPoint testPoints);
         bool StopOutput();
         bool CloseOutput();
