@@ -2,6 +2,7 @@ namespace SOLVIZA.Module.Pressure
 {
     using SOLVIZA.Communication;
     using SOLVIZA.Core;
+    using Settings = SOLVIZA.Core.Settings;
     using SOLVIZA.Module;
     using SOLVIZA.Module.BaseChannels;
     using SOLVIZA.Module.Base;
