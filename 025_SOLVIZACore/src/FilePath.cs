@@ -5,7 +5,7 @@ namespace SOLVIZA.Core
     /// <summary>
     /// Every path is built once when the type initializes. Static initializers run in textual
     /// order, so each field must stay below the field it is built from; above it, a null base would
-    /// format as an empty string and give a path starting with a bare backslash.
+    /// format as an empty string and give a path starting with a bare slash.
     /// </summary>
     public class FilePath
     {
@@ -92,6 +92,15 @@ namespace SOLVIZA.Core
         /// Built like the other Maintenance folders, with the name itself as the last path segment.
         /// </summary>
         public static readonly string MainBoardProfilePath = string.Format(@"{0}/MainBoardProfilePath", Maintenance);
+
+        /// <summary>
+        /// The card that holds the update tools (AutoRun) and the service packs.
+        /// </summary>
+        public static readonly string AppPath = SDCard;
+        /// <summary>
+        /// Where a service pack for the external modules is unpacked.
+        /// </summary>
+        public static readonly string ExternalModelPath = string.Format(@"{0}/ExternalModel", SDCard);
 
         /// <summary> 升級包ZIP文件路徑。</summary>
         public static readonly string AppUpdateZipPath = string.Format(@"{0}/ZipPath", SDCard);
