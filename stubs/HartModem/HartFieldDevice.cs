@@ -5,8 +5,9 @@
 // commands from the identity and values a test sets (tag, units, process values, range), takes
 // the writes, and records every command it gets; a device-specific command is accepted as it
 // comes. With WriteProtected, every write is refused with response code 7 (in write protect
-// mode); with CorruptReplies the line garbles the checksum of each reply. Creating the stand-in points the native libraries of the modem path (Coredll.dll,
-// TdxAllLibrariesDll.dll and Mono's serial support) at libhartmodem.so, see hartmodem.c.
+// mode); with CorruptReplies the line garbles the checksum of each reply. Creating the stand-in
+// points the native libraries of the modem path (Coredll.dll, TdxAllLibrariesDll.dll and Mono's
+// serial support) at libhartmodem.so, see hartmodem.c.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -19,6 +20,7 @@ namespace HartModem
     public class HartFieldDevice : IDisposable
     {
         [DllImport("__Internal")] private static extern void mono_dllmap_insert(IntPtr assembly, string dll, string func, string tdll, string tfunc);
+        [DllImport("libhartmodem.so")] private static extern void Modem_RaiseInterrupt(uint sysIntr);
         [DllImport("libc", SetLastError = true)] private static extern int posix_openpt(int flags);
         [DllImport("libc")] private static extern int grantpt(int fd);
         [DllImport("libc")] private static extern int unlockpt(int fd);
@@ -117,10 +119,15 @@ namespace HartModem
                 while (TakeRequest(out reply))
                 {
                     if (reply == null) continue;
-                    gpio.Gpio_SetLevel(gpio.Gpio_Init(null), _Ocd, gpio.tIoLevel.HIGH);
+                    IntPtr pins = gpio.Gpio_Init(null);
+                    gpio.Gpio_SetLevel(pins, _Ocd, gpio.tIoLevel.HIGH);
                     write(_Master, reply, (IntPtr)reply.Length);
                     Thread.Sleep(20);
-                    gpio.Gpio_SetLevel(gpio.Gpio_Init(null), _Ocd, gpio.tIoLevel.LOW);
+                    gpio.Gpio_SetLevel(pins, _Ocd, gpio.tIoLevel.LOW);
+                    uint irq = 0;
+                    gpio.Gpio_GetConfigInt(pins, _Ocd, "irq", ref irq);
+                    Modem_RaiseInterrupt(irq);
+                    gpio.Gpio_Deinit(pins);
                 }
             }
         }

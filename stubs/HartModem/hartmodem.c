@@ -1,12 +1,12 @@
 /* Stand-in for the native side of the HART modem path on the calibrator's board: the Windows CE
- * events of Coredll.dll (CreateEvent, WaitForSingleObject, ResetEvent, CloseHandle), and the
- * GPIO pins, GPIO interrupts and mapped registers of the Toradex library TdxAllLibrariesDll.dll.
- * Pins and registers are held in memory. A pin configured "irqtrig=falling" whose level goes from
- * high to low (set by the AD5700 modem stand-in at the end of a reply, as the modem's carrier
- * detect does) raises its interrupt: the event bound to it by Int_InterruptInitialize is set.
- * It also carries set_signal of Mono's serial support (libMonoPosixHelper, which this library
- * depends on for the rest), so that Mono 6.8's SerialPort opens a pseudo-terminal: the modem
- * lines of a pseudo-terminal don't exist, which that Mono version takes for an error. */
+ * events of Coredll.dll (CreateEvent, WaitForSingleObject, ResetEvent, CloseHandle), and the GPIO
+ * interrupts of the Toradex library TdxAllLibrariesDll.dll (Int_*), whose other calls go on to the
+ * TdxAllLibraries stand-in. When the AD5700 modem stand-in drops its carrier-detect pin at the end
+ * of a reply, it calls Modem_RaiseInterrupt: the event bound to the pin's interrupt by
+ * Int_InterruptInitialize is set. It also carries set_signal of Mono's serial support
+ * (libMonoPosixHelper, which this library also depends on and lets through), so that Mono 6.8's
+ * SerialPort opens a pseudo-terminal: the modem lines of a pseudo-terminal don't exist, which that
+ * Mono version takes for an error. */
 #define _GNU_SOURCE
 #include <dlfcn.h>
 #include <errno.h>
@@ -90,71 +90,39 @@ int CloseHandle(void *h)
     return 1;
 }
 
-/* ---- GPIO ---- */
-typedef struct { int type; unsigned int number; } uIo;
-typedef struct { int level, output, falling; } pin_t;
-
-static pin_t pins[2][256];
-static int gpio_port;
-static pthread_mutex_t lock = PTHREAD_MUTEX_INITIALIZER;
-
-static pin_t *pin_of(uIo io) { return &pins[io.type & 1][io.number & 0xFF]; }
-static unsigned int irq_of(uIo io) { return ((io.type & 1) << 8) + (io.number & 0xFF) + 1; }
-
-void *Gpio_Init(const char *portName) { return &gpio_port; }
-int Gpio_Deinit(void *h) { return 1; }
-int Gpio_Open(void *h) { return 1; }
-int Gpio_Close(void *h) { return 1; }
-int Gpio_ConfigureAsGpio(void *h, uIo io) { return 1; }
-int Gpio_SetDir(void *h, uIo io, int direction) { pin_of(io)->output = direction; return 1; }
-int Gpio_GetLevel(void *h, uIo io) { return pin_of(io)->level; }
-
-/* Settings come as "name=value" (paramName null); "irqtrig=falling" arms the falling edge. */
-int Gpio_SetConfigString(void *h, uIo io, const char *paramName, const char *value, int storage)
-{
-    if (value && strcmp(value, "irqtrig=falling") == 0) pin_of(io)->falling = 1;
-    return 1;
-}
-
-int Gpio_GetConfigInt(void *h, uIo io, const char *paramName, unsigned int *value)
-{
-    if (paramName && strcmp(paramName, "irq") == 0) { *value = irq_of(io); return 1; }
-    return 0;
-}
-
-/* ---- Interrupts: one per pin, numbered as the pin's "irq"; the system interrupt is the same. */
+/* ---- Interrupts of the Toradex library: a system interrupt is the pin's irq number. The rest
+ * of that library (GPIO levels, registers, ...) is the TdxAllLibraries stand-in, which this
+ * library depends on and lets through. */
 typedef struct { event_t *event; int enabled, armed, pending; } intr_t;
-static intr_t intrs[512];
+static intr_t intrs[1024];
+static pthread_mutex_t lock = PTHREAD_MUTEX_INITIALIZER;
 static int int_port;
 
-static void raise_irq(unsigned int irq)
+static void raise_irq(unsigned int sysIntr)
 {
-    intr_t *i = &intrs[irq & 511];
+    intr_t *i = &intrs[sysIntr & 1023];
     if (!i->enabled || !i->event) return;
     if (i->armed) { i->armed = 0; set_event(i->event); }
     else i->pending = 1;
 }
 
-int Gpio_SetLevel(void *h, uIo io, int level)
+/* The modem stand-in's carrier-detect pin fell: its interrupt fires. */
+void Modem_RaiseInterrupt(unsigned int sysIntr)
 {
-    pin_t *p = pin_of(io);
     pthread_mutex_lock(&lock);
-    int falling = p->falling && p->level && !level;
-    p->level = level;
-    if (falling) raise_irq(irq_of(io));
+    raise_irq(sysIntr);
     pthread_mutex_unlock(&lock);
-    return 1;
 }
 
 void *Int_Init(void) { return &int_port; }
 int Int_Deinit(void *h) { return 1; }
 unsigned int Int_RequestSysInterrupt(void *h, unsigned int irq) { return irq; }
-int Int_ReleaseSysIntr(void *h, unsigned int sysIntr) { intrs[sysIntr & 511].event = NULL; return 1; }
+int Int_ReleaseSysIntr(void *h, unsigned int sysIntr) { intrs[sysIntr & 1023].event = NULL; return 1; }
 
 int Int_InterruptInitialize(void *h, unsigned int sysIntr, void *hEvent, void *data, unsigned int size)
 {
     pthread_mutex_lock(&lock);
-    intr_t *i = &intrs[sysIntr & 511];
+    intr_t *i = &intrs[sysIntr & 1023];
     i->event = hEvent;
     i->enabled = 1;
     i->armed = 0;
@@ -167,22 +135,13 @@ int Int_InterruptInitialize(void *h, unsigned int sysIntr, void *hEvent, void *d
 void Int_InterruptDone(void *h, unsigned int sysIntr)
 {
     pthread_mutex_lock(&lock);
-    intr_t *i = &intrs[sysIntr & 511];
+    intr_t *i = &intrs[sysIntr & 1023];
     i->armed = 1;
     if (i->pending) { i->pending = 0; raise_irq(sysIntr); }
     pthread_mutex_unlock(&lock);
 }
 
-void Int_InterruptDisable(void *h, unsigned int sysIntr) { intrs[sysIntr & 511].enabled = 0; }
-
-/* ---- Mapped registers: each mapping is a register of its own, starting at 0. */
-static int map_port;
-void *Map_Init(void) { return &map_port; }
-int Map_Deinit(void *h) { return 1; }
-void *Map_MapMemory(unsigned int physicalAddress, unsigned int size) { return calloc(1, size < 4 ? 4 : size); }
-int Map_UnMapMemory(void *address) { free(address); return 1; }
-unsigned int Map_MemoryRead(void *address, unsigned int width) { return *(unsigned int *)address; }
-int Map_MemoryWrite(void *address, unsigned int value, unsigned int width) { *(unsigned int *)address = value; return 1; }
+void Int_InterruptDisable(void *h, unsigned int sysIntr) { intrs[sysIntr & 1023].enabled = 0; }
 
 /* ---- Mono serial support: modem lines of a pseudo-terminal ---- */
 int set_signal(int fd, int signal, int value)
