@@ -10,7 +10,7 @@ namespace SOLVIZA.Core
     /// Helpers shared by the parts: thread placement, rounding to display decimals, pressure type
     /// conversion and the language names kept in the host settings.
     /// </summary>
-    public static class Helper
+    public static partial class Helper
     {
         /// <summary>
         /// Places the thread on the processor the program's work threads share. Windows CE pins

@@ -4,7 +4,7 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.Drawing.Drawing2D;
-using SelreFen.OS;
+using XmasCE.OS;
 
 namespace SOLVIZA.Windows.Forms
 {

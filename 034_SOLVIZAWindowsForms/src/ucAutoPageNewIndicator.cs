@@ -50,7 +50,7 @@ namespace SOLVIZA.Windows.Forms
             this.lblRight.TransParent = true;
             this.lblRight.Image = ImagesManager.General.NextPage;
             this.lblRight.Tapped += new System.EventHandler(this.lblRight_Tapped);
-            this.lblRight.TextImageRelationStyle = SOLVIZA.Resources.TextImageRelationStyle.Overlay;
+            this.lblRight.TextImageRelationStyle = TextImageRelationStyle.Overlay;
             
             // 
             // lblLeft
@@ -64,7 +64,7 @@ namespace SOLVIZA.Windows.Forms
             this.lblLeft.TransParent = true;
             this.lblLeft.Image = ImagesManager.General.PrevPage;
             this.lblLeft.Tapped += new System.EventHandler(this.lblLeft_Tapped);
-            this.lblLeft.TextImageRelationStyle = SOLVIZA.Resources.TextImageRelationStyle.Overlay;
+            this.lblLeft.TextImageRelationStyle = TextImageRelationStyle.Overlay;
 
             // 
             // btnPageNo

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Runtime.InteropServices;
 using XmasCE.OS;
-using XmasCE.OS.GDI;
 
 using SOLVIZA.Core;
 using SOLVIZA.Resources;

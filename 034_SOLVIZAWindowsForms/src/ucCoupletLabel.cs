@@ -6,7 +6,7 @@ using XmasCE.OS;
 using System.Windows.Forms;
 
 using System.ComponentModel;
-using SOLVIZA.Resources.ThemesManager;
+using static SOLVIZA.Resources.ThemesManager;
 
 namespace SOLVIZA.Windows.Forms
 {

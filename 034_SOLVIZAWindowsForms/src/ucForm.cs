@@ -649,9 +649,9 @@ namespace SOLVIZA.Windows.Forms
 
         public void ExecuteFunctionKeyPressHandler(Keys key)
         {
-            if (Keyboard.DefinedKeyEventHanlders != null && Keyboard.DefinedKeyEventHanlders.ContainsKey(key))
+            if (SOLVIZA.Windows.Keyboard.DefinedKeyEventHanlders != null && SOLVIZA.Windows.Keyboard.DefinedKeyEventHanlders.ContainsKey(key))
             {
-                EventHandler eventHandler = Keyboard.DefinedKeyEventHanlders[key];
+                EventHandler eventHandler = SOLVIZA.Windows.Keyboard.DefinedKeyEventHanlders[key];
                 // Runs the mapped handler synchronously on this form's UI thread, with the form as
                 // sender and null event args.
                 base.Invoke(eventHandler, new object[] { this, null });

@@ -4,7 +4,6 @@ using System.Drawing;
 using SOLVIZA;
 using SOLVIZA.Windows;
 using SOLVIZA.Windows.Forms;
-using SOLVIZA.Windows.Native;
 using SOLVIZA.Windows.Drawing;
 
 namespace SOLVIZA.Windows.Forms

@@ -1,9 +1,7 @@
 using SOLVIZA.Resources;
-using SOLVIZA.Resources.GDI;
 using System;
 using System.Windows.Forms;
 using System.Drawing;
-using SOLVIZA.Resources.EnumData;
 using XmasCE.OS;
 
 namespace SOLVIZA.Windows.Forms

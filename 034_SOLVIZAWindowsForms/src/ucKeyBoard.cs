@@ -9,7 +9,6 @@ using SOLVIZA.Resources;
 using System.Runtime.InteropServices;
 using System.Runtime;
 using System.Runtime.CompilerServices;
-using SOLVIZA.Core.Log;
 using SOLVIZA.Windows.Forms.Keyboard;
 using Color = System.Drawing.Color;
 using Font = System.Drawing.Font;

@@ -518,7 +518,7 @@ namespace SOLVIZA.Windows.Forms
             {
                 if (TappedEvent != null)
                 {
-                    SOLVIZA.Windows.Forms.Utils.TouchingSound();
+                    SOLVIZA.Windows.Utils.TouchingSound();
 
                     base.OnTap(e);
                 }

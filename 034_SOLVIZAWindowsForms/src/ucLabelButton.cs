@@ -11,7 +11,7 @@ using XmasCE.OS;
 
 using SOLVIZA.Windows;
 using SOLVIZA.Resources;
-using SOLVIZA.Resources.ThemesManager;
+using static SOLVIZA.Resources.ThemesManager;
 
 namespace SOLVIZA.Windows.Forms
 {

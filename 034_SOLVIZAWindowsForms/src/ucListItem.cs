@@ -490,7 +490,7 @@ namespace SOLVIZA.Windows.Forms {
             }
         }
 
-        protected override void OnDoubleTap(EventArgs e) {
+        protected override void OnDoubleTap(GestureEventArgs e) {
             if (!this.Locked && this.ItemStyle != ListItemStyle.None) {
                 //Sound
                 Utils.TouchingSound();
@@ -499,7 +499,7 @@ namespace SOLVIZA.Windows.Forms {
             }
         }
 
-        protected override void OnHold(EventArgs e) {
+        protected override void OnHold(GestureEventArgs e) {
             if (!this.Locked && this.ItemStyle != ListItemStyle.None) {
                 //Sound
                 Utils.TouchingSound();

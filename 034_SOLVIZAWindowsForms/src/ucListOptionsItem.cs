@@ -6,7 +6,6 @@ using System.Resources;
 using SOLVIZA.Resources;
 using SOLVIZA.Windows;
 using SOLVIZA.Windows.Forms;
-using SOLVIZA.Windows.Native;
 using SOLVIZA.Windows.Drawing;
 
 namespace SOLVIZA.Windows.Forms

@@ -12,7 +12,7 @@ using System.Windows.Forms;
 using SOLVIZA.Core;
 using SOLVIZA.Resources;
 
-using SelreFen.OS;
+using XmasCE.OS;
 
 namespace SOLVIZA.Windows.Forms
 {

@@ -1,5 +1,4 @@
 using SOLVIZA.Resources;
-using SOLVIZA.Resources.GDI;
 using XmasCE.OS;
 using System;
 using System.Windows.Forms;

@@ -2,8 +2,8 @@ using System;
 using System.Windows.Forms;
 using System.Drawing;
 using System.Drawing.Imaging;
-using SelreFen.OS;
-using SelreFen.IO.Log;
+using XmasCE.OS;
+using XmasCE.IO.Log;
 using SOLVIZA.Resources;
 using System.Drawing.Drawing2D;
 
@@ -460,7 +460,7 @@ namespace SOLVIZA.Windows.Forms
                 String outputString = base.Text;
               
                 Rectangle imageRectangle = boundsOfTextRect;
-                Size imageSize = SelreFen.OS.Native.MeasureString(Handle, outputString, imageRectangle, Font);
+                Size imageSize = XmasCE.OS.Native.MeasureString(Handle, outputString, imageRectangle, Font);
 
                 StringFormat format = new StringFormat();
                 format.FormatFlags = StringFormatFlags.NoWrap;

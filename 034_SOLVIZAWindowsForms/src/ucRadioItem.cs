@@ -1,11 +1,8 @@
 using SOLVIZA.Resources;
-using SOLVIZA.Resources.GDI;
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using SOLVIZA.Resources.Localization;
 using XmasCE.OS;
-using SOLVIZA.Resources.EnumData;
 
 namespace SOLVIZA.Windows.Forms
 {
@@ -503,7 +500,7 @@ namespace SOLVIZA.Windows.Forms
             {
                 if (msg == WM.WM_LBUTTONDOWN || msg == WM.WM_LBUTTONDBLCLK || msg == WM.WM_GESTURE)
                 {
-                    SOLVIZA.Windows.Forms.Utils.TouchEnabled = true;
+                    SOLVIZA.Windows.Utils.TouchEnabled = true;
                 }
             }
             return base.DefWndProc(hWnd, msg, wParam, lParam);

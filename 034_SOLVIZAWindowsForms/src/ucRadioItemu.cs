@@ -13,7 +13,7 @@ using System.Drawing.Imaging;
 
 using SOLVIZA.Resources;
 
-using SelreFen.OS;
+using XmasCE.OS;
 
 
 namespace SOLVIZA.Windows.Forms

@@ -32,7 +32,7 @@ namespace SOLVIZA.Windows.Forms
 
         #region Public Property
         private bool _SwitchOn = false;
-        [RefreshProperties(RefreshProperties.Repaint), Category(Appearance), Bindable(true),
+        [RefreshProperties(RefreshProperties.Repaint), Category("Appearance"), Bindable(true),
         Description("switch on/off."),
         DefaultValue(false)]
         public bool SwitchOn
@@ -55,7 +55,7 @@ namespace SOLVIZA.Windows.Forms
         }
 
         private Color _BoxBackColor = Resources.ThemesManager.Theme.LabelBoxBackColor;
-        [Category(Appearance), DefaultValue(typeof(Color), "255, 218, 185"), Description("表格背景色")]
+        [Category("Appearance"), DefaultValue(typeof(Color), "255, 218, 185"), Description("表格背景色")]
         public Color BoxBackColor
         {
             get { return _BoxBackColor; }
@@ -80,7 +80,7 @@ namespace SOLVIZA.Windows.Forms
         /// <summary>
         /// 按钮显示文字字体
         /// </summary>
-        [RefreshProperties(RefreshProperties.Repaint), Category(Appearance), Bindable(true),
+        [RefreshProperties(RefreshProperties.Repaint), Category("Appearance"), Bindable(true),
         Description("按钮显示文字字体。"),
         DefaultValue(typeof(Font), "Lucida Sans Unicode, 16pt, style=Bold"),
         EditorAttribute("System.Drawing.Design.FontEditor, System.Drawing.Design.FontEditor", typeof(System.Drawing.Design.UITypeEditor))]
@@ -116,7 +116,7 @@ namespace SOLVIZA.Windows.Forms
         }
 
         private string headText = null;
-        [RefreshProperties(RefreshProperties.Repaint), Category(Appearance), Bindable(true),
+        [RefreshProperties(RefreshProperties.Repaint), Category("Appearance"), Bindable(true),
         Description("取得或設定標題數值。")]
         public string HeadText
         {
@@ -145,7 +145,7 @@ namespace SOLVIZA.Windows.Forms
         /// <summary>
         /// 顯示標題字串資源。
         /// </summary>
-        [RefreshProperties(RefreshProperties.Repaint), Category(Appearance), Bindable(true),
+        [RefreshProperties(RefreshProperties.Repaint), Category("Appearance"), Bindable(true),
         Description("顯示標題字串資源。")]
         public string LocalizableHeadTextKeyword
         {
@@ -164,7 +164,7 @@ namespace SOLVIZA.Windows.Forms
         }
 
         private int _TextPadding = 10;
-        [RefreshProperties(RefreshProperties.Repaint), Category(Appearance), Bindable(true),
+        [RefreshProperties(RefreshProperties.Repaint), Category("Appearance"), Bindable(true),
         Description("設定按鈕顯示文字左邊或右邊空間。"),
         DefaultValue(10)]
         public int TextPadding
@@ -178,7 +178,7 @@ namespace SOLVIZA.Windows.Forms
         }
 
         private int headTextHeight = 30;
-        [RefreshProperties(RefreshProperties.Repaint), Category(Appearance), Bindable(true),
+        [RefreshProperties(RefreshProperties.Repaint), Category("Appearance"), Bindable(true),
         Description("取得或設定標題文字列高度。"),
         DefaultValue(30)]
         public int HeadTextHeight
@@ -192,7 +192,7 @@ namespace SOLVIZA.Windows.Forms
         }
 
         private bool autoAdjustmentFont = true;
-        [RefreshProperties(RefreshProperties.Repaint), Category(Appearance), Bindable(true),
+        [RefreshProperties(RefreshProperties.Repaint), Category("Appearance"), Bindable(true),
         Description("是否依據文字寬度自動縮放字型。")]
         public bool AutoAdjustmentFont
         {
@@ -205,7 +205,7 @@ namespace SOLVIZA.Windows.Forms
         }
 
         private bool active = false;
-        [RefreshProperties(RefreshProperties.Repaint), Category(Appearance), Bindable(true),
+        [RefreshProperties(RefreshProperties.Repaint), Category("Appearance"), Bindable(true),
         Description("Ｇet or Set button active)."),
         DefaultValue(false)]
         public bool Active
@@ -226,7 +226,7 @@ namespace SOLVIZA.Windows.Forms
         }
 
         private bool isEllipsis = false;
-        [RefreshProperties(RefreshProperties.Repaint), Category(Appearance), Bindable(true),
+        [RefreshProperties(RefreshProperties.Repaint), Category("Appearance"), Bindable(true),
         Description("是否對文字採用Ellipsis方式作縮略處理.(縮略長的文字, 加...)"),
         DefaultValue(false)]
         /// <summary>

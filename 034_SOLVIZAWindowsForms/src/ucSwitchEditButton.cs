@@ -1,8 +1,8 @@
 using System;
 using System.Text;
 using System.Windows.Forms;
-using SelreFen.OS;
-using SelreFen.IO.Log;
+using XmasCE.OS;
+using XmasCE.IO.Log;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using SOLVIZA.Resources;

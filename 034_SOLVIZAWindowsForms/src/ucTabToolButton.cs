@@ -264,7 +264,7 @@ namespace SOLVIZA.Windows.Forms
 				base.OnTap(e);
 			}
 		}
-		protected override void OnDoubleTap(EventArgs e)
+		protected override void OnDoubleTap(GestureEventArgs e)
 		{
 			if (!this.Locked)
 			{
@@ -272,7 +272,7 @@ namespace SOLVIZA.Windows.Forms
 				base.OnDoubleTap(e);
 			}
 		}
-		protected override void OnHold(EventArgs e)
+		protected override void OnHold(GestureEventArgs e)
 		{
 			if (!Locked)
 			{

@@ -1,5 +1,5 @@
 using System;
-using SelreFen.OS;
+using XmasCE.OS;
 using System.Drawing;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;

@@ -165,13 +165,13 @@ namespace SOLVIZA.Windows.Forms
                     // normal image is used.
                     if (ActiveImage != null)
                     {
-                        Rectangle rect = Utils.TextImageRelation.CalculateTextImageRelationRectangle(this.TextImageRelationStyle, ClientRectangle
+                        Rectangle rect = TextImageRelation.CalculateTextImageRelationRectangle(this.TextImageRelationStyle, ClientRectangle
                             , ActiveImage,out newClientRect,TextHeight);
                         GraphicsHelper.DrawImageWithDefaultColorKey(g, ActiveImage, rect, this.Alignment);
                     }
                     else if (Image != null)
                     {
-                        Rectangle rect = Utils.TextImageRelation.CalculateTextImageRelationRectangle(this.TextImageRelationStyle,ClientRectangle,
+                        Rectangle rect = TextImageRelation.CalculateTextImageRelationRectangle(this.TextImageRelationStyle,ClientRectangle,
                             Image,out newClientRect,TextHeight);
                         GraphicsHelper.DrawImageWithDefaultColorKey(g, Image,rect ,this.Alignment);
                     }
@@ -180,7 +180,7 @@ namespace SOLVIZA.Windows.Forms
                 {
                     if (this.Image != null)
                     {
-                        Rectangle rect = Utils.TextImageRelation.CalculateTextImageRelationRectangle(this.TextImageRelationStyle, ClientRectangle
+                        Rectangle rect = TextImageRelation.CalculateTextImageRelationRectangle(this.TextImageRelationStyle, ClientRectangle
                             , Image, out newClientRect,TextHeight);
                         GraphicsHelper.DrawImageWithDefaultColorKey(g, Image, rect, this.Alignment);
                     }
@@ -197,7 +197,7 @@ namespace SOLVIZA.Windows.Forms
                 {
                     // A gray copy is made on each paint and disposed right after drawing.
                     Image disabledImg = Windows.Drawing.ImageConverter.ConvertToGrayWithoutDefaultKeyColor(Image);
-                    Rectangle rect = Utils.TextImageRelation.CalculateTextImageRelationRectangle(this.TextImageRelationStyle, ClientRectangle
+                    Rectangle rect = TextImageRelation.CalculateTextImageRelationRectangle(this.TextImageRelationStyle, ClientRectangle
                         , Image,out newClientRect,TextHeight);
                     GraphicsHelper.DrawImageWithDefaultColorKey(g, disabledImg, rect, this.Alignment);
                     disabledImg.Dispose();

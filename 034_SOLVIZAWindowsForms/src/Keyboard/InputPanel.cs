@@ -4,7 +4,6 @@ using System.Drawing.Text;
 using System.Windows.Forms;
 using SOLVIZA.Resources;
 using SOLVIZA.Windows.Drawing;
-using SOLVIZA.Resources.Strings;
 
 namespace SOLVIZA.Windows.Forms.Keyboard
 {
@@ -21,7 +20,12 @@ namespace SOLVIZA.Windows.Forms.Keyboard
         Symbol =5,
         Space=6,
         Enter=7,
-        None=9 //不显示
+        None=9, //不显示
+        // The key panels name the kinds of key thus: a character, a key that switches panels,
+        // and a key drawn on the function background (back, space, enter).
+        Alpha = Key,
+        Function = 10,
+        BackgroundFunction = 11
     }
     /// <summary>
     /// One on-screen keyboard key: its type, character, enabled state, source and destination

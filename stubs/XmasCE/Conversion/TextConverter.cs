@@ -6,7 +6,7 @@ using System.Text.RegularExpressions;
 
 namespace XmasCE.Conversion
 {
-    public static class TextConverter
+    public static partial class TextConverter
     {
         private const double Epsilon = 1e-9;
         private static readonly CultureInfo Invariant = CultureInfo.InvariantCulture;

@@ -1,0 +1,20 @@
+namespace SOLVIZA.Windows.Forms
+{
+    /// <summary>
+    /// Where text or an image sits in a rectangle: one bit per cell, rows Top (0x00F), Middle
+    /// (0x0F0) and Bottom (0xF00), columns Left (0x111), Center (0x222) and Right (0x444), as
+    /// AlignmentHelper reads them.
+    /// </summary>
+    public enum Alignment
+    {
+        TopLeft = 0x001,
+        TopCenter = 0x002,
+        TopRight = 0x004,
+        MiddleLeft = 0x010,
+        MiddleCenter = 0x020,
+        MiddleRight = 0x040,
+        BottomLeft = 0x100,
+        BottomCenter = 0x200,
+        BottomRight = 0x400,
+    }
+}

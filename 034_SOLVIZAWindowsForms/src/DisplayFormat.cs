@@ -1,0 +1,10 @@
+namespace SOLVIZA.Windows.Forms
+{
+    /// <summary>What a progress control writes beside its bar.</summary>
+    public enum DisplayFormat
+    {
+        Value,
+        Percentage,
+        Time,
+    }
+}

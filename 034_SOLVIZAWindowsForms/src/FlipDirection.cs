@@ -1,0 +1,9 @@
+namespace SOLVIZA.Windows.Forms
+{
+    public enum FlipDirection
+    {
+        None,
+        Left,
+        Right,
+    }
+}

@@ -1,0 +1,10 @@
+namespace SOLVIZA.Windows.Forms
+{
+    /// <summary>How an image is drawn: as it is, or with a key colour left transparent.</summary>
+    public enum ImageDrawingMode
+    {
+        Normal,
+        DefaultKeyColor,
+        SetKeyColor,
+    }
+}

@@ -1,0 +1,8 @@
+namespace SOLVIZA.Windows.Forms
+{
+    public enum IndexButtonStyle
+    {
+        None,
+        Check,
+    }
+}

@@ -1,0 +1,10 @@
+namespace SOLVIZA.Windows.Forms
+{
+    public enum ListOptionsItemStyle
+    {
+        TextView,
+        TextEdit,
+        ImageView,
+        ImageEdit,
+    }
+}

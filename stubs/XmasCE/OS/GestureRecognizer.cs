@@ -1,0 +1,153 @@
+// Stand-in for the gesture engine of the outside framework's Windows CE: it watches the mouse events
+// that Mono delivers to a control whose window procedure was replaced (Native.SetWindowLong) and
+// sends that procedure the messages Windows CE would: WM_LBUTTONDOWN/UP and WM_GESTURE with a tap,
+// double tap, hold, or a pan (begin, moves, end) with a flick (GID.SCROLL) when released moving.
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace XmasCE.OS
+{
+    internal class GestureRecognizer
+    {
+        private const int PanThreshold = 8;
+        private const int HoldTime = 1000;
+        private const int FlickVelocity = 300;
+
+        private static Control lastTapControl;
+        private static int lastTapTime;
+
+        private readonly Control control;
+        private readonly IntPtr handle;
+        private readonly Timer holdTimer = new Timer();
+        private bool down, panning, held;
+        private Point start, last;
+        private int lastTime, velocityX, velocityY;
+
+        public static void Attach(Control control)
+        {
+            if (control != null)
+                new GestureRecognizer(control);
+        }
+
+        private GestureRecognizer(Control control)
+        {
+            this.control = control;
+            handle = control.Handle;
+            holdTimer.Interval = HoldTime;
+            holdTimer.Tick += delegate
+            {
+                holdTimer.Stop();
+                if (down && !panning)
+                {
+                    held = true;
+                    Send(GID.HOLD, 0, start, 0);
+                }
+            };
+            control.MouseDown += OnMouseDown;
+            control.MouseMove += OnMouseMove;
+            control.MouseUp += OnMouseUp;
+            control.HandleDestroyed += OnHandleDestroyed;
+        }
+
+        private void OnHandleDestroyed(object sender, EventArgs e)
+        {
+            holdTimer.Dispose();
+            control.MouseDown -= OnMouseDown;
+            control.MouseMove -= OnMouseMove;
+            control.MouseUp -= OnMouseUp;
+            control.HandleDestroyed -= OnHandleDestroyed;
+            Native.SetWindowLong(handle, GWL.WNDPROC, Native.OwnProc);
+        }
+
+        private static IntPtr MakeLParam(Point p)
+        {
+            return new IntPtr((p.Y << 16) | (p.X & 0xFFFF));
+        }
+
+        private void OnMouseDown(object sender, MouseEventArgs e)
+        {
+            if (e.Button != MouseButtons.Left)
+                return;
+            down = true;
+            panning = held = false;
+            start = last = control.PointToScreen(e.Location);
+            lastTime = Environment.TickCount;
+            velocityX = velocityY = 0;
+            Native.SendMessage(control.Handle, WM.LBUTTONDOWN, new IntPtr(1), MakeLParam(e.Location));
+            holdTimer.Start();
+        }
+
+        private void OnMouseMove(object sender, MouseEventArgs e)
+        {
+            if (!down)
+                return;
+            Point p = control.PointToScreen(e.Location);
+            if (!panning)
+            {
+                if (Math.Abs(p.X - start.X) <= PanThreshold && Math.Abs(p.Y - start.Y) <= PanThreshold)
+                    return;
+                panning = true;
+                holdTimer.Stop();
+                Send(GID.BEGIN, 0, start, 0);
+                Send(GID.PAN, GF.GF_BEGIN, start, 0);
+            }
+            int now = Environment.TickCount, dt = Math.Max(1, now - lastTime);
+            velocityX = (p.X - last.X) * 1000 / dt;
+            velocityY = (p.Y - last.Y) * 1000 / dt;
+            last = p;
+            lastTime = now;
+            Send(GID.PAN, 0, p, 0);
+        }
+
+        private void OnMouseUp(object sender, MouseEventArgs e)
+        {
+            if (!down)
+                return;
+            down = false;
+            holdTimer.Stop();
+            Point p = control.PointToScreen(e.Location);
+            if (panning)
+            {
+                bool moving = Environment.TickCount - lastTime < 100;
+                int vx = moving ? velocityX : 0, vy = moving ? velocityY : 0;
+                int velocity = Math.Max(Math.Abs(vx), Math.Abs(vy));
+                if (velocity > FlickVelocity)
+                {
+                    GID_SCROLL_DIR dir = Math.Abs(vy) >= Math.Abs(vx)
+                        ? (vy < 0 ? GID_SCROLL_DIR.DOWN : GID_SCROLL_DIR.UP)
+                        : (vx < 0 ? GID_SCROLL_DIR.RIGHT : GID_SCROLL_DIR.LEFT);
+                    ulong args = Native.GIDScrollArguments(dir, velocity);
+                    Send(GID.SCROLL, 0, p, args);
+                    Send(GID.PAN, GF.GF_END | GF.GF_INERTIA, p, args);
+                }
+                else
+                    Send(GID.PAN, GF.GF_END, p, 0);
+                Send(GID.END, 0, p, 0);
+            }
+            else if (!held)
+            {
+                int now = Environment.TickCount;
+                bool second = lastTapControl == control && now - lastTapTime < SystemInformation.DoubleClickTime;
+                lastTapControl = second ? null : control;
+                lastTapTime = now;
+                Send(second ? GID.DOUBLETAP : GID.TAP, 0, p, 0);
+            }
+            if (!control.IsDisposed && control.IsHandleCreated)
+                Native.SendMessage(control.Handle, WM.LBUTTONUP, IntPtr.Zero, MakeLParam(e.Location));
+        }
+
+        private void Send(int id, int flags, Point screen, ulong args)
+        {
+            if (control.IsDisposed || !control.IsHandleCreated)
+                return;
+            GESTUREINFO gi = new GESTUREINFO();
+            gi.dwID = id;
+            gi.dwFlags = flags;
+            gi.ptsLocation.X = (short)screen.X;
+            gi.ptsLocation.Y = (short)screen.Y;
+            gi.ullArguments = args;
+            Native.Gesture(control.Handle, ref gi, null);
+        }
+    }
+}

@@ -1,0 +1,37 @@
+// Stand-in for the outside framework's XmasCE.OS.UIHelper: runs work on a control's UI thread.
+using System.Windows.Forms;
+
+namespace XmasCE.OS
+{
+    public static class UIHelper
+    {
+        /// <summary>Runs the work on the control's thread, and waits for it.</summary>
+        public static void UIThread(Control control, UIThreadDelegate code)
+        {
+            if (control != null && control.InvokeRequired)
+                control.Invoke(code);
+            else
+                code();
+        }
+
+        /// <summary>
+        /// Runs code on the control's thread; when the control is gone or has no window yet,
+        /// runs nonUIThreadCode on the calling thread instead.
+        /// </summary>
+        public static void UIThread(Control control, UIThreadDelegate code, UIThreadDelegate nonUIThreadCode)
+        {
+            if (control == null || control.IsDisposed || !control.IsHandleCreated)
+                nonUIThreadCode();
+            else
+                UIThread(control, code);
+        }
+
+        /// <summary>As UIThread, but does nothing once the control is gone or has no window.</summary>
+        public static void UIThreadSafe(Control control, UIThreadDelegate code)
+        {
+            if (control == null || control.IsDisposed || !control.IsHandleCreated)
+                return;
+            UIThread(control, code);
+        }
+    }
+}
