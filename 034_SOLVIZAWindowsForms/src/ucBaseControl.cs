@@ -160,14 +160,14 @@ namespace SOLVIZA.Windows.Forms
             {
                 // In design mode assignments are ignored, so the designer keeps the base font.
                 // Outside design mode the replaced font is disposed unless it is one of the shared
-                // theme fonts.
+                // theme fonts or the default font that every control without its own font shares.
                 if (!IsDesignMode)
                 {
                     if (base.Font != value)
                     {
                         Font temp = base.Font;
                         base.Font = value;
-                        if (temp != null && !Resources.ThemesManager.Theme.StaticFontList.Contains(temp))
+                        if (temp != null && temp != DefaultFont && !Resources.ThemesManager.Theme.StaticFontList.Contains(temp))
                         {
                             temp.Dispose();
                             temp = null;
