@@ -86,5 +86,45 @@ namespace SOLVIZA.Tests
                 Assert.Equal(1, taps);
             }
         }
+
+        private static Point KeyOf(ucNumericKeyPad pad, char key)
+        {
+            // The key rectangles of ucNumericKeyPanel: 1 2 3 / 4 5 6 / 7 8 9 / +/- 0 .
+            string keys = "123456789-0.";
+            int i = keys.IndexOf(key);
+            return pad.PointToScreen(new Point(12 + 122 * (i % 3) + 55, 11 + 83 * (i / 3) + 37));
+        }
+
+        [Fact]
+        public void TheNumericKeyPadTypesANumberAndTheBoxRefusesASecondPoint()
+        {
+            ucTextBox box = new ucTextBox { Location = new Point(0, 0), Size = new Size(480, 40), MaxLength = 4 };
+            ucNumericKeyPad pad = new ucNumericKeyPad { Location = new Point(0, 40), Size = new Size(480, 350) };
+            pad.OnPadKeyPressed += (value, key) => box.InputChar(value);
+            using (ShowForm(box, pad))
+            {
+                foreach (char key in "1.5.")
+                    Click(KeyOf(pad, key));
+                Assert.Equal("1.5", box.Text);
+
+                Click(KeyOf(pad, '7'));
+                Click(KeyOf(pad, '8'));
+                Assert.Equal("1.57", box.Text);
+            }
+        }
+
+        [Fact]
+        public void AFormShownAsADialogClosesWithTheResultOfTheButtonTapped()
+        {
+            ucForm form = new ucForm { StartPosition = FormStartPosition.Manual, Location = new Point(0, 0), Size = new Size(480, 400) };
+            ucButton ok = new ucButton { Location = new Point(260, 300), Size = new Size(200, 56), Text = "OK", DialogResult = DialogResult.OK };
+            ucButton cancel = new ucButton { Location = new Point(20, 300), Size = new Size(200, 56), Text = "Cancel", DialogResult = DialogResult.Cancel };
+            form.Controls.Add(ok);
+            form.Controls.Add(cancel);
+            form.Shown += delegate { Pump(200); Click(ok.PointToScreen(new Point(100, 28))); };
+            Assert.Equal(DialogResult.OK, form.ShowDialog());
+            Assert.False(form.Visible);
+            form.Dispose();
+        }
     }
 }
