@@ -126,5 +126,32 @@ namespace SOLVIZA.Tests
             Assert.False(form.Visible);
             form.Dispose();
         }
+
+        [Fact]
+        public void APageGridTurnsToTheNextPageOnASwipeAndClicksTheItemTapped()
+        {
+            System.Collections.Generic.List<string> items = new System.Collections.Generic.List<string>();
+            for (int i = 0; i < 10; i++)
+                items.Add("Item " + i);
+            ucPageGrid<string> grid = new ucPageGrid<string> { Location = new Point(0, 0), Size = new Size(480, 400), RowCount = 4 };
+            System.Collections.Generic.List<string> drawn = new System.Collections.Generic.List<string>();
+            string clicked = null;
+            grid.GetPageData = page => items.GetRange(page * grid.ItemsPerPage, Math.Min(grid.ItemsPerPage, items.Count - page * grid.ItemsPerPage));
+            grid.OnDrawItem = (g, item, rect, font, brush) => drawn.Add(item);
+            grid.OnItemClicked = item => clicked = item;
+            grid.TotalItemCount = items.Count;
+            using (ShowForm(grid))
+            {
+                Assert.Equal(3, grid.TotalPageCount);
+                Drag(grid.PointToScreen(new Point(240, 350)), grid.PointToScreen(new Point(240, 150)), 5);
+                Assert.Equal(1, grid.CurrentPageIndex);
+                drawn.Clear();
+                grid.Refresh();
+                Assert.Equal(new[] { "Item 4", "Item 5", "Item 6", "Item 7" }, drawn);
+
+                Click(grid.PointToScreen(new Point(240, 150)));
+                Assert.Equal("Item 5", clicked);
+            }
+        }
     }
 }
