@@ -16,5 +16,14 @@ namespace SOLVIZA.Windows.Forms
         BottomLeft = 0x100,
         BottomCenter = 0x200,
         BottomRight = 0x400,
+        // The other names the callers give the same places.
+        Top_Center = TopCenter,
+        Center = MiddleCenter, CenterMiddle = MiddleCenter, Central = MiddleCenter, HCenter = MiddleCenter, Middle = MiddleCenter,
+        VCenter = MiddleCenter, VCenter_Middle = MiddleCenter, Center_VCenter = MiddleCenter, VertCenter = MiddleCenter,
+        VerticalCenter = MiddleCenter, xH = MiddleCenter,
+        Left = MiddleLeft, CenterLeft = MiddleLeft, Center_Left = MiddleLeft, HorzLeft = MiddleLeft, LeftCenter = MiddleLeft,
+        VCenter_Left = MiddleLeft, VMiddle_HLeft = MiddleLeft, VerticalLeft = MiddleLeft, MiddleLeft_VCenter_Indent = MiddleLeft,
+        Right = MiddleRight, HorzRight = MiddleRight, RightCenter = MiddleRight, RightMiddle = MiddleRight,
+        VMiddle_HRight = MiddleRight, VerticalRight = MiddleRight,
     }
 }

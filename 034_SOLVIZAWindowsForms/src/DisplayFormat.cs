@@ -6,5 +6,8 @@ namespace SOLVIZA.Windows.Forms
         Value,
         Percentage,
         Time,
+        Percent = Percentage,
+        /// <summary>No text beside the bar.</summary>
+        Transverse,
     }
 }

@@ -6,5 +6,7 @@ namespace SOLVIZA.Windows.Forms
         Normal,
         DefaultKeyColor,
         SetKeyColor,
+        /// <summary>Stretched over the whole control.</summary>
+        FillParent,
     }
 }

@@ -4,5 +4,7 @@ namespace SOLVIZA.Windows.Forms
     {
         None,
         Check,
+        Index,
+        Selections,
     }
 }

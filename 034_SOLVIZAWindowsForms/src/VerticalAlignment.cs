@@ -5,5 +5,7 @@ namespace SOLVIZA.Windows.Forms
         Top,
         Middle,
         Bottom,
+        Near = Top,
+        Center = Middle,
     }
 }

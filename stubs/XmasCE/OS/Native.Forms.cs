@@ -273,6 +273,89 @@ namespace XmasCE.OS
         }
         #endregion
 
+        /// <summary>The open form whose title is windowName (the class name is not kept).</summary>
+        public static IntPtr FindWindow(string className, string windowName)
+        {
+            foreach (Form form in System.Windows.Forms.Application.OpenForms)
+                if (form.Text == windowName)
+                    return form.Handle;
+            return IntPtr.Zero;
+        }
+
+        /// <summary>There is no task bar or input panel beside the program's window: nothing to hide.</summary>
+        public static void HideTaskBar()
+        {
+        }
+
+        public static void ShowTaskBar()
+        {
+        }
+
+        public static void HideIMPanel()
+        {
+        }
+
+        public static bool SetCursorPos(int x, int y)
+        {
+            Cursor.Position = new Point(x, y);
+            return true;
+        }
+
+        /// <summary>Draws the bitmap file into the rectangle.</summary>
+        public static bool LoadBitmapFromFile(Graphics graph, int x, int y, int width, int height, string file)
+        {
+            if (!System.IO.File.Exists(file))
+                return false;
+            using (Image image = Image.FromFile(file))
+                graph.DrawImage(image, new Rectangle(x, y, width, height));
+            return true;
+        }
+
+        #region caret
+        private static IntPtr caretWindow;
+        private static Rectangle caret;
+
+        /// <summary>One caret for the program, drawn as a bar on its window while shown.</summary>
+        public static bool CreateCaret(IntPtr hWnd, int hBitmap, int nWidth, int nHeight)
+        {
+            caretWindow = hWnd;
+            caret.Size = new Size(Math.Max(1, nWidth), nHeight);
+            return true;
+        }
+
+        public static bool SetCaretPos(int x, int y)
+        {
+            caret.Location = new Point(x, y);
+            return true;
+        }
+
+        public static bool ShowCaret(IntPtr hWnd)
+        {
+            Control control = Control.FromHandle(hWnd);
+            if (control == null || hWnd != caretWindow)
+                return false;
+            using (Graphics g = control.CreateGraphics())
+            using (Brush brush = new SolidBrush(control.ForeColor))
+                g.FillRectangle(brush, caret);
+            return true;
+        }
+
+        public static bool HideCaret(IntPtr hWnd)
+        {
+            Control control = Control.FromHandle(hWnd);
+            if (control == null || hWnd != caretWindow)
+                return false;
+            control.Invalidate(caret);
+            return true;
+        }
+
+        public static bool DestroyCaret()
+        {
+            caretWindow = IntPtr.Zero;
+            return true;
+        }
+        #endregion
+
         #region gestures
         private static readonly Dictionary<IntPtr, GESTUREINFO> gestures = new Dictionary<IntPtr, GESTUREINFO>();
         private static int lastGesture = 0;
