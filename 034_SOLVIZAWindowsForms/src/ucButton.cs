@@ -9,10 +9,10 @@ namespace SOLVIZA.Windows.Forms
     using SOLVIZA.Resources;
 
     /// <summary>
-    /// 按钮: a rounded button with an image and a text, pressed (Active) while touched. A tap sets
-    /// the form's DialogResult to the button's before Tapped is raised, as ucTextButton does.
+    /// 按钮: a text button (ucTextButton: pressed while touched, a tap sets the form's
+    /// DialogResult) drawn rounded, with an image placed against its text.
     /// </summary>
-    public class ucButton : ucBaseButton
+    public class ucButton : ucTextButton
     {
         public ucButton()
         {
@@ -27,9 +27,6 @@ namespace SOLVIZA.Windows.Forms
         protected Color activedForeColor = ThemesManager.Theme.TextButtonActivedForeClr;
         protected Color focusedForeColor = ThemesManager.Theme.TextButtonActivedForeClr;
         protected Color focusedBackColor = ThemesManager.Theme.ButtonFocusColor;
-
-        /// <summary>绑定对象.</summary>
-        public object BindingObject { get; set; }
 
         private Image image;
         public Image Image
@@ -57,41 +54,6 @@ namespace SOLVIZA.Windows.Forms
 
         public bool IsImageTransparent { get; set; }
 
-        private bool active;
-        /// <summary>获取或设置是否处于激活状态.</summary>
-        public bool Active
-        {
-            get { return active; }
-            set
-            {
-                if (active == value) return;
-                active = value;
-                Refresh();
-            }
-        }
-
-        private bool focused;
-        public bool Focused
-        {
-            get { return focused; }
-            set
-            {
-                if (focused == value) return;
-                focused = value;
-                Refresh();
-            }
-        }
-
-        /// <summary>在该状态下默认文本为灰色.</summary>
-        protected bool isGrayed = false;
-        public bool IsGrayed
-        {
-            get { return isGrayed; }
-            set { isGrayed = value; Invalidate(); }
-        }
-
-        public bool AutoAdjustmentFont { get; set; }
-        public Alignment Alignment { get; set; } = Alignment.MiddleCenter;
         public Alignment TextAlignment { get; set; } = Alignment.MiddleCenter;
         public Alignment ImageAlignment { get; set; } = Alignment.MiddleCenter;
         public ContentAlignment PressedImageAlignment { get; set; } = ContentAlignment.MiddleCenter;
@@ -103,9 +65,6 @@ namespace SOLVIZA.Windows.Forms
         public bool TextVisible { get; set; } = true;
         /// <summary>Text longer than the width goes on to more lines.</summary>
         public bool Wrapped { get; set; }
-        public bool TransParent { get; set; }
-        public bool Border { get; set; }
-        public Color BorderColor { get; set; }
 
         /// <summary>Rounded corners; each corner can be made square on its own.</summary>
         public bool Round { get; set; } = true;
@@ -113,73 +72,6 @@ namespace SOLVIZA.Windows.Forms
         public bool TopRightRound { get; set; } = true;
         public bool BottomLeftRound { get; set; } = true;
         public bool BottomRightRound { get; set; } = true;
-
-        /// <summary>位父窗体设置返回值用.</summary>
-        [DefaultValue(DialogResult.None)]
-        public virtual DialogResult DialogResult { get; set; }
-
-        public override bool Locked
-        {
-            get { return base.Locked; }
-            set
-            {
-                IsGrayed = value;
-                base.Locked = value;
-            }
-        }
-
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing)
-                BindingObject = null;
-            base.Dispose(disposing);
-        }
-
-        protected override void OnMouseDown(MouseEventArgs e)
-        {
-            if (Enabled && !Locked)
-            {
-                Active = true;
-                base.OnMouseDown(e);
-            }
-        }
-
-        protected override void OnMouseUp(MouseEventArgs e)
-        {
-            if (Enabled && !Locked)
-            {
-                Active = false;
-                base.OnMouseUp(e);
-            }
-        }
-
-        protected override void OnTap(GestureEventArgs e)
-        {
-            if (Locked) return;
-
-            Utils.TouchingSound();
-
-            Form form = FindFormInternal();
-            if (form != null && DialogResult != DialogResult.None && form.DialogResult != DialogResult)
-                form.DialogResult = DialogResult;
-
-            base.OnTap(e);
-            Active = false;
-        }
-
-        protected override void OnDoubleTap(GestureEventArgs e)
-        {
-            if (Locked) return;
-            Utils.TouchingSound();
-            base.OnDoubleTap(e);
-        }
-
-        protected override void OnHold(GestureEventArgs e)
-        {
-            if (Locked) return;
-            Utils.TouchingSound();
-            base.OnHold(e);
-        }
 
         private GraphicsPath RoundPath(Rectangle r, int d)
         {
