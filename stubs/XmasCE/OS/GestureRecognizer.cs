@@ -2,6 +2,7 @@
 // that Mono delivers to a control whose window procedure was replaced (Native.SetWindowLong) and
 // sends that procedure the messages Windows CE would: WM_LBUTTONDOWN/UP and WM_GESTURE with a tap,
 // double tap, hold, or a pan (begin, moves, end) with a flick (GID.SCROLL) when released moving.
+// A form's procedure also gets WM_ACTIVATE when Mono activates or deactivates the form.
 using System;
 using System.Drawing;
 using System.Windows.Forms;
@@ -48,6 +49,12 @@ namespace XmasCE.OS
             control.MouseMove += OnMouseMove;
             control.MouseUp += OnMouseUp;
             control.HandleDestroyed += OnHandleDestroyed;
+            Form form = control as Form;
+            if (form != null)
+            {
+                form.Activated += delegate { Native.SendMessage(handle, WM.ACTIVATE, new IntPtr(1), IntPtr.Zero); };
+                form.Deactivate += delegate { Native.SendMessage(handle, WM.ACTIVATE, IntPtr.Zero, IntPtr.Zero); };
+            }
         }
 
         private void OnHandleDestroyed(object sender, EventArgs e)
