@@ -19,6 +19,8 @@ namespace SOLVIZA.Tests
         [DllImport("libX11.so.6")] private static extern int XFlush(IntPtr display);
         [DllImport("libXtst.so.6")] private static extern int XTestFakeMotionEvent(IntPtr display, int screen, int x, int y, UIntPtr delay);
         [DllImport("libXtst.so.6")] private static extern int XTestFakeButtonEvent(IntPtr display, uint button, bool isPress, UIntPtr delay);
+        [DllImport("libXtst.so.6")] private static extern int XTestFakeKeyEvent(IntPtr display, uint keycode, bool isPress, UIntPtr delay);
+        [DllImport("libX11.so.6")] private static extern uint XKeysymToKeycode(IntPtr display, UIntPtr keysym);
 
         private static IntPtr display;
 
@@ -152,6 +154,27 @@ namespace SOLVIZA.Tests
                 Click(grid.PointToScreen(new Point(240, 150)));
                 Assert.Equal("Item 5", clicked);
             }
+        }
+
+        [Fact]
+        public void TheHomeKeyReachesTheHomeHandlerThroughTheKeyboardHookAndTheForm()
+        {
+            int homes = 0;
+            SOLVIZA.Windows.Keyboard.Initialize(IntPtr.Zero);
+            SOLVIZA.Windows.Keyboard.OnHomeKeyPressHandler = delegate { homes++; };
+            ucForm form = new ucForm { StartPosition = FormStartPosition.Manual, Location = new Point(0, 0), Size = new Size(480, 400) };
+            form.Show();
+            form.Activate();
+            Pump(300);
+            // Without a window manager the keys go to the window under the pointer.
+            Drag(form.PointToScreen(new Point(240, 10)), form.PointToScreen(new Point(240, 10)));
+            uint f7 = XKeysymToKeycode(display, new UIntPtr(0xFFC4));
+            XTestFakeKeyEvent(display, f7, true, UIntPtr.Zero);
+            XTestFakeKeyEvent(display, f7, false, UIntPtr.Zero);
+            XFlush(display);
+            Pump(300);
+            form.Dispose();
+            Assert.Equal(1, homes);
         }
     }
 }

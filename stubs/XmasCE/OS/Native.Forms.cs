@@ -172,9 +172,14 @@ namespace XmasCE.OS
             return new Point((short)(lParam & 0xFFFF), (short)(lParam >> 16));
         }
 
+        /// <summary>The active form; without a window manager, the form that holds the focus.</summary>
         public static IntPtr GetForegroundWindow()
         {
             Form form = Form.ActiveForm;
+            if (form == null)
+                foreach (Form open in System.Windows.Forms.Application.OpenForms)
+                    if (open.ContainsFocus)
+                        form = open;
             return form != null ? form.Handle : IntPtr.Zero;
         }
 
