@@ -2,16 +2,15 @@ using System;
 
 namespace SOLVIZA.Windows.Forms
 {
-    /// <summary>Draws arcs straight into the pixels of an RGB565 bitmap.</summary>
+    /// <summary>Draws arcs straight into the pixels of a 32-bit ARGB bitmap.</summary>
     public static class AGGManager
     {
-        /// <summary>Draws the arc into the width x height RGB565 pixels at buffer.</summary>
+        /// <summary>Draws the arc into the width x height ARGB pixels at buffer.</summary>
         public static unsafe void DrawArcLine(IntPtr buffer, int width, int height, CircleDescribe arc)
         {
             if (arc == null || arc.Radius <= 0 || arc.LineWidth <= 0)
                 return;
-            ushort color = (ushort)(((arc.Color.R >> 3) << 11) | ((arc.Color.G >> 2) << 5) | (arc.Color.B >> 3));
-            int stride = (width * 2 + 3) & ~3;
+            int color = arc.Color.ToArgb();
             double half = arc.LineWidth / 2.0, outer = arc.Radius + half, inner = Math.Max(0, arc.Radius - half);
             double sweep = arc.EndAngle - arc.StartAngle;
             if (sweep < 0) sweep += 360;
@@ -20,7 +19,7 @@ namespace SOLVIZA.Windows.Forms
             int left = Math.Max(0, (int)(arc.Center.X - outer)), right = Math.Min(width - 1, (int)(arc.Center.X + outer));
             for (int y = top; y <= bottom; y++)
             {
-                ushort* row = (ushort*)((byte*)buffer + y * stride);
+                int* row = (int*)buffer + y * width;
                 for (int x = left; x <= right; x++)
                 {
                     double dx = x - arc.Center.X, dy = y - arc.Center.Y;

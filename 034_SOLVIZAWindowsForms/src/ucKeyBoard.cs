@@ -676,12 +676,13 @@ namespace SOLVIZA.Windows.Forms
         protected override void Dispose(bool disposing)
         {
             // Fonts held in the theme's StaticFontList are shared and are not disposed here.
-            if (!IsDesignMode && candidateFont != null && !ThemesManager.Theme.StaticFontList.Contains(candidateFont))
+            // Only on Dispose: from the finalizer the fonts may already be finalized.
+            if (disposing && !IsDesignMode && candidateFont != null && !ThemesManager.Theme.StaticFontList.Contains(candidateFont))
             {
                 candidateFont.Dispose();
                 candidateFont = null;
             }
-            if (!IsDesignMode && inputFont != null && !ThemesManager.Theme.StaticFontList.Contains(inputFont))
+            if (disposing && !IsDesignMode && inputFont != null && !ThemesManager.Theme.StaticFontList.Contains(inputFont))
             {
                 inputFont.Dispose();
                 inputFont = null;

@@ -140,9 +140,9 @@ namespace SOLVIZA.Windows.Forms
             // The pixels are then written directly.
             atatchGraphics.Clear(BackColor);
             atatchGraphics.Dispose();
-            // The pixels are handed out as 16-bit RGB565. GDI+ writes them back into the bitmap at
-            // UnlockBits, which has to come before DrawImage.
-            System.Drawing.Imaging.BitmapData bmpData = attachImage.LockBits(new Rectangle(0, 0, attachImage.Width, attachImage.Height), System.Drawing.Imaging.ImageLockMode.ReadWrite, System.Drawing.Imaging.PixelFormat.Format16bppRgb565);
+            // The pixels are handed out as 32-bit ARGB (GDI+ on Mono locks no 16-bit formats). GDI+
+            // writes them back into the bitmap at UnlockBits, which has to come before DrawImage.
+            System.Drawing.Imaging.BitmapData bmpData = attachImage.LockBits(new Rectangle(0, 0, attachImage.Width, attachImage.Height), System.Drawing.Imaging.ImageLockMode.ReadWrite, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
             IntPtr ar = bmpData.Scan0;
             AGGManager.DrawArcLine(ar, Width, Height, outside);
             AGGManager.DrawArcLine(ar, Width, Height, inside);
