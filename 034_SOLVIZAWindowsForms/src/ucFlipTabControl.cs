@@ -7,6 +7,13 @@ using SOLVIZA.Windows.Drawing;
 namespace SOLVIZA.Windows.Forms
 {
     /// <summary>
+    /// 傳送SelectIndex內容的特殊EventHandler (named in the namespace, as the screens that use the
+    /// control name it)
+    /// </summary>
+    /// <param name="selectIndex"></param>
+    public delegate void OnFlipTabControlSelectIndexChangedEventHandler(int selectIndex);
+
+    /// <summary>
     /// Contains a stack of tab pages that can be flipped horizontally, with page indicators in the footer.
     /// </summary>
     public class ucFlipTabControl : ucPanel
@@ -25,12 +32,6 @@ namespace SOLVIZA.Windows.Forms
         #endregion
 
         #region public members
-        /// <summary>
-        /// 傳送SelectIndex內容的特殊EventHandler
-        /// </summary>
-        /// <param name="selectIndex"></param>
-        public delegate void OnFlipTabControlSelectIndexChangedEventHandler(int selectIndex);
-
         /// <summary>
         /// 因為SelectIndex變更時，傳送SelectIndex讓關心的人知道。
         /// </summary> 

@@ -9,19 +9,21 @@ using SOLVIZA.Windows.Forms.Keyboard;
 
 namespace SOLVIZA.Windows.Forms
 {
+    // The keyboard's handlers stand in the namespace, where the screens that use it name them.
+    public delegate void OnFullKeyboardClickEventHander(char c);
+    public delegate void OnKeyboardEnterEventHander();
+    public delegate void OnKeyboardLanguageChangedEventHandler(bool isChinese);
+
     /// <summary>
     /// Full on-screen keyboard of fixed size. It switches among lowercase, uppercase and two symbol
     /// panels, repeats held keys, and supports arrow-key navigation across four rows.
     /// </summary>
     public class ucKeypad : ucBaseControl
     {
-        public delegate void OnFullKeyboardClickEventHander(char c);
         public event OnFullKeyboardClickEventHander OnFullKeyboardClick;
 
-        public delegate void OnKeyboardEnterEventHander();
         public event OnKeyboardEnterEventHander OnKeyboardEnter;
 
-        public delegate void OnKeyboardLanguageChangedEventHandler(bool isChinese);
         public event OnKeyboardLanguageChangedEventHandler OnKeyboardLanguageChanged;
 
         private const int FULLKEYBOARD_HEIGHT = 350;
