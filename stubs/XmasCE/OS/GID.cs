@@ -1,5 +1,6 @@
 // Stand-in for the outside framework's XmasCE.OS.GID: the gesture ids of GESTUREINFO.dwID, in both
-// spellings that the callers use. END and INERTIA also combine with PAN, as GestureFlag does.
+// spellings that the callers use. The stand-in's gestures carry begin, end and inertia of a pan in
+// dwFlags (GF); INERTIA is only a value for the callers that name it.
 namespace XmasCE.OS
 {
     public static class GID

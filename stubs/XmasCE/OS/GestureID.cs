@@ -1,4 +1,4 @@
-// Stand-in for the outside framework's XmasCE.OS.GestureID: the gesture ids of GID as an enum.
+// Stand-in for the outside framework's XmasCE.OS.GestureID: the gesture ids of GID under a second name.
 namespace XmasCE.OS
 {
     public static class GestureID

@@ -151,7 +151,7 @@ namespace XmasCE.OS
         public static bool PostMessage(IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam)
         {
             Control control = Control.FromHandle(hWnd);
-            if (control == null || control.IsDisposed)
+            if (control == null || control.IsDisposed || !control.IsHandleCreated)
                 return false;
             control.BeginInvoke(new MethodInvoker(() => SendMessage(hWnd, (WM)msg, wParam, lParam)));
             return true;
