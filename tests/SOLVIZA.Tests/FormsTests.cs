@@ -11,8 +11,10 @@ namespace SOLVIZA.Tests
 {
     /// <summary>
     /// The touch controls of 034 on a real window under Xvfb: the clicks are real X pointer
-    /// events (XTest), which Mono turns into the mouse events the gesture stand-in reads.
+    /// events (XTest), which Mono turns into the mouse events the gesture stand-in reads. Tests
+    /// that show windows share the "GUI" collection, so that they do not run at the same time.
     /// </summary>
+    [Collection("GUI")]
     public class FormsTests
     {
         [DllImport("libX11.so.6")] private static extern IntPtr XOpenDisplay(string name);
