@@ -2,12 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using SelreFen.Application.Core;
-using SelreFen.Comm.Dispatcher;
+using XmasCE.Application.Core;
+using XmasCE.Comm.Dispatcher;
 using SOLVIZA.Core;
-using SOLVIZA.Exception;
 using SOLVIZA.Core.Settings;
-using SelreFen.IO.Log;
+using XmasCE.IO.Log;
 using SOLVIZA.Core.Platform.BMP;
 using SOLVIZA.Module.Base;
 using SOLVIZA.Module.Common;
@@ -97,7 +96,7 @@ namespace SOLVIZA.Module.Pressure
         /// Private, so the only instance comes from Entity. The range set here (300 to 1250 hPa) is
         /// replaced when Initialize runs.
         /// </summary>
-        private BMP() : base(new Guid("00000000-0064-0001-0000-000000000036"), "ATM", FunctionType.InternalAtmosphere, ImagesManager.Channel.Barotemer, ImagesManager.Channel.Barotemer_White)
+        private BMP() : base(new Guid("00000000-0064-0001-0000-000000000036"), "ATM", FunctionType.InternalAtmosphere, ImagesManager.Channel.Barotemer, ImagesManager.Channel.Barotemer_White, null, null, 1, false)
         {
             InnerRange = new TPressureRange(6, 300, 1250, PressureUnit.hPa, string.Empty, PressureType.Atm);
             PRange = new TPressureRange(6, 300, 1250, PressureUnit.hPa, string.Empty, PressureType.Atm);
@@ -121,12 +120,12 @@ namespace SOLVIZA.Module.Pressure
             if (string.IsNullOrEmpty(SN))
                 SN = "BMP388";
 
-            InnerRange = new TPressureRange(string.Empty, 6, 100, 1250, PressureUnit.hPa, string.Empty, -1 * 0.032542 * 0.85, 1.2 * 0.85);
+            InnerRange = new TPressureRange(string.Empty, 6, 100, 1250, PressureUnit.hPa, string.Empty, -1 * 0.032542 * 0.85, 1.2 * 0.85, 7, PressureType.Atm);
             // PRange copies InnerRange and then takes the saved unit. This must happen before the
             // vars below are created, because each var is built from PRange.
             PRange = new TPressureRange(InnerRange);
 
-            PRange.SetUnit(Units.GetUnitById(PMChannelSettings.UnitID));
+            TRange.SetUnit(PRange, Units.GetUnitById(PMChannelSettings.UnitID));
             SensorRawVar = new TPressureVar(PRange);
             SensorTrimmedVar = new TPressureVar(PRange);
             TV = new TPressureVar(PRange);
@@ -151,24 +150,24 @@ namespace SOLVIZA.Module.Pressure
 
             PressureType trimmentPtype = (SensorTrimmedVar as TPressureVar).PType;
             if (SensorRawVar != null)
-                SensorRawVar.SetValue(processValues[0], PressureUnit.kPa);
+                TVar.SetValue(SensorRawVar, processValues[0], PressureUnit.kPa);
 
             if (SensorTrimmedVar != null)
-                SensorTrimmedVar.SetValue(processValues[1], PressureUnit.kPa);
+                TVar.SetValue(SensorTrimmedVar, processValues[1], PressureUnit.kPa);
 
             if (TV != null)
-                TV.SetValue(processValues[2], PressureUnit.kPa);
+                TVar.SetValue(TV, processValues[2], PressureUnit.kPa);
 
             if (FV != null)
-                FV.SetValue(processValues[3], PressureUnit.kPa);
+                TVar.SetValue(FV, processValues[3], PressureUnit.kPa);
 
             double targetValue = processValues[4];
             // Only the target value is converted from dataPType to the pressure type of the
             // trimmed var before it is stored.
             targetValue = Helper.PTypeConvert(targetValue, PressureUnit.kPa, dataPType, trimmentPtype);
-            TaredVar.SetValue(targetValue, PressureUnit.kPa);
+            TVar.SetValue(TaredVar, targetValue, PressureUnit.kPa);
 
-            TemperatureVar.SetValue(processValues[5], TemperatureUnit.C);
+            TVar.SetValue(TemperatureVar, processValues[5], TemperatureUnit.C);
 
             // Events are raised only after every value is set, so listeners read one consistent
             // sample.
@@ -181,7 +180,7 @@ namespace SOLVIZA.Module.Pressure
         public void SetTemperatureUnit(TemperatureUnit unit)
         {
             SystemSettings.TempUnitID = unit.Id;
-            TemperatureVar.SetUnit(unit, 4, 2);
+            TVar.SetUnit(TemperatureVar, unit, 4, 2);
         }
 
         public override bool SetUnit(Unit targetUnit)
@@ -202,17 +201,17 @@ namespace SOLVIZA.Module.Pressure
                 ps.UnitID = cf.UnitID;
                 ps.PType = cf.PType;
                 ps.Digits = cf.Digits;
-                PRange.SetPUnitAndPType((PressureUnit)Units.GetUnitById(ps.UnitID), ps.PType, InnerRange);//范围
+                TPressureRange.SetPUnitAndPType(PRange, (PressureUnit)Units.GetUnitById(ps.UnitID), ps.PType, InnerRange);//范围
 
-                PRange.SetDigits(ps.Digits);
+                TRange.SetDigits(PRange, ps.Digits);
 
                 //Tare测量
-                TaredVar.SetUnit(PRange.Unit, PRange.Digits, PRange.Decimals);
+                TVar.SetUnit(TaredVar, PRange.Unit, PRange.Digits, PRange.Decimals);
                 // Uses 100 as the atmosphere value when no GetAtmosphere provider is attached.
                 double atm = 100;
                 if (GetAtmosphere != null)
                     atm = GetAtmosphere.Invoke();
-                (TaredVar as TPressureVar).SetPType(PRange.PType, atm);
+                TPressureVar.SetPType(TaredVar as TPressureVar, PRange.PType, atm);
 
                 TriggerOnChannelConfigChanged(CurrentConfig);
 

@@ -7,12 +7,11 @@ using System.ComponentModel;
 using XmasCE.Comm.Core;
 using XmasCE.IO.Log;
 using XmasCE.Protocols.Ascii;
-using XmasCE.Conversion.Number;
 using XmasCE.Application.Core;
 using SOLVIZA.Resources;
 using SOLVIZA.Core;
+using Settings = SOLVIZA.Core.Settings;
 using SOLVIZA.Core.Settings;
-using SOLVIZA.Core.Data;
 using SOLVIZA.Communication.Comm.Clients;
 
 using SOLVIZA.Module.Base;
@@ -1067,6 +1066,11 @@ namespace SOLVIZA.Module.Pressure
             _moduleBThread.IsBackground = true;
             Helper.SetThreadAffinity(_moduleBThread);
             _moduleBThread.Start();
+
+            _moduleDiffThread = new Thread(OnModuleDiffPolling);
+            _moduleDiffThread.IsBackground = true;
+            Helper.SetThreadAffinity(_moduleDiffThread);
+            _moduleDiffThread.Start();
 
             commClients[0].Close();
             commClients[1].Close();
