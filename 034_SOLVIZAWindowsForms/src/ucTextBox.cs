@@ -218,14 +218,15 @@ namespace SOLVIZA.Windows.Forms
             });
         }
 
-        /// <summary>Runs code that moves the caret or changes the text, then repaints.</summary>
+        /// <summary>Runs code that moves the caret or changes the text, then repaints (and tells of a new text).</summary>
         public void ReDrawCaret(DrawCaretDelegate code)
         {
             XmasCE.OS.UIHelper.UIThread(this, delegate
             {
+                string before = Text;
                 code();
                 Refresh();
-                if (TextChanged != null)
+                if (TextChanged != null && Text != before)
                     TextChanged(this, EventArgs.Empty);
             });
         }
