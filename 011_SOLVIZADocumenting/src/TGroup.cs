@@ -1,6 +1,5 @@
 using System;
 
-using SOLVIZA.Documenting.DataInterface.Group;
 using SOLVIZA.Documenting.Common;
 
 namespace SOLVIZA.Documenting

@@ -1,4 +1,4 @@
-using SelreFen.Application.Core;
+using XmasCE.Application.Core;
 using SOLVIZA.Documenting.Common;
 
 namespace SOLVIZA.Documenting.Base

@@ -80,6 +80,15 @@ namespace SOLVIZA.Documenting.Base
         {
             _List = list;
         }
+        /// <summary>
+        /// Puts each stored point back under its repeat and status.
+        /// </summary>
+        public TResultContactPointList(DITResultContactPointList diList)
+        {
+            if (diList.ResultPoints != null)
+                foreach (DITResultContactPoint diPoint in diList.ResultPoints)
+                    this[diPoint.RepeatIndex, diPoint.SwStatus] = diPoint;
+        }
         public void Clear()
         {
             _List.Clear();

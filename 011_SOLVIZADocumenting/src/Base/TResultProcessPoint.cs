@@ -1,5 +1,4 @@
 using System;
-using SOLVIZA.Documenting.Conditions;
 using SOLVIZA.Documenting.Instruments;
 using SOLVIZA.Documenting.DataInterface.Base;
 using System.Collections.Generic;

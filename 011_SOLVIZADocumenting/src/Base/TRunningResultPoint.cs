@@ -1,6 +1,5 @@
 using SOLVIZA.Module;
 using SOLVIZA.Module.Common;
-using SOLVIZA.Module.DiscreteModules;
 using XmasCE.Application.Core;
 using XmasCE.Conversion;
 

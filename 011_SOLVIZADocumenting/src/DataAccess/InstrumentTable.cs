@@ -13,7 +13,6 @@ using XmasCE.Data.SQLite;
 using SOLVIZA.Documenting.Common;
 using SOLVIZA.Documenting.DataInterface;
 using SOLVIZA.Documenting.DataInterface.Instruments;
-using SOLVIZA.Documenting.Interface;
 using SOLVIZA.Documenting.Search;
 using SOLVIZA.Documenting.Helper;
 using SOLVIZA.Documenting.DataAccess;
@@ -788,7 +787,7 @@ namespace SOLVIZA.Documenting.DataAccess
             // count and LatestCount. For example, count 50 with LatestCount 20 gives limit 20.
             // Without it there is no order by, so the row order is whatever SQLite returns.
             if (condication.LatestCount > 0)
-                condition.Append(" order by rowid desc limit '" + Math.Min<int>(count, condication.LatestCount).ToString() + "' offset '" + offset.ToString() + "'");
+                condition.Append(" order by rowid desc limit '" + Math.Min(count, condication.LatestCount).ToString() + "' offset '" + offset.ToString() + "'");
             else
                 condition.Append(" limit '" + count.ToString() + "' offset '" + offset.ToString() + "'");
 

@@ -10,7 +10,7 @@ using System.Data.SQLite;
 using System.Globalization;
 using System.IO;
 using System.Text;
-using SelreFen.Data.SQLite;
+using XmasCE.Data.SQLite;
 
 namespace SOLVIZA.Documenting.DataAccess
 {

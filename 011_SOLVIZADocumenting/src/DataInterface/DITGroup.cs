@@ -117,6 +117,12 @@ namespace SOLVIZA.Documenting.DataInterface
             UpdateTime = updateTime;
         }
 
+        public DITGroup(TGroup info)
+            : this(info.ID, info.CreationFlag, info.Name, info.Level, info.ParentGroupID,
+                  info.ChildGroupCount, info.ChildTaskCount, info.CreationTime, info.UpdateTime)
+        {
+        }
+
         /// <summary>
         /// A null group converts to null in both directions, so an absent group passes through
         /// without an exception.

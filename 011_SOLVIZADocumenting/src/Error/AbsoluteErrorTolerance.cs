@@ -1,6 +1,6 @@
 using System;
-using SelreFen.Conversion;
-using SelreFen.Application.Core;
+using XmasCE.Conversion;
+using XmasCE.Application.Core;
 using SOLVIZA.Documenting.Common;
 using SOLVIZA.Documenting.DataInterface.Error;
 

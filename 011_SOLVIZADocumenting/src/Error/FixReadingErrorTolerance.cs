@@ -1,6 +1,6 @@
 using System;
-using SelreFen.Application.Core;
-using SelreFen.Conversion;
+using XmasCE.Application.Core;
+using XmasCE.Conversion;
 using SOLVIZA.Documenting.DataInterface.Error;
 namespace SOLVIZA.Documenting.Error
 {
@@ -11,21 +11,21 @@ namespace SOLVIZA.Documenting.Error
     public class FixReadingErrorTolerance : Tolerance
     {
         #region Properties
-        SelreFen.Application.Core.TValue _fixedValue;
+        XmasCE.Application.Core.TValue _fixedValue;
         /// <summary>
         /// Gets or sets the fixed value
         /// </summary>
-        public SelreFen.Application.Core.TValue FixedValue
+        public XmasCE.Application.Core.TValue FixedValue
         {
             get { return _fixedValue; }
             set { _fixedValue = value; }
         }
 
-        SelreFen.Application.Core.TValue _paramValue;
+        XmasCE.Application.Core.TValue _paramValue;
         /// <summary>
         /// Gets or sets the percent value
         /// </summary>
-        public SelreFen.Application.Core.TValue ParamValue
+        public XmasCE.Application.Core.TValue ParamValue
         {
             get { return _paramValue; }
             set { _paramValue = value; }
@@ -37,9 +37,9 @@ namespace SOLVIZA.Documenting.Error
         /// Constructor
         /// </summary>
         public FixReadingErrorTolerance(
-            SelreFen.Application.Core.TValue fix
-            , SelreFen.Application.Core.TValue param
-            , SelreFen.Application.Core.Unit unit)
+            XmasCE.Application.Core.TValue fix
+            , XmasCE.Application.Core.TValue param
+            , XmasCE.Application.Core.Unit unit)
             : base(unit)
         {
             this.FixedValue = fix;
@@ -75,7 +75,7 @@ namespace SOLVIZA.Documenting.Error
         /// <summary>
         /// Gets the maximum tolerange
         /// </summary>
-        public override SelreFen.Application.Core.TValue GetTolerange()
+        public override XmasCE.Application.Core.TValue GetTolerange()
         {
             // Returns the fixed term alone. The reading-proportional part depends on the reading,
             // so it is not included.

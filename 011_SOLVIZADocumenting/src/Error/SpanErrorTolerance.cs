@@ -1,7 +1,7 @@
-using SelreFen.Conversion;
+using XmasCE.Conversion;
 
 using SOLVIZA.Module.ExternalModules;
-using SelreFen.Application.Core;
+using XmasCE.Application.Core;
 using SOLVIZA.Documenting.DataInterface.Error;
 
 namespace SOLVIZA.Documenting.Error

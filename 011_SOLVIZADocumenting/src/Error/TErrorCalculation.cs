@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System;
 using SOLVIZA.Documenting.Base;
 using SOLVIZA.Documenting.Common;
-using SelreFen.Application.Core;
+using XmasCE.Application.Core;
 using SOLVIZA.Module.Common;
 using SOLVIZA.Module.Functions;
 using SOLVIZA.Documenting.Instruments;

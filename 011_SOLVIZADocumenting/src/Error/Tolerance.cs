@@ -1,7 +1,7 @@
 using System;
 using SOLVIZA.Documenting.Common;
 using SOLVIZA.Documenting.DataInterface.Error;
-using SelreFen.Application.Core;
+using XmasCE.Application.Core;
 namespace SOLVIZA.Documenting.Error
 {
     /// <summary>
@@ -11,11 +11,11 @@ namespace SOLVIZA.Documenting.Error
     public abstract class Tolerance
     {
         #region Properties
-        SelreFen.Application.Core.Unit _toleranceUnit;
+        XmasCE.Application.Core.Unit _toleranceUnit;
         /// <summary>
         /// Gets or sets the unit of tolerance
         /// </summary>
-        public SelreFen.Application.Core.Unit ToleranceUnit
+        public XmasCE.Application.Core.Unit ToleranceUnit
         {
             get { return _toleranceUnit; }
             set { _toleranceUnit = value; }
@@ -50,7 +50,7 @@ namespace SOLVIZA.Documenting.Error
         /// <summary>
         /// Constructor with parameters
         /// </summary>
-        public Tolerance(SelreFen.Application.Core.Unit unit)
+        public Tolerance(XmasCE.Application.Core.Unit unit)
         {
             this.ToleranceUnit = unit;
         }

@@ -1,14 +1,13 @@
 using System;
 using System.Linq;
 
-using SelreFen.Application.Core;
+using XmasCE.Application.Core;
 
 using SOLVIZA.Module.Common;
 using SOLVIZA.Module.Functions;
 using SOLVIZA.Documenting.Common;
 using SOLVIZA.Documenting.Base;
 using SOLVIZA.Documenting.Error;
-using SOLVIZA.Documenting.ErrorHandling;
 using SOLVIZA.Documenting.Search;
 using SOLVIZA.Documenting.DataInterface.Instruments;
 

@@ -5,7 +5,7 @@ using XferFunc = SOLVIZA.Module.Functions.TXferFunction;
 using TaskError = SOLVIZA.Documenting.Error.TError;
 using TestInfo = SOLVIZA.Documenting.Base.TTestInfo;
 using SOLVIZA.Documenting.Base;
-using SelreFen.Conversion;
+using XmasCE.Conversion;
 using System.Reflection;
 using System.Linq;
 using SOLVIZA.Documenting.Common;

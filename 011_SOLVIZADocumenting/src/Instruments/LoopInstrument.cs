@@ -1,6 +1,5 @@
 using System;
 using SOLVIZA.Module.Common;
-using SOLVIZA.Module.Calibrators;
 using SOLVIZA.Documenting.Error;
 using SOLVIZA.Module.Functions;
 using SOLVIZA.Core;
@@ -9,7 +8,7 @@ using SOLVIZA.Module;
 using SOLVIZA.Documenting.Common;
 using SOLVIZA.Documenting.Base;
 using SOLVIZA.Documenting.Search;
-using SelreFen.Application.Core;
+using XmasCE.Application.Core;
 namespace SOLVIZA.Documenting.Instruments
 {
     /// <summary>

@@ -8,7 +8,7 @@ using SOLVIZA.Core.Module;
 using SOLVIZA.Module;
 using SOLVIZA.Module.Common;
 using SOLVIZA.Module.Functions;
-using SelreFen.Application.Core;
+using XmasCE.Application.Core;
 using SOLVIZA.Documenting.DataInterface.Instruments;
 namespace SOLVIZA.Documenting.Instruments
 {

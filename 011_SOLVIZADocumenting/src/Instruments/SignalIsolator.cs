@@ -1,5 +1,5 @@
 using System;
-using SelreFen.Application.Core;
+using XmasCE.Application.Core;
 using SOLVIZA.Documenting.Common;
 using SOLVIZA.Module.Common;
 using SOLVIZA.Module.Functions;

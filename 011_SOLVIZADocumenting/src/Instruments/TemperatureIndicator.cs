@@ -1,5 +1,5 @@
 using System;
-using SelreFen.Application.Core;
+using XmasCE.Application.Core;
 using SOLVIZA.Documenting.Common;
 using SOLVIZA.Module.Common;
 using SOLVIZA.Module.ChannelConfigs;
@@ -7,7 +7,7 @@ using SOLVIZA.Module.Functions;
 using SOLVIZA.Documenting.Base;
 using SOLVIZA.Documenting.Error;
 using SOLVIZA.Documenting.Search;
-using SelreFen.Formulae;
+using XmasCE.Formulae;
 using SOLVIZA.Documenting.DataInterface.Instruments;
 
 namespace SOLVIZA.Documenting.Instruments

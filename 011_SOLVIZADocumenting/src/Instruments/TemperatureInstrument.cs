@@ -5,22 +5,22 @@ using System.Text;
 using SOLVIZA.Documenting.Common;
 using SOLVIZA.Documenting.Base;
 using SOLVIZA.Documenting.Error;
-using SelreFen.Formulae.Functions;
-using SelreFen.Formulae;
+using XmasCE.Formulae;
 using SOLVIZA.Documenting.Search;
-using SelreFen.Application.Core;
+using XmasCE.Application.Core;
 using SOLVIZA.Core;
 using SOLVIZA.Core.Module;
 using SOLVIZA.Module;
 using SOLVIZA.Module.Common;
 using SOLVIZA.Module.Functions;
-using SelreFen.SensorLib;
+using XmasCE.SensorLib;
 using SOLVIZA.Module.ExternalModules;
 using SOLVIZA.Module.ChannelConfigs;
-using SelreFen.Formulae.Temperature;
-using SelreFen.Formulae.Temperature.TCS;
-using SelreFen.Formulae.Temperature.RTDS;
-using SelreFen.SensorLib.DataAccess;
+using XmasCE.Formulae.Temperature;
+using XmasCE.Formulae.Temperature.TCS;
+using XmasCE.Formulae.Temperature.RTDS;
+using XmasCE.SensorLib.DataAccess;
+using SearchCondition = XmasCE.SensorLib.DataAccess.SearchCondition;
 namespace SOLVIZA.Documenting.Instruments
 {
     /// <summary>
@@ -217,7 +217,7 @@ namespace SOLVIZA.Documenting.Instruments
 
                 if (this.IsTC)
                 {
-                    thsensor = SelreFen.Formulae.Temperature.TCS.TC.GetTCByName(this.TSensorName);
+                    thsensor = XmasCE.Formulae.Temperature.TCS.TC.GetTCByName(this.TSensorName);
                     if (thsensor == null)
                     {
                         // Only writable (non-read-only) stored sensors whose name matches
@@ -246,7 +246,7 @@ namespace SOLVIZA.Documenting.Instruments
                         }
                     }
                     if (thsensor == null)//如果没有的话，取K型热电偶
-                        thsensor = SelreFen.Formulae.Temperature.TCS.TC.K;
+                        thsensor = XmasCE.Formulae.Temperature.TCS.TC.K;
                 }
                 else
                 {

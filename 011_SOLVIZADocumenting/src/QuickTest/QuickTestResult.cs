@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using SOLVIZA.Documenting.Base;
-using SelreFen.Application.Core;
+using XmasCE.Application.Core;
 using SOLVIZA.Documenting.Instruments;
 using SOLVIZA.Documenting.Error;
 namespace SOLVIZA.Documenting.QuickTest
@@ -174,7 +174,7 @@ namespace SOLVIZA.Documenting.QuickTest
             this.Temperature = diResult.Temperature;
             // The stored unit id is looked up and cast. The explicit cast throws
             // InvalidCastException if the id names a unit that is not a TemperatureUnit.
-            this.TemperatureUnit = (TemperatureUnit)SelreFen.Application.Core.Units.GetUnitById(diResult.TemperatureUnit);
+            this.TemperatureUnit = (TemperatureUnit)XmasCE.Application.Core.Units.GetUnitById(diResult.TemperatureUnit);
             this.Humidity = diResult.Humidity;
             this.Device = diResult.Device;
             this.CalculateError = diResult.CalculateError;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
-using SOLVIZA.Seriallize.ProtoBuf;
 using ProtoBuf;
-using SelreFen.Application.Core;
+using XmasCE.Application.Core;
 using SOLVIZA.Documenting.Common;
 using SOLVIZA.Documenting.Base;
 

@@ -3,8 +3,7 @@ using System.Collections.Generic;
 using SOLVIZA.Documenting.Common;
 using SOLVIZA.Documenting.Base;
 using SOLVIZA.Documenting.Error;
-using SOLVIZA.Seriallize.ProtoBuf;
-using SelreFen.Application.Core;
+using XmasCE.Application.Core;
 using ProtoBuf;
 
 namespace SOLVIZA.Documenting.DataInterface.Base

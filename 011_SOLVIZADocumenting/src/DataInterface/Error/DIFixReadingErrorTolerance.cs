@@ -2,7 +2,6 @@ using SOLVIZA.Module.Common;
 using XmasCE.Application.Core;
 using SOLVIZA.Documenting.Error;
 using SOLVIZA.Documenting.DataInterface.Error;
-using SOLVIZA.Documenting.Metadata;
 using ProtoBuf;
 
 namespace SOLVIZA.Documenting.DataInterface.Error

@@ -1,7 +1,6 @@
 using ProtoBuf;
 using SOLVIZA.Documenting.Error;
 using SOLVIZA.Documenting.Common;
-using XmasCE.Application.Common;
 namespace SOLVIZA.Documenting.DataInterface.Error
 {
     /// <summary>

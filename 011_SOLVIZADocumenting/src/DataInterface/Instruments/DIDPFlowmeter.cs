@@ -1,15 +1,12 @@
-using SelreFen.Application.Core;
-using SelreFen.IO.Data.SQLite;
+using XmasCE.Application.Core;
 using SOLVIZA.Documenting.Common;
 using SOLVIZA.Documenting.DataInterface.Error;
-using SOLVIZA.Documenting.DataInterface.FlowModel;
 using SOLVIZA.Documenting.DataInterface.Base;
 using SOLVIZA.Documenting.DataInterface.Search;
 using SOLVIZA.Documenting.DataInterface.XFerFunction;
 using SOLVIZA.Module.ChannelConfigs;
 using SOLVIZA.Module.Common;
 using SOLVIZA.Module.Functions;
-using SOLVIZA.Seriallize.ProtoBuf;
 using SOLVIZA.Documenting.Instruments;
 using ProtoBuf;
 using System;

@@ -6,7 +6,6 @@ using SOLVIZA.Documenting.DataInterface.Base;
 using SOLVIZA.Documenting.DataInterface.XFerFunction;
 using SOLVIZA.Documenting.DataInterface.Error;
 using SOLVIZA.Documenting.DataInterface.Search;
-using SOLVIZA.Documenting.Module;
 namespace SOLVIZA.Documenting.DataInterface.Instruments
 {
     /// <summary>

@@ -6,8 +6,6 @@ using SOLVIZA.Documenting.DataInterface.Base;
 using SOLVIZA.Documenting.DataInterface.XFerFunction;
 using SOLVIZA.Documenting.DataInterface.Error;
 using SOLVIZA.Documenting.DataInterface.Search;
-using SOLVIZA.Documenting.Module;
-using SOLVIZA.Documenting.Rules;
 
 namespace SOLVIZA.Documenting.DataInterface.Instruments
 {

@@ -1,19 +1,15 @@
 using SOLVIZA.Documenting.Common;
 using SOLVIZA.Documenting.DataInterface.Base;
 using SOLVIZA.Documenting.DataInterface.Error;
-using SOLVIZA.Documenting.DataInterface.FlowModel;
 using SOLVIZA.Documenting.DataInterface.Search;
-using SOLVIZA.Documenting.DataInterface.SensorModel;
 using SOLVIZA.Documenting.DataInterface.XFerFunction;
 using SOLVIZA.Documenting.Instruments;
 using SOLVIZA.Module.Common;
 using SOLVIZA.Module.Functions;
-using SOLVIZA.Seriallize.ProtoBuf;
 using ProtoBuf;
 using System;
 using System.Data.SQLite;
-using SelreFen.Application.Core;
-using SelreFen.IO.Data.SQLite;
+using XmasCE.Application.Core;
 
 namespace SOLVIZA.Documenting.DataInterface.Instruments
 {

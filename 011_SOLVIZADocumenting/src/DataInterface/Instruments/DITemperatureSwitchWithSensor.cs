@@ -7,7 +7,6 @@ using SOLVIZA.Documenting.DataInterface.Instruments;
 using SOLVIZA.Documenting.DataInterface.XFerFunction;
 using SOLVIZA.Documenting.DataInterface.Search;
 using SOLVIZA.Documenting.Common;
-using SOLVIZA.Module.ProtoBufInterface;
 using SOLVIZA.Module.Common;
 using SOLVIZA.Module.ChannelConfigs;
 

@@ -6,13 +6,9 @@ using SOLVIZA.Documenting.DataInterface.Base;
 using SOLVIZA.Documenting.DataInterface.XFerFunction;
 using SOLVIZA.Documenting.DataInterface.Error;
 using SOLVIZA.Documenting.DataInterface.Search;
-using SOLVIZA.Documenting.Module;
 using SOLVIZA.Documenting.QuickTest;
 using SOLVIZA.Documenting.Common;
-using SOLVIZA.Module.ProtoBufInterface;
 using SOLVIZA.Module.Common;
-using SOLVIZA.Documenting.Task;
-using SOLVIZA.Module.Standards;
 using XmasCE.Application.Core;
 
 namespace SOLVIZA.Documenting.DataInterface.QuickTest

@@ -9,9 +9,9 @@ using SOLVIZA.Documenting.Base;
 using SOLVIZA.Documenting.Error;
 using SOLVIZA.Documenting.Search;
 using SOLVIZA.Documenting.DataInterface.Instruments;
-using SelreFen.SensorLib;
+using XmasCE.SensorLib;
 using SOLVIZA.Module.ChannelConfigs;
-using SelreFen.Application.Core;
+using XmasCE.Application.Core;
 namespace SOLVIZA.Documenting.Instruments.Temperature
 {
     /// <summary>

@@ -8,7 +8,7 @@ using SOLVIZA.Module;
 using SOLVIZA.Documenting.Common;
 using SOLVIZA.Documenting.Base;
 using SOLVIZA.Documenting.Search;
-using SelreFen.Application.Core;
+using XmasCE.Application.Core;
 namespace SOLVIZA.Documenting.Instruments.Valve
 {
     /// <summary>

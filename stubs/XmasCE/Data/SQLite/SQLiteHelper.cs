@@ -23,7 +23,7 @@ namespace XmasCE.Data.SQLite
                 return command.ExecuteScalar();
         }
 
-        public static DataSet ExecuteDataSet(SQLiteConnection connection, string commandText, SQLiteParameter[] parameters)
+        public static DataSet ExecuteDataSet(SQLiteConnection connection, string commandText, params SQLiteParameter[] parameters)
         {
             using (SQLiteCommand command = new SQLiteCommand(commandText, connection))
             {

@@ -1,0 +1,13 @@
+namespace SOLVIZA.Documenting.Common
+{
+    /// <summary>
+    /// The direction of a test point in the process: rising (UP) or falling (DOWN).
+    /// </summary>
+    public enum ProcessDirection
+    {
+        UP,
+        DOWN,
+
+        Up = UP
+    }
+}

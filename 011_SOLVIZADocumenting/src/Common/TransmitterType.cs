@@ -1,0 +1,13 @@
+namespace SOLVIZA.Documenting.Common
+{
+    /// <summary>
+    /// How a transmitter reports its output: analog current, HART, Foundation Fieldbus or Profibus PA.
+    /// </summary>
+    public enum TransmitterType
+    {
+        Analog,
+        HART,
+        FF,
+        PA
+    }
+}
