@@ -161,7 +161,7 @@ namespace SOLVIZA.Documenting.DataAccess
         {
             StringBuilder builder = new StringBuilder();
             string cmd = "select resultTable.*,instrumentTable.category from resultTable inner join instrumentTable on " +
-                "resultTable.taskID = instrumentTable.id where resultTable.taskID = \"" + taskID.ToString() + "\"";
+                "resultTable.taskID = instrumentTable.id where resultTable.taskID = '" + taskID.ToString() + "'";
 
             builder.AppendFormat(CultureInfo.InvariantCulture, cmd);
             DataSet set = TSQLiteHelper.GetPage(builder.ToString());
@@ -180,7 +180,7 @@ namespace SOLVIZA.Documenting.DataAccess
         internal static List<DITRsultInfoHeader> LoadResultsByTaskID(Guid taskID, int offsetIndex, int count)
         {
             StringBuilder builder = new StringBuilder();
-            string cmd = "select resultTable.*,instrumentTable.category from resultTable inner join instrumentTable on resultTable.taskID = instrumentTable.id where resultTable.taskID = \"" + taskID.ToString() + "\""
+            string cmd = "select resultTable.*,instrumentTable.category from resultTable inner join instrumentTable on resultTable.taskID = instrumentTable.id where resultTable.taskID = '" + taskID.ToString() + "'"
                         + string.Format(" order by executeTime limit {0} offset {1}", count, offsetIndex);
 
             builder.AppendFormat(CultureInfo.InvariantCulture, cmd);

@@ -16,7 +16,7 @@ namespace SOLVIZA.Documenting.Helper
     {
         static readonly int database_version = 1;
 
-        static readonly string dataFilePath = String.Format(@"{0}\TaskData.db", Core.FilePath.SDCard);
+        static readonly string dataFilePath = String.Format(@"{0}/TaskData.db", Core.FilePath.SDCard);
         static SQLiteConnection connection = null;
          /// <summary>
         /// 数据库连接对象
@@ -30,7 +30,7 @@ namespace SOLVIZA.Documenting.Helper
         static TSQLiteHelper()
         {
             if (!Directory.Exists(Core.FilePath.SDCard))
-                dataFilePath = String.Format(@"{0}\TaskData.db", Core.FilePath.Profiles_Task);
+                dataFilePath = String.Format(@"{0}/TaskData.db", Core.FilePath.Profiles_Task);
 
             //文件不存时，创建一个新的
             if (!File.Exists(dataFilePath))
