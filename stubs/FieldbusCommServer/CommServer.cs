@@ -146,12 +146,13 @@ namespace FieldbusCommServer
                 case "HartInfo": return DeviceNotFound;
                 case "FwInit": firmware = new List<byte>(); return Hex(a[2]).Length == 144 ? Ok : FirmwareError;
                 case "FwBlock":
-                    if (firmware == null || uint.Parse(a[1]) != firmware.Count)
+                    // Blocks come in order, numbered (FF) or by offset (PA): the number is not checked.
+                    if (firmware == null)
                         return FirmwareError;
                     firmware.AddRange(Hex(a[2]));
                     return Ok;
                 case "FwTerm":
-                    short result = firmware != null && uint.Parse(a[1]) == firmware.Count ? Ok : FirmwareError;
+                    short result = firmware != null && firmware.Count > 0 ? Ok : FirmwareError;
                     firmware = null;
                     return result;
             }
@@ -166,7 +167,7 @@ namespace FieldbusCommServer
                 case "Menu": return Menu(device, answer);
                 case "Scheduled": answer.Add(device.Scheduled ? "1" : "0"); return Ok;
                 case "Schedule": device.Scheduled = true; return Ok;
-                case "Get": return Get(device, a[3], p => answer.Add(p.Value));
+                case "Get": return Get(device, a[3], p => answer.Add(Text(p)));
                 case "Unit": return Get(device, a[3], p => { answer.Add(p.Unit); answer.Add(p.UnitCode.ToString()); });
                 case "Set": return Set(device, device.Param(a[3]), a[4]);
                 case "SetMember": return SetMember(device, int.Parse(a[2]), int.Parse(a[3]), a[4]);
@@ -308,6 +309,13 @@ namespace FieldbusCommServer
                 return ParamNotFound;
             read(param);
             return Ok;
+        }
+
+        /// <summary>What a read answers: the label of an enumerated parameter's value, else the value.</summary>
+        private static string Text(SimParam param)
+        {
+            string label = param.Labels.FirstOrDefault(l => l.Split('=')[0] == param.Value);
+            return label != null ? label.Substring(label.IndexOf('=') + 1) : param.Value;
         }
 
         /// <summary>
