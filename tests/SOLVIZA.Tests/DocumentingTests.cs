@@ -123,6 +123,11 @@ namespace SOLVIZA.Tests
             Assert.Equal(1, GroupTableManager.Load(folder.ID).ChildTaskCount);
             Assert.Equal(folder.ID, GroupTableManager.LoadGroups(parent.ID, 0, 10)[0].ID);
             Assert.Equal(folder.ID, InstrumentTableManager.GetGroup(instrument.ID).ID);
+            // The remote search of a folder's tasks, as the SCPI command reads it from "0,1;5,<id>".
+            SCPITaskSearchCondition condition = new SCPITaskSearchCondition { GroupGuid = folder.ID, GroupIdFlagEnable = true };
+            condition.Categorys.Add((int)InstrumentCategory.PressureTransmitter);
+            Assert.Equal(1, InstrumentTableManager.GetSCPISearchCount(condition));
+            Assert.Equal(instrument.ID, InstrumentTableManager.GetSCPISearchTasks(condition, 0, 10)[0].ID);
 
             GroupTableManager.Delete(parent.ID);
             Assert.False(GroupTableManager.IsGroupExist(parent.ID));
