@@ -1,0 +1,10 @@
+namespace SOLVIZA.Windows.Forms
+{
+    public enum IndexButtonStyle
+    {
+        None,
+        Check,
+        Index,
+        Selections,
+    }
+}

@@ -1,0 +1,11 @@
+namespace SOLVIZA.Windows.Forms
+{
+    public enum VerticalAlignment
+    {
+        Top,
+        Middle,
+        Bottom,
+        Near = Top,
+        Center = Middle,
+    }
+}
