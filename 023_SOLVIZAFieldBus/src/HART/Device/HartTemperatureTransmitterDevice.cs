@@ -342,6 +342,16 @@ namespace SOLVIZA.FieldBus.HART.Device
         public virtual string GetWiresName(byte value) { return value.ToString(); }
         public virtual string GetSensorStatusName(byte value) { return value.ToString(); }
         public virtual string GetCJCTypeName(int sensorNo, byte value) { return value.ToString(); }
+        public virtual string GetSensorUnitName(byte value) { return UnitName(value); }
+        public virtual string GetCJCUnitName(byte value) { return UnitName(value); }
+        public virtual Dictionary<byte, string> GetCJCUnitNames() { return GetSensorRTDUnitNames(); }
+
+        private static string UnitName(byte code)
+        {
+            HUnit unit = HUnit.GetUnitByCode(code);
+            return unit == null ? code.ToString() : unit.Name;
+        }
+
         public virtual Dictionary<byte, string> GetSensorNames(int sensorNo) { return new Dictionary<byte, string>(); }
         public virtual Dictionary<byte, string> GetWiresNames() { return new Dictionary<byte, string>(); }
         public virtual Dictionary<byte, string> GetSensor02WiresNames() { return GetWiresNames(); }
