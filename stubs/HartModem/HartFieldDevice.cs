@@ -13,6 +13,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.Threading;
+using CommDevices;
 using SOLVIZA.Core.Platform.TdxAllLibraries;
 
 namespace HartModem
@@ -21,26 +22,12 @@ namespace HartModem
     {
         [DllImport("__Internal")] private static extern void mono_dllmap_insert(IntPtr assembly, string dll, string func, string tdll, string tfunc);
         [DllImport("libhartmodem.so")] private static extern void Modem_RaiseInterrupt(uint sysIntr);
-        [DllImport("libc", SetLastError = true)] private static extern int posix_openpt(int flags);
-        [DllImport("libc")] private static extern int grantpt(int fd);
-        [DllImport("libc")] private static extern int unlockpt(int fd);
-        [DllImport("libc")] private static extern IntPtr ptsname(int fd);
-        [DllImport("libc")] private static extern int open(string path, int flags);
-        [DllImport("libc")] private static extern IntPtr read(int fd, byte[] buffer, IntPtr count);
-        [DllImport("libc")] private static extern IntPtr write(int fd, byte[] buffer, IntPtr count);
-        [DllImport("libc")] private static extern int close(int fd);
-        [DllImport("libc")] private static extern int tcgetattr(int fd, byte[] termios);
-        [DllImport("libc")] private static extern void cfmakeraw(byte[] termios);
-        [DllImport("libc")] private static extern int tcsetattr(int fd, int action, byte[] termios);
-        [DllImport("libc")] private static extern int fcntl(int fd, int cmd, int arg);
 
-        private const int O_RDWR = 2, O_NOCTTY = 0x100, O_NONBLOCK = 0x800, F_SETFL = 4;
         private static readonly int[] ReadCommands = { 0, 1, 2, 3, 7, 8, 9, 11, 12, 13, 14, 15, 16, 20, 48 };
         private static readonly object plugLock = new object();
         private static bool plugged;
 
-        private int _Master;
-        private readonly int _Slave;
+        private readonly Pty _Pty;
         private readonly Thread _Reader;
         private readonly List<byte> _Input = new List<byte>();
         private readonly gpio.uIo _Ocd = new gpio.uIo { type = gpio.tIoType.AGPIO, number = 94 };
@@ -76,17 +63,8 @@ namespace HartModem
         public HartFieldDevice()
         {
             Plug();
-            _Master = posix_openpt(O_RDWR | O_NOCTTY);
-            if (_Master < 0 || grantpt(_Master) != 0 || unlockpt(_Master) != 0)
-                throw new InvalidOperationException("no pseudo-terminal");
-            PortName = Marshal.PtrToStringAnsi(ptsname(_Master));
-            // Held open so that the driver may close and open its end again.
-            _Slave = open(PortName, O_RDWR | O_NOCTTY);
-            byte[] termios = new byte[256];
-            tcgetattr(_Slave, termios);
-            cfmakeraw(termios);
-            tcsetattr(_Slave, 0, termios);
-            fcntl(_Master, F_SETFL, O_NONBLOCK);
+            _Pty = new Pty("COM2");
+            PortName = _Pty.DevicePath;
             _Reader = new Thread(ReadRequests) { IsBackground = true, Name = "HART field device" };
             _Reader.Start();
         }
@@ -106,14 +84,9 @@ namespace HartModem
         private void ReadRequests()
         {
             byte[] buffer = new byte[256];
-            while (_Master >= 0)
+            int n;
+            while ((n = _Pty.Read(buffer)) > 0)
             {
-                int n = (int)read(_Master, buffer, (IntPtr)buffer.Length);
-                if (n <= 0)
-                {
-                    Thread.Sleep(5);
-                    continue;
-                }
                 for (int i = 0; i < n; i++) _Input.Add(buffer[i]);
                 byte[] reply;
                 while (TakeRequest(out reply))
@@ -121,7 +94,7 @@ namespace HartModem
                     if (reply == null) continue;
                     IntPtr pins = gpio.Gpio_Init(null);
                     gpio.Gpio_SetLevel(pins, _Ocd, gpio.tIoLevel.HIGH);
-                    write(_Master, reply, (IntPtr)reply.Length);
+                    _Pty.Write(reply);
                     Thread.Sleep(20);
                     gpio.Gpio_SetLevel(pins, _Ocd, gpio.tIoLevel.LOW);
                     uint irq = 0;
@@ -295,10 +268,7 @@ namespace HartModem
 
         public void Dispose()
         {
-            int master = _Master;
-            _Master = -1;
-            close(_Slave);
-            close(master);
+            _Pty.Dispose();
         }
     }
 }
