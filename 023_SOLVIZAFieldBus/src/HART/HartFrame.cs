@@ -28,6 +28,7 @@ namespace SOLVIZA.FieldBus.HART
         public byte[] Address;
         public byte Command;
         public ushort ExCommand;
+        /// <summary>Bytes after the status bytes (a request's whole data).</summary>
         public byte ByteCount;
         public byte[] Status;
         public byte[] Data = new byte[0];
@@ -102,8 +103,8 @@ namespace SOLVIZA.FieldBus.HART
                 payload.Add((byte)ExCommand);
             }
             payload.AddRange(Data);
-            ByteCount = (byte)payload.Count;
-            body.Add(ByteCount);
+            ByteCount = (byte)(payload.Count - (Status == null ? 0 : 2));
+            body.Add((byte)payload.Count);
             body.AddRange(payload);
             body.Add(Hart.GetXor(body.ToArray()));
 
@@ -140,17 +141,18 @@ namespace SOLVIZA.FieldBus.HART
             Array.Copy(buffer, i, frame.Address, 0, addressLength);
             i += addressLength;
             frame.Command = buffer[i++];
-            frame.ByteCount = buffer[i++];
-            if (i + frame.ByteCount + 1 > end) return null;
+            int count = buffer[i++];
+            if (i + count + 1 > end) return null;
 
-            byte[] checkBytes = new byte[i + frame.ByteCount - del];
+            byte[] checkBytes = new byte[i + count - del];
             Array.Copy(buffer, del, checkBytes, 0, checkBytes.Length);
-            if (Hart.GetXor(checkBytes) != buffer[i + frame.ByteCount]) return null;
+            if (Hart.GetXor(checkBytes) != buffer[i + count]) return null;
 
-            if (frame.ByteCount < 2) return null;
+            if (count < 2) return null;
+            frame.ByteCount = (byte)(count - 2);
             frame.Status = new byte[] { buffer[i], buffer[i + 1] };
             int dataStart = i + 2;
-            int dataCount = frame.ByteCount - 2;
+            int dataCount = count - 2;
             if (frame.Command == EXTENDED_COMMAND && dataCount >= 2)
             {
                 frame.ExCommand = (ushort)((buffer[dataStart] << 8) | buffer[dataStart + 1]);
