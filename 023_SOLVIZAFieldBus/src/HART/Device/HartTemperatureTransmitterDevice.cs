@@ -5,6 +5,9 @@ using XmasCE.Formulae.Temperature;
 
 namespace SOLVIZA.FieldBus.HART.Device
 {
+    /// <summary>Progress of a long device operation (a sensor trim), in percent.</summary>
+    public delegate void NotifyProcedureEventHandler(int percent);
+
     /// <summary>
     /// A temperature transmitter with up to two sensors. The values of each sensor are cached in
     /// the _i..._01 and _i..._02 fields, which a driver (VDD) of the device fills from the replies
@@ -342,6 +345,18 @@ namespace SOLVIZA.FieldBus.HART.Device
         public virtual string GetWiresName(byte value) { return value.ToString(); }
         public virtual string GetSensorStatusName(byte value) { return value.ToString(); }
         public virtual string GetCJCTypeName(int sensorNo, byte value) { return value.ToString(); }
+        /// <summary>The HART unit code of the sensor being trimmed.</summary>
+        public ushort TargetTrimSensorUnitID { get; set; }
+
+        /// <summary>The calibrator's unit of TargetTrimSensorUnitID (null for a unit it has not).</summary>
+        public XmasCE.Application.Core.Unit TargetTrimSensorSystemUnit
+        {
+            get { return XmasCE.Application.Core.Units.GetUnitByName(UnitName((byte)TargetTrimSensorUnitID)); }
+        }
+
+        /// <summary>Told the progress of a sensor trim, where a driver reports it.</summary>
+        public NotifyProcedureEventHandler OnNotifyProcedure { get; set; }
+
         public virtual string GetSensorUnitName(byte value) { return UnitName(value); }
         public virtual string GetCJCUnitName(byte value) { return UnitName(value); }
         public virtual Dictionary<byte, string> GetCJCUnitNames() { return GetSensorRTDUnitNames(); }
