@@ -8,7 +8,9 @@ namespace SOLVIZA.FieldBus.HART.Common
         Pressure,
         Temperature,
         Flow,
-        FlowCategory = Flow
+        FlowCategory = Flow,
+        /// <summary>A category whose units 009 offers in a unit list; a description names it.</summary>
+        Type4
     }
 
     /// <summary>
