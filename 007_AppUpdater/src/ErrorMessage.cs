@@ -1,4 +1,3 @@
-using SOLVIZA.Core.Io;
 
 namespace App.Updater
 {

@@ -22,7 +22,7 @@ namespace App.Updater
             if (FileOptions == null || FileOptions.Count == 0) return;
             Log.WriteLine("Program", "Copy Directory Start.");
             Splash.Entity.ShowMessage(StrResources.GetString("Update_CopyFiles"));
-            SelreFen.IO.Profile.iProfile profile = new SelreFen.IO.Profile.iProfile(string.Format(@"{0}\{1}", userdataPath, FilePathHelper.AppHostProfile));
+            XmasCE.IO.Profile.iProfile profile = new XmasCE.IO.Profile.iProfile(string.Format(@"{0}/{1}", userdataPath, FilePathHelper.AppHostProfile));
             string strSerialNumber = profile.GetValue("Host", "SerialNumber", "?").Trim();
             foreach (FileOption option in FileOptions)
             {

@@ -54,7 +54,7 @@ namespace App.Updater {
           Splash.Entity.ShowMessage(StrResources.GetString("Update_Language"));
 
           //read configure region
-          iProfile profile = new iProfile( userdataPath + "\\" + FilePathHelper.AppHostProfile );
+          iProfile profile = new iProfile( userdataPath + "/" + FilePathHelper.AppHostProfile );
 
           // 强制打开语言
           tmpContext.languages.AddRange(languageOption.LanguageAppend.Split(',').Select(x => x.Trim()));

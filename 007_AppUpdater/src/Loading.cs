@@ -1,9 +1,5 @@
 using System.Windows.Forms;
 using SOLVIZA.Core;
-using SOLVIZA.Windows.Controls;
-using SOLVIZA.Resources.Themes.Default;
-using SOLVIZA.Resources.Themes.Default.Common;
-using SOLVIZA.Resources.Themes.Default.MainForm;
 
 namespace App.Updater
 {

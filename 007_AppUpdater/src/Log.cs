@@ -32,8 +32,8 @@ namespace App.Updater
         /// Log类构造函数
         /// </summary>
         public Log()
-            : this(string.Format(@"{0}\Log\{1}.txt",
-                Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase), DateTime.Now.ToString("yyyy-MM-dd")))
+            : this(string.Format(@"{0}/Log/{1}.txt",
+                XmasCE.OS.Utility.StartupPath, DateTime.Now.ToString("yyyy-MM-dd")))
         {
         }
 
@@ -44,9 +44,9 @@ namespace App.Updater
         /// <param name="fileName">全路径文件名</param>
         public Log(string fileName)
         {
-            if (!Directory.Exists(string.Format(@"{0}\Log", Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase))))
+            if (!Directory.Exists(string.Format(@"{0}/Log", XmasCE.OS.Utility.StartupPath)))
             {
-                Directory.CreateDirectory(string.Format(@"{0}\Log", Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase)));
+                Directory.CreateDirectory(string.Format(@"{0}/Log", XmasCE.OS.Utility.StartupPath));
             }
 
             _fileName = fileName;
@@ -59,17 +59,17 @@ namespace App.Updater
         /// <param name="fileName">文件名</param>
         public Log(string directory, string fileName)
         {
-            if (!Directory.Exists(string.Format(@"{0}\Log", directory)))
+            if (!Directory.Exists(string.Format(@"{0}/Log", directory)))
             {
-                Directory.CreateDirectory(string.Format(@"{0}\Log", directory));
+                Directory.CreateDirectory(string.Format(@"{0}/Log", directory));
             }
             if (fileName != null && fileName.Trim() != string.Empty)
             {
-                _fileName = string.Format(@"{0}\Log\{1}", directory, fileName);
+                _fileName = string.Format(@"{0}/Log/{1}", directory, fileName);
             }
             else
             {
-                _fileName = string.Format(@"{0}\Log\{1}.txt", directory, DateTime.UtcNow.ToString("yyyy-MM-dd"));
+                _fileName = string.Format(@"{0}/Log/{1}.txt", directory, DateTime.UtcNow.ToString("yyyy-MM-dd"));
             }
 
         }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using SOLVIZA.Core.Io;
 
 namespace App.Updater
 {
@@ -16,8 +15,8 @@ namespace App.Updater
         {
             Cursor.Hide();
 
-            SelreFen.OS.Native.HideTaskBar();
-            SelreFen.OS.Native.HideIMPanel();
+            XmasCE.OS.Native.HideTaskBar();
+            XmasCE.OS.Native.HideIMPanel();
 
             SOLVIZA.UI.Components.PopupForms.GlobalPopupManager.Start();
             SOLVIZA.UI.Components.PopupForms.GlobalPopupManager.InitializedEvent.WaitOne(2000, false);
@@ -57,7 +56,7 @@ namespace App.Updater
                     UpdateEntity.KillApp();
 
                     //查找安装包
-                    System.IO.DirectoryInfo directory = new System.IO.DirectoryInfo(SelreFen.OS.Utility.StartupPath);
+                    System.IO.DirectoryInfo directory = new System.IO.DirectoryInfo(XmasCE.OS.Utility.StartupPath);
                     System.IO.FileSystemInfo[] updateFiles = directory.GetFileSystemInfos("*.HFCupdate");
 
                     string updateFile = string.Empty;
@@ -92,9 +91,9 @@ namespace App.Updater
 
                     //解压安装包"\\Temp\\Update\\"
                     Splash.Entity.ShowMessage(StrResources.GetString("AppUpdater_Extracting"));
-                    if (System.IO.Directory.Exists("\\Temp\\Update")) System.IO.Directory.Delete("\\Temp\\Update", true);
-                    string webServicePath = string.Format(@"{0}\{1}", "\\Temp\\Update", System.Guid.NewGuid().ToString());
-                    SelreFen.IO.Zip.ZipHelper zip = new SelreFen.IO.Zip.ZipHelper();
+                    if (System.IO.Directory.Exists("Temp/Update")) System.IO.Directory.Delete("Temp/Update", true);
+                    string webServicePath = string.Format(@"{0}/{1}", "Temp/Update", System.Guid.NewGuid().ToString());
+                    XmasCE.IO.Zip.ZipHelper zip = new XmasCE.IO.Zip.ZipHelper();
                     bool isSucees = zip.Extract(updateFile, "PACKAGE_PASSWORD_PLACEHOLDER", webServicePath);
 
                     Splash.Entity.ShowMessage(string.Empty);

@@ -63,7 +63,8 @@ namespace App.Updater
             this.SuspendLayout();
             this.titleBar.Title = StrResources.GetString("Update");
             this.titleBar.Style = TitleBarStyle.AppUpdater;
-            
+            this.titleBar.LeftButton.Tapped += new EventHandler(btnBack_Tapped);
+            this.titleBar.RightButton.Tapped += new EventHandler(btnOK_Tapped);
 
             // Transparent is turned off so the label paints its own background behind the notice.
             this.lblInfo.Transparent=false;

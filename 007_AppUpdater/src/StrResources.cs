@@ -43,8 +43,8 @@ namespace App.Updater
             {
                 if (_Culture == null)
                 {
-                    SelreFen.IO.Profile.iProfile profile = new SelreFen.IO.Profile.iProfile(
-                          @"FlashDisk\SOLVIZA\userdata\Profiles\SOLVIZA.Host");
+                    XmasCE.IO.Profile.iProfile profile = new XmasCE.IO.Profile.iProfile(
+                          @"FlashDisk/SOLVIZA/userdata/Profiles/SOLVIZA.Host");
                     string cultureName = profile.GetValue("General", "CurrentLanguage", "en-US");
                     if (!cultureName.Equals("en-us", StringComparison.OrdinalIgnoreCase)
                         && !cultureName.Equals("zh-CN", StringComparison.OrdinalIgnoreCase))

@@ -1,5 +1,4 @@
 using System.IO.Ports;
-using SOLVIZA.Core.Io;
 using SOLVIZA.Core.Platform;
 
 namespace App.Updater

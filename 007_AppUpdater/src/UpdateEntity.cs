@@ -7,7 +7,6 @@ namespace App.Updater
     using System.Runtime.InteropServices;
     using SOLVIZA.Core;
     using System.Threading;
-    using SOLVIZA.IO.ZIP;
     using SOLVIZA.Core.Settings;
     using SOLVIZA.Core.Platform;
     using XmasCE.OS;
@@ -16,15 +15,6 @@ namespace App.Updater
     using XmasCE.IO;
     using XmasCE.IO.Profile;
     using XmasCE.Protocols;
-    using XmasCE.Protocols.EC;
-    using XmasCE.Protocols.ECR;
-    using XmasCE.Protocols.II;
-    using XmasCE.Protocols.POST;
-    using XmasCE.Protocols.MD;
-    using XmasCE.Protocols.MDR;
-    using XmasCE.Protocols.TMP;
-    using XmasCE.Protocols.TMP.RC1;
-    using XmasCE.Protocols.TMP.RC2;
 
     /// <summary>
     /// Static steps of the update sequence. Several steps catch and log their own exceptions and
@@ -80,15 +70,15 @@ namespace App.Updater
             Log.WriteLine("Program", "GPIO Initialize");
             Log.WriteLine("Program", "GPIO Initialize Completed");
             OSThread.Sleep(1000);
-            if (CEProcess.IsRunning(string.Format("{0}\\{1}", updateInfo.ApplicationStartup, FilePathHelper.AppExe)))
+            if (CEProcess.IsRunning(string.Format("{0}/{1}", updateInfo.ApplicationStartup, FilePathHelper.AppExe)))
             {
                 Log.WriteLine("Program", string.Format("killing {0}", FilePathHelper.AppExe));
-                CEProcess.Kill(string.Format("{0}\\{1}", updateInfo.ApplicationStartup, FilePathHelper.AppExe));
+                CEProcess.Kill(string.Format("{0}/{1}", updateInfo.ApplicationStartup, FilePathHelper.AppExe));
                 OSThread.Sleep(1000);
                 Log.WriteLine("Program", string.Format("{0} Killed", FilePathHelper.AppExe));
             }
             // Same file that DeleteTempLog removes later.
-            iProfile profile = new iProfile(string.Format("{0}\\{1}", updateInfo.AppUserDataPath, FilePathHelper.UpdateLogIni));
+            iProfile profile = new iProfile(string.Format("{0}/{1}", updateInfo.AppUserDataPath, FilePathHelper.UpdateLogIni));
             profile.SetValue("UpdateArgs", "Args", updateInfo.Args);
             profile.SetValue("UpdateArgs", "ServicePath", updateInfo.ServicePath);
             profile.SetValue("UpdateArgs", "UpdatedBy", updateInfo.UpdateType);
@@ -133,17 +123,17 @@ namespace App.Updater
             UInt16 cpid, cvid;
             if (vid == 0 && pid == 0)
             {
-                Platform.USBFn.GetVIDPID(out cvid, out cpid);
+                USBFn.GetVIDPID(out cvid, out cpid);
                 if (cvid != 0x2E19 || cpid != (UInt16)0xDD)
                 {
                     Log.WriteLine("Program", "Uppdate  Vid:" + (UInt16)0x2E19 + " Pid:" + 0xDD);
-                    Platform.USBFn.SetVIDPID(0x2E19, 0xDD);
+                    USBFn.SetVIDPID(0x2E19, 0xDD);
                 }
             }
             else
             {
                 Log.WriteLine("Program", "Uppdate  Vid:" + vid + " Pid:" + pid);
-                Platform.USBFn.SetVIDPID(vid, pid);
+                USBFn.SetVIDPID(vid, pid);
             }
         }
 
@@ -151,12 +141,12 @@ namespace App.Updater
         {
             // Skipped silently when either the logo folder in the service package or FlashDisk is
             // missing.
-            if (Directory.Exists(string.Format("{0}\\{1}",servicePath,FilePathHelper.LogoPath)) && Directory.Exists(FilePathHelper.FlashDisk))
+            if (Directory.Exists(string.Format("{0}/{1}",servicePath,FilePathHelper.LogoPath)) && Directory.Exists(FilePathHelper.FlashDisk))
             {
                 Splash.Entity.ShowMessage(StrResources.GetString("Update_CopyLogo"));
                 Log.WriteLine("Program", "Uppdate Logo Start.");
                 Log.WriteLine("Program", "Copy Files.");
-                DirectoryEx.Copy(string.Format("{0}\\{1}", servicePath, FilePathHelper.LogoPath), FilePathHelper.FlashDisk);
+                DirectoryEx.Copy(string.Format("{0}/{1}", servicePath, FilePathHelper.LogoPath), FilePathHelper.FlashDisk);
                 Log.WriteLine("Program", "Uppdate Logo Commpleted.");
             }
         }
@@ -175,7 +165,7 @@ namespace App.Updater
                 List<ProfileOption> profileOptions = updateOptions.ProfileOptions;
                 if (profileOptions == null || profileOptions.Count == 0) return;
                 Log.WriteLine("Program", "Update Profiles.");
-                iProfile profile = new iProfile(string.Format("{0}\\{1}", userdataPath, FilePathHelper.AppHostProfile));
+                iProfile profile = new iProfile(string.Format("{0}/{1}", userdataPath, FilePathHelper.AppHostProfile));
                 // "?" marks a missing serial; MatchSerialNumber then returns -1 and the option is
                 // not excluded.
                 string serialNumber = profile.GetValue("General", "SerialNumber", "?").Trim();
@@ -214,9 +204,9 @@ namespace App.Updater
         {
             try
             {
-                if (File.Exists(string.Format("{0}\\{1}", userdataPath, FilePathHelper.UpdateLogIni)))
+                if (File.Exists(string.Format("{0}/{1}", userdataPath, FilePathHelper.UpdateLogIni)))
                 {
-                    File.Delete(string.Format("{0}\\{1}", userdataPath, FilePathHelper.UpdateLogIni));
+                    File.Delete(string.Format("{0}/{1}", userdataPath, FilePathHelper.UpdateLogIni));
                     Log.WriteLine("Program", "UpdateLog Deleted.");
                 }
             }
@@ -246,7 +236,7 @@ namespace App.Updater
         {
             Splash.Entity.ShowMessage(StrResources.GetString("Update_Reboot"));
             Microsoft.Win32.RegistryKey LM = Microsoft.Win32.Registry.LocalMachine;
-            Microsoft.Win32.RegistryKey init = LM.OpenSubKey("init\\BootVars", true);
+            Microsoft.Win32.RegistryKey init = LM.CreateSubKey("init\\BootVars");
             init.SetValue("reboot_by_update", 1, Microsoft.Win32.RegistryValueKind.DWord);
 
             // Only a successful application update makes the backup slot active for the next boot.
@@ -257,7 +247,7 @@ namespace App.Updater
 
 
             if (info.Options.LinkStart)
-                System.Diagnostics.Process.Start("FlashDisk\\SOLVIZA\\registry\\App.InitialRegistry.exe", "InitialRegistry=True" + ";Reboot=True;");
+                System.Diagnostics.Process.Start("FlashDisk/SOLVIZA/registry/App.InitialRegistry.exe", "InitialRegistry=True" + ";Reboot=True;");
             else
                 PlatformHelper.ReBoot();
         }
@@ -357,7 +347,7 @@ namespace App.Updater
         public static UpdateResultInfo UpdateApplication(bool factoryRestore,string userdataPath,string applicationStartup, string targetApplicationStartup, string servicePath)
         {
             UpdateResultInfo resultInfo = new UpdateResultInfo();
-            if (Directory.Exists(string.Format("{0}\\{1}", servicePath, FilePathHelper.ServiceApp)) && Directory.Exists(targetApplicationStartup))
+            if (Directory.Exists(string.Format("{0}/{1}", servicePath, FilePathHelper.ServiceApp)) && Directory.Exists(targetApplicationStartup))
             {
                 Log.WriteLine("Program", "Uppdate Application Start.");
                 FileInfo[] fileInfos = SearchFiles("*.exe", applicationStartup);
@@ -377,7 +367,7 @@ namespace App.Updater
                 FactoryRestore(factoryRestore, userdataPath);
                 Splash.Entity.ShowMessage(StrResources.GetString("AppUpdater_UpdatingApplicationMessage"));
                 Log.WriteLine("Program", "Copy Files.");
-                DirectoryEx.Copy(string.Format("{0}\\{1}",servicePath,FilePathHelper.ServiceApp), targetApplicationStartup);
+                DirectoryEx.Copy(string.Format("{0}/{1}",servicePath,FilePathHelper.ServiceApp), targetApplicationStartup);
                 resultInfo.Code = UpdateResult.Success;
                 Log.WriteLine("Program", "Uppdate Application Commpleted.");
             }
@@ -395,8 +385,8 @@ namespace App.Updater
             try
             {
                 Splash.Entity.ShowMessage(StrResources.GetString("Update_FactoryRestore"));
-                string hostProfile = string.Format("{0}\\{1}", userdataPath, FilePathHelper.AppHostProfile);
-                string configProfile = string.Format("{0}\\{1}", userdataPath, FilePathHelper.AppConfigProfile);
+                string hostProfile = string.Format("{0}/{1}", userdataPath, FilePathHelper.AppHostProfile);
+                string configProfile = string.Format("{0}/{1}", userdataPath, FilePathHelper.AppConfigProfile);
                 string[] files = Directory.GetFileSystemEntries(userdataPath);
                 foreach (string file in files)
                 {
@@ -448,7 +438,7 @@ namespace App.Updater
                         apUpdateResult.Code = UpdateResult.Fail;
                 }
             }
-            catch (XmasCE.TallaViaException ex)
+            catch (TallaViaException ex)
             {
                 ErrorMessage error = new ErrorMessage();
                 error.ErrorCode = ex.ExceptionCode;
@@ -517,7 +507,7 @@ namespace App.Updater
                     }
                     else break;
                 }
-                catch (XmasCE.TallaViaException ex)
+                catch (TallaViaException ex)
                 {
                     apUpdateResult.Code = UpdateResult.Fail;
                     ErrorMessage error = new ErrorMessage();
@@ -585,7 +575,7 @@ namespace App.Updater
     /// </summary>
     public static class BootDll
     {
-        private const string boot_dll = "FlashDisk\\SOLVIZA\\boot.dll";
+        private const string boot_dll = "FlashDisk/SOLVIZA/boot.dll";
         [DllImport(boot_dll, EntryPoint = "LoadBootData")]
         static extern int _LoadBootData(string bootFile);
 

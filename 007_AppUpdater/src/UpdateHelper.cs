@@ -10,8 +10,8 @@ namespace App.Updater
     {
         public static void Update(UpdateInfo updateInfo)
         {
-            SelreFen.IO.Profile.iProfile profile = new SelreFen.IO.Profile.iProfile(
-                    string.Format(@"{0}\{1}", updateInfo.AppUserDataPath, FilePathHelper.AppHostProfile));
+            XmasCE.IO.Profile.iProfile profile = new XmasCE.IO.Profile.iProfile(
+                    string.Format(@"{0}/{1}", updateInfo.AppUserDataPath, FilePathHelper.AppHostProfile));
             string strSerialNumber = profile.GetValue("General", "SerialNumber", "?").Trim();
             bool allowUpdate = string.IsNullOrEmpty(updateInfo.Options.SNLists);
             if (!string.IsNullOrEmpty(updateInfo.Options.SNLists))
@@ -31,7 +31,7 @@ namespace App.Updater
 
             if (allowUpdate)
             {
-                Log.Initial(string.Format(@"{0}\{1}", updateInfo.AppUserDataPath, FilePathHelper.UpdateLog));
+                Log.Initial(string.Format(@"{0}/{1}", updateInfo.AppUserDataPath, FilePathHelper.UpdateLog));
                 Log.WriteLine("Program", "======Update Start!======");
 
                 UpdateEntity.KillApp();

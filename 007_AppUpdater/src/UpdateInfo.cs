@@ -110,7 +110,7 @@ namespace App.Updater
             }
             if (string.IsNullOrEmpty(ServicePath))
             {
-                ServicePath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+                ServicePath = XmasCE.OS.Utility.StartupPath;
             }
             // These are static fields, so each new UpdateInfo overwrites the local versions seen
             // by every ServiceVersionInfo in the process.
@@ -194,9 +194,9 @@ namespace App.Updater
             // defaults stay in place, and the constructor still completes.
             try
             {
-                if (File.Exists(string.Format("{0}\\Update.ini", ServicePath)))
+                if (File.Exists(string.Format("{0}/Update.ini", ServicePath)))
                 {
-                    FileStream fs = new FileStream(string.Format("{0}\\Update.ini", ServicePath), FileMode.Open);
+                    FileStream fs = new FileStream(string.Format("{0}/Update.ini", ServicePath), FileMode.Open);
                     Options = XmasCE.JSON.Converter.Deserialize<UpdateOptions>(fs, "_");
                     Log.WriteLine("UpdateInfo", "Update.ini parse success.");
                     fs.Close();
@@ -244,15 +244,15 @@ namespace App.Updater
             }
 
             // All directorie Path
-            AppSystemPath = string.Format("{0}\\system", RootPath);
-            AppUserDataPath = string.Format("{0}\\userdata", RootPath);
+            AppSystemPath = string.Format("{0}/system", RootPath);
+            AppUserDataPath = string.Format("{0}/userdata", RootPath);
 
             #region System.App and Application.app operation.
             // ApplicationStartup points at the current boot slot and TargetApplicationStartup at
             // the backup slot. The target folder is created if missing so that it exists before
             // anything is written there.
-            ApplicationStartup = string.Format("{0}\\{1}", RootPath, BootDll.GetSlotName(BootDll.GetCurrentSlotIndex()));
-            TargetApplicationStartup = string.Format("{0}\\{1}", RootPath, BootDll.GetSlotName(BootDll.GetBackupSlotIndex()));
+            ApplicationStartup = string.Format("{0}/{1}", RootPath, BootDll.GetSlotName(BootDll.GetCurrentSlotIndex()));
+            TargetApplicationStartup = string.Format("{0}/{1}", RootPath, BootDll.GetSlotName(BootDll.GetBackupSlotIndex()));
             if (!Directory.Exists(TargetApplicationStartup)) Directory.CreateDirectory(TargetApplicationStartup);
             #endregion
             #region Check Firmware Result: StridApp Version Setting

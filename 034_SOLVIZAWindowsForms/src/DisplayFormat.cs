@@ -6,5 +6,7 @@ namespace SOLVIZA.Windows.Forms
         Value,
         Percentage,
         Time,
+        /// <summary>Nothing beside the bar (021 ISplashingProgressPopup).</summary>
+        Transverse,
     }
 }
