@@ -208,7 +208,7 @@ namespace App.Updater
             uint innerLength = SegmentLength(image, param.InnerFlashOffset_bin, param.InnerFlashLength);
             ushort crc;
             if (!Cmd_GetFirmwareChecksum(param.InnerFlashStartAddress, innerLength, out crc)
-                || crc != Crc16(image, param.InnerFlashOffset_bin, innerLength))
+                || crc != iCppiTelegram.Crc16(image, (int)param.InnerFlashOffset_bin, (int)innerLength))
                 return false;
             return Cmd_Complete() && Cmd_ExitLoader();
         }
@@ -216,19 +216,6 @@ namespace App.Updater
         private static uint SegmentLength(byte[] image, uint offset, uint length)
         {
             return offset >= image.Length ? 0 : Math.Min(length, (uint)image.Length - offset);
-        }
-
-        /// <summary>CRC-16/CCITT (polynomial 0x1021, start 0xFFFF).</summary>
-        public static ushort Crc16(byte[] data, uint offset, uint length)
-        {
-            ushort crc = 0xFFFF;
-            for (uint i = offset; i < offset + length; i++)
-            {
-                crc ^= (ushort)(data[i] << 8);
-                for (int bit = 0; bit < 8; bit++)
-                    crc = (ushort)((crc & 0x8000) != 0 ? (crc << 1) ^ 0x1021 : crc << 1);
-            }
-            return crc;
         }
 
         /// <summary>The first text in the image's file that matches the pattern; empty where none does.</summary>
