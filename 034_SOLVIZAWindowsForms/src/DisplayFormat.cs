@@ -6,7 +6,8 @@ namespace SOLVIZA.Windows.Forms
         Value,
         Percentage,
         Time,
-        /// <summary>Nothing beside the bar (021 ISplashingProgressPopup).</summary>
+        Percent = Percentage,
+        /// <summary>No text beside the bar.</summary>
         Transverse,
     }
 }

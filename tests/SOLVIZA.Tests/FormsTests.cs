@@ -11,14 +11,18 @@ namespace SOLVIZA.Tests
 {
     /// <summary>
     /// The touch controls of 034 on a real window under Xvfb: the clicks are real X pointer
-    /// events (XTest), which Mono turns into the mouse events the gesture stand-in reads.
+    /// events (XTest), which Mono turns into the mouse events the gesture stand-in reads. Tests
+    /// that show windows share the "GUI" collection, so that they do not run at the same time.
     /// </summary>
+    [Collection("GUI")]
     public class FormsTests
     {
         [DllImport("libX11.so.6")] private static extern IntPtr XOpenDisplay(string name);
         [DllImport("libX11.so.6")] private static extern int XFlush(IntPtr display);
         [DllImport("libXtst.so.6")] private static extern int XTestFakeMotionEvent(IntPtr display, int screen, int x, int y, UIntPtr delay);
         [DllImport("libXtst.so.6")] private static extern int XTestFakeButtonEvent(IntPtr display, uint button, bool isPress, UIntPtr delay);
+        [DllImport("libXtst.so.6")] private static extern int XTestFakeKeyEvent(IntPtr display, uint keycode, bool isPress, UIntPtr delay);
+        [DllImport("libX11.so.6")] private static extern uint XKeysymToKeycode(IntPtr display, UIntPtr keysym);
 
         private static IntPtr display;
 
@@ -125,6 +129,54 @@ namespace SOLVIZA.Tests
             Assert.Equal(DialogResult.OK, form.ShowDialog());
             Assert.False(form.Visible);
             form.Dispose();
+        }
+
+        [Fact]
+        public void APageGridTurnsToTheNextPageOnASwipeAndClicksTheItemTapped()
+        {
+            System.Collections.Generic.List<string> items = new System.Collections.Generic.List<string>();
+            for (int i = 0; i < 10; i++)
+                items.Add("Item " + i);
+            ucPageGrid<string> grid = new ucPageGrid<string> { Location = new Point(0, 0), Size = new Size(480, 400), RowCount = 4 };
+            System.Collections.Generic.List<string> drawn = new System.Collections.Generic.List<string>();
+            string clicked = null;
+            grid.GetPageData = page => items.GetRange(page * grid.ItemsPerPage, Math.Min(grid.ItemsPerPage, items.Count - page * grid.ItemsPerPage));
+            grid.OnDrawItem = (g, item, rect, font, brush) => drawn.Add(item);
+            grid.OnItemClicked = item => clicked = item;
+            grid.TotalItemCount = items.Count;
+            using (ShowForm(grid))
+            {
+                Assert.Equal(3, grid.TotalPageCount);
+                Drag(grid.PointToScreen(new Point(240, 350)), grid.PointToScreen(new Point(240, 150)), 5);
+                Assert.Equal(1, grid.CurrentPageIndex);
+                drawn.Clear();
+                grid.Refresh();
+                Assert.Equal(new[] { "Item 4", "Item 5", "Item 6", "Item 7" }, drawn);
+
+                Click(grid.PointToScreen(new Point(240, 150)));
+                Assert.Equal("Item 5", clicked);
+            }
+        }
+
+        [Fact]
+        public void TheHomeKeyReachesTheHomeHandlerThroughTheKeyboardHookAndTheForm()
+        {
+            int homes = 0;
+            SOLVIZA.Windows.Keyboard.Initialize(IntPtr.Zero);
+            SOLVIZA.Windows.Keyboard.OnHomeKeyPressHandler = delegate { homes++; };
+            ucForm form = new ucForm { StartPosition = FormStartPosition.Manual, Location = new Point(0, 0), Size = new Size(480, 400) };
+            form.Show();
+            form.Activate();
+            Pump(300);
+            // Without a window manager the keys go to the window under the pointer.
+            Drag(form.PointToScreen(new Point(240, 10)), form.PointToScreen(new Point(240, 10)));
+            uint f7 = XKeysymToKeycode(display, new UIntPtr(0xFFC4));
+            XTestFakeKeyEvent(display, f7, true, UIntPtr.Zero);
+            XTestFakeKeyEvent(display, f7, false, UIntPtr.Zero);
+            XFlush(display);
+            Pump(300);
+            form.Dispose();
+            Assert.Equal(1, homes);
         }
     }
 }

@@ -71,7 +71,7 @@ namespace SOLVIZA.Tests
                     case 15: response = new byte[11].Concat(Float(Damping)).ToArray(); break;
                     case 20: response = System.Text.Encoding.ASCII.GetBytes(Tag.PadRight(32)); break;
                     case 22: Tag = System.Text.Encoding.ASCII.GetString(request).TrimEnd(); response = request; break;
-                    case 34: Damping = BitConverter.ToSingle(request.Reverse().ToArray(), 0); response = request; break;
+                    case 34: Damping = BitConverter.ToSingle(Enumerable.Reverse(request).ToArray(), 0); response = request; break;
                     case 44: UnitCode = request[0]; response = request; break;
                     case 48: response = new byte[] { Status48, 0, 0, 0, 0, 0 }; break;
                     default: response = new byte[0]; break;

@@ -5,7 +5,7 @@ using System.Globalization;
 
 namespace XmasCE.Application.Core
 {
-    public class TValue
+    public partial class TValue
     {
         public static readonly TValue Undefined = new TValue(double.NaN);
 
@@ -15,9 +15,9 @@ namespace XmasCE.Application.Core
             Decimals = decimals;
         }
 
-        /// <summary>Decimals as many as the value's shortest text holds.</summary>
+        /// <summary>Decimals as many as the value holds to 15 significant digits.</summary>
         public TValue(double value)
-            : this(value, CountDecimals(value.ToString("R", CultureInfo.InvariantCulture)))
+            : this(value, CountDecimals(value.ToString("G15", CultureInfo.InvariantCulture)))
         {
         }
 
@@ -37,7 +37,7 @@ namespace XmasCE.Application.Core
             return text.Length - dot - 1;
         }
 
-        public static explicit operator double(TValue value)
+        public static implicit operator double(TValue value)
         {
             return value.Value;
         }
