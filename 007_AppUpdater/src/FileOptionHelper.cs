@@ -23,7 +23,7 @@ namespace App.Updater
             Log.WriteLine("Program", "Copy Directory Start.");
             Splash.Entity.ShowMessage(StrResources.GetString("Update_CopyFiles"));
             XmasCE.IO.Profile.iProfile profile = new XmasCE.IO.Profile.iProfile(string.Format(@"{0}/{1}", userdataPath, FilePathHelper.AppHostProfile));
-            string strSerialNumber = profile.GetValue("Host", "SerialNumber", "?").Trim();
+            string strSerialNumber = profile.GetValue("General", "SerialNumber", "?").Trim();
             foreach (FileOption option in FileOptions)
             {
                 if (string.IsNullOrEmpty(option.Path))

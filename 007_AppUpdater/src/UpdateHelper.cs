@@ -97,10 +97,10 @@ namespace App.Updater
                        updateInfo.Options.MatchFirmware, updateInfo.ExtCCAModuleResetType, StrResources.GetString("Update_ExtCC"));
 
                 updateInfo.ExtCCBModuleResult = UpdateEntity.UpdateModule(ExtCC_CSTLoader.EntityB, updateInfo.FullFileNameFirmwareExtCCBMoule,
-                    updateInfo.Options.MatchFirmware, updateInfo.ExtCOBModuleResetType, StrResources.GetString("Update_ExtCC"));
+                    updateInfo.Options.MatchFirmware, updateInfo.ExtCCBModuleResetType, StrResources.GetString("Update_ExtCC"));
 
-                updateInfo.ExtCCAModuleResult = UpdateEntity.UpdateModule(ExtCO_CSTLoader.EntityA, updateInfo.FullFileNameFirmwareExtCOAMoule,
-                       updateInfo.Options.MatchFirmware, updateInfo.ExtCCAModuleResetType, StrResources.GetString("Update_ExtCO"));
+                updateInfo.ExtCOAModuleResult = UpdateEntity.UpdateModule(ExtCO_CSTLoader.EntityA, updateInfo.FullFileNameFirmwareExtCOAMoule,
+                       updateInfo.Options.MatchFirmware, updateInfo.ExtCOAModuleResetType, StrResources.GetString("Update_ExtCO"));
 
                 updateInfo.ExtCOBModuleResult = UpdateEntity.UpdateModule(ExtCO_CSTLoader.EntityB, updateInfo.FullFileNameFirmwareExtCOBMoule,
                     updateInfo.Options.MatchFirmware, updateInfo.ExtCOBModuleResetType, StrResources.GetString("Update_ExtCO"));
