@@ -44,12 +44,21 @@ namespace SOLVIZA.Core.Platform
         }
 
         /// <summary>
-        /// 重启: the program starts again.
+        /// 重启: the device starts its program, SOLVIZA.exe beside the running one, anew; whatever
+        /// runs now (the program or the updater) ends.
         /// </summary>
         public static void ReBoot()
         {
             SaveRegistry();
-            System.Windows.Forms.Application.Restart();
+            string program = Path.Combine(XmasCE.OS.Utility.StartupPath, "SOLVIZA.exe");
+            if (File.Exists(program))
+            {
+                if (Type.GetType("Mono.Runtime") != null)
+                    System.Diagnostics.Process.Start("mono", "\"" + program + "\"");
+                else
+                    System.Diagnostics.Process.Start(program);
+            }
+            Environment.Exit(0);
         }
 
         /// <summary>
