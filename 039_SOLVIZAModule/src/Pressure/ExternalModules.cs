@@ -12,6 +12,7 @@ using SOLVIZA.Resources;
 using SOLVIZA.Core;
 using Settings = SOLVIZA.Core.Settings;
 using SOLVIZA.Core.Settings;
+using SOLVIZA.Communication.Comm.Clients;
 
 using SOLVIZA.Module.Base;
 using SOLVIZA.Module.Common;
@@ -1065,6 +1066,11 @@ namespace SOLVIZA.Module.Pressure
             _moduleBThread.IsBackground = true;
             Helper.SetThreadAffinity(_moduleBThread);
             _moduleBThread.Start();
+
+            _moduleDiffThread = new Thread(OnModuleDiffPolling);
+            _moduleDiffThread.IsBackground = true;
+            Helper.SetThreadAffinity(_moduleDiffThread);
+            _moduleDiffThread.Start();
 
             commClients[0].Close();
             commClients[1].Close();
