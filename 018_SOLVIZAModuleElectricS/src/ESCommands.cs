@@ -12,8 +12,6 @@ using SOLVIZA.Module.Common;
 using XmasCE.Comm.Core;
 using SOLVIZA.Core.Power;
 using System.IO.Ports;
-using SOLVIZA.Module.Plot;
-using SOLVIZA.Module.Test;
 using XmasCE.IO.Log;
 
 namespace SOLVIZA.Module.ElectricS

@@ -9,7 +9,6 @@ using SOLVIZA.Module.Common;
 using SOLVIZA.Module.ElectricS.Channels;
 using SOLVIZA.Module.ElectricS.Diagnosis;
 using SOLVIZA.Module.Output;
-using SOLVIZA.Resources.Strings;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

@@ -23,7 +23,7 @@ namespace SOLVIZA.Module.ElectricS.Channels
             {
                 if (_profile == null)
                 {
-                    _profile = new iProfile(string.Format("{0}\\ESSettings.Config", SOLVIZA.Core.FilePath.Profiles_Config));
+                    _profile = new iProfile(string.Format("{0}/ESSettings.Config", SOLVIZA.Core.FilePath.Profiles_Config));
                 }
                 return ESChannelProfile._profile;
             }

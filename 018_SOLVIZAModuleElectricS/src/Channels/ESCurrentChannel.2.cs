@@ -2,7 +2,6 @@ using SOLVIZA.Module.ChannelConfigs;
 using SOLVIZA.Module.Common;
 using SOLVIZA.Module.Functions;
 using SOLVIZA.Resources;
-using SOLVIZA.Resources.Strings;
 using UnitUtil = XmasCE.Application.Core.Unit;
 
 namespace SOLVIZA.Module.ElectricS.Channels

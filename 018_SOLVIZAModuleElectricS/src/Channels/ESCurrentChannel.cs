@@ -1,9 +1,7 @@
 using SOLVIZA.Core;
-using SOLVIZA.Core.Diagnosis;
 using SOLVIZA.Core.Power;
 using SOLVIZA.Diagnosis;
 using SOLVIZA.Module.Base;
-using SOLVIZA.Module.Channels;
 using SOLVIZA.Module.Common;
 using SOLVIZA.Module.Functions;
 using SOLVIZA.Resources;
@@ -11,7 +9,6 @@ using System;
 using XmasCE.Application;
 using XmasCE.Application.Core;
 using XmasCE.Conversion;
-using XmasCE.Protocols.HCommunicateProtocol;
 
 namespace SOLVIZA.Module.ElectricS.Channels
 {

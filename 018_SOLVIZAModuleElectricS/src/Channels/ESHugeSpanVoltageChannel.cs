@@ -6,7 +6,6 @@ using SOLVIZA.Resources;
 using System.Collections.Generic;
 using SOLVIZA.Module.ChannelConfigs;
 using System;
-using XmasCE.Protocols.HCommunicateProtocol;
 namespace SOLVIZA.Module.ElectricS.Channels
 {
     /// <summary>

@@ -6,9 +6,9 @@ using XmasCE.Conversion;
 using XmasCE.IO.Log;
 using XmasCE.Application.Core;
 using SOLVIZA.Resources;
-using SOLVIZA.Resources.Strings;
 using System.Drawing;
 using System;
+using UnitUtil = XmasCE.Application.Core.Unit;
 
 namespace SOLVIZA.Module.ElectricS.Channels
 {

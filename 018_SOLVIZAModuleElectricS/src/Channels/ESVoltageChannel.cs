@@ -4,7 +4,6 @@ using XmasCE.Application.Core;
 using SOLVIZA.Resources;
 using SOLVIZA.Module.ChannelConfigs;
 using System;
-using XmasCE.Protocols.HCommunicateProtocol;
 namespace SOLVIZA.Module.ElectricS.Channels
 {
     /// <summary>

@@ -1,0 +1,56 @@
+using System;
+using System.Diagnostics;
+using System.Linq;
+using System.Threading;
+using ElectricBoards;
+using SOLVIZA.Module.Base;
+using SOLVIZA.Module.ElectricS;
+using SOLVIZA.Module.ElectricS.Channels;
+using Xunit;
+
+namespace SOLVIZA.Tests
+{
+    /// <summary>
+    /// The source board (018) as ElectricityS.Initializer brings it up, with the board stand-in
+    /// (stubs/ElectricBoards) on COM3.
+    /// </summary>
+    public class SourceBoardTests
+    {
+        private static readonly SourceBoardSim Board = new SourceBoardSim();
+        private static readonly bool Started = Start();
+
+        private static bool Start()
+        {
+            ElectricityS.Initializer();
+            return WaitFor(() => ElectricityS.IsElectricityInitializedFinish && ElectricityS.Entity.IsOnline, 20000);
+        }
+
+        internal static bool WaitFor(Func<bool> condition, int milliseconds)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!condition())
+            {
+                if (watch.ElapsedMilliseconds > milliseconds)
+                    return false;
+                Thread.Sleep(50);
+            }
+            return true;
+        }
+
+        [Fact]
+        public void ACurrentOutputIsSetOnTheBoardAndReadBack()
+        {
+            Assert.True(Started, "ES status " + ElectricityS.Entity.ModuleStatus);
+            Assert.True(ElectricityS.Entity.LoadChannel(FunctionType.ElectricS_Current));
+            ElectricSChannel channel = ElectricityS.Entity.CurrentChannel;
+            Assert.True(channel.StartOutput(12.5));
+
+            SourceBoardSim.SourceItem sent = Board.Outputs.Last();
+            Assert.Equal(1, sent.Item);
+            Assert.Equal(12.5f, sent.Target);
+            Assert.True(WaitFor(() => Math.Abs(channel.PV.Value - 12.5) < 1e-6, 5000), "PV " + channel.PV.Value);
+            Board.Reading = 12.25f;
+            Assert.True(WaitFor(() => Math.Abs(channel.PV.Value - 12.25) < 1e-6, 5000), "PV " + channel.PV.Value);
+        }
+    }
+}
