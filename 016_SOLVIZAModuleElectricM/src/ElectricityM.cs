@@ -5,16 +5,16 @@ using System.Linq;
 using System.Threading;
 using System.IO.Ports;
 using System.Runtime.CompilerServices;
-using SelreFen.Comm.Core;
+using XmasCE.Comm.Core;
 using SOLVIZA.Module.ElectricM.Channels;
 using SOLVIZA.Module.Base;
 using SOLVIZA.Module.ChannelConfigs;
-using SelreFen.IO.Log;
+using XmasCE.IO.Log;
 using SOLVIZA.Module.ElectricM.Diagnosis;
 using SOLVIZA.Core;
 using SOLVIZA.Core.Settings;
-using SelreFen.Protocols.Cppi;
-using SelreFen.Application.Core;
+using XmasCE.Protocols.Cppi;
+using XmasCE.Application.Core;
 using SOLVIZA.Module.ElectricM.Hart;
 using SOLVIZA.Core.Platform;
 
@@ -956,7 +956,7 @@ namespace SOLVIZA.Module.ElectricM
             }
         }
 
-        public SelreFen.Comm.Dispatcher.IDispatcher Dispatcher
+        public XmasCE.Comm.Dispatcher.IDispatcher Dispatcher
         {
             get
             {

@@ -96,8 +96,8 @@ namespace ElectricBoards
                 case 6: block = Encoding.ASCII.GetBytes(FirmwareVersion); break;
                 case 7: block = Encoding.ASCII.GetBytes(HardwareVersion); break;
                 case 30:
-                    // Enable, diagnosis flag, then the period (ms, 4 bytes, high first).
-                    uploadMs = t.Length >= 6 && t.Block[0] == 1 ? Math.Max(20, ToInt(t.Block, 2)) : 0;
+                    // Enable and one or two flags, then the period (ms, 4 bytes, high first).
+                    uploadMs = t.Length >= 6 && t.Block[0] == 1 ? Math.Max(20, ToInt(t.Block, t.Length - 4)) : 0;
                     break;
                 case 31: block = LiveData(); break;
                 case 60: case 110: case 120: break;

@@ -1,6 +1,6 @@
 using System;
+using SOLVIZA.Module.Base;
 using System.Text;
-using SDCModule.Const;
 using XmasCE.Application.Core;
 using XmasCE.Conversion;
 using SOLVIZA.Resources;

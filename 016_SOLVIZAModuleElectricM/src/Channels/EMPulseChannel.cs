@@ -1,5 +1,5 @@
 using System;
-using SDCModule.Const;
+using SOLVIZA.Module.Base;
 using XmasCE.Application.Core;
 using SOLVIZA.Resources;
 using SOLVIZA.Module.ChannelConfigs;

@@ -6,16 +6,13 @@ using XmasCE.Application.Core;
 using XmasCE.IO.Log;
 using XmasCE.IO.Profile;
 using XmasCE.Protocols;
-using XmasCE.OS.Log;
 using SOLVIZA.Resources;
 using SOLVIZA.Module.Base;
 using SOLVIZA.Module.Functions;
 using SOLVIZA.Core;
 using SOLVIZA.Module.ChannelConfigs;
-using SDCModule.Const;
 using System.Diagnostics;
 using System.IO;
-using SOLVIZA.Module.Modes;
 using System.Threading;
 using System.Windows.Forms;
 using SOLVIZA.Module.Common;
@@ -41,8 +38,8 @@ namespace SOLVIZA.Module.ElectricM.Channels
         /// <summary>
         /// Guards _ActionList. Every reader and writer of the history below locks it.
         /// </summary>
-        public Object _ActionLocker;
-        List<SwitchAction> _ActionList;
+        public Object _ActionLocker = new Object();
+        List<SwitchAction> _ActionList = new List<SwitchAction>();
         SwitchStatus _CurrentStatus;
         #endregion
 
@@ -348,11 +345,11 @@ namespace SOLVIZA.Module.ElectricM.Channels
                 }
 
                 // The file is replaced as a whole rather than appended to.
-                if (File.Exists(String.Format("{0}\\{1}", FilePath.SwitchData, SwitchData)))
+                if (File.Exists(String.Format("{0}/{1}", FilePath.SwitchData, SwitchData)))
                 {
-                    File.Delete(String.Format("{0}\\{1}", FilePath.SwitchData, SwitchData));
+                    File.Delete(String.Format("{0}/{1}", FilePath.SwitchData, SwitchData));
                 }
-                StreamWriter sw = new StreamWriter(String.Format("{0}\\{1}", FilePath.SwitchData, SwitchData));
+                StreamWriter sw = new StreamWriter(String.Format("{0}/{1}", FilePath.SwitchData, SwitchData));
                 // Drops the trailing newline so that Split in LoadData yields no empty last row.
                 sw.Write(data.Substring(0, data.Length - 1));
                 sw.Flush();
@@ -373,7 +370,7 @@ namespace SOLVIZA.Module.ElectricM.Channels
             // midway keeps only the rows added before it.
             try
             {
-                StreamReader sr = new StreamReader(String.Format("{0}\\{1}", FilePath.SwitchData, SwitchData));
+                StreamReader sr = new StreamReader(String.Format("{0}/{1}", FilePath.SwitchData, SwitchData));
                 string data = sr.ReadToEnd();
                 sr.Close();
                 _ActionList.Clear();
@@ -424,7 +421,7 @@ namespace SOLVIZA.Module.ElectricM.Channels
             {
                 if (_profile == null)
                 {
-                    _profile = new iProfile(String.Format("{0}\\EMSettings.Config", FilePath.Profiles_Config));
+                    _profile = new iProfile(String.Format("{0}/EMSettings.Config", FilePath.Profiles_Config));
                 }
                 return _profile;
             }

@@ -1,0 +1,111 @@
+using System;
+using SOLVIZA.Core.Settings;
+using SOLVIZA.Module.Base;
+using SOLVIZA.Module.ChannelConfigs;
+using SOLVIZA.Module.Common;
+using SOLVIZA.Module.ElectricM.Hart;
+using SOLVIZA.Resources;
+using XmasCE.Application.Core;
+
+namespace SOLVIZA.Module.ElectricM.Channels
+{
+    /// <summary>
+    /// HART channel: the loop current measured on the current item (item 2), the HART device on
+    /// the loop read by HartService, and the wiring the device is connected with.
+    /// </summary>
+    public class EMHartChannel : ElectricMChannel
+    {
+        public override string ItemText { get { return Name; } }
+
+        /// <summary>The new wiring, each time it changes.</summary>
+        public event Action<HartConnectWiringType> HartConnectWireChangeEvent;
+
+        HartConnectWiringType connectWiringType = EMChannelProfile.HARTLoopPowerType;
+        public HartConnectWiringType ConnectWiringType
+        {
+            get { return connectWiringType; }
+            set
+            {
+                if (connectWiringType != value)
+                {
+                    connectWiringType = value;
+                    if (HartConnectWireChangeEvent != null)
+                        HartConnectWireChangeEvent(value);
+                }
+            }
+        }
+
+        /// <summary>The transmitter runs on the board's loop power with the internal resistor.</summary>
+        public bool IsIPIR { get { return ConnectWiringType == HartConnectWiringType.IPIR; } }
+
+        public double LoopCurrent { get { return SensorTrimmedVar.Value; } }
+        public int LoopCurrentDecimals { get { return SensorTrimmedVar.Decimals; } }
+        public string LoopCurrentText { get { return SensorTrimmedVar.ValueText; } }
+
+        /// <summary>The decimals the device's process value is shown with.</summary>
+        public int PvDecimals { get; set; }
+
+        public EMHartChannel()
+            : base(new Guid(0, 100, 1, 0, 0, 0, 0, 0, 0, 0, 7), "(-30~30)mA", FunctionType.HARTCurrent, 2,
+            new TRange("mA", 8, -30, 30, ElectricUnit.mA, String.Empty, -30, 30, 8),
+            new TRange("mA", 8, -30, 30, ElectricUnit.mA, String.Empty, -30, 30, 8),
+            ImagesManager.Channel.Input, ImagesManager.Channel.Input_Active)
+        {
+            InnerRange = new TRange("mA", 8, -30, 30, ElectricUnit.mA, String.Empty, ChannelOverRangeLimitConfig.EM_mA_LRV,
+                ChannelOverRangeLimitConfig.EM_mA_URV, 8);
+            PvDecimals = 3;
+            TaskName = StringsManager.GetString("HART");
+        }
+
+        /// <summary>
+        /// The board measures the loop current, with its loop power where the wiring takes it.
+        /// </summary>
+        public override bool Load(bool noSave, ChannelConfig config)
+        {
+            bool withloop = false;
+            if (OnGetLoopPowerEnabled != null) withloop = OnGetLoopPowerEnabled();
+            if (ElectricityM.Commands.SetMeasureItem(ItemCode, false, withloop))
+            {
+                if (!noSave) EMChannelProfile.ChannelType = FunctionType.HARTCurrent;
+                return true;
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// The unit of the process item HartService reads: mA for the loop current, else the
+        /// device's unit of that variable.
+        /// </summary>
+        public Unit ProcessItemUnit
+        {
+            get
+            {
+                switch (HartService.Entity.ProccessItem)
+                {
+                    case HartProcessItem.PV: return HartService.Entity.PVUnit;
+                    case HartProcessItem.SV: return HartService.Entity.SVUnit;
+                    case HartProcessItem.TV: return HartService.Entity.TVUnit;
+                    case HartProcessItem.FV: return HartService.Entity.FVUnit;
+                    default: return ElectricUnit.mA;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Tells the screens the unit of the process item now read.
+        /// </summary>
+        public void RefreshTVarUnits()
+        {
+            TriggerOnChannelUnitChanged(ProcessItemUnit);
+        }
+
+        /// <summary>
+        /// Once the device is read, the channel keeps the loop current range: its readings are the
+        /// loop current.
+        /// </summary>
+        public void SetChannelRange()
+        {
+            Range = new TRange(InnerRange);
+        }
+    }
+}
