@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading;
 using ElectricBoards;
 using SOLVIZA.Module.Base;
+using SOLVIZA.Module.ChannelConfigs;
 using SOLVIZA.Module.ElectricS;
 using SOLVIZA.Module.ElectricS.Channels;
 using Xunit;
@@ -51,6 +52,33 @@ namespace SOLVIZA.Tests
             Assert.True(WaitFor(() => Math.Abs(channel.PV.Value - 12.5) < 1e-6, 5000), "PV " + channel.PV.Value);
             Board.Reading = 12.25f;
             Assert.True(WaitFor(() => Math.Abs(channel.PV.Value - 12.25) < 1e-6, 5000), "PV " + channel.PV.Value);
+        }
+
+        [Fact]
+        public void AFrequencyGoesOutWithTheItemOfItsWaveAndItsDutyCycle()
+        {
+            Assert.True(Started, "ES status " + ElectricityS.Entity.ModuleStatus);
+            Assert.True(ElectricityS.Entity.isES2);
+            Assert.True(ElectricityS.Entity.LoadChannel(FunctionType.ElectricS_Frequency));
+            var channel = (ESFrequencyChannel)ElectricityS.Entity.CurrentChannel;
+            Assert.True(channel.StartOutput(1000));
+            var hz = XmasCE.Application.Core.ElectricUnit.Hz;
+
+            // On the ES2 board a sine goes out as item 11, its frequency in the third value.
+            Assert.True(channel.SetConfig(new ESFrequencyConfig(hz, 5, ESWaveShape.Sine, ESWaveShapeAmplitudeType.Vpp, 50)));
+            SourceBoardSim.SourceItem sent = Board.Outputs.Last();
+            Assert.Equal(11, sent.Item);
+            Assert.Equal(1000f, sent.Target);
+            Assert.Equal(5f, sent.Amplitude);
+            Assert.Equal(1000f, sent.FrequencyOrDuty);
+            Assert.Equal(ESWaveShape.Sine, channel.Wave);
+
+            // A square wave is item 3, which carries the duty cycle instead.
+            Assert.True(channel.SetConfig(new ESFrequencyConfig(hz, 5, ESWaveShape.Square, ESWaveShapeAmplitudeType.Vpp, 25)));
+            sent = Board.Outputs.Last();
+            Assert.Equal(3, sent.Item);
+            Assert.Equal(25f, sent.FrequencyOrDuty);
+            Assert.Equal(25, ESChannelProfile.DutyCycle);
         }
     }
 }
