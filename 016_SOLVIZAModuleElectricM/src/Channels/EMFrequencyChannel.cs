@@ -1,44 +1,18 @@
-using System;
 using SOLVIZA.Core.Settings;
 using SOLVIZA.Module.Base;
-using SOLVIZA.Module.ChannelConfigs;
-using SOLVIZA.Module.Common;
-using SOLVIZA.Resources;
 using XmasCE.Application.Core;
 
 namespace SOLVIZA.Module.ElectricM.Channels
 {
     /// <summary>
-    /// Frequency input of the measure board, (0.01~50000)Hz (item 3).
+    /// Frequency input of the measure board, (0.01~50000)Hz (item 3), with the duty cycle.
     /// </summary>
-    public class EMFrequencyChannel : ElectricMChannel
+    public class EMFrequencyChannel : EMItemChannel
     {
-        public override string ItemText { get { return Name; } }
-
         public EMFrequencyChannel()
-            : base(new Guid(0, 100, 1, 0, 0, 0, 0, 0, 0, 0, 6), "(0.01~50000)Hz", FunctionType.Frequency, 3,
-            new TRange("Hz", 8, 0.01, 50000, ElectricUnit.Hz, String.Empty, 0.01, 50000, 8),
-            new TRange("Hz", 8, 0.01, 50000, ElectricUnit.Hz, String.Empty, 0.01, 50000, 8),
-            ImagesManager.Channel.Input, ImagesManager.Channel.Input_Active)
+            : base(6, "(0.01~50000)Hz", FunctionType.Frequency, 3, ElectricUnit.Hz, 0.01, 50000,
+            ChannelOverRangeLimitConfig.EM_Hz_LRV, ChannelOverRangeLimitConfig.EM_Hz_URV, "Frequency")
         {
-            InnerRange = new TRange("Hz", 8, 0.01, 50000, ElectricUnit.Hz, String.Empty, ChannelOverRangeLimitConfig.EM_Hz_LRV,
-                ChannelOverRangeLimitConfig.EM_Hz_URV, 8);
-            TaskName = StringsManager.GetString("Frequency");
-        }
-
-        /// <summary>
-        /// The board measures the item from now on; the profile keeps the channel unless noSave.
-        /// </summary>
-        public override bool Load(bool noSave, ChannelConfig config)
-        {
-            bool withloop = false;
-            if (OnGetLoopPowerEnabled != null) withloop = OnGetLoopPowerEnabled();
-            if (ElectricityM.Commands.SetMeasureItem(ItemCode, false, withloop))
-            {
-                if (!noSave) EMChannelProfile.ChannelType = FunctionType.Frequency;
-                return true;
-            }
-            return false;
         }
 
         /// <summary>

@@ -13,10 +13,8 @@ namespace SOLVIZA.Module.ElectricM.Channels
     /// HART channel: the loop current measured on the current item (item 2), the HART device on
     /// the loop read by HartService, and the wiring the device is connected with.
     /// </summary>
-    public class EMHartChannel : ElectricMChannel
+    public class EMHartChannel : EMItemChannel
     {
-        public override string ItemText { get { return Name; } }
-
         /// <summary>The new wiring, each time it changes.</summary>
         public event Action<HartConnectWiringType> HartConnectWireChangeEvent;
 
@@ -46,30 +44,10 @@ namespace SOLVIZA.Module.ElectricM.Channels
         public int PvDecimals { get; set; }
 
         public EMHartChannel()
-            : base(new Guid(0, 100, 1, 0, 0, 0, 0, 0, 0, 0, 7), "(-30~30)mA", FunctionType.HARTCurrent, 2,
-            new TRange("mA", 8, -30, 30, ElectricUnit.mA, String.Empty, -30, 30, 8),
-            new TRange("mA", 8, -30, 30, ElectricUnit.mA, String.Empty, -30, 30, 8),
-            ImagesManager.Channel.Input, ImagesManager.Channel.Input_Active)
+            : base(7, "(-30~30)mA", FunctionType.HARTCurrent, 2, ElectricUnit.mA, -30, 30,
+            ChannelOverRangeLimitConfig.EM_mA_LRV, ChannelOverRangeLimitConfig.EM_mA_URV, "HART")
         {
-            InnerRange = new TRange("mA", 8, -30, 30, ElectricUnit.mA, String.Empty, ChannelOverRangeLimitConfig.EM_mA_LRV,
-                ChannelOverRangeLimitConfig.EM_mA_URV, 8);
             PvDecimals = 3;
-            TaskName = StringsManager.GetString("HART");
-        }
-
-        /// <summary>
-        /// The board measures the loop current, with its loop power where the wiring takes it.
-        /// </summary>
-        public override bool Load(bool noSave, ChannelConfig config)
-        {
-            bool withloop = false;
-            if (OnGetLoopPowerEnabled != null) withloop = OnGetLoopPowerEnabled();
-            if (ElectricityM.Commands.SetMeasureItem(ItemCode, false, withloop))
-            {
-                if (!noSave) EMChannelProfile.ChannelType = FunctionType.HARTCurrent;
-                return true;
-            }
-            return false;
         }
 
         /// <summary>
