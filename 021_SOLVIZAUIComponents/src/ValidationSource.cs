@@ -4,13 +4,10 @@ using System.Windows.Forms;
 
 using SOLVIZA.Windows.Forms;
 using SOLVIZA.Resources;
-using SOLVIZA.Module.Situation;
 using System.Drawing.Drawing2D;
 using XmasCE.Conversion;
 using XmasCE.OS;
 using XmasCE.Application.Core;
-using XmasCE.Properties;
-using XmasCE.Configuration.Unit;
 using XmasCE.IO.Log;
 using SOLVIZA.Core;
 
@@ -46,7 +43,10 @@ namespace SOLVIZA.UI.Components
 		CancelOK = 4,
 		BackRightCustom = 5,
 		CancelRightCustom = 6,
-		LeftCustomRightCustom = 7
+		LeftCustomRightCustom = 7,
+		// 007 App.Updater's names: Cancel and OK before an update, one button after it.
+		AppUpdater = CancelOK,
+		Close = BackOK
 	}
 
 	/// <summary>

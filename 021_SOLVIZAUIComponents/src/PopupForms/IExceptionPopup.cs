@@ -3,7 +3,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Threading;
-using SelreFen.OS;
+using XmasCE.OS;
 using SOLVIZA.Windows.Forms;
 using SOLVIZA.Resources;
 
@@ -72,7 +72,7 @@ namespace SOLVIZA.UI.Components.PopupForms
             this._errorcodeFont = new Font(this.Font.Name, 10, FontStyle.Bold);
             if (!string.IsNullOrEmpty(this.Message))//计算字体大小
             {
-                if (SelreFen.OS.Native.MeasureString(this.Handle, this.Message, this._messageRectangle, this._messageFont).Height > this._messageRectangle.Height)
+                if (XmasCE.OS.Native.MeasureString(this.Handle, this.Message, this._messageRectangle, this._messageFont).Height > this._messageRectangle.Height)
                 {
                     // Steps down 0.5 pt from 14 pt (14, 13.5, 13, ...) and keeps the first size
                     // whose measured height is at most 140 px. If none fits, the loop ends at 0.5
@@ -84,7 +84,7 @@ namespace SOLVIZA.UI.Components.PopupForms
                         // only one live font in _messageFont.
                         this._messageFont.Dispose();
                         this._messageFont = newfont;
-                        if (SelreFen.OS.Native.MeasureString(this.Handle, this.Message, this._messageRectangle, this._messageFont).Height <= this._messageRectangle.Height)
+                        if (XmasCE.OS.Native.MeasureString(this.Handle, this.Message, this._messageRectangle, this._messageFont).Height <= this._messageRectangle.Height)
                         {
                             break;
                         }

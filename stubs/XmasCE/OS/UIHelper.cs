@@ -3,7 +3,7 @@ using System.Windows.Forms;
 
 namespace XmasCE.OS
 {
-    public static class UIHelper
+    public static partial class UIHelper
     {
         /// <summary>Runs the work on the control's thread, and waits for it.</summary>
         public static void UIThread(Control control, UIThreadDelegate code)
