@@ -10,8 +10,6 @@ using SOLVIZA.UI.Components.PopupForms;
 using SDCModule;
 using SDCModule.SDCSupportModule;
 using SOLVIZA.SDCControls.Forms;
-using SOLVIZA.SDCControls.Localization;
-using SOLVIZA.SDCControls.Themes;
 using SOLVIZA.SDCControls.Resources;
 
 using XmasCE.OS;

@@ -27,9 +27,18 @@ namespace SDCModule
     public enum instanceDataState
     {
         IDS_INITIAL = 0,
+        InitialState = IDS_INITIAL,
+        NotLoaded = IDS_INITIAL,
         IDS_VALID = 1,
+        GOOD = IDS_VALID,
+        Clean = IDS_VALID,
         IDS_STALE = 2,
+        StaleState = IDS_STALE,
+        STALE = IDS_STALE,
         IDS_INVALID = 3,
+        INVALID = IDS_INVALID,
+        FAILED = IDS_INVALID,
+        EDITED = 4,
     }
 
     /// <summary>
@@ -79,5 +88,7 @@ namespace SDCModule
         public uint EnumValue { get; set; }
 
         public string DescriptionString { get; set; }
+
+        public string HelpString { get; set; }
     }
 }

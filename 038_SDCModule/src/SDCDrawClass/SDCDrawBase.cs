@@ -135,9 +135,9 @@ namespace SDCModule.SDCDrawClass
             return IsVariable() ? (variableType)SDChCVarInterface.hCVarGetType(item) : variableType.Unknown;
         }
 
-        public int GetVariableSize()
+        public uint GetVariableSize()
         {
-            return IsVariable() ? hCVarGetSize(item) : 0;
+            return IsVariable() ? (uint)hCVarGetSize(item) : 0;
         }
 
         public string GetUnit()

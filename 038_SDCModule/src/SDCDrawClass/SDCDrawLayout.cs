@@ -73,6 +73,13 @@ namespace SDCModule.SDCDrawClass
         public SDCDrawMenu(IntPtr item) : base(item)
         {
         }
+
+        /// <summary>Draws the menu's items the first time it is opened.</summary>
+        public void FillButton()
+        {
+            if (DrawList.Count == 0)
+                FillSelfForTable(SymbolID, new menuHist() { parentStyle = menuItemDrawingStyles.mds_menu });
+        }
     }
 
     public class SDCDrawTable : SDCDrawLayout

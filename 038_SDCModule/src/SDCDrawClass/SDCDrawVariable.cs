@@ -71,6 +71,14 @@ namespace SDCModule.SDCDrawClass
         {
             return IsVariable() && (SDChCVarInterface.hCVarGetEnumSelection(item) & bit.EnumValue) != 0;
         }
+
+        /// <summary>Sets or clears the bit in the variable's edited value.</summary>
+        public void WriteValue(bool value)
+        {
+            uint selection = SDChCVarInterface.hCVarGetEnumSelection(item);
+            selection = value ? selection | bit.EnumValue : selection & ~bit.EnumValue;
+            SDChCVarInterface.hCVarSetEditValueString(item, selection.ToString());
+        }
     }
 
     /// <summary>

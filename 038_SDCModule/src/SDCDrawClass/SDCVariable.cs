@@ -17,6 +17,43 @@ namespace SDCModule.SDCDrawClass
         {
         }
 
+        /// <summary>
+        /// The variable of a drawn item whose symbol ID the caller already has; the engine's item
+        /// knows its ID, so SymbolID reads it from there.
+        /// </summary>
+        public SDCVariable(IntPtr hCVar, uint symbolID) : base(hCVar)
+        {
+        }
+
+        public uint SymbolID
+        {
+            get { return DrawItem.SymbolID; }
+        }
+
+        /// <summary>
+        /// Whether a typed key fits the value being edited: a digit, a leading sign for signed
+        /// integers, a point, sign or exponent for floats; for text any printable character while
+        /// the text is shorter than the variable's size (a selection is replaced).
+        /// </summary>
+        public bool IsInputValid(int key, string text, int index, bool isTextSelected)
+        {
+            char c = (char)key;
+            switch (CurrentType)
+            {
+                case variableType.Integer:
+                    return char.IsDigit(c) || ((c == '-' || c == '+') && index == 0);
+                case variableType.Unsigned:
+                case variableType.Enumerated:
+                case variableType.BitEnumerated:
+                    return char.IsDigit(c);
+                case variableType.Float:
+                case variableType.Double:
+                    return char.IsDigit(c) || c == '.' || c == 'e' || c == 'E' || c == '-' || c == '+';
+                default:
+                    return !char.IsControl(c) && (isTextSelected || string.IsNullOrEmpty(text) || text.Length < DrawItem.GetVariableSize());
+            }
+        }
+
         public IntPtr hCVarPtr
         {
             get { return hCVar; }
@@ -80,7 +117,7 @@ namespace SDCModule.SDCDrawClass
                     break;
                 default:
                     style = SDCTextType.ASC_II;
-                    maxLength = DrawItem.GetVariableSize();
+                    maxLength = (int)DrawItem.GetVariableSize();
                     break;
             }
             return RETURNCODE.SUCCESS;

@@ -4,7 +4,6 @@ using System.Windows.Forms;
 
 using SOLVIZA.Core;
 using SOLVIZA.Resources;
-using SOLVIZA.Resources.Languages;
 using SOLVIZA.Resources.Themes;
 
 using SOLVIZA.UI.Components;
@@ -25,7 +24,7 @@ namespace SOLVIZA.SDCControls.BaseComponent
     /// </summary>
     public class ucHFCSDCBaseForm : ucThreadForm
     {
-        public delegate string OnCopyValueTextEventHandler(IntPtr item);
+        public delegate bool OnCopyValueTextEventHandler(string valueText);
 
         /// <summary>
         /// Static, so one handler serves every form and the last registration wins.

@@ -9,9 +9,7 @@ using SOLVIZA.Windows.Forms;
 using SDCModule.SDCDrawClass;
 using SDCModule;
 using XmasCE.IO.Log;
-using SOLVIZA.SDCControls.SDCDlgForm;
 using SOLVIZA.SDCControls.DrawBaseListItem;
-using SOLVIZA.SDCControls.MenuPage;
 using SOLVIZA.SDCControls.Forms;
 using SOLVIZA.SDCControls.DrawLayoutListItem;
 

@@ -3,7 +3,6 @@ using SOLVIZA.SDCControls.Resources;
 using SOLVIZA.SDCControls.Forms;
 using SDCModule;
 using SDCModule.SDCDrawClass;
-using SDCModule.LocalLogging;
 using System.Windows.Forms;
 using SOLVIZA.Windows.Forms;
 

@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using SOLVIZA.SDCControls.BaseComponent;
 using SOLVIZA.SDCControls.Forms;
 using SOLVIZA.Windows.Forms;
-using SOLVIZA.Windows.MessageType;
 using SOLVIZA.SDCControls.Resources;
 using SDCModule;
 using SDCModule.SDCDrawClass;

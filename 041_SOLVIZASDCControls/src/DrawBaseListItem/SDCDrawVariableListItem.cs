@@ -1,4 +1,3 @@
-using SOLVIZA.Resources.Forms;
 using SOLVIZA.UI.Components;
 using SOLVIZA.Windows.Forms;
 using SDCModule;

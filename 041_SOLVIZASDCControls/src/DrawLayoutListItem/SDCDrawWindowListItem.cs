@@ -43,7 +43,7 @@ namespace SOLVIZA.SDCControls.DrawLayoutListItem
                     ddDrawData.Destroy(ddDrawData.SymbolID);
                 }
 
-                ddDrawData.FillSelf(ddDrawData.SymbolID, new menuHist { parentStyle = menuItemDrawingStyles.Type2 }, IntPtr.Zero);
+                ((SDCDrawLayout)ddDrawData).FillSelf(ddDrawData.SymbolID, new menuHist { parentStyle = menuItemDrawingStyles.Type2 }, IntPtr.Zero);
                 using (SDCDrawItemListForm displayItemForm = new SDCDrawItemListForm(ddDrawData, true))
                 {
                     if (displayItemForm.InitialForm())

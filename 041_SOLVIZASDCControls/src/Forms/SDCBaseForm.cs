@@ -8,7 +8,6 @@ using Microsoft.Win32;
 
 using SOLVIZA.Core;
 using SOLVIZA.Resources;
-using SOLVIZA.Resources.Languages;
 using SOLVIZA.Resources.Themes;
 
 using SOLVIZA.UI.Components;
@@ -33,7 +32,7 @@ namespace SOLVIZA.SDCControls.Forms
         /// <summary>
         /// Variable handles the device module refreshes while this form is active.
         /// </summary>
-        protected List<IntPtr> updateVariableList;
+        protected List<IntPtr> updateVariableList = new List<IntPtr>();
 
         public static readonly Guid CloseAllFormSplashingID = Guid.NewGuid();
         public static bool CloseAll = false;

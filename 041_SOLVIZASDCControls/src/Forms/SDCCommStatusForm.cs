@@ -4,7 +4,6 @@ using System.Windows.Forms;
 
 using SOLVIZA.SDCControls.BaseComponent;
 using SOLVIZA.Resources;
-using SOLVIZA.Resources.BitmapSource;
 using SDCModule;
 
 

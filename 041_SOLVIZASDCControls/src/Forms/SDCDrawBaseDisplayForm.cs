@@ -3,7 +3,6 @@ using System.Windows.Forms;
 
 using SOLVIZA.Core;
 using SOLVIZA.Resources;
-using SOLVIZA.Resources.Languages;
 using SOLVIZA.Resources.Themes;
 
 using SOLVIZA.UI.Components;

@@ -6,7 +6,6 @@ using SOLVIZA.SDCControls.BaseComponent;
 using SOLVIZA.UI.Components;
 using SDCModule;
 using SDCModule.SDCDrawClass;
-using SDCModule.LocalLogging;
 
 namespace SOLVIZA.SDCControls.Forms
 {

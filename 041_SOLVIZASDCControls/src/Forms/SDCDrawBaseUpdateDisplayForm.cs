@@ -1,7 +1,6 @@
 using System.Windows.Forms;
 
 using SOLVIZA.Core;
-using SOLVIZA.Resources.Languages;
 using SOLVIZA.Resources.Themes;
 
 using SOLVIZA.Windows.Forms;

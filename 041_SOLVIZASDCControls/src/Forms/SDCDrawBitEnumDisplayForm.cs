@@ -1,7 +1,5 @@
-using SOLVIZA.Resources.Forms;
 using SOLVIZA.UI.Components;
 using SOLVIZA.Windows.Forms;
-using SDC.Resources.Strings;
 using SDCModule;
 using SDCModule.SDCDrawClass;
 using System.Windows.Forms;

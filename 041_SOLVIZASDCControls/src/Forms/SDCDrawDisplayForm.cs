@@ -4,7 +4,6 @@ using SOLVIZA.Resources;
 using SOLVIZA.Resources.Themes;
 
 using SDCModule;
-using SDCModule.Callback;
 using SDCModule.SDCDrawClass;
 
 using SOLVIZA.Windows.Forms;

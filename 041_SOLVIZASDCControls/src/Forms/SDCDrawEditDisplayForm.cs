@@ -28,6 +28,9 @@ namespace SOLVIZA.SDCControls.Forms
         protected Color originalColor;
         protected Timer updateTimer;
 
+        /// <summary>The variables shown and edited: the list the module refreshes for this form.</summary>
+        protected List<IntPtr> bh { get { return updateVariableList; } }
+
 
 
 

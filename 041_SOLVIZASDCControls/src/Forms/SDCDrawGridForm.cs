@@ -5,9 +5,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using SOLVIZA.UI.Components;
 using SOLVIZA.Windows.Forms;
-using Resources = SOLVIZA.Resources.Strings.Resources;
 using SDCModule;
-using SDCModule.SDCConfigClass;
 using SDCModule.SDCDrawClass;
 #endregion
 

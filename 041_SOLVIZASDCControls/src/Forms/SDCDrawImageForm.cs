@@ -6,7 +6,6 @@ using System.Windows.Forms;
 
 using SOLVIZA.Core;
 using SOLVIZA.Resources;
-using SOLVIZA.Resources.Languages;
 using SOLVIZA.Resources.Themes;
 
 using SOLVIZA.UI.Components;
@@ -27,7 +26,7 @@ namespace SOLVIZA.SDCControls.Forms
     public class SDCDrawImageForm : SDCBaseForm
     {
         protected ucPanel panel;
-        protected ucSDCPictureBox sdcPictureBox;
+        protected ucPictureBox sdcPictureBox;
         #region // Field
 
         protected SDCDrawImage mainDrawData = null;
@@ -36,7 +35,7 @@ namespace SOLVIZA.SDCControls.Forms
 
         private void InitializeComponent()
         {
-            this.sdcPictureBox = new ucSDCPictureBox();
+            this.sdcPictureBox = new ucPictureBox();
             this.panel = new ucPanel();
             this.SuspendLayout();
             // 

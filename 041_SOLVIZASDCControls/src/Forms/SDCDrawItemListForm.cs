@@ -32,6 +32,9 @@ namespace SOLVIZA.SDCControls.Forms
         private const int SubFormExitModeWithUpdate = 3;
 
         protected Timer refreshTimer;
+
+        /// <summary>The variables of the listed items: the list the module refreshes for this form.</summary>
+        protected List<IntPtr> rtBaseItemHandle { get { return updateVariableList; } }
         protected bool enableCommit = false;
         
         private Timer editDisplayUpdateTimer = null;
@@ -170,7 +173,7 @@ namespace SOLVIZA.SDCControls.Forms
                                         RightButtonVisibleFlag = true;
                                     }
                                 }
-                                else if (item.ddDrawData.GetType() == itemType.Array_Display)
+                                else if (item.ddDrawData is SDCDrawEditDisplay)
                                 {
                                     SDCDrawEditDisplay subDrawItem = item.ddDrawData as SDCModule.SDCDrawClass.SDCDrawEditDisplay;
                                     if (subDrawItem != null)

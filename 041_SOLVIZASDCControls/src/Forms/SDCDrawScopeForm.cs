@@ -1,4 +1,3 @@
-using SOLVIZA.Resources.Forms;
 using SOLVIZA.UI.Components;
 using SOLVIZA.Windows.Forms;
 using SDCModule;
@@ -9,7 +8,6 @@ using SOLVIZA.SDCControls.BaseComponent;
 using SDCModule.SDCDrawClass;
 using XmasCE.IO.Log;
 using SOLVIZA.SDCControls.Resources;
-using SDC.Resources;
 
 namespace SOLVIZA.SDCControls.Forms {
     /// <summary>

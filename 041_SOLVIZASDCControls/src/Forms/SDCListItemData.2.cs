@@ -4,7 +4,7 @@ using System.Windows;
 
 namespace SOLVIZA.SDCControls.Forms
 {
-    public class SDCListItemData : ListItemData
+    public partial class SDCListItemData
     {
         /// <summary>
         /// Equality rests on HeadText alone; Tag, Checked and style are ignored, so same-text items

@@ -7,7 +7,7 @@ namespace SOLVIZA.SDCControls.Forms
     /// Display data for one list row. Setters that change visible state raise OnUpdateListItem with
     /// Index so the owning grid can redraw just that row.
     /// </summary>
-    public class SDCListItemData : IDisposable
+    public partial class SDCListItemData : IDisposable
     {
         public event OnUpdateListItemEventHandler OnUpdateListItem;
 

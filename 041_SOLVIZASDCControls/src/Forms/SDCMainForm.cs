@@ -10,11 +10,8 @@ using SOLVIZA.Windows.Forms;
 using SOLVIZA.UI.Components;
 using SOLVIZA.UI.Components.PopupForms;
 using SDCModule;
-using SDCModule.Resources;
-using SDCModule.UI;
 using SDCModule.SDCDrawClass;
 using SOLVIZA.SDCControls.DrawBaseListItem;
-using SOLVIZA.SDCControls.Config;
 using SOLVIZA.SDCControls.Resources;
 using XmasCE.OS;
 using XmasCE.IO.Log;
@@ -244,7 +241,7 @@ namespace SOLVIZA.SDCControls.Forms
                                     MaxTimeCount = 60;
                                     ThreadStart threadStart = new ThreadStart(delegate()
                                     {
-                                        ((SDCDrawLayout)temp_subItems).FillSelfForTable(temp_subItems.SymbolID, new menuHist() { parentStyle = SDCModule.menuItemDrawingStyles.Home });
+                                        ((SDCDrawLayout)temp_subItems).FillSelfForTable(temp_subItems.SymbolID, new menuHist() { parentStyle = menuItemDrawingStyles.Home });
                                         apiExcuteOKFlag = true;
                                     });
                                     Thread fillSDCElementThread = new Thread(threadStart);
@@ -391,7 +388,7 @@ namespace SOLVIZA.SDCControls.Forms
                         // null DrawList skips the fill, but the node is still returned.
                         if (null != item.DrawList && item.DrawList.Count == 0)
                         {
-                            ((SDCDrawLayout)item).FillSelfForTable(item.SymbolID, new menuHist() { parentStyle = SDCModule.menuItemDrawingStyles.UpLoadVar });
+                            ((SDCDrawLayout)item).FillSelfForTable(item.SymbolID, new menuHist() { parentStyle = menuItemDrawingStyles.UpLoadVar });
                         }
 
                         return item;
@@ -606,7 +603,7 @@ namespace SOLVIZA.SDCControls.Forms
 
                 LogHelper.WriteDebug(this.GetType(), "Rebuild().FillSelfForTable() Excute...");
 
-                ((SDCDrawLayout)mainDrawData).FillSelfForTable(mainDrawData.SymbolID, new menuHist() { parentStyle = SDCModule.menuItemDrawingStyles.Home });
+                ((SDCDrawLayout)mainDrawData).FillSelfForTable(mainDrawData.SymbolID, new menuHist() { parentStyle = menuItemDrawingStyles.Home });
 
                 LogHelper.WriteDebug(this.GetType(), "Rebuild().FillSelfForTable() Excute OK");
 
@@ -938,6 +935,9 @@ namespace SOLVIZA.SDCControls.Forms
         public static SwitchToControlEventHandler SwitchToReference = null;
         private Guid _InitializeISplashingPopupID = Guid.NewGuid();
         protected bool isUpdating = false;
+
+        /// <summary>The variables of the root menu: the list the module refreshes for this form.</summary>
+        protected List<IntPtr> SaveValueList { get { return updateVariableList; } }
         protected System.Windows.Forms.Timer updateTimer = new System.Windows.Forms.Timer();
         SDCDrawBase temp_subItems = null;
         bool apiExcuteOKFlag = false;

@@ -2,6 +2,7 @@ using System.Drawing;
 using SOLVIZA.UI.Components;
 using SOLVIZA.Windows.Forms;
 using SOLVIZA.SDCControls.BaseComponent;
+using SOLVIZA.SDCControls.Resources;
 
 namespace SOLVIZA.SDCControls.Forms
 {
@@ -15,6 +16,12 @@ namespace SOLVIZA.SDCControls.Forms
         public SDCMessageForm()
 		{
 			InitializeComponent();
+
+            titleBar.Style = TitleBarStyle.Form;
+
+            // Set after InitializeComponent so the warning title replaces any designer value;
+            // callers may still set Title afterwards.
+            Title = SDCControlResourceManager.GetString(SDCControlResourceKeys.SDC_Title_Warn);
 		}
 
         private void InitializeComponent()

@@ -12,7 +12,7 @@ namespace SOLVIZA.SDCControls.Forms
     /// Row for one input inside a device procedure. The UI_DATA_TYPE decides how the value is shown
     /// and which dialog a tap opens. The chosen value is kept in EditText or CurrentSelection.
     /// </summary>
-    public class SDCMethodListItem : SDCListItem
+    public class SDCMethodListItem : ucListItem
     {
         protected UI_DATA_TYPE editType = UI_DATA_TYPE.UIT_NONE;
         protected string methodTitle = string.Empty;

@@ -6,7 +6,6 @@ using SOLVIZA.UI.Components;
 using SDCModule;
 using SDCModule.SDCDrawClass;
 using XmasCE.IO.Log;
-using SOLVIZA.SDCControls.RTDBLib;
 using SOLVIZA.SDCControls.BaseComponent;
 using SOLVIZA.Windows.Forms;
 

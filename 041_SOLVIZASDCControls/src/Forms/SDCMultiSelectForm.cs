@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using SDCModule;
 using SDCModule.SDCDrawClass;
-using SDCModule.LocalLogging;
 using SOLVIZA.UI.Components;
 using SOLVIZA.SDCControls.Resources;
 
@@ -100,14 +99,14 @@ namespace SOLVIZA.SDCControls.Forms
         {
             bool retV = false;
 
-            uint currValue;
+            uint currValue = 0;
 
             if ((mainVariable != null) && 
                 (this.mainVariable.EditControlType == VariableEditControlType.MultiSelect))
             {
-                List<EnumValue> checkItems = null;
+                List<EnumData> checkItems = null;
 
-                if (this.mainVariable.GetCheckBoxValue(ref checkItems, out currValue) == RETURNCODE.SUCCESS)
+                if (this.mainVariable.GetCheckBoxValue(ref checkItems, ref currValue) == RETURNCODE.SUCCESS)
                 {
                     this.subItemListBox.CheckItemList = checkItems;
                     retV = this.subItemListBox.GenerateCheckItemList(currValue);

@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using SOLVIZA.Windows.Forms;
-using SOLVIZA.Desktop.Utility;
 
 namespace SOLVIZA.SDCControls.Forms
 {

@@ -9,7 +9,7 @@ using SOLVIZA.Resources;
 using SOLVIZA.UI.Components;
 using SOLVIZA.UI.Components.PopupForms;
 using SOLVIZA.Windows.Forms;
-using SelreFen.IO.Log;
+using XmasCE.IO.Log;
 
 namespace SOLVIZA.SDCControls.Forms
 {

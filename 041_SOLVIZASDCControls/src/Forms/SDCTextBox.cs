@@ -8,16 +8,17 @@ using System.Drawing.Text;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 
-using SelreFen.OS;
+using XmasCE.OS;
 using SOLVIZA.Windows;
 using SOLVIZA.Windows.Forms;
 using SOLVIZA.Windows.Drawing;
-using SOLVIZA.Windows.DataObjects;
 using SDCModule;
 using SOLVIZA.Resources;
 
 namespace SOLVIZA.SDCControls.Forms
 {
+    public delegate bool SDCTextEditBoxIsInputValidEventHandler(Char key, string editBoxText, bool isEditBoxTextSelected);
+
     public class SDCTextBox : ucBaseControl
     {
 

@@ -6,7 +6,6 @@ using SOLVIZA.UI.Components;
 using SOLVIZA.Resources;
 using SDCModule;
 using SDCModule.SDCDrawClass;
-using SDCModule.LocalLogging;
 using SOLVIZA.SDCControls.Resources;
 
 namespace SOLVIZA.SDCControls.Forms

@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using SOLVIZA.UI.Components.PopupForms;
+using SOLVIZA.Windows.Forms;
 
 namespace SOLVIZA.SDCControls.Forms
 {
@@ -25,6 +26,9 @@ namespace SOLVIZA.SDCControls.Forms
         /// </summary>
         protected Color originalColor;
         protected Timer updateTimer;
+
+        /// <summary>The variables written as one: the list the module refreshes for this form.</summary>
+        protected List<IntPtr> tmpList { get { return updateVariableList; } }
 
         private void InitializeComponent()
         {
