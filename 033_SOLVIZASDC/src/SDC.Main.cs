@@ -287,11 +287,7 @@ namespace SOLVIZA.SDC
 
     #region Delegates
 
-    public delegate void ChangeStatusEventHandler(string statusMessage);
     public delegate bool OnCommunicationTestHandler();
-    public delegate void OnRegisterSDCMainformShowDialogEventHandler(bool isRegister);
-    public delegate void OnSynchronizeXmlHartParamsEventHandler(bool isSynchronizing);
-    public delegate void OnZOrderChangedEventHandler();
     public delegate void OpenOfflineFormHandler(DeviceIdentity deviceID);
     public delegate void OpenOnlineFormHandler();
     #endregion

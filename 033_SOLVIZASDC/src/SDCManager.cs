@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using System.Runtime.InteropServices;
 
 using SOLVIZA.Core;
-using SOLVIZA.Core.Exceptions;
 using SOLVIZA.UI.Components;
 using SOLVIZA.UI.Components.PopupForms;
 using SDCModule;

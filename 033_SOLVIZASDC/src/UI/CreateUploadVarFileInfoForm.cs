@@ -210,7 +210,7 @@ namespace SOLVIZA.SDC.UI
                 {
                     //合法目录的定义：\xxx\xxxx\xxx\6704\11\17,长度为20, \6704\11\17为最后14个字符
                     string devInfoPath = selectedFile.FullName.Substring(selectedFile.FullName.Length - 20, 14);
-                    string[] dDePath = devInfoPath.Split('\\');
+                    string[] dDePath = devInfoPath.Split('\\', '/');
                     if (dDePath.Length == 3)
                     {
                         //初始化设备信息ddInfo.
@@ -358,7 +358,7 @@ namespace SOLVIZA.SDC.UI
                 {
                     //合法目录的定义：\xxx\xxxx\xxx\6704\11\17,长度为20, \6704\11\17为最后14个字符
                     string devInfoPath = selectedFile.FullName.Substring(selectedFile.FullName.Length - 20, 14);
-                    string[] dDePath = devInfoPath.Split('\\');
+                    string[] dDePath = devInfoPath.Split('\\', '/');
                     if (dDePath.Length == 3)
                     {
                         //初始化设备信息ddInfo.

@@ -73,7 +73,7 @@ namespace SOLVIZA.SDC.UI
 
             for (int i = 0; i < facList.Count; i++)
             {
-                string ddFacPath = string.Format("{0}\\{1}", SDCUploadVarMenuSupport.ddLibraryFolderPath, facList[i]);
+                string ddFacPath = Path.Combine(SDCUploadVarMenuSupport.ddLibraryFolderPath, facList[i]);
                 List<string> modelStrList = getDirFiles(ddFacPath);
                 // Models are sorted so GetModelsList returns them in string order.
                 List<string> filteredDir = (from j in modelStrList orderby j select j).ToList();
@@ -92,7 +92,7 @@ namespace SOLVIZA.SDC.UI
 
                 for (int j = 0; j < filteredDir.Count; j++)
                 {
-                    string ddModelPath = string.Format("{0}\\{1}", ddFacPath, filteredDir[j]);
+                    string ddModelPath = Path.Combine(ddFacPath, filteredDir[j]);
 
                     List<FileInfo> ddFilteredFiles = FilterAndSortDDFiles(ddModelPath);
 

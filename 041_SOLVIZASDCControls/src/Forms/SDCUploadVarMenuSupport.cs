@@ -18,9 +18,9 @@ namespace SOLVIZA.SDCControls.Forms
     /// </summary>
     public class SDCUploadVarMenuSupport
     {
-        public static string ddLibraryFolderPath = FilePath.SDCard + @"\HCF\DDL\Library";
-        public static string ddLibraryListPath = ddLibraryFolderPath + @"\DDList\DDList.csv";
-        private static string uploadFolderPath = @"FlashDisk\SOLVIZA\userdata\hartUploadFile";
+        public static string ddLibraryFolderPath = FilePath.SDCard + "/HCF/DDL/Library";
+        public static string ddLibraryListPath = ddLibraryFolderPath + "/DDList/DDList.csv";
+        private static string uploadFolderPath = "FlashDisk/SOLVIZA/userdata/hartUploadFile";
         private static string fileFormat = ".csv";
         /// <summary>
         /// Regex.Split treats this as a pattern, but it has no special characters, so it matches
@@ -89,7 +89,7 @@ namespace SOLVIZA.SDCControls.Forms
             // The file name is the snapshot name, a dash, then ddInfo, e.g. name "A" with ddInfo
             // "x_y" gives "A-x_y.csv". Saving again with the same name and ddInfo overwrites that
             // file.
-            string fileName = uploadFolderPath + @"\" + uploadVarFileInfo.name + "-" + uploadVarFileInfo.ddInfo + fileFormat;
+            string fileName = uploadFolderPath + "/" + uploadVarFileInfo.name + "-" + uploadVarFileInfo.ddInfo + fileFormat;
             return fileName;
         }
 
@@ -156,7 +156,7 @@ namespace SOLVIZA.SDCControls.Forms
             // Example: manufacturer 0x26, device type 0x1234 under universal revision 5 and device
             // revision 3 gives "000026_0034_03.csv". Under universal revision 7 the type stays
             // "1234".
-            string fileName = uploadFolderPath + string.Format(@"\{0:X6}_{1:X4}_{2:X2}", deviceID.wManufacturer, type, deviceID.cDeviceRev) + fileFormat;
+            string fileName = uploadFolderPath + string.Format("/{0:X6}_{1:X4}_{2:X2}", deviceID.wManufacturer, type, deviceID.cDeviceRev) + fileFormat;
             return fileName;
         }
 
@@ -171,7 +171,7 @@ namespace SOLVIZA.SDCControls.Forms
             if (deviceID.cUniversalRev < 7 && deviceID.wDeviceType > 255) type &= 0xff; // mask to single byte for rev 5 and 6 codes
             // Uses the same layout, prefixed with the tag and a dash, e.g.
             // "TAG1-000026_0034_03.csv".
-            string fileName = uploadFolderPath + string.Format(@"\{0}-{1:X6}_{2:X4}_{3:X2}", tag, deviceID.wManufacturer, type, deviceID.cDeviceRev) + fileFormat;
+            string fileName = uploadFolderPath + string.Format("/{0}-{1:X6}_{2:X4}_{3:X2}", tag, deviceID.wManufacturer, type, deviceID.cDeviceRev) + fileFormat;
             return fileName;
         }
 
