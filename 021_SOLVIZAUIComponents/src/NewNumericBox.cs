@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using SOLVIZA.Resources;
-using SOLVIZA.Resources.Strings;
 using SOLVIZA.Windows.Forms;
 using XmasCE.Conversion;
 using XmasCE.OS;
@@ -253,7 +252,7 @@ namespace SOLVIZA.UI.Components
         /// <param name="highLimit">输入上限</param>
         /// <param name="decimals">小数部分的长度</param>
         /// <param name="unitName">输入范围文字中输入单位</param>
-        public NewNumericBox(double lowLimit, double highLimit, int decimals, string unitName)
+        public NewNumericBox(double lowLimit, double highLimit, int decimals = 0, string unitName = "")
             : this()
         {
             Decimals = decimals;

@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using SOLVIZA.Resources;
-using SOLVIZA.Resources.Strings;
 using SOLVIZA.Windows.Forms;
 using XmasCE.Conversion;
 using XmasCE.OS;

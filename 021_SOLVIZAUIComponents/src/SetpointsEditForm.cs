@@ -5,10 +5,8 @@ using SOLVIZA.Core;
 using XmasCE.OS;
 using SOLVIZA.Resources;
 using SOLVIZA.Windows.Forms;
-using SOLVIZA.Resources.Drawing;
 using System.Linq;
 using XmasCE.Conversion;
-using SOLVIZA.Resources.Colors;
 using SOLVIZA.UI.Components.PopupForms;
 using SOLVIZA.Resources.Themes;
 

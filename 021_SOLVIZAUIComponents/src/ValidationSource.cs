@@ -72,7 +72,16 @@ namespace SOLVIZA.UI.Components
 		LeftTop = 6,
 		RightMiddle = 7,
 		RightBottom = 8,
-		RightTop = 9
+		RightTop = 9,
+		// The other parts' names of the same places.
+		Default = BottomLeft,
+		Bottom = BottomLeft,
+		ToDown = BottomLeft,
+		Left = LeftMiddle,
+		LeftUp = LeftTop,
+		Right = RightMiddle,
+		RightUp = RightTop,
+		RightDown = RightBottom
 	}
 
 	public enum RuningInfoButtonStyle : int

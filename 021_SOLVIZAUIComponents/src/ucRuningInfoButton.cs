@@ -3,14 +3,12 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 
-using XmasCE.Drawing;
 using XmasCE.OS;
 
 using SOLVIZA.Resources;
 using SOLVIZA.Windows;
 using SOLVIZA.Windows.Forms;
 using SOLVIZA.Windows.Drawing;
-using SOLVIZA.Windows.Diagnostics;
 
 namespace SOLVIZA.UI.Components
 {

@@ -3,7 +3,6 @@ using System;
 using SOLVIZA.Windows.Drawing;
 using SOLVIZA.Resources;
 using XmasCE.OS;
-using SOLVIZA.Core.Configuration;
 using SOLVIZA.Core;
 namespace SOLVIZA.UI.Components.Chart
 {

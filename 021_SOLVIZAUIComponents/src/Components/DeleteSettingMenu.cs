@@ -5,7 +5,7 @@ namespace SOLVIZA.UI.Components.Components
     using SOLVIZA.Windows.Forms;
     using System.Windows.Forms;
     using System.Drawing;
-    using SelreFen.OS;
+    using XmasCE.OS;
 
     /// <summary>
     /// Pop-up menu that shows either the delete-mode entry alone or the select-all and delete

@@ -3,14 +3,13 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.Windows.Forms;
-using SelreFen.IO.Log;
+using XmasCE.IO.Log;
 using SOLVIZA.Module;
 using SOLVIZA.Windows.Forms;
 using SOLVIZA.Core;
 using SOLVIZA.Resources;
-using SelreFen.Application.Core;
-using SelreFen.Conversion;
-using SOLVIZA.Resources.Strings;
+using XmasCE.Application.Core;
+using XmasCE.Conversion;
 
 namespace SOLVIZA.UI.Components.Components
 {
@@ -176,11 +175,11 @@ namespace SOLVIZA.UI.Components.Components
 			}
 		}
 
-		private SelreFen.Application.Core.Unit unit;
+		private XmasCE.Application.Core.Unit unit;
 		/// <summary>
 		/// Gets or Set the unit
         /// </summary>
-		public SelreFen.Application.Core.Unit Unit
+		public XmasCE.Application.Core.Unit Unit
         {
             get
             {

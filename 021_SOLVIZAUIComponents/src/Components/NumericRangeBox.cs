@@ -6,9 +6,9 @@ namespace SOLVIZA.UI.Components.Components
     using System;
     using System.Drawing;
     using System.Windows.Forms;
-    using SelreFen.Application.Core;
-    using SelreFen.Conversion;
-    using SelreFen.OS;
+    using XmasCE.Application.Core;
+    using XmasCE.Conversion;
+    using XmasCE.OS;
 
     /// <summary>
     /// Dialog for editing the lower and upper ends of a range, with one keypad shared by both
@@ -45,7 +45,7 @@ namespace SOLVIZA.UI.Components.Components
         private double highLimit = double.MaxValue;
         private double lower;
         private double upper;
-        private SelreFen.Application.Core.Unit unit;//量程的单位
+        private XmasCE.Application.Core.Unit unit;//量程的单位
         private bool isScientificNum = false;
         private bool _IsLRVLessThanURV = false;
         private bool unitVisible = false;
@@ -78,7 +78,7 @@ namespace SOLVIZA.UI.Components.Components
             this.btnUnit = new SOLVIZA.UI.Components.Components.ucUnitButton();
             this.UnitCanChange = new SOLVIZA.Windows.Forms.ucLabel();
             this.lblRange = new SOLVIZA.Windows.Forms.ucLabel();
-            this.titleBar = new SOLVIZA.UI.Components.Components.ucTitleBar();
+            this.titleBar = new SOLVIZA.UI.Components.ucTitleBar();
             this.lblUpper = new SOLVIZA.Windows.Forms.ucLabel();
             this.SuspendLayout();
             //
@@ -171,7 +171,7 @@ namespace SOLVIZA.UI.Components.Components
             //
             this.titleBar.Location = new System.Drawing.Point(0, 50);
             this.titleBar.Name = "titleBar";
-            this.titleBar.Style = SOLVIZA.UI.Components.Components.TitleBarStyle.CancelRightCustom;
+            this.titleBar.Style = SOLVIZA.UI.Components.TitleBarStyle.CancelRightCustom;
             this.titleBar.TabIndex = 16;
             //
             // lblUpper
@@ -283,7 +283,7 @@ namespace SOLVIZA.UI.Components.Components
         /// <summary>
         /// 获取或设置量的单位。
         /// </summary>
-        public SelreFen.Application.Core.Unit Unit
+        public XmasCE.Application.Core.Unit Unit
         {
             get
             {
@@ -323,7 +323,7 @@ namespace SOLVIZA.UI.Components.Components
         /// <summary>
         /// Unit fixed and unit button hidden. The lower value must not be above the upper one.
         /// </summary>
-        public NumericRangeBox(string title, double lower, double upper, double lowLimit, double highLimit, int decimals, SelreFen.Application.Core.Unit unit)
+        public NumericRangeBox(string title, double lower, double upper, double lowLimit, double highLimit, int decimals, XmasCE.Application.Core.Unit unit)
             : this(title, lower, upper, decimals, lowLimit, highLimit, false, unit, true, null)
         {
             this.btnUnit.Visible = false;
@@ -332,13 +332,13 @@ namespace SOLVIZA.UI.Components.Components
         /// <summary>
         /// Same as above, with the order check chosen by lrvLessUrv.
         /// </summary>
-        public NumericRangeBox(string title, double lower, double upper, double lowLimit, double highLimit, int decimals, bool lrvLessUrv, SelreFen.Application.Core.Unit unit)
+        public NumericRangeBox(string title, double lower, double upper, double lowLimit, double highLimit, int decimals, bool lrvLessUrv, XmasCE.Application.Core.Unit unit)
             : this(title, lower, upper, decimals, lowLimit, highLimit, false, unit, lrvLessUrv, null)
         {
             this.btnUnit.Visible = false;
         }
 
-        public NumericRangeBox(string title, double lower, double upper, int decimals, double lowLimit, double highLimit, bool unitCanChange, SelreFen.Application.Core.Unit unit, bool lrvLessUrv, NumericRangeBoxUnitHandler unitEditHandler)
+        public NumericRangeBox(string title, double lower, double upper, int decimals, double lowLimit, double highLimit, bool unitCanChange, XmasCE.Application.Core.Unit unit, bool lrvLessUrv, NumericRangeBoxUnitHandler unitEditHandler)
         {
             this.AutoEnableToolBarKeyboardFunctions = false;
 

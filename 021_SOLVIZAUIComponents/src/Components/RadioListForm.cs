@@ -391,7 +391,7 @@ namespace SOLVIZA.UI.Components.Components
         private void InitializeComponent()
         {
             this.itemPnl = new SOLVIZA.Windows.Forms.ucPanel();
-            this.ucTitleBar1 = new SOLVIZA.UI.Components.Components.ucTitleBar();
+            this.ucTitleBar1 = new SOLVIZA.UI.Components.ucTitleBar();
             this.SuspendLayout();
             // 
             // itemPnl
@@ -405,7 +405,7 @@ namespace SOLVIZA.UI.Components.Components
             // 
             this.ucTitleBar1.Location = new System.Drawing.Point(0, 50);
             this.ucTitleBar1.Name = "ucTitleBar1";
-            this.ucTitleBar1.Style = SOLVIZA.UI.Components.Components.TitleBarStyle.Back;
+            this.ucTitleBar1.Style = SOLVIZA.UI.Components.TitleBarStyle.Back;
             this.ucTitleBar1.TabIndex = 1;
             // 
             // RadioListForm

@@ -1,11 +1,9 @@
 using System.Windows.Forms;
 using SOLVIZA.Windows.Forms;
-using XmasCE.Properties;
 using XmasCE.Conversion;
 using XmasCE.Application.Core;
 using XmasCE.OS;
 using SOLVIZA.Resources;
-using SOLVIZA.Module.Situation;
 using System.Drawing.Drawing2D;
 using SOLVIZA.UI.Components.Chart;
 

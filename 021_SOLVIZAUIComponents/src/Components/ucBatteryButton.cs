@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using SOLVIZA.Windows.Forms;
 using SOLVIZA.Resources;
 using XmasCE.OS;
-using SOLVIZA.Core.Collect;
 using SOLVIZA.UI.Componets.Components;
 
 using SOLVIZA.Core.Power;

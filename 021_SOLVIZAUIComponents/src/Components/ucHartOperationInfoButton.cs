@@ -63,12 +63,12 @@ namespace SOLVIZA.UI.Components.Components
 
         void lbContent_Tapped(object sender, EventArgs e)
         {
-           base.OnTap(e);
+           base.OnTap(e as GestureEventArgs);
         }
 
         void lbTitel_Tapped(object sender, EventArgs e)
         {
-            base.OnTap(e);
+            base.OnTap(e as GestureEventArgs);
         }
 
         /// <summary>

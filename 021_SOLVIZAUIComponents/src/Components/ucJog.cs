@@ -79,10 +79,4 @@ namespace SOLVIZA.UI.Components.Components
             }
         }
     }
-
-    /// <summary>
-    /// 
-    /// </summary>
-    /// <param name="direction"></param>
-    public delegate void OnButtonTappedEventHandler(Directions direction);
 }

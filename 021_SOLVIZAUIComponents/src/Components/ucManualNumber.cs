@@ -104,7 +104,7 @@ namespace SOLVIZA.UI.Components.Components
                 {
                     // Zeros are inserted at index 1, behind the sign slot. Padding stops once Text
                     // is longer than 8 characters.
-                    int repairValue = TextConverter.Integerbits(CurrentRange.URV) - TextConverter.Integerbits(double.Parse(text));
+                    int repairValue = TextConverter.Integerbits((long)CurrentRange.URV) - TextConverter.Integerbits((long)double.Parse(text));
 
                     if (repairValue > 0)
                     {
@@ -461,7 +461,7 @@ namespace SOLVIZA.UI.Components.Components
                 if (Image != null)
                 {
                     Rectangle newImageBounds = SOLVIZA.Windows.Forms.TextImageRelation.CalculateTextImageRelationRectangle(
-                        TextImageRelationStyle, ClientRectangle, Image, ref drawTextRect);
+                        TextImageRelationStyle, ClientRectangle, Image, out drawTextRect);
                     GraphicsHelper.DrawImageWithDefaultColorKey(_gImage, Image, newImageBounds, Alignment);
                 }
             }

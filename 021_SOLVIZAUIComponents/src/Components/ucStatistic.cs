@@ -339,9 +339,9 @@ namespace SOLVIZA.UI.Components.Components
                 for (int i = 0; i <= CoupletLabels.Count / 3; i++)
                 {
                     if (i == SelectedIndex)
-                        g.DrawImageWithDefaultColorKey(pointActive, new Rectangle(startPos + _tabButtonWidth * i, (this.Height - FooterHeight)/ 2, FooterWidth, FooterHeight), Alignment.Center);
+                        GraphicsHelper.DrawImageWithDefaultColorKey(g, pointActive, new Rectangle(startPos + _tabButtonWidth * i, (this.Height - FooterHeight)/ 2, FooterWidth, FooterHeight), Alignment.Center);
                     else
-                        g.DrawImageWithDefaultColorKey(pointNormal, new Rectangle(startPos + _tabButtonWidth * i, (this.Height - FooterHeight) / 2, FooterWidth, FooterHeight), Alignment.Center);
+                        GraphicsHelper.DrawImageWithDefaultColorKey(g, pointNormal, new Rectangle(startPos + _tabButtonWidth * i, (this.Height - FooterHeight) / 2, FooterWidth, FooterHeight), Alignment.Center);
                 }
 
             }
@@ -401,7 +401,7 @@ namespace SOLVIZA.UI.Components.Components
             // GetGestureInfo requires cbSize to be set before the call.
             gi.cbSize = Marshal.SizeOf(gi);
             Native.GetGestureInfo(lParam, ref gi);
-            switch ((GID)gi.dwID)
+            switch (gi.dwID)
             {
                 // BEGIN arms paging and records the anchor. PAN and SCROLL act only between BEGIN
                 // and END.

@@ -14,6 +14,9 @@ namespace SOLVIZA.UI.Components.Components
 		{
 		}
 
+		/// <summary>The width of the border's pen; the range boxes set it.</summary>
+		public int BorderWidth { get; set; } = 1;
+
 		protected override void OnPaint(PaintEventArgs e)
 		{
 			// Everything is composed off-screen and copied to the screen once at the end.
@@ -53,17 +56,16 @@ namespace SOLVIZA.UI.Components.Components
 				{
 					if (ActiveImage != null)
 					{
-						// drawRect goes by ref; the text layout below uses whatever rectangle this
-						// call leaves in it.
+						// The text layout below uses the rectangle this call leaves in drawRect.
 						Rectangle imgBounds = SOLVIZA.Windows.Forms.TextImageRelation.CalculateTextImageRelationRectangle(
-							TextImageRelationStyle, this.ClientRectangle, ActiveImage, ImageAlignment, ref drawRect);
+							TextImageRelationStyle, this.ClientRectangle, ActiveImage, out drawRect);
 
 						GraphicsHelper.DrawImageWithDefaultColorKey(bufg, ActiveImage, imgBounds);
 					}
 					else if (Image != null)
 					{
 						Rectangle imgBounds = SOLVIZA.Windows.Forms.TextImageRelation.CalculateTextImageRelationRectangle(
-							TextImageRelationStyle, this.ClientRectangle, Image, ImageAlignment, ref drawRect);
+							TextImageRelationStyle, this.ClientRectangle, Image, out drawRect);
 
 						GraphicsHelper.DrawImageWithDefaultColorKey(bufg, Image, imgBounds);
 					}
@@ -73,7 +75,7 @@ namespace SOLVIZA.UI.Components.Components
 					if (Image != null)
 					{
 						Rectangle imgBounds = SOLVIZA.Windows.Forms.TextImageRelation.CalculateTextImageRelationRectangle(
-							TextImageRelationStyle, this.ClientRectangle, Image, ImageAlignment, ref drawRect);
+							TextImageRelationStyle, this.ClientRectangle, Image, out drawRect);
 
 						GraphicsHelper.DrawImageWithDefaultColorKey(bufg, Image, imgBounds);
 					}
@@ -99,7 +101,7 @@ namespace SOLVIZA.UI.Components.Components
 				{
 					Bitmap grayImg = SOLVIZA.Windows.Drawing.ImageConverter.ConvertToGrayWithoutDefaultKeyColor(Image);
 					Rectangle imgBounds = SOLVIZA.Windows.Forms.TextImageRelation.CalculateTextImageRelationRectangle(
-						TextImageRelationStyle, this.ClientRectangle, Image, ImageAlignment, ref drawRect);
+						TextImageRelationStyle, this.ClientRectangle, Image, out drawRect);
 
 					GraphicsHelper.DrawImageWithDefaultColorKey(bufg, grayImg, imgBounds);
 

@@ -48,7 +48,7 @@ namespace SOLVIZA.UI.Components.FullForms
         /// </summary>
         private void InitializeComponent()
         {
-            this.titleBar = new SOLVIZA.Windows.Forms.ucTitleBar();
+            this.titleBar = new SOLVIZA.UI.Components.ucTitleBar();
             this.itemPnl = new SOLVIZA.Windows.Forms.ucPanel();
             this.SuspendLayout();
             // 
@@ -58,7 +58,7 @@ namespace SOLVIZA.UI.Components.FullForms
             this.titleBar.Location = new System.Drawing.Point(0, 50);
             this.titleBar.Name = "titleBar";
             this.titleBar.Size = new System.Drawing.Size(480, 70);
-            this.titleBar.Style = SOLVIZA.Windows.Forms.TitleBarStyle.BackOK;
+            this.titleBar.Style = SOLVIZA.UI.Components.TitleBarStyle.BackOK;
             this.titleBar.TabIndex = 6;
             // 
             // itemPnl

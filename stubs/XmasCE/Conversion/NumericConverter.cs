@@ -6,7 +6,7 @@ namespace XmasCE.Conversion
 {
     public static class NumericConverter
     {
-        public static float ConvertToFloat(double value)
+        public static float ConvertToFloat(this double value)
         {
             return float.Parse(value.ToString("G7", CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
         }

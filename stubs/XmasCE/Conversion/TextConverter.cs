@@ -27,7 +27,7 @@ namespace XmasCE.Conversion
             return text;
         }
 
-        public static string Format(double value, int decimals)
+        public static string Format(this double value, int decimals)
         {
             return Format(value, decimals, true);
         }
@@ -72,7 +72,7 @@ namespace XmasCE.Conversion
         public static bool IsLessEqual(double a, double b) { return Compare(a, b) <= 0; }
 
         /// <summary>True where the value lies in the limits, each rounded to the decimals.</summary>
-        public static bool IsValueInRange(double value, double low, double high, int decimals)
+        public static bool IsValueInRange(this double value, double low, double high, int decimals)
         {
             return IsValueInRange(value, low, high, decimals, decimals);
         }

@@ -18,7 +18,7 @@ namespace XmasCE.OS
         /// Runs code on the control's thread; when the control is gone or has no window yet,
         /// runs nonUIThreadCode on the calling thread instead.
         /// </summary>
-        public static void UIThread(Control control, UIThreadDelegate code, UIThreadDelegate nonUIThreadCode)
+        public static void UIThread(this Control control, UIThreadDelegate code, UIThreadDelegate nonUIThreadCode)
         {
             if (control == null || control.IsDisposed || !control.IsHandleCreated)
                 nonUIThreadCode();
