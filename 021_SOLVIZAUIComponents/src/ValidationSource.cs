@@ -46,7 +46,10 @@ namespace SOLVIZA.UI.Components
 		LeftCustomRightCustom = 7,
 		// 007 App.Updater's names: Cancel and OK before an update, one button after it.
 		AppUpdater = CancelOK,
-		Close = BackOK
+		Close = BackOK,
+		// 005's names: the expiry prompt hides its buttons itself; its setting screen goes back.
+		NoButton = None,
+		Detailed = Back
 	}
 
 	/// <summary>
