@@ -46,7 +46,10 @@ namespace SOLVIZA.UI.Components
 		LeftCustomRightCustom = 7,
 		// 007 App.Updater's names: Cancel and OK before an update, one button after it.
 		AppUpdater = CancelOK,
-		Close = BackOK
+		Close = BackOK,
+		// 005's names: the expiry prompt hides its buttons itself; its setting screen goes back.
+		NoButton = None,
+		Detailed = Back
 	}
 
 	/// <summary>
@@ -72,7 +75,16 @@ namespace SOLVIZA.UI.Components
 		LeftTop = 6,
 		RightMiddle = 7,
 		RightBottom = 8,
-		RightTop = 9
+		RightTop = 9,
+		// The other parts' names of the same places.
+		Default = BottomLeft,
+		Bottom = BottomLeft,
+		ToDown = BottomLeft,
+		Left = LeftMiddle,
+		LeftUp = LeftTop,
+		Right = RightMiddle,
+		RightUp = RightTop,
+		RightDown = RightBottom
 	}
 
 	public enum RuningInfoButtonStyle : int
