@@ -242,7 +242,7 @@ namespace SOLVIZA.UI.Components
         /// <param name="highLimit">输入上限</param>
         /// <param name="decimals">小数部分的长度</param>
         /// <param name="unitName">输入范围文字中输入单位</param>
-        public SDCNewNumericBox(double lowLimit, double highLimit, int decimals, string unitName)
+        public SDCNewNumericBox(double lowLimit, double highLimit, int decimals = 0, string unitName = "")
             : this()
         {
             Decimals = decimals;

@@ -49,7 +49,37 @@ namespace SOLVIZA.UI.Components
 		Close = BackOK,
 		// 005's names: the expiry prompt hides its buttons itself; its setting screen goes back.
 		NoButton = None,
-		Detailed = Back
+		Detailed = Back,
+		// 041's and 033's names (the HART communicator's screens): back only, back and a right
+		// button the screen sets up itself, or cancel and OK.
+		AboutBackButton = Back,
+		BackButtonOnly = Back,
+		Title_text_with_back_button = Back,
+		OnlyClose = Back,
+		WithHelpButton = Back,
+		Dialogue = Back,
+		Form = Back,
+		PageSubPage = Back,
+		LftLabelRgtNone = Back,
+		OnOnlyTitle = Back,
+		TITLE = Back,
+		Titled = Back,
+		Velledex = Back,
+		Style2 = Back,
+		All = BackRightCustom,
+		OneButtonLeftOneButtonRightAndText = BackRightCustom,
+		LftNothingRgtImg = BackRightCustom,
+		Dash = BackRightCustom,
+		LeftMore = BackRightCustom,
+		LeftRight = BackRightCustom,
+		StdStyle = BackRightCustom,
+		EditStyle = BackRightCustom,
+		EditorMode = BackRightCustom,
+		RadioButton = BackRightCustom,
+		OkCancel = CancelOK,
+		Save = CancelOK,
+		OnlyMethodEdit = CancelOK,
+		Style7 = LeftCustomRightCustom
 	}
 
 	/// <summary>

@@ -348,7 +348,21 @@ EXPORT int SDChCddbDeviceGetDeviceStatus(Device *d) { return d && d->loaded && d
 EXPORT const char *SDChCddbDeviceGetDeviceName(Device *d) { return d ? d->name : ""; }
 EXPORT int SDChCddbDeviceGetStandardCommStatus(Device *d) { return d ? d->commStatus[0] : -1; }
 EXPORT int SDChCddbDeviceGetStandardDeviceStatus(Device *d) { return d ? d->commStatus[1] : -1; }
-EXPORT void SDChCddbDeviceDoIdle(Device *d) { (void)d; }
+/* the engine's idle work: reads the stale active variables and tells the UI which of them
+   changed their value */
+EXPORT void SDChCddbDeviceDoIdle(Device *d)
+{
+    if (!d || paused) return;
+    for (int i = 0; i < d->activeCount; i++) {
+        Item *it = d->active[i];
+        if (it->state == IDS_VALID) continue;
+        int wasValid = it->state != IDS_INITIAL; double f = it->f; uint32_t u = it->u; char s[33];
+        memcpy(s, it->s, sizeof s);
+        if (readItem(it, 1, !d->online) == RC_SUCCESS && notifyUI
+            && (!wasValid || f != it->f || u != it->u || strcmp(s, it->s)))
+            notifyUI(MSG_DDUPDATE, it->id);
+    }
+}
 
 EXPORT void SDChCddbDeviceAbortUIChanges(Device *d)
 {

@@ -22,7 +22,7 @@ namespace SOLVIZA.Tests
         /// <summary>
         /// A HART device answering the universal and common-practice commands the engine sends.
         /// </summary>
-        private class HartDevice : ISDCCommunicationSupport
+        internal class HartDevice : ISDCCommunicationSupport
         {
             public bool Answers = true;
             public float PV = 12.5f, Damping = 0.4f;

@@ -8,7 +8,8 @@ namespace SOLVIZA.SDCControls.BaseComponent
     /// <summary>
     /// Paged list of SDC list items: the items are kept in SDCItemList, each knows its position
     /// (Index) and asks for its row to be redrawn through OnUpdateListItem. Rows are 70 high; the
-    /// page holds as many as the height takes.
+    /// page holds as many as the height takes. It fills the screen between the title bar and the
+    /// SDC toolbar unless the form places it elsewhere.
     /// </summary>
     public class ucSDCBasePageGrid<T> : ucGenericPageGrid<T, T> where T : SDCListItemData
     {
@@ -23,6 +24,8 @@ namespace SOLVIZA.SDCControls.BaseComponent
         public ucSDCBasePageGrid()
         {
             GetPageData = GetSDCPageData;
+            Location = new System.Drawing.Point(0, 120);
+            Size = new System.Drawing.Size(480, 620);
         }
 
         protected override void OnResize(EventArgs e)
