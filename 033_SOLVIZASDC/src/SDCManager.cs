@@ -445,7 +445,7 @@ namespace SOLVIZA.SDC
                         sdcMainForm.Invoke(new SOLVIZA.SDCControls.Forms.MethodInvoker(delegate
                         {
                             Sound.Error();
-                            GlobalPopupManager.ShowMessagePopup(strText, title, MessageBoxIcon.Warning, 5000);
+                            GlobalPopupManager.ShowMessagePopup(strText, title, MessageBoxButtons.OK, MessageBoxIcon.Warning, 5000);
                             // The form may have been disposed while the warning popup was open, so
                             // the splash and close are skipped in that case.
                             if (!sdcMainForm.IsDisposed)

@@ -9,7 +9,6 @@ using XmasCE.IO.Log;
 using XmasCE.Resources.Strings;
 using SOLVIZA.Resources;
 using SOLVIZA.Core;
-using SDCModule = global::SDCModule.SDCModule;
 using SOLVIZA.Core.Platform;
 
 namespace SOLVIZA.SDC.UI
@@ -198,7 +197,7 @@ namespace SOLVIZA.SDC.UI
                         sdcMamager.DeviceLanguage = "|" + hartLanguage.Substring(0, 2) + " zz|";
                     }
 
-                    SDCModule sdcInstance = SDCModule.SDCInstance;
+                    SDCModule.SDCModule sdcInstance = SDCModule.SDCModule.SDCInstance;
 
                     // The reboot prompt appears only when a module is running and its language
                     // differs from the one just derived.

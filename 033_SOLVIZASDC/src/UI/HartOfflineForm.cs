@@ -22,8 +22,6 @@ namespace SOLVIZA.SDC.UI
     /// Raised with the identity of the device to open. Only the offline handler is raised from this
     /// form; the online one is passed on to the new-file dialog.
     /// </summary>
-    public delegate void OpenOnlineFormHandler(DeviceIdentity identity);
-    public delegate void OpenOfflineFormHandler(DeviceIdentity identity);
 
     /// <summary>
     /// Lists the saved offline configuration files under three filters, two per page. It opens a
