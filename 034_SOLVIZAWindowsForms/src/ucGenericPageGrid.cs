@@ -114,9 +114,11 @@ namespace SOLVIZA.Windows.Forms
             get { return Math.Max(1, (totalItemCount + ItemsPerPage - 1) / ItemsPerPage); }
         }
 
+        /// <summary>Setting it shows that page at the next UpdateCurrentPage, without sliding.</summary>
         public int CurrentPageIndex
         {
             get { return currentPageIndex; }
+            set { currentPageIndex = Math.Max(0, value); }
         }
 
         /// <summary>The index among all items of the item last pressed, -1 for none.</summary>

@@ -4,10 +4,13 @@ using System.Drawing.Imaging;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
+using System.Collections.Generic;
+using System.IO;
 using SDCModule;
 using SOLVIZA.Resources.Themes;
 using SOLVIZA.SDCControls.BaseComponent;
 using SOLVIZA.SDCControls.Forms;
+using SOLVIZA.SDC.UI;
 using Xunit;
 
 namespace SOLVIZA.Tests
@@ -91,6 +94,39 @@ namespace SOLVIZA.Tests
                 shot.Save("SDCMainForm.png", ImageFormat.Png);
             }
             form.Close();
+        }
+        [Fact]
+        public void TheDDLibraryIndexAndFoldersArePreloadedAndNameManufacturersModelsAndFiles()
+        {
+            string library = SDCUploadVarMenuSupport.ddLibraryFolderPath;
+            bool hadCard = Directory.Exists("SD Card");
+            try
+            {
+                Directory.CreateDirectory(Path.Combine(library, "DDList"));
+                File.WriteAllLines(SDCUploadVarMenuSupport.ddLibraryListPath, new[] {
+                    "Manufacturer,_Code,_Device,_DeviceCode,_Revision,_DD",
+                    "Acme,_0x000026,_TT300,_0x12,_5,_0a01",
+                    "Acme,_0x000026,_PT200,_0x13,_1,_0101" });
+                string model = Path.Combine(library, "000026", "0012");
+                Directory.CreateDirectory(model);
+                foreach (string name in new[] { "0a01.fm8", "0a02.fm6", "0a03.fm8", "0b01.fm8" })
+                    File.WriteAllText(Path.Combine(model, name), string.Empty);
+
+                // As Program.Main preloads them.
+                DDListUtils.Entity.test();
+                DDFacModelUtils.Entity.test();
+
+                Assert.Equal("Acme(0x000026)", DDListUtils.Entity.GetManufacturerNameByMfrCode("000026"));
+                Assert.Equal("TT300(0x12)", DDListUtils.Entity.GetModelByDevCode("000026", "12"));
+                Assert.Equal("0x99", DDListUtils.Entity.GetModelByDevCode("000026", "99"));
+                Assert.Equal(new[] { "000026" }, DDFacModelUtils.Entity.GetFacList());
+                Assert.Equal(new[] { "0012" }, DDFacModelUtils.Entity.GetModelsList("000026"));
+                Assert.Equal(new[] { "0a03.fm8", "0b01.fm8" }, DDFacModelUtils.Entity.GetDDList("000026", "0012").Select(f => f.Name).OrderBy(n => n).ToArray());
+            }
+            finally
+            {
+                Directory.Delete(hadCard ? Path.Combine("SD Card", "HCF") : "SD Card", true);
+            }
         }
     }
 }
