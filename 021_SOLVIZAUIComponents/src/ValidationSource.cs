@@ -46,7 +46,40 @@ namespace SOLVIZA.UI.Components
 		LeftCustomRightCustom = 7,
 		// 007 App.Updater's names: Cancel and OK before an update, one button after it.
 		AppUpdater = CancelOK,
-		Close = BackOK
+		Close = BackOK,
+		// 005's names: the expiry prompt hides its buttons itself; its setting screen goes back.
+		NoButton = None,
+		Detailed = Back,
+		// 041's and 033's names (the HART communicator's screens): back only, back and a right
+		// button the screen sets up itself, or cancel and OK.
+		AboutBackButton = Back,
+		BackButtonOnly = Back,
+		Title_text_with_back_button = Back,
+		OnlyClose = Back,
+		WithHelpButton = Back,
+		Dialogue = Back,
+		Form = Back,
+		PageSubPage = Back,
+		LftLabelRgtNone = Back,
+		OnOnlyTitle = Back,
+		TITLE = Back,
+		Titled = Back,
+		Velledex = Back,
+		Style2 = Back,
+		All = BackRightCustom,
+		OneButtonLeftOneButtonRightAndText = BackRightCustom,
+		LftNothingRgtImg = BackRightCustom,
+		Dash = BackRightCustom,
+		LeftMore = BackRightCustom,
+		LeftRight = BackRightCustom,
+		StdStyle = BackRightCustom,
+		EditStyle = BackRightCustom,
+		EditorMode = BackRightCustom,
+		RadioButton = BackRightCustom,
+		OkCancel = CancelOK,
+		Save = CancelOK,
+		OnlyMethodEdit = CancelOK,
+		Style7 = LeftCustomRightCustom
 	}
 
 	/// <summary>
@@ -72,7 +105,16 @@ namespace SOLVIZA.UI.Components
 		LeftTop = 6,
 		RightMiddle = 7,
 		RightBottom = 8,
-		RightTop = 9
+		RightTop = 9,
+		// The other parts' names of the same places.
+		Default = BottomLeft,
+		Bottom = BottomLeft,
+		ToDown = BottomLeft,
+		Left = LeftMiddle,
+		LeftUp = LeftTop,
+		Right = RightMiddle,
+		RightUp = RightTop,
+		RightDown = RightBottom
 	}
 
 	public enum RuningInfoButtonStyle : int
