@@ -6,17 +6,16 @@ using SOLVIZA.Module.BaseChannels;
 using SOLVIZA.Module.Base;
 using SOLVIZA.Module.ElectricM;
 using SOLVIZA.Module.ElectricS;
-using SelreFen.Application.Core;
+using XmasCE.Application.Core;
 using SOLVIZA.Module.Common;
 using SOLVIZA.Module.Testing;
 using SOLVIZA.Module.ElectricM.Channels;
 using SOLVIZA.Module.ElectricS.Channels;
-using SOLVIZA.Core.Exceptions.V1;
 using SOLVIZA.Module.ChannelConfigs;
 using SOLVIZA.Module.Pressure;
 using SOLVIZA.Core;
 using SOLVIZA.Module.Fieldbus;
-using SelreFen.IO.Log;
+using XmasCE.IO.Log;
 
 namespace SOLVIZA.UI.Base
 {

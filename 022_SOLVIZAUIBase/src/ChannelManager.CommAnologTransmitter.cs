@@ -1,14 +1,14 @@
 using System.Collections.Generic;
 using SOLVIZA.Module.Base;
 using SOLVIZA.Module.BaseChannels;
-using SelreFen.Application.Core;
+using XmasCE.Application.Core;
 using SOLVIZA.Module.Common;
 using SOLVIZA.Module.Testing;
 using SOLVIZA.Module.ChannelConfigs;
 using SOLVIZA.Core;
 using SOLVIZA.Module.ElectricM;
 using SOLVIZA.Module.ElectricS;
-using SelreFen.IO.Log;
+using XmasCE.IO.Log;
 using System.Windows.Forms;
 
 namespace SOLVIZA.UI.Base

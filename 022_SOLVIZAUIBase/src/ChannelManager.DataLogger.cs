@@ -1,14 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SelreFen.Application.Core;
+using XmasCE.Application.Core;
 using SOLVIZA.Module.Common;
 using SOLVIZA.Module.BaseChannels;
 using SOLVIZA.Module.Base;
 using SOLVIZA.Module.Testing;
 using SOLVIZA.Module.ChannelConfigs;
 using SOLVIZA.Module.Pressure;
-using SOLVIZA.Core.Exceptions.V1;
 using SOLVIZA.Core;
 using SOLVIZA.Module.ElectricM;
 using SOLVIZA.Module.ElectricM.Channels;

@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SelreFen.Application.Core;
-using SelreFen.IO.Log;
+using XmasCE.Application.Core;
+using XmasCE.IO.Log;
 using SOLVIZA.Module.Base;
 using SOLVIZA.Module.BaseChannels;
 using SOLVIZA.Module.Common;

@@ -1,12 +1,11 @@
 using System.Collections.Generic;
-using SelreFen.Application.Core;
+using XmasCE.Application.Core;
 using SOLVIZA.Module.Common;
 using SOLVIZA.Module.BaseChannels;
 using SOLVIZA.Module.Base;
 using SOLVIZA.Module.Testing;
 using SOLVIZA.Module.ChannelConfigs;
 using SOLVIZA.Module.Pressure;
-using SOLVIZA.Core.Exceptions.V1;
 using SOLVIZA.Core;
 using SOLVIZA.Module.ElectricM;
 using SOLVIZA.Module.ElectricS;

@@ -1,12 +1,12 @@
 using System.Runtime.CompilerServices;
-using SelreFen.IO.Log;
+using XmasCE.IO.Log;
 using SOLVIZA.Module.BaseChannels;
 using SOLVIZA.Module.ElectricM.Channels;
 using SOLVIZA.Module.ElectricS.Channels;
 using SOLVIZA.Module.Base;
 using SOLVIZA.Module.ElectricM;
 using SOLVIZA.Module.ElectricS;
-using SelreFen.Application.Core;
+using XmasCE.Application.Core;
 using SOLVIZA.Module.Common;
 using SOLVIZA.Module.Testing;
 using SOLVIZA.Module.ChannelConfigs;

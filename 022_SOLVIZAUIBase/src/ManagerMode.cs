@@ -18,6 +18,18 @@ namespace SOLVIZA.UI.Base
         AnologTransmitter,
         AirTightness,
         MutilChannelController,
-        CalDD
+        CalDD,
+        // The names the other parts use for the same modes.
+        Normal = Home,
+        Measure = Calibrator,
+        Source = Calibrator,
+        Both = Calibrator,
+        Calibration = Calibrator,
+        Maintenance = ChannelCalibration,
+        Setup = ChannelCalibration,
+        CalibrationT3E5Auto = ChannelCalibration,
+        Hart = HARTCommunicator,
+        HartCommuniator = HARTCommunicator,
+        HartAutomatic = CalDD
     }
 }

@@ -11,7 +11,6 @@ using SOLVIZA.Resources;
 using SOLVIZA.UI.Components;
 using SOLVIZA.UI.Components.Components;
 using SOLVIZA.Windows.Forms;
-using SOLVIZA.Windows.Logs;
 using XmasCE.OS;
 
 namespace SOLVIZA.UI.Base

@@ -1,4 +1,4 @@
-using SelreFen.IO.Profile;
+using XmasCE.IO.Profile;
 using SOLVIZA.Core;
 using SOLVIZA.Module.Base;
 

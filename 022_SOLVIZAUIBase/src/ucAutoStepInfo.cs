@@ -13,8 +13,6 @@ using SOLVIZA.Module;
 using SOLVIZA.Module.BaseChannels;
 using SOLVIZA.Windows.Forms;
 using XmasCE.Conversion;
-using SOLVIZA.Module.Converter;
-using SOLVIZA.Module.Range;
 
 namespace SOLVIZA.UI.Base
 {

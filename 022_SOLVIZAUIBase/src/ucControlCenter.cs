@@ -11,8 +11,6 @@ using SOLVIZA.Windows.Forms;
 using SOLVIZA.UI.Base.ModuleInformation;
 using SOLVIZA.Module.BaseChannels;
 using SOLVIZA.UI.Base.SettingForms;
-using SOLVIZA.UI.Base.ucSDViewer;
-using SOLVIZA.UI.Base.AtmButton;
 using XmasCE.IO.Log;
 using SOLVIZA.BGM111;
 using XmasCE.OS;
@@ -30,7 +28,6 @@ using XmasCE.Application.ExceptionV2;
 using SOLVIZA.UI.Components.PopupForms;
 using SOLVIZA.Core.Power;
 using SOLVIZA.Core;
-using SOLVIZA.Controls.Components;
 using SOLVIZA.UI.Components.Components;
 using SOLVIZA.UI.Components;
 namespace SOLVIZA.UI.Base
@@ -619,12 +616,12 @@ namespace SOLVIZA.UI.Base
 				// other than the three listed refreshes from ExtPA.
 				switch (ExternalModules.Entity.ExtA_Online_Type)
 				{
-					case FunctionType.RestrictCurrent_4_20:
+					case FunctionType.ExternalCurrentClampA:
 						ExtCCA_OnModuleStatusChanged(ExternalModules.Entity.ExtCCA, ExternalModules.Entity.ExtCCA.ModuleStatus);
 						ECCA_OnProcessValueChanged(null);
 						break;
 
-					case FunctionType.OilSensor:
+					case FunctionType.ExternalCurrentOutputA:
 						ExtCOA_OnModuleStatusChanged(ExternalModules.Entity.ExtCOA, ExternalModules.Entity.ExtCOA.ModuleStatus);
 						ECOA_OnProcessValueChanged(null);
 
@@ -635,7 +632,7 @@ namespace SOLVIZA.UI.Base
 						ExtBusA_OnProcessValueChanged(null);
 						break;
 
-                    case FunctionType.Pressure:
+                    case FunctionType.ExternalPressureModuleA:
                     default:
 						ExtPA_OnModuleStatusChanged(ExternalModules.Entity.ExtPA, ExternalModules.Entity.ExtPA.ModuleStatus);
 						EPA_OnProcessValueChanged(null);
@@ -646,12 +643,12 @@ namespace SOLVIZA.UI.Base
 
 				switch (ExternalModules.Entity.ExtB_Online_Type)
 				{
-					case FunctionType.RestrictCurrent_4_20:
+					case FunctionType.ExternalCurrentClampB:
 						ExtCCB_OnModuleStatusChanged(ExternalModules.Entity.ExtCCB, ExternalModules.Entity.ExtCCB.ModuleStatus);
 						ECCB_OnProcessValueChanged(null);
 						break;
 
-					case FunctionType.OilSensor:
+					case FunctionType.ExternalCurrentOutputB:
 						ExtCOB_OnModuleStatusChanged(ExternalModules.Entity.ExtCOB, ExternalModules.Entity.ExtCOB.ModuleStatus);
 						ECOB_OnProcessValueChanged(null);
 						break;
@@ -661,7 +658,7 @@ namespace SOLVIZA.UI.Base
 						ExtBusB_OnProcessValueChanged(null);
 						break;
 
-                    case FunctionType.Pressure:
+                    case FunctionType.ExternalPressureModuleB:
                     default:
 						ExtPB_OnModuleStatusChanged(ExternalModules.Entity.ExtPB, ExternalModules.Entity.ExtPB.ModuleStatus);
 						EPB_OnProcessValueChanged(null);

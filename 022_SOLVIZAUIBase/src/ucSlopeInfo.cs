@@ -10,8 +10,6 @@ using SOLVIZA.Module.Common;
 using SOLVIZA.Module.Functions;
 using SOLVIZA.Module.Output;
 using SOLVIZA.Module.ElectricM.Channels;
-using SOLVIZA.Module.EXTAS;
-using SOLVIZA.Module.EXTBS;
 using SOLVIZA.Module.BaseChannels;
 
 namespace SOLVIZA.UI.Base

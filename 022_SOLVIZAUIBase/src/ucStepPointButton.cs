@@ -11,8 +11,6 @@ using SOLVIZA.Module.ElectricM.Channels;
 
 namespace SOLVIZA.UI.Base
 {
-    public delegate void btnCloseHander(int ID);
-    public delegate void ValueChangeHander(double value, int pointID);
     public partial class ucStepPointButton : ucUserControl
     {
         public btnCloseHander btnCloseEvent = null;

@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using SOLVIZA.FieldBus.HART.Device;
 using SOLVIZA.Module.ChannelConfigs;
 using SOLVIZA.Module.ElectricM.Channels;
-using SOLVIZA.Module.ElectricM.ElectricityM;
 using SOLVIZA.Module.ElectricM.Hart;
 using SOLVIZA.Resources;
 using SOLVIZA.UI.Components;

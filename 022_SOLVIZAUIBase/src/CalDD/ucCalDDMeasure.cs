@@ -1,8 +1,8 @@
 using System;
 using System.Windows.Forms;
-using SelreFen.Application.Core;
-using SelreFen.Conversion;
-using SelreFen.OS;
+using XmasCE.Application.Core;
+using XmasCE.Conversion;
+using XmasCE.OS;
 using SOLVIZA.Core;
 using SOLVIZA.Module;
 using SOLVIZA.Module.Base;
@@ -17,9 +17,8 @@ using SOLVIZA.Module.Pressure;
 using SOLVIZA.Resources;
 using SOLVIZA.UI.Components.Components;
 using SOLVIZA.UI.Components.PopupForms;
-using SOLVIZA.UI.Components.Windows;
 using SOLVIZA.Windows.Forms;
-using SelreFen.Application.ExceptionV2;
+using XmasCE.Application.ExceptionV2;
 using System.Drawing;
 
 namespace SOLVIZA.UI.Base.CalDD

@@ -5,11 +5,10 @@ using System.Windows.Forms;
 using System.Collections.Generic;
 using System.Linq;
 
-using SelreFen.OS;
+using XmasCE.OS;
 using SOLVIZA.Windows.Forms;
 using SOLVIZA.UI.Components;
 using SOLVIZA.Module.BaseChannels;
-using SOLVIZA.Module.Pressure.ExternalModules.Entity;
 using SOLVIZA.Module.Base;
 
 namespace SOLVIZA.UI.Base.Channels

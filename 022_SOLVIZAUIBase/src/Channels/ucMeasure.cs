@@ -9,14 +9,11 @@ namespace SOLVIZA.UI.Base.Channels
     using SOLVIZA.Module.ChannelConfigs;
     using SOLVIZA.Module.Common;
     using SOLVIZA.Module.CurrentClamp;
-    using SOLVIZA.Module.Device;
     using SOLVIZA.Module.ElectricM;
     using SOLVIZA.Module.ElectricM.Channels;
     using SOLVIZA.Module.ElectricM.Hart;
     using SOLVIZA.Module.Fieldbus;
-    using SOLVIZA.Module.Fieldbus.Profile;
     using SOLVIZA.Module.Functions;
-    using SOLVIZA.Module.Installer;
     using SOLVIZA.Module.Pressure;
     using SOLVIZA.Resources;
     using SOLVIZA.UI.Base.ChannelMenu;
@@ -24,7 +21,6 @@ namespace SOLVIZA.UI.Base.Channels
     using SOLVIZA.UI.Components.Components;
     using SOLVIZA.UI.Components.PopupForms;
     using SOLVIZA.Windows.Forms;
-    using SOLVIZA.Windows.Forms.PopupForms;
     using System;
     using System.Drawing;
     using System.Runtime.CompilerServices;

@@ -6,15 +6,13 @@ using System.Linq;
 using System.Windows.Forms;
 
 using SOLVIZA.Resources;
-using SOLVIZA.Resources.Strings;
 using SOLVIZA.Resources.Themes;
 using SOLVIZA.Core;
 using SOLVIZA.Module;
 using SOLVIZA.Module.Base;
 using SOLVIZA.UI.Components;
-using SelreFen.OS;
-using SelreFen.IO.Log;
-using SOLVIZA.UI.Manager;
+using XmasCE.OS;
+using XmasCE.IO.Log;
 using SOLVIZA.Windows.Forms;
 
 using SOLVIZA.Module.BaseChannels;

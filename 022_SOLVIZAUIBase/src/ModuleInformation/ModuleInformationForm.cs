@@ -7,22 +7,15 @@ using SOLVIZA.UI.Components;
 using SOLVIZA.UI.Base;
 using SOLVIZA.Windows.Forms;
 using SOLVIZA.Module.Pressure;
-using SOLVIZA.Module.Pressure.LiveDevices;
 using XmasCE.Application.Core;
-using SOLVIZA.Module.Pressure.ExternalModules;
-using SOLVIZA.Fieldbus;
+using static SOLVIZA.Module.Pressure.ExternalModules;
 using SOLVIZA.Module.Base;
 using XmasCE.Conversion;
-using SOLVIZA.UI.Base.Typing;
 using XmasCE.OS;
 using SOLVIZA.Module;
 using System.Collections.Generic;
-using SOLVIZA.Core.Extensions;
-using XmasCE.Application.Core.Exceptions.Error;
 using SOLVIZA.Module.BaseChannels;
-using SOLVIZA.Module.Common.Exceptions;
 using SOLVIZA.Module.Common;
-using SOLVIZA.Module.Definomics;
 using SOLVIZA.BGM111;
 
 namespace SOLVIZA.UI.Base.ModuleInformation

@@ -17,17 +17,14 @@ using System.Drawing;
 
 
 using SOLVIZA.Core;
-using SOLVIZA.Fieldbus.HART;
 using SOLVIZA.Module;
 using SOLVIZA.Module.Base;
 using SOLVIZA.Module.BaseChannels;
-using SOLVIZA.Module.Electric;
 using SOLVIZA.Module.Fieldbus;
 using SOLVIZA.Resources;
 using SOLVIZA.Resources.Themes;
 using SOLVIZA.UI.Components;
 using SOLVIZA.UI.Components.PopupForms;
-using SOLVIZA.UI.WireHelp;
 using SOLVIZA.Windows.Forms;
 using XmasCE.Application.Core;
 using XmasCE.Conversion;

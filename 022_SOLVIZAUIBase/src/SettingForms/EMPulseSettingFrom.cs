@@ -2,7 +2,6 @@ using SOLVIZA.Core;
 using SOLVIZA.Core.DataManager;
 using SOLVIZA.Module.ChannelConfigs;
 using SOLVIZA.Resources;
-using SOLVIZA.UI.Base.Classes;
 using SOLVIZA.UI.Components;
 using SOLVIZA.Windows.Forms;
 using System;

@@ -3,12 +3,12 @@ using System.Drawing;
 using System.Text;
 using System.Windows.Forms;
 using SOLVIZA.Module.Base;
-using SelreFen.IO.Log;
+using XmasCE.IO.Log;
 using SOLVIZA.Module.ChannelConfigs;
 using SOLVIZA.Module.ElectricS.Channels;
 using SOLVIZA.Module.ElectricS;
-using SelreFen.Conversion;
-using SelreFen.Application.Core;
+using XmasCE.Conversion;
+using XmasCE.Application.Core;
 using SOLVIZA.Resources;
 using SOLVIZA.UI.Components;
 

@@ -4,7 +4,6 @@ using SOLVIZA.Module.BaseChannels;
 using SOLVIZA.Module.ElectricM.Channels;
 using SOLVIZA.Resources;
 using SOLVIZA.UI.Components;
-using SOLVIZA.Windows.Devices;
 using SOLVIZA.Windows.Forms;
 
 namespace SOLVIZA.UI.Base.SettingForms

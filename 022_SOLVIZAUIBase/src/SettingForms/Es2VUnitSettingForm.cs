@@ -7,7 +7,6 @@ namespace SOLVIZA.UI.Base.SettingForms
     using System.Windows.Forms;
 
     using SOLVIZA.Module.ChannelConfigs;
-    using SOLVIZA.Module.Es2WConfigs;
     using SOLVIZA.Resources;
     using SOLVIZA.Windows.Forms;
     using SOLVIZA.UI.Components;
