@@ -43,6 +43,20 @@ namespace SOLVIZA.UI.Diagnosis
             base.Dispose(disposing);
         }
 
+        public DiagnosisCenterForm()
+        {
+            InitializeComponent();
+            titleBar.RightButton.Image = ImagesManager.General.DetailArrow;
+            titleBar.RightButton.Tapped += RightButton_Tapped;
+            titleBar.HomeButton.Tapped -= titleBar.btnHome_Tapped;
+            titleBar.HomeButton.Tapped += HomeButton_Tapped;
+            ucAutoPageIndicator.OnBtnPageTapped += ucAutoPageIndicator_OnBtnPageTapped;
+            ucAutoPageIndicator.IndicatorPageChangeHander = IndicatorPageIndexChanged;
+            _exitExceptions.AddRange(ExceptionManager.DiagnosableExceptions);
+            ExceptionManager.OnExceptionDiagnosed = ExceptionDiagnosed;
+            InitialListBox();
+        }
+
         private void InitializeComponent()
         {
             this.titleBar = new SOLVIZA.UI.Components.ucTitleBar();
@@ -159,7 +173,7 @@ namespace SOLVIZA.UI.Diagnosis
             }
             Brush frmTextBrush = new SolidBrush(ThemesManager.Theme.AlarmTextClr);
             // The error code is drawn in red in a fixed box 50 pixels wide at the item's top left.
-            g.DrawString(obj.ErrorCode.ToString(), textFont, new SolidBrush(Color.Red), new Rectangle(itemRect.Left + 4, itemRect.Top, 50, level1Width), ucPageList.MiddleLeftFormat);
+            g.DrawString(obj.ErrorCode.ToString(), textFont, new SolidBrush(Color.Red), new Rectangle(itemRect.Left + 4, itemRect.Top, 50, level1Width), ucPageList<TException>.MiddleLeftFormat);
             StringFormat msgFormat = new StringFormat();
             msgFormat.Alignment = StringAlignment.Near;
             msgFormat.LineAlignment = StringAlignment.Near;
@@ -249,7 +263,7 @@ namespace SOLVIZA.UI.Diagnosis
                 level2Width = level1Width * 2;
             }
             Brush frmTextBrush = new SolidBrush(ThemesManager.Theme.AlarmTextClr);
-            g.DrawString(ex.ErrorCode.ToString(), textFont, new SolidBrush(Color.Red), new Rectangle(rect.Left + 4, rect.Top, 50, level1Width), ucPageList.MiddleLeftFormat);
+            g.DrawString(ex.ErrorCode.ToString(), textFont, new SolidBrush(Color.Red), new Rectangle(rect.Left + 4, rect.Top, 50, level1Width), ucPageList<TException>.MiddleLeftFormat);
             StringFormat msgFormat = new StringFormat();
             msgFormat.Alignment = StringAlignment.Near;
             msgFormat.LineAlignment = StringAlignment.Near;

@@ -71,7 +71,7 @@ namespace SOLVIZA.UI.Diagnosis
         void GetAllInfos()
         {
             logTxts.Clear();
-            logTxts = GetLogs(string.Format("{0}\\log.txt", RunningDiagnosisManager.LogDirectoryPath));
+            logTxts = GetLogs(string.Format("{0}/log.txt", RunningDiagnosisManager.LogDirectoryPath));
             // Lines are read in file order; reversing them puts the last written line first.
             logTxts.Reverse();
 
@@ -80,7 +80,7 @@ namespace SOLVIZA.UI.Diagnosis
             if (SOLVIZA.Diagnosis.DiagnosisParams.NotificationRollBackupIndex > 0)
             {
                 logIndexs.Clear();
-                logIndexs = GetLogs(string.Format("{0}\\log{1}.txt", RunningDiagnosisManager.LogDirectoryPath, SOLVIZA.Diagnosis.DiagnosisParams.NotificationRollBackupIndex));
+                logIndexs = GetLogs(string.Format("{0}/log{1}.txt", RunningDiagnosisManager.LogDirectoryPath, SOLVIZA.Diagnosis.DiagnosisParams.NotificationRollBackupIndex));
                 logIndexs.Reverse();
             }
 
@@ -156,8 +156,8 @@ namespace SOLVIZA.UI.Diagnosis
             // indexed below. Field 0 is right-aligned in the right half, field 1 is blue at the
             // left, and field 2 is the message.
             string[] s = obj.Split('\u00A0');
-            g.DrawString(s[0], textFont1, textBrush, new Rectangle(itemRect.Left + itemRect.Width/2, itemRect.Top, itemRect.Width/2, itemHeight), ucPageList.MiddleRightFormat);
-            g.DrawString(s[1], textFont1, new SolidBrush(Color.Blue), new Rectangle(itemRect.Left + 4, itemRect.Top, 50, itemHeight), ucPageList.MiddleLeftFormat);
+            g.DrawString(s[0], textFont1, textBrush, new Rectangle(itemRect.Left + itemRect.Width/2, itemRect.Top, itemRect.Width/2, itemHeight), ucPageList<string>.MiddleRightFormat);
+            g.DrawString(s[1], textFont1, new SolidBrush(Color.Blue), new Rectangle(itemRect.Left + 4, itemRect.Top, 50, itemHeight), ucPageList<string>.MiddleLeftFormat);
 
             StringFormat msgFormat = new StringFormat();
             msgFormat.Alignment = StringAlignment.Near;

@@ -49,7 +49,12 @@ namespace SOLVIZA.UI.Components
 		Close = BackOK,
 		// 005's names: the expiry prompt hides its buttons itself; its setting screen goes back.
 		NoButton = None,
-		Detailed = Back
+		Detailed = Back,
+		// 012's names: the log view goes back; the diagnosis screen has the log view at its right.
+		BackOnly = Back,
+		ViewFlow = BackRightCustom,
+		// 027's name: the wiring diagrams go back.
+		NoHome = Back
 	}
 
 	/// <summary>

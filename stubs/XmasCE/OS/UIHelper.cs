@@ -6,7 +6,7 @@ namespace XmasCE.OS
     public static partial class UIHelper
     {
         /// <summary>Runs the work on the control's thread, and waits for it.</summary>
-        public static void UIThread(Control control, UIThreadDelegate code)
+        public static void UIThread(this Control control, UIThreadDelegate code)
         {
             if (control != null && control.InvokeRequired)
                 control.Invoke(code);
