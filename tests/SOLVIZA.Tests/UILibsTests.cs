@@ -1,0 +1,239 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Threading;
+using System.Windows.Forms;
+using SOLVIZA.Core;
+using SOLVIZA.Diagnosis;
+using SOLVIZA.Marketing.Authoriaztion;
+using SOLVIZA.Resources.Themes;
+using SOLVIZA.UI.Components;
+using SOLVIZA.UI.Components.PopupForms;
+using SOLVIZA.UI.Diagnosis;
+using SOLVIZA.Windows.Forms;
+using Xunit;
+
+namespace SOLVIZA.Tests
+{
+    /// <summary>
+    /// The dialogs of 021, 005 and 012 on real windows under Xvfb, tapped by real X pointer events.
+    /// </summary>
+    public class UILibsTests
+    {
+        [DllImport("libX11.so.6")] private static extern IntPtr XOpenDisplay(string name);
+        [DllImport("libX11.so.6")] private static extern int XFlush(IntPtr display);
+        [DllImport("libXtst.so.6")] private static extern int XTestFakeMotionEvent(IntPtr display, int screen, int x, int y, UIntPtr delay);
+        [DllImport("libXtst.so.6")] private static extern int XTestFakeButtonEvent(IntPtr display, uint button, bool isPress, UIntPtr delay);
+
+        private static readonly IntPtr display = XOpenDisplay(null);
+
+        static UILibsTests()
+        {
+            ThemeResourceManager.CurrentThemeName = "Dark";
+        }
+
+        private static void Pump(int milliseconds)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
+            while (DateTime.Now < end)
+            {
+                Application.DoEvents();
+                Thread.Sleep(10);
+            }
+        }
+
+        /// <summary>Taps the middle of the control (pumping this thread, or waiting when pump is false).</summary>
+        private static void Tap(Control control, bool pump = true)
+        {
+            Point p = Point.Empty;
+            control.Invoke((MethodInvoker)delegate { p = control.PointToScreen(new Point(control.Width / 2, control.Height / 2)); });
+            XTestFakeMotionEvent(display, -1, p.X, p.Y, UIntPtr.Zero);
+            XTestFakeButtonEvent(display, 1, true, UIntPtr.Zero);
+            XFlush(display);
+            Wait(pump, 60);
+            XTestFakeButtonEvent(display, 1, false, UIntPtr.Zero);
+            XFlush(display);
+            Wait(pump, 300);
+        }
+
+        private static void Wait(bool pump, int milliseconds)
+        {
+            if (pump)
+                Pump(milliseconds);
+            else
+                Thread.Sleep(milliseconds);
+        }
+
+        private static IEnumerable<T> All<T>(Control parent)
+        {
+            foreach (Control c in parent.Controls)
+            {
+                if (c is T)
+                    yield return (T)(object)c;
+                foreach (T t in All<T>(c))
+                    yield return t;
+            }
+        }
+
+        /// <summary>Types on the numeric box's own keypad (keys 1 2 3 / 4 5 6 / 7 8 9 / +/- 0 .).</summary>
+        private static void Type(Form box, string text)
+        {
+            ucNumericKeyPad pad = All<ucNumericKeyPad>(box).First();
+            foreach (char key in text)
+            {
+                int i = "123456789-0.".IndexOf(key);
+                Point p = pad.PointToScreen(new Point(12 + 122 * (i % 3) + 55, 11 + 83 * (i / 3) + 37));
+                XTestFakeMotionEvent(display, -1, p.X, p.Y, UIntPtr.Zero);
+                XTestFakeButtonEvent(display, 1, true, UIntPtr.Zero);
+                XFlush(display);
+                Pump(60);
+                XTestFakeButtonEvent(display, 1, false, UIntPtr.Zero);
+                XFlush(display);
+                Pump(200);
+            }
+        }
+
+        /// <summary>Runs the script once a form of type T is shown (also inside another form's modal loop).</summary>
+        private static void WhenShown<T>(Action<T> script) where T : Form
+        {
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
+            timer.Tick += delegate
+            {
+                T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+                if (form == null)
+                    return;
+                timer.Dispose();
+                Pump(300);
+                script(form);
+            };
+            timer.Start();
+        }
+
+        [Fact]
+        public void ANumericBoxRefusesAValueOutOfItsRangeAndTakesOneInside()
+        {
+            using (NewNumericBox box = new NewNumericBox(0, 10, 1, "V"))
+            {
+                box.StartPosition = FormStartPosition.Manual;
+                box.Location = Point.Empty;
+                bool openAfterRefusal = false;
+                box.Shown += delegate
+                {
+                    Pump(300);
+                    Type(box, "12");
+                    Tap(All<ucTitleBar>(box).First().RightButton);
+                    openAfterRefusal = box.Visible && box.DialogResult == DialogResult.None;
+                    Type(box, "7.5");
+                    Tap(All<ucTitleBar>(box).First().RightButton);
+                };
+                Assert.Equal(DialogResult.OK, box.ShowDialog());
+                Assert.True(openAfterRefusal);
+                Assert.Equal(7.5, box.Value);
+            }
+        }
+
+        [Fact]
+        public void AMessagePopupOfTheGlobalPopupManagerClosesWithTheAnswerTapped()
+        {
+            GlobalPopupManager.Start();
+            Assert.True(GlobalPopupManager.InitializedEvent.WaitOne(5000));
+            try
+            {
+                Thread tapper = new Thread(() =>
+                {
+                    while (GlobalPopupManager.PopupDic.Count == 0)
+                        Thread.Sleep(50);
+                    Thread.Sleep(500);
+                    Form popup = GlobalPopupManager.PopupDic.Values.First();
+                    ucButton cancel = null;
+                    popup.Invoke((MethodInvoker)delegate { cancel = All<ucButton>(popup).First(b => b.Visible && b.Location == new Point(0, 240)); });
+                    Tap(cancel, false);
+                });
+                tapper.Start();
+                DialogResult result = GlobalPopupManager.ShowMessagePopup("Delete all?", "Log", MessageBoxButtons.OKCancel, MessageBoxIcon.Question);
+                tapper.Join();
+                Assert.Equal(DialogResult.Cancel, result);
+                Assert.True(GlobalPopupManager.NoPopup);
+            }
+            finally
+            {
+                GlobalPopupManager.Stop();
+            }
+        }
+
+        [Fact]
+        public void AnExpiryDateReachedPromptsWithoutIgnoreAndAWrongCodeIsRefused()
+        {
+            AuthorizationExpirationManager manager = AuthorizationExpirationManager.Entity;
+            manager.Enable = true;
+            manager.SetSingleDate(0, DateTime.Today.AddDays(3));
+            Assert.True(manager.isNeedPrompt);
+            Assert.False(manager.IsNeedPassword);
+            manager.SetSingleDate(1, DateTime.Today.AddDays(-1));
+            try
+            {
+                Assert.True(manager.IsNeedPassword);
+                using (AuthorizationExpirationForm form = new AuthorizationExpirationForm(manager.IsNeedPassword))
+                {
+                    form.StartPosition = FormStartPosition.Manual;
+                    form.Location = Point.Empty;
+                    bool ignoreShown = true, boxRefused = false, stillOpen = false;
+                    WhenShown<NewNumericBox>(box =>
+                    {
+                        Type(box, "123456");
+                        Tap(All<ucTitleBar>(box).First().RightButton);
+                        boxRefused = box.Visible && box.DialogResult == DialogResult.None;
+                        Tap(All<ucTitleBar>(box).First().LeftButton);
+                    });
+                    form.Shown += delegate
+                    {
+                        Pump(300);
+                        List<ucButton> buttons = All<ucButton>(form).ToList();
+                        ignoreShown = buttons.Any(b => b.VisibleReal && b.Location == new Point(0, 720));
+                        Tap(buttons.First(b => b.Location == new Point(180, 410)));
+                        stillOpen = form.Visible && form.DialogResult == DialogResult.None;
+                        form.Close();
+                    };
+                    Assert.NotEqual(DialogResult.OK, form.ShowDialog());
+                    Assert.False(ignoreShown);
+                    Assert.True(boxRefused);
+                    Assert.True(stillOpen);
+                }
+                Assert.False(manager.GetDateAuthorizedState(1));
+                Assert.True(manager.isNeedPrompt);
+            }
+            finally
+            {
+                manager.ResetAllDate();
+            }
+        }
+
+        [Fact]
+        public void TheLogViewPagesTheNotificationLogNewestFirst()
+        {
+            Directory.CreateDirectory(RunningDiagnosisManager.LogDirectoryPath);
+            string log = Path.Combine(RunningDiagnosisManager.LogDirectoryPath, "log.txt");
+            File.WriteAllLines(log, Enumerable.Range(1, 8).Select(i => string.Format("2026-12-18 10:0{0}\u00A0{0}\u00A0Fault {0}", i)));
+            try
+            {
+                using (ViewLogForm form = new ViewLogForm())
+                {
+                    form.Show();
+                    Pump(300);
+                    ucPageGrid<string> grid = All<ucPageGrid<string>>(form).First();
+                    Assert.Equal(2, grid.TotalPageCount);
+                    Assert.Equal(2, All<ucAutoPageIndicator>(form).First().TotalPageNo);
+                    Assert.EndsWith("Fault 8", grid.GetPageData(0)[0]);
+                    Assert.Equal(new[] { "Fault 2", "Fault 1" }, grid.GetPageData(1).Select(l => l.Split('\u00A0')[2]));
+                }
+            }
+            finally
+            {
+                File.Delete(log);
+            }
+        }
+    }
+}
