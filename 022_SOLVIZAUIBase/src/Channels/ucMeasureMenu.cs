@@ -892,7 +892,7 @@ namespace SOLVIZA.UI.Base.Channels
 
         private void OnOnOffInfomationClick(object sender, EventArgs e)
         {
-            using (SOLVIZA.UI.Base.Channels.SwitchInfosForm frm = new SwitchInfosForm(Measure.CurrentChannel))
+            using (SwitchInfosForm frm = new SwitchInfosForm(Measure.CurrentChannel))
             {
                 frm.ShowDialog();
             }

@@ -21,7 +21,6 @@ namespace SOLVIZA.UI.Base.Channels
 
         private void InitializeComponent()
         {
-            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(ucSource));
             this.btnMenu = new SOLVIZA.Windows.Forms.ucButton();
             this.lblValue = new SOLVIZA.UI.Components.Components.ucManualNumber();
             this.lblItem = new SOLVIZA.Windows.Forms.ucLabel();
@@ -102,7 +101,7 @@ namespace SOLVIZA.UI.Base.Channels
             // 
             // btnBack
             // 
-            this.btnBack.Image = ((System.Drawing.Image)(resources.GetObject("btnBack.Image")));
+            this.btnBack.Image = SOLVIZA.Resources.ImagesManager.General.Back;
             this.btnBack.Location = new System.Drawing.Point(0, 270);
             this.btnBack.Name = "btnBack";
             this.btnBack.Size = new System.Drawing.Size(120, 55);
@@ -113,7 +112,7 @@ namespace SOLVIZA.UI.Base.Channels
             // 
             // btnPrePoint
             // 
-            this.btnPrePoint.Image = ((System.Drawing.Image)(resources.GetObject("btnPrePoint.Image")));
+            this.btnPrePoint.Image = SOLVIZA.Resources.ImagesManager.BottomWhiteButton.PrevStep;
             this.btnPrePoint.Location = new System.Drawing.Point(120, 270);
             this.btnPrePoint.Name = "btnPrePoint";
             this.btnPrePoint.Size = new System.Drawing.Size(120, 55);
@@ -124,7 +123,7 @@ namespace SOLVIZA.UI.Base.Channels
             // 
             // btnNext
             // 
-            this.btnNext.Image = ((System.Drawing.Image)(resources.GetObject("btnNext.Image")));
+            this.btnNext.Image = SOLVIZA.Resources.ImagesManager.BottomWhiteButton.NextStep;
             this.btnNext.Location = new System.Drawing.Point(240, 270);
             this.btnNext.Name = "btnNext";
             this.btnNext.Size = new System.Drawing.Size(120, 55);
@@ -135,7 +134,7 @@ namespace SOLVIZA.UI.Base.Channels
             // 
             // btnPauseOrContinue
             // 
-            this.btnPauseOrContinue.Image = ((System.Drawing.Image)(resources.GetObject("btnPauseOrContinue.Image")));
+            this.btnPauseOrContinue.Image = SOLVIZA.Resources.ImagesManager.BottomWhiteButton.Pause;
             this.btnPauseOrContinue.Location = new System.Drawing.Point(370, 273);
             this.btnPauseOrContinue.Name = "btnPauseOrContinue";
             this.btnPauseOrContinue.Size = new System.Drawing.Size(100, 55);

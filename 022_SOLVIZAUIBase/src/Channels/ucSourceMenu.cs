@@ -404,7 +404,7 @@ namespace SOLVIZA.UI.Base.Channels
                       delegate { });
         }
 
-        public override int DisplayedMenuItemCount
+        public int DisplayedMenuItemCount
         {
             get
             {

@@ -23,6 +23,18 @@ namespace SOLVIZA.UI.Base.SettingForms
         ucListComboItem liExtPB;
         #endregion
         ucTitleBar titleBar;
+
+        public ExternSelmetraConfigForm()
+        {
+            InitializeComponent();
+            titleBar.Title = StringsManager.GetString("Ext_Protocol_Config");
+            // The stored picks are shown before the handlers can save them back.
+            liExtPA.SelectedIndex = ExtSelmetraConfig.ExtPA;
+            liExtPB.SelectedIndex = ExtSelmetraConfig.ExtPB;
+            titleBar.HomeButton.Tapped -= titleBar.btnHome_Tapped;
+            titleBar.HomeButton.Tapped += HomeButton_Tapped;
+        }
+
         protected override void Dispose( bool disposing )
         {
             if( disposing )
