@@ -40,7 +40,7 @@ namespace SOLVIZA.UI.Base
 
                 // The saved source type goes through the communicator loader forced, which stops
                 // any running outputs before the load.
-                if (!this.HARTCommunicatorLoadChannel(this.CalibratorChannelSettings.SChannelType, true, null))
+                if (!this.HARTCommunicatorLoadChannel(CalibratorChannelSettings.SChannelType, true, null))
                 {
                     this.CalibratorOnStartUsingSourceChannel(ElectricityS.Entity.CurrentChannel);
                 }
@@ -65,7 +65,7 @@ namespace SOLVIZA.UI.Base
 
                 // Restores the saved measure type. If it cannot be loaded, the module's current
                 // channel goes into slot 0.
-                if (!this.CalibratorLoadChannel(this.CalibratorChannelSettings.MChannelType, true, null))
+                if (!this.CalibratorLoadChannel(CalibratorChannelSettings.MChannelType, true, null))
                 {
                     this.CalibratorOnStartUsingMeasureChannel(ElectricityM.Entity.CurrentChannel);
                 }
@@ -85,7 +85,7 @@ namespace SOLVIZA.UI.Base
                         return;
                     }
 
-                if (!this.CalibratorLoadChannel(this.CalibratorChannelSettings.SChannelType, true, null))
+                if (!this.CalibratorLoadChannel(CalibratorChannelSettings.SChannelType, true, null))
                 {
                     this.CalibratorOnStartUsingSourceChannel(ElectricityS.Entity.CurrentChannel);
                 }
@@ -281,7 +281,7 @@ namespace SOLVIZA.UI.Base
 
             if (Entity.Mode != ManagerMode.CalDD)
             {
-                this.CalibratorChannelSettings.MChannelType = this._CurrentChannels[0].FunctionType;
+                CalibratorChannelSettings.MChannelType = this._CurrentChannels[0].FunctionType;
             }
             this._CurrentChannels[0].OverRangeAlarmEnabled = true;
             return true;
@@ -340,18 +340,18 @@ namespace SOLVIZA.UI.Base
                 // slot 0. Example: ExtPA in slot 1 saves EXTADC10A. This mapping also applies in
                 // CalDD.
                 case FunctionType.EXTPA:
-                    this.CalibratorChannelSettings.SChannelType = FunctionType.EXTADC10A;
+                    CalibratorChannelSettings.SChannelType = FunctionType.EXTADC10A;
                     break;
                 case FunctionType.EXTPB:
-                    this.CalibratorChannelSettings.SChannelType = FunctionType.EXTADC10B;
+                    CalibratorChannelSettings.SChannelType = FunctionType.EXTADC10B;
                     break;
                 case FunctionType.EXTADC34:
-                    this.CalibratorChannelSettings.SChannelType = FunctionType.EXTADC48;
+                    CalibratorChannelSettings.SChannelType = FunctionType.EXTADC48;
                     break;
                 default:
                     if (Entity.Mode != ManagerMode.CalDD)
                     {
-                        this.CalibratorChannelSettings.SChannelType = this._CurrentChannels[1].FunctionType;
+                        CalibratorChannelSettings.SChannelType = this._CurrentChannels[1].FunctionType;
                     }
                     break;
             }

@@ -31,12 +31,12 @@ namespace SOLVIZA.UI.Base
                     ElectricityS.Entity.CurrentChannel //idx 1
                 };
 
-                if (!this.CalibratorLoadChannel(this.CalibratorChannelSettings.MChannelType, true, null))
+                if (!this.CalibratorLoadChannel(CalibratorChannelSettings.MChannelType, true, null))
                 {
                     this.CalibratorOnStartUsingMeasureChannel(ElectricityM.Entity.CurrentChannel);
                 }
 
-                if (!this.CalibratorLoadChannel(this.CalibratorChannelSettings.SChannelType, true, null))
+                if (!this.CalibratorLoadChannel(CalibratorChannelSettings.SChannelType, true, null))
                 {
                     this.CalibratorOnStartUsingSourceChannel(ElectricityS.Entity.CurrentChannel);
                 }

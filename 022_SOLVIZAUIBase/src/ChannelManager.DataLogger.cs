@@ -186,7 +186,7 @@ namespace SOLVIZA.UI.Base
                 };
 
                 // BMP is offered only when the host supports pressure type change.
-                if (!Settings.SOLVIZAHost.IsSupportPTypeChange)//不支持带压吹扫测试软件中去掉带压吹扫作为CH1格式
+                if (!Core.Settings.SOLVIZAHost.IsSupportPTypeChange)//不支持带压吹扫测试软件中去掉带压吹扫作为CH1格式
                 {
                     allowModules.Remove(ModuleType.BMP);
                 }
@@ -266,7 +266,7 @@ namespace SOLVIZA.UI.Base
                 case ModuleType.IEE:
                     if (ElectricityM.Entity.IsOnline)
                     {
-                        if (Settings.SOLVIZAHost.HARTEnable)
+                        if (Core.Settings.SOLVIZAHost.HARTEnable)
                             channelList.AddRange(ElectricityM.ChannelDic.Values.ToArray());
                         else
                             channelList.AddRange(ElectricityM.ChannelDic.Where(i => i.Key != FunctionType.HART).Select(i => i.Value).ToArray());
@@ -285,7 +285,7 @@ namespace SOLVIZA.UI.Base
                     }
                     break;
                 case ModuleType.EXTDiff:
-                    if (Settings.DifferentialPressureModuleConfig.Enable)
+                    if (Core.Settings.DifferentialPressureModuleConfig.Enable)
                     {
                         channelList.Add(ExternalModules.Entity.ExtDiff);
                     }

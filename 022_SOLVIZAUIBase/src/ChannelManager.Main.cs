@@ -169,7 +169,7 @@ namespace SOLVIZA.UI.Base
 
                 // Restores the saved source type; if that fails, the module's current channel is
                 // installed instead.
-                if (!this.HARTCommunicatorLoadChannel(this.CalibratorChannelSettings.SChannelType, true, null))
+                if (!this.HARTCommunicatorLoadChannel(CalibratorChannelSettings.SChannelType, true, null))
                 {
                     this.CalibratorOnStartUsingSourceChannel(ElectricityS.Entity.CurrentChannel);
                 }
@@ -455,7 +455,7 @@ namespace SOLVIZA.UI.Base
                 case FunctionType.EXTADC48:
                     // The differential module depends on the configuration switch, not on
                     // IsOnline.
-                    if (Settings.DifferentialPressureModuleConfig.Enable)
+                    if (Core.Settings.DifferentialPressureModuleConfig.Enable)
                     {
                         targetChannel = ExternalModules.Entity.ExtDiff;
                         return true;
@@ -889,7 +889,7 @@ namespace SOLVIZA.UI.Base
                 case ModuleType.IEE:
                     if (ElectricityM.Entity.IsOnline)
                     {
-                        if (Settings.SOLVIZAHost.HARTEnable)
+                        if (Core.Settings.SOLVIZAHost.HARTEnable)
                             channelList.AddRange(ElectricityM.ChannelDic.Values.ToArray());
                         else
                             channelList.AddRange(ElectricityM.ChannelDic.Where(i => i.Key != FunctionType.HART).Select(i => i.Value).ToArray());
@@ -919,7 +919,7 @@ namespace SOLVIZA.UI.Base
                     }
                     break;
                 case ModuleType.EXTDiff:
-                    if (Settings.DifferentialPressureModuleConfig.Enable)
+                    if (Core.Settings.DifferentialPressureModuleConfig.Enable)
                     {
                         channelList.Add(ExternalModules.Entity.ExtDiff);
                     }

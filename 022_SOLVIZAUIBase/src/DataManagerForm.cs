@@ -1,4 +1,5 @@
 using SOLVIZA.Core;
+using Snapshot = SOLVIZA.Core.Snapshot;
 using SOLVIZA.Core.DataManager;
 using SOLVIZA.Resources;
 using SOLVIZA.UI.Components;

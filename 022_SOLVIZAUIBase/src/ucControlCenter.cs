@@ -28,6 +28,7 @@ using XmasCE.Application.ExceptionV2;
 using SOLVIZA.UI.Components.PopupForms;
 using SOLVIZA.Core.Power;
 using SOLVIZA.Core;
+using Snapshot = SOLVIZA.Core.Snapshot;
 using SOLVIZA.UI.Components.Components;
 using SOLVIZA.UI.Components;
 namespace SOLVIZA.UI.Base

@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using SOLVIZA.FieldBus.HART.Device;
 using SOLVIZA.Module.ChannelConfigs;
+using SOLVIZA.Module.ElectricM;
 using SOLVIZA.Module.ElectricM.Channels;
 using SOLVIZA.Module.ElectricM.Hart;
 using SOLVIZA.Resources;

@@ -699,7 +699,7 @@ namespace SOLVIZA.UI.Base.CalDD
         {
             if (CalDDUtils.Entity.ShowHartForms != null)
             {
-                if (CalDDUtils.Entity.ShowHartForms("SupplyConfig") == DialogResult.OK)
+                if ((DialogResult)CalDDUtils.Entity.ShowHartForms("SupplyConfig") == DialogResult.OK)
                 {
                     // Assumes the displayed channel is an EMHartChannel. The button is only made
                     // visible on the HART path.
@@ -730,7 +730,7 @@ namespace SOLVIZA.UI.Base.CalDD
             {
                 // A missing polling form, or cancelling it, falls back to rereading process info
                 // on the current connection.
-                if (CalDDUtils.Entity.ShowHartForms != null && CalDDUtils.Entity.ShowHartForms("PollingForm") == DialogResult.OK)
+                if (CalDDUtils.Entity.ShowHartForms != null && (DialogResult)CalDDUtils.Entity.ShowHartForms("PollingForm") == DialogResult.OK)
                 {
                     HartService.Entity.StartToReadHart(false);
                 }
@@ -743,7 +743,7 @@ namespace SOLVIZA.UI.Base.CalDD
             {
                 if (CalDDUtils.Entity.ShowFFPAForms != null)
                 {
-                    if (CalDDUtils.Entity.ShowFFPAForms(FieldbusType.FFModule, FieldbusFormType.SearchDevice) == DialogResult.OK)
+                    if ((DialogResult)CalDDUtils.Entity.ShowFFPAForms(FieldbusType.FFModule, FieldbusFormType.SearchDevice) == DialogResult.OK)
                     {
                         FieldbusService.Entity.StartToReadProcessInfo();
 
@@ -760,7 +760,7 @@ namespace SOLVIZA.UI.Base.CalDD
             {
                 if (CalDDUtils.Entity.ShowFFPAForms != null)
                 {
-                    if (CalDDUtils.Entity.ShowFFPAForms(FieldbusType.PAModule, FieldbusFormType.SearchDevice) == DialogResult.OK)
+                    if ((DialogResult)CalDDUtils.Entity.ShowFFPAForms(FieldbusType.PAModule, FieldbusFormType.SearchDevice) == DialogResult.OK)
                     {
                         FieldbusService.Entity.StartToReadProcessInfo();
 

@@ -33,13 +33,13 @@ namespace SOLVIZA.UI.Base.ChannelMenu
             switch ((sender as ucMenuItem).Tag as string)
             {
                 case "0":
-                    CCM.RangeModule = CurrentClampRangeModule.SMALL_25;
+                    CCM.RangeModule = CurrentClampRangeModule.Range25;
                     break;
                 case "1":
-                    CCM.RangeModule = CurrentClampRangeModule.LARGE_100;
+                    CCM.RangeModule = CurrentClampRangeModule.Range100;
                     break;
                 case "2":
-                    CCM.RangeModule = CurrentClampRangeModule.AUTO;
+                    CCM.RangeModule = CurrentClampRangeModule.Auto;
                     break;
             }
             CCM = null;

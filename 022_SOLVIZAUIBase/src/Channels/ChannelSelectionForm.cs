@@ -153,15 +153,15 @@ namespace SOLVIZA.UI.Base.Channels
         {
             // Always unhook first so repeated calls never subscribe twice. Passing false only
             // unhooks.
-            ExtPA.OnModuleStatusChanged -= new OnModuleStatusChangedEventHandler(ExtP_OnModuleStatusChanged);
-            ExtPB.OnModuleStatusChanged -= new OnModuleStatusChangedEventHandler(ExtP_OnModuleStatusChanged);
-            ExtDiff.OnModuleStatusChanged -= new OnModuleStatusChangedEventHandler(ExtP_OnModuleStatusChanged);
+            SOLVIZA.Module.Pressure.ExternalModules.Entity.ExtPA.OnModuleStatusChanged -= new OnModuleStatusChangedEventHandler(ExtP_OnModuleStatusChanged);
+            SOLVIZA.Module.Pressure.ExternalModules.Entity.ExtPB.OnModuleStatusChanged -= new OnModuleStatusChangedEventHandler(ExtP_OnModuleStatusChanged);
+            SOLVIZA.Module.Pressure.ExternalModules.Entity.ExtDiff.OnModuleStatusChanged -= new OnModuleStatusChangedEventHandler(ExtP_OnModuleStatusChanged);
 
             if (Initial)
             {
-                ExtPA.OnModuleStatusChanged += new OnModuleStatusChangedEventHandler(ExtP_OnModuleStatusChanged);
-                ExtPB.OnModuleStatusChanged += new OnModuleStatusChangedEventHandler(ExtP_OnModuleStatusChanged);
-                ExtDiff.OnModuleStatusChanged += new OnModuleStatusChangedEventHandler(ExtP_OnModuleStatusChanged);
+                SOLVIZA.Module.Pressure.ExternalModules.Entity.ExtPA.OnModuleStatusChanged += new OnModuleStatusChangedEventHandler(ExtP_OnModuleStatusChanged);
+                SOLVIZA.Module.Pressure.ExternalModules.Entity.ExtPB.OnModuleStatusChanged += new OnModuleStatusChangedEventHandler(ExtP_OnModuleStatusChanged);
+                SOLVIZA.Module.Pressure.ExternalModules.Entity.ExtDiff.OnModuleStatusChanged += new OnModuleStatusChangedEventHandler(ExtP_OnModuleStatusChanged);
             }
         }
         void ExtP_OnModuleStatusChanged(IModule sender, ModuleStatus status)
@@ -175,9 +175,9 @@ namespace SOLVIZA.UI.Base.Channels
                 Relayout();
             }, () =>
             {
-                ExtPA.OnModuleStatusChanged -= new OnModuleStatusChangedEventHandler(ExtP_OnModuleStatusChanged);
-                ExtPB.OnModuleStatusChanged -= new OnModuleStatusChangedEventHandler(ExtP_OnModuleStatusChanged);
-                ExtDiff.OnModuleStatusChanged -= new OnModuleStatusChangedEventHandler(ExtP_OnModuleStatusChanged);
+                SOLVIZA.Module.Pressure.ExternalModules.Entity.ExtPA.OnModuleStatusChanged -= new OnModuleStatusChangedEventHandler(ExtP_OnModuleStatusChanged);
+                SOLVIZA.Module.Pressure.ExternalModules.Entity.ExtPB.OnModuleStatusChanged -= new OnModuleStatusChangedEventHandler(ExtP_OnModuleStatusChanged);
+                SOLVIZA.Module.Pressure.ExternalModules.Entity.ExtDiff.OnModuleStatusChanged -= new OnModuleStatusChangedEventHandler(ExtP_OnModuleStatusChanged);
             });
         }
 

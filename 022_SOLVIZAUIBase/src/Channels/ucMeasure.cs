@@ -1279,7 +1279,7 @@ namespace SOLVIZA.UI.Base.Channels
             // A null ShowHartForms means no HART forms are available, and the tap does nothing.
             // After an accepted supply config, the wiring image is refreshed and process info is
             // read again.
-            if (ucMeasureMenu.ShowHartForms != null && ucMeasureMenu.ShowHartForms("SupplyConfig") == DialogResult.OK)
+            if (ucMeasureMenu.ShowHartForms != null && (DialogResult)ucMeasureMenu.ShowHartForms("SupplyConfig") == DialogResult.OK)
             {
                 // Requires the current channel to be an EMHartChannel.
                 switch ((CurrentChannel as EMHartChannel).ConnectWiringType)
@@ -1307,7 +1307,7 @@ namespace SOLVIZA.UI.Base.Channels
             {
                 // An accepted polling dialog starts a new search. A cancel, or no dialog at all,
                 // only rereads process info from the current device.
-                if (ucMeasureMenu.ShowHartForms != null && ucMeasureMenu.ShowHartForms("PollingForm") == DialogResult.OK)
+                if (ucMeasureMenu.ShowHartForms != null && (DialogResult)ucMeasureMenu.ShowHartForms("PollingForm") == DialogResult.OK)
                     HartService.Entity.StartToReadHart(false);
                 else
                     HartService.Entity.StartToReadHartProcessInfo();
@@ -1316,7 +1316,7 @@ namespace SOLVIZA.UI.Base.Channels
             {
                 // Transmitter mode polls FF devices and external mode polls PA devices. Reading
                 // starts only if the poll left a device address above 0.
-                if (ucMeasureMenu.ShowFFPAForms != null && ucMeasureMenu.ShowFFPAForms(FieldbusType.FF, FieldbusFormType.Polling) == DialogResult.OK)
+                if (ucMeasureMenu.ShowFFPAForms != null && (DialogResult)ucMeasureMenu.ShowFFPAForms(FieldbusType.FF, FieldbusFormType.Polling) == DialogResult.OK)
                 {
                     FieldbusService.Entity.StartToReadProcessInfo();
                     if (FieldbusService.Entity.CurrentConnectDeviceAddr > 0)
@@ -1325,7 +1325,7 @@ namespace SOLVIZA.UI.Base.Channels
             }
             else if (this.CurrentChannel.FunctionType == FunctionType.Ext_Fieldbus_Mode_Measure)
             {
-                if (ucMeasureMenu.ShowFFPAForms != null && ucMeasureMenu.ShowFFPAForms(FieldbusType.PA, FieldbusFormType.Polling) == DialogResult.OK)
+                if (ucMeasureMenu.ShowFFPAForms != null && (DialogResult)ucMeasureMenu.ShowFFPAForms(FieldbusType.PA, FieldbusFormType.Polling) == DialogResult.OK)
                 {
                     FieldbusService.Entity.StartToReadProcessInfo();
                     if (FieldbusService.Entity.CurrentConnectDeviceAddr > 0)

@@ -13,6 +13,7 @@ using SOLVIZA.Resources;
 using SOLVIZA.UI.Base.ModuleInformation;
 using SOLVIZA.Windows.Forms;
 using SOLVIZA.UI.WireHelper;
+using Helper = SOLVIZA.UI.WireHelper.Helper;
 
 using SOLVIZA.Module.Base;
 using SOLVIZA.Module.Functions;
@@ -822,16 +823,16 @@ namespace SOLVIZA.UI.Base.Channels
                 case FunctionType.Hart:
                     break;
                 case FunctionType.Uin:
-                    Helper.show("EMMA");
+                    Helper.show("EMMA", 0);
                     break;
                 case FunctionType.Iin:
                 case FunctionType.IinCopy:
                 case FunctionType.SwitchInput:
-                    Helper.show("EMV&24V");
+                    Helper.show("EMV&24V", 0);
                     break;
                 case FunctionType.UinAndIin:
                 case FunctionType.UinAndIinCopy:
-                    Helper.show("EMV");
+                    Helper.show("EMV", 0);
                     break;
                 case FunctionType.AIP25:
                     break;
@@ -841,12 +842,12 @@ namespace SOLVIZA.UI.Base.Channels
                     break;
                 case FunctionType.PAFF:
                 case FunctionType.PAProfibus:
-                    Helper.show("FIELDBUS");
+                    Helper.show("FIELDBUS", 0);
                     break;
                 case FunctionType.DifferentialPressureAndAbsolutePressure:
                     break;
                 case FunctionType.ACMCurrent:
-                    Helper.show("ACM");
+                    Helper.show("ACM", 0);
                     break;
                 default:
                     break;

@@ -236,7 +236,7 @@ namespace SOLVIZA.UI.Base.Channels
             SuspendLayout();
             this.lblItem.Font = new Font("Arial", 14, FontStyle.Bold);
             this.lblValue.Font = new Font("Arial", 68, FontStyle.Bold);
-            this.lblValue.OnValueChanged += new OnValueChangedHandle(lblValue_OnValueChanged);
+            this.lblValue.OnValueChanged += lblValue_OnValueChanged;
             this.lblUnit.Font = new Font("Arial", 22, FontStyle.Bold);
             this.btnMenu.Image = ImagesManager.Menu.More;
             this.btnZero.Image = ImagesManager.General.Zero;
@@ -278,7 +278,7 @@ namespace SOLVIZA.UI.Base.Channels
             this.lblItem.Font = new Font("Arial", 14, FontStyle.Bold);
             // The transmitter variant uses a larger value font and wires no zero-button handler.
             this.lblValue.Font = new Font("Arial", 70, FontStyle.Bold);
-            this.lblValue.OnValueChanged += new OnValueChangedHandle(lblValue_OnValueChanged);
+            this.lblValue.OnValueChanged += lblValue_OnValueChanged;
             this.lblUnit.Font = new Font("Arial", 22, FontStyle.Bold);
             this.btnMenu.Image = ImagesManager.Menu.More;
             this.btnMenu.ActiveImage = ImagesManager.Menu.More_Active;

@@ -46,6 +46,33 @@ namespace SOLVIZA.UI.Base.ModuleInformation
             InitializeComponent();
         }
 
+        /// <summary>A pressure module: its ranges, type, serial number and firmware.</summary>
+        public ModuleInformationForm(PressureModule module, string sn, string swVersion) : this()
+        {
+            ShowModuleInfo(module);
+            InitialSubRanges(module);
+            this.uclbSerialNumber.TailText = sn;
+            this.uclbFirmwareVersion.TailText = swVersion;
+        }
+
+        /// <summary>The differential pair: the modules on ports A and B.</summary>
+        public ModuleInformationForm(DifferentialPressureModule module) : this()
+        {
+            this.ucTitleBar1.Title = StringsManager.GetString("Information_ModuleInfo");
+            this.panelA.Visible = true;
+            Relayout(true);
+        }
+
+        /// <summary>Any other module (current clamp, current output, fieldbus): serial number and firmware.</summary>
+        public ModuleInformationForm(IModule module) : this()
+        {
+            this.ucTitleBar1.Title = StringsManager.GetString("Information_ModuleInfo");
+            this.panelA.Visible = true;
+            this.uclbRange.Visible = this.uclbPressureType.Visible = false;
+            this.uclbSerialNumber.TailText = module.SN;
+            this.uclbFirmwareVersion.TailText = module.SWVersion.ToString();
+        }
+
         private void HomeButton_Tapped(object sender, EventArgs e)
         {
             this.Enabled = false;
@@ -181,8 +208,8 @@ namespace SOLVIZA.UI.Base.ModuleInformation
                 }
                 else
                 {
-                    // Any type other than PressureA is shown as port B.
-                    module = (this._currentType == FunctionType.PressureA ? Entity.ExtPA : Entity.ExtPB);
+                    // Any type other than port A's is shown as port B.
+                    module = (this._currentType == FunctionType.ExternalPressureModuleA ? Entity.ExtPA : Entity.ExtPB);
 
                     this.uclbSerialNumber.TailText = module.SN;
                     this.uclbFirmwareVersion.TailText = module.SWVersion.ToString();

@@ -143,7 +143,7 @@ namespace SOLVIZA.UI.Base.SelfCalibration
                         tbResult.Visible = true;
                         // The stored record is read from the device each time the form enters
                         // Ready, including when the user steps back from the first point.
-                        CC.CClampCommands.GetCalibrationData(Role, CalItemId, ref historyCal);
+                        CC.CClampCommands.GetCalibrationData(Role, CalItemId, out historyCal);
                         if (historyCal != null)
                         {
 
@@ -225,13 +225,13 @@ namespace SOLVIZA.UI.Base.SelfCalibration
             // Only these two ranges set CaliItemInfo, and the lines after the switch read it.
             switch (_itemID)
             {
-                case (Byte)CurrentClampRange.range25mA:
+                case (Byte)CurrentClampRangeModule.Range25:
                     CaliItemInfo = new CalibrationItemInfo(cc, _itemID, "mA", ElectricUnit.mA, 2,
                         new double[] { 4, 20 },
                         new double[] { 0, 20 },
                         new double[] { 4, 25 });
                     break;
-                case (Byte)CurrentClampRange.range100mA:
+                case (Byte)CurrentClampRangeModule.Range100:
                     CaliItemInfo = new CalibrationItemInfo(cc, _itemID, "mA", ElectricUnit.mA, 2,
                         new double[] { 0, 100 },
                         new double[] { 0, 95 },
@@ -250,7 +250,7 @@ namespace SOLVIZA.UI.Base.SelfCalibration
             // Title
             //
             titleBar.Style = TitleBarStyle.Input;
-            titleBar.Title = _itemID == (Byte)CurrentClampRange.range25mA ? "(-25~25)mA" : "(-100~100)mA";
+            titleBar.Title = _itemID == (Byte)CurrentClampRangeModule.Range25 ? "(-25~25)mA" : "(-100~100)mA";
             titleBar.LeftButton.DialogResult = DialogResult.None;
             titleBar.LeftButton.Tapped += LeftButton_Tapped;
             //

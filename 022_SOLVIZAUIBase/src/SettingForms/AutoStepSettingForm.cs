@@ -75,7 +75,7 @@ namespace SOLVIZA.UI.Base.SettingForms
             // FitDecimal sets Decimals for GetDynamicDecimals. UpdateDecimals must wait until
             // _ShowRange exists, because it reads it.
             FitDecimal(upper, lower);
-            _ShowRange = new TNoLimitRange(inputRange.Digits, upper, lower, _TargetUnit);
+            _ShowRange = new TNoLimitRange(inputRange.Digits, upper, lower, _TargetUnit, null);
             UpdateDecimals();
 
             // The clamped, rounded limits are written back so that Config matches what the form
@@ -572,7 +572,7 @@ namespace SOLVIZA.UI.Base.SettingForms
                     {
                         // UpdateDecimals must follow every new _ShowRange and come before the
                         // range text below, which is formatted with its results.
-                        _ShowRange = new TNoLimitRange(_ShowRange.Digits, nbcRange.Lower, nbcRange.Upper, _ShowRange.Unit);
+                        _ShowRange = new TNoLimitRange(_ShowRange.Digits, nbcRange.Lower, nbcRange.Upper, _ShowRange.Unit, null);
                         UpdateDecimals();
                         Config.RangeLower = Unit.Convert(_ShowRange.LRV, _TargetUnit, _SourceUnit);
                         Config.RangeUpper = Unit.Convert(_ShowRange.URV, _TargetUnit, _SourceUnit);
@@ -607,7 +607,7 @@ namespace SOLVIZA.UI.Base.SettingForms
                 {
                     if (nbcRange.ShowDialog() == DialogResult.OK)
                     {
-                        _ShowRange = new TNoLimitRange(_ShowRange.Digits, nbcRange.Lower, nbcRange.Upper, _ShowRange.Unit);
+                        _ShowRange = new TNoLimitRange(_ShowRange.Digits, nbcRange.Lower, nbcRange.Upper, _ShowRange.Unit, null);
                         UpdateDecimals();
                         Config.RangeLower = Unit.Convert(_ShowRange.LRV, _TargetUnit, _SourceUnit);
                         Config.RangeUpper = Unit.Convert(_ShowRange.URV, _TargetUnit, _SourceUnit);
