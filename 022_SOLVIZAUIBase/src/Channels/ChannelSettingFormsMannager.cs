@@ -29,6 +29,7 @@ namespace  SOLVIZA.UI.Base.Channels
                 case FunctionType.Function_ElectricM1p2Wire_I:
                 case FunctionType.Function_ElectricM3p3Wire_I:
                 case FunctionType.Function_ElectricM3p4Wire_I:
+                case FunctionType.Current:
                 {
                     using (ElectricSettingForm form = new ElectricSettingForm(CurrentChannel))
                     {
@@ -44,6 +45,7 @@ namespace  SOLVIZA.UI.Base.Channels
                 }
                     break;
                 case FunctionType.Function_ElectricM_PulseOut:
+                case FunctionType.Pulse when CurrentChannel.CurrentConfig is EMPulseConfig:
                 {
                     using (EMPulseSettingFrom form = new EMPulseSettingFrom(CurrentChannel.CurrentConfig as EMPulseConfig))
                     {
@@ -61,8 +63,10 @@ namespace  SOLVIZA.UI.Base.Channels
                 case FunctionType.Function_ElectricS1p2Wire_I:
                 case FunctionType.Function_ElectricS1p3Wire_I:
                 case FunctionType.Function_ElectricS3p4Wire_I:
+                case FunctionType.ElectricS_Current:
                     break;
                 case FunctionType.Function_ElectricS1p_PulseOut:
+                case FunctionType.ElectricS_Frequency:
                     {
                         using (ESFrequencySettingFrom form = new ESFrequencySettingFrom(CurrentChannel.CurrentConfig as ESFrequencyConfig,ElectricityS.Entity.isES2))
                         {
@@ -74,6 +78,8 @@ namespace  SOLVIZA.UI.Base.Channels
                     }
                     break;
                 case FunctionType.Function_ElectricS1p_Pulse:
+                case FunctionType.ElectricS_Pulse:
+                case FunctionType.Pulse:
                 {
                     using (ESPulseSettingForm form = new ESPulseSettingForm(CurrentChannel.CurrentConfig as ESPulseConfig,ElectricityS.Entity.isES2))
                     {
@@ -87,6 +93,9 @@ namespace  SOLVIZA.UI.Base.Channels
                 case FunctionType.Function_ElectricS1p2Wire_VOut:
                 case FunctionType.Function_ElectricS1p3Wire_VOut:
                 case FunctionType.Function_ElectricS3p4Wire_VOut:
+                case FunctionType.ElectricS_MillVoltage:
+                case FunctionType.ElectricS_SmallSpanVoltage:
+                case FunctionType.ElectricS_HugeSpanVoltage:
                 {
                     using (Es2VUnitSettingForm form = new Es2VUnitSettingForm(CurrentChannel.CurrentConfig as ESVUnitConfig))
                     {
@@ -101,6 +110,8 @@ namespace  SOLVIZA.UI.Base.Channels
                 case FunctionType.Function_Pressure_Type2:
                 case FunctionType.Function_Pressure_ByExModule:
                 case FunctionType.Function_ExternalElectricM_ModBus:
+                case FunctionType.ExternalPressureModuleA:
+                case FunctionType.ExternalPressureModuleB:
                 {
                     try
                     {
@@ -160,6 +171,7 @@ namespace  SOLVIZA.UI.Base.Channels
                     break;
                 case FunctionType.Function_DifferentialPressure:
                 case FunctionType.Function_DifferentialPressure_Type2:
+                case FunctionType.ExternalDifferentialPressureModule:
                 {
                     using (DifferentialPressureSettingForm form = new DifferentialPressureSettingForm(CurrentChannel.CurrentConfig as PressureConfig))
                     {
