@@ -359,7 +359,9 @@ namespace SOLVIZA.UI.Components.Components
         /// </summary>
         private void CalculateWidth()
         {
-            Bitmap bm = new Bitmap(Width, Height);
+            // Only measures text: the constructor runs it before the control has a size, and a
+            // bitmap of no size can't be made.
+            Bitmap bm = new Bitmap(1, 1);
             Graphics g = Graphics.FromImage(bm);
             Size s = g.MeasureString("8", Font).ToSize();
             perWidth = s.Width;
