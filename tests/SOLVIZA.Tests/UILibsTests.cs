@@ -11,9 +11,11 @@ using SOLVIZA.Diagnosis;
 using SOLVIZA.Marketing.Authoriaztion;
 using SOLVIZA.Resources.Themes;
 using SOLVIZA.UI.Components;
+using SOLVIZA.UI.Components.Components;
 using SOLVIZA.UI.Components.PopupForms;
 using SOLVIZA.UI.Diagnosis;
 using SOLVIZA.Windows.Forms;
+using XmasCE.Application.ExceptionV2;
 using Xunit;
 
 namespace SOLVIZA.Tests
@@ -233,6 +235,64 @@ namespace SOLVIZA.Tests
             finally
             {
                 File.Delete(log);
+            }
+        }
+        [Fact]
+        public void ARadioListClosesWithTheOptionTapped()
+        {
+            using (RadioListForm form = new RadioListForm("Filter", new[] { "Off", "Low", "High" }, 0))
+            {
+                form.StartPosition = FormStartPosition.Manual;
+                form.Location = Point.Empty;
+                form.Shown += delegate
+                {
+                    Pump(300);
+                    Tap(All<ucRadioButton>(form).First(b => b.Text == "High"));
+                };
+                Assert.Equal(DialogResult.OK, form.ShowDialog());
+                Assert.Equal(2, form.SelectedIndex);
+            }
+        }
+
+        [Fact]
+        public void APopupMenuShowsBesideItsControlAndHidesWhenAnItemIsTapped()
+        {
+            ucButton anchor = new ucButton { Location = new Point(300, 100), Size = new Size(100, 60) };
+            using (Form owner = new Form { StartPosition = FormStartPosition.Manual, Location = Point.Empty, Size = new Size(480, 800), FormBorderStyle = FormBorderStyle.None })
+            using (ucMenu menu = new ucMenu { Size = new Size(200, 150) })
+            {
+                owner.Controls.Add(anchor);
+                int clicks = 0;
+                ucMenuItem item = new ucMenuItem { Location = new Point(0, 0), Size = new Size(200, 75), Text = "Zero" };
+                item.ClickedHandler += delegate { clicks++; };
+                menu.Controls.Add(item);
+                owner.Show();
+                Pump(300);
+                menu.Show(anchor, MenuPopupDirection.BottomLeft);
+                Pump(300);
+                Rectangle a = anchor.RectangleToScreen(anchor.ClientRectangle);
+                Assert.Equal(new Point(a.Right - 200, a.Bottom), menu.Location);
+                Tap(item);
+                Assert.Equal(1, clicks);
+                Assert.False(menu.Visible);
+            }
+        }
+
+        [Fact]
+        public void TheDiagnosisCenterListsAFaultDiagnosedWhileItIsOpen()
+        {
+            ExceptionManager.DiagnosableExceptions.Clear();
+            using (DiagnosisCenterForm form = new DiagnosisCenterForm())
+            {
+                form.Show();
+                Pump(300);
+                ucPageGrid<TException> grid = All<ucPageGrid<TException>>(form).First();
+                Assert.Equal(0, grid.TotalItemCount);
+                ExceptionManager.Diagnose(new TException(4021, "Source board does not answer"));
+                Pump(300);
+                Assert.Equal(1, grid.TotalItemCount);
+                Assert.Equal(4021, grid.GetPageData(0)[0].ErrorCode);
+                form.Close();
             }
         }
     }
