@@ -14,6 +14,7 @@ using SOLVIZA.UI.Components;
 using SOLVIZA.UI.Components.Components;
 using SOLVIZA.UI.Components.PopupForms;
 using SOLVIZA.UI.Diagnosis;
+using SOLVIZA.UI.WireHelper;
 using SOLVIZA.Windows.Forms;
 using XmasCE.Application.ExceptionV2;
 using Xunit;
@@ -325,6 +326,24 @@ namespace SOLVIZA.Tests
                 Assert.Equal(DialogResult.OK, result);
                 Assert.Empty(ucThreadForm.SDCFormList);
             }
+        }
+        [Fact]
+        public void TheWiringHelpOfAScreenOpensOnItsDiagramsAtThePageAsked()
+        {
+            int pages = 0, selected = -1;
+            string caption = null;
+            WhenShown<WireDisplayNewForm>(form =>
+            {
+                ucFlipTabNewControl tabs = All<ucFlipTabNewControl>(form).First();
+                pages = tabs.TabpageCount;
+                selected = tabs.SelectedIndex;
+                caption = All<ucLabel>(tabs.TabPages[selected]).First().Text;
+                form.DialogResult = DialogResult.Cancel;
+            });
+            SOLVIZA.UI.WireHelper.Helper.show("ESMA", 1);
+            Assert.Equal(4, pages);
+            Assert.Equal(1, selected);
+            Assert.Equal(SOLVIZA.UI.WireHelper.Helper.channelWires[6].Name, caption);
         }
     }
 }
