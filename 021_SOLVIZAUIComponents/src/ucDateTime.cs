@@ -67,9 +67,12 @@ namespace SOLVIZA.UI.Components
             set { Set((int)value.TotalHours, value.Minutes, value.Seconds); }
         }
 
+        /// <summary>The first column is kept within its range, so a date of year 1 starts at MinYear.</summary>
         private void Set(int a, int b, int c)
         {
-            values[0] = a;
+            int min, max;
+            Range(0, out min, out max);
+            values[0] = Math.Max(min, Math.Min(max, a));
             values[1] = b;
             values[2] = c;
             Invalidate();
