@@ -60,7 +60,8 @@ namespace SOLVIZA.UI.Base.ModuleInformation
         {
             this.ucTitleBar1.Title = StringsManager.GetString("Information_ModuleInfo");
             this.panelA.Visible = true;
-            Relayout(true);
+            // Relayout draws once the form has its window.
+            this.Load += delegate { Relayout(true); };
         }
 
         /// <summary>Any other module (current clamp, current output, fieldbus): serial number and firmware.</summary>
