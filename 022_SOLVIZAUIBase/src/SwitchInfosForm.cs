@@ -304,8 +304,8 @@ namespace SOLVIZA.UI.Base
             CurrentChannel.Clear();
             try
             {
-                // Builds, for example, "<SwitchData folder>\SwitchData.data".
-                System.IO.File.Delete(string.Format("{0}\\{1}", FilePath.SwitchData, "SwitchData.data"));
+                // Builds, for example, "<SwitchData folder>/SwitchData.data".
+                System.IO.File.Delete(string.Format("{0}/{1}", FilePath.SwitchData, "SwitchData.data"));
             }
             catch (Exception) { }
         }

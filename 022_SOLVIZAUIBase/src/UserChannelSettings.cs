@@ -19,7 +19,7 @@ namespace SOLVIZA.UI.Base
             {
                 if (_profile == null)
                 {
-                    _profile = new iProfile(string.Format("{0}\\CalibratorSettings.Config", FilePath.Profiles_Config));
+                    _profile = new iProfile(string.Format("{0}/CalibratorSettings.Config", FilePath.Profiles_Config));
                 }
                 return _profile;
             }
