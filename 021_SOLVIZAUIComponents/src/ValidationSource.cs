@@ -79,7 +79,12 @@ namespace SOLVIZA.UI.Components
 		OkCancel = CancelOK,
 		Save = CancelOK,
 		OnlyMethodEdit = CancelOK,
-		Style7 = LeftCustomRightCustom
+		Style7 = LeftCustomRightCustom,
+		// 012's names: the log view goes back; the diagnosis screen has the log view at its right.
+		BackOnly = Back,
+		ViewFlow = BackRightCustom,
+		// 027's name: the wiring diagrams go back.
+		NoHome = Back
 	}
 
 	/// <summary>

@@ -11,7 +11,6 @@ using SOLVIZA.Resources;
 using SOLVIZA.UI.Components;
 using SOLVIZA.UI.Components.Components;
 using SOLVIZA.Windows.Forms;
-using SOLVIZA.Windows.Logs;
 using XmasCE.OS;
 
 namespace SOLVIZA.UI.Base
@@ -305,8 +304,8 @@ namespace SOLVIZA.UI.Base
             CurrentChannel.Clear();
             try
             {
-                // Builds, for example, "<SwitchData folder>\SwitchData.data".
-                System.IO.File.Delete(string.Format("{0}\\{1}", FilePath.SwitchData, "SwitchData.data"));
+                // Builds, for example, "<SwitchData folder>/SwitchData.data".
+                System.IO.File.Delete(string.Format("{0}/{1}", FilePath.SwitchData, "SwitchData.data"));
             }
             catch (Exception) { }
         }
