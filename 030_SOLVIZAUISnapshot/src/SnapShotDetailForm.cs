@@ -104,7 +104,7 @@ namespace SOLVIZA.UI.Snapshot
             string strName = fileInfos[currentIndex].Name;
             // The header name drops the last four characters of the picture name, so "shot01.png"
             // becomes "shot01.json". A name shorter than four characters throws.
-            string strLocalHeader = string.Format("{0}\\{1}.json", FilePath.SnapshotHeaders, strName.Substring(0,strName.Length-4));
+            string strLocalHeader = string.Format("{0}/{1}.json", FilePath.SnapshotHeaders, strName.Substring(0,strName.Length-4));
             if (File.Exists(strLocalHeader))
             {
                 // The details entry is removed only when its header file exists.

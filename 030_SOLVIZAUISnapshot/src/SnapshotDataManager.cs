@@ -131,8 +131,8 @@ namespace SOLVIZA.UI.Snapshot
             {
                 // The name carries no extension. A file already gone is skipped, so true comes
                 // back even when neither existed.
-                string picFile = FilePath.Snapshots + @"\" + name + ".png";
-                string headFile = FilePath.SnapshotHeaders + @"\" + name + ".json";
+                string picFile = FilePath.Snapshots + @"/" + name + ".png";
+                string headFile = FilePath.SnapshotHeaders + @"/" + name + ".json";
                 if (File.Exists(picFile))
                     File.Delete(picFile);
                 if (File.Exists(headFile))

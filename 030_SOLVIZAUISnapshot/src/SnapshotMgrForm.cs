@@ -125,7 +125,7 @@ namespace SOLVIZA.UI.Snapshot
                 string name, time;
                 // The record file has the capture's name minus its last four characters, the
                 // extension, so every capture name must be at least four characters long.
-                string Headerdir = string.Format(@"{0}\{1}.json", Core.FilePath.SnapshotHeaders, info.Name.Substring(0, info.Name.Length - 4));
+                string Headerdir = string.Format(@"{0}/{1}.json", Core.FilePath.SnapshotHeaders, info.Name.Substring(0, info.Name.Length - 4));
                 if (!File.Exists(Headerdir)) {
                     if (!Directory.Exists(Core.FilePath.SnapshotHeaders))
                         Directory.CreateDirectory(Core.FilePath.SnapshotHeaders);
@@ -144,11 +144,11 @@ namespace SOLVIZA.UI.Snapshot
                     string header_str = JsonConvert.SerializeObject(header);
                     // The record is named after the new ID and written before the capture is moved
                     // to the same ID, so each record and capture pair shares one name.
-                    StreamWriter headerfile = new StreamWriter(Core.FilePath.SnapshotHeaders + @"\" + ID.ToString() + ".json");
+                    StreamWriter headerfile = new StreamWriter(Core.FilePath.SnapshotHeaders + @"/" + ID.ToString() + ".json");
                     headerfile.Write(header_str);
                     headerfile.Close();
                     //重命名截图文件
-                    File.Move(info.FullName, string.Format(@"{0}\{1}.png", Core.FilePath.Snapshots, ID.ToString()));
+                    File.Move(info.FullName, string.Format(@"{0}/{1}.png", Core.FilePath.Snapshots, ID.ToString()));
                     //保存记录
                     InfoDic.Add(ID.ToString() + ".png", string.Format("{0},{1}", Name, Time));
                     continue;
@@ -240,8 +240,8 @@ namespace SOLVIZA.UI.Snapshot
             Image img = ImagesManager.Setup.DataManage_SnapshotIcon;
             if (img != null)
                 GraphicsHelper.DrawImageWithDefaultColorKey(g, img, new Rectangle(itemRect.Left + 10, itemRect.Top + 10, img.Width, img.Height), Alignment.Left | Alignment.VCenter);
-            g.DrawString(name, font, writeBrush, new Rectangle(itemRect.Left + 10 + img.Width + 10, itemRect.Top, itemRect.Width - img.Width, tempHeight), ucList.MiddleLeftFormat);
-            g.DrawString(DateTimeEx.ToDateTimeString(DateTime.Parse(time), " "), font, readBrush, new Rectangle(itemRect.Left + 10, itemRect.Top + tempHeight, itemRect.Left + itemRect.Width, tempHeight), ucList.MiddleLeftFormat);
+            g.DrawString(name, font, writeBrush, new Rectangle(itemRect.Left + 10 + img.Width + 10, itemRect.Top, itemRect.Width - img.Width, tempHeight), ucListBox.MiddleLeftFormat);
+            g.DrawString(DateTimeEx.ToDateTimeString(DateTime.Parse(time), " "), font, readBrush, new Rectangle(itemRect.Left + 10, itemRect.Top + tempHeight, itemRect.Left + itemRect.Width, tempHeight), ucListBox.MiddleLeftFormat);
             font.Dispose();
             writeBrush.Dispose();
             readBrush.Dispose();
@@ -423,7 +423,7 @@ namespace SOLVIZA.UI.Snapshot
                         foreach (var info in _selectedInfos) {
                             // The record path is built the same way as in GetFileInfos. The record
                             // is removed first, then the capture.
-                            string Headerdir = string.Format(@"{0}\{1}.json", Core.FilePath.SnapshotHeaders, info.Name.Substring(0, info.Name.Length - 4));
+                            string Headerdir = string.Format(@"{0}/{1}.json", Core.FilePath.SnapshotHeaders, info.Name.Substring(0, info.Name.Length - 4));
                             if (File.Exists(Headerdir)) { 
                                 File.Delete(Headerdir);
                             }

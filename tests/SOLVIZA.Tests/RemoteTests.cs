@@ -1,0 +1,47 @@
+using System;
+using System.IO;
+using System.Linq;
+using SOLVIZA.Core;
+using SOLVIZA.Core.DataManager;
+using SOLVIZA.UI.Snapshot;
+using Xunit;
+
+namespace SOLVIZA.Tests
+{
+    /// <summary>
+    /// 030 SOLVIZA.UI.Snapshot as Core's DataManagers loads it from the program folder, over an
+    /// SD card folder made for the test ("SD Card" beside the tests, as on the device).
+    /// </summary>
+    [Collection("GUI")]
+    public class RemoteTests
+    {
+        [Fact]
+        public void SnapshotsAreCountedAndDeletedThroughThePlugIn()
+        {
+            Directory.CreateDirectory(FilePath.SDCard);
+            try
+            {
+                Core.Snapshot.Entity.CopyScreen();
+                string first = Directory.GetFiles(FilePath.Snapshots).Single();
+                File.Copy(first, Path.Combine(FilePath.Snapshots, "SOLVIZA_SNAP2026-01-02 03_04_05.png"));
+                // The list screen writes each capture's JSON header and names the pair by its id.
+                new SnapshotMgrForm().Dispose();
+
+                IDataView view = DataManagers.LoadDataManagers().OfType<SnapshotDataManager>().Single();
+                Assert.Equal(2, view.GetResultCount());
+                var heads = view.GetResultInfos(0, 5).Select(h => Newtonsoft.Json.JsonConvert.DeserializeObject<SnapshotHeader>(h)).ToList();
+                Assert.Contains(heads, h => h.Time == "2026-01-02T03:04:05");
+
+                Assert.True(view.DeleteResult(heads[0].ID.ToString()));
+                Assert.Equal(1, view.GetResultCount());
+                Assert.False(File.Exists(Path.Combine(FilePath.SnapshotHeaders, heads[0].ID + ".json")));
+                Assert.True(view.DeleteAllResult());
+                Assert.Equal(0, view.GetResultCount());
+            }
+            finally
+            {
+                Directory.Delete(FilePath.SDCard, true);
+            }
+        }
+    }
+}
