@@ -10,7 +10,7 @@ using System.Data.SQLite;
 using System.Globalization;
 using System.IO;
 using System.Text;
-using SelreFen.Data.SQLite;
+using XmasCE.Data.SQLite;
 
 namespace SOLVIZA.Documenting.DataAccess
 {
@@ -161,7 +161,7 @@ namespace SOLVIZA.Documenting.DataAccess
         {
             StringBuilder builder = new StringBuilder();
             string cmd = "select resultTable.*,instrumentTable.category from resultTable inner join instrumentTable on " +
-                "resultTable.taskID = instrumentTable.id where resultTable.taskID = \"" + taskID.ToString() + "\"";
+                "resultTable.taskID = instrumentTable.id where resultTable.taskID = '" + taskID.ToString() + "'";
 
             builder.AppendFormat(CultureInfo.InvariantCulture, cmd);
             DataSet set = TSQLiteHelper.GetPage(builder.ToString());
@@ -180,7 +180,7 @@ namespace SOLVIZA.Documenting.DataAccess
         internal static List<DITRsultInfoHeader> LoadResultsByTaskID(Guid taskID, int offsetIndex, int count)
         {
             StringBuilder builder = new StringBuilder();
-            string cmd = "select resultTable.*,instrumentTable.category from resultTable inner join instrumentTable on resultTable.taskID = instrumentTable.id where resultTable.taskID = \"" + taskID.ToString() + "\""
+            string cmd = "select resultTable.*,instrumentTable.category from resultTable inner join instrumentTable on resultTable.taskID = instrumentTable.id where resultTable.taskID = '" + taskID.ToString() + "'"
                         + string.Format(" order by executeTime limit {0} offset {1}", count, offsetIndex);
 
             builder.AppendFormat(CultureInfo.InvariantCulture, cmd);
