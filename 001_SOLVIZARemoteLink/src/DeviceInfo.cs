@@ -1,10 +1,6 @@
 using SOLVIZA;
 using SOLVIZA.Core.Settings;
-using SOLVIZA.Fieldbus.HART;
-using SOLVIZA.Fieldbus.HART.Command;
 using SOLVIZA.Module;
-using SOLVIZA.Module.Controller;
-using SOLVIZA.UI.Base.Entity;
 using Microsoft.Win32;
 using ProtoBuf;
 using System;

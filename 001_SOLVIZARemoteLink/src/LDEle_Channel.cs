@@ -1,8 +1,6 @@
 using SOLVIZA.RemoteLink;
-using SOLVIZA.RemoteLink.Function;
 using ProtoBuf;
 using System;
-using Xmas.IOModule.Channels;
 
 namespace SOLVIZA.RemoteLink
 {

@@ -1,7 +1,6 @@
 using SOLVIZA.Module.BaseChannels;
 using ProtoBuf;
 using System;
-using Xmas.IOModule.Channels;
 using XmasCE.Application.Core;
 
 namespace SOLVIZA.RemoteLink

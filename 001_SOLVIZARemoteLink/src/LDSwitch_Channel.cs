@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using ProtoBuf;
 using SOLVIZA.Module.ElectricM.Channels;
-using Xmas.IOModule.Channels;
 using SOLVIZA.Module.Common;
 using SOLVIZA.Module.ElectricM;
 using SOLVIZA.Module.Base;

@@ -1,7 +1,6 @@
 using SOLVIZA.Module.BaseChannels;
 using SOLVIZA.RemoteLink;
 using SOLVIZA.UI.Base;
-using SOLVIZA.UI.Base.Entity;
 using ProtoBuf;
 using System;
 

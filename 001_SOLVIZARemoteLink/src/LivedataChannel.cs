@@ -1,5 +1,4 @@
-using SOLVIZA.Fieldbus.HART;
-using SOLVIZA.Fieldbus.HART.Command;
+using SOLVIZA.FieldBus.HART;
 using SOLVIZA.Module.BaseChannels;
 using ProtoBuf;
 

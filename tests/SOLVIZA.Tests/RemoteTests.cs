@@ -3,18 +3,48 @@ using System.IO;
 using System.Linq;
 using SOLVIZA.Core;
 using SOLVIZA.Core.DataManager;
+using SOLVIZA.Core.Settings;
+using SOLVIZA.RemoteLink;
+using SOLVIZA.RemoteLink.Serialization;
 using SOLVIZA.UI.Snapshot;
 using Xunit;
 
 namespace SOLVIZA.Tests
 {
     /// <summary>
+    /// 001 SOLVIZA.RemoteLink, the protobuf answers of the remote commands, and
     /// 030 SOLVIZA.UI.Snapshot as Core's DataManagers loads it from the program folder, over an
     /// SD card folder made for the test ("SD Card" beside the tests, as on the device).
     /// </summary>
     [Collection("GUI")]
     public class RemoteTests
     {
+        [Fact]
+        public void DeviceInfoIsReadBackFromItsProtobufAnswer()
+        {
+            string serialNumber = SOLVIZAHost.SerialNumber;
+            SOLVIZAHost.SerialNumber = "SN-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            try
+            {
+                // As DATA:DEViceinfo? answers it.
+                DeviceInfo info = new DeviceInfo();
+                info.InitialData();
+                byte[] answer = Convert.FromBase64String(Convert.ToBase64String(new ProtobufSerializer().Serialize<DeviceInfo>(info)));
+
+                DeviceInfo read = new ProtobufSerializer().Deserialize<DeviceInfo>(answer);
+                Assert.Equal(SOLVIZAHost.SerialNumber, read.SN);
+                Assert.Equal(SOLVIZAHost.SerialNumber, read.DeviceID);
+                Assert.Equal(SOLVIZAHost.Model, read.Model);
+                Assert.Equal(SOLVIZAHost.AppVersion.ToString(), read.MainVersion);
+                Assert.Equal(info.ComponentsVersion, read.ComponentsVersion);
+                Assert.Equal(DateTime.MinValue, read.ManufactureDate);
+            }
+            finally
+            {
+                SOLVIZAHost.SerialNumber = serialNumber;
+            }
+        }
+
         [Fact]
         public void SnapshotsAreCountedAndDeletedThroughThePlugIn()
         {
