@@ -5,7 +5,6 @@ using System.IO.Ports;
 using System.Threading;
 using System.Runtime.InteropServices;
 using SOLVIZA.Core.Platform.TdxAllLibraries;
-using SOLVIZA.Core.Platform.TdxScanEnabler;
 using gDrv = SOLVIZA.Core.Platform.TdxAllLibraries.gpio;
 using gmoDrv = SOLVIZA.Core.Platform.TdxAllLibraries.MapMem;
 using XmasCE.IO.Log;
@@ -191,7 +190,8 @@ namespace SOLVIZA.Fieldbus.HART.DataLink.Driver
                 Hart.StopBits = StopBits.One;
                 // 1200 baud, 8 data bits, odd parity, one stop bit.
                 Hart.Parity = Parity.Odd;
-                Hart.ReceivedBytesThreshold = 1;
+                // Mono's SerialPort has no threshold (it throws NotImplementedException); 1 is the default.
+                try { Hart.ReceivedBytesThreshold = 1; } catch (NotImplementedException) { }
                 Hart.Open();
 
 
