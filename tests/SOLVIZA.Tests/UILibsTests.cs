@@ -295,5 +295,37 @@ namespace SOLVIZA.Tests
                 form.Close();
             }
         }
+        [Fact]
+        public void ADialogOfAnotherThreadIsTheForegroundFormUntilItCloses()
+        {
+            using (ucForm screen = new ucForm { StartPosition = FormStartPosition.Manual, Location = Point.Empty, Size = new Size(480, 800) })
+            {
+                DialogResult result = DialogResult.None;
+                bool listed = false;
+                screen.Shown += delegate
+                {
+                    ucThreadForm dialog = null;
+                    Thread sdc = new Thread(() =>
+                    {
+                        dialog = new ucThreadForm { StartPosition = FormStartPosition.Manual, Location = Point.Empty, Size = new Size(480, 400) };
+                        result = dialog.ShowDialog();
+                    });
+                    sdc.SetApartmentState(ApartmentState.STA);
+                    sdc.Start();
+                    DateTime end = DateTime.Now.AddSeconds(5);
+                    while (DateTime.Now < end && ucThreadForm.SDCFormList.Count == 0)
+                        Pump(50);
+                    listed = ucThreadForm.SDCFormList.Contains(dialog) && ucForm.ForegroundForm == dialog;
+                    dialog.Invoke((MethodInvoker)delegate { dialog.DialogResult = DialogResult.OK; });
+                    sdc.Join(5000);
+                    screen.DialogResult = DialogResult.Cancel;
+                };
+                screen.ShowDialog();
+                Assert.True(listed);
+                Assert.Equal(DialogResult.OK, result);
+                Assert.Empty(ucThreadForm.SDCFormList);
+                Assert.Null(ucForm.ForegroundForm);
+            }
+        }
     }
 }
