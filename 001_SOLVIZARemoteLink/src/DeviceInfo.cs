@@ -1,5 +1,6 @@
 using SOLVIZA;
 using SOLVIZA.Core.Settings;
+using SOLVIZA.FieldBus.HART;
 using SOLVIZA.Module;
 using Microsoft.Win32;
 using ProtoBuf;

@@ -54,7 +54,9 @@ namespace SOLVIZA.UI.Components
 		BackOnly = Back,
 		ViewFlow = BackRightCustom,
 		// 027's name: the wiring diagrams go back.
-		NoHome = Back
+		NoHome = Back,
+		// 030's name: the snapshot list has only its back button.
+		OnlyLeftButton = Back
 	}
 
 	/// <summary>

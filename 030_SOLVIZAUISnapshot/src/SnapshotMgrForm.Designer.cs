@@ -25,7 +25,7 @@ namespace SOLVIZA.UI.Snapshot
             // 
             this.titleBar.Location = new System.Drawing.Point(0, 50);
             this.titleBar.Name = "titleBar";
-            this.titleBar.Style = SOLVIZA.UI.Components.TitleBarStyle.Back;
+            this.titleBar.Style = SOLVIZA.UI.Components.TitleBarStyle.OnlyLeftButton;
             this.titleBar.TabIndex = 1;
             // 
             // btnDelete
