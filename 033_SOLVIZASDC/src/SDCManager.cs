@@ -4,14 +4,11 @@ using System.Windows.Forms;
 using System.Runtime.InteropServices;
 
 using SOLVIZA.Core;
-using SOLVIZA.Core.Exceptions;
 using SOLVIZA.UI.Components;
 using SOLVIZA.UI.Components.PopupForms;
 using SDCModule;
 using SDCModule.SDCSupportModule;
 using SOLVIZA.SDCControls.Forms;
-using SOLVIZA.SDCControls.Localization;
-using SOLVIZA.SDCControls.Themes;
 using SOLVIZA.SDCControls.Resources;
 
 using XmasCE.OS;
@@ -448,7 +445,7 @@ namespace SOLVIZA.SDC
                         sdcMainForm.Invoke(new SOLVIZA.SDCControls.Forms.MethodInvoker(delegate
                         {
                             Sound.Error();
-                            GlobalPopupManager.ShowMessagePopup(strText, title, MessageBoxIcon.Warning, 5000);
+                            GlobalPopupManager.ShowMessagePopup(strText, title, MessageBoxButtons.OK, MessageBoxIcon.Warning, 5000);
                             // The form may have been disposed while the warning popup was open, so
                             // the splash and close are skipped in that case.
                             if (!sdcMainForm.IsDisposed)
