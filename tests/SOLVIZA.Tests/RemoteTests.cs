@@ -22,27 +22,18 @@ namespace SOLVIZA.Tests
         [Fact]
         public void DeviceInfoIsReadBackFromItsProtobufAnswer()
         {
-            string serialNumber = SOLVIZAHost.SerialNumber;
-            SOLVIZAHost.SerialNumber = "SN-" + Guid.NewGuid().ToString("N").Substring(0, 8);
-            try
-            {
-                // As DATA:DEViceinfo? answers it.
-                DeviceInfo info = new DeviceInfo();
-                info.InitialData();
-                byte[] answer = Convert.FromBase64String(Convert.ToBase64String(new ProtobufSerializer().Serialize<DeviceInfo>(info)));
+            // As DATA:DEViceinfo? answers it.
+            DeviceInfo info = new DeviceInfo();
+            info.InitialData();
+            byte[] answer = Convert.FromBase64String(Convert.ToBase64String(new ProtobufSerializer().Serialize<DeviceInfo>(info)));
 
-                DeviceInfo read = new ProtobufSerializer().Deserialize<DeviceInfo>(answer);
-                Assert.Equal(SOLVIZAHost.SerialNumber, read.SN);
-                Assert.Equal(SOLVIZAHost.SerialNumber, read.DeviceID);
-                Assert.Equal(SOLVIZAHost.Model, read.Model);
-                Assert.Equal(SOLVIZAHost.AppVersion.ToString(), read.MainVersion);
-                Assert.Equal(info.ComponentsVersion, read.ComponentsVersion);
-                Assert.Equal(DateTime.MinValue, read.ManufactureDate);
-            }
-            finally
-            {
-                SOLVIZAHost.SerialNumber = serialNumber;
-            }
+            DeviceInfo read = new ProtobufSerializer().Deserialize<DeviceInfo>(answer);
+            Assert.Equal(SOLVIZAHost.SerialNumber, read.SN);
+            Assert.Equal(SOLVIZAHost.SerialNumber, read.DeviceID);
+            Assert.Equal(SOLVIZAHost.Model, read.Model);
+            Assert.Equal(SOLVIZAHost.AppVersion.ToString(), read.MainVersion);
+            Assert.Equal(info.ComponentsVersion, read.ComponentsVersion);
+            Assert.Equal(DateTime.MinValue, read.ManufactureDate);
         }
 
         [Fact]
