@@ -50,6 +50,13 @@ namespace SOLVIZA.UI.Components
 		// 005's names: the expiry prompt hides its buttons itself; its setting screen goes back.
 		NoButton = None,
 		Detailed = Back,
+		// 012's names: the log view goes back; the diagnosis screen has the log view at its right.
+		BackOnly = Back,
+		ViewFlow = BackRightCustom,
+		// 027's name: the wiring diagrams go back.
+		NoHome = Back,
+		// 030's name: the snapshot list has only its back button.
+		OnlyLeftButton = Back,
 		// 041's and 033's names (the HART communicator's screens): back only, back and a right
 		// button the screen sets up itself, or cancel and OK.
 		AboutBackButton = Back,
@@ -79,12 +86,7 @@ namespace SOLVIZA.UI.Components
 		OkCancel = CancelOK,
 		Save = CancelOK,
 		OnlyMethodEdit = CancelOK,
-		Style7 = LeftCustomRightCustom,
-		// 012's names: the log view goes back; the diagnosis screen has the log view at its right.
-		BackOnly = Back,
-		ViewFlow = BackRightCustom,
-		// 027's name: the wiring diagrams go back.
-		NoHome = Back
+		Style7 = LeftCustomRightCustom
 	}
 
 	/// <summary>
