@@ -3,12 +3,10 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using System.Drawing;
 using System.Collections.Generic;
-using XmasCE.OS.Forms;
 using XmasCE.OS;
 using XmasCE.OS.Async;
 using XmasCE.IO.Log;
 using SOLVIZA.Core;
-using SOLVIZA.Core.DataModel;
 using SOLVIZA.UI.Fieldbus.FieldbusUI.MethodUI;
 using SOLVIZA.UI.Components.PopupForms;
 using SOLVIZA.Module.BaseChannels;
@@ -370,13 +368,13 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI
                     string value = null;
                     string paramStatus = null;
                     string unit = null;
-                    short result = FieldbusIpcApi.GetParamValue(fieldbusType, FieldbusService.Entity.CurrentConnectDeviceAddr, obj.Name, out value);
+                    short result = FieldbusIpcApi.GetParamValue(fieldbusType, FieldbusService.Entity.CurrentConnectDeviceAddr, obj.Name, ref value);
                     // Only the refresh-connect error ends this read. Any other error code falls
                     // through and whatever value came back is still used.
                     if (result != (short)FieldbusModuleErrorID.RetErrorNone)
                     {
                         string info = null;
-                        byte errorId = (byte)FieldbusService.Entity.GetParamReadWriteErrorInfo(result, out info);
+                        byte errorId = (byte)FieldbusService.Entity.GetParamReadWriteErrorInfo(result, ref info);
                         if (errorId == (byte)FieldbusModuleErrorID.ErrorReadWrite_RefreshConnect_Error)
                         {
                             lblValue.Text = "------";
@@ -396,11 +394,11 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI
                     if (!string.IsNullOrEmpty(value))
                     {
                   
-                        result = FieldbusIpcApi.GetParamUnit(fieldbusType, FieldbusService.Entity.CurrentConnectDeviceAddr, obj.Name, out unit);
+                        result = FieldbusIpcApi.GetParamUnit(fieldbusType, FieldbusService.Entity.CurrentConnectDeviceAddr, obj.Name, ref unit);
                         if (result != (short)FieldbusModuleErrorID.RetErrorNone)
                         {
                             string info = null;
-                            byte errorId = (byte)FieldbusService.Entity.GetParamReadWriteErrorInfo(result, out info);
+                            byte errorId = (byte)FieldbusService.Entity.GetParamReadWriteErrorInfo(result, ref info);
                             if (errorId == (byte)FieldbusModuleErrorID.ErrorReadWrite_RefreshConnect_Error)
                             {
                                 lblValue.Text = string.Empty;

@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
-using SelreFen.OS;
-using SelreFen.IO.Log;
+using XmasCE.OS;
+using XmasCE.IO.Log;
 using SOLVIZA.Windows.Forms;
 using SOLVIZA.UI;
 using SOLVIZA.UI.Components;
@@ -11,7 +11,6 @@ using SOLVIZA.Core;
 using SOLVIZA.Module.Fieldbus;
 using SOLVIZA.UI.Components.PopupForms;
 using SOLVIZA.Resources;
-using SOLVIZA.UI.Components.PopupForms.Views; 
 
 namespace SOLVIZA.UI.Fieldbus.FieldbusUI
 {

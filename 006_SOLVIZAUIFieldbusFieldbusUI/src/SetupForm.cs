@@ -491,7 +491,7 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI
                         // "----" marks a failed read. Clicking such an item only logs it.
                         item.Tag = "----";
                         string readErr = null;
-                        if (FieldbusService.Entity.GetParamReadWriteErrorInfo(result, out readErr) == 0)
+                        if (FieldbusService.Entity.GetParamReadWriteErrorInfo(result, ref readErr) == 0)
                         {
                             // The failure count is reset by any successful read. When more
                             // consecutive failures than ReadParamMaxRetryTimes build up, the queue
@@ -800,7 +800,7 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI
 
                         // update param value on writing screen
                         string paramValue = null;
-                        if (FieldbusIpcApi.GetParamValue(FieldbusService.fieldbusType, FieldbusService.Entity.CurrentConnectDeviceAddr, obj.Name, out paramValue) == 0 && paramValue != null)
+                        if (FieldbusIpcApi.GetParamValue(FieldbusService.fieldbusType, FieldbusService.Entity.CurrentConnectDeviceAddr, obj.Name, ref paramValue) == 0 && paramValue != null)
                         {
                             // trim the param value
                             ParamValueDisplayTrim(obj, paramValue);
@@ -1073,7 +1073,7 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI
                         if (result == 0 && param.strName.Equals("PHYS_TAG_DESC"))
                         {
                             string value = null;
-                            if (FieldbusIpcApi.GetParamValue(FieldbusService.fieldbusType, FieldbusService.Entity.CurrentConnectDeviceAddr, param.strName, out value) == 0 && value != null)
+                            if (FieldbusIpcApi.GetParamValue(FieldbusService.fieldbusType, FieldbusService.Entity.CurrentConnectDeviceAddr, param.strName, ref value) == 0 && value != null)
                             {
                                 FieldbusService.Entity.GetProcessVariable().SetDeviceType(value);
                                 // trigger fieldbus top display event
@@ -1148,7 +1148,7 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI
 
                 string readWriteError = null;
                 // An error popup is shown only when the result code maps to known error text.
-                if (FieldbusService.Entity.GetParamReadWriteErrorInfo(result, out readWriteError) == 0)
+                if (FieldbusService.Entity.GetParamReadWriteErrorInfo(result, ref readWriteError) == 0)
                 {
                     GlobalPopupManager.ShowMessagePopup(
                         StringsManager.GetString(readWriteError),

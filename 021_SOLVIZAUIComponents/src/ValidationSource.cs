@@ -49,7 +49,23 @@ namespace SOLVIZA.UI.Components
 		Close = BackOK,
 		// 005's names: the expiry prompt hides its buttons itself; its setting screen goes back.
 		NoButton = None,
-		Detailed = Back
+		Detailed = Back,
+		// 006's names (the fieldbus screens): back only (a screen titled only has no other way
+		// back), back and a right button the screen sets up, both buttons its own, or cancel and
+		// a right button of its own.
+		OnlyTitle = Back,
+		StyleB = Back,
+		Style1 = Back,
+		Default = Back,
+		Left = Back,
+		WithBack = Back,
+		LeftButtonAndTitle = Back,
+		Connect = Back,
+		StyleF = BackRightCustom,
+		BackDisconnect = BackRightCustom,
+		Apply = BackRightCustom,
+		TitleAndHomeButton = LeftCustomRightCustom,
+		OkClose = CancelRightCustom
 	}
 
 	/// <summary>

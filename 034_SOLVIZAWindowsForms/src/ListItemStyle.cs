@@ -14,10 +14,10 @@ namespace SOLVIZA.Windows.Forms
         Radio,
         Single = Radio, Selected = Radio,
         Check,
-        CheckBox = Check, MultiSelectClick = Check,
+        CheckBox = Check, MultiSelectClick = Check, ImageAndButton = Check,
         Custom,
         Default, Normal, Text, Item, Edit, List, Bar, Huge, Middle, FLAT, GAP_FLAT, SolidLine,
-        ListItem3, ListItem3_Disable, ListItem_Grid_2, OneSubTitle, DiagnosticClass, ImageAndButton,
+        ListItem3, ListItem3_Disable, ListItem_Grid_2, OneSubTitle, DiagnosticClass,
         NormalWithViewItem, FullOfItemStyle, SDCStandardWithToggleRadio, tdesc, tlabel,
     }
 }

@@ -38,6 +38,8 @@ namespace SOLVIZA.Windows.Forms
         protected bool _IsListItemDown = false;
         protected int _selectedIndexInPage = -1;
         protected TValue _selectedItemBindObj;
+        /// <summary>The check box of an item of the Check styles, unchecked and checked; without them a checked item is framed.</summary>
+        public Image _image, _checkedImage;
         protected readonly Dictionary<int, TCheckedValue> checkedItems = new Dictionary<int, TCheckedValue>();
 
         private int totalItemCount = 0;
@@ -117,6 +119,7 @@ namespace SOLVIZA.Windows.Forms
         public int CurrentPageIndex
         {
             get { return currentPageIndex; }
+            set { SetCurrentPage(value); }
         }
 
         /// <summary>The index among all items of the item last pressed, -1 for none.</summary>
@@ -184,12 +187,11 @@ namespace SOLVIZA.Windows.Forms
             Invalidate();
         }
 
-        public IEnumerable<TCheckedValue> GetCheckedValues()
+        public TCheckedValue[] GetCheckedValues()
         {
             List<int> keys = new List<int>(checkedItems.Keys);
             keys.Sort();
-            foreach (int key in keys)
-                yield return checkedItems[key];
+            return keys.ConvertAll(key => checkedItems[key]).ToArray();
         }
 
         public int GetCurrentPageSelectedCount(int pageIndex)
@@ -211,11 +213,17 @@ namespace SOLVIZA.Windows.Forms
         /// <summary>Draws one item over its background: its check mark, then OnDrawItem.</summary>
         protected virtual void DrawItem(Graphics g, int totalIndex, TValue data, Rectangle itemRect, Font textFont, Brush textBrush)
         {
-            if (IsCheckStyle && checkedItems.ContainsKey(totalIndex))
+            bool boxes = IsCheckStyle && _image != null && _checkedImage != null;
+            if (!boxes && IsCheckStyle && checkedItems.ContainsKey(totalIndex))
                 using (Pen pen = new Pen(ItemActiveBackgroundColor, 4))
                     g.DrawRectangle(pen, itemRect.Left + 2, itemRect.Top + 2, itemRect.Width - 5, itemRect.Height - 5);
             if (OnDrawItem != null)
                 OnDrawItem(g, data, itemRect, textFont, textBrush);
+            if (boxes)
+            {
+                Image box = checkedItems.ContainsKey(totalIndex) ? _checkedImage : _image;
+                g.DrawImage(box, itemRect.Right - box.Width - 10, itemRect.Top + (itemRect.Height - box.Height) / 2);
+            }
         }
 
         protected void DrawItemBackground(Graphics g, Rectangle itemRect, bool active)

@@ -41,6 +41,8 @@ namespace SOLVIZA.Windows.Forms
 
         public Color BorderColor { get; set; }
         public int BorderWidth { get; set; }
+        /// <summary>Drawn across the bottom in place of the bottom line, where set.</summary>
+        public Image BottomLineImage { get; set; }
 
         protected override void OnPaint(PaintEventArgs e)
         {
@@ -51,6 +53,8 @@ namespace SOLVIZA.Windows.Forms
             {
                 if (Border)
                     e.Graphics.DrawRectangle(pen, BorderWidth / 2, BorderWidth / 2, Width - BorderWidth, Height - BorderWidth);
+                else if (BottomLineImage != null)
+                    e.Graphics.DrawImage(BottomLineImage, new Rectangle(0, Height - BottomLineImage.Height, Width, BottomLineImage.Height));
                 else
                     e.Graphics.DrawLine(pen, 0, Height - (BorderWidth + 1) / 2, Width, Height - (BorderWidth + 1) / 2);
             }

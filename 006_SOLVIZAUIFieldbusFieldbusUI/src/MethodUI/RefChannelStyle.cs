@@ -5,6 +5,7 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI.MethodUI
         ZeroScreen,
         WithInputPanel,
         WithSmallInputPanel,
+        SpanScreen = WithInputPanel,
     }
     /// <summary>
     /// Members take values 0..3 in declaration order, so reordering changes their numbers.

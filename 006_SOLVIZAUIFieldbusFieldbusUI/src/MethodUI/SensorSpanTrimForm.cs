@@ -18,6 +18,7 @@ using XmasCE.IO.Log;
 using SOLVIZA.Resources;
 using XmasCE.OS;
 using XmasCE.Conversion;
+using Settings = SOLVIZA.Core.Settings;
 
 namespace SOLVIZA.UI.Fieldbus.FieldbusUI.MethodUI
 {
@@ -507,6 +508,20 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI.MethodUI
         /// PB. ExtDiff is added only when PA and PB are both online and the module is enabled,
         /// giving three choices. A dialog appears whenever there are two or more.
         /// </summary>
+        /// <summary>
+        /// Asks for the temperature reference. The reference control takes pressure channels only,
+        /// so every choice returns null: the external reference goes on with the value entered by
+        /// hand, a cancelled dialog or a channel of the calibrator ends the setup.
+        /// </summary>
+        private BaseChannel SelectTemperatureChannel()
+        {
+            using (TemperatureRefSelectionForm frm = new TemperatureRefSelectionForm())
+            {
+                temperatureChannelSelection = frm.ShowDialog() == DialogResult.OK ? frm.Selection : RefType.TemperatureM;
+            }
+            return null;
+        }
+
         private BaseChannel SelectPressureChannel()
         {
             PressureModule onlineExtPA = ExternalModules.Entity.ExtPA;
@@ -550,7 +565,7 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI.MethodUI
             if (currChannel == null)
             {
                 // read Internal Pressure
-                ucInputBox.Mode = FetchNumericMode.FetchAndInput;
+                ucInputBox.Mode = 0; // the layout with Fetch beside the input
             }
             return currChannel;
         }

@@ -2,6 +2,7 @@ using SOLVIZA.Module.Fieldbus;
 using SOLVIZA.Resources;
 using SOLVIZA.UI.Components;
 using SOLVIZA.UI.Components.PopupForms;
+using PopupForms = SOLVIZA.UI.Components.PopupForms;
 using SOLVIZA.Windows.Forms;
 using System;
 using System.ComponentModel;

@@ -27,6 +27,7 @@ namespace XmasCE.Application.Core
 
         /// <summary>Against a sealed reference.</summary>
         Sealed = 3,
+        Sealed_G = Sealed,
 
         /// <summary>Gauge, zeroed with the barometer.</summary>
         GaugeBaro = 4,
