@@ -4,17 +4,11 @@ namespace SOLVIZA.UI.Calibrator
     using System.Windows.Forms;
 
     using SOLVIZA.Resources;
-    using SOLVIZA.Utilities;
-    using SOLVIZA.Infrastructure;
-    using SOLVIZA.Infrastructure.Log;
     using SOLVIZA.Module;
     using SOLVIZA.UI.Base;
     using SOLVIZA.UI.Base.ModuleInformation;
     using SOLVIZA.UI.Base.Channels;
-    using SOLVIZA.UI.Base.Channels.Models;
     using SOLVIZA.UI.Components;
-    using SOLVIZA.UI.Base.FormActions;
-    using SOLVIZA.Module.Pressure.ExternalModules.Entity;
 
     public partial class CalibratorForm : ucThreadForm
     {
@@ -84,6 +78,21 @@ namespace SOLVIZA.UI.Calibrator
         }
 
 
+
+        /// <summary>
+        /// Keeps the external pressure module that is online (the one last come online, while both
+        /// are), for the form's pressure region; none once it goes offline.
+        /// </summary>
+        private void ExtP_OnModuleStatusChanged(SOLVIZA.Module.Base.IModule sender, SOLVIZA.Module.Base.ModuleStatus status)
+        {
+            lock (syncObject)
+            {
+                if (status == SOLVIZA.Module.Base.ModuleStatus.Online)
+                    _pressureModule = sender as SOLVIZA.Module.Pressure.PressureModule;
+                else if (status == SOLVIZA.Module.Base.ModuleStatus.Offline && sender == _pressureModule)
+                    _pressureModule = null;
+            }
+        }
 
         public void RegisterTransmitChanneltypeEvent(bool initial)
         {

@@ -2,7 +2,7 @@ using System;
 
 using SOLVIZA.FieldBus.HARTDD.Parser.Common;
 using SOLVIZA.Module.ElectricM.Channels;
-using SOLVIZA.Module.ElectricM.Hart.HartService;
+using SOLVIZA.Module.ElectricM.Hart;
 using SOLVIZA.UI.HART.HartCommunicatorPreConnection;
 
 namespace SOLVIZA.UI.HART

@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using SelreFen.OS;
+using XmasCE.OS;
 using SOLVIZA.Core.Settings;
-using SOLVIZA.Module.Pressure.ExternalModules;
+using static SOLVIZA.Module.Pressure.ExternalModules;
 using SOLVIZA.Windows.Forms;
 using SOLVIZA.Resources;
 using SOLVIZA.UI.HART.Components;

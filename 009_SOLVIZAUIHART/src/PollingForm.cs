@@ -6,7 +6,6 @@ using SOLVIZA.FieldBus.HART;
 using SOLVIZA.FieldBus.HART.Device;
 using SOLVIZA.FieldBus.HARTDD;
 using SOLVIZA.FieldBus.HARTDD.Parser.Common;
-using SOLVIZA.FieldBus.HARTDD.Parser.Devices;
 using SOLVIZA.Module.ElectricM;
 using SOLVIZA.Module.ElectricM.Hart;
 using SOLVIZA.Module.ExternalModules;

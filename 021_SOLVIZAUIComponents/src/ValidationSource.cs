@@ -65,7 +65,9 @@ namespace SOLVIZA.UI.Components
 		BackDisconnect = BackRightCustom,
 		Apply = BackRightCustom,
 		TitleAndHomeButton = LeftCustomRightCustom,
-		OkClose = CancelRightCustom
+		OkClose = CancelRightCustom,
+		// 004's name: the calibrator's left button, a home image, goes back.
+		Titlebar2 = Back
 	}
 
 	/// <summary>

@@ -1,4 +1,4 @@
-using SelreFen.Application.Core;
+using XmasCE.Application.Core;
 
 namespace SOLVIZA.UI.HART.Components
 {

@@ -6,16 +6,6 @@ using SOLVIZA.Resources;
 
 namespace SOLVIZA.UI.HART.Components
 {
-    /// <summary>
-    /// The numeric values must stay equal to the integer Tags on the list items (external 0, M 1, S
-    /// 2), because the tap handler converts the Tag straight to this enum.
-    /// </summary>
-    public enum RefType
-    {
-        External_Reference = 0,
-        TemperatureM = 1,
-        TemperatureS = 2,
-    }
     public class TemperatureRefSelectionForm : SOLVIZA.Windows.Forms.ucForm
     {
         private SOLVIZA.UI.Components.ucTitleBar titleBar;

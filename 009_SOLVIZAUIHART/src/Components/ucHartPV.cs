@@ -13,14 +13,10 @@ using XmasCE.OS.Async;
 
 using XmasCE.OS;
 using SOLVIZA.Resources;
-using SOLVIZA.Response;
 using SOLVIZA.FieldBus;
 using SOLVIZA.FieldBus.HART;
 using SOLVIZA.FieldBus.HART.Device;
-using SOLVIZA.Fieldbus.HART;
 using SOLVIZA.FieldBus.HARTDD;
-using SOLVIZA.FieldBus.HARTDD.V7;
-using SOLVIZA.FieldBus.HARTDD.V7.Param;
 using SOLVIZA.FieldBus.HARTDD.Parser.Common;
 using SOLVIZA.Module.ElectricM.Channels;
 using SOLVIZA.Module.ElectricM.Hart;

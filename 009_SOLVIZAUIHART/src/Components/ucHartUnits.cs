@@ -7,7 +7,7 @@ using System.Windows.Forms;
 using SOLVIZA.Resources;
 using SOLVIZA.Windows;
 using SOLVIZA.Windows.Drawing;
-using SelreFen.Application.Core;
+using XmasCE.Application.Core;
 using SOLVIZA.Windows.Forms;
 
 namespace SOLVIZA.UI.HART.Components

@@ -7,7 +7,7 @@ using System.Windows.Forms;
 using SOLVIZA.Module.Base;
 using SOLVIZA.Module.Common;
 using SOLVIZA.Module.BaseChannels;
-using SOLVIZA.Module.Pressure.ExternalModules;
+using static SOLVIZA.Module.Pressure.ExternalModules;
 
 using SOLVIZA.Resources;
 using SOLVIZA.UI.Base;

@@ -6,7 +6,6 @@ using SOLVIZA.Windows.Forms;
 using SOLVIZA.Resources;
 using SOLVIZA.UI.Components.Components;
 using SOLVIZA.UI.Components.PopupForms;
-using XmasCE.Utils;
 using SOLVIZA.Module.ElectricM.Hart;
 using SOLVIZA.FieldBus.HARTDD.Parser.Common;
 using XmasCE.OS;

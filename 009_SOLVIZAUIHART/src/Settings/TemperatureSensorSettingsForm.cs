@@ -11,37 +11,28 @@ using XmasCE.OS.Async;
 using XmasCE.Formulae;
 using XmasCE.Conversion;
 using XmasCE.Application.Core;
-using XmasCE.Application.Core.Validation;
 using XmasCE.IO.Log;
 
 using SOLVIZA.Core;
 using SOLVIZA.Windows;
 using SOLVIZA.Windows.Forms;
-using SOLVIZA.Windows.Forms.Measurement;
 using SOLVIZA.Resources;
 
-using SOLVIZA.UI.Base.Security;
 using SOLVIZA.UI.Components;
 using SOLVIZA.UI.Components.PopupForms;
 using SOLVIZA.UI.Components.Components;
 
 using SOLVIZA.Module.ElectricM;
-using SOLVIZA.Module.ElectricM.UI;
 using SOLVIZA.Module.ElectricM.Channels;
 using SOLVIZA.Module.ElectricM.Hart;
-using SOLVIZA.Module.ElectricM.Core;
-using SOLVIZA.Module.ElectricM.CommonSettings;
-using SOLVIZA.Module.ElectricM.Validation;
 
 using SOLVIZA.FieldBus.HART;
-using SOLVIZA.FieldBus.HART.Macros;
+using SOLVIZA.FieldBus.HART.Common;
 using SOLVIZA.FieldBus.HART.Device;
 using SOLVIZA.FieldBus.HARTDD;
-using SOLVIZA.FieldBus.HARTDD.Adapters.EasyMeasBlackBox;
 using SOLVIZA.FieldBus.HARTDD.Parser.Common;
 
 using HartUtils = SOLVIZA.Module.ElectricM.Hart.HartUtils;
-using HartHelper = SOLVIZA.Module.ElectricM.Hart.HartService.Entity;
 using GraphicsHelper = SOLVIZA.Windows.Forms.GraphicsHelper;
 
 
@@ -50,6 +41,8 @@ namespace SOLVIZA.UI.HART.Settings
 {
 	public class TemperatureSensorSettingsForm : ucForm
 	{
+        /// <summary>The HART service, under the name this form gives it.</summary>
+        private static HartService HartHelper { get { return HartService.Entity; } }
         ucLabel lblPageNo;
         ucButton btnPagePre;
         ucPageIndicator ucPageIndicator;
