@@ -67,7 +67,12 @@ namespace SOLVIZA.UI.Components
 		TitleAndHomeButton = LeftCustomRightCustom,
 		OkClose = CancelRightCustom,
 		// 004's name: the calibrator's left button, a home image, goes back.
-		Titlebar2 = Back
+		Titlebar2 = Back,
+		// 012's names: the log view goes back; the diagnosis screen has the log view at its right.
+		BackOnly = Back,
+		ViewFlow = BackRightCustom,
+		// 027's name: the wiring diagrams go back.
+		NoHome = Back
 	}
 
 	/// <summary>

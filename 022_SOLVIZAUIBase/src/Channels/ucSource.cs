@@ -19,10 +19,8 @@ using SOLVIZA.Module;
 using SOLVIZA.Module.Common;
 using SOLVIZA.Resources;
 using XmasCE.Application.Core;
-using SOLVIZA.Module.Pressure.Channels;
 using SOLVIZA.Core;
 using SOLVIZA.Module.Pressure;
-using SOLVIZA.Module.Resource;
 using XmasCE.Conversion;
 using SOLVIZA.UI.Components.Components;
 using SOLVIZA.UI.Components;
@@ -238,7 +236,7 @@ namespace SOLVIZA.UI.Base.Channels
             SuspendLayout();
             this.lblItem.Font = new Font("Arial", 14, FontStyle.Bold);
             this.lblValue.Font = new Font("Arial", 68, FontStyle.Bold);
-            this.lblValue.OnValueChanged += new OnValueChangedHandle(lblValue_OnValueChanged);
+            this.lblValue.OnValueChanged += lblValue_OnValueChanged;
             this.lblUnit.Font = new Font("Arial", 22, FontStyle.Bold);
             this.btnMenu.Image = ImagesManager.Menu.More;
             this.btnZero.Image = ImagesManager.General.Zero;
@@ -280,7 +278,7 @@ namespace SOLVIZA.UI.Base.Channels
             this.lblItem.Font = new Font("Arial", 14, FontStyle.Bold);
             // The transmitter variant uses a larger value font and wires no zero-button handler.
             this.lblValue.Font = new Font("Arial", 70, FontStyle.Bold);
-            this.lblValue.OnValueChanged += new OnValueChangedHandle(lblValue_OnValueChanged);
+            this.lblValue.OnValueChanged += lblValue_OnValueChanged;
             this.lblUnit.Font = new Font("Arial", 22, FontStyle.Bold);
             this.btnMenu.Image = ImagesManager.Menu.More;
             this.btnMenu.ActiveImage = ImagesManager.Menu.More_Active;
