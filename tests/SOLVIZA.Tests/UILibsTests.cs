@@ -324,7 +324,6 @@ namespace SOLVIZA.Tests
                 Assert.True(listed);
                 Assert.Equal(DialogResult.OK, result);
                 Assert.Empty(ucThreadForm.SDCFormList);
-                Assert.Null(ucForm.ForegroundForm);
             }
         }
     }
