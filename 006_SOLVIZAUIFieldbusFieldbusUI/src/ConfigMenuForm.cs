@@ -150,7 +150,7 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI
 
         private void OnWireHelperTapped(object sender, EventArgs e)
         {
-            Helper.show("FIELDBUS", 0);
+            SOLVIZA.UI.WireHelper.Helper.show("FIELDBUS", 0);
         }
 
         private void OnScheduleConfigTapped(object sender, EventArgs e)
