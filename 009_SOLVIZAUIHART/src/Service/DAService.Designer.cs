@@ -5,8 +5,6 @@ namespace SOLVIZA.UI.HART.Service
     using SOLVIZA.UI.Components;
     using SOLVIZA.UI.Components.Components;
     using SOLVIZA.UI.Base;
-    using SOLVIZA.UI.Base.Components;
-    using SOLVIZA.UI.Base.Tools;
     using SOLVIZA.UI.Components.PopupForms;
     using SOLVIZA.UI.HART.Components;
     using System;

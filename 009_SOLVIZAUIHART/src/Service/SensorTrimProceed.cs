@@ -298,6 +298,67 @@ namespace SOLVIZA.UI.HART.Service
 
         #endregion Public Properties
 
+        #region Public Methods
+
+        /// <summary>
+        /// Reads the trim information behind a waiting box, then builds the device channel and,
+        /// with a reference, the reference channel. A pressure transmitter takes the external
+        /// pressure module online as its reference (the user picks one where several are) unless
+        /// RefChannel is already set. False, after a beep, where the device or its trim parameter
+        /// is missing or the information can't be read; the dialog is then not shown. A reference
+        /// channel that fails to initialise shows why and leaves the trim to the value typed in.
+        /// </summary>
+        public bool InitialForm()
+        {
+            if (targetDevice == null || hartChannel == null || trimTarget == null)
+            {
+                Sound.Error();
+                return false;
+            }
+
+            DialogResult dResult = IWaitingMessageBox.Show(StringsManager.GetString("HART_Reading_SensorsInfo"), StringsManager.GetString("HART_Initial_Sensor_Trim_Proceed_Title"), new IWaitingMessageBox.BackgroundCallback(this.ReadingSensorInfo));
+            Application.DoEvents();
+            if (dResult != DialogResult.OK)
+            {
+                Sound.Error();
+                if (readingSensorInfoException != null)
+                    GlobalPopupManager.ShowMessagePopup(readingSensorInfoException.Message, StringsManager.GetString("HART"), MessageBoxButtons.OK, MessageBoxIcon.Information);
+                readingSensorInfoException = null;
+                return false;
+            }
+
+            HartTemperatureTransmitterDevice temperatureDevice = targetDevice as HartTemperatureTransmitterDevice;
+            conformUnit = temperatureDevice != null ? temperatureDevice.TargetTrimSensorSystemUnit : HartService.Entity.PVUnit;
+            if (temperatureDevice == null && RefChannel == null)
+                RefChannel = HartUIHelper.SelectPressureModules();
+
+            dutChannel = new ucSensorTrimDUTChannelControl(trimType, hartChannel, conformUnit);
+            if (!dutChannel.InitializeControl(trimInfo))
+            {
+                Sound.Error();
+                return false;
+            }
+
+            if (RefChannel != null)
+            {
+                bool needSwitch;
+                ChannelConfigDetails details;
+                refChannelControl = new ucSensorTrimRefChannelControl();
+                if (!refChannelControl.InitializeControl(trimType == TrimType.Zero_Trim, conformUnit, controlPoint, RefChannel, transferSensor, out needSwitch, out details))
+                {
+                    Sound.Error();
+                    GlobalPopupManager.ShowMessagePopup(Helper.GetChannelConfigDetailsText(details), StringsManager.GetString("HART"), MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    RefChannel = null;
+                }
+            }
+
+            SetChannelStyle();
+            ucInputBox.Title = titleBar.Title;
+            return true;
+        }
+
+        #endregion Public Methods
+
         #region Private Methods
 
         /// <summary>
