@@ -177,6 +177,18 @@ namespace SOLVIZA.UI.HART
             return list.GetRange(pageIndex * pageList.ItemsPerPage, count > pageList.ItemsPerPage ? pageList.ItemsPerPage : (count < 0 ? 0 : count));
         }
 
+        /// <summary>
+        /// A row shows the item's label and, for a parameter, its value (six dashes while it is
+        /// not good); the rows that can be tapped are drawn as editable.
+        /// </summary>
+        private void PageList_OnDrawItem(Graphics g, HartItemInfo obj, Rectangle itemRect, Font textFont, Brush textBrush)
+        {
+            Param param = obj.Tag as Param;
+            string value = param == null ? null : param.IsGood ? param.ToString() : new string('-', 6);
+            HartUIHelper.DrawNormalItem(g, itemRect, HartUtils.GetDDLabel(obj.Label.Trim()), null, null, value,
+                obj.IsCanEdit, false, itemRect.Bottom <= pageList.Height - itemRect.Height);
+        }
+
         private bool PageList_OnDrawActiveItem(int rowIndex, HartItemInfo bindObj, bool active)
         {
             return !clickDisabled && bindObj.IsCanEdit;

@@ -205,7 +205,7 @@ namespace SOLVIZA.UI.HART
             this.InitializeComponent();
             this.Disposed += new EventHandler(PollingForm_Disposed);
             this.SuspendLayout();
-            this.ucTitleBar1.Title = StringsManager.GetString(StringKeys.HART_Device); 
+            this.ucTitleBar1.Title = StringsManager.GetString(StringsManager.Keys.HART_Device); 
             this.ucTitleBar1.Style = TitleBarStyle.OnlyRightButton;
             this.ucTitleBar1.RightButton.Visible = true;
             // The button starts as Stop because Load begins scanning immediately.
@@ -457,8 +457,8 @@ namespace SOLVIZA.UI.HART
             {
                 //当device connected失败时，需要显示错误信息
                 if (!remoteOperation)
-                    GlobalPopupManager.ShowMessagePopup(StringsManager.GetString(StringKeys.HART_ConnecttingFailed),
-                        StringsManager.GetString(StringKeys.HART), MessageBoxButtons.OK, MessageBoxIcon.Information);
+                    GlobalPopupManager.ShowMessagePopup(StringsManager.GetString(StringsManager.Keys.HART_ConnecttingFailed),
+                        StringsManager.GetString(StringsManager.Keys.HART), MessageBoxButtons.OK, MessageBoxIcon.Information);
                 return;
             }
             else
@@ -466,7 +466,7 @@ namespace SOLVIZA.UI.HART
                 //连接成功之后,停止搜索
                 if (_IsSearchStarted)
                     SearchDevice(true);
-                GlobalPopupManager.ShowSplashingPopup(_ConnectingID, StringsManager.GetString(StringKeys.HART_Connectting), StringsManager.GetString(StringKeys.HART));
+                GlobalPopupManager.ShowSplashingPopup(_ConnectingID, StringsManager.GetString(StringsManager.Keys.HART_Connectting), StringsManager.GetString(StringsManager.Keys.HART));
                 return;
             }
         }
@@ -492,8 +492,8 @@ namespace SOLVIZA.UI.HART
             else
             {
                 if (!remoteOperation)
-                    GlobalPopupManager.ShowMessagePopup(StringsManager.GetString(StringKeys.HART_ConnecttingFailed),
-                        StringsManager.GetString(StringKeys.HART), MessageBoxButtons.OK, MessageBoxIcon.Information);
+                    GlobalPopupManager.ShowMessagePopup(StringsManager.GetString(StringsManager.Keys.HART_ConnecttingFailed),
+                        StringsManager.GetString(StringsManager.Keys.HART), MessageBoxButtons.OK, MessageBoxIcon.Information);
             }
         }
         /// <summary>

@@ -487,7 +487,7 @@ namespace SOLVIZA.UI.HART
         
         public Boolean IsCanEdit = false;
 
-        public HartItemInfo(String name, String label, Boolean isMenu)
+        public HartItemInfo(String name, String label, Boolean isMenu = false)
         {
             this.Name = name;
             this.Label = label;

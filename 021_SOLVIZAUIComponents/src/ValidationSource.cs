@@ -68,6 +68,22 @@ namespace SOLVIZA.UI.Components
 		OkClose = CancelRightCustom,
 		// 004's name: the calibrator's left button, a home image, goes back.
 		Titlebar2 = Back,
+		// 009's names (the HART screens): back only, cancel and OK, back and a right button the
+		// screen sets up, or both buttons the screen's own.
+		Secondary = Back,
+		Localizable = Back,
+		LocalizableKeyword = Back,
+		White = Back,
+		Normal = Back,
+		longTitleStyle = Back,
+		TitleCenter = Back,
+		ForwardArrow = Back,
+		Caption = Back,
+		OKCancel = CancelOK,
+		OnlyRightButton = BackRightCustom,
+		RightAndLeftButtons = LeftCustomRightCustom,
+		LeftAndRightButtons = LeftCustomRightCustom,
+		Home_Left_Right = LeftCustomRightCustom,
 		// 012's names: the log view goes back; the diagnosis screen has the log view at its right.
 		BackOnly = Back,
 		ViewFlow = BackRightCustom,

@@ -19,6 +19,7 @@ using SOLVIZA.UI.Base;
 using SOLVIZA.UI.Components;
 using SOLVIZA.UI.Components.PopupForms;
 using SOLVIZA.Windows.Forms;
+using XmasCE.OS;
 using XmasCE.OS.Async;
 
 namespace SOLVIZA.UI.HART.HartCommunicatorPreConnection

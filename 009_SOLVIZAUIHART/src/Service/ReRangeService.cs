@@ -383,7 +383,7 @@ namespace SOLVIZA.UI.HART.Service
                     this.Controls.Remove(this.refChannel);
 
                     this.ucInputBox.Visible = true;
-                    this.ucInputBox.Mode = Modes.DUT;
+                    this.ucInputBox.Mode = 0; // Fetch beside the input, as SensorTrimProceed lays it out with a reference
                     this.ucInputBox.Location = new Point(0, 641);
 
                     this.dutChannel.Height = this.refChannel.Height = 280;
@@ -401,7 +401,7 @@ namespace SOLVIZA.UI.HART.Service
                     this.Controls.Remove(this.dutChannel);
 
                     this.ucInputBox.Visible = true;
-                    this.ucInputBox.Mode = Modes.Normal;
+                    this.ucInputBox.Mode = 1; // the input alone
                     this.ucInputBox.Location = new Point(0, 621);
 
                     this.dutChannel.Height = 480;

@@ -47,7 +47,7 @@ namespace SOLVIZA.UI.HART.Service
         {
             InitializeComponent();
             hartChannel = channel;
-            ucTitleBar.Title = StringsManager.GetString(StringNames.HART_Sensor_Trim);
+            ucTitleBar.Title = StringsManager.GetString(StringsManager.Keys.HART_Sensor_Trim);
 
             // Suspends layout while the grid is set up, so the many property assignments below do
             // not each trigger a relayout.
@@ -196,8 +196,8 @@ namespace SOLVIZA.UI.HART.Service
             if (device == null || !device.IdentifierInfo.IsEqual(HartService.Entity.HART.OnlineHartDDDevice.IdentifierInfo))
             {
                 Sound.Error();
-                GlobalPopupManager.ShowMessagePopup(StringsManager.GetString(StringNames.SDC_Device_Reconnect_Message),
-                                       StringsManager.GetString(StringNames.SDC_Device_Reconnect_Title),
+                GlobalPopupManager.ShowMessagePopup(StringsManager.GetString(StringsManager.Keys.SDC_Device_Reconnect_Message),
+                                       StringsManager.GetString(StringsManager.Keys.SDC_Device_Reconnect_Title),
                                        MessageBoxButtons.OK,
                                        MessageBoxIcon.Information);
                 HartService.Entity.StartToPollDevice();
@@ -364,7 +364,7 @@ namespace SOLVIZA.UI.HART.Service
 
         private void MessageSensor02NotOnline()
         {
-            GlobalPopupManager.ShowMessagePopup(StringsManager.GetString(StringNames.HART_Msg_Sensor02NotOnline),
+            GlobalPopupManager.ShowMessagePopup(StringsManager.GetString(StringsManager.Keys.HART_Msg_Sensor02NotOnline),
                    ucTitleBar.Title,
                    MessageBoxButtons.OK,
                     MessageBoxIcon.Warning);
@@ -470,7 +470,7 @@ namespace SOLVIZA.UI.HART.Service
                         System.Windows.Forms.Application.DoEvents();   // Refresh before doing long things.
                         // The splash stays up for the duration of the synchronous SendCommand
                         // call. It is closed before any error popup, so the two never overlap.
-                        GlobalPopupManager.ShowSplashingPopup(_WritingPopupID, StringsManager.GetString(StringNames.HART_Apply_Setting), StringsManager.GetString(StringNames.HART));
+                        GlobalPopupManager.ShowSplashingPopup(_WritingPopupID, StringsManager.GetString(StringsManager.Keys.HART_Apply_Setting), StringsManager.GetString(StringsManager.Keys.HART));
                         HartError result = HartService.Entity.HART.OnlineHartDDDevice.SendCommand(trimRestParam.WriteCommand, trimRestParam.WriteCommand.GetRequestData());
                         GlobalPopupManager.CloseSplashingPopup(_WritingPopupID);
                         // A successful send shows nothing further.
@@ -483,7 +483,7 @@ namespace SOLVIZA.UI.HART.Service
                             // A code whose class is Success still gets the Information icon rather
                             // than Warning.
                             GlobalPopupManager.ShowMessagePopup(string.IsNullOrEmpty(errorMsg) ? code.Description : errorMsg,
-                                                                StringsManager.GetString(StringNames.HART),
+                                                                StringsManager.GetString(StringsManager.Keys.HART),
                                                                 MessageBoxButtons.OK,
                                                                 code.CodeType == ResponseCodeClass.Success ? MessageBoxIcon.Information : MessageBoxIcon.Warning);
                         }
@@ -507,7 +507,7 @@ namespace SOLVIZA.UI.HART.Service
                     if (trimrst.ShowDialog() == DialogResult.OK)
                     {
                         System.Windows.Forms.Application.DoEvents();   // Refresh before doing long things.
-                        GlobalPopupManager.ShowSplashingPopup(_WritingPopupID, StringsManager.GetString(StringNames.HART_Apply_Setting), StringsManager.GetString(StringNames.HART));
+                        GlobalPopupManager.ShowSplashingPopup(_WritingPopupID, StringsManager.GetString(StringsManager.Keys.HART_Apply_Setting), StringsManager.GetString(StringsManager.Keys.HART));
                         HartError result = HartService.Entity.HART.OnlineHartDDDevice.SendCommand(trimRestParam.WriteCommand, trimRestParam.WriteCommand.GetRequestData());
                         GlobalPopupManager.CloseSplashingPopup(_WritingPopupID);
                         if (!result.IsNoError)
@@ -515,7 +515,7 @@ namespace SOLVIZA.UI.HART.Service
                             ResponseCode code = HartService.Entity.HART.OnlineHartDDDevice.GetResponseCode(result, trimRestParam.WriteCommand);
                             string errorMsg = HartUtils.GetErrorMessage(HartService.Entity.HART.OnlineHartDDDevice, result, trimRestParam.WriteCommand);
                             GlobalPopupManager.ShowMessagePopup(string.IsNullOrEmpty(errorMsg) ? code.Description : errorMsg,
-                                                                StringsManager.GetString(StringNames.HART),
+                                                                StringsManager.GetString(StringsManager.Keys.HART),
                                                                 MessageBoxButtons.OK,
                                                                 code.CodeType == ResponseCodeClass.Success ? MessageBoxIcon.Information : MessageBoxIcon.Warning);
                         }
@@ -538,7 +538,7 @@ namespace SOLVIZA.UI.HART.Service
                     if (trimrst.ShowDialog() == DialogResult.OK)
                     {
                         System.Windows.Forms.Application.DoEvents();   // Refresh before doing long things.
-                        GlobalPopupManager.ShowSplashingPopup(_WritingPopupID, StringsManager.GetString(StringNames.HART_Apply_Setting), StringsManager.GetString(StringNames.HART));
+                        GlobalPopupManager.ShowSplashingPopup(_WritingPopupID, StringsManager.GetString(StringsManager.Keys.HART_Apply_Setting), StringsManager.GetString(StringsManager.Keys.HART));
                         HartError result = HartService.Entity.HART.OnlineHartDDDevice.SendCommand(trimRestParam.WriteCommand, trimRestParam.WriteCommand.GetRequestData());
                         GlobalPopupManager.CloseSplashingPopup(_WritingPopupID);
                         if (!result.IsNoError)
@@ -546,7 +546,7 @@ namespace SOLVIZA.UI.HART.Service
                             ResponseCode code = HartService.Entity.HART.OnlineHartDDDevice.GetResponseCode(result, trimRestParam.WriteCommand);
                             string errorMsg = HartUtils.GetErrorMessage(HartService.Entity.HART.OnlineHartDDDevice, result, trimRestParam.WriteCommand);
                             GlobalPopupManager.ShowMessagePopup(string.IsNullOrEmpty(errorMsg) ? code.Description : errorMsg,
-                                                                StringsManager.GetString(StringNames.HART),
+                                                                StringsManager.GetString(StringsManager.Keys.HART),
                                                                 MessageBoxButtons.OK,
                                                                 code.CodeType == ResponseCodeClass.Success ? MessageBoxIcon.Information : MessageBoxIcon.Warning);
                         }

@@ -1098,7 +1098,7 @@ namespace SOLVIZA.UI.HART.Settings
                 {
                     try
                     {
-                        strValue = DateTime.Parse(strValue).ToDateString();
+                        strValue = new DateTimeEx(DateTime.Parse(strValue)).ToDateString();
                     }
                     catch
                     { }
