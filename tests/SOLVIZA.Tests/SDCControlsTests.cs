@@ -10,6 +10,7 @@ using SDCModule;
 using SOLVIZA.Resources.Themes;
 using SOLVIZA.SDCControls.BaseComponent;
 using SOLVIZA.SDCControls.Forms;
+using SOLVIZA.SDC;
 using SOLVIZA.SDC.UI;
 using Xunit;
 
@@ -38,63 +39,53 @@ namespace SOLVIZA.Tests
             }
         }
 
-        /// <summary>
-        /// Brings the module online through the connecting form, with the main form taking the
-        /// engine's notifications and the module's threads running, as SDCManager.StartUpSDCModule
-        /// and RunSDCMainForm set them up.
-        /// </summary>
-        private SDCMainForm StartMainForm()
-        {
-            SDCMainForm form = SDCMainForm.SDCMainFormInstance;
-            SDCModule.SDCModule module = SDCModule.SDCModule.SDCInstance;
-            module.NotifyUIUpdateAsyncEvent = form.NotifyUIUpdate;
-            module.CommunicationSupport = device;
-            module.MethodSupport = new SDCMethodSupport();
-            module.SystemSleepEvent = Thread.Sleep;
-            module.DeviceIdentity = new DeviceIdentity() { wManufacturer = 0x26, wDeviceType = 0x12 };
-            using (SDCConnectingForm connectingForm = new SDCConnectingForm(module, false))
-                Assert.Equal(DialogResult.OK, connectingForm.ShowDialog());
-            module.SDCModuleOperatingInfo = null;
-            module.ContinueSDCModuleMainThreads();
-            module.EnableAppCommunicationRequest();
-            Assert.Equal(SDCModuleOperatingState.eModuleReady, module.SDCModuleState);
-            form.StartPosition = FormStartPosition.Manual;
-            form.Location = new Point(0, 0);
-            return form;
-        }
-
         public void Dispose()
         {
-            SDCModule.SDCModule module = SDCModule.SDCModule.SDCInstance;
-            if (module.SDCModuleState != SDCModuleOperatingState.Closed)
-                module.CloseSDCModule();
-            module.Dispose();
+            SDCManager.Entity.CloseSDCModule();
         }
 
+        /// <summary>
+        /// The online session as HartService.ConnectToSDC runs it: SDCManager starts the module
+        /// through the connecting form, then shows the main form until it is closed.
+        /// </summary>
         [Fact]
-        public void TheMainFormListsTheDevicesRootMenuWithItsValues()
+        public void AnOnlineSessionListsTheDevicesRootMenuWithItsValues()
         {
-            SDCMainForm form = StartMainForm();
-            form.Show();
-            ucSDCDrawBasePageGrid list = (ucSDCDrawBasePageGrid)form.Controls.Find("subItemListBox", true)[0];
-            Pump(() => form.IsRunning, 10000);
-            Pump(() => list.SDCItemList.Count > 0 && list.SDCItemList[0].TailText == "12.50", 8000);
+            SDCManager manager = SDCManager.Entity;
+            manager.CommModule.SendCommandSyncEvent = device.SendCommandSyncEvent;
+            manager.DeviceID = new DeviceIdentity() { wManufacturer = 0x26, wDeviceType = 0x12 };
+            Assert.True(manager.StartUpSDCModule());
 
-            Assert.True(form.IsRunning);
-            Assert.Equal(new[] { "PV", "PV Unit", "Long Tag", "Damping", "Device Status", "Self test", "Device info" },
-                list.SDCItemList.Select(i => i.HeadText).ToArray());
-            Assert.Equal("12.50", list.SDCItemList[0].TailText);
-            Assert.Equal("TT-101", list.SDCItemList[2].TailText.Trim());
-            Assert.Equal("0.40", list.SDCItemList[3].TailText);
-            Pump(() => false, 300);
-            using (Bitmap shot = new Bitmap(form.Width, form.Height))
+            List<string> heads = new List<string>(), tails = new List<string>();
+            DateTime end = DateTime.Now.AddSeconds(10);
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
+            timer.Tick += delegate
             {
-                using (Graphics g = Graphics.FromImage(shot))
-                    g.CopyFromScreen(form.Location, Point.Empty, form.Size);
-                shot.Save("SDCMainForm.png", ImageFormat.Png);
-            }
-            form.Close();
+                SDCMainForm form = SDCMainForm.SDCMainFormInstanceRunTime;
+                if (form == null || !form.IsRunning)
+                    return;
+                ucSDCDrawBasePageGrid list = (ucSDCDrawBasePageGrid)form.Controls.Find("subItemListBox", true)[0];
+                if (DateTime.Now < end && (list.SDCItemList.Count == 0 || list.SDCItemList[0].TailText != "12.50"))
+                    return;
+                timer.Stop();
+                Pump(() => false, 300);
+                heads.AddRange(list.SDCItemList.Select(i => i.HeadText));
+                tails.AddRange(list.SDCItemList.Select(i => i.TailText.Trim()));
+                using (Bitmap shot = new Bitmap(form.Width, form.Height))
+                {
+                    using (Graphics g = Graphics.FromImage(shot))
+                        g.CopyFromScreen(form.PointToScreen(Point.Empty), Point.Empty, form.Size);
+                    shot.Save("SDCMainForm.png", ImageFormat.Png);
+                }
+                form.Close();
+            };
+            timer.Start();
+            manager.RunSDCMainForm();
+
+            Assert.Equal(new[] { "PV", "PV Unit", "Long Tag", "Damping", "Device Status", "Self test", "Device info" }, heads);
+            Assert.Equal(new[] { "12.50", "kPa", "TT-101", "0.40" }, tails.Take(4));
         }
+
         [Fact]
         public void TheDDLibraryIndexAndFoldersArePreloadedAndNameManufacturersModelsAndFiles()
         {

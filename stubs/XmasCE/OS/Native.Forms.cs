@@ -198,6 +198,10 @@ namespace XmasCE.OS
             if (control == null)
                 return false;
             bool wasDisabled = !control.Enabled;
+            // A form not shown yet is left as it is: showing it as a dialog enables its window,
+            // as the modal loop does on Windows CE.
+            if (control is Form && !control.Visible)
+                return wasDisabled;
             control.Enabled = bEnable;
             return wasDisabled;
         }
