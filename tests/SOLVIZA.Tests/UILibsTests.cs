@@ -141,29 +141,36 @@ namespace SOLVIZA.Tests
         [Fact]
         public void AMessagePopupOfTheGlobalPopupManagerClosesWithTheAnswerTapped()
         {
-            // The manager runs once per program, from Start to Stop at its end (Stop ends its
-            // start signal): it is started here as Program.Main does and left running.
+            // Started as Program.Main does. Its start signal is gone once a Stop has run in this
+            // process (the updater's test), and the manager then gets a moment to start.
             AutoResetEvent started = GlobalPopupManager.InitializedEvent;
             GlobalPopupManager.Start();
             if (started != null)
                 Assert.True(started.WaitOne(5000));
             else
                 Thread.Sleep(1000);
-            Thread tapper = new Thread(() =>
+            try
             {
-                while (GlobalPopupManager.PopupDic.Count == 0)
-                    Thread.Sleep(50);
-                Thread.Sleep(500);
-                Form popup = GlobalPopupManager.PopupDic.Values.First();
-                ucButton cancel = null;
-                popup.Invoke((MethodInvoker)delegate { cancel = All<ucButton>(popup).First(b => b.Visible && b.Location == new Point(0, 240)); });
-                Tap(cancel, false);
-            });
-            tapper.Start();
-            DialogResult result = GlobalPopupManager.ShowMessagePopup("Delete all?", "Log", MessageBoxButtons.OKCancel, MessageBoxIcon.Question);
-            tapper.Join();
-            Assert.Equal(DialogResult.Cancel, result);
-            Assert.True(GlobalPopupManager.NoPopup);
+                Thread tapper = new Thread(() =>
+                {
+                    while (GlobalPopupManager.PopupDic.Count == 0)
+                        Thread.Sleep(50);
+                    Thread.Sleep(500);
+                    Form popup = GlobalPopupManager.PopupDic.Values.First();
+                    ucButton cancel = null;
+                    popup.Invoke((MethodInvoker)delegate { cancel = All<ucButton>(popup).First(b => b.Visible && b.Location == new Point(0, 240)); });
+                    Tap(cancel, false);
+                });
+                tapper.Start();
+                DialogResult result = GlobalPopupManager.ShowMessagePopup("Delete all?", "Log", MessageBoxButtons.OKCancel, MessageBoxIcon.Question);
+                tapper.Join();
+                Assert.Equal(DialogResult.Cancel, result);
+                Assert.True(GlobalPopupManager.NoPopup);
+            }
+            finally
+            {
+                GlobalPopupManager.Stop();
+            }
         }
 
         [Fact]
