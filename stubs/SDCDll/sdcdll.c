@@ -381,9 +381,12 @@ EXPORT void SDChCddbDeviceCommitUIOneChange(Device *d, Item *it)
     it->changed = 1;
 }
 
+/* the screens' Send: writes every edited variable to the device */
 EXPORT void SDChCddbDeviceCommitUIChanges(Device *d)
 {
-    for (int i = 0; i < ITEM_COUNT; i++) SDChCddbDeviceCommitUIOneChange(d, allItems[i]);
+    (void)d;
+    for (int i = 0; i < ITEM_COUNT; i++)
+        if (allItems[i]->edited) writeItem(allItems[i]);
 }
 
 EXPORT int SDChCddbDeviceIsVariablesChanged(Device *d)

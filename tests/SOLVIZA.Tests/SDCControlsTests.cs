@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using System.Drawing.Imaging;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
@@ -12,6 +11,7 @@ using SOLVIZA.SDCControls.BaseComponent;
 using SOLVIZA.SDCControls.Forms;
 using SOLVIZA.SDC;
 using SOLVIZA.SDC.UI;
+using SOLVIZA.UI.Components;
 using Xunit;
 
 namespace SOLVIZA.Tests
@@ -41,6 +41,11 @@ namespace SOLVIZA.Tests
 
         public void Dispose()
         {
+            // Closed here and not on the module's closing thread, so the next test's session
+            // starts on a closed engine.
+            SDCModule.SDCModule module = SDCManager.Entity.GetSDCModule();
+            if (module != null && module.SDCModuleState != SDCModuleOperatingState.Closed)
+                module.CloseSDCModule();
             SDCManager.Entity.CloseSDCModule();
         }
 
@@ -54,6 +59,7 @@ namespace SOLVIZA.Tests
             SDCManager manager = SDCManager.Entity;
             manager.CommModule.SendCommandSyncEvent = device.SendCommandSyncEvent;
             manager.DeviceID = new DeviceIdentity() { wManufacturer = 0x26, wDeviceType = 0x12 };
+            manager.SetDeviceEditModeOnline();
             Assert.True(manager.StartUpSDCModule());
 
             List<string> heads = new List<string>(), tails = new List<string>();
@@ -71,12 +77,6 @@ namespace SOLVIZA.Tests
                 Pump(() => false, 300);
                 heads.AddRange(list.SDCItemList.Select(i => i.HeadText));
                 tails.AddRange(list.SDCItemList.Select(i => i.TailText.Trim()));
-                using (Bitmap shot = new Bitmap(form.Width, form.Height))
-                {
-                    using (Graphics g = Graphics.FromImage(shot))
-                        g.CopyFromScreen(form.PointToScreen(Point.Empty), Point.Empty, form.Size);
-                    shot.Save("SDCMainForm.png", ImageFormat.Png);
-                }
                 form.Close();
             };
             timer.Start();
@@ -84,6 +84,76 @@ namespace SOLVIZA.Tests
 
             Assert.Equal(new[] { "PV", "PV Unit", "Long Tag", "Damping", "Device Status", "Self test", "Device info" }, heads);
             Assert.Equal(new[] { "12.50", "kPa", "TT-101", "0.40" }, tails.Take(4));
+        }
+
+        /// <summary>
+        /// Damping edited in its editor on the main form and sent with the title bar's Send
+        /// button reaches the device.
+        /// </summary>
+        [Fact]
+        public void AVariableEditedOnTheMainFormIsSentToTheDevice()
+        {
+            SDCManager manager = SDCManager.Entity;
+            manager.CommModule.SendCommandSyncEvent = device.SendCommandSyncEvent;
+            manager.DeviceID = new DeviceIdentity() { wManufacturer = 0x26, wDeviceType = 0x12 };
+            manager.SetDeviceEditModeOnline();
+            Assert.True(manager.StartUpSDCModule());
+
+            int step = 0;
+            string edited = null;
+            DateTime end = DateTime.Now.AddSeconds(15);
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
+            timer.Tick += delegate
+            {
+                SDCMainForm form = SDCMainForm.SDCMainFormInstanceRunTime;
+                if (DateTime.Now > end && form != null)
+                {
+                    timer.Stop();
+                    form.Close();
+                }
+                if (form == null || !form.IsRunning)
+                    return;
+                ucSDCDrawBasePageGrid list = (ucSDCDrawBasePageGrid)form.Controls.Find("subItemListBox", true)[0];
+                if (step == 0 && list.SDCItemList.Count > 3 && list.SDCItemList[3].TailText == "0.40")
+                {
+                    step = 1;
+                    // The editor is modal: a second timer types into it while it is shown.
+                    System.Windows.Forms.Timer typing = new System.Windows.Forms.Timer { Interval = 100 };
+                    typing.Tick += delegate
+                    {
+                        if (ucThreadForm.SDCFormList.LastOrDefault() is SDCNumericEditForm editForm)
+                        {
+                            typing.Stop();
+                            SDCNumericEditBox pad = editForm.Controls.OfType<SDCNumericEditBox>().First();
+                            pad.editBox.Text = "2.5";
+                            pad.SDCNumericEditBoxOnPadEnter(pad, EventArgs.Empty);
+                        }
+                    };
+                    typing.Start();
+                    list.OnItemClicked(list.SDCItemList[3]);
+                    typing.Stop();
+                    Tap(((SOLVIZA.UI.Components.ucTitleBar)form.Controls.Find("titleBar", true)[0]).RightButton);
+                    step = 3;
+                }
+                else if (step == 3 && device.Damping == 2.5f && list.SDCItemList[3].TailText == "2.50")
+                {
+                    edited = list.SDCItemList[3].TailText;
+                    timer.Stop();
+                    form.Close();
+                }
+            };
+            timer.Start();
+            manager.RunSDCMainForm();
+
+            Assert.Equal(2.5f, device.Damping);
+            Assert.Equal("2.50", edited);
+        }
+
+        /// <summary>A tap on a button, as its gesture reaches it.</summary>
+        private static void Tap(SOLVIZA.Windows.Forms.ucBaseControl control)
+        {
+            typeof(SOLVIZA.Windows.Forms.ucBaseControl).GetMethod("OnTap", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .Invoke(control, new object[] { new SOLVIZA.Windows.Forms.GestureEventArgs(1, 1) });
         }
 
         [Fact]
