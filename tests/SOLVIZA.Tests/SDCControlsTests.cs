@@ -49,6 +49,17 @@ namespace SOLVIZA.Tests
             SDCManager.Entity.CloseSDCModule();
         }
 
+        /// <summary>Connects as HartService.ConnectToSDC does: the device, online, the connecting form.</summary>
+        private SDCManager StartSession()
+        {
+            SDCManager manager = SDCManager.Entity;
+            manager.CommModule.SendCommandSyncEvent = device.SendCommandSyncEvent;
+            manager.DeviceID = new DeviceIdentity() { wManufacturer = 0x26, wDeviceType = 0x12 };
+            manager.SetDeviceEditModeOnline();
+            Assert.True(manager.StartUpSDCModule());
+            return manager;
+        }
+
         /// <summary>
         /// The online session as HartService.ConnectToSDC runs it: SDCManager starts the module
         /// through the connecting form, then shows the main form until it is closed.
@@ -56,11 +67,7 @@ namespace SOLVIZA.Tests
         [Fact]
         public void AnOnlineSessionListsTheDevicesRootMenuWithItsValues()
         {
-            SDCManager manager = SDCManager.Entity;
-            manager.CommModule.SendCommandSyncEvent = device.SendCommandSyncEvent;
-            manager.DeviceID = new DeviceIdentity() { wManufacturer = 0x26, wDeviceType = 0x12 };
-            manager.SetDeviceEditModeOnline();
-            Assert.True(manager.StartUpSDCModule());
+            SDCManager manager = StartSession();
 
             List<string> heads = new List<string>(), tails = new List<string>();
             DateTime end = DateTime.Now.AddSeconds(10);
@@ -93,11 +100,7 @@ namespace SOLVIZA.Tests
         [Fact]
         public void AVariableEditedOnTheMainFormIsSentToTheDevice()
         {
-            SDCManager manager = SDCManager.Entity;
-            manager.CommModule.SendCommandSyncEvent = device.SendCommandSyncEvent;
-            manager.DeviceID = new DeviceIdentity() { wManufacturer = 0x26, wDeviceType = 0x12 };
-            manager.SetDeviceEditModeOnline();
-            Assert.True(manager.StartUpSDCModule());
+            SDCManager manager = StartSession();
 
             int step = 0;
             string edited = null;
