@@ -141,8 +141,14 @@ namespace SOLVIZA.Tests
         [Fact]
         public void AMessagePopupOfTheGlobalPopupManagerClosesWithTheAnswerTapped()
         {
+            // Started as Program.Main does. Its start signal is gone once a Stop has run in this
+            // process (the updater's test), and the manager then gets a moment to start.
+            AutoResetEvent started = GlobalPopupManager.InitializedEvent;
             GlobalPopupManager.Start();
-            Assert.True(GlobalPopupManager.InitializedEvent.WaitOne(5000));
+            if (started != null)
+                Assert.True(started.WaitOne(5000));
+            else
+                Thread.Sleep(1000);
             try
             {
                 Thread tapper = new Thread(() =>
