@@ -46,7 +46,79 @@ namespace SOLVIZA.UI.Components
 		LeftCustomRightCustom = 7,
 		// 007 App.Updater's names: Cancel and OK before an update, one button after it.
 		AppUpdater = CancelOK,
-		Close = BackOK
+		Close = BackOK,
+		// 005's names: the expiry prompt hides its buttons itself; its setting screen goes back.
+		NoButton = None,
+		Detailed = Back,
+		// 006's names (the fieldbus screens): back only (a screen titled only has no other way
+		// back), back and a right button the screen sets up, both buttons its own, or cancel and
+		// a right button of its own.
+		OnlyTitle = Back,
+		StyleB = Back,
+		Style1 = Back,
+		Default = Back,
+		Left = Back,
+		WithBack = Back,
+		LeftButtonAndTitle = Back,
+		Connect = Back,
+		StyleF = BackRightCustom,
+		BackDisconnect = BackRightCustom,
+		Apply = BackRightCustom,
+		TitleAndHomeButton = LeftCustomRightCustom,
+		OkClose = CancelRightCustom,
+		// 004's name: the calibrator's left button, a home image, goes back.
+		Titlebar2 = Back,
+		// 009's names (the HART screens): back only, cancel and OK, back and a right button the
+		// screen sets up, or both buttons the screen's own.
+		Secondary = Back,
+		Localizable = Back,
+		LocalizableKeyword = Back,
+		White = Back,
+		Normal = Back,
+		longTitleStyle = Back,
+		TitleCenter = Back,
+		ForwardArrow = Back,
+		Caption = Back,
+		OKCancel = CancelOK,
+		OnlyRightButton = BackRightCustom,
+		RightAndLeftButtons = LeftCustomRightCustom,
+		LeftAndRightButtons = LeftCustomRightCustom,
+		Home_Left_Right = LeftCustomRightCustom,
+		// 012's names: the log view goes back; the diagnosis screen has the log view at its right.
+		BackOnly = Back,
+		ViewFlow = BackRightCustom,
+		// 027's name: the wiring diagrams go back.
+		NoHome = Back,
+		// 041's and 033's names (the HART communicator's screens): back only, back and a right
+		// button the screen sets up itself, or cancel and OK.
+		AboutBackButton = Back,
+		BackButtonOnly = Back,
+		Title_text_with_back_button = Back,
+		OnlyClose = Back,
+		WithHelpButton = Back,
+		Dialogue = Back,
+		Form = Back,
+		PageSubPage = Back,
+		LftLabelRgtNone = Back,
+		OnOnlyTitle = Back,
+		TITLE = Back,
+		Titled = Back,
+		Velledex = Back,
+		Style2 = Back,
+		All = BackRightCustom,
+		OneButtonLeftOneButtonRightAndText = BackRightCustom,
+		LftNothingRgtImg = BackRightCustom,
+		Dash = BackRightCustom,
+		LeftMore = BackRightCustom,
+		LeftRight = BackRightCustom,
+		StdStyle = BackRightCustom,
+		EditStyle = BackRightCustom,
+		EditorMode = BackRightCustom,
+		RadioButton = BackRightCustom,
+		OkCancel = CancelOK,
+		Save = CancelOK,
+		OnlyMethodEdit = CancelOK,
+		Style7 = LeftCustomRightCustom
 	}
 
 	/// <summary>
@@ -72,7 +144,16 @@ namespace SOLVIZA.UI.Components
 		LeftTop = 6,
 		RightMiddle = 7,
 		RightBottom = 8,
-		RightTop = 9
+		RightTop = 9,
+		// The other parts' names of the same places.
+		Default = BottomLeft,
+		Bottom = BottomLeft,
+		ToDown = BottomLeft,
+		Left = LeftMiddle,
+		LeftUp = LeftTop,
+		Right = RightMiddle,
+		RightUp = RightTop,
+		RightDown = RightBottom
 	}
 
 	public enum RuningInfoButtonStyle : int
