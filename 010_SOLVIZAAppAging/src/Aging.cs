@@ -1,10 +1,9 @@
-using SOLVIZA.App.Aging.Properties;
 using SOLVIZA.App.Base;
 using SOLVIZA.Core;
 using SOLVIZA.Core.Platform;
 using SOLVIZA.Core.Power;
 using SOLVIZA.Core.Settings.Configs;
-using SOLVIZA.Module.ElectricM.ElectricityM;
+using static SOLVIZA.Module.ElectricM.ElectricityM;
 using SOLVIZA.Resources;
 using SOLVIZA.UI.Components.PopupForms;
 using System.Drawing;

@@ -54,7 +54,7 @@ namespace SOLVIZA.App.HARTCommunicator
 
         private void lblHart_Tapped(object sender, EventArgs e)
         {
-            OnTap(e);
+            OnTap(e as GestureEventArgs);
         }
 
         protected override void Dispose(bool disposing)
