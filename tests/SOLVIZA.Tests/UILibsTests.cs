@@ -351,5 +351,35 @@ namespace SOLVIZA.Tests
             Assert.Equal(1, selected);
             Assert.Equal(SOLVIZA.UI.WireHelper.Helper.channelWires[6].Name, caption);
         }
+        [Fact]
+        public void AnExpiryDateSetOnTheSettingScreenIsKeptInTheSettings()
+        {
+            AuthorizationExpirationManager manager = AuthorizationExpirationManager.Entity;
+            manager.ResetAllDate();
+            try
+            {
+                using (AuthorizationExpirationSettingForm form = new AuthorizationExpirationSettingForm())
+                {
+                    form.StartPosition = FormStartPosition.Manual;
+                    form.Location = Point.Empty;
+                    WhenShown<DateEditForm>(dates => Tap(All<ucTitleBar>(dates).First().RightButton));
+                    form.Shown += delegate
+                    {
+                        Pump(300);
+                        Tap(All<ucButton>(form).First(b => b.Location == new Point(10, 356)));
+                        form.Close();
+                    };
+                    form.ShowDialog();
+                }
+                Assert.Equal(new DateTime(2021, 1, 1), manager.GetDateByNumber(1));
+                Assert.False(manager.GetDateAuthorizedState(1));
+                string file = string.Format("{0}/AuthorizationExpiration.config", FilePath.Profiles_Config);
+                Assert.Equal(new DateTime(2021, 1, 1), new AuthorizationExpirationSettingConfig(new XmasCE.IO.Profile.iProfile(file)).Dates[1]);
+            }
+            finally
+            {
+                manager.ResetAllDate();
+            }
+        }
     }
 }
