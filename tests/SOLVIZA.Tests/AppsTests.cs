@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Runtime.InteropServices;
-using System.Threading;
 using System.Windows.Forms;
 using SOLVIZA.App.Base;
 using SOLVIZA.Core;
@@ -24,35 +22,9 @@ namespace SOLVIZA.Tests
     [Collection("GUI")]
     public class AppsTests
     {
-        [DllImport("libX11.so.6")] private static extern IntPtr XOpenDisplay(string name);
-        [DllImport("libX11.so.6")] private static extern int XFlush(IntPtr display);
-        [DllImport("libXtst.so.6")] private static extern int XTestFakeMotionEvent(IntPtr display, int screen, int x, int y, UIntPtr delay);
-        [DllImport("libXtst.so.6")] private static extern int XTestFakeButtonEvent(IntPtr display, uint button, bool isPress, UIntPtr delay);
-
-        private static readonly IntPtr display = XOpenDisplay(null);
-
         static AppsTests()
         {
             ThemeResourceManager.CurrentThemeName = "Dark";
-        }
-
-        private static void Pump(int milliseconds)
-        {
-            DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
-            while (DateTime.Now < end)
-            {
-                Application.DoEvents();
-                Thread.Sleep(10);
-            }
-        }
-
-        private static void Tap(Control control)
-        {
-            Point p = control.PointToScreen(new Point(control.Width / 2, control.Height / 2));
-            XTestFakeMotionEvent(display, -1, p.X, p.Y, UIntPtr.Zero);
-            XTestFakeButtonEvent(display, 1, true, UIntPtr.Zero);
-            XTestFakeButtonEvent(display, 1, false, UIntPtr.Zero);
-            XFlush(display);
         }
 
         /// <summary>Runs the script once a form of type T is shown (inside another form's modal loop too).</summary>
@@ -65,7 +37,7 @@ namespace SOLVIZA.Tests
                 if (form == null)
                     return;
                 timer.Dispose();
-                Pump(300);
+                UILibsTests.Pump(300);
                 script(form);
             };
             timer.Start();
@@ -101,34 +73,23 @@ namespace SOLVIZA.Tests
             int pages = 0;
             WhenShown<Form>("BasicWireForm", list =>
             {
-                title = All<SOLVIZA.UI.Components.ucTitleBar>(list).First().Title;
-                pages = All<ucFlipTabPage>(list).Count();
+                title = UILibsTests.All<SOLVIZA.UI.Components.ucTitleBar>(list).First().Title;
+                pages = UILibsTests.All<ucFlipTabPage>(list).Count();
                 WhenShown<WireDisplayNewForm>("WireDisplayNewForm", diagram =>
                 {
-                    ucFlipTabNewControl tabs = All<ucFlipTabNewControl>(diagram).First();
-                    caption = All<ucLabel>(tabs.TabPages[tabs.SelectedIndex]).First().Text;
+                    ucFlipTabNewControl tabs = UILibsTests.All<ucFlipTabNewControl>(diagram).First();
+                    caption = UILibsTests.All<ucLabel>(tabs.TabPages[tabs.SelectedIndex]).First().Text;
                     diagram.DialogResult = DialogResult.Cancel;
                 });
                 // The voltage measure (Tag 0), the first item of its page.
-                Tap(All<ucListItem>(list).First(i => Convert.ToInt32(i.Tag) == 0));
-                Pump(1500);
+                UILibsTests.Tap(UILibsTests.All<ucListItem>(list).First(i => Convert.ToInt32(i.Tag) == 0));
+                UILibsTests.Pump(1500);
                 list.DialogResult = DialogResult.Cancel;
             });
             app.Open();
             Assert.Equal(StringsManager.GetString("BasicWireHelp"), title);
             Assert.True(pages >= 2);
             Assert.Equal(SOLVIZA.UI.WireHelper.Helper.channelWires[0].Name, caption);
-        }
-
-        private static IEnumerable<T> All<T>(Control parent)
-        {
-            foreach (Control c in parent.Controls)
-            {
-                if (c is T)
-                    yield return (T)(object)c;
-                foreach (T t in All<T>(c))
-                    yield return t;
-            }
         }
     }
 }

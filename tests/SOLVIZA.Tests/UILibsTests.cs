@@ -38,7 +38,7 @@ namespace SOLVIZA.Tests
             ThemeResourceManager.CurrentThemeName = "Dark";
         }
 
-        private static void Pump(int milliseconds)
+        internal static void Pump(int milliseconds)
         {
             DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
             while (DateTime.Now < end)
@@ -49,7 +49,7 @@ namespace SOLVIZA.Tests
         }
 
         /// <summary>Taps the middle of the control (pumping this thread, or waiting when pump is false).</summary>
-        private static void Tap(Control control, bool pump = true)
+        internal static void Tap(Control control, bool pump = true)
         {
             Point p = Point.Empty;
             control.Invoke((MethodInvoker)delegate { p = control.PointToScreen(new Point(control.Width / 2, control.Height / 2)); });
@@ -70,7 +70,7 @@ namespace SOLVIZA.Tests
                 Thread.Sleep(milliseconds);
         }
 
-        private static IEnumerable<T> All<T>(Control parent)
+        internal static IEnumerable<T> All<T>(Control parent)
         {
             foreach (Control c in parent.Controls)
             {
