@@ -89,6 +89,8 @@ namespace SOLVIZA.UI.Components
 		ViewFlow = BackRightCustom,
 		// 027's name: the wiring diagrams go back.
 		NoHome = Back,
+		// 030's name: the snapshot list has only its back button.
+		OnlyLeftButton = Back,
 		// 041's and 033's names (the HART communicator's screens): back only, back and a right
 		// button the screen sets up itself, or cancel and OK.
 		AboutBackButton = Back,
