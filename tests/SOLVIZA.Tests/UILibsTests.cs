@@ -38,7 +38,7 @@ namespace SOLVIZA.Tests
             ThemeResourceManager.CurrentThemeName = "Dark";
         }
 
-        private static void Pump(int milliseconds)
+        internal static void Pump(int milliseconds)
         {
             DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
             while (DateTime.Now < end)
@@ -49,7 +49,7 @@ namespace SOLVIZA.Tests
         }
 
         /// <summary>Taps the middle of the control (pumping this thread, or waiting when pump is false).</summary>
-        private static void Tap(Control control, bool pump = true)
+        internal static void Tap(Control control, bool pump = true)
         {
             Point p = Point.Empty;
             control.Invoke((MethodInvoker)delegate { p = control.PointToScreen(new Point(control.Width / 2, control.Height / 2)); });
@@ -70,7 +70,7 @@ namespace SOLVIZA.Tests
                 Thread.Sleep(milliseconds);
         }
 
-        private static IEnumerable<T> All<T>(Control parent)
+        internal static IEnumerable<T> All<T>(Control parent)
         {
             foreach (Control c in parent.Controls)
             {
@@ -350,6 +350,36 @@ namespace SOLVIZA.Tests
             Assert.Equal(4, pages);
             Assert.Equal(1, selected);
             Assert.Equal(SOLVIZA.UI.WireHelper.Helper.channelWires[6].Name, caption);
+        }
+        [Fact]
+        public void AnExpiryDateSetOnTheSettingScreenIsKeptInTheSettings()
+        {
+            AuthorizationExpirationManager manager = AuthorizationExpirationManager.Entity;
+            manager.ResetAllDate();
+            try
+            {
+                using (AuthorizationExpirationSettingForm form = new AuthorizationExpirationSettingForm())
+                {
+                    form.StartPosition = FormStartPosition.Manual;
+                    form.Location = Point.Empty;
+                    WhenShown<DateEditForm>(dates => Tap(All<ucTitleBar>(dates).First().RightButton));
+                    form.Shown += delegate
+                    {
+                        Pump(300);
+                        Tap(All<ucButton>(form).First(b => b.Location == new Point(10, 356)));
+                        form.Close();
+                    };
+                    form.ShowDialog();
+                }
+                Assert.Equal(new DateTime(2021, 1, 1), manager.GetDateByNumber(1));
+                Assert.False(manager.GetDateAuthorizedState(1));
+                string file = string.Format("{0}/AuthorizationExpiration.config", FilePath.Profiles_Config);
+                Assert.Equal(new DateTime(2021, 1, 1), new AuthorizationExpirationSettingConfig(new XmasCE.IO.Profile.iProfile(file)).Dates[1]);
+            }
+            finally
+            {
+                manager.ResetAllDate();
+            }
         }
     }
 }

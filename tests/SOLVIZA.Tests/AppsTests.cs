@@ -1,0 +1,95 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using SOLVIZA.App.Base;
+using SOLVIZA.Core;
+using SOLVIZA.Core.Settings;
+using SOLVIZA.Resources;
+using SOLVIZA.Resources.Themes;
+using SOLVIZA.UI.WireHelper;
+using SOLVIZA.Windows.Forms;
+using Xunit;
+
+namespace SOLVIZA.Tests
+{
+    /// <summary>
+    /// The app plug-ins, loaded from Apps/ beside the program by 013's loader, and opened as the home
+    /// screen opens them.
+    /// </summary>
+    [Collection("GUI")]
+    public class AppsTests
+    {
+        static AppsTests()
+        {
+            ThemeResourceManager.CurrentThemeName = "Dark";
+        }
+
+        /// <summary>Runs the script once a form of type T is shown (inside another form's modal loop too).</summary>
+        private static void WhenShown<T>(string name, Action<T> script) where T : Form
+        {
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
+            timer.Tick += delegate
+            {
+                T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible && f.GetType().Name == name);
+                if (form == null)
+                    return;
+                timer.Dispose();
+                UILibsTests.Pump(300);
+                script(form);
+            };
+            timer.Start();
+        }
+
+        /// <summary>The apps that the settings make visible, loaded as Program.Main loads them.</summary>
+        private static IApplication Load(string typeName)
+        {
+            List<IApplication> apps = Applications.LoadApps();
+            return apps.FirstOrDefault(a => a.GetType().FullName == typeName);
+        }
+
+        [Fact]
+        public void TheLoaderFindsAPlugInWithItsNameAndIconOnceItsSettingHasAVisibleEntry()
+        {
+            File.Delete(FilePath.Profiles + "/Applications.setting");
+            Assert.Null(Load("SOLVIZA.App.WireHelp.WireHelpApp"));
+
+            // The settings' own key for the app, in the case ApplicationsConfig writes it.
+            ApplicationsConfig.SetAppVisible("SOLVIZA.App.Wirehelp", true);
+            IApplication app = Load("SOLVIZA.App.WireHelp.WireHelpApp");
+            Assert.NotNull(app);
+            Assert.Equal(StringsManager.GetString("WireHelp"), app.AppName);
+            Assert.NotNull(app.AppImage);
+        }
+
+        [Fact]
+        public void TheWireHelpAppOpensTheBasicListWhoseItemsShowTheirDiagrams()
+        {
+            ApplicationsConfig.SetAppVisible("SOLVIZA.App.WireHelp", true);
+            IApplication app = Load("SOLVIZA.App.WireHelp.WireHelpApp");
+            string title = null, caption = null;
+            int pages = 0;
+            WhenShown<Form>("BasicWireForm", list =>
+            {
+                title = UILibsTests.All<SOLVIZA.UI.Components.ucTitleBar>(list).First().Title;
+                pages = UILibsTests.All<ucFlipTabPage>(list).Count();
+                WhenShown<WireDisplayNewForm>("WireDisplayNewForm", diagram =>
+                {
+                    ucFlipTabNewControl tabs = UILibsTests.All<ucFlipTabNewControl>(diagram).First();
+                    caption = UILibsTests.All<ucLabel>(tabs.TabPages[tabs.SelectedIndex]).First().Text;
+                    diagram.DialogResult = DialogResult.Cancel;
+                });
+                // The voltage measure (Tag 0), the first item of its page.
+                UILibsTests.Tap(UILibsTests.All<ucListItem>(list).First(i => Convert.ToInt32(i.Tag) == 0));
+                UILibsTests.Pump(1500);
+                list.DialogResult = DialogResult.Cancel;
+            });
+            app.Open();
+            Assert.Equal(StringsManager.GetString("BasicWireHelp"), title);
+            Assert.True(pages >= 2);
+            Assert.Equal(SOLVIZA.UI.WireHelper.Helper.channelWires[0].Name, caption);
+        }
+    }
+}
