@@ -104,7 +104,7 @@ namespace SOLVIZA.UI.Components.Components
                 {
                     // Zeros are inserted at index 1, behind the sign slot. Padding stops once Text
                     // is longer than 8 characters.
-                    int repairValue = TextConverter.Integerbits(CurrentRange.URV) - TextConverter.Integerbits(double.Parse(text));
+                    int repairValue = TextConverter.Integerbits((long)CurrentRange.URV) - TextConverter.Integerbits((long)double.Parse(text));
 
                     if (repairValue > 0)
                     {
@@ -359,7 +359,9 @@ namespace SOLVIZA.UI.Components.Components
         /// </summary>
         private void CalculateWidth()
         {
-            Bitmap bm = new Bitmap(Width, Height);
+            // Only measures text: the constructor runs it before the control has a size, and a
+            // bitmap of no size can't be made.
+            Bitmap bm = new Bitmap(1, 1);
             Graphics g = Graphics.FromImage(bm);
             Size s = g.MeasureString("8", Font).ToSize();
             perWidth = s.Width;
@@ -461,7 +463,7 @@ namespace SOLVIZA.UI.Components.Components
                 if (Image != null)
                 {
                     Rectangle newImageBounds = SOLVIZA.Windows.Forms.TextImageRelation.CalculateTextImageRelationRectangle(
-                        TextImageRelationStyle, ClientRectangle, Image, ref drawTextRect);
+                        TextImageRelationStyle, ClientRectangle, Image, out drawTextRect);
                     GraphicsHelper.DrawImageWithDefaultColorKey(_gImage, Image, newImageBounds, Alignment);
                 }
             }
