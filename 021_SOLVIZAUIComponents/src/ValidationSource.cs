@@ -50,6 +50,40 @@ namespace SOLVIZA.UI.Components
 		// 005's names: the expiry prompt hides its buttons itself; its setting screen goes back.
 		NoButton = None,
 		Detailed = Back,
+		// 006's names (the fieldbus screens): back only (a screen titled only has no other way
+		// back), back and a right button the screen sets up, both buttons its own, or cancel and
+		// a right button of its own.
+		OnlyTitle = Back,
+		StyleB = Back,
+		Style1 = Back,
+		Default = Back,
+		Left = Back,
+		WithBack = Back,
+		LeftButtonAndTitle = Back,
+		Connect = Back,
+		StyleF = BackRightCustom,
+		BackDisconnect = BackRightCustom,
+		Apply = BackRightCustom,
+		TitleAndHomeButton = LeftCustomRightCustom,
+		OkClose = CancelRightCustom,
+		// 004's name: the calibrator's left button, a home image, goes back.
+		Titlebar2 = Back,
+		// 009's names (the HART screens): back only, cancel and OK, back and a right button the
+		// screen sets up, or both buttons the screen's own.
+		Secondary = Back,
+		Localizable = Back,
+		LocalizableKeyword = Back,
+		White = Back,
+		Normal = Back,
+		longTitleStyle = Back,
+		TitleCenter = Back,
+		ForwardArrow = Back,
+		Caption = Back,
+		OKCancel = CancelOK,
+		OnlyRightButton = BackRightCustom,
+		RightAndLeftButtons = LeftCustomRightCustom,
+		LeftAndRightButtons = LeftCustomRightCustom,
+		Home_Left_Right = LeftCustomRightCustom,
 		// 012's names: the log view goes back; the diagnosis screen has the log view at its right.
 		BackOnly = Back,
 		ViewFlow = BackRightCustom,
