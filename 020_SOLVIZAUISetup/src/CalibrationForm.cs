@@ -9,10 +9,9 @@ using SOLVIZA.Windows;
 using SOLVIZA.Core;
 using SOLVIZA.Core.Settings;
 using SOLVIZA.Module.Base;
-using SOLVIZA.Module.Pressure.ExternalModules;
+using static SOLVIZA.Module.Pressure.ExternalModules;
 using SOLVIZA.UI.Setup.Calibration;
 using SOLVIZA.UI.Setup.Calibration.Calibration;
-using SOLVIZA.UI.Setup.Calibration.Calibration.BMP;
 using SOLVIZA.UI.Setup.Calibration.Calibration.ExtClamp;
 using SOLVIZA.Module;
 

@@ -74,8 +74,8 @@ namespace SOLVIZA.UI.Setup
         #endregion
 
         private SOLVIZA.UI.Components.ucTitleBar titleBar;
-        private SelreFen.Application.Core.CalibrationRole _role;
-        private SelreFen.Application.Core.CalibrationRole Role
+        private XmasCE.Application.Core.CalibrationRole _role;
+        private XmasCE.Application.Core.CalibrationRole Role
         {
             get { return _role; }
             set { _role = value; }

@@ -7,7 +7,7 @@ using SOLVIZA.Resources;
 using SOLVIZA.UI.Components;
 using SOLVIZA.UI.Components.PopupForms;
 using SOLVIZA.Windows.Forms;
-using SelreFen.Application.Core;
+using XmasCE.Application.Core;
 
 namespace SOLVIZA.UI.Setup
 {
@@ -151,7 +151,7 @@ namespace SOLVIZA.UI.Setup
                     {
                         case SOLVIZA.Module.Base.FunctionType.ESawavehigh:
                             {
-                                cfg = new SOLVIZA.Module.ChannelConfigs.ESFrequencyConfig(SelreFen.Application.Core.ElectricUnit.Hz, 5);
+                                cfg = new SOLVIZA.Module.ChannelConfigs.ESFrequencyConfig(XmasCE.Application.Core.ElectricUnit.Hz, 5);
                                 if (thisChannel.ItemCode == 9)
                                 {
                                     (cfg as SOLVIZA.Module.ChannelConfigs.ESFrequencyConfig).Wave = SOLVIZA.Module.ChannelConfigs.ESWaveShape.Triangle;
@@ -170,7 +170,7 @@ namespace SOLVIZA.UI.Setup
                             }
                         case SOLVIZA.Module.Base.FunctionType.ESvoltagehigh:
                             {
-                                cfg = new SOLVIZA.Module.ChannelConfigs.ESVUnitConfig(SelreFen.Application.Core.ElectricUnit.mV);
+                                cfg = new SOLVIZA.Module.ChannelConfigs.ESVUnitConfig(XmasCE.Application.Core.ElectricUnit.mV);
                                 break;
                             }
                         default:

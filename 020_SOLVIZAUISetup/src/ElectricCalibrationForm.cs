@@ -1,7 +1,7 @@
 namespace SOLVIZA.UI.Setup
 {
     using SOLVIZA.Core;
-    using SOLVIZA.Market.Authoriaztion;
+    using SOLVIZA.Marketing.Authoriaztion;
     using SOLVIZA.Module;
     using SOLVIZA.Module.Base;
     using SOLVIZA.Module.Common;

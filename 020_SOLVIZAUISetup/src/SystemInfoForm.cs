@@ -8,7 +8,6 @@ using SOLVIZA.BGM111;
 using SOLVIZA.Module.BaseChannels;
 using SOLVIZA.Resources;
 using SOLVIZA.Resources.Themes;
-using SOLVIZA.Resources.Strings;
 using SOLVIZA.UI.Base;
 using SOLVIZA.UI.Components;
 using SOLVIZA.Module.Base;

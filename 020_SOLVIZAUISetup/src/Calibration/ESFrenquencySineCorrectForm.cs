@@ -16,7 +16,6 @@ using XmasCE.IO.Log;
 using SOLVIZA.Module.Base;
 using SOLVIZA.Resources;
 using SOLVIZA.UI.Components.PopupForms;
-using SOLVIZA.UI.Setup.Storage;
 using SOLVIZA.Module.ChannelConfigs;
 using SOLVIZA.Module.Common;
 

@@ -4,7 +4,7 @@ using SOLVIZA.BGM111;
 using SOLVIZA.UI.Components;
 using SOLVIZA.Windows.Forms;
 using RegUIResources = SOLVIZA.Resources;
-using SelreFen.OS;
+using XmasCE.OS;
 
 namespace SOLVIZA.UI.Setup.Communication
 {

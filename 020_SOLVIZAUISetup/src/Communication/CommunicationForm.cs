@@ -6,10 +6,8 @@ using System.Windows.Forms;
 using SOLVIZA.Core;
 using SOLVIZA.UI.Base;
 using SOLVIZA.UI.Base.SettingForms;
-using SOLVIZA.UI.Base.UsageLogging;
 using SOLVIZA.UI.Components;
 using SOLVIZA.Windows.Forms;
-using SOLVIZA.OS;
 
 #endregion
 

@@ -11,8 +11,8 @@ namespace SOLVIZA.UI.Setup.Personalization
     using System.Drawing;
     using System.Threading;
     using System.Windows.Forms;
-    using SelreFen.IO.Log;
-    using SelreFen.Resources.Strings;
+    using XmasCE.IO.Log;
+    using XmasCE.Resources.Strings;
 
     public class LanguageForm : ucForm
     {

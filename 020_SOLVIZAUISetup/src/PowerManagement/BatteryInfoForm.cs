@@ -3,7 +3,7 @@ using System.Windows.Forms;
 using SOLVIZA.UI.Base;
 using SOLVIZA.UI.Components;
 using SOLVIZA.Core.Power;
-using SelreFen.OS;
+using XmasCE.OS;
 using SOLVIZA.Windows.Forms;
 
 namespace SOLVIZA.UI.Setup.PowerManagement
@@ -18,6 +18,14 @@ namespace SOLVIZA.UI.Setup.PowerManagement
         private ucListItem lbVoltage;
         private ucListItem lbCurrent;
         private ucListItem lbCycleCount;
+
+        /// <summary>detailed (from maintenance) also shows the current and the cycle count.</summary>
+        public BatteryInfoForm(bool detailed)
+        {
+            InitializeComponent();
+            lbCurrent.Visible = lbCycleCount.Visible = detailed;
+            PowerManager.OnBatteryStatusInfoChanged += PowerManager_OnBatteryStatusInfoChanged;
+        }
 
         private void HomeButton_Tapped(object sender, EventArgs e)
         {

@@ -5,9 +5,8 @@ using System.Windows.Forms;
 using SOLVIZA.Windows.Forms;
 using SOLVIZA.Resources;
 using SOLVIZA.Core.Settings;
-using SelreFen.OS;
+using XmasCE.OS;
 using SOLVIZA.Core.Platform;
-using SOLVIZA.Core.SelfCheck;
 
 namespace SOLVIZA.UI.Setup.Services
 {

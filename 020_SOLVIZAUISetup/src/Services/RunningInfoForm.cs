@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using SOLVIZA.Module.IServices;
 using SOLVIZA.Resources;
 using SOLVIZA.UI.Components;
 using SOLVIZA.UI.Setup.PowerManagement;

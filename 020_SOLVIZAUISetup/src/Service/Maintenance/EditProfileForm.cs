@@ -7,7 +7,7 @@ using System.Text;
 using System.Windows.Forms;
 using SOLVIZA.Resources;
 using SOLVIZA.Windows.Forms;
-using SelreFen.IO.Log;
+using XmasCE.IO.Log;
 using SOLVIZA.Core;
 using SOLVIZA.UI.Components;
 using SOLVIZA.UI.Components.PopupForms;

@@ -13,12 +13,11 @@ namespace SOLVIZA.UI.Setup.Service.Maintenance
     using System.IO;
     using System.Linq;
     using System.Windows.Forms;
-    using SelreFen.Application.Core;
-    using SelreFen.Resources.Strings;
-    using SelreFen.Application.Core.SystemMgrs;
-    using SOLVIZA.Module.Pressure.ExternalModules;
+    using XmasCE.Application.Core;
+    using XmasCE.Resources.Strings;
     using SOLVIZA.UI.Setup.Services.Maintenance;
-    using SOLVIZA.Market.Authoriaztion;
+    using static SOLVIZA.Module.Pressure.ExternalModules;
+    using SOLVIZA.Marketing.Authoriaztion;
     using SOLVIZA.UI.Diagnosis;
 
     /// <summary>

@@ -2,7 +2,6 @@ using SOLVIZA.Windows;
 using SOLVIZA.Windows.Forms;
 using SOLVIZA.UI.Setup;
 using XmasCE.OS;
-using XmasCE.IO.DevDetect;
 using SOLVIZA.Core;
 using SOLVIZA.Resources;
 using System;
@@ -13,7 +12,6 @@ using System.IO;
 using System.Threading;
 using Newtonsoft.Json;
 using SOLVIZA.Module.Fieldbus;
-using SOLVIZA.UI.Setup.Service.Backup;
 
 namespace SOLVIZA.UI.Setup.Service.Update
 {

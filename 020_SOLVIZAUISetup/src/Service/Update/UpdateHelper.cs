@@ -43,12 +43,12 @@ namespace SOLVIZA.UI.Setup.Service.Update
                 {
                     ShowUpdateMessage(StringsManager.GetString("Update_ExtractingMessage"));
                     Application.DoEvents();
-                    if (Directory.Exists("\\SD Card\\ZipPath\\Temp\\Update"))
+                    if (Directory.Exists("SD Card/ZipPath/Temp/Update"))
                     {
-                        Directory.Delete("\\SD Card\\ZipPath\\Temp\\Update", true);
+                        Directory.Delete("SD Card/ZipPath/Temp/Update", true);
                     }
                     string path = Guid.NewGuid().ToString();
-                    string ServicePath = string.Format("\\SD Card\\ZipPath\\Temp\\Update{0}", path);
+                    string ServicePath = string.Format("SD Card/ZipPath/Temp/Update{0}", path);
                     //从绝对路径还原文件
                     string ServiceFilename =   SoureServicePack;
                     ZipHelper helper = new ZipHelper();
@@ -108,14 +108,14 @@ namespace SOLVIZA.UI.Setup.Service.Update
                 Application.DoEvents();
                 if (SoureServicePack != string.Empty && File.Exists(SoureServicePack))
                 {
-                    if (Directory.Exists("\\SD Card\\ZipPath\\Temp\\Update"))
+                    if (Directory.Exists("SD Card/ZipPath/Temp/Update"))
                     {
-                        Directory.Delete("\\SD Card\\ZipPath\\Temp\\Update", true);
+                        Directory.Delete("SD Card/ZipPath/Temp/Update", true);
                     }
                     PowerManager.SetAutoSleepEnable(false);
 
                     string path = Guid.NewGuid().ToString();
-                    string ServicePath = string.Format("\\SD Card\\ZipPath\\Temp\\Update{0}", path);
+                    string ServicePath = string.Format("SD Card/ZipPath/Temp/Update{0}", path);
                     string ServiceFilename =  SoureServicePack;
                     ZipHelper helper = new ZipHelper();
                     bool Result = helper.Extract(ServiceFilename, "UPDATE_PACKAGE_PASSWORD", ServicePath);
@@ -164,10 +164,10 @@ namespace SOLVIZA.UI.Setup.Service.Update
         public static void DoUpdate(string servicePath, bool IndependentUpdate, bool NeedComfirm, bool ShowResult)
         {
             //Check Update file is exist
-            string AppUpdatePath = string.Format(@"{0}\App.Updater.exe", servicePath);
+            string AppUpdatePath = string.Format(@"{0}/App.Updater.exe", servicePath);
             if (File.Exists(AppUpdatePath))
             {
-                string appPath = string.Format(@"{0}\SOLVIZA.exe", SOLVIZA.Windows.Utils.StartupPath);
+                string appPath = string.Format(@"{0}/SOLVIZA.exe", SOLVIZA.Windows.Utils.StartupPath);
                 List<string> args = new List<string>();
                 args.Add(string.Format(@"LocalAppFilePath={0}", appPath));
                 args.Add(string.Format(@"ApplicationVersion={0}", SOLVIZAHost.AppVersion));

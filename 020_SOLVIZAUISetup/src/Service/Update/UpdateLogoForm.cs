@@ -6,7 +6,7 @@ using System.Drawing;
 using System.IO;
 using System.Text;
 using System.Windows.Forms;
-using SelreFen.OS;
+using XmasCE.OS;
 
 namespace SOLVIZA.UI.Setup.Service.Update
 {

@@ -5,7 +5,7 @@ using System;
 using System.Data;
 using System.Text;
 using System.Windows.Forms;
-using SelreFen.Application.Core;
+using XmasCE.Application.Core;
 
 namespace SOLVIZA.UI.Setup.Services.Maintenance
 {

@@ -7,7 +7,7 @@ namespace SOLVIZA.UI.Setup.Services.Maintenance
     using System;
     using System.Collections.Generic;
     using System.ComponentModel;
-    using SelreFen.Application.Core;
+    using XmasCE.Application.Core;
     using System.Drawing;
     using System.IO;
     using System.Linq;
@@ -210,7 +210,7 @@ namespace SOLVIZA.UI.Setup.Services.Maintenance
             }
             this.GetItemInfo(obj.Name, out string name, out string str2);
             g.DrawString(name, font, defaultBrush, new Rectangle(itemRect.Left + 70, itemRect.Top, itemRect.Width - 70, num), ucGenericPageList<string, string>.MiddleLeftFormat);
-            g.DrawString(SelreFen.Application.Core.DateTimeEx.ToDateTimeString(DateTime.Parse(str2), " "), textFont, brush3, new Rectangle(itemRect.Left + 70, itemRect.Top + num, itemRect.Width - 70, num), ucGenericPageList<string, string>.MiddleLeftFormat);
+            g.DrawString(XmasCE.Application.Core.DateTimeEx.ToDateTimeString(DateTime.Parse(str2), " "), textFont, brush3, new Rectangle(itemRect.Left + 70, itemRect.Top + num, itemRect.Width - 70, num), ucGenericPageList<string, string>.MiddleLeftFormat);
             // These are created on every draw, so they are disposed here to avoid piling up per
             // item.
             font.Dispose();

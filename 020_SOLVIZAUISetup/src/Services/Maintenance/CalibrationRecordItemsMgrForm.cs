@@ -7,9 +7,9 @@ using SOLVIZA.UI.Components;
 using SOLVIZA.Windows.Forms;
 using SOLVIZA.UI.Setup.Calibration;
 using SOLVIZA.Resources;
-using SelreFen.Application.Core;
+using XmasCE.Application.Core;
 using SOLVIZA.Core.Settings;
-using SelreFen.Conversion;
+using XmasCE.Conversion;
 
 namespace SOLVIZA.UI.Setup.Services.Maintenance
 {
@@ -20,7 +20,7 @@ namespace SOLVIZA.UI.Setup.Services.Maintenance
     public class CalibrationRecordItemsMgrForm : ucForm
     {
         private ucTitleBar titleBar;
-        private SelreFen.Application.Core.CalibrationRole _role;
+        private XmasCE.Application.Core.CalibrationRole _role;
         private ucListItem liAC;
         private ucListItem liExt;
         private ucListItem liATM;

@@ -10,9 +10,9 @@ using SOLVIZA.Resources;
 using SOLVIZA.Core.Settings;
 using SOLVIZA.Module.Pressure;
 using SOLVIZA.UI.Components;
-using SelreFen.OS;
-using SelreFen.Application.Core;
-using SelreFen.Conversion;
+using XmasCE.OS;
+using XmasCE.Application.Core;
+using XmasCE.Conversion;
 
 namespace SOLVIZA.UI.Setup.Services.Maintenance
 {
@@ -139,7 +139,7 @@ namespace SOLVIZA.UI.Setup.Services.Maintenance
             Brush brush = new System.Drawing.SolidBrush(Color.White);
             // The record holds kPa; it is shown in the module's current unit with the module's
             // decimal places.
-            String p_point = String.Format("{0} {1}", SelreFen.Conversion.TextConverter.Format(SelreFen.Application.Core.PressureUnit.ConvertFromKPa(obj.Value_kPa, PM.PUnit), PM.Decimals, false), PM.PUnit.Name);
+            String p_point = String.Format("{0} {1}", XmasCE.Conversion.TextConverter.Format(XmasCE.Application.Core.PressureUnit.ConvertFromKPa(obj.Value_kPa, PM.PUnit), PM.Decimals, false), PM.PUnit.Name);
             g.DrawString(p_point, font, brush,
                 new Rectangle(itemRect.Left, itemRect.Top, itemRect.Width, itemH), ucGenericPageList<string, string>.MiddleLeftFormat);
             g.DrawString(obj.DateTime.ToDateTimeString(" "), font, brush,

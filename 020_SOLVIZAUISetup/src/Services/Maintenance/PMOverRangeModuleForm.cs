@@ -1,6 +1,6 @@
 namespace SOLVIZA.UI.Setup.Services.Maintenance
 {
-    using SOLVIZA.Module.Pressure.ExternalModules;
+    using static SOLVIZA.Module.Pressure.ExternalModules;
     using SOLVIZA.Resources;
     using SOLVIZA.UI.Components;
     using SOLVIZA.UI.Diagnosis;
@@ -8,7 +8,7 @@ namespace SOLVIZA.UI.Setup.Services.Maintenance
     using System;
     using System.Drawing;
     using System.Windows.Forms;
-    using SelreFen.Application.Core;
+    using XmasCE.Application.Core;
 
     /// <summary>
     /// Offers the external pressure modules that were online when the form opened, each leading to

@@ -8,12 +8,12 @@ using SOLVIZA.Module.Base;
 using SOLVIZA.Core;
 using SOLVIZA.Resources;
 using SOLVIZA.Module.ElectricM;
-using SelreFen.Application.Core;
+using XmasCE.Application.Core;
 using SOLVIZA.Module.ElectricS;
 using SOLVIZA.Module.CurrentClamp;
 using SOLVIZA.UI.Components;
 using SOLVIZA.UI.Components.PopupForms;
-using SelreFen.OS;
+using XmasCE.OS;
 
 namespace SOLVIZA.UI.Setup.Calibration.Calibration.ExtClamp
 {
@@ -222,7 +222,7 @@ namespace SOLVIZA.UI.Setup.Calibration.Calibration.ExtClamp
                     }
                     catch (Exception exp)
                     {
-                        SelreFen.IO.Log.LogHelper.WriteInfo(typeof(int), "font:" + exp.Message + exp.StackTrace);
+                        XmasCE.IO.Log.LogHelper.WriteInfo(typeof(int), "font:" + exp.Message + exp.StackTrace);
                     }
                 }
             }
@@ -244,7 +244,7 @@ namespace SOLVIZA.UI.Setup.Calibration.Calibration.ExtClamp
                     }
                     catch (Exception exp)
                     {
-                        SelreFen.IO.Log.LogHelper.WriteInfo(typeof(int), "font:" + exp.Message + exp.StackTrace);
+                        XmasCE.IO.Log.LogHelper.WriteInfo(typeof(int), "font:" + exp.Message + exp.StackTrace);
                     }
                 }
             }
@@ -268,7 +268,7 @@ namespace SOLVIZA.UI.Setup.Calibration.Calibration.ExtClamp
                     }
                     catch (Exception exp)
                     {
-                        SelreFen.IO.Log.LogHelper.WriteInfo(typeof(int), "font:" + exp.Message + exp.StackTrace);
+                        XmasCE.IO.Log.LogHelper.WriteInfo(typeof(int), "font:" + exp.Message + exp.StackTrace);
                     }
                 }
             }
@@ -290,7 +290,7 @@ namespace SOLVIZA.UI.Setup.Calibration.Calibration.ExtClamp
                     }
                     catch (Exception exp)
                     {
-                        SelreFen.IO.Log.LogHelper.WriteInfo(typeof(int), "font:" + exp.Message + exp.StackTrace);
+                        XmasCE.IO.Log.LogHelper.WriteInfo(typeof(int), "font:" + exp.Message + exp.StackTrace);
                     }
                 }
             }

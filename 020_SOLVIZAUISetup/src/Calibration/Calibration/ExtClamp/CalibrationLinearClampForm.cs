@@ -12,10 +12,10 @@ using SOLVIZA.Resources;
 using SOLVIZA.UI.Components;
 using SOLVIZA.UI.Components.PopupForms;
 using SOLVIZA.Windows.Forms;
-using SelreFen.Application.Core;
-using SelreFen.Conversion;
-using SelreFen.IO.Log;
-using SelreFen.OS;
+using XmasCE.Application.Core;
+using XmasCE.Conversion;
+using XmasCE.IO.Log;
+using XmasCE.OS;
 using System.Linq;
 namespace SOLVIZA.UI.Setup.Calibration.Calibration.ExtClamp
 {

@@ -12,11 +12,11 @@ using SOLVIZA.Windows.Forms;
 using SOLVIZA.UI.Components;
 
 using SOLVIZA.UI.Components.PopupForms;
-using SelreFen.Application.Core;
-using SelreFen.OS;
+using XmasCE.Application.Core;
+using XmasCE.OS;
 using SOLVIZA.Module.BaseChannels;
 using SOLVIZA.Module.Common;
-using SelreFen.Conversion;
+using XmasCE.Conversion;
 using SOLVIZA.Module;
 using SOLVIZA.Module.Base;
 using SOLVIZA.Module.CurrentClamp;
