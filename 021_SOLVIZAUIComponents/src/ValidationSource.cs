@@ -47,6 +47,21 @@ namespace SOLVIZA.UI.Components
 		// 007 App.Updater's names: Cancel and OK before an update, one button after it.
 		AppUpdater = CancelOK,
 		Close = BackOK,
+		// 020's names (the setup screens): back only (a title, a home or close button that goes
+		// back), cancel, back and OK, or back and a right button the screen sets up itself.
+		AddOnlyCloseBtn = Back, BackButton = Back, BackClose = Back, BackHomeBoard = Back,
+		BackNullBoard = Back, BackTitle = Back, CaptionOnly = Back, Centered = Back, DIALOG = Back,
+		DoubleArrow = Back, Exit = Back, Full = Back, Function = Back, H1 = Back, HomeButton = Back,
+		Line2 = Back, MainWithReturn = Back, NormalClose = Back, Normal_With_BackButton = Back,
+		OK = Back, PAGE = Back, SingleArrow = Back, Small = Back, SpecialButton = Back,
+		TabPage = Back, TextWithLine = Back, TitleBar = Back, TitleOnly = Back, WithoutOK = Back,
+		LeftButton = Back,
+		Cancel_DefaultText = Cancel,
+		CaptionAndOKButton = BackOK,
+		BothButtons = BackRightCustom, RightButtonClose = BackRightCustom,
+		CalibrationAdvanced = BackRightCustom, DeleteAll_Exit = BackRightCustom,
+		TitleIconLeftRightBar = BackRightCustom, TitleLeftRightBar = BackRightCustom,
+		BackTitle1Button = BackRightCustom, SaveBack = BackRightCustom,
 		// 005's names: the expiry prompt hides its buttons itself; its setting screen goes back.
 		NoButton = None,
 		Detailed = Back,

@@ -989,7 +989,7 @@ namespace SOLVIZA.Windows.Forms
 		}
 		/// <summary>设置单元格的文字、字形、文字颜色、背景颜色（参数null或Color.Empty为不设置）</summary>
 		public void SetCellText(TableCell cell, string text, Font font,
-			Color textColor, Color backColor, bool isInvalidate)
+			Color textColor, Color backColor, bool isInvalidate = true)
 		{
 			if (cell != null)
 			{
