@@ -7,6 +7,7 @@ namespace SOLVIZA.UI.Setup
     using SOLVIZA.Module.Common;
     using SOLVIZA.Module.ElectricM;
     using SOLVIZA.Module.ElectricS;
+    using OnChannelProcessValueChangedEventHandler = SOLVIZA.Module.ElectricM.OnChannelProcessValueChangedEventHandler;
     using SOLVIZA.Resources;
     using SOLVIZA.UI.Base;
     using SOLVIZA.UI.Components;

@@ -1,3 +1,4 @@
+using Validity = SOLVIZA.UI.Setup.CalibrationDataType;
 using System;
 using System.Collections.Generic;
 using System.Linq;

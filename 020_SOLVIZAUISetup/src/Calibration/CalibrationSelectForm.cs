@@ -17,6 +17,7 @@ using SOLVIZA.Module.ElectricM;
 using SOLVIZA.Module.ElectricS;
 using SOLVIZA.Module.ElectricS.Channels;
 using SOLVIZA.UI.WireHelper;
+using Helper = SOLVIZA.UI.WireHelper.Helper;
 
 namespace SOLVIZA.UI.Setup.Calibration
 {

@@ -1,3 +1,4 @@
+using DataPurpose = SOLVIZA.UI.Setup.CalibrationType;
 using System;
 using System.Diagnostics;
 using System.Drawing;

@@ -1,5 +1,6 @@
 #region Using Directives
 
+using CALTYPE = SOLVIZA.UI.Setup.CalibrationType;
 using System;
 using System.Collections.Generic;
 using System.Linq;
