@@ -65,7 +65,7 @@ namespace SOLVIZA.UI.Setup.Calibration
             _pType = PM.InnerRange.PType;
             // The default reference is 100 kPa expressed in the module's unit, and edited values
             // stay in that unit.
-            _standardValue = XmasCE.Application.Core.PressureUnit.ConvertFromKPa(100, _unit);
+            _standardValue = (float)XmasCE.Application.Core.PressureUnit.ConvertFromKPa(100, _unit);
             _row = runningTable.AddRow(80, new string[]{TextConverter.Format(_standardValue, PM.Decimals), string.Empty});
             _row[0].OnTableCellClick += new EventHandler(SingleCaliForm_OnTableCellClick);
             runningTable.SetCellText(_row[0], null, runningTable.Font, TableCell.ActiveForeColor, TableCell.ActiveBackColor, false);

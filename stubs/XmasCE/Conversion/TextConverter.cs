@@ -13,7 +13,7 @@ namespace XmasCE.Conversion
 
         /// <summary>The value with the decimals; without isDecimalsTextFixed the trailing zeros go.
         /// NaN shows dashes, infinities the overload marks.</summary>
-        public static string Format(double value, int decimals, bool isDecimalsTextFixed)
+        public static string Format(this double value, int decimals, bool isDecimalsTextFixed)
         {
             if (double.IsNaN(value))
                 return "--------";

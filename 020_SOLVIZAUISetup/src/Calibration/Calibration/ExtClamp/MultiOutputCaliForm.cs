@@ -103,7 +103,7 @@ namespace SOLVIZA.UI.Setup.Calibration.Calibration.ExtClamp
                         // The stored data is filtered by role before it is shown. OEM data is
                         // never shown, factory data is hidden from Operator, and user data is
                         // hidden from Service and Admin.
-                        CO.Commands.GetCalibrationData(this.Role, this.CalItemId, ref historyCal);
+                        CO.Commands.GetCalibrationData(this.Role, this.CalItemId, out historyCal);
                         if (historyCal != null)
                         {
                             if (historyCal.DataType == (byte)CalibrationType.OEM)
