@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
+using System.Drawing;
 using System.Text;
 using System.ComponentModel;
 using SOLVIZA.Windows.Forms;
@@ -30,6 +31,53 @@ namespace SOLVIZA.UI.Setup.Calibration
             // The handler is attached after InitializeComponent, because btnCount is created
             // there.
             btnCount.Tapped += new EventHandler(lbCount_Tapped);
+        }
+
+        /// <summary>The linear correction of a source item (ElectricityS.GetLinearCorrectInfo).</summary>
+        public CalibrationLinearCorrectForm(ModuleType moduleType, CalibrationItemInfo info)
+            : this()
+        {
+            this.ModuleType = moduleType;
+            this.isSource = moduleType == ModuleType.ElectricS;
+            this.CaliItemInfo = info;
+            this.CalItemId = info.ItemId;
+            this.CalItem = info.FunType;
+            this.UnitStr = info.CaliItemUnit.Name;
+            this.decimals = info.Channel.Decimals;
+            this.CaltoStandarlimit = info.CalPointsLimit;
+            this.pointsCount = info.DefaultCalPoints.Length;
+            InitMaxError();
+
+            this.titleBar.LeftButton.DialogResult = DialogResult.None;
+            this.titleBar.LeftButton.Tapped += new EventHandler(this.LeftButton_Tapped);
+            this.btnleft = new ucButton();
+            this.btnleft.Size = new Size(240, 80);
+            this.btnleft.Location = new Point(0, 720);
+            this.btnleft.Tapped += new EventHandler(this.btnleft_Tapped);
+            this.btnleft.Parent = this;
+            this.btnright = new ucButton();
+            this.btnright.Size = new Size(239, 80);
+            this.btnright.Location = new Point(241, 720);
+            this.btnright.Tapped += new EventHandler(this.btnright_Tapped);
+            this.btnright.Parent = this;
+            this.tbResult = new ucTable();
+            this.tbResult.Location = new Point(0, 130);
+            this.tbResult.Size = new Size(370, 520);
+            this.tbResult.ColumnHeadAlwaysVisible = true;
+            this.tbResult.ColumnHeadHeight = 70;
+            this.tbResult.Parent = this;
+            this.tbProcess = new ucTable();
+            this.tbProcess.Location = new Point(0, 130);
+            this.tbProcess.Size = new Size(480, 580);
+            this.tbProcess.ColumnHeadAlwaysVisible = true;
+            this.tbProcess.ColumnHeadHeight = 70;
+            this.tbProcess.Visible = false;
+            this.tbProcess.Parent = this;
+            this.lblTime = new ucLabel();
+            this.lblTime.Size = new Size(300, 40);
+            this.lblTime.Location = new Point(180, 660);
+            this.lblTime.Parent = this;
+            this.State = CalibrationState.Ready;
         }
         /// <summary>
         /// This placeholder is shown for a point that has no stored value.

@@ -5,6 +5,7 @@ namespace SOLVIZA.UI.Setup.Personalization
     using SOLVIZA.Core.Settings;
     using SOLVIZA.Resources;
     using SOLVIZA.UI.Components.PopupForms;
+    using SOLVIZA.SDC.UI;
     using SOLVIZA.Windows.Forms;
     using System;
     using System.ComponentModel;
