@@ -112,33 +112,8 @@ namespace SOLVIZA.UI.Setup
 
             this.titleBar.LeftButton.DialogResult = DialogResult.None;
             this.titleBar.LeftButton.Tapped += new EventHandler(this.LeftButton_Tapped);
-            this.btnleft = new ucButton();
-            this.btnleft.Size = new Size(240, 80);
-            this.btnleft.Location = new Point(0, 720);
-            this.btnleft.Tapped += new EventHandler(this.btnleft_Tapped);
-            this.btnleft.Parent = this;
-            this.btnright = new ucButton();
-            this.btnright.Size = new Size(239, 80);
-            this.btnright.Location = new Point(241, 720);
-            this.btnright.Tapped += new EventHandler(this.btnright_Tapped);
-            this.btnright.Parent = this;
-            this.tbResult = new ucTable();
-            this.tbResult.Location = new Point(0, 130);
-            this.tbResult.Size = new Size(480, 520);
-            this.tbResult.ColumnHeadAlwaysVisible = true;
-            this.tbResult.ColumnHeadHeight = 70;
-            this.tbResult.Parent = this;
-            this.tbProcess = new ucTable();
-            this.tbProcess.Location = new Point(0, 130);
-            this.tbProcess.Size = new Size(480, 580);
-            this.tbProcess.ColumnHeadAlwaysVisible = true;
-            this.tbProcess.ColumnHeadHeight = 70;
-            this.tbProcess.Visible = false;
-            this.tbProcess.Parent = this;
-            this.lblTime = new ucLabel();
-            this.lblTime.Size = new Size(300, 40);
-            this.lblTime.Location = new Point(180, 660);
-            this.lblTime.Parent = this;
+            CalibrationScreen.AddControls(this, 480, new EventHandler(this.btnleft_Tapped), new EventHandler(this.btnright_Tapped),
+                out this.lblTime, out this.tbResult, out this.tbProcess, out this.btnleft, out this.btnright);
             this.State = CalibrationState.Ready;
         }
 
