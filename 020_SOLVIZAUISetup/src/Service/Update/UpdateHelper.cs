@@ -30,10 +30,10 @@ namespace SOLVIZA.UI.Setup.Service.Update
         public const string AppExtension = ".hfcupdate";
         public const string DDLibraryExtension = ".HFCDDLib";
         public const string LanguagePackExtension = ".SOLVIZALangPack";
-        const string DDLibraryUpdaterPath = "\\app.ddlibraryupdater\\";
-        const string DDLibraryUpdaterAppPath = "\\app.ddlibraryupdater\\app.ddlibraryupdater.exe";
-        const string LanguageUpdaterPath = "\\app.languageupdater\\";
-        const string LanguageUpdaterAppPath = "\\app.languageupdater\\app.languageupdater.exe";
+        const string DDLibraryUpdaterPath = "/app.ddlibraryupdater/";
+        const string DDLibraryUpdaterAppPath = "/app.ddlibraryupdater/app.ddlibraryupdater.exe";
+        const string LanguageUpdaterPath = "/app.languageupdater/";
+        const string LanguageUpdaterAppPath = "/app.languageupdater/app.languageupdater.exe";
 
         public static void Update(string SoureServicePack)
         {
@@ -254,19 +254,19 @@ namespace SOLVIZA.UI.Setup.Service.Update
 
         public static void ReUpdate()
         {
-            iProfile profile = new iProfile(string.Format(@"{0}\UpdateLog\UpdateLog.ini", SOLVIZA.Windows.Utils.StartupPath));
+            iProfile profile = new iProfile(string.Format(@"{0}/UpdateLog/UpdateLog.ini", SOLVIZA.Windows.Utils.StartupPath));
             string updatedByUsb = profile.GetValue("UpdateArgs", "UpdatedByUsb", "True");
             bool isUsbUpdate = string.Equals("True", updatedByUsb, StringComparison.CurrentCultureIgnoreCase) || string.IsNullOrEmpty(updatedByUsb);
 
             string ServiceFilename = string.Empty;
-            if (File.Exists("\\Hard Disk\\SOLVIZA.update"))
+            if (File.Exists("Hard Disk/SOLVIZA.update"))
             {
-                ServiceFilename = "\\Hard Disk\\SOLVIZA.update";
+                ServiceFilename = "Hard Disk/SOLVIZA.update";
             }
-            if (File.Exists("\\FlashDisk\\Update\\SOLVIZA.update"))
+            if (File.Exists("FlashDisk/Update/SOLVIZA.update"))
             {
                 if (ServiceFilename == string.Empty || !isUsbUpdate)
-                    ServiceFilename = "\\FlashDisk\\Update\\SOLVIZA.update";
+                    ServiceFilename = "FlashDisk/Update/SOLVIZA.update";
             }
 
             ReUpdate(ServiceFilename);
@@ -282,18 +282,18 @@ namespace SOLVIZA.UI.Setup.Service.Update
                 Application.DoEvents();
                 //Restore Update file from absolute path
                 string ServiceFilename = SoureServicePack;
-                iProfile profile = new iProfile(string.Format(@"{0}\UpdateLog\UpdateLog.ini", SOLVIZA.Windows.Utils.StartupPath));
+                iProfile profile = new iProfile(string.Format(@"{0}/UpdateLog/UpdateLog.ini", SOLVIZA.Windows.Utils.StartupPath));
                 string args = profile.GetValue("UpdateArgs", "Args");
                 string ServicePath = profile.GetValue("UpdateArgs", "ServicePath");
                 ZipHelper helper = new ZipHelper();
                 bool Result = helper.Extract(ServiceFilename, "UPDATE_PACKAGE_PASSWORD", ServicePath);
                 if (Result)
                 {
-                    //Check Updater(App.Update.exe) exist
-                    string updater = string.Format(@"{0}\App.Update.exe", ServicePath);// Get update.exe full name
+                    //Check Updater(App.Updater.exe) exist
+                    string updater = string.Format(@"{0}/App.Updater.exe", ServicePath);// Get updater.exe full name
                     if (File.Exists(updater))
                     {
-                        //Execute Updater(App.Update.exe)				
+                        //Execute Updater(App.Updater.exe)				
                         string argText = string.Format("\"{0}\"", args);
                         System.Diagnostics.Process.Start(updater, argText);// start updater
                         System.Diagnostics.Process.GetCurrentProcess().Dispose();
@@ -316,7 +316,7 @@ namespace SOLVIZA.UI.Setup.Service.Update
             string AppUpdatePath = servicePath + DDLibraryUpdaterAppPath;
             if (System.IO.File.Exists(AppUpdatePath))
             {
-                string appPath = string.Format(@"{0}\SOLVIZA.exe", Utility.StartupPath);
+                string appPath = string.Format(@"{0}/SOLVIZA.exe", Utility.StartupPath);
                 List<string> args = new List<string>();
                 args.Add(string.Format(@"LocalAppFilePath={0}", appPath));
                 args.Add(string.Format(@"DDLibraryPackagePath={0}", ddLibraryPackagePath));
@@ -334,7 +334,7 @@ namespace SOLVIZA.UI.Setup.Service.Update
             string AppUpdatePath = servicePath + LanguageUpdaterAppPath;
             if (System.IO.File.Exists(AppUpdatePath))
             {
-                string appPath = string.Format(@"{0}\SOLVIZA.exe", Utility.StartupPath);
+                string appPath = string.Format(@"{0}/SOLVIZA.exe", Utility.StartupPath);
                 List<string> args = new List<string>();
                 args.Add(string.Format(@"LocalAppFilePath={0}", appPath));
                 args.Add(string.Format(@"UserDataPath={0}", FilePath.UserData));
