@@ -56,7 +56,7 @@ namespace SOLVIZA.UI.Setup
         static void Save(string folder, string sn, CalibrationRole role, CalibrationItemInfo item, CalibrationData data)
         {
             string name = string.Format("{0}{1}", sn, item.ItemId);
-            string unit = item.CaliItemUnit == null ? "-" : item.CaliItemUnit.ToString().Replace(' ', '_');
+            string unit = item.CaliItemUnit == null ? "-" : item.CaliItemUnit.Name.Replace(' ', '_');
             Write(folder, name, role, data.CalibrationDate, unit, data.CalibrationPoints, data.ActualsPoints);
         }
 
