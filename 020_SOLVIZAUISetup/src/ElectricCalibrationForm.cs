@@ -1,12 +1,13 @@
 namespace SOLVIZA.UI.Setup
 {
     using SOLVIZA.Core;
-    using SOLVIZA.Market.Authoriaztion;
+    using SOLVIZA.Marketing.Authoriaztion;
     using SOLVIZA.Module;
     using SOLVIZA.Module.Base;
     using SOLVIZA.Module.Common;
     using SOLVIZA.Module.ElectricM;
     using SOLVIZA.Module.ElectricS;
+    using OnChannelProcessValueChangedEventHandler = SOLVIZA.Module.ElectricM.OnChannelProcessValueChangedEventHandler;
     using SOLVIZA.Resources;
     using SOLVIZA.UI.Base;
     using SOLVIZA.UI.Components;
@@ -94,6 +95,27 @@ namespace SOLVIZA.UI.Setup
         /// sets or gets Role.
         /// </summary>
         private CalibrationRole Role { get; set; }
+
+        /// <summary>Calibrates the item of the measure (ElectricM) or source (ElectricS) board.</summary>
+        public ElectricCalibrationForm(CalibrationRole role, ModuleType moduleType, CalibrationItemInfo caliItemInfo)
+        {
+            InitializeComponent();
+            this.Role = role;
+            this.ModuleType = moduleType;
+            this.CaliItemInfo = caliItemInfo;
+            this.CalItemId = caliItemInfo.ItemId;
+            this.CalItem = caliItemInfo.FunType;
+            this.UnitStr = caliItemInfo.CaliItemUnit.Name;
+            this.decimals = caliItemInfo.Channel.Decimals;
+            this.pointsCount = caliItemInfo.DefaultCalPoints.Length;
+            InitMaxError();
+
+            this.titleBar.LeftButton.DialogResult = DialogResult.None;
+            this.titleBar.LeftButton.Tapped += new EventHandler(this.LeftButton_Tapped);
+            CalibrationScreen.AddControls(this, 480, new EventHandler(this.btnleft_Tapped), new EventHandler(this.btnright_Tapped),
+                out this.lblTime, out this.tbResult, out this.tbProcess, out this.btnleft, out this.btnright);
+            this.State = CalibrationState.Ready;
+        }
 
         #region Properties.
 

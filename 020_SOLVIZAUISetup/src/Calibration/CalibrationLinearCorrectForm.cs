@@ -1,3 +1,4 @@
+using Validity = SOLVIZA.UI.Setup.CalibrationDataType;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -29,6 +30,28 @@ namespace SOLVIZA.UI.Setup.Calibration
             // The handler is attached after InitializeComponent, because btnCount is created
             // there.
             btnCount.Tapped += new EventHandler(lbCount_Tapped);
+        }
+
+        /// <summary>The linear correction of a source item (ElectricityS.GetLinearCorrectInfo).</summary>
+        public CalibrationLinearCorrectForm(ModuleType moduleType, CalibrationItemInfo info)
+            : this()
+        {
+            this.ModuleType = moduleType;
+            this.isSource = moduleType == ModuleType.ElectricS;
+            this.CaliItemInfo = info;
+            this.CalItemId = info.ItemId;
+            this.CalItem = info.FunType;
+            this.UnitStr = info.CaliItemUnit.Name;
+            this.decimals = info.Channel.Decimals;
+            this.CaltoStandarlimit = info.CalPointsLimit;
+            this.pointsCount = info.DefaultCalPoints.Length;
+            InitMaxError();
+
+            this.titleBar.LeftButton.DialogResult = DialogResult.None;
+            this.titleBar.LeftButton.Tapped += new EventHandler(this.LeftButton_Tapped);
+            CalibrationScreen.AddControls(this, 370, new EventHandler(this.btnleft_Tapped), new EventHandler(this.btnright_Tapped),
+                out this.lblTime, out this.tbResult, out this.tbProcess, out this.btnleft, out this.btnright);
+            this.State = CalibrationState.Ready;
         }
         /// <summary>
         /// This placeholder is shown for a point that has no stored value.

@@ -1,3 +1,4 @@
+using DataPurpose = SOLVIZA.UI.Setup.CalibrationType;
 using System;
 using System.Diagnostics;
 using System.Drawing;
@@ -16,7 +17,6 @@ using XmasCE.IO.Log;
 using SOLVIZA.Module.Base;
 using SOLVIZA.Resources;
 using SOLVIZA.UI.Components.PopupForms;
-using SOLVIZA.UI.Setup.Storage;
 using SOLVIZA.Module.ChannelConfigs;
 using SOLVIZA.Module.Common;
 

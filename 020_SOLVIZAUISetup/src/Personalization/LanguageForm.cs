@@ -5,14 +5,15 @@ namespace SOLVIZA.UI.Setup.Personalization
     using SOLVIZA.Core.Settings;
     using SOLVIZA.Resources;
     using SOLVIZA.UI.Components.PopupForms;
+    using SOLVIZA.SDC.UI;
     using SOLVIZA.Windows.Forms;
     using System;
     using System.ComponentModel;
     using System.Drawing;
     using System.Threading;
     using System.Windows.Forms;
-    using SelreFen.IO.Log;
-    using SelreFen.Resources.Strings;
+    using XmasCE.IO.Log;
+    using XmasCE.Resources.Strings;
 
     public class LanguageForm : ucForm
     {

@@ -1,5 +1,6 @@
 #region Using Directives
 
+using CALTYPE = SOLVIZA.UI.Setup.CalibrationType;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,11 +13,11 @@ using SOLVIZA.Windows.Forms;
 using SOLVIZA.UI.Components;
 
 using SOLVIZA.UI.Components.PopupForms;
-using SelreFen.Application.Core;
-using SelreFen.OS;
+using XmasCE.Application.Core;
+using XmasCE.OS;
 using SOLVIZA.Module.BaseChannels;
 using SOLVIZA.Module.Common;
-using SelreFen.Conversion;
+using XmasCE.Conversion;
 using SOLVIZA.Module;
 using SOLVIZA.Module.Base;
 using SOLVIZA.Module.CurrentClamp;
