@@ -53,10 +53,10 @@ namespace SOLVIZA.Tests
         [Fact]
         public void TheLoaderFindsAPlugInWithItsNameAndIconOnceItsSettingHasAVisibleEntry()
         {
-            File.Delete(FilePath.Profiles + "/Applications.setting");
+            // The settings' own key for the app, in the case ApplicationsConfig writes it.
+            ApplicationsConfig.SetAppVisible("SOLVIZA.App.Wirehelp", false);
             Assert.Null(Load("SOLVIZA.App.WireHelp.WireHelpApp"));
 
-            // The settings' own key for the app, in the case ApplicationsConfig writes it.
             ApplicationsConfig.SetAppVisible("SOLVIZA.App.Wirehelp", true);
             IApplication app = Load("SOLVIZA.App.WireHelp.WireHelpApp");
             Assert.NotNull(app);

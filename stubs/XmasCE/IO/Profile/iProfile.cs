@@ -19,10 +19,13 @@ namespace XmasCE.IO.Profile
 
         public string GetValue(string section, string key)
         {
-            return GetValue(section, key, string.Empty);
+            return GetValue(section, key, null) ?? string.Empty;
         }
 
-        /// <summary>The value of the key in the section; defaultValue where the file, section or key is missing.</summary>
+        /// <summary>
+        /// The value of the key in the section; where the file, section or key is missing, the
+        /// default, which is written into the file as the key's value.
+        /// </summary>
         public string GetValue(string section, string key, string defaultValue)
         {
             lock (FileLock)
@@ -32,6 +35,8 @@ namespace XmasCE.IO.Profile
                 List<KeyValuePair<string, string>> entries = Find(sections, section);
                 if (entries != null && TryFind(entries, key, out value))
                     return value;
+                if (!string.IsNullOrEmpty(defaultValue))
+                    SetValue(section, key, defaultValue);
                 return defaultValue;
             }
         }
