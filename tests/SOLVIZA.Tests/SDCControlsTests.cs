@@ -94,69 +94,40 @@ namespace SOLVIZA.Tests
         }
 
         /// <summary>
-        /// Damping edited in its editor on the main form and sent with the title bar's Send
-        /// button reaches the device.
+        /// The device's parameter set (the DD's upload variables) read, saved to a file, loaded
+        /// and sent back after the device changed.
         /// </summary>
         [Fact]
-        public void AVariableEditedOnTheMainFormIsSentToTheDevice()
+        public void AParameterSetIsReadSavedAndSentBackToTheDevice()
         {
-            SDCManager manager = StartSession();
+            SDCModule.SDCModule module = StartSession().GetSDCModule();
+            module.ContinueSDCModuleMainThreads();
+            SDCModule.SDCDrawClass.SDCDrawMainTable root = new SDCModule.SDCDrawClass.SDCDrawMainTable();
+            Assert.True(root.GenerateRootTables() && root.GenerateUploadVariableMenu());
+            SDCUploadMenu menu = new SDCUploadMenu();
+            menu.SetUploadVarItems(root.UploadVariableMenu);
 
-            int step = 0;
-            string edited = null;
-            DateTime end = DateTime.Now.AddSeconds(15);
-            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
-            timer.Tick += delegate
+            Assert.True(menu.GetUploadVarMenuDataProc(true));
+            Assert.Equal(new[] { "kPa", "TT-101", "0.40" }, menu.GetUploadVarDataList().Select(i => i.Value.Trim()));
+            string file = SDCUploadVarMenuSupport.GetUploadVarFileName(menu.GetUploadVarFileInfo());
+            try
             {
-                SDCMainForm form = SDCMainForm.SDCMainFormInstanceRunTime;
-                if (DateTime.Now > end && form != null)
-                {
-                    timer.Stop();
-                    form.Close();
-                }
-                if (form == null || !form.IsRunning)
-                    return;
-                ucSDCDrawBasePageGrid list = (ucSDCDrawBasePageGrid)form.Controls.Find("subItemListBox", true)[0];
-                if (step == 0 && list.SDCItemList.Count > 3 && list.SDCItemList[3].TailText == "0.40")
-                {
-                    step = 1;
-                    // The editor is modal: a second timer types into it while it is shown.
-                    System.Windows.Forms.Timer typing = new System.Windows.Forms.Timer { Interval = 100 };
-                    typing.Tick += delegate
-                    {
-                        if (ucThreadForm.SDCFormList.LastOrDefault() is SDCNumericEditForm editForm)
-                        {
-                            typing.Stop();
-                            SDCNumericEditBox pad = editForm.Controls.OfType<SDCNumericEditBox>().First();
-                            pad.editBox.Text = "2.5";
-                            pad.SDCNumericEditBoxOnPadEnter(pad, EventArgs.Empty);
-                        }
-                    };
-                    typing.Start();
-                    list.OnItemClicked(list.SDCItemList[3]);
-                    typing.Stop();
-                    Tap(((SOLVIZA.UI.Components.ucTitleBar)form.Controls.Find("titleBar", true)[0]).RightButton);
-                    step = 3;
-                }
-                else if (step == 3 && device.Damping == 2.5f && list.SDCItemList[3].TailText == "2.50")
-                {
-                    edited = list.SDCItemList[3].TailText;
-                    timer.Stop();
-                    form.Close();
-                }
-            };
-            timer.Start();
-            manager.RunSDCMainForm();
+                SDCUploadVarMenuSupport.SaveDataToFile(menu.GetUploadVarFileInfo(), menu.GetUploadVarDataList(), file);
+                device.Damping = 9f;
+                device.Tag = "XX";
+                device.UnitCode = 6;
+                List<UploadVarDataInfo> loaded = SDCUploadVarMenuSupport.LoadUploadVarMenuDataFile(file);
+                loaded.ForEach(i => i.IsMark = true);
 
-            Assert.Equal(2.5f, device.Damping);
-            Assert.Equal("2.50", edited);
-        }
-
-        /// <summary>A tap on a button, as its gesture reaches it.</summary>
-        private static void Tap(SOLVIZA.Windows.Forms.ucBaseControl control)
-        {
-            typeof(SOLVIZA.Windows.Forms.ucBaseControl).GetMethod("OnTap", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-                .Invoke(control, new object[] { new SOLVIZA.Windows.Forms.GestureEventArgs(1, 1) });
+                Assert.True(SDCUploadMenu.SendUploadVarDataProc(loaded, root.UploadVariableMenu));
+                Assert.Equal(0.4f, device.Damping);
+                Assert.Equal("TT-101", device.Tag);
+                Assert.Equal(12, device.UnitCode);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
         }
 
         [Fact]
