@@ -112,7 +112,12 @@ namespace SOLVIZA.FieldBus.HARTDD
         {
             XmlAttribute name = node.Attributes["name"];
             XmlAttribute label = node.Attributes["label"];
+            XmlAttribute type = node.Attributes["type"];
             HartMenu menu = new HartMenu(name == null ? node.Name : name.Value, label == null ? null : label.Value);
+            if (type != null && type.Value == "method")
+                menu.MenuType = MenuType.MethodMenu;
+            else if (node.SelectNodes("menu").Count == 0)
+                menu.MenuType = MenuType.ParamMenu;
             foreach (XmlNode child in node.SelectNodes("menu"))
                 menu.ChildMenuList.Add(ParseMenu(child));
             return menu;
@@ -253,6 +258,22 @@ namespace SOLVIZA.FieldBus.HARTDD
         {
             foreach (Param param in _ParamList)
                 param.Status = HValueStatus.Bad;
+        }
+
+        /// <summary>
+        /// Sets the parameters that command 0 reads from an identifier's command 0 data, without
+        /// asking the device again.
+        /// </summary>
+        public void SetDeviceBaseInfoParam(UniqueIdentifier identifier)
+        {
+            HARTCommand command;
+            if (identifier == null || !_Commands.TryGetValue(0, out command))
+                return;
+            foreach (Param param in command.ParseResponse(identifier.Data))
+            {
+                if (OnParamChanged != null)
+                    OnParamChanged(this, param);
+            }
         }
 
         /// <summary>

@@ -10,7 +10,7 @@ namespace SOLVIZA.FieldBus.HART.Device
     /// </summary>
     public class UniqueIdentifier
     {
-        public byte Polling_Address { get; private set; }
+        public byte Polling_Address { get; set; }
         public ushort Manufacture_ID { get; private set; }
         public ushort Device_Type { get; private set; }
         public byte Preambles { get; private set; }
@@ -27,9 +27,13 @@ namespace SOLVIZA.FieldBus.HART.Device
         /// </summary>
         public byte[] UniqueAddress { get; private set; }
 
+        /// <summary>The data of the command 0 reply.</summary>
+        public byte[] Data { get; private set; }
+
         public UniqueIdentifier(byte pollingAddress, byte[] data)
         {
             Polling_Address = pollingAddress;
+            Data = data;
             Device_Type = (ushort)((data[1] << 8) | data[2]);
             Preambles = data[3];
             Universal_Revision = data[4];

@@ -49,5 +49,10 @@ namespace XmasCE.Application.Core
         {
             return Unit.Convert(value, from, to);
         }
+
+        public static float Convert(float value, Unit from, Unit to)
+        {
+            return Unit.Convert(value, from, to);
+        }
     }
 }

@@ -5,13 +5,14 @@ namespace SOLVIZA.FieldBus.HARTDD.Parser.Common
 {
     /// <summary>
     /// A menu of a device description: &lt;menu name= label=&gt; whose children are menus, or
-    /// entries naming a parameter (&lt;menu name="PV"/&gt;).
+    /// entries naming a parameter (&lt;menu name="PV"/&gt;) or a method (&lt;menu name= type="method"/&gt;).
     /// </summary>
     public class HartMenu
     {
         public string Name { get; private set; }
         public string Label { get; private set; }
         public List<HartMenu> ChildMenuList { get; private set; }
+        public MenuType MenuType { get; set; }
 
         public HartMenu(string name, string label)
         {
@@ -37,6 +38,13 @@ namespace SOLVIZA.FieldBus.HARTDD.Parser.Common
             }
             return null;
         }
+    }
+
+    public enum MenuType
+    {
+        Menu,
+        ParamMenu,
+        MethodMenu
     }
 
     public enum ResponseCodeClass

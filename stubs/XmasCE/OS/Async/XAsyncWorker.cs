@@ -1,13 +1,12 @@
-// Stand-in for the outside framework's XmasCE.OS.Async.XAsyncWorker, written by the fieldbus helper
-// for FieldbusService (the Core helper owns OS.Async; to be joined): one thread that runs the
-// queued calls in turn, can be paused, and drops a call once its runs or retries are used up.
+// Stand-in for the outside framework's XmasCE.OS.Async.XAsyncWorker: one thread that runs the
+// queued calls in turn, can be paused or stopped, and drops a call once its runs or retries are used up.
 using System;
 using System.Collections.Generic;
 using System.Threading;
 
 namespace XmasCE.OS.Async
 {
-    public partial class XAsyncWorker
+    public class XAsyncWorker
     {
         private readonly List<XAsyncCall> calls = new List<XAsyncCall>();
         private readonly ThreadPriority priority;
@@ -44,7 +43,18 @@ namespace XmasCE.OS.Async
         public void ClearList()
         {
             lock (calls)
+            {
+                calls.ForEach(c => c.RequiredToCall = false);
                 calls.Clear();
+            }
+        }
+
+        /// <summary>Ends the thread after the running call and drops the queue; Add or Start starts it again.</summary>
+        public void Stop()
+        {
+            lock (calls)
+                thread = null;
+            ClearList();
         }
 
         /// <summary>Holds the queue after the running call until RestartThread.</summary>
@@ -67,6 +77,8 @@ namespace XmasCE.OS.Async
                 XAsyncCall call = null;
                 lock (calls)
                 {
+                    if (thread != Thread.CurrentThread)
+                        return;
                     if (!paused && calls.Count > 0)
                     {
                         call = calls[0];
@@ -87,9 +99,13 @@ namespace XmasCE.OS.Async
                 {
                     result = XAsyncCallResult.Error;
                 }
-                if (Again(call, result))
-                    lock (calls)
+                lock (calls)
+                {
+                    if (Again(call, result) && thread == Thread.CurrentThread)
                         calls.Add(call);
+                    else
+                        call.RequiredToCall = false;
+                }
             }
         }
 

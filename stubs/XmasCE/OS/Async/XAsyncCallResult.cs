@@ -1,5 +1,4 @@
-// Stand-in for the outside framework's XmasCE.OS.Async.XAsyncCallResult and XAsyncCallBack, written
-// by the fieldbus helper for FieldbusService's worker (the Core helper owns OS.Async; to be joined).
+// Stand-in for the outside framework's XmasCE.OS.Async.XAsyncCallResult and XAsyncCallBack.
 namespace XmasCE.OS.Async
 {
     /// <summary>What a queued call reports after a run; XAsyncWorker decides from it whether to run it again.</summary>

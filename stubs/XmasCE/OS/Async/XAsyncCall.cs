@@ -1,9 +1,8 @@
-// Stand-in for the outside framework's XmasCE.OS.Async.XAsyncCall, written by the fieldbus helper
-// for FieldbusService's worker (the Core helper owns OS.Async; to be joined): a call that an
-// XAsyncWorker runs a number of times (-1: until it is removed), retried on failure.
+// Stand-in for the outside framework's XmasCE.OS.Async.XAsyncCall: a call that an XAsyncWorker runs
+// a number of times (-1: until it is removed), retried on failure.
 namespace XmasCE.OS.Async
 {
-    public partial class XAsyncCall
+    public class XAsyncCall
     {
         public XAsyncCall(object param, XAsyncCallBack callBack) : this(param, callBack, 1, 1, null) { }
         public XAsyncCall(object param, XAsyncCallBack callBack, int times) : this(param, callBack, times, 1, null) { }
@@ -26,5 +25,8 @@ namespace XmasCE.OS.Async
         public int Times { get; internal set; }
         public int Retries { get; private set; }
         internal int Failures;
+
+        /// <summary>True until the worker is done with the call (run out, stopped or dropped).</summary>
+        public bool RequiredToCall { get; internal set; } = true;
     }
 }
