@@ -47,14 +47,14 @@ namespace SOLVIZA.Tests
         [Fact]
         public void ASwitchActionIsRecordedWithTheSourceValue()
         {
-            var channel = (EMSwitchChannel)Load(FunctionType.Digital);
             Board.Reading = 0;
+            var channel = (EMSwitchChannel)Load(FunctionType.Digital);
             Assert.True(SourceBoardTests.WaitFor(() => channel.CurrentStatus == SwitchStatus.Open, 5000));
             channel.OnGetSourceValue = new FixedSource(101.3);
             Board.Reading = 1;
-            Assert.True(SourceBoardTests.WaitFor(() => channel.ActionList.Count > 0, 5000));
-            SwitchAction action = channel.ActionList.Last();
-            Assert.Equal(SwitchStatus.Close, action.Status);
+            // A reading of the channel before (another test's) may still come in first.
+            Assert.True(SourceBoardTests.WaitFor(() => channel.ActionList.ToArray().Any(a => a.Status == SwitchStatus.Close), 5000));
+            SwitchAction action = channel.ActionList.ToArray().Last(a => a.Status == SwitchStatus.Close);
             Assert.Equal(101.3, (double)action.Value, 6);
 
             channel.Save();
