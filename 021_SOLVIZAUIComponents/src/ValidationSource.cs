@@ -47,9 +47,65 @@ namespace SOLVIZA.UI.Components
 		// 007 App.Updater's names: Cancel and OK before an update, one button after it.
 		AppUpdater = CancelOK,
 		Close = BackOK,
+		// 020's names (the setup screens): back only (a title, a home or close button that goes
+		// back), cancel, back and OK, or back and a right button the screen sets up itself.
+		AddOnlyCloseBtn = Back, BackButton = Back, BackClose = Back, BackHomeBoard = Back,
+		BackNullBoard = Back, BackTitle = Back, CaptionOnly = Back, Centered = Back, DIALOG = Back,
+		DoubleArrow = Back, Exit = Back, Full = Back, Function = Back, H1 = Back, HomeButton = Back,
+		Line2 = Back, MainWithReturn = Back, NormalClose = Back, Normal_With_BackButton = Back,
+		OK = Back, PAGE = Back, SingleArrow = Back, Small = Back, SpecialButton = Back,
+		TabPage = Back, TextWithLine = Back, TitleBar = Back, TitleOnly = Back, WithoutOK = Back,
+		LeftButton = Back,
+		Cancel_DefaultText = Cancel,
+		CaptionAndOKButton = BackOK,
+		BothButtons = BackRightCustom, RightButtonClose = BackRightCustom,
+		CalibrationAdvanced = BackRightCustom, DeleteAll_Exit = BackRightCustom,
+		TitleIconLeftRightBar = BackRightCustom, TitleLeftRightBar = BackRightCustom,
+		BackTitle1Button = BackRightCustom, SaveBack = BackRightCustom,
 		// 005's names: the expiry prompt hides its buttons itself; its setting screen goes back.
 		NoButton = None,
 		Detailed = Back,
+		// 006's names (the fieldbus screens): back only (a screen titled only has no other way
+		// back), back and a right button the screen sets up, both buttons its own, or cancel and
+		// a right button of its own.
+		OnlyTitle = Back,
+		StyleB = Back,
+		Style1 = Back,
+		Default = Back,
+		Left = Back,
+		WithBack = Back,
+		LeftButtonAndTitle = Back,
+		Connect = Back,
+		StyleF = BackRightCustom,
+		BackDisconnect = BackRightCustom,
+		Apply = BackRightCustom,
+		TitleAndHomeButton = LeftCustomRightCustom,
+		OkClose = CancelRightCustom,
+		// 004's name: the calibrator's left button, a home image, goes back.
+		Titlebar2 = Back,
+		// 009's names (the HART screens): back only, cancel and OK, back and a right button the
+		// screen sets up, or both buttons the screen's own.
+		Secondary = Back,
+		Localizable = Back,
+		LocalizableKeyword = Back,
+		White = Back,
+		Normal = Back,
+		longTitleStyle = Back,
+		TitleCenter = Back,
+		ForwardArrow = Back,
+		Caption = Back,
+		OKCancel = CancelOK,
+		OnlyRightButton = BackRightCustom,
+		RightAndLeftButtons = LeftCustomRightCustom,
+		LeftAndRightButtons = LeftCustomRightCustom,
+		Home_Left_Right = LeftCustomRightCustom,
+		// 012's names: the log view goes back; the diagnosis screen has the log view at its right.
+		BackOnly = Back,
+		ViewFlow = BackRightCustom,
+		// 027's name: the wiring diagrams go back.
+		NoHome = Back,
+		// 030's name: the snapshot list has only its back button.
+		OnlyLeftButton = Back,
 		// 041's and 033's names (the HART communicator's screens): back only, back and a right
 		// button the screen sets up itself, or cancel and OK.
 		AboutBackButton = Back,

@@ -1,14 +1,14 @@
 using System.Collections.Generic;
 using SOLVIZA.Module.Base;
 using SOLVIZA.Module.BaseChannels;
-using SelreFen.Application.Core;
+using XmasCE.Application.Core;
 using SOLVIZA.Module.Common;
 using SOLVIZA.Module.Testing;
 using SOLVIZA.Module.ChannelConfigs;
 using SOLVIZA.Core;
 using SOLVIZA.Module.ElectricM;
 using SOLVIZA.Module.ElectricS;
-using SelreFen.IO.Log;
+using XmasCE.IO.Log;
 using System.Windows.Forms;
 
 namespace SOLVIZA.UI.Base
@@ -31,12 +31,12 @@ namespace SOLVIZA.UI.Base
                     ElectricityS.Entity.CurrentChannel //idx 1
                 };
 
-                if (!this.CalibratorLoadChannel(this.CalibratorChannelSettings.MChannelType, true, null))
+                if (!this.CalibratorLoadChannel(CalibratorChannelSettings.MChannelType, true, null))
                 {
                     this.CalibratorOnStartUsingMeasureChannel(ElectricityM.Entity.CurrentChannel);
                 }
 
-                if (!this.CalibratorLoadChannel(this.CalibratorChannelSettings.SChannelType, true, null))
+                if (!this.CalibratorLoadChannel(CalibratorChannelSettings.SChannelType, true, null))
                 {
                     this.CalibratorOnStartUsingSourceChannel(ElectricityS.Entity.CurrentChannel);
                 }

@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using System.Drawing.Imaging;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
@@ -10,7 +9,9 @@ using SDCModule;
 using SOLVIZA.Resources.Themes;
 using SOLVIZA.SDCControls.BaseComponent;
 using SOLVIZA.SDCControls.Forms;
+using SOLVIZA.SDC;
 using SOLVIZA.SDC.UI;
+using SOLVIZA.UI.Components;
 using Xunit;
 
 namespace SOLVIZA.Tests
@@ -38,63 +39,97 @@ namespace SOLVIZA.Tests
             }
         }
 
-        /// <summary>
-        /// Brings the module online through the connecting form, with the main form taking the
-        /// engine's notifications and the module's threads running, as SDCManager.StartUpSDCModule
-        /// and RunSDCMainForm set them up.
-        /// </summary>
-        private SDCMainForm StartMainForm()
-        {
-            SDCMainForm form = SDCMainForm.SDCMainFormInstance;
-            SDCModule.SDCModule module = SDCModule.SDCModule.SDCInstance;
-            module.NotifyUIUpdateAsyncEvent = form.NotifyUIUpdate;
-            module.CommunicationSupport = device;
-            module.MethodSupport = new SDCMethodSupport();
-            module.SystemSleepEvent = Thread.Sleep;
-            module.DeviceIdentity = new DeviceIdentity() { wManufacturer = 0x26, wDeviceType = 0x12 };
-            using (SDCConnectingForm connectingForm = new SDCConnectingForm(module, false))
-                Assert.Equal(DialogResult.OK, connectingForm.ShowDialog());
-            module.SDCModuleOperatingInfo = null;
-            module.ContinueSDCModuleMainThreads();
-            module.EnableAppCommunicationRequest();
-            Assert.Equal(SDCModuleOperatingState.eModuleReady, module.SDCModuleState);
-            form.StartPosition = FormStartPosition.Manual;
-            form.Location = new Point(0, 0);
-            return form;
-        }
-
         public void Dispose()
         {
-            SDCModule.SDCModule module = SDCModule.SDCModule.SDCInstance;
-            if (module.SDCModuleState != SDCModuleOperatingState.Closed)
+            // Closed here and not on the module's closing thread, so the next test's session
+            // starts on a closed engine.
+            SDCModule.SDCModule module = SDCManager.Entity.GetSDCModule();
+            if (module != null && module.SDCModuleState != SDCModuleOperatingState.Closed)
                 module.CloseSDCModule();
-            module.Dispose();
+            SDCManager.Entity.CloseSDCModule();
         }
 
-        [Fact]
-        public void TheMainFormListsTheDevicesRootMenuWithItsValues()
+        /// <summary>Connects as HartService.ConnectToSDC does: the device, online, the connecting form.</summary>
+        private SDCManager StartSession()
         {
-            SDCMainForm form = StartMainForm();
-            form.Show();
-            ucSDCDrawBasePageGrid list = (ucSDCDrawBasePageGrid)form.Controls.Find("subItemListBox", true)[0];
-            Pump(() => form.IsRunning, 10000);
-            Pump(() => list.SDCItemList.Count > 0 && list.SDCItemList[0].TailText == "12.50", 8000);
-
-            Assert.True(form.IsRunning);
-            Assert.Equal(new[] { "PV", "PV Unit", "Long Tag", "Damping", "Device Status", "Self test", "Device info" },
-                list.SDCItemList.Select(i => i.HeadText).ToArray());
-            Assert.Equal("12.50", list.SDCItemList[0].TailText);
-            Assert.Equal("TT-101", list.SDCItemList[2].TailText.Trim());
-            Assert.Equal("0.40", list.SDCItemList[3].TailText);
-            Pump(() => false, 300);
-            using (Bitmap shot = new Bitmap(form.Width, form.Height))
-            {
-                using (Graphics g = Graphics.FromImage(shot))
-                    g.CopyFromScreen(form.Location, Point.Empty, form.Size);
-                shot.Save("SDCMainForm.png", ImageFormat.Png);
-            }
-            form.Close();
+            SDCManager manager = SDCManager.Entity;
+            manager.CommModule.SendCommandSyncEvent = device.SendCommandSyncEvent;
+            manager.DeviceID = new DeviceIdentity() { wManufacturer = 0x26, wDeviceType = 0x12 };
+            manager.SetDeviceEditModeOnline();
+            Assert.True(manager.StartUpSDCModule());
+            return manager;
         }
+
+        /// <summary>
+        /// The online session as HartService.ConnectToSDC runs it: SDCManager starts the module
+        /// through the connecting form, then shows the main form until it is closed.
+        /// </summary>
+        [Fact]
+        public void AnOnlineSessionListsTheDevicesRootMenuWithItsValues()
+        {
+            SDCManager manager = StartSession();
+
+            List<string> heads = new List<string>(), tails = new List<string>();
+            DateTime end = DateTime.Now.AddSeconds(10);
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
+            timer.Tick += delegate
+            {
+                SDCMainForm form = SDCMainForm.SDCMainFormInstanceRunTime;
+                if (form == null || !form.IsRunning)
+                    return;
+                ucSDCDrawBasePageGrid list = (ucSDCDrawBasePageGrid)form.Controls.Find("subItemListBox", true)[0];
+                if (DateTime.Now < end && (list.SDCItemList.Count == 0 || list.SDCItemList[0].TailText != "12.50"))
+                    return;
+                timer.Stop();
+                Pump(() => false, 300);
+                heads.AddRange(list.SDCItemList.Select(i => i.HeadText));
+                tails.AddRange(list.SDCItemList.Select(i => i.TailText.Trim()));
+                form.Close();
+            };
+            timer.Start();
+            manager.RunSDCMainForm();
+
+            Assert.Equal(new[] { "PV", "PV Unit", "Long Tag", "Damping", "Device Status", "Self test", "Device info" }, heads);
+            Assert.Equal(new[] { "12.50", "kPa", "TT-101", "0.40" }, tails.Take(4));
+        }
+
+        /// <summary>
+        /// The device's parameter set (the DD's upload variables) read, saved to a file, loaded
+        /// and sent back after the device changed.
+        /// </summary>
+        [Fact]
+        public void AParameterSetIsReadSavedAndSentBackToTheDevice()
+        {
+            SDCModule.SDCModule module = StartSession().GetSDCModule();
+            module.ContinueSDCModuleMainThreads();
+            SDCModule.SDCDrawClass.SDCDrawMainTable root = new SDCModule.SDCDrawClass.SDCDrawMainTable();
+            Assert.True(root.GenerateRootTables() && root.GenerateUploadVariableMenu());
+            SDCUploadMenu menu = new SDCUploadMenu();
+            menu.SetUploadVarItems(root.UploadVariableMenu);
+
+            Assert.True(menu.GetUploadVarMenuDataProc(true));
+            Assert.Equal(new[] { "kPa", "TT-101", "0.40" }, menu.GetUploadVarDataList().Select(i => i.Value.Trim()));
+            string file = SDCUploadVarMenuSupport.GetUploadVarFileName(menu.GetUploadVarFileInfo());
+            try
+            {
+                SDCUploadVarMenuSupport.SaveDataToFile(menu.GetUploadVarFileInfo(), menu.GetUploadVarDataList(), file);
+                device.Damping = 9f;
+                device.Tag = "XX";
+                device.UnitCode = 6;
+                List<UploadVarDataInfo> loaded = SDCUploadVarMenuSupport.LoadUploadVarMenuDataFile(file);
+                loaded.ForEach(i => i.IsMark = true);
+
+                Assert.True(SDCUploadMenu.SendUploadVarDataProc(loaded, root.UploadVariableMenu));
+                Assert.Equal(0.4f, device.Damping);
+                Assert.Equal("TT-101", device.Tag);
+                Assert.Equal(12, device.UnitCode);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
         [Fact]
         public void TheDDLibraryIndexAndFoldersArePreloadedAndNameManufacturersModelsAndFiles()
         {

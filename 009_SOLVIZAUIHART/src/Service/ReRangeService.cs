@@ -17,11 +17,8 @@ using SOLVIZA.Module.BaseChannels;
 using SOLVIZA.Module.ElectricM;
 using SOLVIZA.Module.ElectricM.Channels;
 using SOLVIZA.Module.ElectricM.Hart;
-using SOLVIZA.Module.ElectricM.Utils;
-using SOLVIZA.Module.ElectricS.Entity;
 using SOLVIZA.Module.Pressure;
 using SOLVIZA.UI.Components.PopupForms;
-using SOLVIZA.FieldBus.HARTDD.Parser.Model;
 using SOLVIZA.UI.Components;
 using SOLVIZA.UI.Components.Components;
 using SOLVIZA.UI.HART.Components;
@@ -386,7 +383,7 @@ namespace SOLVIZA.UI.HART.Service
                     this.Controls.Remove(this.refChannel);
 
                     this.ucInputBox.Visible = true;
-                    this.ucInputBox.Mode = Modes.DUT;
+                    this.ucInputBox.Mode = 0; // Fetch beside the input, as SensorTrimProceed lays it out with a reference
                     this.ucInputBox.Location = new Point(0, 641);
 
                     this.dutChannel.Height = this.refChannel.Height = 280;
@@ -404,7 +401,7 @@ namespace SOLVIZA.UI.HART.Service
                     this.Controls.Remove(this.dutChannel);
 
                     this.ucInputBox.Visible = true;
-                    this.ucInputBox.Mode = Modes.Normal;
+                    this.ucInputBox.Mode = 1; // the input alone
                     this.ucInputBox.Location = new Point(0, 621);
 
                     this.dutChannel.Height = 480;

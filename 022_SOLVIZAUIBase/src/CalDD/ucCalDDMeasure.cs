@@ -1,8 +1,8 @@
 using System;
 using System.Windows.Forms;
-using SelreFen.Application.Core;
-using SelreFen.Conversion;
-using SelreFen.OS;
+using XmasCE.Application.Core;
+using XmasCE.Conversion;
+using XmasCE.OS;
 using SOLVIZA.Core;
 using SOLVIZA.Module;
 using SOLVIZA.Module.Base;
@@ -17,9 +17,8 @@ using SOLVIZA.Module.Pressure;
 using SOLVIZA.Resources;
 using SOLVIZA.UI.Components.Components;
 using SOLVIZA.UI.Components.PopupForms;
-using SOLVIZA.UI.Components.Windows;
 using SOLVIZA.Windows.Forms;
-using SelreFen.Application.ExceptionV2;
+using XmasCE.Application.ExceptionV2;
 using System.Drawing;
 
 namespace SOLVIZA.UI.Base.CalDD
@@ -700,7 +699,7 @@ namespace SOLVIZA.UI.Base.CalDD
         {
             if (CalDDUtils.Entity.ShowHartForms != null)
             {
-                if (CalDDUtils.Entity.ShowHartForms("SupplyConfig") == DialogResult.OK)
+                if ((DialogResult)CalDDUtils.Entity.ShowHartForms("SupplyConfig") == DialogResult.OK)
                 {
                     // Assumes the displayed channel is an EMHartChannel. The button is only made
                     // visible on the HART path.
@@ -731,7 +730,7 @@ namespace SOLVIZA.UI.Base.CalDD
             {
                 // A missing polling form, or cancelling it, falls back to rereading process info
                 // on the current connection.
-                if (CalDDUtils.Entity.ShowHartForms != null && CalDDUtils.Entity.ShowHartForms("PollingForm") == DialogResult.OK)
+                if (CalDDUtils.Entity.ShowHartForms != null && (DialogResult)CalDDUtils.Entity.ShowHartForms("PollingForm") == DialogResult.OK)
                 {
                     HartService.Entity.StartToReadHart(false);
                 }
@@ -744,7 +743,7 @@ namespace SOLVIZA.UI.Base.CalDD
             {
                 if (CalDDUtils.Entity.ShowFFPAForms != null)
                 {
-                    if (CalDDUtils.Entity.ShowFFPAForms(FieldbusType.FFModule, FieldbusFormType.SearchDevice) == DialogResult.OK)
+                    if ((DialogResult)CalDDUtils.Entity.ShowFFPAForms(FieldbusType.FFModule, FieldbusFormType.SearchDevice) == DialogResult.OK)
                     {
                         FieldbusService.Entity.StartToReadProcessInfo();
 
@@ -761,7 +760,7 @@ namespace SOLVIZA.UI.Base.CalDD
             {
                 if (CalDDUtils.Entity.ShowFFPAForms != null)
                 {
-                    if (CalDDUtils.Entity.ShowFFPAForms(FieldbusType.PAModule, FieldbusFormType.SearchDevice) == DialogResult.OK)
+                    if ((DialogResult)CalDDUtils.Entity.ShowFFPAForms(FieldbusType.PAModule, FieldbusFormType.SearchDevice) == DialogResult.OK)
                     {
                         FieldbusService.Entity.StartToReadProcessInfo();
 

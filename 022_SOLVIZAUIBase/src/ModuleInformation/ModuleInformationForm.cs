@@ -7,22 +7,15 @@ using SOLVIZA.UI.Components;
 using SOLVIZA.UI.Base;
 using SOLVIZA.Windows.Forms;
 using SOLVIZA.Module.Pressure;
-using SOLVIZA.Module.Pressure.LiveDevices;
 using XmasCE.Application.Core;
-using SOLVIZA.Module.Pressure.ExternalModules;
-using SOLVIZA.Fieldbus;
+using static SOLVIZA.Module.Pressure.ExternalModules;
 using SOLVIZA.Module.Base;
 using XmasCE.Conversion;
-using SOLVIZA.UI.Base.Typing;
 using XmasCE.OS;
 using SOLVIZA.Module;
 using System.Collections.Generic;
-using SOLVIZA.Core.Extensions;
-using XmasCE.Application.Core.Exceptions.Error;
 using SOLVIZA.Module.BaseChannels;
-using SOLVIZA.Module.Common.Exceptions;
 using SOLVIZA.Module.Common;
-using SOLVIZA.Module.Definomics;
 using SOLVIZA.BGM111;
 
 namespace SOLVIZA.UI.Base.ModuleInformation
@@ -51,6 +44,34 @@ namespace SOLVIZA.UI.Base.ModuleInformation
         public ModuleInformationForm()
         {
             InitializeComponent();
+        }
+
+        /// <summary>A pressure module: its ranges, type, serial number and firmware.</summary>
+        public ModuleInformationForm(PressureModule module, string sn, string swVersion) : this()
+        {
+            ShowModuleInfo(module);
+            InitialSubRanges(module);
+            this.uclbSerialNumber.TailText = sn;
+            this.uclbFirmwareVersion.TailText = swVersion;
+        }
+
+        /// <summary>The differential pair: the modules on ports A and B.</summary>
+        public ModuleInformationForm(DifferentialPressureModule module) : this()
+        {
+            this.ucTitleBar1.Title = StringsManager.GetString("Information_ModuleInfo");
+            this.panelA.Visible = true;
+            // Relayout draws once the form has its window.
+            this.Load += delegate { Relayout(true); };
+        }
+
+        /// <summary>Any other module (current clamp, current output, fieldbus): serial number and firmware.</summary>
+        public ModuleInformationForm(IModule module) : this()
+        {
+            this.ucTitleBar1.Title = StringsManager.GetString("Information_ModuleInfo");
+            this.panelA.Visible = true;
+            this.uclbRange.Visible = this.uclbPressureType.Visible = false;
+            this.uclbSerialNumber.TailText = module.SN;
+            this.uclbFirmwareVersion.TailText = module.SWVersion.ToString();
         }
 
         private void HomeButton_Tapped(object sender, EventArgs e)
@@ -188,8 +209,8 @@ namespace SOLVIZA.UI.Base.ModuleInformation
                 }
                 else
                 {
-                    // Any type other than PressureA is shown as port B.
-                    module = (this._currentType == FunctionType.PressureA ? Entity.ExtPA : Entity.ExtPB);
+                    // Any type other than port A's is shown as port B.
+                    module = (this._currentType == FunctionType.ExternalPressureModuleA ? Entity.ExtPA : Entity.ExtPB);
 
                     this.uclbSerialNumber.TailText = module.SN;
                     this.uclbFirmwareVersion.TailText = module.SWVersion.ToString();

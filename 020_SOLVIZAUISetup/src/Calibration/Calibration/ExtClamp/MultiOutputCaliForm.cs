@@ -8,10 +8,8 @@ using SOLVIZA.Module;
 using SOLVIZA.Module.Base;
 using SOLVIZA.Module.Common;
 using SOLVIZA.Module.CurrentOutput;
-using SOLVIZA.Module.ElectricMeasure;
-using SOLVIZA.Module.ExternalModules;
-using SOLVIZA.Module.IServices;
 using SOLVIZA.Resources;
+using static SOLVIZA.Module.Pressure.ExternalModules;
 using SOLVIZA.UI.Components;
 using SOLVIZA.UI.Components.PopupForms;
 using SOLVIZA.Windows.Forms;
@@ -105,7 +103,7 @@ namespace SOLVIZA.UI.Setup.Calibration.Calibration.ExtClamp
                         // The stored data is filtered by role before it is shown. OEM data is
                         // never shown, factory data is hidden from Operator, and user data is
                         // hidden from Service and Admin.
-                        CO.Commands.GetCalibrationData(this.Role, this.CalItemId, ref historyCal);
+                        CO.Commands.GetCalibrationData(this.Role, this.CalItemId, out historyCal);
                         if (historyCal != null)
                         {
                             if (historyCal.DataType == (byte)CalibrationType.OEM)
