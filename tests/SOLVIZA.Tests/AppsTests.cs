@@ -91,5 +91,21 @@ namespace SOLVIZA.Tests
             Assert.True(pages >= 2);
             Assert.Equal(SOLVIZA.UI.WireHelper.Helper.channelWires[0].Name, caption);
         }
+
+        [Fact]
+        public void TheAgingAppSilencesTheSoundsAndShowsTheBlackScreen()
+        {
+            ApplicationsConfig.AgingEnabled = true;
+            IApplication app = Load("SOLVIZA.App.Aging.Aging");
+            bool shown = false;
+            WhenShown<Form>("BlackForm", black =>
+            {
+                shown = true;
+                black.DialogResult = DialogResult.Cancel;
+            });
+            app.Open();
+            Assert.True(shown);
+            Assert.True(Sound.AgingExecuting);
+        }
     }
 }
