@@ -59,6 +59,9 @@ namespace App.Updater
 
         private void InitializeComponent()
         {
+            // At its Location (the screen's top-left corner unless set), as Windows CE opens it;
+            // set before SuspendLayout creates the window.
+            base.StartPosition = FormStartPosition.Manual;
             this.SuspendLayout();
             base.AutoScaleDimensions = new SizeF(96f, 96f);
             base.AutoScaleMode = AutoScaleMode.Font;

@@ -1184,6 +1184,9 @@ namespace SOLVIZA.Windows.Forms
 
         private void Initialize()
         {
+            // At its Location (the screen's top-left corner unless set), as Windows CE opens it;
+            // set before SuspendLayout creates the window.
+            StartPosition = FormStartPosition.Manual;
             // At run time this reads Handle, which creates the window and subclasses it from
             // inside the constructor.
             SuspendLayout();

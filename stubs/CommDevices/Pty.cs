@@ -30,6 +30,13 @@ namespace CommDevices
 
         /// <summary>Opens a pseudo-terminal and names it as the program's port (e.g. "COM7").</summary>
         public Pty(string portName)
+            : this()
+        {
+            Environment.SetEnvironmentVariable("SOLVIZA_" + portName, DevicePath);
+        }
+
+        /// <summary>Opens a pseudo-terminal that no port of the program names (a cable's other end).</summary>
+        public Pty()
         {
             _Master = posix_openpt(O_RDWR | O_NOCTTY);
             if (_Master < 0 || grantpt(_Master) != 0 || unlockpt(_Master) != 0)
@@ -41,7 +48,6 @@ namespace CommDevices
             tcgetattr(_Slave, termios);
             cfmakeraw(termios);
             tcsetattr(_Slave, 0, termios);
-            Environment.SetEnvironmentVariable("SOLVIZA_" + portName, DevicePath);
         }
 
         /// <summary>Reads what the program wrote; blocks until something comes, 0 once disposed.</summary>

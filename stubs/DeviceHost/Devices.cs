@@ -1,0 +1,113 @@
+// Stand-in of the calibrator's hardware as the device has it at power-on: the device stand-ins on
+// their ports (measure board COM1, HART modem with a field device COM2, source board COM3, a
+// pressure module on port A COM5, a current clamp on port B COM6, the BLE module COM7, the USB
+// function port COM0), each port named to the program by SOLVIZA_COMn. Their readings come from a
+// settings file that a user edits (readings.ini), taken again whenever it changes.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Threading;
+using CommDevices;
+using ElectricBoards;
+using ExternalModuleSim;
+using HartModem;
+using Module = ExternalModuleSim.ExternalModuleSim;
+
+namespace DeviceHost
+{
+    public class Devices : IDisposable
+    {
+        /// <summary>The readings of the measure board's items, by item number (0 V ... 5 pulse).</summary>
+        private static readonly string[] MeasureItems = { "Voltage", "MilliVoltage", "Current", "Frequency", "Switch", "Pulse" };
+
+        public readonly MeasureBoardSim Measure;
+        public readonly SourceBoardSim Source;
+        public readonly HartFieldDevice Hart;
+        public readonly Module PortA, PortB;
+        public readonly Bgm111Module Ble;
+        /// <summary>The PC's end of the USB cable, for a user.</summary>
+        public readonly Cable Usb;
+
+        private readonly string readingsPath;
+        private Dictionary<string, string> readings = new Dictionary<string, string>();
+        private DateTime readAt;
+        private volatile bool stopped;
+
+        /// <summary>Brings the devices up, the PC's end of the USB port at usbLink.</summary>
+        public Devices(string readingsPath, string usbLink)
+        {
+            this.readingsPath = readingsPath;
+            Measure = new MeasureBoardSim();
+            Source = new SourceBoardSim();
+            Hart = new HartFieldDevice();
+            PortA = new Module("COM5", ModuleKind.Pressure);
+            PortB = new Module("COM6", ModuleKind.CurrentClamp);
+            Ble = new Bgm111Module();
+            Usb = new Cable("COM0", usbLink);
+            Follow();
+            new Thread(delegate() { while (!stopped) { Thread.Sleep(100); Follow(); } }) { IsBackground = true, Name = "readings" }.Start();
+        }
+
+        /// <summary>Reads the file again when it changed, and gives each device its reading.</summary>
+        private void Follow()
+        {
+            DateTime changed = File.GetLastWriteTimeUtc(readingsPath);
+            if (changed != readAt)
+            {
+                readAt = changed;
+                readings = Read(readingsPath);
+            }
+            byte item = Measure.Item;
+            if (item < MeasureItems.Length)
+                Measure.Reading = (float)Value("MeasureBoard", MeasureItems[item], Measure.Reading);
+            Measure.DutyCycle = (float)Value("MeasureBoard", "DutyCycle", Measure.DutyCycle);
+            PortA.Pressure = Value("PressureModule", "Pressure", PortA.Pressure);
+            string unit;
+            if (readings.TryGetValue("PressureModule.Unit", out unit))
+                PortA.PressureUnit = unit;
+            PortB.Current = Value("CurrentClamp", "Current", PortB.Current);
+            Hart.PV = (float)Value("HartDevice", "PV", Hart.PV);
+        }
+
+        private double Value(string section, string key, double unchanged)
+        {
+            string text;
+            double value;
+            return readings.TryGetValue(section + "." + key, out text)
+                && double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out value) ? value : unchanged;
+        }
+
+        /// <summary>"[Section]" lines and "Key = value" lines under them; ";" starts a comment.</summary>
+        private static Dictionary<string, string> Read(string path)
+        {
+            Dictionary<string, string> values = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+            if (!File.Exists(path))
+                return values;
+            string section = string.Empty;
+            foreach (string raw in File.ReadAllLines(path))
+            {
+                int comment = raw.IndexOf(';');
+                string line = (comment >= 0 ? raw.Substring(0, comment) : raw).Trim();
+                int equals = line.IndexOf('=');
+                if (line.StartsWith("[") && line.EndsWith("]"))
+                    section = line.Substring(1, line.Length - 2).Trim();
+                else if (equals > 0)
+                    values[section + "." + line.Substring(0, equals).Trim()] = line.Substring(equals + 1).Trim();
+            }
+            return values;
+        }
+
+        public void Dispose()
+        {
+            stopped = true;
+            Usb.Dispose();
+            Ble.Dispose();
+            PortB.Dispose();
+            PortA.Dispose();
+            Hart.Dispose();
+            Source.Dispose();
+            Measure.Dispose();
+        }
+    }
+}
