@@ -22,10 +22,16 @@ namespace DeviceHost
         {
             device = new Pty(portName);
             this.link = link;
-            File.Delete(link);
-            symlink(user.DevicePath, link);
+            Expose(user, link);
             new Thread(delegate() { Copy(user, device); }) { IsBackground = true }.Start();
             new Thread(delegate() { Copy(device, user); }) { IsBackground = true }.Start();
+        }
+
+        /// <summary>Makes the path a link to the terminal's far end, where a user opens it.</summary>
+        internal static void Expose(Pty terminal, string link)
+        {
+            File.Delete(link);
+            symlink(terminal.DevicePath, link);
         }
 
         /// <summary>The terminal a user opens (the link points at it).</summary>

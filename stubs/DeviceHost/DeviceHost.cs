@@ -17,9 +17,9 @@ namespace DeviceHost
             // The program's folders (FlashDisk/SOLVIZA, SD Card) are under the working folder.
             string folder = AppDomain.CurrentDomain.BaseDirectory;
             Directory.SetCurrentDirectory(folder);
-            using (Devices devices = new Devices(Path.Combine(folder, "readings.ini"), Path.Combine(folder, "usb")))
+            using (Devices devices = new Devices(Path.Combine(folder, "readings.ini"), Path.Combine(folder, "usb"), Path.Combine(folder, "ble")))
             {
-                Console.WriteLine("readings: {0}; USB port: {1} ({2})", Path.Combine(folder, "readings.ini"), Path.Combine(folder, "usb"), devices.Usb.DevicePath);
+                Console.WriteLine("readings: {0}; USB port: {1}; BLE: {2}", Path.Combine(folder, "readings.ini"), Path.Combine(folder, "usb"), Path.Combine(folder, "ble"));
                 Assembly program = Assembly.LoadFrom(Path.Combine(folder, args.Length > 0 ? args[0] : "SOLVIZA.exe"));
                 MethodInfo main = program.EntryPoint;
                 object result = main.Invoke(null, main.GetParameters().Length == 0 ? null : new object[] { args.Skip(1).ToArray() });

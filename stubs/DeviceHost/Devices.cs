@@ -1,8 +1,9 @@
 // Stand-in of the calibrator's hardware as the device has it at power-on: the device stand-ins on
 // their ports (measure board COM1, HART modem with a field device COM2, source board COM3, a
 // pressure module on port A COM5, a current clamp on port B COM6, the BLE module COM7, the USB
-// function port COM0), each port named to the program by SOLVIZA_COMn. Their readings come from a
-// settings file that a user edits (readings.ini), taken again whenever it changes.
+// function port COM0), each port named to the program by SOLVIZA_COMn, and a user's ends of the
+// USB port and of the BLE link. Their readings come from a settings file that a user edits
+// (readings.ini), taken again whenever it changes.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -26,16 +27,17 @@ namespace DeviceHost
         public readonly HartFieldDevice Hart;
         public readonly Module PortA, PortB;
         public readonly Bgm111Module Ble;
-        /// <summary>The PC's end of the USB cable, for a user.</summary>
+        /// <summary>The PC's end of the USB cable and a phone on the BLE link, for a user.</summary>
         public readonly Cable Usb;
+        public readonly BleClient Phone;
 
         private readonly string readingsPath;
         private Dictionary<string, string> readings = new Dictionary<string, string>();
         private DateTime readAt;
         private volatile bool stopped;
 
-        /// <summary>Brings the devices up, the PC's end of the USB port at usbLink.</summary>
-        public Devices(string readingsPath, string usbLink)
+        /// <summary>Brings the devices up, the PC's end of the USB port at usbLink, a phone's at bleLink.</summary>
+        public Devices(string readingsPath, string usbLink, string bleLink)
         {
             this.readingsPath = readingsPath;
             Measure = new MeasureBoardSim();
@@ -45,6 +47,7 @@ namespace DeviceHost
             PortB = new Module("COM6", ModuleKind.CurrentClamp);
             Ble = new Bgm111Module();
             Usb = new Cable("COM0", usbLink);
+            Phone = new BleClient(Ble, bleLink);
             Follow();
             new Thread(delegate() { while (!stopped) { Thread.Sleep(100); Follow(); } }) { IsBackground = true, Name = "readings" }.Start();
         }
@@ -102,6 +105,7 @@ namespace DeviceHost
         {
             stopped = true;
             Usb.Dispose();
+            Phone.Dispose();
             Ble.Dispose();
             PortB.Dispose();
             PortA.Dispose();

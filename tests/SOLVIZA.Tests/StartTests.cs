@@ -26,7 +26,7 @@ namespace SOLVIZA.Tests
         private static Devices Start()
         {
             File.WriteAllText(Readings, "[MeasureBoard]\nVoltage = 3.5 ; V\n");
-            return new Devices(Readings, Link);
+            return new Devices(Readings, Link, Path.GetFullPath("start-ble"));
         }
 
         [Fact]
