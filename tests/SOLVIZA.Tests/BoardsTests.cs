@@ -5,8 +5,10 @@ using System.Threading;
 using ElectricBoards;
 using SOLVIZA.Module.Base;
 using SOLVIZA.Module.ChannelConfigs;
+using SOLVIZA.Module.Common;
 using SOLVIZA.Module.ElectricS;
 using SOLVIZA.Module.ElectricS.Channels;
+using XmasCE.Application.Core;
 using Xunit;
 
 namespace SOLVIZA.Tests
@@ -52,6 +54,30 @@ namespace SOLVIZA.Tests
             Assert.True(WaitFor(() => Math.Abs(channel.PV.Value - 12.5) < 1e-6, 5000), "PV " + channel.PV.Value);
             Board.Reading = 12.25f;
             Assert.True(WaitFor(() => Math.Abs(channel.PV.Value - 12.25) < 1e-6, 5000), "PV " + channel.PV.Value);
+        }
+
+        [Fact]
+        public void AUserCalibrationIsKeptReadBackAndCorrectsTheOutputUntilCleared()
+        {
+            Assert.True(Started, "ES status " + ElectricityS.Entity.ModuleStatus);
+            Assert.True(ElectricityS.Entity.LoadChannel(FunctionType.ElectricS_Current));
+            ElectricSChannel channel = ElectricityS.Entity.CurrentChannel;
+            byte item = channel.ItemCode;
+            // 20 mA asked put out 20.2 mA: the board now asks less to put out the target.
+            var written = new CalibrationData(item, 70, 2, new float[] { 0, 20 }, new float[] { 0, 20.2f }, new DateTime(2026, 12, 18));
+            Assert.True(ElectricityS.Commands.SetCalibrationData(CalibrationRole.User, written));
+            CalibrationData read;
+            Assert.True(ElectricityS.Commands.GetCalibrationData(CalibrationRole.User, item, out read));
+            Assert.Equal(written.ActualsPoints, read.ActualsPoints);
+            Assert.Equal(written.CalibrationDate, read.CalibrationDate);
+
+            Assert.True(channel.StartOutput(12.5));
+            Assert.True(WaitFor(() => Math.Abs(channel.PV.Value - 12.5 * 20 / 20.2) < 1e-4, 5000), "PV " + channel.PV.Value);
+
+            Assert.True(ElectricityS.Commands.ClearCalibrationData(CalibrationRole.User, item));
+            Assert.False(ElectricityS.Commands.GetCalibrationData(CalibrationRole.User, item, out read));
+            Assert.True(channel.StartOutput(12.5));
+            Assert.True(WaitFor(() => Math.Abs(channel.PV.Value - 12.5) < 1e-6, 5000), "PV " + channel.PV.Value);
         }
 
         [Fact]
