@@ -88,6 +88,100 @@ namespace SOLVIZA.Tests
             WaitForPV(pm, 2);
             Assert.True(pm.Zero());
             Assert.Contains("W:OZERO:0:", PortA.Commands.ToArray());
+            // The module reads the zeroed pressure as 0 until the zero is cancelled.
+            WaitForPV(pm, 0);
+            PortA.Pressure = 5;
+            WaitForPV(pm, 3);
+            Assert.True(pm.CancelZero());
+            WaitForPV(pm, 5);
+        }
+
+        [Fact]
+        public void ACalibrationSubmittedIsReadBackAndCorrectsTheReadingUntilRestored()
+        {
+            PressureModule pm = PressureOnA(100);
+            PModuleCommands commands = pm.PMCommands;
+            Assert.True(commands.CalStart(pm.Model, CalibrationRole.User));
+            Assert.True(commands.CalMidpointRetries(pm, pm.Model, CalibrationRole.User, pm.PUnit, 0, 0.5f));
+            Assert.True(commands.CalHighpointRetries(pm, pm.Model, CalibrationRole.User, pm.PUnit, 700, 693));
+            // Until it is submitted the module reads the pressure as it is.
+            WaitForPV(pm, 100);
+            Assert.True(commands.CalSubmit(pm.Model, CalibrationRole.User));
+            Assert.True(commands.SetCalDate(CalibrationRole.User, "2026-12-18"));
+
+            float reference, reading;
+            Assert.True(commands.CDPM_GetCalHighpoint(CalibrationRole.User, out reference, out reading));
+            Assert.Equal(700, reference);
+            Assert.Equal(693, reading);
+            bool manufacturer, user;
+            int count;
+            Assert.True(commands.GetCalState(out manufacturer, out user, out count));
+            Assert.True(user && !manufacturer && count == 2);
+            string date;
+            Assert.True(commands.GetCalDate(pm.Model, pm.SWVersion, CalibrationRole.User, out date));
+            Assert.Equal("2026-12-18", date);
+            Assert.True(WaitFor(() => Math.Abs(pm.PV.Value - (100 - 0.5) * 700 / 692.5) < 1e-3, 5000), "PV " + pm.PV.Value);
+
+            Assert.True(commands.Restore(pm.Model, pm.SWVersion, CalibrationRole.User));
+            Assert.True(commands.GetCalState(out manufacturer, out user, out count));
+            Assert.False(user);
+            WaitForPV(pm, 100);
+        }
+
+        [Fact]
+        public void TheModuleKeepsItsWorkModeRangeAndRateAndReadsByThem()
+        {
+            PressureModule pm = PressureOnA(50);
+            PortA.Temperature = 31.25;
+            PModuleCommands commands = pm.PMCommands;
+            float temperature, pv;
+            string unit;
+            Assert.True(commands.GetModuleTemperature(out temperature));
+            Assert.Equal(31.25f, temperature);
+
+            PressureType mode;
+            Assert.True(commands.SetQuartzSensorWorkMode(PressureType.Absolute));
+            Assert.True(commands.GetQuartzSensorWorkMode(out mode));
+            Assert.Equal(PressureType.Absolute, mode);
+            Assert.True(commands.ReadPV(out pv, out unit));
+            Assert.Equal(50 + 101.325f, pv, 3);
+            Assert.True(commands.SetQuartzSensorWorkMode(PressureType.Gauge));
+
+            string range = PortA.PressureRange;
+            PortA.PressureRange = "0KPA:100KPA:G:0.02%;0KPA:700KPA:G:0.02%";
+            try
+            {
+                int index;
+                float lower, upper;
+                int unitId;
+                string accuracy;
+                Assert.True(commands.SetTargetIndexRange(1));
+                Assert.False(commands.SetTargetIndexRange(2));
+                Assert.True(commands.GetCurrentRangeIndex(out index));
+                Assert.Equal(1, index);
+                Assert.True(commands.GetRange(out lower, out upper, out unitId, out mode, out accuracy));
+                Assert.Equal(700, upper);
+
+                // Ranging itself, the module reads in the smallest range that holds the pressure.
+                Assert.True(commands.SetDualRangeModuleAutoRangeEnable(true));
+                Assert.True(commands.GetMultiRangesEnable());
+                Assert.True(commands.GetCurrentRangeIndex(out index));
+                Assert.Equal(0, index);
+                PortA.Pressure = 300;
+                Assert.True(commands.GetCurrentRangeIndex(out index));
+                Assert.Equal(1, index);
+                Assert.True(commands.SetDualRangeModuleAutoRangeEnable(false));
+                Assert.False(commands.GetMultiRangesEnable());
+            }
+            finally
+            {
+                PortA.PressureRange = range;
+            }
+
+            int rate;
+            Assert.True(commands.SetMeasurementSpeed(8, pm.Model, pm.SWVersion));
+            Assert.True(commands.GetMeasurementSpeed(out rate));
+            Assert.Equal(8, rate);
         }
 
         [Fact]
@@ -145,6 +239,26 @@ namespace SOLVIZA.Tests
             Assert.True(WaitFor(() => clamp.ModuleStatus == ModuleStatus.Online, 15000), "status " + clamp.ModuleStatus);
             Assert.Equal(FunctionType.ExternalCurrentClampB, ExternalModules.Entity.ExtB_Online_Type);
             Assert.True(WaitFor(() => Math.Abs(clamp.PV.Value - 12.5) < 1e-6, 5000), "PV " + clamp.PV.Value + " " + clamp.PV.Unit);
+            Assert.Equal(12.5, clamp.SensorRawVar.Value, 6);
+
+            // The zero, a calibration of the range and the refresh rate are kept and change what it reports.
+            Assert.True(clamp.Zero());
+            Assert.True(WaitFor(() => Math.Abs(clamp.PV.Value) < 1e-6, 5000), "PV " + clamp.PV.Value);
+            Assert.True(clamp.CancelZero());
+            var written = new CalibrationData(clamp.CurrentRange, 0, 2, new float[] { 4, 20 }, new float[] { 4, 19.6f }, new DateTime(2026, 12, 18));
+            Assert.True(clamp.CClampCommands.SetCalibrationData(CalibrationRole.User, written));
+            CalibrationData read;
+            Assert.True(clamp.CClampCommands.GetCalibrationData(CalibrationRole.User, clamp.CurrentRange, out read));
+            Assert.Equal(written.ActualsPoints, read.ActualsPoints);
+            double calibrated = 4 + (12.5 - 4) * 16 / 15.6;
+            Assert.True(WaitFor(() => Math.Abs(clamp.PV.Value - calibrated) < 1e-4, 5000), "PV " + clamp.PV.Value);
+            Assert.True(clamp.CClampCommands.ClearCalibrationData(CalibrationRole.User, clamp.CurrentRange));
+            Assert.False(clamp.CClampCommands.GetCalibrationData(CalibrationRole.User, clamp.CurrentRange, out read));
+            Assert.True(WaitFor(() => Math.Abs(clamp.PV.Value - 12.5) < 1e-6, 5000), "PV " + clamp.PV.Value);
+            byte period, count;
+            Assert.True(clamp.CClampCommands.SetDataRefreshRate(5, 3));
+            Assert.True(clamp.CClampCommands.GetDataRefreshRate(out period, out count));
+            Assert.Equal(new byte[] { 5, 3 }, new[] { period, count });
             PortB.Kind = ModuleKind.None;
             Assert.True(WaitFor(() => clamp.ModuleStatus != ModuleStatus.Online, 10000));
         }
@@ -164,6 +278,29 @@ namespace SOLVIZA.Tests
             // After the last point the auto step pauses on it.
             Assert.True(WaitFor(() => cop.OutputManagerEntity.Type == SOLVIZA.Module.Output.OutputType.AutoStepPause, 5000));
             cop.OutputManagerEntity.StopAutoStep();
+            PortB.Kind = ModuleKind.None;
+        }
+
+        [Fact]
+        public void ACalibrationOfTheCurrentOutputModuleIsReadBackAndShapesItsOutput()
+        {
+            PortB.Kind = ModuleKind.CurrentOutput;
+            CurrentOutputModule cop = ExternalModules.Entity.ExtCOB;
+            Assert.True(WaitFor(() => cop.ModuleStatus == ModuleStatus.Online, 15000), "status " + cop.ModuleStatus);
+            // 20 mA asked put out 20.4 mA: the module now asks less to put out the target.
+            var written = new CalibrationData(0, 0, 2, new float[] { 4, 20 }, new float[] { 4, 20.4f }, new DateTime(2026, 12, 18));
+            Assert.True(cop.Commands.SetCalibrationData(CalibrationRole.Factory, written));
+            CalibrationData read;
+            Assert.True(cop.Commands.GetCalibrationData(CalibrationRole.Factory, 0, out read));
+            Assert.Equal(written.CalibrationPoints, read.CalibrationPoints);
+            Assert.True(cop.StartOutput(12));
+            double output = 4 + (12 - 4) * 16 / 16.4;
+            Assert.True(WaitFor(() => Math.Abs(PortB.Output - output) < 1e-4 && Math.Abs(cop.PV.Value - output) < 1e-4, 5000), "PV " + cop.PV.Value);
+
+            Assert.True(cop.Commands.ClearCalibrationData(CalibrationRole.Factory, 0));
+            Assert.False(cop.Commands.GetCalibrationData(CalibrationRole.Factory, 0, out read));
+            Assert.True(cop.StartOutput(12));
+            Assert.True(WaitFor(() => Math.Abs(cop.PV.Value - 12) < 1e-6, 5000), "PV " + cop.PV.Value);
             PortB.Kind = ModuleKind.None;
         }
     }
