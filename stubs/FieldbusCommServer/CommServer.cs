@@ -2,7 +2,10 @@
 // requests of SOLVIZA.Module.Fieldbus (one line "Method\targ..." -> "rc\tvalue...") from the
 // simulated Segment. It does the module's work on that segment: the stack configuration decides
 // which addresses a search reaches, address and tag changes move devices, writes change
-// parameters, trims change the process value, and errors come back as the server's codes.
+// parameters, trims change the process value, and errors come back as the server's codes. On a
+// HART loop of the module it answers the identity (0x11) of the field device at an address and
+// of the host on its loop. A firmware download is checked (a 144-byte header, then blocks
+// numbered from 1 in order, at most 136 bytes each, ended at the last one) and the image kept.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -21,7 +24,7 @@ namespace FieldbusCommServer
         public const short Ok = 0, InvalidParam = 1, NotInitialized = 2, NotConnected = 3, ParamNotFound = 4,
             WriteRejected = 5, OutOfRange = 6, MethodNotSupported = 7, FirmwareError = 8, NoResponse = 17,
             DeviceNotFound = 27, DDNotFound = 40, PartialDD = 41;
-        private const int FF = 1, PA = 2;
+        private const int FF = 1, PA = 2, HART = 3;
 
         public Segment Segment { get; set; }
         public int Port { get { return ((IPEndPoint)listener.LocalEndpoint).Port; } }
@@ -34,6 +37,7 @@ namespace FieldbusCommServer
         private readonly HashSet<byte> connected = new HashSet<byte>();
         private readonly HashSet<int> methodStarted = new HashSet<int>();
         private List<byte> firmware;
+        private uint firmwareBlocks;
 
         /// <summary>A server on a port of this machine (0: any free port) for the segment.</summary>
         public CommServer(int port, Segment segment)
@@ -143,16 +147,26 @@ namespace FieldbusCommServer
                 case "Clear": return Clear(byte.Parse(a[1]));
                 case "Online": return Reach(int.Parse(a[1]), byte.Parse(a[2])) == null ? NoResponse : Ok;
                 case "Connect": return Connect(int.Parse(a[1]), byte.Parse(a[2]));
-                case "HartInfo": return DeviceNotFound;
-                case "FwInit": firmware = new List<byte>(); return Hex(a[2]).Length == 144 ? Ok : FirmwareError;
+                case "HartInfo": return HartInfo(int.Parse(a[1]), byte.Parse(a[2]), byte.Parse(a[3]), answer);
+                case "FwInit":
+                    byte[] header = Hex(a[2]);
+                    firmware = header.Length == 144 ? new List<byte>(header) : null;
+                    firmwareBlocks = 0;
+                    return firmware != null ? Ok : FirmwareError;
                 case "FwBlock":
-                    // Blocks come in order, numbered (FF) or by offset (PA): the number is not checked.
-                    if (firmware == null)
+                    byte[] block = Hex(a[2]);
+                    if (firmware == null || uint.Parse(a[1]) != firmwareBlocks + 1 || block.Length == 0 || block.Length > 136)
+                    {
+                        firmware = null;
                         return FirmwareError;
-                    firmware.AddRange(Hex(a[2]));
+                    }
+                    firmware.AddRange(block);
+                    firmwareBlocks++;
                     return Ok;
                 case "FwTerm":
-                    short result = firmware != null && firmware.Count > 0 ? Ok : FirmwareError;
+                    short result = firmware != null && firmwareBlocks > 0 && uint.Parse(a[1]) == firmwareBlocks ? Ok : FirmwareError;
+                    if (result == Ok)
+                        Segment.Firmware = firmware.ToArray();
                     firmware = null;
                     return result;
             }
@@ -203,18 +217,18 @@ namespace FieldbusCommServer
             return Ok;
         }
 
-        /// <summary>The device at an address that the stack reaches, or null.</summary>
+        /// <summary>The device at an address that the stack reaches (a HART loop needs no stack), or null.</summary>
         private SimDevice Reach(int bus, byte address)
         {
-            if (bus != stackBus)
+            if (bus != stackBus && bus != HART)
                 return null;
-            bool polled = bus == FF ? address < firstUnpolled || address >= firstUnpolled + numUnpolled : address <= highestAddress;
+            bool polled = bus == FF ? address < firstUnpolled || address >= firstUnpolled + numUnpolled : bus == HART || address <= highestAddress;
             return polled ? Segment.Devices.FirstOrDefault(d => d.Bus == bus && d.Address == address && d.Online) : null;
         }
 
         private short Search(int bus, byte address, List<string> answer)
         {
-            if (serialPort == 0 || bus != stackBus)
+            if (serialPort == 0 || (bus != stackBus && bus != HART))
                 return NotInitialized;
             if (address != 0)
                 return Reach(bus, address) == null ? DeviceNotFound : Ok;
@@ -230,6 +244,27 @@ namespace FieldbusCommServer
             if (device == null)
                 return DeviceNotFound;
             answer.AddRange(new[] { device.Id, device.Tag, device.ManufacturerId.ToString("X4"), device.IdentNumber.ToString("X4") });
+            return Ok;
+        }
+
+        /// <summary>
+        /// The identity (command 0x11) of the HART device at the address and of the host on its
+        /// loop: address, manufacturer, device type and device id of each, host first.
+        /// </summary>
+        private short HartInfo(int bus, byte address, byte command, List<string> answer)
+        {
+            if (serialPort == 0)
+                return NotInitialized;
+            if (bus != HART)
+                return InvalidParam;
+            if (command != 0x11)
+                return MethodNotSupported;
+            SimDevice device = Reach(HART, address);
+            if (device == null)
+                return DeviceNotFound;
+            for (int i = 0; i < 4; i++)
+                answer.Add(i < device.Host.Count ? device.Host[i] : string.Empty);
+            answer.AddRange(new[] { device.Address.ToString(), device.ManufacturerId.ToString("X4"), device.IdentNumber.ToString("X4"), device.Id });
             return Ok;
         }
 

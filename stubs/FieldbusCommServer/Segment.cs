@@ -38,6 +38,8 @@ namespace FieldbusCommServer
         public string Id = string.Empty;
         public string Tag = string.Empty;
         public ushort ManufacturerId, IdentNumber;
+        /// <summary>HART: the host on the device's loop (address, manufacturer, device type, device id).</summary>
+        public List<string> Host = new List<string>();
         public bool Online = true;
         /// <summary>"", "generic" (only a generic DD is found) or "none" (no DD).</summary>
         public string DD = string.Empty;
@@ -58,10 +60,13 @@ namespace FieldbusCommServer
     {
         public string FFVersion = "FF H1 Stack 1.00.000", PAVersion = "PA Stack 1.00.000", SerialNumber = "0", HardwareVersion = "1.0";
         public List<SimDevice> Devices = new List<SimDevice>();
+        /// <summary>The firmware image (header and blocks) last loaded into the module; null until one is.</summary>
+        public byte[] Firmware;
 
         /// <summary>
         /// Reads a segment file: [Module] with FFVersion, PAVersion, SN, HW; one section a device,
-        /// "[FF 20]" or "[PA 5]", with Id, Tag, Manufacturer, Ident (hex), Online, DD, Process and
+        /// "[FF 20]", "[PA 5]" or "[HART 0]", with Id, Tag, Manufacturer, Ident (hex), Host (HART:
+        /// address,manufacturer,device type,device id of the host on its loop), Online, DD, Process and
         /// Blocks (names separated by ','), Method.N=type,name,pv,lrv,urv,control, and for each
         /// parameter P.NAME=value|unit|unit code|type|access|store|size|index|label, its labels
         /// E.NAME=value=label;... and relations R.NAME=NAME|NAME.
@@ -81,7 +86,7 @@ namespace FieldbusCommServer
                     device = null;
                     if (head.Length == 2)
                     {
-                        device = new SimDevice { Bus = head[0] == "PA" ? 2 : 1, Address = byte.Parse(head[1]) };
+                        device = new SimDevice { Bus = head[0] == "PA" ? 2 : head[0] == "HART" ? 3 : 1, Address = byte.Parse(head[1]) };
                         segment.Devices.Add(device);
                     }
                     continue;
@@ -122,6 +127,7 @@ namespace FieldbusCommServer
                 case "Manufacturer": device.ManufacturerId = ushort.Parse(value, NumberStyles.HexNumber); return;
                 case "Ident": device.IdentNumber = ushort.Parse(value, NumberStyles.HexNumber); return;
                 case "Online": device.Online = value != "0"; return;
+                case "Host": device.Host = value.Split(',').Select(s => s.Trim()).ToList(); return;
                 case "DD": device.DD = value; return;
                 case "Process": device.Process = list.ToList(); return;
                 case "Blocks": device.Blocks = list.ToList(); return;

@@ -9,7 +9,8 @@ namespace SOLVIZA.Tests
 {
     /// <summary>
     /// FieldbusService and its IPC against the comm server stand-in with the segment it ships
-    /// (FieldbusSegment.ini: FF devices PT-101 at 20 and TT-201 at 21, PA device PT-PA-5 at 5).
+    /// (FieldbusSegment.ini: FF devices PT-101 at 20 and TT-201 at 21, PA device PT-PA-5 at 5, a HART
+    /// device at 0).
     /// </summary>
     public class FieldbusTests : IDisposable
     {
@@ -209,7 +210,9 @@ namespace SOLVIZA.Tests
         {
             string folder = Path.Combine(Path.GetTempPath(), "FieldbusFirmwareTest");
             Directory.CreateDirectory(folder);
-            File.WriteAllBytes(Path.Combine(folder, "2.01.005.bin"), new byte[144 + 300]);
+            byte[] image = new byte[144 + 300];
+            new Random(5).NextBytes(image);
+            File.WriteAllBytes(Path.Combine(folder, "2.01.005.bin"), image);
             File.WriteAllBytes(Path.Combine(folder, "broken.bin"), new byte[100]);
             var versions = FieldbusFirmwareUpdate.GetFieldbusFirmwareVersionInfo(FieldbusFirmwareUpdate.GetFieldbusFirmwarePathList(folder));
             Assert.Equal(new[] { "2.01.005", "broken" }, versions.Keys);
@@ -218,7 +221,31 @@ namespace SOLVIZA.Tests
             Assert.Equal(0, FieldbusFirmwareUpdate.CommModuleFirmwareUpdate(5, versions["2.01.005"]));
             Assert.Equal(100, FieldbusFirmwareUpdate.CommModuleGetFirmwareUpdateProgress());
             Assert.False(FieldbusService.FFProtocolStackConfigFlag);
+            Assert.Equal(image, server.Segment.Firmware);
             Assert.Equal((short)HCI_ERR_CODE.HCI_ERR_FIRMWARE, FieldbusFirmwareUpdate.CommModuleFirmwareUpdate(5, versions["broken"]));
+
+            // A block out of order, or an end at another block, fails the download.
+            byte[] header = new byte[144];
+            Assert.Equal(0, FieldbusIpcApi.CommModuleFirmwareInitDownload(FieldbusType.FF, header));
+            Assert.Equal((short)HCI_ERR_CODE.HCI_ERR_FIRMWARE, FieldbusIpcApi.CommModuleFirmwareDownload(2, image, 136));
+            Assert.Equal(0, FieldbusIpcApi.CommModuleFirmwareInitDownload(FieldbusType.FF, header));
+            Assert.Equal(0, FieldbusIpcApi.CommModuleFirmwareDownload(1, image, 136));
+            Assert.Equal((short)HCI_ERR_CODE.HCI_ERR_FIRMWARE, FieldbusIpcApi.CommModuleFirmwareTermDownload(2));
+            Assert.Equal(image, server.Segment.Firmware);
+        }
+
+        [Fact]
+        public void TheHostAndTheSlaveOfAHartLoopAreReadByAddress()
+        {
+            Assert.Equal(0, FieldbusService.FieldbusClientIpcCreateProc());
+            Assert.True(FieldbusService.FieldbusCommModuleInit(5));
+            string[] info = null;
+            Assert.Equal(0, FieldbusService.SearchForProcessJob.GetHartProcessInfo(0x11, ref info, FieldbusType.HART, 0));
+            Assert.Equal(new[] { "1", "0011", "0001", "00F00D", "0", "0026", "2617", "0A1B2C" }, info);
+            info = null;
+            Assert.Equal((short)HCI_ERR_CODE.HCI_ERR_DEVICE_NOT_FOUND, FieldbusService.SearchForProcessJob.GetHartProcessInfo(0x11, ref info, FieldbusType.HART, 1));
+            Assert.Equal((short)HCI_ERR_CODE.HCI_ERR_INVALID_PARAM, FieldbusService.SearchForProcessJob.GetHartProcessInfo(0x11, ref info, FieldbusType.FF, 0));
+            Assert.Null(info);
         }
 
         [Fact]
