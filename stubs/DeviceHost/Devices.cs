@@ -19,9 +19,6 @@ namespace DeviceHost
 {
     public class Devices : IDisposable
     {
-        /// <summary>The readings of the measure board's items, by item number (0 V ... 5 pulse).</summary>
-        private static readonly string[] MeasureItems = { "Voltage", "MilliVoltage", "Current", "Frequency", "Switch", "Pulse" };
-
         public readonly MeasureBoardSim Measure;
         public readonly SourceBoardSim Source;
         public readonly HartFieldDevice Hart;
@@ -49,21 +46,23 @@ namespace DeviceHost
             Usb = new Cable("COM0", usbLink);
             Phone = new BleClient(Ble, bleLink);
             Follow();
-            new Thread(delegate() { while (!stopped) { Thread.Sleep(100); Follow(); } }) { IsBackground = true, Name = "readings" }.Start();
+            new Thread(delegate() { while (!stopped) { Thread.Sleep(500); Follow(); } }) { IsBackground = true, Name = "readings" }.Start();
         }
 
         /// <summary>Reads the file again when it changed, and gives each device its reading.</summary>
         private void Follow()
         {
             DateTime changed = File.GetLastWriteTimeUtc(readingsPath);
-            if (changed != readAt)
-            {
-                readAt = changed;
-                readings = Read(readingsPath);
-            }
-            byte item = Measure.Item;
-            if (item < MeasureItems.Length)
-                Measure.Reading = (float)Value("MeasureBoard", MeasureItems[item], Measure.Reading);
+            if (changed == readAt)
+                return;
+            readAt = changed;
+            readings = Read(readingsPath);
+            Measure.Voltage = (float)Value("MeasureBoard", "Voltage", Measure.Voltage);
+            Measure.MilliVoltage = (float)Value("MeasureBoard", "MilliVoltage", Measure.MilliVoltage);
+            Measure.Current = (float)Value("MeasureBoard", "Current", Measure.Current);
+            Measure.Frequency = (float)Value("MeasureBoard", "Frequency", Measure.Frequency);
+            Measure.Switch = (float)Value("MeasureBoard", "Switch", Measure.Switch);
+            Measure.Pulse = (float)Value("MeasureBoard", "Pulse", Measure.Pulse);
             Measure.DutyCycle = (float)Value("MeasureBoard", "DutyCycle", Measure.DutyCycle);
             PortA.Pressure = Value("PressureModule", "Pressure", PortA.Pressure);
             string unit;
