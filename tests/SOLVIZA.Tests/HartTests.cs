@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using HartModem;
 using SOLVIZA.FieldBus.HART;
 using SOLVIZA.FieldBus.HART.DataLink;
@@ -74,6 +75,79 @@ namespace SOLVIZA.Tests
             Param tag = device.FindParam("Tag");
             Assert.True(device.SendCommand(tag.ReadCommand).IsNoError);
             Assert.Equal("TT-7", tag.ToString());
+
+            // Its writes (18, 17, 34, 19) are kept: the reads after them (13, 12, 15, 16) give them back.
+            string[] names = { "Tag", "Message", "Damping", "FinalAssamblyNumber" };
+            object[] values = { "TT-8", "CHECKED 12/2026", 2.5f, 4711 };
+            for (int i = 0; i < names.Length; i++)
+            {
+                Param param = device.FindParam(names[i]);
+                Assert.True(param.SetValue(values[i]));
+                Assert.True(device.SendCommand(param.WriteCommand).IsNoError);
+            }
+            foreach (string name in names.Concat(new[] { "SensorUpperLimit" }))
+                Assert.True(device.SendCommand(device.FindParam(name).ReadCommand).IsNoError);
+            Assert.Equal(new[] { "TT-8", "CHECKED 12/2026", "2.5", "4711", "20" }, names.Concat(new[] { "SensorUpperLimit" }).Select(n => device.FindParam(n).ToString()));
+        }
+
+        /// <summary>
+        /// The loop current follows the PV through the range, holds a fixed current while one is
+        /// set (the loop test's FixedCurrent), and stays at 4 mA once a polling address other
+        /// than 0 puts the device in multidrop.
+        /// </summary>
+        [Fact]
+        public void TheLoopCurrentFollowsThePVAndTheRangeOrTheFixedCurrent()
+        {
+            field.PV = 5f;
+            HartDDDevice device = Connect();
+            Param current = device.FindParam("LoopCurrent"), urv = device.FindParam("URV"), fixedCurrent = device.FindParam("FixedCurrent");
+            Func<float> read = () =>
+            {
+                Assert.True(device.SendCommand(current.ReadCommand).IsNoError);
+                return device.iLoop_Current.Value;
+            };
+            Assert.Equal(12f, read());
+
+            Assert.True(device.SendCommand(urv.ReadCommand).IsNoError);
+            urv.SetValue(20f);
+            Assert.True(device.SendCommand(urv.WriteCommand).IsNoError);
+            Assert.Equal(8f, read());
+
+            fixedCurrent.SetValue(20f);
+            Assert.True(device.SendCommand(fixedCurrent.WriteCommand).IsNoError);
+            field.PV = 15f;
+            Assert.Equal(20f, read());
+            fixedCurrent.SetValue(0f);
+            Assert.True(device.SendCommand(fixedCurrent.WriteCommand).IsNoError);
+            Assert.Equal(16f, read());
+
+            Assert.True(device.SendCommand(6, new byte[] { 5 }).IsNoError);
+            Assert.Equal(4f, read());
+            Assert.Null(hart.StartPolling((byte)3));
+            Assert.NotNull(hart.StartPolling((byte)5));
+        }
+
+        /// <summary>
+        /// The zero trim (43) zeroes the PV the device reports; the loop current trims (45, 46)
+        /// need the loop held at their point and then correct the current that flows.
+        /// </summary>
+        [Fact]
+        public void TheTrimsCorrectThePVAndTheLoopCurrent()
+        {
+            field.PV = 0.2f;
+            HartDDDevice device = Connect();
+            Param pv = device.FindParam("PV"), fixedCurrent = device.FindParam("FixedCurrent"), zero = device.FindParam("LoopCurrentZero");
+            Assert.True(device.SendCommand(device.FindParam("PressureZero").WriteCommand).IsNoError);
+            Assert.True(device.SendCommand(pv.ReadCommand).IsNoError);
+            Assert.Equal(0.0, double.Parse(pv.ToString()));
+
+            zero.SetValue(4.2f);
+            Assert.Equal(9, device.SendCommand(zero.WriteCommand).ResponseCode);
+            fixedCurrent.SetValue(4f);
+            Assert.True(device.SendCommand(fixedCurrent.WriteCommand).IsNoError);
+            Assert.True(device.SendCommand(zero.WriteCommand).IsNoError);
+            // 4.2 mA measured where 4 were held: the output is lowered by the excess.
+            Assert.Equal(3.8f, field.AnalogOutput, 4);
         }
 
         [Fact]
