@@ -17,8 +17,8 @@ using Xunit;
 namespace SOLVIZA.Tests
 {
     /// <summary>
-    /// The DD menu screens (041) over SDCModule and the stand-in engine, with the HART device of
-    /// SDCModuleTests behind it.
+    /// The DD menu screens (041) over SDCModule and the stand-in engine, with the field device
+    /// stand-in behind the HART master as SDCModuleTests connects it.
     /// </summary>
     public class SDCControlsTests : IDisposable
     {
@@ -47,6 +47,7 @@ namespace SOLVIZA.Tests
             if (module != null && module.SDCModuleState != SDCModuleOperatingState.Closed)
                 module.CloseSDCModule();
             SDCManager.Entity.CloseSDCModule();
+            device.Dispose();
         }
 
         /// <summary>Connects as HartService.ConnectToSDC does: the device, online, the connecting form.</summary>

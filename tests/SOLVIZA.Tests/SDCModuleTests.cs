@@ -5,10 +5,13 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Xml;
+using HartModem;
 using SDCModule;
 using SDCModule.SDCDataExchange;
 using SDCModule.SDCDrawClass;
 using SDCModule.SDCSupportModule;
+using SOLVIZA.FieldBus.HART;
+using SOLVIZA.FieldBus.HART.DataLink;
 using Xunit;
 
 namespace SOLVIZA.Tests
@@ -20,18 +23,23 @@ namespace SOLVIZA.Tests
     public class SDCModuleTests : IDisposable
     {
         /// <summary>
-        /// A HART device answering the universal and common-practice commands the engine sends.
+        /// The field device stand-in (stubs/HartModem) behind the HART master (023), reached the
+        /// way HartService hands it to the engine: the connected device's SendCommandForSDC.
+        /// Without Answers the link reports no reply. Tag is the device's long tag.
         /// </summary>
-        internal class HartDevice : ISDCCommunicationSupport
+        internal class HartDevice : ISDCCommunicationSupport, IDisposable
         {
             public bool Answers = true;
-            public float PV = 12.5f, Damping = 0.4f;
-            public byte UnitCode = 12, Status48 = 0x05;
-            public string Tag = "TT-101";
+            public readonly HartFieldDevice Field = new HartFieldDevice { DeviceType = 0x2612, DeviceId = 0x010203, PV = 12.5f, Damping = 0.4f, PVUnit = 12, LongTag = "TT-101" };
             public List<byte> Commands = new List<byte>();
+            private readonly Hart hart;
 
             public HartDevice()
             {
+                hart = new Hart(new ADDriverPDUDataLink(Field.PortName));
+                Assert.True(hart.Initialize());
+                Assert.NotNull(hart.StartPolling((byte)0));
+                Assert.True(hart.ConnectToDevice(0));
                 SendCommandSyncEvent = Send;
                 HandleCommRetrySyncEvent = delegate { return 0; };
                 NotifyCommErrorResponseCodeSyncEvent = delegate { };
@@ -40,19 +48,17 @@ namespace SOLVIZA.Tests
                 NotifyUIAbnormalDeviceStatusSyncEvent = delegate(IntPtr d, ref bool ignore, ref uint count) { };
             }
 
+            public float PV { get { return Field.PV; } set { Field.PV = value; } }
+            public float Damping { get { return Field.Damping; } set { Field.Damping = value; } }
+            public byte UnitCode { get { return Field.PVUnit; } set { Field.PVUnit = value; } }
+            public string Tag { get { return Field.LongTag; } set { Field.LongTag = value; } }
+
             public SendCommandSyncEventHandler SendCommandSyncEvent { get; set; }
             public HandleCommRetrySyncEventHandler HandleCommRetrySyncEvent { get; set; }
             public NotifyCommErrorResponseCodeSyncEventHandler NotifyCommErrorResponseCodeSyncEvent { get; set; }
             public NotifyErrorResponseCodeSyncEventHandler NotifyErrorResponseCodeSyncEvent { get; set; }
             public NotifyHostNoResponseSyncEventHandler NotifyHostNoResponseSyncEvent { get; set; }
             public NotifyUIAbnormalDeviceStatusSyncEventHandler NotifyUIAbnormalDeviceStatusSyncEvent { get; set; }
-
-            private static byte[] Float(float value)
-            {
-                byte[] bytes = BitConverter.GetBytes(value);
-                Array.Reverse(bytes);
-                return bytes;
-            }
 
             private int Send(byte command, IntPtr sendData, byte sendCount, IntPtr received, ref byte receivedCount, IntPtr commStatus)
             {
@@ -61,25 +67,13 @@ namespace SOLVIZA.Tests
                 {
                     return -1;
                 }
-                byte[] request = new byte[sendCount];
-                Marshal.Copy(sendData == IntPtr.Zero ? received : sendData, request, 0, sendCount);
-                byte[] response;
-                switch (command)
-                {
-                    case 0: response = new byte[] { 254, 0x26, 0x12, 5, 7, 1, 1, 0, 0, 0x01, 0x02, 0x03 }; break;
-                    case 1: response = new byte[] { UnitCode }.Concat(Float(PV)).ToArray(); break;
-                    case 15: response = new byte[11].Concat(Float(Damping)).ToArray(); break;
-                    case 20: response = System.Text.Encoding.ASCII.GetBytes(Tag.PadRight(32)); break;
-                    case 22: Tag = System.Text.Encoding.ASCII.GetString(request).TrimEnd(); response = request; break;
-                    case 34: Damping = BitConverter.ToSingle(Enumerable.Reverse(request).ToArray(), 0); response = request; break;
-                    case 44: UnitCode = request[0]; response = request; break;
-                    case 48: response = new byte[] { Status48, 0, 0, 0, 0, 0 }; break;
-                    default: response = new byte[0]; break;
-                }
-                Marshal.Copy(response, 0, received, response.Length);
-                receivedCount = (byte)response.Length;
-                Marshal.Copy(new byte[] { 0, 0 }, 0, commStatus, 2);
-                return 0;
+                return hart.OnlineHartDDDevice.SendCommandForSDC(command, sendData, sendCount, received, ref receivedCount, commStatus);
+            }
+
+            public void Dispose()
+            {
+                hart.Dispose();
+                Field.Dispose();
             }
         }
 
@@ -123,6 +117,7 @@ namespace SOLVIZA.Tests
                 module.CloseSDCModule();
             }
             module.Dispose();
+            device.Dispose();
         }
 
         [Fact]
@@ -247,6 +242,7 @@ namespace SOLVIZA.Tests
         [Fact]
         public void TheUploaderWritesTheMenuAsXml()
         {
+            device.Field.SensorUpperLimit = 10f;
             SDCModule.SDCModule module = Start();
             SDCDrawMainTable root = RootMenu();
             string value = null;
@@ -265,7 +261,7 @@ namespace SOLVIZA.Tests
             Assert.Equal("kPa", pv.GetAttribute("Units"));
             Assert.Equal("kPa", ((XmlElement)xml.SelectSingleNode("/Device/ITEM[@Item='PV Unit']")).GetAttribute("Value"));
             Assert.Equal("TT-101", ((XmlElement)xml.SelectSingleNode("/Device/ITEM[@Item='Long Tag']")).GetAttribute("Value"));
-            Assert.Equal("Maintenance required|Critical power failure",
+            Assert.Equal("Device variable alert",
                 ((XmlElement)xml.SelectSingleNode("/Device/ITEM[@Item='Device Status']")).GetAttribute("Value"));
             Assert.Equal("66051", ((XmlElement)xml.SelectSingleNode("/Device/DIRECTORY[@Item='Device info']/ITEM[@Item='Device ID']")).GetAttribute("Value"));
             Assert.Null(xml.SelectSingleNode("//*[@Item='Self test']"));
