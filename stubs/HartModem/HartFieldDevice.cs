@@ -5,9 +5,9 @@
 // one sensor: it answers the HART universal and common-practice commands from its state (the
 // identity and the process value a test or a run sets, and what the program wrote), keeps every
 // write (polling address 6, message 17, tag 18, final assembly number 19, long tag 22, damping
-// 34, range 35, fixed current 40, PV zero 43, unit 44, loop current trims 45/46), drives its loop
-// current from the PV and the range (or the fixed current), and records every command it gets; a
-// device-specific command is accepted as it comes. With WriteProtected, every write is refused
+// 34, range 35, fixed current 40, PV zero 43, unit 44, loop current trims 45/46, and its own
+// sensor trims 134/135), drives its loop current from the PV and the range (or the fixed current),
+// and records every command it gets; another device-specific command is accepted as it comes. With WriteProtected, every write is refused
 // with response code 7 (in write protect mode); with CorruptReplies the line garbles the checksum
 // of each reply. Creating the stand-in points the native libraries of the modem path (Coredll.dll,
 // TdxAllLibrariesDll.dll and Mono's serial support) at libhartmodem.so, see hartmodem.c.
@@ -71,14 +71,18 @@ namespace HartModem
 
         #region What the device does with it
         private float _PV = 1.25f;
-        private float _ZeroOffset = 0f;
+        /// <summary>The sensor's trim: the reading is gain * PV + offset.</summary>
+        private float _SensorGain = 1f, _SensorOffset = 0f;
+        /// <summary>The PV of the last zero or lower trim (43, 134), about which the upper trim (135) turns.</summary>
+        private float _LowTrimPV = 0f;
         private float _FixedCurrent = 0f;
         private float _DacGain = 1f;
         private float _DacOffset = 0f;
 
         /// <summary>
         /// The process value at the sensor, in the PV unit (set by a test or, at the program's
-        /// start, from the readings file). The device reports it less its zero trim (command 43).
+        /// start, from the readings file). The device reports it through its sensor trims (the zero
+        /// trim 43 and its own lower and upper trims 134 and 135).
         /// </summary>
         public float PV
         {
@@ -89,7 +93,7 @@ namespace HartModem
         /// <summary>The primary variable as the device reports it.</summary>
         private float Reading
         {
-            get { return _PV - _ZeroOffset; }
+            get { return _SensorGain * _PV + _SensorOffset; }
         }
 
         private float PercentOfRange
@@ -507,7 +511,8 @@ namespace HartModem
                     }
                     break;
                 case 43:
-                    _ZeroOffset = _PV;
+                    _SensorOffset -= Reading;
+                    _LowTrimPV = _PV;
                     break;
                 case 44:
                     PVUnit = request[0];
@@ -534,6 +539,29 @@ namespace HartModem
                     break;
                 case 48:
                     a.AddRange(AdditionalStatus());
+                    break;
+                case 134:
+                case 135:
+                    // This device's sensor trims (unit, value): the applied process is to read as
+                    // the value; the lower trim moves the reading, the upper one turns it about the
+                    // point of the last lower or zero trim.
+                    float value = request.Length >= 5 ? ToFloat(request, 1) : float.NaN;
+                    if (float.IsNaN(value))
+                        code = 5;
+                    else if (command == 135 && _PV == _LowTrimPV)
+                        code = 10;
+                    else if (command == 134)
+                    {
+                        _SensorOffset += value - Reading;
+                        _LowTrimPV = _PV;
+                    }
+                    else
+                    {
+                        float low = _SensorGain * _LowTrimPV + _SensorOffset;
+                        _SensorGain = (value - low) / (_PV - _LowTrimPV);
+                        _SensorOffset = low - _SensorGain * _LowTrimPV;
+                    }
+                    if (code == 0) a.AddRange(request);
                     break;
                 default:
                     // Device-specific commands are taken as they come.

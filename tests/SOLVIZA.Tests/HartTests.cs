@@ -159,6 +159,9 @@ namespace SOLVIZA.Tests
             var last = field.Received[field.Received.Count - 1];
             Assert.Equal(134, last.Key);
             Assert.Equal(new byte[] { 7, 0x3F, 0xC0, 0x00, 0x00 }, last.Value);
+            // The applied 1.25 now reads as the lower trim point.
+            Assert.True(device.SendCommand(device.FindParam("PV").ReadCommand).IsNoError);
+            Assert.Equal(1.5, double.Parse(device.FindParam("PV").ToString()));
 
             field.WriteProtected = true;
             HartException e = Assert.Throws<HartException>(() => device.HighTrimPoint = 2f);
