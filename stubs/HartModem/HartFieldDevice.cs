@@ -7,9 +7,9 @@
 // write (polling address 6, message 17, tag 18, final assembly number 19, long tag 22, damping
 // 34, range 35, fixed current 40, PV zero 43, unit 44, loop current trims 45/46, and its own
 // sensor trims 134/135), drives its loop current from the PV and the range (or the fixed current),
-// and records every command it gets; another device-specific command is accepted as it comes. With WriteProtected, every write is refused
-// with response code 7 (in write protect mode); with CorruptReplies the line garbles the checksum
-// of each reply. Creating the stand-in points the native libraries of the modem path (Coredll.dll,
+// and records every command it gets; another device-specific command is accepted as it comes.
+// With WriteProtected, every write is refused with response code 7 (in write protect mode); with
+// CorruptReplies the line garbles the checksum of each reply. Creating the stand-in points the native libraries of the modem path (Coredll.dll,
 // TdxAllLibrariesDll.dll and Mono's serial support) at libhartmodem.so, see hartmodem.c.
 using System;
 using System.Collections.Generic;
