@@ -9,8 +9,9 @@
 // sensor trims 134/135), drives its loop current from the PV and the range (or the fixed current),
 // and records every command it gets; another device-specific command is accepted as it comes.
 // With WriteProtected, every write is refused with response code 7 (in write protect mode); with
-// CorruptReplies the line garbles the checksum of each reply. Creating the stand-in points the native libraries of the modem path (Coredll.dll,
-// TdxAllLibrariesDll.dll and Mono's serial support) at libhartmodem.so, see hartmodem.c.
+// CorruptReplies the line garbles the checksum of each reply. Creating the stand-in points the
+// native libraries of the modem path (Coredll.dll, TdxAllLibrariesDll.dll and Mono's serial
+// support) at libhartmodem.so, see hartmodem.c.
 using System;
 using System.Collections.Generic;
 using System.IO;
