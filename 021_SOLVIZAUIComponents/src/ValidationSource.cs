@@ -135,7 +135,16 @@ namespace SOLVIZA.UI.Components
 		OkCancel = CancelOK,
 		Save = CancelOK,
 		OnlyMethodEdit = CancelOK,
-		Style7 = LeftCustomRightCustom
+		Style7 = LeftCustomRightCustom,
+		// 022's names: back only (the data manager's home button, the module information and
+		// configuration screens, the clamp calibration that runs its own left button); back and OK
+		// where the caller reads OK (the setting forms, the step points, the help form's OK closes);
+		// back and a right button the screen handles itself (OK only once a unit is typed, the
+		// history's delete-all); cancel and OK.
+		Home = Back, SubForm = Back, Input = Back, MediumRefresh = Back,
+		Title = BackOK, Setup = BackOK, ReturnTitle = BackOK, Descripitive = BackOK, BackOk = BackOK,
+		OnlyOK = BackRightCustom, RightText = BackRightCustom, RightImage = BackRightCustom,
+		OkEsc = CancelOK, SaveEsc = CancelOK
 	}
 
 	/// <summary>

@@ -17,6 +17,9 @@ namespace SOLVIZA.UI.Components
         /// <summary>Set by the derived menus while they rearrange their items.</summary>
         public bool IsMenuItemsFixed { get; set; }
 
+        /// <summary>Moves the menu by this much from where the direction places it.</summary>
+        public Point RelativeLocation { get; set; }
+
         public ucMenu()
         {
             FormBorderStyle = FormBorderStyle.None;
@@ -57,6 +60,7 @@ namespace SOLVIZA.UI.Components
                 case MenuPopupDirection.RightTop: p = new Point(c.Right, c.Bottom - Height); break;
                 default: p = new Point(c.Right - Width, c.Bottom); break;
             }
+            p.Offset(RelativeLocation);
             Rectangle screen = Screen.FromControl(context).Bounds;
             p.X = Math.Max(screen.Left, Math.Min(p.X, screen.Right - Width));
             p.Y = Math.Max(screen.Top, Math.Min(p.Y, screen.Bottom - Height));

@@ -751,5 +751,15 @@ namespace SOLVIZA.Windows.Forms
         }
 
         public static Color HighlightColor = Theme.HighlightTextClr;
+
+        /// <summary>
+        /// The first line (the item's name above its value in SecondText): 022's panels set it
+        /// under this name.
+        /// </summary>
+        public string ItemText
+        {
+            get { return this.Text; }
+            set { this.Text = value; }
+        }
     }
 }

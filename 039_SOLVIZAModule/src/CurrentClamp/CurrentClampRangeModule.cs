@@ -7,6 +7,8 @@ namespace SOLVIZA.Module.CurrentClamp
     {
         Range25 = 0,
         Range100 = 1,
-        Auto = 0xA
+        Auto = 0xA,
+        // The clamp model that 022's measure menu offers no self-calibration for; this module never reports it.
+        CC6280_P4000 = 0xB
     }
 }

@@ -49,5 +49,12 @@ namespace SOLVIZA.Module.Fieldbus
             TriggerOnProcessValueChanged();
             return true;
         }
+
+        /// <summary>The decimals the process value is shown with (the resolution menu sets it).</summary>
+        public int PvDecimals
+        {
+            get { return this.Decimals; }
+            set { this.Decimals = value; }
+        }
     }
 }
