@@ -1,6 +1,7 @@
 using SOLVIZA.Module.BaseChannels;
 using SOLVIZA.RemoteLink;
 using SOLVIZA.UI.Base;
+using SOLVIZA.Core.Settings;
 using ProtoBuf;
 using System;
 
