@@ -15,13 +15,17 @@ namespace XmasCE.OS
         }
 
         /// <summary>
-        /// Runs code on the control's thread; when the control is gone or has no window yet,
-        /// runs nonUIThreadCode on the calling thread instead.
+        /// Runs code on the control's thread (a control with no window yet, such as a menu not
+        /// shown so far, runs it at once); when the control is gone, runs nonUIThreadCode, if
+        /// any, on the calling thread instead.
         /// </summary>
         public static void UIThread(this Control control, UIThreadDelegate code, UIThreadDelegate nonUIThreadCode)
         {
-            if (control == null || control.IsDisposed || !control.IsHandleCreated)
-                nonUIThreadCode();
+            if (control == null || control.IsDisposed)
+            {
+                if (nonUIThreadCode != null)
+                    nonUIThreadCode();
+            }
             else
                 UIThread(control, code);
         }
