@@ -677,9 +677,9 @@ namespace SOLVIZA.UI.HART
                 return false;
             }
 
-            // Only a result equal to default(ErrorCode) is taken as rejected; in that case nothing
-            // is sent and no splash is shown.
-            bool isSetValue = param.SetValue(data) != default(ErrorCode);
+            // A result of -1 means the value was refused; in that case nothing is sent and no
+            // splash is shown.
+            bool isSetValue = param.SetValue(data) != -1;
             if (!isSetValue)
             {
                 return false;

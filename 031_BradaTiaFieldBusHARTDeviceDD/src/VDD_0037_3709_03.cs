@@ -21,7 +21,7 @@ namespace BradaTia.FieldBus.HART.Device.DD
         protected virtual HartError WriteSensorTrimMode(byte mode)
         {
             Param param = FindParam("SensorTrimMode01");
-            if (param == null || param.WriteCommand == null || !param.SetValue(mode))
+            if (param == null || param.WriteCommand == null || param.SetValue(mode) == -1)
                 return HartError.NoError;
             return SendCommand(param.WriteCommand);
         }

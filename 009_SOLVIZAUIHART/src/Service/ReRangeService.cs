@@ -644,14 +644,14 @@ namespace SOLVIZA.UI.HART.Service
                     case Keys.Up:
                     case Keys.Down:
                         {
-                            this.Selection = this.GetNextSelectionInColumn(this.Selection == null ? -1 : this.SelectionRow, this.SelectionColumn, e.KeyCode == Keys.Down, SelectionFeatures);
+                            this.Selection = this.GetNextSelectionInColumn(this.Selection == null ? -1 : this.SelectionRow, this.SelectionColumn, e.KeyCode == Keys.Down, 0);
                         }
                         break;
 
                     case Keys.Left:
                     case Keys.Right:
                         {
-                            this.Selection = this.GetNextSelectionInRow(this.SelectionRow, this.Selection == null ? -1 : this.SelectionColumn, e.KeyCode == Keys.Right, SelectionFeatures);
+                            this.Selection = this.GetNextSelectionInRow(this.SelectionRow, this.Selection == null ? -1 : this.SelectionColumn, e.KeyCode == Keys.Right, 0);
                         }
                         break;
                     case Keys.NumPad0:

@@ -584,7 +584,7 @@ namespace SOLVIZA.UI.HART.Service
 
                     // controlPoint is set only for the High and Low trim types. For other types it
                     // keeps its previous value, which is NaN until first set.
-                    if (device.GetTrimInfo(this.sensorNo, ref this.trimInfo, ref lowValue, ref highValue))
+                    if (device.GetTrimInfo(this.sensorNo, out this.trimInfo, out lowValue, out highValue))
                     {
                         switch (SensorTrimType)
                         {
@@ -947,11 +947,11 @@ namespace SOLVIZA.UI.HART.Service
                         break;
                     case Keys.Up:
                     case Keys.Down:
-                        Selection = GetNextSelectionInColumn(Selection == null ? -1 : SelectionRow, SelectionColumn, e.KeyCode == Keys.Down);
+                        Selection = GetNextSelectionInColumn(Selection == null ? -1 : SelectionRow, SelectionColumn, e.KeyCode == Keys.Down, 0);
                         break;
                     case Keys.Left:
                     case Keys.Right:
-                        Selection = GetNextSelectionInRow(SelectionRow, Selection == null ? -1 : SelectionColumn, e.KeyCode == Keys.Right);
+                        Selection = GetNextSelectionInRow(SelectionRow, Selection == null ? -1 : SelectionColumn, e.KeyCode == Keys.Right, 0);
                         break;
                     case Keys.D0:
                     case Keys.D1:
@@ -985,10 +985,10 @@ namespace SOLVIZA.UI.HART.Service
             // F1 ~ F4
             if (this.refChannelControl != null)
             {
-                this.refChannelControl.SetSelectedFeatures(SelectionFeatures.Digital, 0);
+                this.refChannelControl.SetSelectedFeatures(0, 0);
             }
             // F5 ~ F10
-            this.ucInputBox.SetSelectedFeatures(SelectionFeatures.AlphaNumeric, this.ColumnMax + 1);
+            this.ucInputBox.SetSelectedFeatures(0, this.ColumnMax + 1);
             // Functions are assigned to the channel and input controls before the base class runs.
             base.SetKeyboardFunctions();
         }

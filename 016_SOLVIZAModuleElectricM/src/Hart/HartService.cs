@@ -671,7 +671,7 @@ namespace SOLVIZA.Module.ElectricM.Hart
                     if (param == null || param.WriteCommand == null)
                         return false;
                     Param cloneParam = param.Clone();
-                    if (!cloneParam.SetValue(hartUnitCode))
+                    if (cloneParam.SetValue(hartUnitCode) == -1)
                     {
                         return false;
                     }
@@ -700,7 +700,7 @@ namespace SOLVIZA.Module.ElectricM.Hart
                 if (lrvParam == null || lrvParam.WriteCommand == null)
                     return false;
                 Param lrvClone = lrvParam.Clone();
-                if (!lrvClone.SetValue(lrv))
+                if (lrvClone.SetValue(lrv) == -1)
                 {
                     return false;
                 }
@@ -709,7 +709,7 @@ namespace SOLVIZA.Module.ElectricM.Hart
                 if (urvParam == null || urvParam.WriteCommand == null)
                     return false;
                 Param urvClone = urvParam.Clone();
-                if (!urvClone.SetValue(urv))
+                if (urvClone.SetValue(urv) == -1)
                 {
                     return false;
                 }
@@ -722,7 +722,7 @@ namespace SOLVIZA.Module.ElectricM.Hart
                     if (param == null || param.WriteCommand == null)
                         return false;
                     cloneParam = param.Clone();
-                    if (!cloneParam.SetValue(hartUnitCode))
+                    if (cloneParam.SetValue(hartUnitCode) == -1)
                     {
                         return false;
                     }
@@ -760,7 +760,7 @@ namespace SOLVIZA.Module.ElectricM.Hart
                 if (param == null || param.WriteCommand == null)
                     return false;
                 Param cloneParam = param.Clone();
-                if (!cloneParam.SetValue(value))
+                if (cloneParam.SetValue(value) == -1)
                 {
                     return false;
                 }
@@ -784,7 +784,7 @@ namespace SOLVIZA.Module.ElectricM.Hart
                 if (param == null || param.WriteCommand == null)
                     return false;
                 Param cloneParam = param.Clone();
-                if (!cloneParam.SetValue(value))
+                if (cloneParam.SetValue(value) == -1)
                 {
                     return false;
                 }
@@ -808,7 +808,7 @@ namespace SOLVIZA.Module.ElectricM.Hart
                 if (param == null || param.WriteCommand == null)
                     return false;
                 Param cloneParam = param.Clone();
-                if (!cloneParam.SetValue((int)value))
+                if (cloneParam.SetValue((int)value) == -1)
                 {
                     return false;
                 }

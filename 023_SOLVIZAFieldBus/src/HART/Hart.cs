@@ -645,6 +645,34 @@ namespace SOLVIZA.FieldBus.HART
         /// <returns></returns>
         internal static XmlDocument GetXMLDeviceDescription(ushort mfcId, ushort devType, byte devRev)
         {
+            string path = GetXMLDeviceDescriptionPath(mfcId, devType, devRev);
+            if (path == null)
+                return null;
+
+            // An unreadable or malformed XML file gives null, as a missing one does.
+            try
+            {
+                if (File.Exists(path))
+                {
+                    XmlDocument doc = new XmlDocument();
+                    doc.Load(path);
+                    return doc;
+                }
+
+                return null;
+            }
+            catch
+            {
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// The path of a device's description file (the highest of its revision's files), or null
+        /// where its folder has none.
+        /// </summary>
+        internal static string GetXMLDeviceDescriptionPath(ushort mfcId, ushort devType, byte devRev)
+        {
             string devTypeDirPath = DD_GetDeviceTypeDirAbsPath(mfcId, devType);
 
             DirectoryInfo diDeviceTypePath = new DirectoryInfo(devTypeDirPath);
@@ -685,24 +713,7 @@ namespace SOLVIZA.FieldBus.HART
                 }
             }
 
-            string path = Path.Combine(devTypeDirPath, filter);
-
-            // An unreadable or malformed XML file gives null, as a missing one does.
-            try
-            {
-                if (File.Exists(path))
-                {
-                    XmlDocument doc = new XmlDocument();
-                    doc.Load(path);
-                    return doc;
-                }
-
-                return null;
-            }
-            catch
-            {
-                return null;
-            }
+            return Path.Combine(devTypeDirPath, filter);
         }
 
         /// <summary>

@@ -24,6 +24,7 @@ namespace SOLVIZA.FieldBus.HARTDD
         private Dictionary<ushort, HARTCommand> _Commands = new Dictionary<ushort, HARTCommand>();
         private HARTCommand _PendingCommand = null;
         private HartMenu _Menu = null;
+        private Dictionary<string, HARTCommand> _NamedCommands = new Dictionary<string, HARTCommand>(StringComparer.OrdinalIgnoreCase);
         private bool _IsCommonDescription = false;
 
         public event OnParamChangedEventHandler OnParamChanged;
@@ -64,6 +65,7 @@ namespace SOLVIZA.FieldBus.HARTDD
         {
             _ParamList.Clear();
             _Commands.Clear();
+            _NamedCommands.Clear();
             XmlElement root = DeviceDescription == null ? null : DeviceDescription.DocumentElement;
             if (root == null) return;
 
@@ -78,6 +80,9 @@ namespace SOLVIZA.FieldBus.HARTDD
             {
                 ushort number = ushort.Parse(node.Attributes["number"].Value);
                 _Commands[number] = new HARTCommand(number, DataItems(node, "request"), DataItems(node, "response"));
+                // <command number= name=>: a command that the screens send by its name.
+                if (node.Attributes["name"] != null)
+                    _NamedCommands[node.Attributes["name"].Value] = _Commands[number];
             }
 
             foreach (XmlNode node in root.SelectNodes("param"))
@@ -108,7 +113,7 @@ namespace SOLVIZA.FieldBus.HARTDD
             _Menu = ParseMenu(root);
         }
 
-        private static HartMenu ParseMenu(XmlNode node)
+        private HartMenu ParseMenu(XmlNode node)
         {
             XmlAttribute name = node.Attributes["name"];
             XmlAttribute label = node.Attributes["label"];
@@ -117,7 +122,10 @@ namespace SOLVIZA.FieldBus.HARTDD
             if (type != null && type.Value == "method")
                 menu.MenuType = MenuType.MethodMenu;
             else if (node.SelectNodes("menu").Count == 0)
+            {
                 menu.MenuType = MenuType.ParamMenu;
+                menu.Tag = FindParam(menu.Name);
+            }
             foreach (XmlNode child in node.SelectNodes("menu"))
                 menu.ChildMenuList.Add(ParseMenu(child));
             return menu;
@@ -203,6 +211,20 @@ namespace SOLVIZA.FieldBus.HARTDD
             return 0;
         }
 
+        /// <summary>The command that the description names so (ignoring case), or null.</summary>
+        public HARTCommand FindCommand(string name)
+        {
+            HARTCommand command;
+            return name != null && _NamedCommands.TryGetValue(name, out command) ? command : null;
+        }
+
+        /// <summary>The path of this device's description file, or null where there is none.</summary>
+        public string FindDDfilePath()
+        {
+            string path = Hart.GetXMLDeviceDescriptionPath(IdentifierInfo.Manufacture_ID, IdentifierInfo.Device_Type, IdentifierInfo.Device_Revision);
+            return path != null && System.IO.File.Exists(path) ? path : null;
+        }
+
         private List<DataItem> DataItems(XmlNode node, string attribute)
         {
             List<DataItem> items = new List<DataItem>();
@@ -257,7 +279,7 @@ namespace SOLVIZA.FieldBus.HARTDD
         public void ClearParamStatus()
         {
             foreach (Param param in _ParamList)
-                param.Status = HValueStatus.Bad;
+                param.Status = ParamStatus.Bad;
         }
 
         /// <summary>

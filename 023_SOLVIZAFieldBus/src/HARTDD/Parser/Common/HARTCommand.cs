@@ -63,7 +63,7 @@ namespace SOLVIZA.FieldBus.HARTDD.Parser.Common
             {
                 int result = item.Param.SetValue(data, index);
                 if (result == 0) break;
-                item.Param.Status = HART.Common.HValueStatus.Good;
+                item.Param.Status = ParamStatus.Good;
                 if (result > 0) changed.Add(item.Param);
                 index += item.Param.Size;
             }

@@ -14,6 +14,9 @@ namespace SOLVIZA.FieldBus.HARTDD.Parser.Common
         public List<HartMenu> ChildMenuList { get; private set; }
         public MenuType MenuType { get; set; }
 
+        /// <summary>What an entry stands for: the parameter it names.</summary>
+        public object Tag { get; set; }
+
         public HartMenu(string name, string label)
         {
             Name = name;

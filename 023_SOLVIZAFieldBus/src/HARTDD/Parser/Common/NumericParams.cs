@@ -54,7 +54,7 @@ namespace SOLVIZA.FieldBus.HARTDD.Parser.Common
                 v -= 1L << (8 * bytesNumber);
             bool same = IsGood && v == value;
             value = v;
-            Status = HART.Common.HValueStatus.Good;
+            Status = ParamStatus.Good;
             return same ? -1 : 1;
         }
 
@@ -129,7 +129,7 @@ namespace SOLVIZA.FieldBus.HARTDD.Parser.Common
             float v = HART.Hart.BytesToFloat(bigEndianBytes, startIndex);
             bool same = IsGood && v.Equals(value);
             value = v;
-            Status = HART.Common.HValueStatus.Good;
+            Status = ParamStatus.Good;
             return same ? -1 : 1;
         }
 
@@ -164,6 +164,29 @@ namespace SOLVIZA.FieldBus.HARTDD.Parser.Common
     {
         public DateParam(string name, string label, ushort size, StoreType storeage) : base(name, label, 3, storeage, false) { }
 
+        /// <summary>The date held (1 January 1900 when the bytes hold no date).</summary>
+        public DateTime Date
+        {
+            get
+            {
+                byte[] b = ToBigEndianBytes();
+                try { return new DateTime(b[2] + 1900, b[1], b[0]); }
+                catch (ArgumentOutOfRangeException) { return new DateTime(1900, 1, 1); }
+            }
+        }
+
+        /// <summary>A DateTime is sent as day, month, year - 1900.</summary>
+        public override byte[] ToBigEndianBytes(object valObj)
+        {
+            if (valObj is DateTime)
+            {
+                DateTime date = (DateTime)valObj;
+                if (date.Year < 1900 || date.Year > 1900 + 255) return null;
+                return new byte[] { (byte)date.Day, (byte)date.Month, (byte)(date.Year - 1900) };
+            }
+            return base.ToBigEndianBytes(valObj);
+        }
+
         public override string ToString()
         {
             byte[] b = ToBigEndianBytes();
@@ -177,6 +200,20 @@ namespace SOLVIZA.FieldBus.HARTDD.Parser.Common
     public class TimeParam : IntegerParam
     {
         public TimeParam(string name, string label, ushort size, StoreType storeage) : base(name, label, 4, storeage, false) { }
+
+        /// <summary>The time in milliseconds.</summary>
+        public double Millisecond
+        {
+            get { return Value / 32.0; }
+        }
+
+        /// <summary>A TimeSpan is sent in 1/32 ms.</summary>
+        public override byte[] ToBigEndianBytes(object valObj)
+        {
+            if (valObj is TimeSpan)
+                return base.ToBigEndianBytes((long)(((TimeSpan)valObj).TotalMilliseconds * 32));
+            return base.ToBigEndianBytes(valObj);
+        }
 
         public override string ToString()
         {

@@ -5,15 +5,31 @@ using SOLVIZA.FieldBus.HART.Common;
 namespace SOLVIZA.FieldBus.HARTDD.Parser.Common
 {
     /// <summary>
-    /// How a parameter's value is kept: Local (only on this side), Dynamic (read again each
-    /// time), Const, Static (read once).
+    /// How a parameter's value is kept: Local (only on this side; Calc, computed here), Dynamic
+    /// (read again each time; Volatile, None: not kept), Const, Static (read once).
     /// </summary>
     public enum StoreType
     {
         Local,
         Dynamic,
         Const,
-        Static
+        Static,
+        Volatile = Dynamic,
+        None = Dynamic,
+        Calc = Local
+    }
+
+    /// <summary>
+    /// State of a parameter's value: Bad before it is read (or after a write), Waiting while a
+    /// request is on the way, Good once a reply has filled it; BadIfHartError: to be read again,
+    /// and kept as it is if that read fails.
+    /// </summary>
+    public enum ParamStatus
+    {
+        Bad,
+        Waiting,
+        Good,
+        BadIfHartError
     }
 
     /// <summary>
@@ -48,7 +64,7 @@ namespace SOLVIZA.FieldBus.HARTDD.Parser.Common
         public float Upper { get; set; }
         public float Lower { get; set; }
         public string Tag { get; set; }
-        public HValueStatus Status { get; set; }
+        public ParamStatus Status { get; set; }
         public HARTCommand ReadCommand { get; set; }
         public HARTCommand WriteCommand { get; set; }
 
@@ -65,14 +81,14 @@ namespace SOLVIZA.FieldBus.HARTDD.Parser.Common
         public void ResetRelatedParamsStatus()
         {
             foreach (Param param in refreshRelatedParams)
-                param.Status = HValueStatus.Bad;
+                param.Status = ParamStatus.Bad;
             foreach (Param param in unitRelatedParams)
-                param.Status = HValueStatus.Bad;
+                param.Status = ParamStatus.Bad;
         }
 
         public bool IsGood
         {
-            get { return Status == HValueStatus.Good; }
+            get { return Status == ParamStatus.Good; }
         }
 
         public bool HasLimit
@@ -97,12 +113,12 @@ namespace SOLVIZA.FieldBus.HARTDD.Parser.Common
         /// </summary>
         public abstract int SetValue(byte[] bigEndianBytes, int startIndex);
 
-        /// <summary>Sets the value from a value or its text; false if it does not convert.</summary>
-        public bool SetValue(object valObj)
+        /// <summary>Sets the value from a value or its text: 1 when set, -1 when refused (it does not convert).</summary>
+        public int SetValue(object valObj)
         {
             byte[] bytes = ToBigEndianBytes(valObj);
-            if (bytes == null) return false;
-            return SetValue(bytes, 0) != 0;
+            if (bytes == null || SetValue(bytes, 0) == 0) return -1;
+            return 1;
         }
 
         /// <summary>Whether the bytes at startIndex hold the current value.</summary>

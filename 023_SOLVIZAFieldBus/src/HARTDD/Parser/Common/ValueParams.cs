@@ -108,7 +108,7 @@ namespace SOLVIZA.FieldBus.HARTDD.Parser.Common
             string v = Decode(bigEndianBytes, startIndex);
             bool same = IsGood && v == value;
             value = v;
-            Status = HART.Common.HValueStatus.Good;
+            Status = ParamStatus.Good;
             return same ? -1 : 1;
         }
 
