@@ -79,7 +79,7 @@ namespace SOLVIZA.App.HARTCommunicator
         {
             // Opens the communicator only if the HART channel loads; a failed load does nothing
             // and shows nothing.
-            if(ChannelManager.Entity.LoadChannel(FunctionType.Hart))
+            if(ChannelManager.Entity.LoadChannel(FunctionType.Hart, null))
             app.Open();    
         }
 

@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Threading;
 
 using XmasCE.IO.Log;
-using XmasCE.OS.Power;
 using SOLVIZA.Windows;
 using SOLVIZA.Windows.Forms;
 using SOLVIZA.UI.Base;

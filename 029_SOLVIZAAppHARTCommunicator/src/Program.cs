@@ -1,5 +1,4 @@
 using XmasCE.IO.Log;
-using XmasCE.OS.Power;
 using SOLVIZA.Windows.Forms;
 using SOLVIZA.UI.Base;
 using SOLVIZA.Module.Base;
