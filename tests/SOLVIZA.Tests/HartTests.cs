@@ -82,7 +82,7 @@ namespace SOLVIZA.Tests
             for (int i = 0; i < names.Length; i++)
             {
                 Param param = device.FindParam(names[i]);
-                Assert.True(param.SetValue(values[i]));
+                Assert.Equal(1, param.SetValue(values[i]));
                 Assert.True(device.SendCommand(param.WriteCommand).IsNoError);
             }
             foreach (string name in names.Concat(new[] { "SensorUpperLimit" }))
