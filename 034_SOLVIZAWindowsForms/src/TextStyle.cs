@@ -19,5 +19,7 @@ namespace SOLVIZA.Windows.Forms
         MultiLine,
         Big,
         Small,
+        /// <summary>No particular kind (020's page number box).</summary>
+        None = Normal,
     }
 }

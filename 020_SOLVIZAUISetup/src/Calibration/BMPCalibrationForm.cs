@@ -56,6 +56,36 @@ namespace SOLVIZA.UI.Setup.Calibration
         private ucTitleBar titleBar;
         #endregion
 
+        /// <summary>
+        /// The barometer's calibration, single point (an offset) or dual point (a line), in the
+        /// barometer's display unit. The nominal points are not in the first commit: the single
+        /// point is the standard atmosphere, the dual points the two ends of the range the
+        /// maker's line is drawn over (30 and 120 kPa, BMP388.cs); a reading farther than the
+        /// reference window (10 kPa) from its reference is shown in the alarm colour.
+        /// </summary>
+        public BMPCalibrationForm(CalibrationRole role, bool isMulti)
+        {
+            InitializeComponent();
+            this.Role = role;
+            this._isMultiCalibration = isMulti;
+            this._unit = BMP.Entity.Unit as PressureUnit ?? PressureUnit.kPa;
+            this._digits = BMP.Entity.Digits;
+            this._decimals = BMP.Entity.Decimals;
+            this.maxError = Unit.Convert(10, PressureUnit.kPa, _unit);
+            this.CalPoints = new System.Collections.Generic.List<double>();
+            foreach (double kPa in isMulti ? new double[] { 30, 120 } : new double[] { 101.325 })
+                this.CalPoints.Add(Math.Round(Unit.Convert(kPa, PressureUnit.kPa, _unit), _decimals));
+
+            this.titleBar.Title = StringsManager.GetString(isMulti ? "Calibration_DualPoints" : "Calibration_SinglePoint");
+            this.titleBar.LeftButton.DialogResult = DialogResult.None;
+            this.titleBar.LeftButton.Tapped += new EventHandler(this.LeftButton_Tapped);
+            this.titleBar.HomeButton.Tapped -= this.titleBar.btnHome_Tapped;
+            this.titleBar.HomeButton.Tapped += new EventHandler(this.HomeButton_Tapped);
+            CalibrationScreen.AddControls(this, 480, new EventHandler(this.btnleft_Tapped), new EventHandler(this.btnright_Tapped),
+                out this.lblTime, out this.tbResult, out this.tbProcess, out this.btnleft, out this.btnright);
+            this.State = CalibrationState.Ready;
+        }
+
         #region core logic
 
         CalibrationState state;

@@ -1,4 +1,3 @@
-using SOLVIZA.UI.Base.Common;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -8,27 +7,16 @@ using SOLVIZA.Core;
 using SOLVIZA.Resources;
 using XmasCE.Application.Core;
 using XmasCE.Conversion;
-using XmasCE.Extension;
-using XmasCE.Extension.Collections.Generic;
 using XmasCE.IO.Profile;
 using XmasCE.IO.Log;
 using XmasCE.OS;
 using SOLVIZA.UI.Components;
 using SOLVIZA.UI.Components.PopupForms;
-using SOLVIZA.UI.FifthGenLib;
 using SOLVIZA.Windows.Forms;
 
 using SOLVIZA.Module.Base;
 using SOLVIZA.Module.Common;
 using SOLVIZA.Module.Pressure;
-using SOLVIZA.Module.Electric;
-using SOLVIZA.Module.Level;
-using SOLVIZA.Module.Temperature;
-using SOLVIZA.Module.FlowM;
-using SOLVIZA.Module.Pulp;
-using SOLVIZA.Module.Pressure.M277.Sensor;
-using SOLVIZA.Module.PhysicalLayer;
-using SOLVIZA.Module.ElectricStation;
 
 
 namespace SOLVIZA.UI.Setup.Calibration
@@ -66,7 +54,7 @@ namespace SOLVIZA.UI.Setup.Calibration
             // 
             this.titleBar.Location = new System.Drawing.Point(0, 50);
             this.titleBar.Name = "titleBar";
-            this.titleBar.Style = SOLVIZA.UI.Components.TitleBarStyle.Normal1;
+            this.titleBar.Style = SOLVIZA.UI.Components.TitleBarStyle.Normal;
             this.titleBar.TabIndex = 1;
             // 
             // MultiCaliForm

@@ -53,6 +53,12 @@ namespace SOLVIZA.UI.Setup
             Write(BMPCaliRecordFolder, isMulti ? "Multi" : "Single", role, time, "kPa", data.RefValues, data.MeaValues);
         }
 
+        /// <summary>An external pressure module's multi-point calibration, in the module's pressure unit.</summary>
+        public static void SaveExtPMCaliRecord(CalibrationRole role, SOLVIZA.Module.Pressure.PressureModule module, float[] standards, float[] measures, DateTime time)
+        {
+            Write(PMCaliRecordFolder, module.SN, role, time, module.PUnit.Name.Replace(' ', '_'), standards, measures);
+        }
+
         static void Save(string folder, string sn, CalibrationRole role, CalibrationItemInfo item, CalibrationData data)
         {
             string name = string.Format("{0}{1}", sn, item.ItemId);

@@ -63,6 +63,32 @@ namespace SOLVIZA.UI.Setup.Calibration.Calibration.ExtClamp
         }
 
 
+        /// <summary>
+        /// The current output module's calibration, item 0 (the one Save writes), over its
+        /// (0~25)mA output with the points and reference limits of the current clamp's mA item,
+        /// whose Cppi codes the module shares.
+        /// </summary>
+        public MultiOutputCaliForm(CalibrationRole role, CurrentOutputModule channel)
+        {
+            InitializeComponent();
+            this.Role = role;
+            this.CO = channel;
+            this.CaliItemInfo = new CalibrationItemInfo(channel, 0, channel.RangeText, ElectricUnit.mA, 2.0, new double[] { 4.0, 20.0 }, new double[] { 0.0, 20.0 }, new double[] { 4.0, 25.0 });
+            this.CalItemId = CaliItemInfo.ItemId;
+            this.CaltoStandarlimit = CaliItemInfo.CalPointsLimit;
+            this.UnitStr = CaliItemInfo.CaliItemUnit.Name;
+            this.decimals = channel.Decimals;
+            this.pointsCount = CaliItemInfo.DefaultCalPoints.Length;
+
+            this.titleBar.LeftButton.DialogResult = DialogResult.None;
+            this.titleBar.LeftButton.Tapped += new EventHandler(this.LeftButton_Tapped);
+            this.titleBar.HomeButton.Tapped -= this.titleBar.btnHome_Tapped;
+            this.titleBar.HomeButton.Tapped += new EventHandler(this.HomeButton_Tapped);
+            CalibrationScreen.AddControls(this, 480, new EventHandler(this.btnleft_Tapped), new EventHandler(this.btnright_Tapped),
+                out this.lblTime, out this.tbResult, out this.tbProcess, out this.btnleft, out this.btnright);
+            this.State = CalibrationState.Ready;
+        }
+
         public string Title
         {
             set
