@@ -528,7 +528,7 @@ namespace SOLVIZA.UI.Base
         /// the module with noSave true and changes no slot. Task and modes without a case return
         /// false.
         /// </summary>
-        public bool LoadChannel(FunctionType type, ChannelConfig config)
+        public bool LoadChannel(FunctionType type, ChannelConfig config = null)
         {
             lock (_SyncObject)
             {

@@ -7,8 +7,6 @@ using System.Windows.Forms;
 using FieldbusCommServer;
 using SOLVIZA.Module.Fieldbus;
 using SOLVIZA.Resources.Themes;
-using SOLVIZA.UI.Base.Channels;
-using SOLVIZA.UI.Calibrator;
 using SOLVIZA.UI.Fieldbus;
 using SOLVIZA.UI.Fieldbus.FieldbusUI;
 using Xunit;
@@ -16,7 +14,7 @@ using Xunit;
 namespace SOLVIZA.Tests
 {
     /// <summary>
-    /// The screens of 004 and 006 as the program opens them; the fieldbus screens against the comm
+    /// The screens of 006 as the program opens them; the fieldbus screens against the comm
     /// server stand-in's segment.
     /// </summary>
     [Collection("GUI")]
@@ -68,27 +66,6 @@ namespace SOLVIZA.Tests
                 server.Stop();
             }
             Assert.Equal("20 PT-101;21 TT-201;", found);
-        }
-
-        [Fact]
-        public void TheCalibratorFormOpensWithTheMeasurePanelAboveTheSourcePanel()
-        {
-            using (CalibratorForm form = new CalibratorForm())
-            {
-                form.Show();
-                Application.DoEvents();
-                ucMeasure measure = null;
-                ucSource source = null;
-                foreach (Control control in form.Controls)
-                {
-                    measure = control as ucMeasure ?? measure;
-                    source = control as ucSource ?? source;
-                }
-                Assert.True(form.titleBar.Visible);
-                Assert.True(measure.Visible && source.Visible);
-                Assert.True(form.titleBar.Bottom <= measure.Top && measure.Top < source.Top);
-                form.Close();
-            }
         }
     }
 }

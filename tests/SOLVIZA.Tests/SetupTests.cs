@@ -1,16 +1,80 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using ElectricBoards;
 using SOLVIZA.Module;
 using SOLVIZA.Module.Common;
+using SOLVIZA.Module.ElectricM;
+using SOLVIZA.Module.ElectricS;
+using SOLVIZA.Resources.Themes;
+using SOLVIZA.UI.Base;
+using SOLVIZA.UI.Base.Channels;
+using SOLVIZA.UI.Calibrator;
 using SOLVIZA.UI.Setup;
 using XmasCE.Application.Core;
 using Xunit;
 
 namespace SOLVIZA.Tests
 {
-    /// <summary>020 SOLVIZA.UI.Setup.</summary>
+    /// <summary>
+    /// 004 SOLVIZA.UI.Calibrator and 020 SOLVIZA.UI.Setup, on the board stand-ins
+    /// (stubs/ElectricBoards, the measure board on COM1, the source board on COM3).
+    /// </summary>
+    [Collection("GUI")]
     public class SetupTests
     {
+        private static readonly MeasureBoardSim MeasureBoard = new MeasureBoardSim();
+        private static readonly SourceBoardSim SourceBoard = new SourceBoardSim();
+        private static readonly bool Started = Start();
+
+        private static bool Start()
+        {
+            ThemeResourceManager.CurrentThemeName = "Dark";
+            ElectricityM.Initializer();
+            ElectricityS.Initializer();
+            return SourceBoardTests.WaitFor(() => ElectricityM.IsElectricityInitializedFinish && ElectricityM.Entity.IsOnline
+                && ElectricityS.IsElectricityInitializedFinish && ElectricityS.Entity.IsOnline, 20000);
+        }
+
+        private static bool WaitWithEvents(Func<bool> condition, int milliseconds)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
+            while (!condition())
+            {
+                if (DateTime.Now > end)
+                    return false;
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(20);
+            }
+            return true;
+        }
+
+        [Fact]
+        public void TheCalibratorScreenMeasuresWhileItSources()
+        {
+            Assert.True(Started);
+            // As MainForm.btnCalibrator_Tapped opens it.
+            ChannelManager.Entity.Mode = ManagerMode.Measure;
+            using (CalibratorForm form = new CalibratorForm())
+            {
+                form.Show();
+                ucMeasure measure = form.Controls.OfType<ucMeasure>().Single();
+                ucSource source = form.Controls.OfType<ucSource>().Single();
+                Assert.True(form.titleBar.Bottom <= measure.Top && measure.Top < source.Top);
+
+                MeasureBoard.Reading = 7.25f;
+                // The source panel's setpoint entry sends its value so.
+                Assert.True(ChannelManager.Entity.StartOutput(1, 12.5));
+                Assert.Equal(12.5f, SourceBoard.Outputs.Last().Target);
+                Assert.True(WaitWithEvents(() => Math.Abs(source.CurrentChannel.PV.Value - 12.5) < 1e-6
+                    && Math.Abs(measure.CurrentChannel.PV.Value - 7.25) < 1e-6, 5000),
+                    "measure " + measure.CurrentChannel.PV.Value + ", source " + source.CurrentChannel.PV.Value);
+                form.Close();
+            }
+            ChannelManager.Entity.Mode = ManagerMode.Normal;
+        }
+
         [Fact]
         public void CalibrationRecordManager_KeepsTheRecordOfASavedCalibration()
         {

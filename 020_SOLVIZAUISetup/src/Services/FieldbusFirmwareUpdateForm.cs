@@ -2,6 +2,7 @@ using SOLVIZA.Module.Fieldbus;
 using SOLVIZA.UI.Components;
 using SOLVIZA.UI.Components.PopupForms;
 using SOLVIZA.UI.Fieldbus;
+using SOLVIZA.UI.Fieldbus.FieldbusUI;
 using SOLVIZA.Windows.Forms;
 using System;
 using System.Collections.Generic;

@@ -15,13 +15,17 @@ namespace XmasCE.OS
         }
 
         /// <summary>
-        /// Runs code on the control's thread; when the control is gone or has no window yet,
-        /// runs nonUIThreadCode on the calling thread instead.
+        /// Runs code on the control's thread (at once on this thread while the control has no
+        /// window yet, as a constructor calls it); when the control is gone, runs
+        /// nonUIThreadCode (if any) on the calling thread instead.
         /// </summary>
         public static void UIThread(this Control control, UIThreadDelegate code, UIThreadDelegate nonUIThreadCode)
         {
-            if (control == null || control.IsDisposed || !control.IsHandleCreated)
-                nonUIThreadCode();
+            if (control == null || control.IsDisposed)
+            {
+                if (nonUIThreadCode != null)
+                    nonUIThreadCode();
+            }
             else
                 UIThread(control, code);
         }
