@@ -63,7 +63,7 @@ namespace SOLVIZA.Tests
                 ucSource source = form.Controls.OfType<ucSource>().Single();
                 Assert.True(form.titleBar.Bottom <= measure.Top && measure.Top < source.Top);
 
-                MeasureBoard.Reading = 7.25f;
+                MeasureBoard.Current = 7.25f;
                 // The source panel's setpoint entry sends its value so.
                 Assert.True(ChannelManager.Entity.StartOutput(1, 12.5));
                 Assert.Equal(12.5f, SourceBoard.Outputs.Last().Target);
