@@ -8,8 +8,6 @@ using SOLVIZA.FactoryReset;
 using SOLVIZA.Communication;
 using SOLVIZA.App;
 using SOLVIZA.UI;
-using SOLVIZA.Market.Authoriaztion;
-using SOLVIZA.Modularization;
 using SOLVIZA.Core;
 using SOLVIZA.Core.Settings;
 using SOLVIZA.UI.Components.PopupForms;

@@ -71,6 +71,20 @@ namespace SOLVIZA.SCPI
         PA_Config_error = 1005,
         PA_NotFoundDD = 1006,
         PA_Communication_error = 1007,
-        PA_Device_NotSupport = 1008
+        PA_Device_NotSupport = 1008,
+
+        // Used by the handlers, in free codes of their groups.
+        FunctionNotActive = 230,
+        CommandSyntaxError = 231,
+        Parameter_Error = 232,
+        Parameter_Not_Allowed = 233,
+        ParameterOutOfRange = 234,
+        Data_Out_Of_Range = ParameterOutOfRange,
+        Channel_Not_Open = 235,
+        FileNameNotFound = 253,
+        Unable_To_Read_File = 254,
+        InvalidPath = 255,
+        Executable_Already_Running = 280,
+        Executable_Not_Run = 281
     }
 }

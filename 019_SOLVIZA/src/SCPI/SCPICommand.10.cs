@@ -5,8 +5,6 @@ using System.Text;
 using XmasCE.Application.Core;
 using XmasCE.OS;
 using XmasCE.Protocols.SCPI;
-using XmasCE.Protocols.SCPI.Command;
-using XmasCE.Protocols.UWP;
 using XmasCE.IO.Profile;
 using XmasCE.Conversion;
 
@@ -15,8 +13,6 @@ using SOLVIZA.Communication;
 using SOLVIZA.Module.BaseChannels;
 using SOLVIZA.Module.Base;
 using SOLVIZA.Module.ChannelConfigs;
-using SOLVIZA.Module.Communication;
-using SOLVIZA.Module.DeviceInfoExts;
 using SOLVIZA.Module.ElectricM;
 using SOLVIZA.Module.ElectricS;
 using SOLVIZA.Module.ElectricS.Channels;

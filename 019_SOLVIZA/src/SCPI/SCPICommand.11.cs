@@ -8,13 +8,11 @@ using SOLVIZA.Module.ElectricM;
 using SOLVIZA.Module.Base;
 using SOLVIZA.Module.Pressure;
 using XmasCE.Application.Core;
-using XmasCE.Application.Core.Services.Container;
 using SOLVIZA.UI.Setup;
 using SOLVIZA.FieldBus.HART;
 using SOLVIZA.Core.Settings;
 using SOLVIZA.Module.ElectricM.Hart;
 using XmasCE.Formulae;
-using SOLVIZA.UI.WireHelp;
 using HARTDD = SOLVIZA.FieldBus.HARTDD;
 
 namespace SOLVIZA.SCPI

@@ -10,7 +10,6 @@ using XmasCE.OS;
 using XmasCE.Formulae;
 using XmasCE.Protocols;
 using XmasCE.Protocols.SCPI;
-using XmasCE.Protocols.UWP;
 using XmasCE.IO.Log;
 using XmasCE.IO.Zip;
 using XmasCE.IO.Profile;
@@ -659,8 +658,8 @@ namespace SOLVIZA.SCPI
             if (Gpios.IsAdapterOnline) return false;
             ushort fullbat = 0;
             ushort remainbat = 0;
-            SMBus.GetRemainingCapacity(ref remainbat);
-            SMBus.GetFullChargeCapacity(ref fullbat);
+            SMBus.GetRemainingCapacity(out remainbat);
+            SMBus.GetFullChargeCapacity(out fullbat);
             // Charge is low at 20 % or less; for example, 400 of 2000 gives 0.2, which counts as
             // low. A full capacity of 0 gives NaN or infinity, both compare false, and the result
             // is not low.

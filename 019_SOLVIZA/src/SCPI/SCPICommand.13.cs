@@ -11,7 +11,6 @@ using SOLVIZA.Documenting.DataInterface.Base;
 using SOLVIZA.Documenting.DataInterface.Instruments;
 using SOLVIZA.Documenting.Search;
 using XmasCE.Protocols.SCPI;
-using XmasCE.Protocols.UWP;
 using SOLVIZA.Documenting.Common;
 using SOLVIZA.Documenting;
 using SOLVIZA.UI.Base;
@@ -585,7 +584,7 @@ namespace SOLVIZA.SCPI
             // Groups are loaded by passing 0 and the current group count. The reply is the group
             // IDs joined by ';'.
             results.AddRange(GroupTableManager.LoadGroups(0, GroupTableManager.GetGroupCount()).ConvertAll<DITGroup>(g =>new DITGroup(g)));
-            ScpiListener.Entity.WriteToOutBuffer(string.Join(";",results.Select(g=>g.id).ToArray()));
+            ScpiListener.Entity.WriteToOutBuffer(string.Join(";",results.Select(g=>g.ID).ToArray()));
             return false;
         }
 

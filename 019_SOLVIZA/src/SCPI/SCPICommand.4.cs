@@ -1,22 +1,11 @@
 namespace SOLVIZA.SCPI
 {
-    using SOLVIZA.Core.Platform.Adam;
     using SOLVIZA.Core.Platform.BMP;
-    using SOLVIZA.Core.Platform.BMP.Entities;
     using SOLVIZA.Core.Settings;
     using SOLVIZA.Module.Base;
     using SOLVIZA.Module.ElectricM;
     using SOLVIZA.Module.ElectricS;
-    using SOLVIZA.Module.External;
     using SOLVIZA.Module.Pressure;
-    using SOLVIZA.Module.Pressure.BMP.Entities;
-    using SOLVIZA.Module.Pressure.ExternalModules.Entity;
-    using SOLVIZA.Module.Pressure.ExternalModules.Entity.CO;
-    using SOLVIZA.Module.Pressure.ExternalModules.Entity.ExtCCA;
-    using SOLVIZA.Module.Pressure.ExternalModules.Entity.ExtCCB;
-    using SOLVIZA.Module.Pressure.ExternalModules.Entity.ExtCOA;
-    using SOLVIZA.Module.Pressure.ExternalModules.Entity.ExtCOB;
-    using SOLVIZA.Tuning;
     using System;
     using System.Collections.Generic;
     using System.IO;
@@ -24,13 +13,9 @@ namespace SOLVIZA.SCPI
     using System.Reflection;
     using System.Text;
     using XmasCE.Application.Core;
-    using XmasCE.Application.Core.Collections;
     using XmasCE.IO.Profile;
     using XmasCE.OS;
     using XmasCE.Protocols.SCPI;
-    using XmasCE.Protocols.SCPI.Collections;
-    using XmasCE.Protocols.SCPI.Commands;
-    using XmasCE.Protocols.SCPI.Types;
 
     /// <summary>
     /// SCPI命令

@@ -13,7 +13,6 @@ using SOLVIZA.Core.Platform;
 using System.Threading;
 using System.Windows.Forms;
 using XmasCE.Application.Core;
-using XmasCE.OS.IPC;
 using XmasCE.Protocols.SCPI;
 
 namespace SOLVIZA.SCPI

@@ -3,12 +3,10 @@ namespace SOLVIZA.SCPI {
     using SOLVIZA.Core.Platform;
     using SOLVIZA.Core.Settings;
     using SOLVIZA.Diagnosis;
-    using SOLVIZA.DTO;
     using SOLVIZA.FieldBus.HART;
     using SOLVIZA.FieldBus.HART.DataLink;
     using SOLVIZA.Module.BaseChannels;
     using SOLVIZA.Module.ChannelConfigs;
-    using SOLVIZA.Module.Communication;
     using SOLVIZA.Module.ElectricM;
     using SOLVIZA.Module.ElectricM.Hart;
     using SOLVIZA.Module.ElectricS;

@@ -10,7 +10,6 @@ namespace SOLVIZA.SCPI
     using SOLVIZA.Module.Pressure;
     using SOLVIZA.Resources;
     using SOLVIZA.UI.Base;
-    using MobileField.Device.DataModelV2;
     using XmasCE.Application.Core;
     using XmasCE.IO.Profile;
     using XmasCE.Protocols.SCPI;
@@ -122,8 +121,9 @@ namespace SOLVIZA.SCPI
 
             //keep only the first four letters
             if (name.Length > 3) name = name.Substring(0, 4);
-            // Views are initialized lazily on the first lookup.
+            // Views are initialized lazily on the first lookup; they load on another thread.
             if (DataManagers.Views == null) DataManagers.StartInitializer();
+            while (DataManagers.Views == null) System.Threading.Thread.Sleep(50);
             string mdName = string.Empty;
             switch (name)
             {
@@ -187,6 +187,88 @@ namespace SOLVIZA.SCPI
             }
         }
 
+        #endregion
+
+        #region [SCPI: Result File Length / Data]
+        /// <summary>
+        /// DATamanager:LENGth? [type,]DATA|IMAGe,name: the size in bytes of a result's data file or
+        /// image file.
+        /// </summary>
+        private static bool GetResultFileLength(CommandInfo commandInfo)
+        {
+            string path = GetResultFilePath(commandInfo);
+            if (path == null)
+            {
+                AddMessageToErrorQueue(CustomError.FileNameNotFound, commandInfo);
+                return false;
+            }
+            ScpiListener.Entity.WriteToOutBuffer(new FileInfo(path).Length.ToString());
+            return true;
+        }
+
+        /// <summary>
+        /// DATamanager:DATa? [type,]DATA|IMAGe,name,offset,count: count bytes of that file from
+        /// offset, in Base64 (fewer at the end of the file).
+        /// </summary>
+        private static bool GetResultFileData(CommandInfo commandInfo)
+        {
+            string path = GetResultFilePath(commandInfo);
+            if (path == null)
+            {
+                AddMessageToErrorQueue(CustomError.FileNameNotFound, commandInfo);
+                return false;
+            }
+            try
+            {
+                long offset = long.Parse(commandInfo.ParamInfo[3].Value);
+                int count = int.Parse(commandInfo.ParamInfo[4].Value);
+                using (FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read))
+                {
+                    if (offset < 0 || count < 0 || offset > fs.Length)
+                    {
+                        AddMessageToErrorQueue(CustomError.ParameterOutOfRange, commandInfo);
+                        return false;
+                    }
+                    fs.Seek(offset, SeekOrigin.Begin);
+                    byte[] data = new byte[Math.Min(count, fs.Length - offset)];
+                    int read = fs.Read(data, 0, data.Length);
+                    ScpiListener.Entity.WriteToOutBuffer(Convert.ToBase64String(data, 0, read));
+                }
+                return true;
+            }
+            catch (Exception ex)
+            {
+                XmasCE.IO.Log.LogHelper.WriteInfo(typeof(SCPICommand), ex.ToString());
+                AddMessageToErrorQueue(CustomError.Unable_To_Read_File, commandInfo);
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// The file that [type,]DATA|IMAGe,name names, or null when the type has no view or the file
+        /// is not there. A snapshot's data is its header.
+        /// </summary>
+        private static string GetResultFilePath(CommandInfo commandInfo)
+        {
+            string type = string.IsNullOrEmpty(commandInfo.ParamInfo[0].Value) ? "SNAP" : commandInfo.ParamInfo[0].Value;
+            if (GetIDataView(type) == null)
+                return null;
+            bool image = commandInfo.ParamInfo[1].Value.ToUpper().StartsWith("IMAG");
+            string folder;
+            switch (type.ToUpper().Substring(0, 4))
+            {
+                case "SNAP": folder = image ? Core.FilePath.Snapshots : Core.FilePath.SnapshotHeaders; break;
+                case "LEAK": folder = image ? Core.FilePath.LeakTestImage : Core.FilePath.LeakTestData; break;
+                case "DATA": folder = image ? Core.FilePath.DataLoggerImage : Core.FilePath.DataLoggerData; break;
+                case "PSVT": folder = image ? Core.FilePath.SafetyValveTestImage : Core.FilePath.SafetyValveTestData; break;
+                default: folder = image ? Core.FilePath.AirTightnessImage : Core.FilePath.AirTightnessData; break;
+            }
+            string name = Path.GetFileNameWithoutExtension(commandInfo.ParamInfo[2].Value.Trim());
+            if (!Directory.Exists(folder))
+                return null;
+            string[] files = Directory.GetFiles(folder, name + ".*");
+            return files.Length > 0 ? files[0] : null;
+        }
         #endregion
     }
 }

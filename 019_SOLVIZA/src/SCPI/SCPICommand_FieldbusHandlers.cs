@@ -11,7 +11,6 @@ using XmasCE.Application.Core;
 using XmasCE.Application.ExceptionV2;
 using XmasCE.Comm;
 using XmasCE.Comm.Core;
-using XmasCE.CRC;
 using XmasCE.Formulae;
 using XmasCE.IO.Log;
 using XmasCE.IO.Profile;

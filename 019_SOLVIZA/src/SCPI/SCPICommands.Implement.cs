@@ -7,56 +7,27 @@ using System.IO;
 using System.Threading;
 using System.Security.Cryptography;
 
-using SelreFen.Protocols.SCPI;
-using SelreFen.Protocols.SCPI.Commands;
-using SelreFen.Protocols.SCPI.DataParser;
-using SelreFen.Protocols.UWP;
-using SelreFen.Protocols.UWP.ComplexTypes;
-using SelreFen.OS;
-using SelreFen.OS.Cache.SysConfig.XmlConfig;
+using XmasCE.Protocols.SCPI;
+using XmasCE.OS;
 
-using SOLVIZA.Resources.Strings;
 
 using SOLVIZA.Core;
 using SOLVIZA.Module;
 using SOLVIZA.Module.ChannelConfigs;
-using SOLVIZA.App.Base.CommandHistory;
-using SOLVIZA.App.Base.MeasurePoint;
-using SOLVIZA.App.Base.Record;
-using SOLVIZA.App.Base.MeaDataStorage;
-using SOLVIZA.App.Base.MeaDataStorage.SDCStorage;
-using SOLVIZA.App.Base.Library.Sen;
-using SOLVIZA.App.Base.Library.Sen.DIO;
-using SOLVIZA.App.Base.Library.Sen.DataModel;
-using SOLVIZA.App.Base.Library.Sen.Fbus;
-using SOLVIZA.App.Base.Library.Sen.Hart;
-using SOLVIZA.App.Base.Library.Sen.IO;
-using SOLVIZA.App.Base.Library.Sen.Portable;
-using SOLVIZA.App.Base.Library.Sen.Portable.Charon;
 
 using SOLVIZA.Module.ElectricM;
 using SOLVIZA.Module.ElectricM.Channels;
 using SOLVIZA.Module.ElectricS;
 using SOLVIZA.Module.Fieldbus;
 using SOLVIZA.Module.ElectricM.Hart;
-using SOLVIZA.Module.FiledbusEtherCAT;
-using SOLVIZA.Module.FiledbusProfibusMaster;
 
 using SOLVIZA.FieldBus.HART;
-using SOLVIZA.FieldBus.HART.DataLinkLayer.Interface;
-using SOLVIZA.FieldBus.HART.DataLinkLayer.Structures.ResponsePacket;
-using SOLVIZA.FieldBus.HART.Device.Interface;
 using SOLVIZA.FieldBus.HART.Device;
-using SOLVIZA.FieldBus.HART.ModuleMessage;
-using SOLVIZA.FieldBus.HART.UniversalCommand;
-using SOLVIZA.FieldBus.HART.Api;
-using SOLVIZA.FieldBus.HARTDD.Parser.Conditional;
 using SOLVIZA.FieldBus.HARTDD.Parser.Common;
 using SOLVIZA.FieldBus.HARTDD.Parser;
 using SOLVIZA.SDCControls;
 
 
-using Convert = SelreFen.Conversion.Parser;
 
 namespace SOLVIZA.SCPI
 {

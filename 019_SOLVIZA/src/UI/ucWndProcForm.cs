@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 using XmasCE.OS;
 using SOLVIZA.Core;
 
-namespace SOLVIZA.UI
+namespace SOLVIZA.Windows.Forms
 {
     public class ucWndProcForm : SOLVIZA.Windows.Forms.ucForm
     {
