@@ -22,6 +22,16 @@ namespace SOLVIZA.Resources
             public static Image LeakTest_Active { get { return ThemeResourceManager.Placeholder(96, 96); } }
             public static Image WireHelp { get { return ThemeResourceManager.Placeholder(96, 96); } }
             public static Image WireHelp_Active { get { return ThemeResourceManager.Placeholder(96, 96); } }
+            public static Image Calibrator { get { return ThemeResourceManager.Placeholder(96, 96); } }
+            public static Image Calibrator_Active { get { return ThemeResourceManager.Placeholder(96, 96); } }
+            public static Image DataManager { get { return ThemeResourceManager.Placeholder(96, 96); } }
+            public static Image DataManager_Active { get { return ThemeResourceManager.Placeholder(96, 96); } }
+            public static Image Setup { get { return ThemeResourceManager.Placeholder(96, 96); } }
+            public static Image Setup_Active { get { return ThemeResourceManager.Placeholder(96, 96); } }
+            public static Image FF { get { return ThemeResourceManager.Placeholder(96, 96); } }
+            public static Image FF_Active { get { return ThemeResourceManager.Placeholder(96, 96); } }
+            public static Image ProfibusPA { get { return ThemeResourceManager.Placeholder(96, 96); } }
+            public static Image ProfibusPA_Active { get { return ThemeResourceManager.Placeholder(96, 96); } }
         }
 
         public static class AutoControlPanel

@@ -1,5 +1,6 @@
 using ProtoBuf;
 using System;
+using XmasCE.CRC;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;

@@ -8,6 +8,7 @@ using XmasCE.Application.Core;
 using XmasCE.Formulae.Temperature;
 using SOLVIZA.Module.Pressure;
 using SOLVIZA.Core;
+using Settings = SOLVIZA.Core.Settings;
 using SOLVIZA.Module.Common;
 using XmasCE.Protocols;
 using XmasCE.Protocols.SCPI;

@@ -4,6 +4,7 @@ using System.IO;
 using System.Text.RegularExpressions;
 using System.Text;
 using SOLVIZA.Core;
+using Settings = SOLVIZA.Core.Settings;
 using SOLVIZA.Core.Power;
 using XmasCE.Diagnostics;
 using XmasCE.OS;

@@ -11,6 +11,7 @@ using XmasCE.Application.Core;
 using XmasCE.Application.ExceptionV2;
 using XmasCE.Comm;
 using XmasCE.Comm.Core;
+using XmasCE.CRC;
 using XmasCE.Formulae;
 using XmasCE.IO.Log;
 using XmasCE.IO.Profile;

@@ -76,6 +76,12 @@ namespace XmasCE.Protocols.SCPI
             _OutBuffer.Append(text);
         }
 
+        /// <summary>Writes the bytes as hexadecimal text (two digits a byte).</summary>
+        public void WriteToOutBuffer(byte[] data)
+        {
+            _OutBuffer.Append(BitConverter.ToString(data).Replace("-", string.Empty));
+        }
+
         public string ReadStringFromOutBuffer()
         {
             string text = _OutBuffer.ToString();
