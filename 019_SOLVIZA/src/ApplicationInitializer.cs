@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using SOLVIZA.App.Base;
 using SOLVIZA.Diagnosis;
+using SOLVIZA.Diagnosis.HardwareTestInterface;
 using SOLVIZA.Core.Platform;
 using SOLVIZA.Core.Power;
 using SOLVIZA.UI.PowerMgr;
@@ -124,7 +125,7 @@ namespace SOLVIZA
             //initialize wire help
             ThreadPool.QueueUserWorkItem(x =>
             {
-                Helper.Initial();
+                SOLVIZA.UI.WireHelper.Helper.Initial();
             });
 
             //initialize power manager

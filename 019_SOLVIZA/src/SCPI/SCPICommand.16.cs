@@ -18,14 +18,14 @@ namespace SOLVIZA.SCPI
         {
             // The short-name lookup runs first, so a string that matches both a short name and an
             // official name resolves by its short name.
-            TemperatureSensor ret = SelreFen.Formulae.Temperature.RTDS.RTD.GetRTDByName(name, false);
+            TemperatureSensor ret = XmasCE.Formulae.Temperature.RTDS.RTD.GetRTDByName(name, false);
             if (ret == null)
-                ret = SelreFen.Formulae.Temperature.RTDS.RTD.GetRTDByOfficalName(name, false);
+                ret = XmasCE.Formulae.Temperature.RTDS.RTD.GetRTDByOfficalName(name, false);
 
             // Both lookups failed, so fall back to Pt100_385 rather than hand a null back to the
             // caller.
             if (ret == null)
-                ret = SelreFen.Formulae.Temperature.RTDS.RTD.Pt100_385;
+                ret = XmasCE.Formulae.Temperature.RTDS.RTD.Pt100_385;
 
             return ret;
         }

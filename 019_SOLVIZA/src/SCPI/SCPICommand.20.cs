@@ -642,19 +642,19 @@ namespace SOLVIZA.SCPI
                             // otherwise.
                             if (ExternalModules.Entity.ExtBusA.IsOnline)
                             {
-                                ExternalModules.Entity.ExtBusA.ChannelDic[Module.Base.FunctionType.Fieldbus].SWVersion = new iVersion(FieldBus_Software_Version);
+                                ExternalModules.Entity.ExtBusA.ChannelDic[SOLVIZA.Module.Base.FunctionType.Fieldbus].SWVersion = new iVersion(FieldBus_Software_Version);
 
                                 // Text is set back to the exact string read when the constructed
                                 // iVersion shows it differently.
-                                if (ExternalModules.Entity.ExtBusA.ChannelDic[Module.Base.FunctionType.Fieldbus].SWVersion.Text != FieldBus_Software_Version)
-                                    ExternalModules.Entity.ExtBusA.ChannelDic[Module.Base.FunctionType.Fieldbus].SWVersion.Text = FieldBus_Software_Version;
+                                if (ExternalModules.Entity.ExtBusA.ChannelDic[SOLVIZA.Module.Base.FunctionType.Fieldbus].SWVersion.Text != FieldBus_Software_Version)
+                                    ExternalModules.Entity.ExtBusA.ChannelDic[SOLVIZA.Module.Base.FunctionType.Fieldbus].SWVersion.Text = FieldBus_Software_Version;
                             }
                             else if (ExternalModules.Entity.ExtBusB.IsOnline)
                             {
-                                ExternalModules.Entity.ExtBusB.ChannelDic[Module.Base.FunctionType.Fieldbus].SWVersion = new iVersion(FieldBus_Software_Version);
+                                ExternalModules.Entity.ExtBusB.ChannelDic[SOLVIZA.Module.Base.FunctionType.Fieldbus].SWVersion = new iVersion(FieldBus_Software_Version);
 
-                                if (ExternalModules.Entity.ExtBusB.ChannelDic[Module.Base.FunctionType.Fieldbus].SWVersion.Text != FieldBus_Software_Version)
-                                    ExternalModules.Entity.ExtBusB.ChannelDic[Module.Base.FunctionType.Fieldbus].SWVersion.Text = FieldBus_Software_Version;
+                                if (ExternalModules.Entity.ExtBusB.ChannelDic[SOLVIZA.Module.Base.FunctionType.Fieldbus].SWVersion.Text != FieldBus_Software_Version)
+                                    ExternalModules.Entity.ExtBusB.ChannelDic[SOLVIZA.Module.Base.FunctionType.Fieldbus].SWVersion.Text = FieldBus_Software_Version;
                             }
 
                         }

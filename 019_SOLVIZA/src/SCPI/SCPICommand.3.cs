@@ -466,7 +466,7 @@ namespace SOLVIZA.SCPI
                 case CaliItemIndex.EM_mA:
                     if (GetIndexToCalID(index, out id))
                     {
-                        result = ElectricityM.Commands.GetCalibrationData(cRole, id, ref data);
+                        result = ElectricityM.Commands.GetCalibrationData(cRole, id, out data);
                     }
                     break;
                 case CaliItemIndex.ES_mA:
@@ -479,43 +479,43 @@ namespace SOLVIZA.SCPI
                 case CaliItemIndex.ES_Hz_Sine_V:
                     if (GetIndexToCalID(index, out id))
                     {
-                        result = ElectricityS.Commands.GetCalibrationData(cRole, id, ref data);
+                        result = ElectricityS.Commands.GetCalibrationData(cRole, id, out data);
                     }
                     break;
                 case CaliItemIndex.CC_ExtA_25:
                     if (ExternalModules.Entity.ExtCCA.IsOnline)
                     {
-                        result = ExternalModules.Entity.ExtCCA.CClampCommands.GetCalibrationData(cRole, 0, ref data);
+                        result = ExternalModules.Entity.ExtCCA.CClampCommands.GetCalibrationData(cRole, 0, out data);
                     }
                     break;
                 case CaliItemIndex.CC_ExtA_100:
                     if (ExternalModules.Entity.ExtCCA.IsOnline)
                     {
-                        result = ExternalModules.Entity.ExtCCA.CClampCommands.GetCalibrationData(cRole, 1, ref data);
+                        result = ExternalModules.Entity.ExtCCA.CClampCommands.GetCalibrationData(cRole, 1, out data);
                     }
                     break;
                 case CaliItemIndex.CC_ExtB_25:
                     if (ExternalModules.Entity.ExtCCB.IsOnline)
                     {
-                        result = ExternalModules.Entity.ExtCCB.CClampCommands.GetCalibrationData(cRole, 0, ref data);
+                        result = ExternalModules.Entity.ExtCCB.CClampCommands.GetCalibrationData(cRole, 0, out data);
                     }
                     break;
                 case CaliItemIndex.CC_ExtB_100:
                     if (ExternalModules.Entity.ExtCCB.IsOnline)
                     {
-                        result = ExternalModules.Entity.ExtCCB.CClampCommands.GetCalibrationData(cRole, 1, ref data);
+                        result = ExternalModules.Entity.ExtCCB.CClampCommands.GetCalibrationData(cRole, 1, out data);
                     }
                     break;
                 case CaliItemIndex.CO_ExtA:
                     if (ExternalModules.Entity.ExtCOA.IsOnline)
                     {
-                        result = ExternalModules.Entity.ExtCOA.Commands.GetCalibrationData(cRole, 0, ref data);
+                        result = ExternalModules.Entity.ExtCOA.Commands.GetCalibrationData(cRole, 0, out data);
                     }
                     break;
                 case CaliItemIndex.CO_ExtB:
                     if (ExternalModules.Entity.ExtCOB.IsOnline)
                     {
-                        result = ExternalModules.Entity.ExtCOB.Commands.GetCalibrationData(cRole, 0, ref data);
+                        result = ExternalModules.Entity.ExtCOB.Commands.GetCalibrationData(cRole, 0, out data);
                     }
                     break;
                 default:

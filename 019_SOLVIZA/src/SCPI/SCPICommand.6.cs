@@ -3,6 +3,7 @@ namespace SOLVIZA.SCPI {
     using SOLVIZA.Core.Platform;
     using SOLVIZA.Core.Settings;
     using SOLVIZA.Diagnosis;
+    using SOLVIZA.Diagnosis.HardwareTestInterface;
     using SOLVIZA.FieldBus.HART;
     using SOLVIZA.FieldBus.HART.DataLink;
     using SOLVIZA.Module.BaseChannels;
@@ -769,7 +770,7 @@ namespace SOLVIZA.SCPI {
             }
             
             byte[] resultBytes = default(byte[]);
-            HartError result = adDriverPDUDataLink.ForwardHARTCmd(cmdBytes, ref resultBytes);
+            HartError result = adDriverPDUDataLink.ForwardHARTCmd(cmdBytes, out resultBytes);
             if (HartError.IsNullOrNoError(result) && resultBytes != null && resultBytes.Length > 0)
             {
                 string strResult =Convert.ToBase64String(resultBytes);

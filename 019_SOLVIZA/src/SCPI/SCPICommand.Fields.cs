@@ -23,6 +23,10 @@ namespace SOLVIZA.SCPI
         private static string programName = string.Empty;
         /// <summary>The data that the test-data query sends, built up to the size asked for.</summary>
         private static string valueBuffer = string.Empty;
+        /// <summary>The 1 KB block that testBuffer builds once.</summary>
+        private static string test = string.Empty;
+        /// <summary>The 50 KB block that Diagnosis:USBTest:50K sends.</summary>
+        private static readonly string testBuf = new string('i', 50 * 1024);
         /// <summary>Id of the cloud-service captcha popup, so a repeated command updates it.</summary>
         private static Guid cloudGuid = Guid.NewGuid();
         private static DeviceInfo _deviceInfo = new DeviceInfo();

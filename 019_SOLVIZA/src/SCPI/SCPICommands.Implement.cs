@@ -25,6 +25,7 @@ using SOLVIZA.Module.ElectricM.Hart;
 using SOLVIZA.FieldBus.HART;
 using SOLVIZA.FieldBus.HART.Device;
 using SOLVIZA.FieldBus.HARTDD.Parser.Common;
+using Param = SOLVIZA.FieldBus.HARTDD.Parser.Common.Param;
 using SOLVIZA.FieldBus.HARTDD.Parser;
 using SOLVIZA.SDCControls;
 
@@ -77,8 +78,8 @@ namespace SOLVIZA.SCPI
         {
             #region Query USB State
 
-            int diskCount = SelreFen.OS.Native.GetUsbDiskCount();
-            string[] diskVolume = SelreFen.OS.Native.GetUsbDiskVolumes();
+            int diskCount = XmasCE.OS.Native.GetUsbDiskCount();
+            string[] diskVolume = XmasCE.OS.Native.GetUsbDiskVolumes();
 
             StringBuilder returnValue = new StringBuilder();
             returnValue.Append(diskCount.ToString() + ";");

@@ -298,7 +298,7 @@ namespace SOLVIZA.UI
 
                 string iconTemp = null, promptTemp = null;
                 // A missing DD only warns. Cancel aborts, and OK continues without it.
-                if (!HartService.Entity.IsSDCDDExists(ref iconTemp, ref promptTemp))
+                if (!HartService.Entity.IsSDCDDExists(out iconTemp, out promptTemp))
                 {
                     if (((DialogResult)System.Windows.Forms.DialogResult.Cancel) == GlobalPopupManager.ShowMessagePopup(promptTemp, iconTemp, MessageBoxButtons.OKCancel, MessageBoxIcon.Question))
                     {
@@ -974,5 +974,20 @@ namespace SOLVIZA.UI
         }
 
         #endregion
+
+        /// <summary>
+        /// Opens the app of that name as its tile on the home screen does (SCPI).
+        /// </summary>
+        public void StartApp(string appName)
+        {
+            foreach (IApplication app in Applications.Apps)
+            {
+                if (app.AppName == appName)
+                {
+                    app.Open();
+                    return;
+                }
+            }
+        }
     }
 }

@@ -235,7 +235,7 @@ namespace XmasCE.OS
                         info[parts[0]] = kb * 1024;
                 }
             Func<string, uint> get = key => { ulong v; return info.TryGetValue(key, out v) ? (uint)Math.Min(v, uint.MaxValue) : 0; };
-            status.dwLength = (uint)System.Runtime.InteropServices.Marshal.SizeOf(typeof(OSMemoryStatus));
+            status.dwLength = System.Runtime.InteropServices.Marshal.SizeOf(typeof(OSMemoryStatus));
             status.dwTotalPhys = get("MemTotal");
             status.dwAvailPhys = get("MemAvailable");
             status.dwTotalPageFile = get("SwapTotal");

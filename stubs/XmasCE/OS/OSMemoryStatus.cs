@@ -6,7 +6,7 @@ namespace XmasCE.OS
     [StructLayout(LayoutKind.Sequential)]
     public struct OSMemoryStatus
     {
-        public uint dwLength;
+        public int dwLength;
         public uint dwMemoryLoad;
         public uint dwTotalPhys;
         public uint dwAvailPhys;
