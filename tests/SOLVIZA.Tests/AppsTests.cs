@@ -107,5 +107,22 @@ namespace SOLVIZA.Tests
             Assert.True(shown);
             Assert.True(Sound.AgingExecuting);
         }
+    
+
+        [Fact]
+        public void TheDataManagerAppOpensTheDataManagerScreen()
+        {
+            ApplicationsConfig.SetAppVisible("SOLVIZA.App.DataManager", true);
+            IApplication app = Load("SOLVIZA.App.DataManager.DataManagerApp");
+            Assert.Equal(StringsManager.GetString("DataManager"), app.AppName);
+            bool shown = false;
+            WhenShown<Form>("DataManagerForm", form =>
+            {
+                shown = true;
+                form.DialogResult = DialogResult.Cancel;
+            });
+            app.Open();
+            Assert.True(shown);
+        }
     }
 }
