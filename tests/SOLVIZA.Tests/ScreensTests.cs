@@ -14,8 +14,8 @@ using Xunit;
 namespace SOLVIZA.Tests
 {
     /// <summary>
-    /// The screens of 006 as the program opens them; the fieldbus screens against the comm
-    /// server stand-in's segment.
+    /// The screens of 006 and 009 as the program opens them: the fieldbus screens against the comm
+    /// server stand-in's segment, the HART screens against the modem stand-in's field device.
     /// </summary>
     [Collection("GUI")]
     public class ScreensTests

@@ -15,9 +15,9 @@ namespace XmasCE.OS
         }
 
         /// <summary>
-        /// Runs code on the control's thread (at once on this thread while the control has no
-        /// window yet, as a constructor calls it); when the control is gone, runs
-        /// nonUIThreadCode (if any) on the calling thread instead.
+        /// Runs code on the control's thread (a control with no window yet, such as a menu not
+        /// shown so far, runs it at once); when the control is gone, runs nonUIThreadCode, if
+        /// any, on the calling thread instead.
         /// </summary>
         public static void UIThread(this Control control, UIThreadDelegate code, UIThreadDelegate nonUIThreadCode)
         {
