@@ -770,6 +770,22 @@ namespace SOLVIZA.UI.Base
 		public void SetATMTabEnable(bool enable)
 		{ _tappedATMEneble = enable; }
 
+		/// <summary>The bar's selectable labels take the form's status bar row, one column each.</summary>
+		public void SetKeyboardFunctions(int startRow, int startColumn)
+		{
+			foreach (Control ctl in this.Controls)
+				if (ctl is ISelectable && ctl.Visible)
+					((ISelectable)ctl).SetSelectedFeatures(startRow, startColumn++, true);
+		}
+
+		/// <summary>The bar's selectable labels leave the form's keyboard selection.</summary>
+		public void ResetFormKeyboardFunctions()
+		{
+			foreach (Control ctl in this.Controls)
+				if (ctl is ISelectable)
+					((ISelectable)ctl).SetSelectedFeatures(-1, -1, false);
+		}
+
 		/// <summary>
 		/// Clearing the SDC static lets SDCEntity build a fresh bar and makes SDCStatusBarCreated
 		/// report false. RegisterEvents(false) detaches this control from the static publishers.

@@ -14,6 +14,7 @@ using XmasCE.Protocols.SCPI;
 using XmasCE.IO.Log;
 using XmasCE.IO.Zip;
 using XmasCE.IO.Profile;
+using SOLVIZA.UI.Setup.Service.Update;
 
 using SOLVIZA.UI;
 using SOLVIZA.Core;
@@ -424,10 +425,10 @@ namespace SOLVIZA.SCPI
                 // Both paths are made absolute so "..\" segments are resolved before they are
                 // compared.
                 string basePath = Path.GetFullPath(FilePath.AppUpdateZipPath);
-                string fullPath = Path.GetFullPath(string.Format("{0}\\{1}", FilePath.AppUpdateZipPath, fileName));
+                string fullPath = Path.GetFullPath(Path.Combine(FilePath.AppUpdateZipPath, fileName));
                 // The trailing separator is required. Without it, a base of "Update" would also
                 // accept "Update2\x.zip".
-                string prefix = basePath.EndsWith("\\") ? basePath : basePath + "\\";
+                string prefix = basePath.EndsWith(Path.DirectorySeparatorChar.ToString()) ? basePath : basePath + Path.DirectorySeparatorChar;
                 // The comparison ignores case, as Windows file names do. A name that resolves
                 // outside the update directory gives null.
                 if (!fullPath.StartsWith(prefix, StringComparison.OrdinalIgnoreCase))
@@ -505,14 +506,9 @@ namespace SOLVIZA.SCPI
         {
             try
             {
-                // The shutdown runs on the UI thread of Program.Mainform. State is set before
-                // UpDestroy and Application.Exit.
-                XmasCE.OS.UIHelper.UIThread(Program.Mainform, new UIThreadDelegate(delegate
-                {
-                    InterfaceMobile.State = 3000;
-                    InterfaceMobile.UpDestroy();
-                    Application.Exit();
-                }));
+                // The package uploaded to the update folder is handed to the updater.
+                string[] packages = Directory.GetFiles(FilePath.AppUpdateZipPath, "*" + UpdateHelper.AppExtension);
+                return Update(packages.Length > 0 ? packages[0] : null, true, true, commandInfo);
             }
             catch
             {
@@ -549,12 +545,13 @@ namespace SOLVIZA.SCPI
             }
             try
             {
-                XmasCE.OS.UIHelper.UIThread(Program.Mainform, new UIThreadDelegate(delegate
-                {
-                    InterfaceMobile.State = 3000;
-                    InterfaceMobile.UpDestroy();
-                    Application.Exit();
-                }));
+                // As Setup's update screen does: 020's UpdateHelper extracts the package and starts
+                // App.Updater, which closes this program.
+                if (UpdateHelper.ShowUpdateMessage == null)
+                    UpdateHelper.ShowUpdateMessage = delegate { };
+                Thread thread = new Thread(delegate() { UpdateHelper.Update(packageFilePath, isNeedConfirm, isShowResult); });
+                thread.IsBackground = true;
+                thread.Start();
             }
             catch
             {
@@ -575,37 +572,20 @@ namespace SOLVIZA.SCPI
             localSystemVersion = string.Empty;
             serverSystemVersion = string.Empty;
             Version serverUpdateMethodMinVersion = new Version("1.2.0.0");
-            Version localUpdateMethodVersion = Native.GetProductVersionCe("\\SD Card\\AutoRun\\RecoverMonitor.exe");
+            Version localUpdateMethodVersion = Native.GetProductVersionCe(FilePath.SDCard + "/AutoRun/RecoverMonitor.exe");
             if (serverUpdateMethodMinVersion>localUpdateMethodVersion)
             {
                 AddMessageToErrorQueue(ExecutionError.InvalidVersion, commandInfo);
                 return false;
             }
-            // The command returns true whatever GetServicePackType reports. For any type other
-            // than 2, nothing further happens.
+            // The system service pack beside the program is handed to RecoverMonitor, which gets
+            // this program's process name, and the program closes.
             UIHelper.UIThread(Program.Mainform, delegate
                     {
-                        ServicePackChecker checker = new ServicePackChecker(Path.GetDirectoryName(FilePath.AppPath) + "\\SIC_OSUpdate.spp");
-
-                        if (checker.GetServicePackType() == 2)
+                        if (File.Exists(Path.GetDirectoryName(FilePath.AppPath) + "/SIC_OSUpdate.spp"))
                         {
-                            InterfaceMobile.Destroy();
-                            InterfaceMobile.State = 3003;
-
                             LogHelper.WriteInfo(typeof(int), "LowPower or Updating");
-                            // Both version strings are still empty here, so the log entry carries
-                            // empty fields.
-                            string[] Log = new string[]{
-                                QueryString.SPToolToolName,
-                                localSystemVersion,
-                                serverSystemVersion,
-                                StringResource.String_Update_Log_Action_UpdatingSystem
-                            };
-                            FileLog log = new FileLog(Log);
-                            SOLVIZA.Core.IoC.Components.Resolve<Logbook>().WriteLog(Log);
-                            // RecoverMonitor is started before Application.Exit and receives this
-                            // application's process name as its argument.
-                            System.Diagnostics.Process.Start(FilePath.AppPath + "\\AutoRun\\RecoverMonitor.exe", Program.AppProcessName);
+                            System.Diagnostics.Process.Start(FilePath.AppPath + "/AutoRun/RecoverMonitor.exe", System.Diagnostics.Process.GetCurrentProcess().ProcessName);
                             Application.Exit();
                         }
                     });
@@ -628,16 +608,7 @@ namespace SOLVIZA.SCPI
                     return true;
 
                 ZipHelper zip = new ZipHelper();
-                // Progress is raised on the unzip thread, so the labels are only touched through
-                // the UI thread.
-                zip.UpdateProgressEvent += (progress) =>
-                {
-                    XmasCE.OS.UIHelper.UIThread(Program.Mainform, delegate
-                    {
-                        Program.Mainform.lblMsg.Text = QueryString.MessageExtracting;
-                        Program.Mainform.lblProgress.Text = XmasCE.Conversion.FormatConverter.ToPercentage(1d * progress / 133120);
-                    });
-                };
+                // This program's home screen has no progress labels: the extraction runs unseen.
                 Thread unZipThread = new Thread(new ThreadStart(delegate { zip.Unzip(LocalServicePack, FilePath.ExternalModelPath); }));
                 // As a background thread it does not keep the process alive on exit. The command
                 // returns before extraction finishes.

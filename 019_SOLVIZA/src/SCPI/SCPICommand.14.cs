@@ -44,11 +44,11 @@ namespace SOLVIZA.SCPI
 					}
 
 
-					// && binds tighter than ||, so this reads as (TC and an internal TC channel is
-					// already loaded) or (RTD and an RTD channel is already loaded). Either case
-					// is refused before any channel is loaded.
-					if (functionType == FunctionType.TC && UI.Base.ChannelManager.Entity.CurrentChannels.Exists(m => m is TCInternalChannel) ||
-						(functionType == FunctionType.RTD && UI.Base.ChannelManager.Entity.CurrentChannels.Exists(m => m is RTDChannel)))
+					// && binds tighter than ||, so this reads as (TC and a TC channel is already
+					// loaded) or (RTD and an RTD channel is already loaded). Either case is refused
+					// before any channel is loaded.
+					if (functionType == FunctionType.TC && UI.Base.ChannelManager.Entity.CurrentChannels.Exists(m => m.FunctionType == FunctionType.TC) ||
+						(functionType == FunctionType.RTD && UI.Base.ChannelManager.Entity.CurrentChannels.Exists(m => m.FunctionType == FunctionType.RTD)))
 					{
 						AddMessageToErrorQueue(ExecutionError.CanNotExecuteCommandNow, commandInfo);
 						return false;

@@ -6,6 +6,7 @@ using SOLVIZA.Module.Functions;
 using SOLVIZA.UI.Base;
 using XmasCE.Application.Core;
 using XmasCE.Formulae.Temperature;
+using TCS = XmasCE.Formulae.Temperature.TCS;
 using SOLVIZA.Module.Pressure;
 using SOLVIZA.Core;
 using Settings = SOLVIZA.Core.Settings;

@@ -158,9 +158,8 @@ namespace SOLVIZA.SCPI
                                 }
                                 else if (cjcType == CJCType.TCAdapter)
                                 {
-                                    // In measure mode a TCAdapter takes its reference sensor from
-                                    // the adapter's own config, and its wiring is always two-wire.
-                                    extCjcSensor = APPCalculatorMLink.Instance.TCMultiCalStatus.InfoInFrame.TCAdapter.CurrentConfig.Sensor;
+                                    // A TCAdapter keeps the current reference sensor (this program
+                                    // has no adapter config of its own); its wiring is two-wire.
                                     cjcWire = Wires.Two;
                                 }
                                 else if (cjcType == CJCType.RTD && !string.IsNullOrEmpty(commandInfo.ParamInfo[5].Value) && !string.IsNullOrEmpty(commandInfo.ParamInfo[6].Value))

@@ -124,22 +124,22 @@ namespace SOLVIZA.SCPI
                     }
                     break;
                 case CaliItemIndex.CC_ExtA_25:
-                    IsSuccess = ExtCCA.CClampCommands.RestoreCalibrationData(CalibrationRole.Customer, (byte)0);
+                    IsSuccess = ExternalModules.Entity.ExtCCA.CClampCommands.RestoreCalibrationData(CalibrationRole.Customer, (byte)0);
                     break;
                 case CaliItemIndex.CC_ExtA_100:
-                    IsSuccess = ExtCCA.CClampCommands.RestoreCalibrationData(CalibrationRole.Customer, (byte)1);
+                    IsSuccess = ExternalModules.Entity.ExtCCA.CClampCommands.RestoreCalibrationData(CalibrationRole.Customer, (byte)1);
                     break;
                 case CaliItemIndex.CC_ExtB_25:
-                    IsSuccess = ExtCCB.CClampCommands.RestoreCalibrationData(CalibrationRole.Customer, (byte)0);
+                    IsSuccess = ExternalModules.Entity.ExtCCB.CClampCommands.RestoreCalibrationData(CalibrationRole.Customer, (byte)0);
                     break;
                 case CaliItemIndex.CC_ExtB_100:
-                    IsSuccess = ExtCCB.CClampCommands.RestoreCalibrationData(CalibrationRole.Customer, (byte)1);
+                    IsSuccess = ExternalModules.Entity.ExtCCB.CClampCommands.RestoreCalibrationData(CalibrationRole.Customer, (byte)1);
                     break;
                 case CaliItemIndex.CO_ExtA:
-                    IsSuccess = ExtCOA.Commands.RestoreCalibrationData(CalibrationRole.Customer, (byte)0);
+                    IsSuccess = ExternalModules.Entity.ExtCOA.Commands.RestoreCalibrationData(CalibrationRole.Customer, (byte)0);
                     break;
                 case CaliItemIndex.CO_ExtB:
-                    IsSuccess = ExtCOB.Commands.RestoreCalibrationData(CalibrationRole.Customer, (byte)0);
+                    IsSuccess = ExternalModules.Entity.ExtCOB.Commands.RestoreCalibrationData(CalibrationRole.Customer, (byte)0);
                     break;
                 default:
                     AddMessageToErrorQueue(CommandError.Data_Type_Error, commandInfo);
@@ -160,7 +160,7 @@ namespace SOLVIZA.SCPI
         /// </summary>
         private static bool QueryBarometerCalibration(CommandInfo commandInfo)
         {
-            BMPCalibrationPointData calData = new BMPCalibrationPointData();
+            BMPCalibrationPointData calData = null;
             string str = "No Data!";
 
             CalibrationRole calibrationRole = CalibrationRole.Customer;
@@ -290,7 +290,7 @@ namespace SOLVIZA.SCPI
                 return false;
             }
 
-            DateTimeEx dateTime = new DateTimeEx(int.Parse(commandInfo.ParamInfo[4].Value), int.Parse(commandInfo.ParamInfo[5].Value),
+            DateTime dateTime = new DateTime(int.Parse(commandInfo.ParamInfo[4].Value), int.Parse(commandInfo.ParamInfo[5].Value),
                 int.Parse(commandInfo.ParamInfo[6].Value));
 
             switch (byteParam)

@@ -512,9 +512,9 @@ namespace SOLVIZA.SCPI
                 {
                     if (CEProcess.IsRunning(strCurentPath))
                     {
-                        MemoryMappedFile mmf = new MemoryMappedFile(@"SOLVIZA_Screen_Audio_Check_Memory", 9);
-                        MemoryMappedReader mmr = new MemoryMappedReader(mmf, 0, 9);
-                        byte[] ret = mmr.Read();
+                        System.IO.MemoryMappedFiles.MemoryMappedFile mmf = System.IO.MemoryMappedFiles.MemoryMappedFile.CreateOrOpen(@"SOLVIZA_Screen_Audio_Check_Memory", 9);
+                        byte[] ret = new byte[9];
+                        mmf.CreateViewAccessor(0, 9).ReadArray(0, ret, 0, 9);
                         string reg = Convert.ToString(ret[0]);
                         for (int i = 1; i < ret.Length; i++)
                         {
