@@ -1,4 +1,3 @@
-using SOLVIZA.Common.PowerSupply;
 using SOLVIZA.Communication;
 using SOLVIZA.Module;
 using SOLVIZA.Module.Base;
@@ -6,28 +5,17 @@ using SOLVIZA.Module.BaseChannels;
 using SOLVIZA.Module.ChannelConfigs;
 using SOLVIZA.Module.Common;
 using SOLVIZA.Module.ElectricM.Channels;
-using SOLVIZA.Module.ElectricM.Channels.Wrap;
 using SOLVIZA.Module.ExternalModules;
-using SOLVIZA.Module.ExternalModules.Channels;
-using SOLVIZA.Module.ExternalModules.Channels.ChannelConfigs;
-using SOLVIZA.Module.ExternalModules.Channels.Main;
 using SOLVIZA.UI.Base;
-using SOLVIZA.UI.Calibrator.ElectricM;
-using SOLVIZA.UI.ExternalModules.Controls.Calibrator.M.Convert;
-using SOLVIZA.UI.Fieldbus.HART.Interface;
 using System;
 using System.Resources;
 using System.Text;
-using System.Windows.Controls;
 using System.Windows.Forms;
 using XmasCE.Application.Core;
 using XmasCE.Application.ExceptionV2;
-using XmasCE.Communications.ChannelChange;
-using XmasCE.Formulae.Calculus;
 using XmasCE.Formulae.Temperature.TCS;
 using XmasCE.Formulae.Temperature;
 using XmasCE.IO.Log;
-using XmasCE.IO.Profile.Format;
 using XmasCE.Protocols.SCPI;
 using XmasCE.Formulae.Temperature.RTDS;
 
@@ -170,9 +158,8 @@ namespace SOLVIZA.SCPI
                                 }
                                 else if (cjcType == CJCType.TCAdapter)
                                 {
-                                    // In measure mode a TCAdapter takes its reference sensor from
-                                    // the adapter's own config, and its wiring is always two-wire.
-                                    extCjcSensor = APPCalculatorMLink.Instance.TCMultiCalStatus.InfoInFrame.TCAdapter.CurrentConfig.Sensor;
+                                    // A TCAdapter keeps the current reference sensor (this program
+                                    // has no adapter config of its own); its wiring is two-wire.
                                     cjcWire = Wires.Two;
                                 }
                                 else if (cjcType == CJCType.RTD && !string.IsNullOrEmpty(commandInfo.ParamInfo[5].Value) && !string.IsNullOrEmpty(commandInfo.ParamInfo[6].Value))
