@@ -1,12 +1,15 @@
 using System;
+using System.Drawing;
 using System.IO;
 using System.Text;
 using System.Threading.Tasks;
+using System.Windows.Forms;
 using DeviceHost;
 using SOLVIZA.Communication.Comm;
 using SOLVIZA.Core.Settings;
 using SOLVIZA.Module.Base;
 using SOLVIZA.Module.ElectricM;
+using SOLVIZA.Windows.Forms;
 using XmasCE.OS;
 using Xunit;
 
@@ -15,7 +18,7 @@ namespace SOLVIZA.Tests
     /// <summary>
     /// The start command's launcher (stubs/DeviceHost): the device stand-ins it brings up give the
     /// readings of the settings file a user edits, and its USB cable end carries command lines to
-    /// the program's USB port (035) and the answers back.
+    /// the program's USB port (035) and the answers back. Screens open where Windows CE opens them.
     /// </summary>
     public class StartTests
     {
@@ -41,6 +44,17 @@ namespace SOLVIZA.Tests
             File.WriteAllText(Readings, "[MeasureBoard]\nVoltage = 4.25\n");
             File.SetLastWriteTimeUtc(Readings, DateTime.UtcNow.AddSeconds(5));
             Assert.True(SourceBoardTests.WaitFor(() => Math.Abs(channel.PV.Value - 4.25) < 1e-6, 5000), "PV " + channel.PV.Value);
+        }
+
+        [Fact]
+        public void AScreenOpensAtTheTopLeftCorner()
+        {
+            using (ucForm screen = new ucForm())
+            {
+                screen.Show();
+                Application.DoEvents();
+                Assert.Equal(Point.Empty, screen.Location);
+            }
         }
 
         [Fact]
