@@ -44,22 +44,25 @@ namespace SDCModule
     }
 
     /// <summary>
-    /// What a method dialog shows (buttons) and what it asks for (input).
+    /// What a method dialog's step asks for. The dialog's types name the step, the list item's
+    /// (UIT_*) the input it edits: the three edit steps are the three edit inputs (the dialog
+    /// builds each as ACK_TYPE_OR_DISMISS_TYPE, the list item edits it as UIT_EDIT), a choice is a
+    /// combo box, and YES_NO_TYPE shows the message alone.
     /// </summary>
     public enum UI_DATA_TYPE
     {
         UIT_NONE = 0,
         BLANK_TYPE = UIT_NONE,
         UIT_EDIT,
+        ACK_TYPE_OR_DISMISS_TYPE = UIT_EDIT,
         UIT_ASCII,
+        YES_NO_OR_DISMISS_TYPE = UIT_ASCII,
         UIT_COMBOBOX,
+        OPERATE_TYPE = UIT_COMBOBOX,
         UIT_ARRAY_TEXT,
+        ACK_TYPE_OR_REJECT_TYPE = UIT_ARRAY_TEXT,
         UIT_WAVEFORM,
-        OPERATE_TYPE,
-        ACK_TYPE_OR_DISMISS_TYPE,
-        ACK_TYPE_OR_REJECT_TYPE,
         YES_NO_TYPE,
-        YES_NO_OR_DISMISS_TYPE,
     }
 
     public enum COMBO_BOX_TYPE
@@ -67,6 +70,17 @@ namespace SDCModule
         CBT_NOT_USED = 0,
         CBT_ENUMERATED,
         CBT_INDEXED,
+    }
+
+    /// <summary>
+    /// What a method's edit box takes: decimal and hexadecimal numbers get the numeric pad.
+    /// </summary>
+    public enum EDIT_BOX_TYPE
+    {
+        EBT_NOT_USED = 0,
+        EBT_DEC_IND,
+        EBT_HEX_IND,
+        EBT_ASCII,
     }
 
     /// <summary>

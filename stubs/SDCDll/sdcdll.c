@@ -1,16 +1,20 @@
 /*
  * Stand-in for SDCDll.dll, the native HART DD engine that SDCModule (038) drives. The real
  * engine reads and runs device descriptions; this small library serves one built-in device
- * description (a root menu with a float, an enum, a string, a bit enum, a method and a page)
- * made only of HART universal and common-practice commands, so it fits any device. Values
+ * description (a root menu with a float, an enum, a string, a bit enum, two methods and a page)
+ * made only of HART universal and common-practice commands, so it fits any device. The range
+ * setup method runs on a thread of its own and asks the user through the method callbacks
+ * (a message, a choice from a list, a value to edit) before it writes the range. Values
  * are read from and written to the device through the SendCommand callback that the managed
  * side registers, so they are whatever the device (or its stand-in) answers. Only the entry
  * points that the managed code calls are here. Built by stubs/SDCDll/SDCDll.csproj with gcc.
  */
+#include <pthread.h>
 #include <stdint.h>
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
+#include <unistd.h>
 
 #define EXPORT __attribute__((visibility("default")))
 
@@ -39,6 +43,8 @@ typedef void (*ErrorResponseFn)(const uint16_t *description);
 typedef int (*GeneralLogFn)(int channel, const uint16_t *general, const uint16_t *special);
 typedef void (*UploadProgressFn)(float progress, int *cancel);
 typedef void (*MethodExecutingFn)(int isExecuting);
+typedef void (*MethodDialogFn)(void *methodCall);
+typedef void (*MethodDataFn)(void *methodCall, void *showData, void *userInputData);
 
 typedef struct { uint32_t value; const char *label; } EnumVal;
 
@@ -74,12 +80,13 @@ static Item damping = { 1004, MDS_VAR, VT_FLOAT, "Damping", "PV damping value", 
 static Item status48 = { 1005, MDS_BITENUM, VT_BITENUM, "Device Status", "Extended device status", NULL, NULL, 48, 0, 1, 0, statusBits, 3, "0", {0}, 0, CLASS_DIAGNOSTIC | CLASS_DYNAMIC };
 static Item selfTest = { 1006, MDS_METHOD, 0, "Self test", "Runs the device self test", NULL, NULL, 41, 0, 0, 0, NULL, 0, NULL };
 static Item deviceId = { 1008, MDS_VAR, VT_UNSIGNED, "Device ID", "Unique device identifier", NULL, NULL, 0, 9, 3, 0, NULL, 0, "0" };
+static Item rangeSetup = { 1009, MDS_METHOD, 0, "Range setup", "Sets the range unit and the upper range value of the PV", NULL, NULL, 15, 0, 0, 35, NULL, 0, NULL };
 static Item info = { 1007, MDS_PAGE, 0, "Device info", "", NULL, NULL, 0, 0, 0, 0, NULL, 0, NULL, { &deviceId }, 1 };
 static Item root = { 1000, MDS_MENU, 0, "Online", "", NULL, NULL, 0, 0, 0, 0, NULL, 0, NULL,
-                     { &pv, &pvUnit, &tag, &damping, &status48, &selfTest, &info }, 7 };
+                     { &pv, &pvUnit, &tag, &damping, &status48, &selfTest, &rangeSetup, &info }, 8 };
 static Item upload = { 1100, MDS_MENU, 0, "Upload variables", "", NULL, NULL, 0, 0, 0, 0, NULL, 0, NULL,
                        { &pvUnit, &tag, &damping }, 3 };
-static Item *const allItems[] = { &root, &pv, &pvUnit, &tag, &damping, &status48, &selfTest, &info, &deviceId, &upload };
+static Item *const allItems[] = { &root, &pv, &pvUnit, &tag, &damping, &status48, &selfTest, &rangeSetup, &info, &deviceId, &upload };
 #define ITEM_COUNT ((int)(sizeof(allItems) / sizeof(allItems[0])))
 
 typedef struct {
@@ -103,6 +110,8 @@ static HostNoResponseFn hostNoResponse;
 static ErrorResponseFn errorResponse;
 static GeneralLogFn generalLog;
 static MethodExecutingFn methodExecutingFn;
+static MethodDialogFn constructMethodDialog, closeMethodDialog;
+static MethodDataFn showMethodsData;
 
 /* the managed DeviceIdentity struct, passed by value */
 typedef struct {
@@ -327,18 +336,22 @@ KEEP(RegisterNotifyUIDeviceStatusUpdateExtendTabAsyncEventHandler)
 KEEP(RegisterUpdateUICommStatusAsyncEventHandler)
 KEEP(RegisterUpdateUIDeviceStatusAsyncEventHandler)
 KEEP(RegisterSystemSleepEventHandler)
-KEEP(RegisterCloseMethodDialogSyncEventHandler)
+EXPORT int RegisterConstructMethodDialogSyncEventHandler(MethodDialogFn fn) { constructMethodDialog = fn; return 1; }
+EXPORT int RegisterShowMethodsDataSyncEventHandler(MethodDataFn fn) { showMethodsData = fn; return 1; }
+EXPORT int RegisterCloseMethodDialogSyncEventHandler(MethodDialogFn fn) { closeMethodDialog = fn; return 1; }
 KEEP(RegisterVariableChangeWarningSyncEventHandler)
-KEEP(RegisterConstructMethodDialogSyncEventHandler)
 KEEP(RegisterConstructMethodMenuSyncEventHandler)
-KEEP(RegisterShowMethodsDataSyncEventHandler)
 KEEP(RegisterGetUIImageSizeSyncEventHandler)
 KEEP(RegisterGetUIStringSizeSyncEventHandler)
 
 EXPORT int DeregisterCommSupport(void) { sendCommand = NULL; hostNoResponse = NULL; errorResponse = NULL; return 1; }
 EXPORT int DeregisterModuleSupport(void) { notifyUI = NULL; operatingInfo = NULL; return 1; }
 EXPORT int DeregisterLogSupport(void) { generalLog = NULL; return 1; }
-EXPORT int DeregisterMethodSupport(void) { methodExecutingFn = NULL; return 1; }
+EXPORT int DeregisterMethodSupport(void)
+{
+    methodExecutingFn = NULL; constructMethodDialog = closeMethodDialog = NULL; showMethodsData = NULL;
+    return 1;
+}
 EXPORT int DeregisterThreadSupport(void) { return 1; }
 EXPORT int DeregisterFileSupport(void) { return 1; }
 
@@ -352,7 +365,7 @@ EXPORT int SDChCddbDeviceGetStandardDeviceStatus(Device *d) { return d ? d->comm
    changed their value */
 EXPORT void SDChCddbDeviceDoIdle(Device *d)
 {
-    if (!d || paused) return;
+    if (!d || paused || methodExecuting) return;
     for (int i = 0; i < d->activeCount; i++) {
         Item *it = d->active[i];
         if (it->state == IDS_VALID) continue;
@@ -430,7 +443,7 @@ EXPORT int SDChCddbDeviceStaleCmd48Status(Device *d)
 EXPORT int SDChCddbDeviceServiceReads(Device *d)
 {
     int any = 0;
-    if (paused) return 0;
+    if (paused || methodExecuting) return 0;
     for (int i = 0; i < d->activeCount; i++)
         if (d->active[i]->state != IDS_VALID) {
             readItem(d->active[i], 1, !d->online);
@@ -531,13 +544,129 @@ EXPORT int SDCItemDoRefreshActions(Item *it)
     return RC_SUCCESS;
 }
 
-/* runs a method: sends its command and reports it as executing meanwhile */
+/* ---- methods ---- */
+
+/* what the method callbacks get: the method call, the step shown (showData) and the user's
+   answer (userInputData), read by SDCModule's SDCMethodDialogData */
+typedef struct { Item *method; const char *name; } MethodCall;
+typedef struct {
+    int32_t type, dynamic, readOnly, password, abortEnabled, nextEnabled;
+    const char *message, *help;
+    int32_t editType, maxChars, decimals;
+    const char *editValue;
+    int32_t comboType, comboCount, comboSelection;
+    const char *const *comboLabels;
+    const int32_t *comboValues;
+    Item *dialog;
+} MethodShow;
+typedef struct { volatile int32_t button; int32_t selection; char text[64]; } MethodInput;
+/* UI_DATA_TYPE, EDIT_BOX_TYPE, COMBO_BOX_TYPE and the buttons */
+enum { UIT_EDIT = 1, UIT_COMBOBOX = 3, YES_NO_TYPE = 6 };
+enum { EBT_DEC_IND = 1 };
+enum { CBT_INDEXED = 2 };
+enum { BUTTON_NONE, BUTTON_NEXT, BUTTON_ABORT };
+
+static MethodCall methodCall;
+static MethodShow methodShow;
+static MethodInput methodInput;
+
+/* shows one step of the method and waits for the user's answer; none when the session closes */
+static int askUser(void)
+{
+    if (!device.loaded || !showMethodsData) return BUTTON_NONE;
+    memset(&methodInput, 0, sizeof methodInput);
+    showMethodsData(&methodCall, &methodShow, &methodInput);
+    while (methodInput.button == BUTTON_NONE && device.loaded) usleep(20000);
+    return methodInput.button;
+}
+
+static void showStep(int type, const char *message, int abortEnabled)
+{
+    memset(&methodShow, 0, sizeof methodShow);
+    methodShow.type = type;
+    methodShow.message = message;
+    methodShow.help = methodCall.method->help;
+    methodShow.abortEnabled = abortEnabled;
+    methodShow.nextEnabled = 1;
+}
+
+/* range setup: reads the range (command 15), asks to go on, for the unit and for the upper
+   range value, then writes unit, upper and the kept lower range value (command 35); an abort
+   writes nothing */
+static void *runRangeSetup(void *arg)
+{
+    static const char *const unitLabels[] = { "psi", "bar", "kPa" };
+    static const int32_t unitValues[] = { 6, 7, 12 };
+    static char message[96], value[16];
+    Item *it = arg;
+    uint8_t recv[256], count, send[9];
+    int unit = 0;
+
+    if (transact(it->readCmd, NULL, 0, recv, &count) == 0 && count >= 11) {
+        float upper = getFloat(recv + 3), lower = getFloat(recv + 7);
+        for (int i = 0; i < 3; i++) if (unitValues[i] == recv[2]) unit = i;
+        methodCall.method = it;
+        methodCall.name = it->label;
+        constructMethodDialog(&methodCall);
+
+        showStep(YES_NO_TYPE, "This method writes a new range to the device. Set the loop to manual before you go on.", 1);
+        int button = askUser();
+        if (button == BUTTON_NEXT) {
+            showStep(UIT_COMBOBOX, "Select the range unit.", 1);
+            methodShow.comboType = CBT_INDEXED;
+            methodShow.comboCount = 3;
+            methodShow.comboLabels = unitLabels;
+            methodShow.comboValues = unitValues;
+            methodShow.comboSelection = unit;
+            button = askUser();
+            unit = methodInput.selection;
+        }
+        if (button == BUTTON_NEXT) {
+            snprintf(message, sizeof message, "Enter the upper range value in %s.", unitLabels[unit]);
+            snprintf(value, sizeof value, "%.2f", upper);
+            showStep(UIT_EDIT, message, 1);
+            methodShow.editType = EBT_DEC_IND;
+            methodShow.maxChars = 10;
+            methodShow.decimals = 2;
+            methodShow.editValue = value;
+            button = askUser();
+            upper = (float)strtod(methodInput.text, NULL);
+        }
+        if (button == BUTTON_NEXT) {
+            send[0] = (uint8_t)unitValues[unit];
+            putFloat(send + 1, upper);
+            putFloat(send + 5, lower);
+            transact(it->writeCmd, send, sizeof send, recv, &count);
+        } else if (button == BUTTON_ABORT) {
+            showStep(YES_NO_TYPE, "The method was aborted; the range was not written.", 0);
+            askUser();
+        }
+        if (closeMethodDialog) closeMethodDialog(&methodCall);
+    }
+    methodExecuting = 0;
+    if (methodExecutingFn) methodExecutingFn(0);
+    return NULL;
+}
+
+/* runs a method and reports it as executing meanwhile: the self test sends its command, the
+   range setup runs on a thread of its own, asking the user through the method callbacks */
 EXPORT int SDCMethodExecute(Device *d, Item *it)
 {
     uint8_t recv[256], count;
-    if (!d || !findItem(it) || it->style != MDS_METHOD) return RC_FAILURE;
+    pthread_t thread;
+    if (!d || !findItem(it) || it->style != MDS_METHOD || methodExecuting) return RC_FAILURE;
     methodExecuting = 1;
     if (methodExecutingFn) methodExecutingFn(1);
+    if (it == &rangeSetup) {
+        if (d->online && constructMethodDialog && showMethodsData && closeMethodDialog
+            && pthread_create(&thread, NULL, runRangeSetup, it) == 0) {
+            pthread_detach(thread);
+            return RC_SUCCESS;
+        }
+        methodExecuting = 0;
+        if (methodExecutingFn) methodExecutingFn(0);
+        return RC_FAILURE;
+    }
     int rc = d->online ? transact(it->readCmd, NULL, 0, recv, &count) : 0;
     methodExecuting = 0;
     if (methodExecutingFn) methodExecutingFn(0);

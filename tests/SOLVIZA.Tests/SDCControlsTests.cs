@@ -89,7 +89,7 @@ namespace SOLVIZA.Tests
             timer.Start();
             manager.RunSDCMainForm();
 
-            Assert.Equal(new[] { "PV", "PV Unit", "Long Tag", "Damping", "Device Status", "Self test", "Device info" }, heads);
+            Assert.Equal(new[] { "PV", "PV Unit", "Long Tag", "Damping", "Device Status", "Self test", "Range setup", "Device info" }, heads);
             Assert.Equal(new[] { "12.50", "kPa", "TT-101", "0.40" }, tails.Take(4));
         }
 

@@ -179,12 +179,12 @@ namespace SOLVIZA.Tests
             Start();
             SDCDrawMainTable root = RootMenu();
 
-            Assert.Equal(new[] { "PV", "PV Unit", "Long Tag", "Damping", "Device Status", "Self test", "Device info" },
+            Assert.Equal(new[] { "PV", "PV Unit", "Long Tag", "Damping", "Device Status", "Self test", "Range setup", "Device info" },
                 root.DrawList.Select(d => d.GetLabel()).ToArray());
             Assert.IsType<SDCDrawVariable>(root.DrawList[0]);
             Assert.Equal(menuItemDrawingStyles.Enumeration, root.DrawList[1].DisplayType);
             Assert.IsType<SDCDrawMethod>(root.DrawList[5]);
-            SDCDrawLayout info = Assert.IsType<SDCDrawPage>(root.DrawList[6]);
+            SDCDrawLayout info = Assert.IsType<SDCDrawPage>(root.DrawList[7]);
             info.FillSelfForTable(info.SymbolID, new menuHist());
             Assert.Equal("Device ID", info.DrawList.Single().GetLabel());
         }

@@ -53,6 +53,12 @@ namespace SOLVIZA.Tests
         {
             Point p = Point.Empty;
             control.Invoke((MethodInvoker)delegate { p = control.PointToScreen(new Point(control.Width / 2, control.Height / 2)); });
+            TapAt(p, pump);
+        }
+
+        /// <summary>Taps a point of the screen.</summary>
+        internal static void TapAt(Point p, bool pump = true)
+        {
             XTestFakeMotionEvent(display, -1, p.X, p.Y, UIntPtr.Zero);
             XTestFakeButtonEvent(display, 1, true, UIntPtr.Zero);
             XFlush(display);

@@ -171,6 +171,10 @@ namespace SOLVIZA.SDCControls.Forms {
             this.ClosedEvent = new AutoResetEvent(false);
         }
 
+        protected SDCMethodDialog() {
+            InitializeComponent();
+        }
+
         ~SDCMethodDialog() {
             Dispose(false);
         }
