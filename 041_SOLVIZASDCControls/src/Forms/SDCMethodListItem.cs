@@ -74,6 +74,8 @@ namespace SOLVIZA.SDCControls.Forms
 
         private void InitializeComponent()
         {
+            // A row of the SDC lists' size; the dialog places it below its message.
+            Size = new System.Drawing.Size(480, 70);
             Tapped += new EventHandler(SDCListItem_Tapped);
         }
 
