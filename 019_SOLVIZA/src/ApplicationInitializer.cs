@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using SOLVIZA.App.Base;
 using SOLVIZA.Diagnosis;
+using SOLVIZA.Diagnosis.HardwareTestInterface;
 using SOLVIZA.Core.Platform;
 using SOLVIZA.Core.Power;
 using SOLVIZA.UI.PowerMgr;
@@ -11,23 +12,16 @@ using XmasCE.OS;
 using XmasCE.IO.Profile;
 using System.IO;
 using XmasCE.Application.Core;
-using SOLVIZA.Diagnosis.HardwareTestInterface;
 using System.Diagnostics;
 using SOLVIZA.Core.Settings;
 using XmasCE.Protocols.SCPI;
-using XmasCE.Protocols.GA.Channel;
-using XmasCE.Communication.Channel;
-using XmasCE.Communication.Channel.USB;
 using System.Threading;
-using SOLVIZA.UI.Settings;
-using SOLVIZA.App.Version;
 using XmasCE.IO.Log;
 using SOLVIZA.UI.Diagnosis;
 using SOLVIZA.UI.Setup;
 using SOLVIZA.UI.WireHelper;
 using System.Windows.Forms;
 using SOLVIZA.UI.Setup.Personalization;
-using XmasCE.Communication;
 using SOLVIZA.Core;
 using SOLVIZA.Core.Module;
 using SOLVIZA.Communication.SCPI;
@@ -131,7 +125,7 @@ namespace SOLVIZA
             //initialize wire help
             ThreadPool.QueueUserWorkItem(x =>
             {
-                Helper.Initial();
+                SOLVIZA.UI.WireHelper.Helper.Initial();
             });
 
             //initialize power manager

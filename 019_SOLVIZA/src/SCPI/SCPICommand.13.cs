@@ -1,5 +1,6 @@
 using ProtoBuf;
 using System;
+using XmasCE.CRC;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -11,7 +12,6 @@ using SOLVIZA.Documenting.DataInterface.Base;
 using SOLVIZA.Documenting.DataInterface.Instruments;
 using SOLVIZA.Documenting.Search;
 using XmasCE.Protocols.SCPI;
-using XmasCE.Protocols.UWP;
 using SOLVIZA.Documenting.Common;
 using SOLVIZA.Documenting;
 using SOLVIZA.UI.Base;
@@ -585,7 +585,7 @@ namespace SOLVIZA.SCPI
             // Groups are loaded by passing 0 and the current group count. The reply is the group
             // IDs joined by ';'.
             results.AddRange(GroupTableManager.LoadGroups(0, GroupTableManager.GetGroupCount()).ConvertAll<DITGroup>(g =>new DITGroup(g)));
-            ScpiListener.Entity.WriteToOutBuffer(string.Join(";",results.Select(g=>g.id).ToArray()));
+            ScpiListener.Entity.WriteToOutBuffer(string.Join(";",results.Select(g=>g.ID).ToArray()));
             return false;
         }
 

@@ -1,77 +1,10 @@
 using System;
-using SOLVIZA.SCPI.EM;
-using SOLVIZA.SCPI.ES;
-using SOLVIZA.SCPI.TM;
-using SOLVIZA.SCPI.TS;
-using SOLVIZA.SCPI.PM;
-using SOLVIZA.SCPI.IN_F;
-using SOLVIZA.SCPI.OUT_F;
-using SOLVIZA.SCPI.OutputStatus;
-using SOLVIZA.SCPI.TPRM;
-using SOLVIZA.SCPI.Common;
-using SelreFen.Formulae.Temperature;
-using SelreFen.Formulae.Temperature.RTDS;
-using SelreFen.Formulae.Temperature.TCS;
-using SOLVIZA.SCPI.Simulate;
-using SOLVIZA.SCPI.Documentation;
-using SOLVIZA.SCPI.Security;
-using SelreFen.Formulae;
-using SOLVIZA.SCPI.EM.HART;
-using SelreFen.Protocols;
+using XmasCE.Formulae.Temperature;
+using XmasCE.Formulae.Temperature.RTDS;
+using XmasCE.Formulae.Temperature.TCS;
+using XmasCE.Formulae;
+using XmasCE.Protocols;
 using SOLVIZA.Module.Base;
-using SelreFen.Protocols.Commands;
-using SOLVIZA.SCPI.Common.Alarm;
-using SOLVIZA.SCPI.Common.Check;
-using SOLVIZA.SCPI.Common.Scale;
-using SOLVIZA.SCPI.Common.FilterTime;
-using SOLVIZA.SCPI.Common.CJC;
-using SOLVIZA.SCPI.Common.Cutoff;
-using SOLVIZA.SCPI.Common.PositiveNegative;
-using SOLVIZA.SCPI.Common.Key;
-using SOLVIZA.SCPI.Common.Clear;
-using SelreFen.Communication;
-using SOLVIZA.SCPI.Common.DataSize;
-using SOLVIZA.SCPI.Common.StatisticalInformation;
-using SOLVIZA.SCPI.ES.Frequency;
-using SOLVIZA.SCPI.ES.Pulse;
-using SOLVIZA.SCPI.ES.Clock;
-using SOLVIZA.SCPI.EM.Frequency;
-using SOLVIZA.SCPI.EM.Linear;
-using SOLVIZA.SCPI.EM.TC;
-using SOLVIZA.SCPI.EM.RTD;
-using SOLVIZA.SCPI.EM.Pulse;
-using SOLVIZA.SCPI.EM.Status;
-using SOLVIZA.SCPI.EM.SFP;
-using SOLVIZA.SCPI.EM.Voltage;
-using SOLVIZA.SCPI.EM.PA;
-using SOLVIZA.SCPI.EM.FF;
-using SOLVIZA.SCPI.TM.PT;
-using SOLVIZA.SCPI.TM.TC;
-using SOLVIZA.SCPI.TS.MT;
-using SOLVIZA.SCPI.TS.ST;
-using SOLVIZA.SCPI.PM.ExtA;
-using SOLVIZA.SCPI.PM.ExtA.Shunt;
-using SOLVIZA.SCPI.PM.ExtB;
-using SOLVIZA.SCPI.PM.ExtB.Shunt;
-using SOLVIZA.SCPI.PM.ATM;
-using SOLVIZA.SCPI.IN_F.ACDCVolt;
-using SOLVIZA.SCPI.IN_F.va;
-using SOLVIZA.SCPI.OUT_F.va;
-using SOLVIZA.SCPI.IN_F.SFP;
-using SOLVIZA.SCPI.OUT_F.vb;
-using SOLVIZA.SCPI.TPRM.PT;
-using SOLVIZA.SCPI.TPRM.TC;
-using SOLVIZA.SCPI.Common.TPRM.Internal;
-using SelreFen.Formulae.Voltage;
-using SelreFen.Formulae.Voltage.Periodicity;
-using SelreFen.Formulae.Voltage.Offset;
-using SelreFen.Formulae.Voltage.Range;
-using SelreFen.Formulae.Current;
-using SelreFen.Formulae.Pressure;
-using SelreFen.Formulae.Probe;
-using SOLVIZA.SCPI.OUT_F.Cap;
-using SOLVIZA.SCPI.Common.CapStatus;
-using SOLVIZA.SCPI.Simulate.Printf;
 
 namespace SOLVIZA.SCPI
 {
@@ -85,14 +18,14 @@ namespace SOLVIZA.SCPI
         {
             // The short-name lookup runs first, so a string that matches both a short name and an
             // official name resolves by its short name.
-            TemperatureSensor ret = SelreFen.Formulae.Temperature.RTDS.RTD.GetRTDByName(name, false);
+            TemperatureSensor ret = XmasCE.Formulae.Temperature.RTDS.RTD.GetRTDByName(name, false);
             if (ret == null)
-                ret = SelreFen.Formulae.Temperature.RTDS.RTD.GetRTDByOfficalName(name, false);
+                ret = XmasCE.Formulae.Temperature.RTDS.RTD.GetRTDByOfficalName(name, false);
 
             // Both lookups failed, so fall back to Pt100_385 rather than hand a null back to the
             // caller.
             if (ret == null)
-                ret = SelreFen.Formulae.Temperature.RTDS.RTD.Pt100_385;
+                ret = XmasCE.Formulae.Temperature.RTDS.RTD.Pt100_385;
 
             return ret;
         }
