@@ -31,7 +31,6 @@ namespace SOLVIZA.UI.Setup
         /// </summary>
         private void InitializeComponent()
         {
-            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(PowerManagerForm));
             this.titleBar = new SOLVIZA.UI.Components.ucTitleBar();
             this.progressBar = new SOLVIZA.Windows.Forms.ucProgressBar();
             this.btnDown = new SOLVIZA.Windows.Forms.ucButton();
@@ -57,8 +56,8 @@ namespace SOLVIZA.UI.Setup
             this.progressBar.DisplayFormat = SOLVIZA.Windows.Forms.DisplayFormat.Percent;
             this.progressBar.Location = new System.Drawing.Point(80, 185);
             this.progressBar.Name = "progressBar";
-            this.progressBar.ProgressBar = ((System.Drawing.Image)(resources.GetObject("progressBar.ProgressBar")));
-            this.progressBar.ProgressBarSolid = ((System.Drawing.Image)(resources.GetObject("progressBar.ProgressBarSolid")));
+            this.progressBar.ProgressBar = SOLVIZA.Resources.ImagesManager.Setup.ProgressBar;
+            this.progressBar.ProgressBarSolid = SOLVIZA.Resources.ImagesManager.Setup.ProgressBarSolid;
             this.progressBar.Size = new System.Drawing.Size(320, 30);
             this.progressBar.TabIndex = 11;
             this.progressBar.TransParent = false;

@@ -46,6 +46,56 @@ namespace SOLVIZA.UI.Setup
         #endregion
 
         /// <summary>
+        /// Shows the brightness, the battery and the stored power-saving choices, and follows the
+        /// battery until the form closes (PowerManagerForm_Closing lets go of it). The status
+        /// bar's battery button is off while the form is open.
+        /// </summary>
+        public PowerManagerForm()
+        {
+            InitializeComponent();
+            SuspendLayout();
+            titleBar.Title = StringsManager.GetString("Setup_PowerManagement");
+            titleBar.HomeButton.Tapped -= titleBar.btnHome_Tapped;
+            titleBar.HomeButton.Tapped += HomeButton_Tapped;
+
+            _backLightOptions = TimeoutTexts(SystemSettings.BacklightOffTimeoutOptions);
+            _autoSleepOptions = TimeoutTexts(SystemSettings.AutoSleepOptions);
+            _powerOffOptions = TimeoutTexts(SystemSettings.PowerOffTimeoutOptions);
+            lbBackLightOff.TailText = _backLightOptions[SystemSettings.AutoBacklightOffOption];
+            lbAutoSleep.TailText = _autoSleepOptions[SystemSettings.AutoSleepOption];
+            lbAutoPowerOff.TailText = _powerOffOptions[SystemSettings.PowerOffOption];
+            lbAutoSleep.Enabled = lbAutoSleep.Visible = SystemSettings.AutoBacklightOffOption != 0;
+            lbAutoPowerOff.Enabled = lbAutoPowerOff.Visible = lbAutoSleep.Visible && SystemSettings.AutoSleepOption != 0;
+
+            progressBar.Value = BackLight.GetBackLightPercent();
+            progressBar.ProgressBarValueChanged += progressBar_ProgressBarValueChanged;
+            lbBatteryInfo.Enabled = PowerManager.IsBatteryOnline;
+            PowerManager_OnBatteryStatusInfoChanged(null, null);
+            PowerManager.OnBatteryPowerStatusChanged += PowerManager_OnBatteryPowerStatusChanged;
+            PowerManager.OnBatteryStatusInfoChanged += PowerManager_OnBatteryStatusInfoChanged;
+            if (_InSOLVIZAThread)
+                ucStatusBar.Entity.SetTappedBatteryEventEnable(false);
+            else
+                ucStatusBar.SDCEntity.SetTappedBatteryEventEnable(false);
+            ResumeLayout(false);
+        }
+
+        /// <summary>The option texts of timeouts in seconds, as SystemSettings.ParseTimeout names them.</summary>
+        private static string[] TimeoutTexts(int[] timeouts)
+        {
+            string[] texts = new string[timeouts.Length];
+            for (int i = 0; i < timeouts.Length; i++)
+            {
+                int value;
+                TimeOutUnit unit;
+                SystemSettings.ParseTimeout(timeouts[i], out value, out unit);
+                texts[i] = unit == TimeOutUnit.Never ? StringsManager.GetString("Never")
+                    : string.Format("{0} {1}", value, StringsManager.GetString(unit.ToString()));
+            }
+            return texts;
+        }
+
+        /// <summary>
         /// When user tap on the "Home" button on the status bar, this event 
         /// will return user to the main home.
         /// </summary>

@@ -100,9 +100,10 @@ namespace SOLVIZA.UI.Components
             get
             {
                 // NaN (the value before any accepted input) and infinities show as "0". At 15
-                // decimals plain ToString is used instead of Format.
+                // decimals plain ToString is used instead of Format. Without trailing zeros, as
+                // NumericBox.ValueText: the callers compare it with the passwords entered.
                 if (double.IsInfinity(Value) || double.IsNaN(Value)) return "0";
-                return (Decimals >= 15 ? Value.ToString() : Value.Format(Decimals));
+                return (Decimals >= 15 ? Value.ToString() : Value.Format(Decimals, false));
             }
         }
         /// <summary>

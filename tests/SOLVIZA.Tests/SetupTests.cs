@@ -1,8 +1,15 @@
 using System;
+using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Threading;
 using System.Windows.Forms;
 using ElectricBoards;
+using SOLVIZA.Core;
+using SOLVIZA.Core.Settings;
+using SOLVIZA.Module.Base;
 using SOLVIZA.Module;
 using SOLVIZA.Module.Common;
 using SOLVIZA.Module.ElectricM;
@@ -11,8 +18,14 @@ using SOLVIZA.Resources.Themes;
 using SOLVIZA.UI.Base;
 using SOLVIZA.UI.Base.Channels;
 using SOLVIZA.UI.Calibrator;
+using SOLVIZA.UI.Components;
+using SOLVIZA.UI.Components.Components;
 using SOLVIZA.UI.Setup;
+using SOLVIZA.UI.Setup.Services;
+using SOLVIZA.UI.Setup.Services.Maintenance;
+using SOLVIZA.Windows.Forms;
 using XmasCE.Application.Core;
+using XmasCE.IO.Profile;
 using Xunit;
 
 namespace SOLVIZA.Tests
@@ -35,6 +48,125 @@ namespace SOLVIZA.Tests
             ElectricityS.Initializer();
             return SourceBoardTests.WaitFor(() => ElectricityM.IsElectricityInitializedFinish && ElectricityM.Entity.IsOnline
                 && ElectricityS.IsElectricityInitializedFinish && ElectricityS.Entity.IsOnline, 20000);
+        }
+
+        [DllImport("libX11.so.6")] private static extern IntPtr XOpenDisplay(string name);
+        [DllImport("libX11.so.6")] private static extern int XSync(IntPtr display, bool discard);
+        [DllImport("libXtst.so.6")] private static extern int XTestFakeMotionEvent(IntPtr display, int screen, int x, int y, UIntPtr delay);
+        private static readonly IntPtr Display = XOpenDisplay(null);
+
+        /// <summary>Has the X server take the fake input now (it handles it on its next wake-up).</summary>
+        private static void Flush()
+        {
+            XSync(Display, false);
+            Thread.Sleep(20);
+            XSync(Display, false);
+        }
+
+        /// <summary>
+        /// A tap on the control (in its middle, or at the point in it) as its gesture handling
+        /// passes it on: the pointer is moved there and the control's OnTap runs from the message
+        /// loop (the X input and gesture stand-in are FormsTests' part).
+        /// </summary>
+        private static void Tap(Control control, Point? at = null)
+        {
+            Point p = at ?? new Point(control.Width / 2, control.Height / 2);
+            Point screen = control.PointToScreen(p);
+            XTestFakeMotionEvent(Display, -1, screen.X, screen.Y, UIntPtr.Zero);
+            Flush();
+            MethodInfo onTap = control.GetType().GetMethod("OnTap", BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { typeof(GestureEventArgs) }, null);
+            control.BeginInvoke((MethodInvoker)(() => onTap.Invoke(control, new object[] { new GestureEventArgs(screen.X, screen.Y) })));
+        }
+
+        /// <summary>A step that types the digits into the number box shown, as its key pad does, and enters them.</summary>
+        private static Func<bool> Enter(string digits)
+        {
+            return () =>
+            {
+                NewNumericBox box = Shown<NewNumericBox>();
+                if (box == null)
+                    return false;
+                box.BeginInvoke((MethodInvoker)(() =>
+                {
+                    ucTextBox text = Field<ucTextBox>(box, "textBox");
+                    foreach (char key in digits)
+                        text.InputChar(key.ToString());
+                    typeof(NewNumericBox).GetMethod("numericKeyPad_OnPadEnter", BindingFlags.Instance | BindingFlags.NonPublic)
+                        .Invoke(box, new object[] { box, EventArgs.Empty });
+                }));
+                return true;
+            };
+        }
+
+        private static T Field<T>(object owner, string name)
+        {
+            for (Type type = owner.GetType(); type != null; type = type.BaseType)
+            {
+                FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+                if (field != null)
+                    return (T)field.GetValue(owner);
+            }
+            PropertyInfo property = owner.GetType().GetProperty(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+            return (T)property.GetValue(owner, null);
+        }
+
+        /// <summary>The form of the type shown last, or null.</summary>
+        private static T Shown<T>() where T : Form
+        {
+            return Application.OpenForms.OfType<T>().LastOrDefault(f => f.Visible);
+        }
+
+        /// <summary>
+        /// Shows the form as a dialog and, while it and the dialogs it opens run, takes each step
+        /// once the step before it has acted (a step answers whether it acted). Answers the number
+        /// of steps taken; after 40 s the dialogs are closed.
+        /// </summary>
+        private static int Run(Form form, params Func<bool>[] stepsAndLists)
+        {
+            Func<bool>[] steps = stepsAndLists.Cast<Func<bool>>().ToArray();
+            int done = 0;
+            DateTime end = DateTime.Now.AddSeconds(40);
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 400 };
+            timer.Tick += delegate
+            {
+                if (done < steps.Length && steps[done]())
+                    done++;
+                if (DateTime.Now > end)
+                    foreach (Form open in Application.OpenForms.Cast<Form>().Reverse().ToArray())
+                        if (open.Modal)
+                            open.DialogResult = DialogResult.Cancel;
+            };
+            timer.Start();
+            form.ShowDialog();
+            timer.Dispose();
+            form.Dispose();
+            return done;
+        }
+
+        /// <summary>A step that taps the control of the form of type T once it shows.</summary>
+        private static Func<bool> TapOn<T>(string control) where T : Form
+        {
+            return () =>
+            {
+                T form = Shown<T>();
+                if (form == null)
+                    return false;
+                Tap(Field<Control>(form, control));
+                return true;
+            };
+        }
+
+        /// <summary>A step that closes the form of type T once it shows.</summary>
+        private static Func<bool> Close<T>() where T : Form
+        {
+            return () =>
+            {
+                T form = Shown<T>();
+                if (form == null || !form.Modal)
+                    return false;
+                form.DialogResult = DialogResult.Cancel;
+                return true;
+            };
         }
 
         private static bool WaitWithEvents(Func<bool> condition, int milliseconds)
@@ -63,7 +195,7 @@ namespace SOLVIZA.Tests
                 ucSource source = form.Controls.OfType<ucSource>().Single();
                 Assert.True(form.titleBar.Bottom <= measure.Top && measure.Top < source.Top);
 
-                MeasureBoard.Reading = 7.25f;
+                MeasureBoard.Current = 7.25f;
                 // The source panel's setpoint entry sends its value so.
                 Assert.True(ChannelManager.Entity.StartOutput(1, 12.5));
                 Assert.Equal(12.5f, SourceBoard.Outputs.Last().Target);
@@ -73,6 +205,129 @@ namespace SOLVIZA.Tests
                 form.Close();
             }
             ChannelManager.Entity.Mode = ManagerMode.Normal;
+        }
+
+        [Fact]
+        public void AMeasureCalibrationInTheUsersRoleIsWrittenToTheBoardAndItsRecordShown()
+        {
+            Assert.True(Started);
+            // As ServicesForm and CalibrationItemSelectForm set the mode and load the item.
+            ChannelManager.Entity.Mode = ManagerMode.Setup;
+            Assert.True(ChannelManager.Entity.LoadChannel(FunctionType.Voltage));
+            CalibrationItemInfo item = ElectricityM.GetCalItemInfo(FunctionType.Voltage);
+            float[] actuals = { -29.95f, 0.02f, 30.05f };
+            // The role the user's password opens (ServicesForm).
+            ElectricCalibrationForm form = new ElectricCalibrationForm(CalibrationRole.Assemble, ModuleType.ElectricM, item);
+            Func<bool>[] steps = new Func<bool>[5];
+            steps[0] = TapOn<ElectricCalibrationForm>("btnright");
+            for (int i = 0; i < 3; i++)
+            {
+                int point = i;
+                steps[point + 1] = () =>
+                {
+                    MeasureBoard.Voltage = actuals[point];
+                    if (Math.Abs(Field<double>(form, "EMValue") - actuals[point]) > 1e-4)
+                        return false;
+                    return TapOn<ElectricCalibrationForm>("btnright")();
+                };
+            }
+            // The question to save (no popup manager runs here) leaves the Save button.
+            steps[4] = TapOn<ElectricCalibrationForm>("btnright");
+            DateTime start = DateTime.Now.AddSeconds(-1);
+            Assert.Equal(5, Run(form, steps));
+
+            CalibrationData stored;
+            Assert.True(ElectricityM.Commands.GetCalibrationData(CalibrationRole.User, item.ItemId, out stored));
+            Assert.Equal(new float[] { -30, 0, 30 }, stored.CalibrationPoints);
+            Assert.Equal(actuals, stored.ActualsPoints);
+
+            FileInfo record = new DirectoryInfo(CalibrationRecordManager.ElectricMCaliRecordFolder).GetFiles(item.ItemId + "_*.txt")
+                .Where(f => f.LastWriteTime >= start).Single();
+            using (RecordDisplayForm display = new RecordDisplayForm(record.FullName))
+            {
+                Control list = Field<Control>(display, "_listBox");
+                Assert.Equal(3, Field<int>(list, "TotalItemCount"));
+                var rows = (System.Collections.Generic.List<object>)typeof(RecordDisplayForm)
+                    .GetMethod("GetData", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(display, new object[] { 0, 3 });
+                Assert.Equal("30.05", ((string)rows[2]).Trim().Split(' ')[5]);
+            }
+            record.Delete();
+        }
+
+        [Fact]
+        public void OnlyTheUsersPasswordOpensTheServicesInTheUsersRole()
+        {
+            SystemSettings.DataPassword = AuthorityManager.GetPasswordMD5("2468");
+            CalibrationRole? opened = null;
+            int steps = Run(new ServicesForm(),
+                TapOn<ServicesForm>("liCalibration"),
+                Enter("1357"),
+                // A wrong password leaves the box open, its text selected for the next entry.
+                Enter("2468"),
+                () =>
+                {
+                    CalibrationForm calibration = Shown<CalibrationForm>();
+                    if (calibration != null)
+                        opened = Field<CalibrationRole>(calibration, "Role");
+                    return calibration != null;
+                },
+                Close<CalibrationForm>(),
+                Close<ServicesForm>());
+            Assert.Equal(6, steps);
+            Assert.Equal(CalibrationRole.User, opened);
+        }
+
+        [Fact]
+        public void ACalibrationReferenceOutsideThePointsLimitsIsRefused()
+        {
+            Assert.True(Started);
+            ChannelManager.Entity.Mode = ManagerMode.Setup;
+            Assert.True(ChannelManager.Entity.LoadChannel(FunctionType.Voltage));
+            CalibrationItemInfo item = ElectricityM.GetCalItemInfo(FunctionType.Voltage);
+            ElectricCalibrationForm form = new ElectricCalibrationForm(CalibrationRole.Assemble, ModuleType.ElectricM, item);
+            CalibrationData data = null;
+            // The third point's reference may be 20 to 31 V.
+            Func<bool> refer = () =>
+            {
+                ucTable table = Field<ucTable>(form, "tbProcess");
+                Tap(table, new Point(240, table.ColumnHeadHeight + 2 * 50 + 25));
+                return true;
+            };
+            int steps = Run(form,
+                TapOn<ElectricCalibrationForm>("btnright"),
+                refer,
+                Enter("40"),
+                Enter("30.5"),
+                () =>
+                {
+                    if (Shown<NewNumericBox>() != null)
+                        return false;
+                    data = Field<CalibrationData>(form, "newCalData");
+                    form.DialogResult = DialogResult.Cancel;
+                    return true;
+                });
+            Assert.Equal(5, steps);
+            Assert.Equal(30.5f, data.CalibrationPoints[2]);
+        }
+
+        [Fact]
+        public void TheBacklightTimeChosenIsReadBackFromTheSettingsFile()
+        {
+            int option = SystemSettings.AutoBacklightOffOption == 3 ? 2 : 3;
+            int steps = Run(new PowerManagerForm(),
+                TapOn<PowerManagerForm>("lbBackLightOff"),
+                () =>
+                {
+                    RadioListForm list = Shown<RadioListForm>();
+                    if (list == null)
+                        return false;
+                    Tap(list.Controls.Find("rbtn" + option, true).Single());
+                    return true;
+                },
+                () => Shown<RadioListForm>() == null && Close<PowerManagerForm>()());
+            Assert.Equal(3, steps);
+            iProfile file = new iProfile(FilePath.Profiles_Config + "/SystemSettings.config");
+            Assert.Equal(option.ToString(), file.GetValue("General", "AutoBacklightOffOption"));
         }
 
         [Fact]

@@ -23,6 +23,29 @@ namespace SOLVIZA.UI.Setup.Personalization
             }
             base.Dispose(disposing);
         }
+        /// <summary>
+        /// Shows the date, the time and their formats as they are set, and follows the clock
+        /// until the form closes. The status bar's date button is off while the form is open.
+        /// </summary>
+        public DateTimeForm()
+        {
+            InitializeComponent();
+            SuspendLayout();
+            titleBar.Title = StringsManager.GetString("DateTime_Title");
+            titleBar.HomeButton.Tapped -= titleBar.btnHome_Tapped;
+            titleBar.HomeButton.Tapped += HomeButton_Tapped;
+            lbDateSeparator.TailText = DateTimeEx.DateSeparator.ToString();
+            lbTimeZone.TailText = TimeZoneEx.SystemTimeZone == null ? string.Empty : TimeZoneEx.SystemTimeZone.DisplayName;
+            lb24Hours.SwitchOn = DateTimeEx.Is24HourFormat;
+            SystemClock_OnDateTimeChanged(this, DateTimeEx.Now);
+            SystemClock.OnDateTimeChanged += new OnDateTimeChangedHandler(SystemClock_OnDateTimeChanged);
+            if (_InSOLVIZAThread)
+                SOLVIZA.UI.Base.ucStatusBar.Entity.SetTappedDateTimeEventEnable(false);
+            else
+                SOLVIZA.UI.Base.ucStatusBar.SDCEntity.SetTappedDateTimeEventEnable(false);
+            ResumeLayout(false);
+        }
+
         #region Windows Form Design
         private void InitializeComponent()
         {

@@ -27,7 +27,6 @@ namespace SOLVIZA.UI.Setup.Personalization
 
         private void InitializeComponent()
         {
-            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(SoundSettingForm));
             this.titleBar = new SOLVIZA.UI.Components.ucTitleBar();
             this.btnDown = new SOLVIZA.Windows.Forms.ucButton();
             this.btnUp = new SOLVIZA.Windows.Forms.ucButton();
@@ -85,8 +84,8 @@ namespace SOLVIZA.UI.Setup.Personalization
             this.progressBar.DisplayFormat = SOLVIZA.Windows.Forms.DisplayFormat.Percentage;
             this.progressBar.Location = new System.Drawing.Point(80, 185);
             this.progressBar.Name = "progressBar";
-            this.progressBar.ProgressBar = ((System.Drawing.Image)(resources.GetObject("progressBar.ProgressBar")));
-            this.progressBar.ProgressBarSolid = ((System.Drawing.Image)(resources.GetObject("progressBar.ProgressBarSolid")));
+            this.progressBar.ProgressBar = SOLVIZA.Resources.ImagesManager.Setup.ProgressBar;
+            this.progressBar.ProgressBarSolid = SOLVIZA.Resources.ImagesManager.Setup.ProgressBarSolid;
             this.progressBar.Size = new System.Drawing.Size(320, 30);
             this.progressBar.TabIndex = 8;
             this.progressBar.TransParent = false;
