@@ -23,6 +23,7 @@ using SOLVIZA.UI.Components.Components;
 using SOLVIZA.UI.Setup;
 using SOLVIZA.UI.Setup.Services;
 using SOLVIZA.UI.Setup.Services.Maintenance;
+using SOLVIZA.UI.Setup.Service.Update;
 using SOLVIZA.Windows.Forms;
 using XmasCE.Application.Core;
 using XmasCE.IO.Profile;
@@ -328,6 +329,35 @@ namespace SOLVIZA.Tests
             Assert.Equal(3, steps);
             iProfile file = new iProfile(FilePath.Profiles_Config + "/SystemSettings.config");
             Assert.Equal(option.ToString(), file.GetValue("General", "AutoBacklightOffOption"));
+        }
+
+        [Fact]
+        public void AnUpdatePackageOnTheMemoryCardIsUnzippedAndTheUpdaterStartedWithItsArguments()
+        {
+            Assert.True(Started);
+            // The package holds an App.Updater.exe that writes down its arguments (the registry
+            // initializer's stand-in under the updater's name).
+            string content = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(content);
+            File.Copy("App.InitialRegistry.exe", Path.Combine(content, "App.Updater.exe"));
+            Directory.CreateDirectory(FilePath.AppUpdateZipPath);
+            string package = Path.Combine(FilePath.AppUpdateZipPath, "Test.hfcupdate");
+            dynamic zip = Activator.CreateInstance(Type.GetType("ICSharpCode.SharpZipLib.Zip.FastZip, ICSharpCode.SharpZipLib"));
+            zip.Password = "UPDATE_PACKAGE_PASSWORD";
+            zip.CreateZip(package, content, true, null);
+            UpdateHelper.ShowUpdateMessage = message => { };
+            DateTime start = DateTime.Now.AddSeconds(-1);
+
+            Assert.True(UpdateHelper.Update(package, false, false));
+            File.Delete(package);
+            string unzipped = new DirectoryInfo("SD Card/ZipPath/Temp").GetDirectories("Update*")
+                .Where(d => d.CreationTime >= start).Single().FullName;
+            string log = Path.Combine(unzipped, "App.InitialRegistry.log");
+            Assert.True(SourceBoardTests.WaitFor(() => File.Exists(log), 20000));
+            string arguments = File.ReadAllText(log).Trim();
+            Assert.StartsWith("LocalAppFilePath=" + SOLVIZA.Windows.Utils.StartupPath + "/SOLVIZA.exe;", arguments);
+            Assert.Contains(";IndependentUpdate=True;EMModuleResetType=1;EMModuleFWVersion=" + ElectricityM.Entity.SWVersion, arguments);
+            Assert.Contains(";ShowResult=False;NeedComfirm=False", arguments);
         }
 
         [Fact]
