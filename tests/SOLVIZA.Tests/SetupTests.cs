@@ -24,6 +24,7 @@ using SOLVIZA.UI.Setup;
 using SOLVIZA.UI.Setup.Services;
 using SOLVIZA.UI.Setup.Services.Maintenance;
 using SOLVIZA.UI.Setup.Service.Update;
+using SOLVIZA.Marketing.Authoriaztion;
 using SOLVIZA.Windows.Forms;
 using XmasCE.Application.Core;
 using XmasCE.IO.Profile;
@@ -76,7 +77,7 @@ namespace SOLVIZA.Tests
             XTestFakeMotionEvent(Display, -1, screen.X, screen.Y, UIntPtr.Zero);
             Flush();
             MethodInfo onTap = control.GetType().GetMethod("OnTap", BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { typeof(GestureEventArgs) }, null);
-            control.BeginInvoke((MethodInvoker)(() => onTap.Invoke(control, new object[] { new GestureEventArgs(screen.X, screen.Y) })));
+            control.BeginInvoke((MethodInvoker)(() => onTap.Invoke(control, new object[] { new GestureEventArgs(p.X, p.Y) })));
         }
 
         /// <summary>A step that types the digits into the number box shown, as its key pad does, and enters them.</summary>
@@ -358,6 +359,41 @@ namespace SOLVIZA.Tests
             Assert.StartsWith("LocalAppFilePath=" + SOLVIZA.Windows.Utils.StartupPath + "/SOLVIZA.exe;", arguments);
             Assert.Contains(";IndependentUpdate=True;EMModuleResetType=1;EMModuleFWVersion=" + ElectricityM.Entity.SWVersion, arguments);
             Assert.Contains(";ShowResult=False;NeedComfirm=False", arguments);
+        }
+
+        [Fact]
+        public void TheExpirySettingScreenKeepsTheDateItIsGiven()
+        {
+            DateTime old = AuthorizationExpirationManager.Entity.GetDateByNumber(2);
+            // MaintenanceForm opens the screen in the marketing role only.
+            using (MaintenanceForm maintenance = new MaintenanceForm(CalibrationRole.Assemble))
+                Assert.False(Field<Control>(maintenance, "liExpire").Visible);
+            int steps = Run(new AuthorizationExpirationSettingForm(),
+                TapOn<AuthorizationExpirationSettingForm>("btnD2"),
+                () =>
+                {
+                    DateEditForm edit = Shown<DateEditForm>();
+                    if (edit == null)
+                        return false;
+                    // The upper half of the year column counts it up.
+                    Control date = Field<Control>(edit, "ucDateTime1");
+                    Tap(date, new Point(date.Width / 6, 60 + (date.Height - 60) / 4));
+                    return true;
+                },
+                () =>
+                {
+                    DateEditForm edit = Shown<DateEditForm>();
+                    if (edit == null)
+                        return false;
+                    Tap(Field<ucTitleBar>(edit, "titleBar").RightButton);
+                    return true;
+                },
+                () => Shown<DateEditForm>() == null && Close<AuthorizationExpirationSettingForm>()());
+            Assert.Equal(4, steps);
+            DateTime given = AuthorizationExpirationManager.Entity.GetDateByNumber(2);
+            Assert.NotEqual(old, given);
+            AuthorizationExpirationSettingConfig file = new AuthorizationExpirationSettingConfig(new iProfile(FilePath.Profiles_Config + "/AuthorizationExpiration.config"));
+            Assert.Equal(given, file.Dates[2]);
         }
 
         [Fact]
