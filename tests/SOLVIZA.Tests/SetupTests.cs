@@ -259,9 +259,13 @@ namespace SOLVIZA.Tests
         [Fact]
         public void OnlyTheUsersPasswordOpensTheServicesInTheUsersRole()
         {
+            // The user's password as the settings keep it.
+            string kept = SystemSettings.DataPassword;
             SystemSettings.DataPassword = AuthorityManager.GetPasswordMD5("2468");
             CalibrationRole? opened = null;
-            int steps = Run(new ServicesForm(),
+            ServicesForm services = new ServicesForm();
+            SystemSettings.DataPassword = kept;
+            int steps = Run(services,
                 TapOn<ServicesForm>("liCalibration"),
                 Enter("1357"),
                 // A wrong password leaves the box open, its text selected for the next entry.
@@ -364,36 +368,44 @@ namespace SOLVIZA.Tests
         [Fact]
         public void TheExpirySettingScreenKeepsTheDateItIsGiven()
         {
-            DateTime old = AuthorizationExpirationManager.Entity.GetDateByNumber(2);
+            AuthorizationExpirationManager manager = AuthorizationExpirationManager.Entity;
+            manager.SetSingleDate(2, DateTime.Today.AddDays(30));
             // MaintenanceForm opens the screen in the marketing role only.
             using (MaintenanceForm maintenance = new MaintenanceForm(CalibrationRole.Assemble))
                 Assert.False(Field<Control>(maintenance, "liExpire").Visible);
-            int steps = Run(new AuthorizationExpirationSettingForm(),
-                TapOn<AuthorizationExpirationSettingForm>("btnD2"),
-                () =>
-                {
-                    DateEditForm edit = Shown<DateEditForm>();
-                    if (edit == null)
-                        return false;
-                    // The upper half of the year column counts it up.
-                    Control date = Field<Control>(edit, "ucDateTime1");
-                    Tap(date, new Point(date.Width / 6, 60 + (date.Height - 60) / 4));
-                    return true;
-                },
-                () =>
-                {
-                    DateEditForm edit = Shown<DateEditForm>();
-                    if (edit == null)
-                        return false;
-                    Tap(Field<ucTitleBar>(edit, "titleBar").RightButton);
-                    return true;
-                },
-                () => Shown<DateEditForm>() == null && Close<AuthorizationExpirationSettingForm>()());
-            Assert.Equal(4, steps);
-            DateTime given = AuthorizationExpirationManager.Entity.GetDateByNumber(2);
-            Assert.NotEqual(old, given);
-            AuthorizationExpirationSettingConfig file = new AuthorizationExpirationSettingConfig(new iProfile(FilePath.Profiles_Config + "/AuthorizationExpiration.config"));
-            Assert.Equal(given, file.Dates[2]);
+            try
+            {
+                int steps = Run(new AuthorizationExpirationSettingForm(),
+                    TapOn<AuthorizationExpirationSettingForm>("btnD2"),
+                    () =>
+                    {
+                        DateEditForm edit = Shown<DateEditForm>();
+                        if (edit == null)
+                            return false;
+                        // The upper half of the year column counts it up.
+                        Control date = Field<Control>(edit, "ucDateTime1");
+                        Tap(date, new Point(date.Width / 6, 60 + (date.Height - 60) / 4));
+                        return true;
+                    },
+                    () =>
+                    {
+                        DateEditForm edit = Shown<DateEditForm>();
+                        if (edit == null)
+                            return false;
+                        Tap(Field<ucTitleBar>(edit, "titleBar").RightButton);
+                        return true;
+                    },
+                    () => Shown<DateEditForm>() == null && Close<AuthorizationExpirationSettingForm>()());
+                Assert.Equal(4, steps);
+                DateTime given = DateTime.Today.AddDays(30).AddYears(1);
+                Assert.Equal(given, manager.GetDateByNumber(2));
+                AuthorizationExpirationSettingConfig file = new AuthorizationExpirationSettingConfig(new iProfile(FilePath.Profiles_Config + "/AuthorizationExpiration.config"));
+                Assert.Equal(given, file.Dates[2]);
+            }
+            finally
+            {
+                manager.ResetSingleDate(2);
+            }
         }
 
         [Fact]
