@@ -6,7 +6,13 @@ namespace XmasCE.OS
         /// <summary>Runs code on the control's thread, or nonUIThreadCode where the control has no window.</summary>
         public static void UIThreadInvoke(System.Windows.Forms.Control control, UIThreadDelegate code, UIThreadDelegate nonUIThreadCode)
         {
-            UIThread(control, code, nonUIThreadCode);
+            if (control == null || control.IsDisposed || !control.IsHandleCreated)
+            {
+                if (nonUIThreadCode != null)
+                    nonUIThreadCode();
+            }
+            else
+                UIThread(control, code);
         }
     }
 }
