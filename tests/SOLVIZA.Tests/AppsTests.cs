@@ -28,7 +28,7 @@ namespace SOLVIZA.Tests
         }
 
         /// <summary>Runs the script once a form of type T is shown (inside another form's modal loop too).</summary>
-        private static void WhenShown<T>(string name, Action<T> script) where T : Form
+        internal static void WhenShown<T>(string name, Action<T> script) where T : Form
         {
             System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
             timer.Tick += delegate

@@ -141,9 +141,23 @@ namespace SOLVIZA.FieldBus.HARTDD.Parser.Common
             return ToString();
         }
 
+        /// <summary>
+        /// A copy whose commands carry the copy in this parameter's place, so that a value set on
+        /// the copy is what its write command sends.
+        /// </summary>
         public Param Clone()
         {
-            return (Param)MemberwiseClone();
+            Param clone = (Param)MemberwiseClone();
+            clone.ReadCommand = CommandWith(ReadCommand, clone);
+            clone.WriteCommand = CommandWith(WriteCommand, clone);
+            return clone;
+        }
+
+        private HARTCommand CommandWith(HARTCommand command, Param clone)
+        {
+            if (command == null) return null;
+            List<DataItem> request = command.Request.ConvertAll(item => item.Param == this ? new DataItem(clone) : item);
+            return new HARTCommand(command, request);
         }
 
         /// <summary>The parameter of that name (ignoring case), or null.</summary>
