@@ -9,6 +9,8 @@ using System.Windows.Forms;
 using ElectricBoards;
 using FieldbusCommServer;
 using HartModem;
+using SOLVIZA.App.Base;
+using SOLVIZA.Core.Settings;
 using SOLVIZA.Module.ElectricM;
 using SOLVIZA.Module.ElectricM.Hart;
 using SOLVIZA.UI.Components;
@@ -226,6 +228,29 @@ namespace SOLVIZA.Tests
             });
             Assert.Equal(new[] { "psi", "bar*", "mbar", "Pa", "kPa" }, units);
             Assert.Equal(12, field.PVUnit);
+        }
+
+        [Fact]
+        public void TheHartCommunicatorAppIsListedAndOpensItsModeChoiceForTheConnectedDevice()
+        {
+            ConnectHart();
+            ApplicationsConfig.SetAppVisible("SOLVIZA.App.HARTCommunicator", true);
+            IApplication app = Applications.LoadApps().FirstOrDefault(a => a.GetType().FullName == "SOLVIZA.App.HARTCommunicator.HARTCommunicatorApp");
+            Assert.NotNull(app);
+            bool shown = false;
+            AppsTests.WhenShown<Form>("HARTModeSelectForm", form =>
+            {
+                shown = true;
+                Shot("hart-app");
+                form.DialogResult = DialogResult.Cancel;
+            });
+            app.Open();
+            Assert.True(shown);
+        }
+
+        internal static void Shot(string name)
+        {
+            System.Diagnostics.Process.Start("sh", "-c \"xwd -root -silent | convert xwd:- /tmp/h009_" + name + ".png\"").WaitForExit();
         }
 
         [Fact]
