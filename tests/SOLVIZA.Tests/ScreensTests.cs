@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
@@ -27,8 +26,8 @@ using Xunit;
 namespace SOLVIZA.Tests
 {
     /// <summary>
-    /// The screens of 006 and 009 as the program opens them: the fieldbus screens against the comm
-    /// server stand-in's segment, the HART screens against the modem stand-in's field device.
+    /// The screens of 006, 009 and 029 as the program opens them: the fieldbus screens (FF) against
+    /// the comm server stand-in's segment, the HART screens against the modem stand-in's field device.
     /// </summary>
     [Collection("GUI")]
     public class ScreensTests
@@ -150,15 +149,16 @@ namespace SOLVIZA.Tests
             string found = ConnectHart();
             Assert.True(found == null || found == "6001 0", found);
             field.PV = 3.5f;
+            field.PVUnit = 7;
             string[] process = null;
             AppsTests.WhenShown<Form>("ProcessForm", form =>
             {
                 UILibsTests.Pump(3000);
-                process = new[] { "PV", "SV", "TV", "FV" }.Select(n => HartService.Entity.HART.OnlineHartDDDevice.FindParam(n).ToString()).ToArray();
+                process = new[] { "PV", "PVUnit" }.Select(n => HartService.Entity.HART.OnlineHartDDDevice.FindParam(n).ToString()).ToArray();
                 form.DialogResult = DialogResult.Cancel;
             });
             HartFormManager.ShowHartForms("ProcessForm");
-            Assert.Equal("3.5", process[0]);
+            Assert.Equal(new[] { "3.5", "bar" }, process);
 
             EditHartItem<NewNumericBox>("Damping", box =>
             {
@@ -241,59 +241,84 @@ namespace SOLVIZA.Tests
             AppsTests.WhenShown<Form>("HARTModeSelectForm", form =>
             {
                 shown = true;
-                Shot("hart-app");
                 form.DialogResult = DialogResult.Cancel;
             });
             app.Open();
             Assert.True(shown);
         }
 
-        internal static void Shot(string name)
+        private static CommServer fieldbusServer;
+
+        /// <summary>The comm server stand-in on its segment, and the module online on port A, as ExternalModules finds it.</summary>
+        private static void StartFieldbus()
         {
-            System.Diagnostics.Process.Start("sh", "-c \"xwd -root -silent | convert xwd:- /tmp/h009_" + name + ".png\"").WaitForExit();
+            if (fieldbusServer != null)
+                return;
+            fieldbusServer = new CommServer(0, Segment.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "FieldbusSegment.ini")));
+            fieldbusServer.Start();
+            FieldbusIpcComm.IpcPort = fieldbusServer.Port;
+            FieldbusService.SerialPortNum = 5;
+            FieldbusService.Entity.FieldbusModuleIsOnline = true;
+        }
+
+        /// <summary>
+        /// Searches the segment with SearchingForm and taps the device at the address, which
+        /// connects it; gives the devices listed (address and type).
+        /// </summary>
+        internal static string ConnectFieldbus(FieldbusType type, byte address, int count)
+        {
+            StartFieldbus();
+            string found = null;
+            AppsTests.WhenShown<SearchingForm>("SearchingForm", form =>
+            {
+                ucPageGrid<SearchDisplayItem> grid = UILibsTests.All<ucPageGrid<SearchDisplayItem>>(form).First();
+                Assert.True(SourceBoardTests.WaitFor(() => { UILibsTests.Pump(100); return grid.GetPageData(0).Count >= count; }, 60000), type + " search");
+                found = string.Join(";", grid.GetPageData(0).Select(i => i.DeviceAddress + " " + i.DeviceType));
+                grid.OnItemClicked(grid.GetPageData(0).First(i => i.DeviceAddress == address));
+            });
+            Assert.Equal(DialogResult.OK, FieldbusFormManager.ShowFieldbusForms(type, FieldbusFormType.SEARCHING));
+            return found;
+        }
+
+        /// <summary>The rows (label and value) of a MainMenuForm page that ShowFieldbusForms opens for the connected device.</summary>
+        internal static string[] FieldbusMenu(FieldbusType type, FieldbusFormType menu)
+        {
+            string[] rows = null;
+            AppsTests.WhenShown<Form>("MainMenuForm", form =>
+            {
+                UILibsTests.Pump(3000);
+                rows = UILibsTests.All<ucPageGrid<FieldbusSetupItemInfo>>(form).First().GetPageData(0).Select(i => i.Label + " " + i.Tag).ToArray();
+                form.DialogResult = DialogResult.Cancel;
+            });
+            FieldbusFormManager.ShowFieldbusForms(type, menu);
+            return rows;
         }
 
         [Fact]
-        public void TheFieldbusSearchFormListsTheDevicesOfTheSegment()
+        public void TheFFSearchListsTheSegmentAndTheConnectedDevicesMenusShowItsValuesBlocksAndMethods()
         {
-            CommServer server = new CommServer(0, Segment.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "FieldbusSegment.ini")));
-            server.Start();
-            FieldbusIpcComm.IpcPort = server.Port;
-            // What ExternalModules sets when the fieldbus module answers on port A.
-            FieldbusService.SerialPortNum = 5;
-            FieldbusService.Entity.FieldbusModuleIsOnline = true;
-            FieldInfo listField = typeof(SearchingForm).GetField("list", BindingFlags.NonPublic | BindingFlags.Instance);
-            string found = null;
-            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
-            DateTime end = DateTime.Now.AddSeconds(20);
-            timer.Tick += (s, e) =>
-            {
-                SearchingForm searching = null;
-                foreach (Form form in Application.OpenForms)
-                    searching = form as SearchingForm ?? searching;
-                IList list = searching == null ? null : (IList)listField.GetValue(searching);
-                if (list != null && (list.Count >= 2 || DateTime.Now > end))
-                {
-                    found = string.Empty;
-                    foreach (SearchDisplayItem item in list)
-                        found += item.DeviceAddress + " " + item.DeviceType + ";";
-                    timer.Stop();
-                    searching.DialogResult = DialogResult.Cancel;
-                }
-            };
-            timer.Start();
-            try
-            {
-                FieldbusFormManager.ShowFieldbusForms(FieldbusType.FF, FieldbusFormType.SEARCHING);
-            }
-            finally
-            {
-                timer.Dispose();
-                FieldbusService.Entity.ClearAllDevices();
-                FieldbusService.Entity.IpcServerCloseProc(false);
-                server.Stop();
-            }
-            Assert.Equal("20 PT-101;21 TT-201;", found);
+            Assert.Equal("20 PT-101;21 TT-201", ConnectFieldbus(FieldbusType.FF, 20, 2));
+            Assert.Equal(new[] { "AI_PV 101.33", "AI_OUT 101.33" }, FieldbusMenu(FieldbusType.FF, FieldbusFormType.PROCESS_MENU));
+            Assert.Equal(new[] { "RB Auto", "AI Auto" }, FieldbusMenu(FieldbusType.FF, FieldbusFormType.DEVICE_BASIC_SETUP_MENU));
+            Assert.Equal(new[] { "Sensor Zero Trim", "Sensor Span Trim", "Sensor Reset" },
+                FieldbusMenu(FieldbusType.FF, FieldbusFormType.SERVICE_MENU).Select(r => r.Substring(0, r.Length / 2)));
+        }
+    }
+
+    /// <summary>The fieldbus screens on a PROFIBUS PA segment (a session of its own).</summary>
+    [Collection("GUI")]
+    public class PAScreensTests
+    {
+        static PAScreensTests()
+        {
+            ThemeResourceManager.CurrentThemeName = "Dark";
+        }
+
+        [Fact]
+        public void ThePASearchListsTheSegmentAndTheConnectedDevicesProcessMenuShowsItsValue()
+        {
+            Assert.Equal("5 PT-PA-5", ScreensTests.ConnectFieldbus(FieldbusType.PROFIBUS, 5, 1));
+            Assert.Equal(new[] { "FUNC1_OUT_VALUE 2.50" }, ScreensTests.FieldbusMenu(FieldbusType.PROFIBUS, FieldbusFormType.PROCESS_MENU));
         }
     }
 }
