@@ -30,8 +30,21 @@ namespace SOLVIZA.Tests
     /// the comm server stand-in's segment, the HART screens against the modem stand-in's field device.
     /// </summary>
     [Collection("GUI")]
-    public class ScreensTests
+    public class ScreensTests : IClassFixture<ScreensTests.MeasureChannel>
     {
+        /// <summary>
+        /// Leaves the measure board on the voltage channel, as the other tests find it at their
+        /// start (the channel chosen is kept in the settings).
+        /// </summary>
+        public class MeasureChannel : IDisposable
+        {
+            public void Dispose()
+            {
+                if (field != null)
+                    ElectricityM.Entity.LoadChannel(SOLVIZA.Module.Base.FunctionType.Voltage);
+            }
+        }
+
         static ScreensTests()
         {
             ThemeResourceManager.CurrentThemeName = "Dark";
@@ -57,10 +70,12 @@ namespace SOLVIZA.Tests
             }
             if (HartService.Entity.IsHartConnected)
                 return null;
+            // The HART channel is the measure board's channel, as the home screen has it before it opens the form.
+            Assert.True(ElectricityM.Entity.LoadChannel(SOLVIZA.Module.Base.FunctionType.HartCurrentChannel));
             string found = null;
             AppsTests.WhenShown<Form>("HartPreConnectionForm", form =>
             {
-                UILibsTests.Tap(UILibsTests.All<ucBaseControl>(form).First(c => c.Tag is int && (int)c.Tag == 12));
+                Touch(UILibsTests.All<ucBaseControl>(form).First(c => c.Tag is int && (int)c.Tag == 12));
                 Assert.True(SourceBoardTests.WaitFor(() => { UILibsTests.Pump(100); return HartList(form).Any(); }, 15000));
                 PollingForm.PollingItem item = HartList(form).First();
                 found = item.DeviceType + " " + item.Device.PollingAddress;
@@ -69,6 +84,13 @@ namespace SOLVIZA.Tests
             Assert.Equal(DialogResult.OK, HartFormManager.ShowHartForms("PollingForm"));
             Assert.True(HartService.Entity.IsHartConnected);
             return found;
+        }
+
+        /// <summary>A tap on the control, as its gesture reports it (wherever the screen shows it).</summary>
+        private static void Touch(ucBaseControl control)
+        {
+            typeof(ucBaseControl).GetMethod("OnTap", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { null });
+            UILibsTests.Pump(300);
         }
 
         private static List<PollingForm.PollingItem> HartList(Form form)
@@ -224,7 +246,7 @@ namespace SOLVIZA.Tests
             {
                 List<ucRadioButton> buttons = UILibsTests.All<ucRadioButton>(list).ToList();
                 units = buttons.Select(b => b.Text + (b.Checked ? "*" : "")).ToArray();
-                UILibsTests.Tap(buttons.First(b => b.Text == "kPa"));
+                Touch(buttons.First(b => b.Text == "kPa"));
             });
             Assert.Equal(new[] { "psi", "bar*", "mbar", "Pa", "kPa" }, units);
             Assert.Equal(12, field.PVUnit);
