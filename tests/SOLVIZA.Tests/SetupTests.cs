@@ -197,7 +197,7 @@ namespace SOLVIZA.Tests
                 ucSource source = form.Controls.OfType<ucSource>().Single();
                 Assert.True(form.titleBar.Bottom <= measure.Top && measure.Top < source.Top);
 
-                MeasureBoard.Current = 7.25f;
+                MeasureBoard.Current = MeasureBoard.Voltage = 7.25f; // the item the panel measures: current, or voltage after a calibration
                 // The source panel's setpoint entry sends its value so.
                 Assert.True(ChannelManager.Entity.StartOutput(1, 12.5));
                 Assert.Equal(12.5f, SourceBoard.Outputs.Last().Target);
