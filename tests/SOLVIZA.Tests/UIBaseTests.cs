@@ -1,14 +1,131 @@
+using System;
+using System.Diagnostics;
+using System.Drawing;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using ElectricBoards;
 using SOLVIZA.Core;
 using SOLVIZA.Module.Base;
+using SOLVIZA.Module.ElectricM;
+using SOLVIZA.Module.ElectricS;
+using SOLVIZA.Resources.Themes;
 using SOLVIZA.UI.Base;
+using SOLVIZA.UI.Base.Channels;
+using SOLVIZA.UI.Components;
+using SOLVIZA.Windows.Forms;
 using XmasCE.IO.Profile;
 using Xunit;
 
 namespace SOLVIZA.Tests
 {
-    /// <summary>022 SOLVIZA.UI.Base, as far as it is in the build.</summary>
+    /// <summary>
+    /// 022 SOLVIZA.UI.Base: the channel manager and the measure and source panels on the board
+    /// stand-ins, laid out as the calibrator screen lays them (measure above, source below), driven
+    /// by real taps from a script thread while the screen runs its own modal loop.
+    /// </summary>
     public class UIBaseTests
     {
+        private static readonly MeasureBoardSim MeasureBoard = new MeasureBoardSim();
+        private static readonly SourceBoardSim SourceBoard = new SourceBoardSim();
+        private static readonly bool Started = Start();
+
+        private static bool Start()
+        {
+            ThemeResourceManager.CurrentThemeName = "Dark";
+            ElectricityM.Initializer();
+            ElectricityS.Initializer();
+            return SourceBoardTests.WaitFor(() => ElectricityM.IsElectricityInitializedFinish && ElectricityM.Entity.IsOnline
+                && ElectricityS.IsElectricityInitializedFinish && ElectricityS.Entity.IsOnline, 20000);
+        }
+
+        private static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+        }
+
+        private static T WaitForForm<T>() where T : Form
+        {
+            T form = null;
+            SourceBoardTests.WaitFor(() => (form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible)) != null, 5000);
+            Thread.Sleep(500);
+            return form;
+        }
+
+        /// <summary>
+        /// Opens the panels in the calibrator's mode and runs the script on its own thread while the
+        /// screen is shown; the screen closes when the script ends.
+        /// </summary>
+        private static void WithPanels(Action<ucMeasure, ucSource> script)
+        {
+            Assert.True(Started, "EM " + ElectricityM.Entity.ModuleStatus + ", ES " + ElectricityS.Entity.ModuleStatus);
+            ChannelManager.Entity.Mode = ManagerMode.Measure;
+            using (ucThreadForm form = new ucThreadForm())
+            {
+                form.StartPosition = FormStartPosition.Manual;
+                form.Location = Point.Empty;
+                form.Size = new Size(480, 800);
+                ucMeasure measure = new ucMeasure { Location = new Point(0, 120), Parent = form };
+                ucSource source = new ucSource { Location = new Point(0, 460), Parent = form };
+                Exception failure = null;
+                Thread thread = new Thread(() =>
+                {
+                    try
+                    {
+                        Thread.Sleep(1000);
+                        script(measure, source);
+                    }
+                    catch (Exception ex)
+                    {
+                        failure = ex;
+                    }
+                    finally
+                    {
+                        form.Invoke((MethodInvoker)delegate { form.DialogResult = DialogResult.Cancel; });
+                    }
+                });
+                thread.Start();
+                form.ShowDialog();
+                thread.Join();
+                measure.SafeDispose();
+                source.SafeDispose();
+                ChannelManager.Entity.Mode = ManagerMode.Normal;
+                if (failure != null)
+                    throw new Exception("script", failure);
+            }
+        }
+
+        [Fact]
+        public void TheMeasurePanelShowsTheBoardsReadingWithItsUnit()
+        {
+            WithPanels((measure, source) =>
+            {
+                Assert.Same(ElectricityM.Entity.CurrentChannel, measure.CurrentChannel);
+                MeasureBoard.Reading = 7.25f;
+                ucNumericLabel value = Field<ucNumericLabel>(measure, "lblValue");
+                Assert.True(SourceBoardTests.WaitFor(() => double.Parse(value.Text) == 7.25, 5000), "shown " + value.Text);
+                Assert.Equal("mA", Field<ucLabel>(measure, "lblUnit").Text);
+            });
+        }
+
+        [Fact]
+        public void ASetpointTypedOnTheSourcePanelGoesOutOnTheBoard()
+        {
+            WithPanels((measure, source) =>
+            {
+                UILibsTests.Tap(Field<Control>(source, "lblValue"), false);
+                NewNumericBox box = WaitForForm<NewNumericBox>();
+                Assert.NotNull(box);
+                box.Invoke((MethodInvoker)delegate { box.Location = Point.Empty; });
+                Thread.Sleep(300);
+                UILibsTests.Type(box, "12.5", false);
+                UILibsTests.Tap(UILibsTests.All<ucTitleBar>(box).First().RightButton, false);
+                Assert.True(SourceBoardTests.WaitFor(() => SourceBoard.Outputs.Last().Target == 12.5f, 5000));
+                Assert.True(SourceBoardTests.WaitFor(() => Math.Abs(source.CurrentChannel.PV.Value - 12.5) < 1e-6, 5000), "PV " + source.CurrentChannel.PV.Value);
+            });
+        }
+
         [Fact]
         public void TheCalibratorsSourceChoiceIsKeptInItsSettingsFile()
         {

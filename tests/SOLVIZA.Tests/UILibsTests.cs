@@ -82,7 +82,7 @@ namespace SOLVIZA.Tests
         }
 
         /// <summary>Types on the numeric box's own keypad (keys 1 2 3 / 4 5 6 / 7 8 9 / +/- 0 .).</summary>
-        private static void Type(Form box, string text)
+        internal static void Type(Form box, string text, bool pump = true)
         {
             ucNumericKeyPad pad = All<ucNumericKeyPad>(box).First();
             foreach (char key in text)
@@ -92,10 +92,10 @@ namespace SOLVIZA.Tests
                 XTestFakeMotionEvent(display, -1, p.X, p.Y, UIntPtr.Zero);
                 XTestFakeButtonEvent(display, 1, true, UIntPtr.Zero);
                 XFlush(display);
-                Pump(60);
+                Wait(pump, 60);
                 XTestFakeButtonEvent(display, 1, false, UIntPtr.Zero);
                 XFlush(display);
-                Pump(200);
+                Wait(pump, 200);
             }
         }
 

@@ -2,7 +2,9 @@
 // that Mono delivers to a control whose window procedure was replaced (Native.SetWindowLong) and
 // sends that procedure the messages Windows CE would: WM_LBUTTONDOWN/UP and WM_GESTURE with a tap,
 // double tap, hold, or a pan (begin, moves, end) with a flick (GID.SCROLL) when released moving.
-// A form's procedure also gets WM_ACTIVATE when Mono activates or deactivates the form.
+// A form's procedure also gets WM_ACTIVATE when Mono activates or deactivates the form. The mouse is
+// watched on the window's messages, not the Mouse* events, which a control's own OnMouse* overrides
+// may keep from being raised (on Windows CE the gesture comes whatever those overrides do).
 using System;
 using System.Drawing;
 using System.Windows.Forms;
@@ -21,6 +23,7 @@ namespace XmasCE.OS
         private readonly Control control;
         private readonly IntPtr handle;
         private readonly Timer holdTimer = new Timer();
+        private readonly PressWatcher pressWatcher;
         private bool down, panning, held;
         private Point start, last;
         private int lastTime, velocityX, velocityY;
@@ -45,9 +48,8 @@ namespace XmasCE.OS
                     Send(GID.HOLD, 0, start, 0);
                 }
             };
-            control.MouseDown += OnMouseDown;
-            control.MouseMove += OnMouseMove;
-            control.MouseUp += OnMouseUp;
+            pressWatcher = new PressWatcher(this);
+            pressWatcher.AssignHandle(handle);
             control.HandleDestroyed += OnHandleDestroyed;
             Form form = control as Form;
             if (form != null)
@@ -60,9 +62,7 @@ namespace XmasCE.OS
         private void OnHandleDestroyed(object sender, EventArgs e)
         {
             holdTimer.Dispose();
-            control.MouseDown -= OnMouseDown;
-            control.MouseMove -= OnMouseMove;
-            control.MouseUp -= OnMouseUp;
+            pressWatcher.ReleaseHandle();
             control.HandleDestroyed -= OnHandleDestroyed;
             Native.SetWindowLong(handle, GWL.WNDPROC, Native.OwnProc);
         }
@@ -142,6 +142,33 @@ namespace XmasCE.OS
             }
             if (!control.IsDisposed && control.IsHandleCreated)
                 Native.SendMessage(control.Handle, WM.LBUTTONUP, IntPtr.Zero, MakeLParam(e.Location));
+        }
+
+        /// <summary>Sees the left button's press, moves and release once the control has handled them.</summary>
+        private class PressWatcher : NativeWindow
+        {
+            private readonly GestureRecognizer owner;
+
+            public PressWatcher(GestureRecognizer owner)
+            {
+                this.owner = owner;
+            }
+
+            protected override void WndProc(ref Message m)
+            {
+                base.WndProc(ref m);
+                if (m.Msg == 0x0200 || m.Msg == 0x0201 || m.Msg == 0x0202)
+                {
+                    int lParam = m.LParam.ToInt32();
+                    MouseEventArgs e = new MouseEventArgs(MouseButtons.Left, 1, (short)(lParam & 0xFFFF), (short)(lParam >> 16), 0);
+                    if (m.Msg == 0x0201)
+                        owner.OnMouseDown(owner.control, e);
+                    else if (m.Msg == 0x0200)
+                        owner.OnMouseMove(owner.control, e);
+                    else
+                        owner.OnMouseUp(owner.control, e);
+                }
+            }
         }
 
         private void Send(int id, int flags, Point screen, ulong args)
