@@ -49,7 +49,7 @@ namespace SOLVIZA.UI.Components
 		Close = BackOK,
 		// 020's names (the setup screens): back only (a title, a home or close button that goes
 		// back), cancel, back and OK, or back and a right button the screen sets up itself.
-		AddOnlyCloseBtn = Back, BackButton = Back, BackClose = Back, BackHomeBoard = Back,
+		AddOnlyCloseBtn = Back, BackClose = Back, BackHomeBoard = Back,
 		BackNullBoard = Back, BackTitle = Back, CaptionOnly = Back, Centered = Back, DIALOG = Back,
 		DoubleArrow = Back, Exit = Back, Full = Back, Function = Back, H1 = Back, HomeButton = Back,
 		Line2 = Back, MainWithReturn = Back, NormalClose = Back, Normal_With_BackButton = Back,
@@ -144,7 +144,10 @@ namespace SOLVIZA.UI.Components
 		Home = Back, SubForm = Back, Input = Back, MediumRefresh = Back,
 		Title = BackOK, Setup = BackOK, ReturnTitle = BackOK, Descripitive = BackOK, BackOk = BackOK,
 		OnlyOK = BackRightCustom, RightText = BackRightCustom, RightImage = BackRightCustom,
-		OkEsc = CancelOK, SaveEsc = CancelOK
+		OkEsc = CancelOK, SaveEsc = CancelOK,
+		// 022's auto-step settings run on OK (their caller starts the steps only then); 020's sound
+		// settings, also BackButton, take their back button as OK too.
+		BackButton = BackOK
 	}
 
 	/// <summary>

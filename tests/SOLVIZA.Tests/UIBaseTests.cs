@@ -110,7 +110,7 @@ namespace SOLVIZA.Tests
         }
 
         [Fact]
-        public void ASetpointTypedOnTheSourcePanelGoesOutOnTheBoard()
+        public void ASetpointTypedOnTheSourcePanelAndItsAutoStepGoOutOnTheBoard()
         {
             WithPanels((measure, source) =>
             {
@@ -123,6 +123,20 @@ namespace SOLVIZA.Tests
                 UILibsTests.Tap(UILibsTests.All<ucTitleBar>(box).First().RightButton, false);
                 Assert.True(SourceBoardTests.WaitFor(() => SourceBoard.Outputs.Last().Target == 12.5f, 5000));
                 Assert.True(SourceBoardTests.WaitFor(() => Math.Abs(source.CurrentChannel.PV.Value - 12.5) < 1e-6, 5000), "PV " + source.CurrentChannel.PV.Value);
+
+                UILibsTests.Tap(Field<Control>(source, "btnMenu"), false);
+                Thread.Sleep(500);
+                UILibsTests.Tap(Field<ucSourceMenu>(source, "menu").MenuAutoStep, false);
+                var settings = WaitForForm<SOLVIZA.UI.Base.SettingForms.AutoStepSettingForm>();
+                Assert.NotNull(settings);
+                settings.Invoke((MethodInvoker)delegate { settings.Location = Point.Empty; });
+                Thread.Sleep(300);
+                int sent = SourceBoard.Outputs.Count;
+                UILibsTests.Tap(UILibsTests.All<ucTitleBar>(settings).First().RightButton, false);
+                // Five points over the range (0~25)mA, each held for its dwell time of 5 s.
+                Assert.True(SourceBoardTests.WaitFor(() => SourceBoard.Outputs.Skip(sent).Any(o => o.Target == 6.25f), 9000),
+                    "sent " + string.Join(",", SourceBoard.Outputs.Skip(sent).Select(o => o.Target)));
+                Assert.Equal(new[] { 0f, 6.25f }, SourceBoard.Outputs.Skip(sent).Select(o => o.Target).Distinct().Take(2));
             });
         }
 

@@ -6,7 +6,6 @@ namespace SOLVIZA.Module.Base
     public enum ChannelType
     {
         None,
-        Electricity,
         EPM,
         Pressure,
         EXT,
@@ -20,7 +19,6 @@ namespace SOLVIZA.Module.Base
         RTD,
         RUN,
         OutputChannel,
-        ESGeneralResChannel,
         ESPotentiometerChannel,
         ESRTDChannel,
         ESThermoResChannel,
@@ -28,6 +26,10 @@ namespace SOLVIZA.Module.Base
         ESValveChannel,
 
         UNKNOWN = None,
-        CurrentOut = CurrentOutput
+        CurrentOut = CurrentOutput,
+        // The source board's channels (018 ElectricSChannel reports OutputChannel): 022's source
+        // panel names them Electricity, its manual step ESGeneralResChannel.
+        Electricity = OutputChannel,
+        ESGeneralResChannel = OutputChannel
     }
 }
