@@ -141,6 +141,30 @@ namespace SOLVIZA.Tests
         }
 
         [Fact]
+        public void TheLiveDataCarriesTheChannelsOfTheChannelManager()
+        {
+            Assert.True(Started);
+            ChannelManager.Entity.Mode = ManagerMode.Measure;
+            try
+            {
+                MeasureBoard.Reading = 3.5f;
+                Assert.True(SourceBoardTests.WaitFor(() => ElectricityM.Entity.CurrentChannel.PV.Value == 3.5, 5000));
+                // As DATA:LIVe? answers it: the protobuf bytes of a new Livedata.
+                byte[] answer = new SOLVIZA.RemoteLink.Serialization.ProtobufSerializer().Serialize(new SOLVIZA.RemoteLink.Livedata());
+                var read = new SOLVIZA.RemoteLink.Serialization.ProtobufSerializer().Deserialize<SOLVIZA.RemoteLink.Livedata>(answer);
+                var measured = Assert.IsType<SOLVIZA.RemoteLink.LDEle_Channel>(read.ElectricM.Data);
+                Assert.Equal(3.5, measured.PV.Value);
+                Assert.Equal(ChannelManager.Entity.CurrentChannels[0].FunctionType, read.MeasureType);
+                Assert.Equal(ChannelManager.Entity.CurrentChannels[1].FunctionType, read.SourceType);
+                Assert.Equal(ManagerMode.Calibrator, read.APPType);
+            }
+            finally
+            {
+                ChannelManager.Entity.Mode = ManagerMode.Normal;
+            }
+        }
+
+        [Fact]
         public void TheCalibratorsSourceChoiceIsKeptInItsSettingsFile()
         {
             FunctionType other = CalibratorChannelSettings.SChannelType == FunctionType.ElectricS_Frequency
