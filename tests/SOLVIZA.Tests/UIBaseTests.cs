@@ -6,7 +6,10 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using ElectricBoards;
+using ExternalModuleSim;
 using SOLVIZA.Core;
+using SOLVIZA.Core.Settings;
+using SOLVIZA.Module.Pressure;
 using SOLVIZA.Module.Base;
 using SOLVIZA.Module.ElectricM;
 using SOLVIZA.Module.ElectricS;
@@ -17,6 +20,8 @@ using SOLVIZA.UI.Components;
 using SOLVIZA.Windows.Forms;
 using XmasCE.IO.Profile;
 using Xunit;
+
+using ModuleSim = ExternalModuleSim.ExternalModuleSim;
 
 namespace SOLVIZA.Tests
 {
@@ -29,11 +34,28 @@ namespace SOLVIZA.Tests
     {
         private static readonly MeasureBoardSim MeasureBoard = new MeasureBoardSim();
         private static readonly SourceBoardSim SourceBoard = new SourceBoardSim();
+        private static readonly ModuleSim PortA = new ModuleSim("COM5", ModuleKind.Pressure);
+        private static readonly ModuleSim PortB = new ModuleSim("COM6", ModuleKind.None);
         private static readonly bool Started = Start();
 
         private static bool Start()
         {
             ThemeResourceManager.CurrentThemeName = "Dark";
+            // As ApplicationInitializer starts them: the external modules, the boards, and the
+            // status bar handed to each form that becomes active.
+            SOLVIZAHost.SelmetraEnable = false;
+            SOLVIZAHost.PressureEnable = true;
+            ExternalModules.Entity.Start();
+            ucForm.OnucFormActivated = form =>
+            {
+                ucStatusBar.Entity.Parent = form;
+                ucStatusBar.Entity.Weakened = false;
+            };
+            ucForm.OnucFormClosing = () =>
+            {
+                if (ucForm.ucFormList.Count <= 2)
+                    ucStatusBar.Entity.Parent = null;
+            };
             ElectricityM.Initializer();
             ElectricityS.Initializer();
             return SourceBoardTests.WaitFor(() => ElectricityM.IsElectricityInitializedFinish && ElectricityM.Entity.IsOnline
@@ -43,6 +65,12 @@ namespace SOLVIZA.Tests
         private static T Field<T>(object owner, string name)
         {
             return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+        }
+
+        private static bool Shows(Control label, double value)
+        {
+            double shown;
+            return double.TryParse(label.Text, out shown) && shown == value;
         }
 
         private static T WaitForForm<T>() where T : Form
@@ -74,6 +102,12 @@ namespace SOLVIZA.Tests
                     try
                     {
                         Thread.Sleep(1000);
+                        // Activated as Windows CE activates a dialog it shows (Xvfb has no window
+                        // manager to do it).
+                        form.Invoke((MethodInvoker)delegate
+                        {
+                            typeof(Form).GetMethod("OnActivated", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { EventArgs.Empty });
+                        });
                         script(measure, source);
                     }
                     catch (Exception ex)
@@ -101,11 +135,13 @@ namespace SOLVIZA.Tests
         {
             WithPanels((measure, source) =>
             {
-                Assert.Same(ElectricityM.Entity.CurrentChannel, measure.CurrentChannel);
+                measure.Invoke((MethodInvoker)delegate { Assert.True(ChannelManager.Entity.LoadChannel(FunctionType.Voltage, null)); });
+                Assert.True(SourceBoardTests.WaitFor(() => measure.CurrentChannel == ElectricityM.Entity.CurrentChannel
+                    && measure.CurrentChannel.FunctionType == FunctionType.Voltage, 5000));
                 MeasureBoard.Reading = 7.25f;
                 ucNumericLabel value = Field<ucNumericLabel>(measure, "lblValue");
-                Assert.True(SourceBoardTests.WaitFor(() => double.Parse(value.Text) == 7.25, 5000), "shown " + value.Text);
-                Assert.Equal("mA", Field<ucLabel>(measure, "lblUnit").Text);
+                Assert.True(SourceBoardTests.WaitFor(() => Shows(value, 7.25), 5000), "shown " + value.Text);
+                Assert.Equal("V", Field<ucLabel>(measure, "lblUnit").Text);
             });
         }
 
@@ -141,14 +177,60 @@ namespace SOLVIZA.Tests
         }
 
         [Fact]
+        public void APressureModuleOnPortAIsMeasuredAndZeroedInTheMeasurePanel()
+        {
+            PortA.Pressure = 0.25;
+            Assert.True(SourceBoardTests.WaitFor(() => ExternalModules.Entity.ExtPA.IsOnline, 15000), "A " + ExternalModules.Entity.ExtPA.ModuleStatus);
+            WithPanels((measure, source) =>
+            {
+                measure.Invoke((MethodInvoker)delegate { Assert.True(ChannelManager.Entity.LoadChannel(FunctionType.ExternalPressureModuleA, null)); });
+                Assert.True(SourceBoardTests.WaitFor(() => measure.CurrentChannel == ExternalModules.Entity.ExtPA, 5000));
+                ucNumericLabel value = Field<ucNumericLabel>(measure, "lblValue");
+                Assert.True(SourceBoardTests.WaitFor(() => Shows(value, 0.25), 5000), "shown " + value.Text);
+                Assert.Equal("kPa", Field<ucLabel>(measure, "lblUnit").Text);
+                UILibsTests.Tap(measure.btnZero, false);
+                Assert.True(SourceBoardTests.WaitFor(() => PortA.Commands.ToArray().Any(c => c.Contains("W:OZERO")), 5000));
+            });
+        }
+
+        [Fact]
+        public void TheStatusBarOfTheActiveScreenOpensTheControlCentreWithTheModules()
+        {
+            PortA.Pressure = 101.5;
+            Assert.True(SourceBoardTests.WaitFor(() => ExternalModules.Entity.ExtPA.IsOnline, 15000), "A " + ExternalModules.Entity.ExtPA.ModuleStatus);
+            WithPanels((measure, source) =>
+            {
+                Assert.Same(measure.FindForm(), ucStatusBar.Entity.Parent);
+                UILibsTests.Tap(ucStatusBar.Entity, false);
+                ucControlCenter centre = WaitForForm<ucControlCenter>();
+                Assert.NotNull(centre);
+                try
+                {
+                    string[] shown = null;
+                    centre.Invoke((MethodInvoker)delegate
+                    {
+                        shown = UILibsTests.All<ucRuningInfoButton>(centre).Where(c => c.Visible).Select(c => c.UnitText + " " + c.ValueText).ToArray();
+                    });
+                    Assert.Contains(shown, t => t.StartsWith(DateTime.Now.ToString("yyyy-MM-dd")));
+                    Assert.Contains(shown, t => t.StartsWith("kPa ") && double.Parse(t.Substring(4)) == 101.5);
+                }
+                finally
+                {
+                    centre.Invoke((MethodInvoker)delegate { centre.DialogResult = DialogResult.Cancel; });
+                }
+            });
+        }
+
+        [Fact]
         public void TheLiveDataCarriesTheChannelsOfTheChannelManager()
         {
             Assert.True(Started);
             ChannelManager.Entity.Mode = ManagerMode.Measure;
             try
             {
+                Assert.True(ChannelManager.Entity.LoadChannel(FunctionType.Voltage, null));
                 MeasureBoard.Reading = 3.5f;
-                Assert.True(SourceBoardTests.WaitFor(() => ElectricityM.Entity.CurrentChannel.PV.Value == 3.5, 5000));
+                Assert.True(SourceBoardTests.WaitFor(() => ElectricityM.Entity.CurrentChannel.PV.Value == 3.5, 5000), "PV " + ElectricityM.Entity.CurrentChannel.PV.Value);
                 // As DATA:LIVe? answers it: the protobuf bytes of a new Livedata.
                 byte[] answer = new SOLVIZA.RemoteLink.Serialization.ProtobufSerializer().Serialize(new SOLVIZA.RemoteLink.Livedata());
                 var read = new SOLVIZA.RemoteLink.Serialization.ProtobufSerializer().Deserialize<SOLVIZA.RemoteLink.Livedata>(answer);
