@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.IO;
 using System.Drawing;
 using System.Linq;
 using System.Reflection;
@@ -79,6 +80,35 @@ namespace SOLVIZA.Tests
             SourceBoardTests.WaitFor(() => (form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible)) != null, 5000);
             Thread.Sleep(500);
             return form;
+        }
+
+        /// <summary>Shows the form as a dialog and runs the script on its own thread meanwhile.</summary>
+        private static void ShowWith(Form form, Action script)
+        {
+            form.StartPosition = FormStartPosition.Manual;
+            form.Location = Point.Empty;
+            Exception failure = null;
+            Thread thread = new Thread(() =>
+            {
+                try
+                {
+                    Thread.Sleep(1000);
+                    script();
+                }
+                catch (Exception ex)
+                {
+                    failure = ex;
+                }
+                finally
+                {
+                    form.Invoke((MethodInvoker)delegate { form.DialogResult = DialogResult.Cancel; });
+                }
+            });
+            thread.Start();
+            form.ShowDialog();
+            thread.Join();
+            if (failure != null)
+                throw new Exception("script", failure);
         }
 
         /// <summary>
@@ -219,6 +249,34 @@ namespace SOLVIZA.Tests
                     centre.Invoke((MethodInvoker)delegate { centre.DialogResult = DialogResult.Cancel; });
                 }
             });
+        }
+
+        [Fact]
+        public void TheDataManagerListsTheSnapshotViewAndOpensIt()
+        {
+            Directory.CreateDirectory(FilePath.SDCard);
+            try
+            {
+                SOLVIZA.Core.Snapshot.Entity.CopyScreen();
+                using (DataManagerForm form = new DataManagerForm())
+                {
+                    ShowWith(form, () =>
+                    {
+                        ucProgressButton button = null;
+                        Assert.True(SourceBoardTests.WaitFor(() => (button = UILibsTests.All<ucProgressButton>(form)
+                            .FirstOrDefault(b => b.BindingObject is SOLVIZA.UI.Snapshot.SnapshotDataManager)) != null, 10000));
+                        Assert.Equal(1, button.ProgressValue);
+                        UILibsTests.Tap(button, false);
+                        var list = WaitForForm<SOLVIZA.UI.Snapshot.SnapshotMgrForm>();
+                        Assert.NotNull(list);
+                        list.Invoke((MethodInvoker)delegate { list.DialogResult = DialogResult.Cancel; });
+                    });
+                }
+            }
+            finally
+            {
+                Directory.Delete(FilePath.SDCard, true);
+            }
         }
 
         [Fact]
