@@ -184,7 +184,8 @@ namespace SOLVIZA.Fieldbus.HART.DataLink.Driver
             // not already open.
             if (!Hart.IsOpen)
             {
-                Hart.PortName = COMPortName;
+                // A port COMn is the device that SOLVIZA_COMn names, where set (the modem's line here).
+                Hart.PortName = Environment.GetEnvironmentVariable("SOLVIZA_" + COMPortName.TrimEnd(':')) ?? COMPortName;
                 Hart.BaudRate = 1200;
                 Hart.DataBits = 8;
                 Hart.StopBits = StopBits.One;
