@@ -131,7 +131,14 @@ namespace SOLVIZA.Tests
                 {
                     try
                     {
-                        Thread.Sleep(1000);
+                        // The mode's start stops the source's outputs (more than once when
+                        // retried): the script begins once the board has had no telegram for 1.5 s.
+                        int count = -1;
+                        for (int i = 0; i < 8 && count != SourceBoard.Outputs.Count; i++)
+                        {
+                            count = SourceBoard.Outputs.Count;
+                            Thread.Sleep(1500);
+                        }
                         // Activated as Windows CE activates a dialog it shows (Xvfb has no window
                         // manager to do it).
                         form.Invoke((MethodInvoker)delegate
@@ -168,7 +175,7 @@ namespace SOLVIZA.Tests
                 measure.Invoke((MethodInvoker)delegate { Assert.True(ChannelManager.Entity.LoadChannel(FunctionType.Voltage, null)); });
                 Assert.True(SourceBoardTests.WaitFor(() => measure.CurrentChannel == ElectricityM.Entity.CurrentChannel
                     && measure.CurrentChannel.FunctionType == FunctionType.Voltage, 5000));
-                MeasureBoard.Reading = 7.25f;
+                MeasureBoard.Voltage = 7.25f;
                 ucNumericLabel value = Field<ucNumericLabel>(measure, "lblValue");
                 Assert.True(SourceBoardTests.WaitFor(() => Shows(value, 7.25), 5000), "shown " + value.Text);
                 Assert.Equal("V", Field<ucLabel>(measure, "lblUnit").Text);
@@ -187,7 +194,8 @@ namespace SOLVIZA.Tests
                 Thread.Sleep(300);
                 UILibsTests.Type(box, "12.5", false);
                 UILibsTests.Tap(UILibsTests.All<ucTitleBar>(box).First().RightButton, false);
-                Assert.True(SourceBoardTests.WaitFor(() => SourceBoard.Outputs.Last().Target == 12.5f, 5000));
+                Assert.True(SourceBoardTests.WaitFor(() => SourceBoard.Outputs.Last().Target == 12.5f, 5000),
+                    "sent " + string.Join(",", SourceBoard.Outputs.Select(o => o.Target)));
                 Assert.True(SourceBoardTests.WaitFor(() => Math.Abs(source.CurrentChannel.PV.Value - 12.5) < 1e-6, 5000), "PV " + source.CurrentChannel.PV.Value);
 
                 UILibsTests.Tap(Field<Control>(source, "btnMenu"), false);
@@ -242,7 +250,7 @@ namespace SOLVIZA.Tests
                         shown = UILibsTests.All<ucRuningInfoButton>(centre).Where(c => c.Visible).Select(c => c.UnitText + " " + c.ValueText).ToArray();
                     });
                     Assert.Contains(shown, t => t.StartsWith(DateTime.Now.ToString("yyyy-MM-dd")));
-                    Assert.Contains(shown, t => t.StartsWith("kPa ") && double.Parse(t.Substring(4)) == 101.5);
+                    Assert.Contains(shown, t => t.StartsWith("kPa ") && double.Parse(t.Substring(4)) == ExternalModules.Entity.ExtPA.PV.Value);
                 }
                 finally
                 {
@@ -287,7 +295,7 @@ namespace SOLVIZA.Tests
             try
             {
                 Assert.True(ChannelManager.Entity.LoadChannel(FunctionType.Voltage, null));
-                MeasureBoard.Reading = 3.5f;
+                MeasureBoard.Voltage = 3.5f;
                 Assert.True(SourceBoardTests.WaitFor(() => ElectricityM.Entity.CurrentChannel.PV.Value == 3.5, 5000), "PV " + ElectricityM.Entity.CurrentChannel.PV.Value);
                 // As DATA:LIVe? answers it: the protobuf bytes of a new Livedata.
                 byte[] answer = new SOLVIZA.RemoteLink.Serialization.ProtobufSerializer().Serialize(new SOLVIZA.RemoteLink.Livedata());

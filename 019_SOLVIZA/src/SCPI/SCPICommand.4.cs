@@ -1,22 +1,11 @@
 namespace SOLVIZA.SCPI
 {
-    using SOLVIZA.Core.Platform.Adam;
     using SOLVIZA.Core.Platform.BMP;
-    using SOLVIZA.Core.Platform.BMP.Entities;
     using SOLVIZA.Core.Settings;
     using SOLVIZA.Module.Base;
     using SOLVIZA.Module.ElectricM;
     using SOLVIZA.Module.ElectricS;
-    using SOLVIZA.Module.External;
     using SOLVIZA.Module.Pressure;
-    using SOLVIZA.Module.Pressure.BMP.Entities;
-    using SOLVIZA.Module.Pressure.ExternalModules.Entity;
-    using SOLVIZA.Module.Pressure.ExternalModules.Entity.CO;
-    using SOLVIZA.Module.Pressure.ExternalModules.Entity.ExtCCA;
-    using SOLVIZA.Module.Pressure.ExternalModules.Entity.ExtCCB;
-    using SOLVIZA.Module.Pressure.ExternalModules.Entity.ExtCOA;
-    using SOLVIZA.Module.Pressure.ExternalModules.Entity.ExtCOB;
-    using SOLVIZA.Tuning;
     using System;
     using System.Collections.Generic;
     using System.IO;
@@ -24,13 +13,9 @@ namespace SOLVIZA.SCPI
     using System.Reflection;
     using System.Text;
     using XmasCE.Application.Core;
-    using XmasCE.Application.Core.Collections;
     using XmasCE.IO.Profile;
     using XmasCE.OS;
     using XmasCE.Protocols.SCPI;
-    using XmasCE.Protocols.SCPI.Collections;
-    using XmasCE.Protocols.SCPI.Commands;
-    using XmasCE.Protocols.SCPI.Types;
 
     /// <summary>
     /// SCPI命令
@@ -139,22 +124,22 @@ namespace SOLVIZA.SCPI
                     }
                     break;
                 case CaliItemIndex.CC_ExtA_25:
-                    IsSuccess = ExtCCA.CClampCommands.RestoreCalibrationData(CalibrationRole.Customer, (byte)0);
+                    IsSuccess = ExternalModules.Entity.ExtCCA.CClampCommands.RestoreCalibrationData(CalibrationRole.Customer, (byte)0);
                     break;
                 case CaliItemIndex.CC_ExtA_100:
-                    IsSuccess = ExtCCA.CClampCommands.RestoreCalibrationData(CalibrationRole.Customer, (byte)1);
+                    IsSuccess = ExternalModules.Entity.ExtCCA.CClampCommands.RestoreCalibrationData(CalibrationRole.Customer, (byte)1);
                     break;
                 case CaliItemIndex.CC_ExtB_25:
-                    IsSuccess = ExtCCB.CClampCommands.RestoreCalibrationData(CalibrationRole.Customer, (byte)0);
+                    IsSuccess = ExternalModules.Entity.ExtCCB.CClampCommands.RestoreCalibrationData(CalibrationRole.Customer, (byte)0);
                     break;
                 case CaliItemIndex.CC_ExtB_100:
-                    IsSuccess = ExtCCB.CClampCommands.RestoreCalibrationData(CalibrationRole.Customer, (byte)1);
+                    IsSuccess = ExternalModules.Entity.ExtCCB.CClampCommands.RestoreCalibrationData(CalibrationRole.Customer, (byte)1);
                     break;
                 case CaliItemIndex.CO_ExtA:
-                    IsSuccess = ExtCOA.Commands.RestoreCalibrationData(CalibrationRole.Customer, (byte)0);
+                    IsSuccess = ExternalModules.Entity.ExtCOA.Commands.RestoreCalibrationData(CalibrationRole.Customer, (byte)0);
                     break;
                 case CaliItemIndex.CO_ExtB:
-                    IsSuccess = ExtCOB.Commands.RestoreCalibrationData(CalibrationRole.Customer, (byte)0);
+                    IsSuccess = ExternalModules.Entity.ExtCOB.Commands.RestoreCalibrationData(CalibrationRole.Customer, (byte)0);
                     break;
                 default:
                     AddMessageToErrorQueue(CommandError.Data_Type_Error, commandInfo);
@@ -175,7 +160,7 @@ namespace SOLVIZA.SCPI
         /// </summary>
         private static bool QueryBarometerCalibration(CommandInfo commandInfo)
         {
-            BMPCalibrationPointData calData = new BMPCalibrationPointData();
+            BMPCalibrationPointData calData = null;
             string str = "No Data!";
 
             CalibrationRole calibrationRole = CalibrationRole.Customer;
@@ -305,7 +290,7 @@ namespace SOLVIZA.SCPI
                 return false;
             }
 
-            DateTimeEx dateTime = new DateTimeEx(int.Parse(commandInfo.ParamInfo[4].Value), int.Parse(commandInfo.ParamInfo[5].Value),
+            DateTime dateTime = new DateTime(int.Parse(commandInfo.ParamInfo[4].Value), int.Parse(commandInfo.ParamInfo[5].Value),
                 int.Parse(commandInfo.ParamInfo[6].Value));
 
             switch (byteParam)

@@ -4,6 +4,7 @@ using System.IO;
 using System.Text.RegularExpressions;
 using System.Text;
 using SOLVIZA.Core;
+using Settings = SOLVIZA.Core.Settings;
 using SOLVIZA.Core.Power;
 using XmasCE.Diagnostics;
 using XmasCE.OS;
@@ -13,7 +14,6 @@ using SOLVIZA.Core.Platform;
 using System.Threading;
 using System.Windows.Forms;
 using XmasCE.Application.Core;
-using XmasCE.OS.IPC;
 using XmasCE.Protocols.SCPI;
 
 namespace SOLVIZA.SCPI
@@ -512,9 +512,9 @@ namespace SOLVIZA.SCPI
                 {
                     if (CEProcess.IsRunning(strCurentPath))
                     {
-                        MemoryMappedFile mmf = new MemoryMappedFile(@"SOLVIZA_Screen_Audio_Check_Memory", 9);
-                        MemoryMappedReader mmr = new MemoryMappedReader(mmf, 0, 9);
-                        byte[] ret = mmr.Read();
+                        System.IO.MemoryMappedFiles.MemoryMappedFile mmf = System.IO.MemoryMappedFiles.MemoryMappedFile.CreateOrOpen(@"SOLVIZA_Screen_Audio_Check_Memory", 9);
+                        byte[] ret = new byte[9];
+                        mmf.CreateViewAccessor(0, 9).ReadArray(0, ret, 0, 9);
                         string reg = Convert.ToString(ret[0]);
                         for (int i = 1; i < ret.Length; i++)
                         {

@@ -3,12 +3,11 @@ namespace SOLVIZA.SCPI {
     using SOLVIZA.Core.Platform;
     using SOLVIZA.Core.Settings;
     using SOLVIZA.Diagnosis;
-    using SOLVIZA.DTO;
+    using SOLVIZA.Diagnosis.HardwareTestInterface;
     using SOLVIZA.FieldBus.HART;
     using SOLVIZA.FieldBus.HART.DataLink;
     using SOLVIZA.Module.BaseChannels;
     using SOLVIZA.Module.ChannelConfigs;
-    using SOLVIZA.Module.Communication;
     using SOLVIZA.Module.ElectricM;
     using SOLVIZA.Module.ElectricM.Hart;
     using SOLVIZA.Module.ElectricS;
@@ -771,7 +770,7 @@ namespace SOLVIZA.SCPI {
             }
             
             byte[] resultBytes = default(byte[]);
-            HartError result = adDriverPDUDataLink.ForwardHARTCmd(cmdBytes, ref resultBytes);
+            HartError result = adDriverPDUDataLink.ForwardHARTCmd(cmdBytes, out resultBytes);
             if (HartError.IsNullOrNoError(result) && resultBytes != null && resultBytes.Length > 0)
             {
                 string strResult =Convert.ToBase64String(resultBytes);
