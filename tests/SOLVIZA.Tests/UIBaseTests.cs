@@ -118,6 +118,8 @@ namespace SOLVIZA.Tests
         private static void WithPanels(Action<ucMeasure, ucSource> script)
         {
             Assert.True(Started, "EM " + ElectricityM.Entity.ModuleStatus + ", ES " + ElectricityS.Entity.ModuleStatus);
+            // The calibrator keeps the channels picked in its settings file: they are put back.
+            FunctionType measured = CalibratorChannelSettings.MChannelType, sourced = CalibratorChannelSettings.SChannelType;
             ChannelManager.Entity.Mode = ManagerMode.Measure;
             using (ucThreadForm form = new ucThreadForm())
             {
@@ -162,6 +164,8 @@ namespace SOLVIZA.Tests
                 measure.SafeDispose();
                 source.SafeDispose();
                 ChannelManager.Entity.Mode = ManagerMode.Normal;
+                CalibratorChannelSettings.MChannelType = measured;
+                CalibratorChannelSettings.SChannelType = sourced;
                 if (failure != null)
                     throw new Exception("script", failure);
             }
@@ -291,6 +295,7 @@ namespace SOLVIZA.Tests
         public void TheLiveDataCarriesTheChannelsOfTheChannelManager()
         {
             Assert.True(Started);
+            FunctionType measured = CalibratorChannelSettings.MChannelType;
             ChannelManager.Entity.Mode = ManagerMode.Measure;
             try
             {
@@ -300,8 +305,8 @@ namespace SOLVIZA.Tests
                 // As DATA:LIVe? answers it: the protobuf bytes of a new Livedata.
                 byte[] answer = new SOLVIZA.RemoteLink.Serialization.ProtobufSerializer().Serialize(new SOLVIZA.RemoteLink.Livedata());
                 var read = new SOLVIZA.RemoteLink.Serialization.ProtobufSerializer().Deserialize<SOLVIZA.RemoteLink.Livedata>(answer);
-                var measured = Assert.IsType<SOLVIZA.RemoteLink.LDEle_Channel>(read.ElectricM.Data);
-                Assert.Equal(3.5, measured.PV.Value);
+                var channel = Assert.IsType<SOLVIZA.RemoteLink.LDEle_Channel>(read.ElectricM.Data);
+                Assert.Equal(3.5, channel.PV.Value);
                 Assert.Equal(ChannelManager.Entity.CurrentChannels[0].FunctionType, read.MeasureType);
                 Assert.Equal(ChannelManager.Entity.CurrentChannels[1].FunctionType, read.SourceType);
                 Assert.Equal(ManagerMode.Calibrator, read.APPType);
@@ -309,6 +314,7 @@ namespace SOLVIZA.Tests
             finally
             {
                 ChannelManager.Entity.Mode = ManagerMode.Normal;
+                CalibratorChannelSettings.MChannelType = measured;
             }
         }
 
