@@ -12,6 +12,8 @@ using SOLVIZA.Core;
 using SOLVIZA.Core.Settings;
 using SOLVIZA.Module.Pressure;
 using SOLVIZA.Module.Base;
+using SOLVIZA.Module.Common;
+using XmasCE.Application.Core;
 using SOLVIZA.Module.ElectricM;
 using SOLVIZA.Module.ElectricS;
 using SOLVIZA.Resources.Themes;
@@ -36,7 +38,7 @@ namespace SOLVIZA.Tests
         private static readonly MeasureBoardSim MeasureBoard = new MeasureBoardSim();
         private static readonly SourceBoardSim SourceBoard = new SourceBoardSim();
         private static readonly ModuleSim PortA = new ModuleSim("COM5", ModuleKind.Pressure);
-        private static readonly ModuleSim PortB = new ModuleSim("COM6", ModuleKind.None);
+        private static readonly ModuleSim PortB = new ModuleSim("COM6", ModuleKind.CurrentClamp);
         private static readonly bool Started = Start();
 
         private static bool Start()
@@ -46,6 +48,7 @@ namespace SOLVIZA.Tests
             // status bar handed to each form that becomes active.
             SOLVIZAHost.SelmetraEnable = false;
             SOLVIZAHost.PressureEnable = true;
+            SOLVIZAHost.CurrentClampEnable = true;
             ExternalModules.Entity.Start();
             ucForm.OnucFormActivated = form =>
             {
@@ -288,6 +291,29 @@ namespace SOLVIZA.Tests
             finally
             {
                 Directory.Delete(FilePath.SDCard, true);
+            }
+        }
+
+        [Fact]
+        public void TheClampSelfCalibrationShowsTheClampsStoredCalibration()
+        {
+            var clamp = ExternalModules.Entity.ExtCCB;
+            Assert.True(SourceBoardTests.WaitFor(() => clamp.IsOnline, 15000), "B " + clamp.ModuleStatus);
+            // A calibration kept in the clamp for its current range (the user's data, type 70).
+            Assert.True(clamp.CClampCommands.SetCalibrationData(CalibrationRole.COMMISSIONING,
+                new CalibrationData(clamp.CurrentRange, 70, 2, new float[] { -20f, 20f }, new float[] { -19.99f, 20.01f }, new DateTime(2026, 12, 1))));
+            using (var form = new SOLVIZA.UI.Base.SelfCalibration.CurrentClampSelfCalibratorForm(CalibrationRole.COMMISSIONING, clamp))
+            {
+                ShowWith(form, () =>
+                {
+                    string[] cells = null;
+                    form.Invoke((MethodInvoker)delegate
+                    {
+                        ucTable table = Field<ucTable>(form, "tbResult");
+                        cells = table.Rows.SelectMany(r => r.Select(c => c.Text)).ToArray();
+                    });
+                    Assert.Equal(new[] { "-20.000", "-19.990", "20.000", "20.010" }, cells);
+                });
             }
         }
 
