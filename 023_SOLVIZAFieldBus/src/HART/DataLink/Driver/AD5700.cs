@@ -184,8 +184,8 @@ namespace SOLVIZA.Fieldbus.HART.DataLink.Driver
             // not already open.
             if (!Hart.IsOpen)
             {
-                // A port COMn is the device that SOLVIZA_COMn names, where that is set.
-                Hart.PortName = Environment.GetEnvironmentVariable("SOLVIZA_" + COMPortName) ?? COMPortName;
+                // A port COMn is the device that SOLVIZA_COMn names, where set (the modem's line here).
+                Hart.PortName = Environment.GetEnvironmentVariable("SOLVIZA_" + COMPortName.TrimEnd(':')) ?? COMPortName;
                 Hart.BaudRate = 1200;
                 Hart.DataBits = 8;
                 Hart.StopBits = StopBits.One;
