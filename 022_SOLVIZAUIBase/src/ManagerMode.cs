@@ -25,7 +25,8 @@ namespace SOLVIZA.UI.Base
         Source = Calibrator,
         Both = Calibrator,
         Calibration = Calibrator,
-        Maintenance = ChannelCalibration,
+        // 019's SCPI serves its calibrator commands in this mode: the calibrator screen's.
+        Maintenance = Calibrator,
         Setup = ChannelCalibration,
         CalibrationT3E5Auto = ChannelCalibration,
         Hart = HARTCommunicator,

@@ -15,9 +15,11 @@ namespace XmasCE.OS
         }
 
         /// <summary>
-        /// Runs code on the control's thread (a control with no window yet, such as a menu not
-        /// shown so far, runs it at once); when the control is gone, runs nonUIThreadCode, if
-        /// any, on the calling thread instead.
+        /// Posts code to the control's thread without waiting for it (a control with no window
+        /// yet, such as a menu not shown so far, runs it at once): its callers wait for nothing,
+        /// and a modal screen it opens (the calibrator that SCPI's MODE:CALIbrator opens) must
+        /// not hold the caller. When the control is gone, runs nonUIThreadCode, if any, on the
+        /// calling thread instead.
         /// </summary>
         public static void UIThread(this Control control, UIThreadDelegate code, UIThreadDelegate nonUIThreadCode)
         {
@@ -26,8 +28,10 @@ namespace XmasCE.OS
                 if (nonUIThreadCode != null)
                     nonUIThreadCode();
             }
+            else if (control.InvokeRequired)
+                control.BeginInvoke(code);
             else
-                UIThread(control, code);
+                code();
         }
 
         /// <summary>As UIThread, but does nothing once the control is gone or has no window.</summary>

@@ -184,7 +184,8 @@ namespace SOLVIZA.Fieldbus.HART.DataLink.Driver
             // not already open.
             if (!Hart.IsOpen)
             {
-                Hart.PortName = COMPortName;
+                // A Windows CE port name (COM2) is here the device that SOLVIZA_COM2 names.
+                Hart.PortName = Environment.GetEnvironmentVariable("SOLVIZA_" + COMPortName) ?? COMPortName;
                 Hart.BaudRate = 1200;
                 Hart.DataBits = 8;
                 Hart.StopBits = StopBits.One;

@@ -1,0 +1,143 @@
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+using DeviceHost;
+using SOLVIZA.App.Base;
+using SOLVIZA.UI;
+using SOLVIZA.Windows.Forms;
+using Xunit;
+
+namespace SOLVIZA.Tests
+{
+    /// <summary>
+    /// The program (019) as Program.Main starts it, on the device stand-ins of the start command:
+    /// its home screen, and the SCPI lines a PC sends over the USB port.
+    /// </summary>
+    [Collection("GUI")]
+    public class ProgramTests
+    {
+        private static readonly string Link = Path.GetFullPath("program-usb");
+        private static readonly Devices Devices;
+        private static readonly MainForm Home;
+        private static readonly FileStream Usb;
+        private static readonly BlockingCollection<string> Answers;
+
+        static ProgramTests()
+        {
+            string readings = Path.GetFullPath("program-readings.ini");
+            File.WriteAllText(readings, "[MeasureBoard]\nCurrent = 12.5\n");
+            Devices = new Devices(readings, Link, Path.GetFullPath("program-ble"));
+            MethodInfo main = typeof(MainForm).Assembly.EntryPoint;
+            new Thread(delegate() { main.Invoke(null, null); }) { IsBackground = true }.Start();
+            FieldInfo mainform = main.DeclaringType.GetField("Mainform");
+            WaitFor(() => mainform.GetValue(null) != null && ((Form)mainform.GetValue(null)).Visible, 90000);
+            Home = (MainForm)mainform.GetValue(null);
+            Answers = ReadAnswers();
+            Usb = new FileStream(Link, FileMode.Open, FileAccess.Write, FileShare.ReadWrite, 1);
+            // The USB port serves SCPI once the start-up, going on behind the home screen, joins it.
+            Thread.Sleep(10000);
+        }
+
+        /// <summary>Sends a line over the USB port; a query's answer line, or null.</summary>
+        private static string Send(string line)
+        {
+            byte[] bytes = Encoding.ASCII.GetBytes(line + "\n");
+            Usb.Write(bytes, 0, bytes.Length);
+            Usb.Flush();
+            if (!line.Contains("?"))
+            {
+                Thread.Sleep(1000);
+                return null;
+            }
+            string answer;
+            Assert.True(Answers.TryTake(out answer, 10000), "no answer to " + line);
+            return answer;
+        }
+
+        /// <summary>The answer lines read at the PC's end of the cable.</summary>
+        private static BlockingCollection<string> ReadAnswers()
+        {
+            BlockingCollection<string> answers = new BlockingCollection<string>();
+            new Thread(delegate()
+            {
+                using (StreamReader reader = new StreamReader(new FileStream(Link, FileMode.Open, FileAccess.Read, FileShare.ReadWrite, 1)))
+                {
+                    string text;
+                    while ((text = reader.ReadLine()) != null)
+                        answers.Add(text.Trim());
+                }
+            }) { IsBackground = true }.Start();
+            return answers;
+        }
+
+        private static bool WaitFor(Func<bool> condition, int milliseconds)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
+            while (!condition())
+            {
+                if (DateTime.Now > end)
+                    return false;
+                Thread.Sleep(100);
+            }
+            return true;
+        }
+
+        /// <summary>Whether the home screen holds its calibrator screen open.</summary>
+        private static bool CalibratorOpen()
+        {
+            return SOLVIZA.UI.Base.ChannelManager.Entity.Mode == SOLVIZA.UI.Base.ManagerMode.Calibrator;
+        }
+
+        private static T OnHome<T>(Func<T> f)
+        {
+            return (T)Home.Invoke(f);
+        }
+
+        [Fact]
+        public void TheHomeScreenHasATileForEachAppThatOpensItsScreen()
+        {
+            Assert.NotNull(Home);
+            var tiles = OnHome(() => Home.Controls.OfType<ucFlipTabControl>().Single().Controls.Cast<Control>()
+                .SelectMany(page => page.Controls.OfType<ucButton>()).ToList());
+            Assert.Equal(Applications.Apps.Count, tiles.Count);
+            Assert.Contains(tiles, t => t.BindingObject.GetType().FullName == "SOLVIZA.App.Calibrator.CalibratorApp");
+            Assert.Contains(tiles, t => t.BindingObject.GetType().FullName == "SOLVIZA.App.Setup.SetupApp");
+            Assert.True(WaitFor(() => !CalibratorOpen(), 10000));
+            ucButton calibrator = tiles.First(t => t.BindingObject.GetType().FullName == "SOLVIZA.App.Calibrator.CalibratorApp");
+            Home.BeginInvoke(new Action(delegate { ((IApplication)calibrator.BindingObject).Open(); }));
+            Assert.True(WaitFor(() => CalibratorOpen(), 20000));
+            Send("MODE:CALIbrator 0");
+            Assert.True(WaitFor(() => !CalibratorOpen(), 10000));
+        }
+
+        [Fact]
+        public void TheCalibratorOverUsbOpensMeasuresAndCloses()
+        {
+            Send("MODE:CALIbrator 1");
+            Assert.True(WaitFor(() => CalibratorOpen(), 20000));
+            Assert.Equal("DCmA", Send("CALibrator:MEASure:FUNCtion?"));
+            Assert.Equal("0,\"No error\"", Send("SYSTem:ERRor?"));
+            Send("MODE:CALIbrator 0");
+            Assert.True(WaitFor(() => !CalibratorOpen(), 10000));
+        }
+
+        [Fact]
+        public void CommandErrorsQueueTheirCodesUntilRead()
+        {
+            Assert.StartsWith(SOLVIZA.Core.Settings.SOLVIZAHost.Name + ",", Send("*IDN?"));
+            Send("NO:SUCH:HEADer");
+            Assert.StartsWith("-113,", Send("SYSTem:ERRor?"));
+            Send("MODE:CALIbrator 1");
+            Send("CALibrator:OUTPut:VALUE 99");
+            Assert.StartsWith("-220,", Send("SYSTem:ERRor?"));
+            Send("MODE:CALIbrator 0");
+            Assert.Equal("0,\"No error\"", Send("SYSTem:ERRor?"));
+            Assert.True(WaitFor(() => !CalibratorOpen(), 10000));
+        }
+    }
+}
