@@ -33,7 +33,7 @@ namespace SOLVIZA.Tests
             ThemeResourceManager.CurrentThemeName = "Dark";
             ElectricityM.Initializer();
             ElectricityS.Initializer();
-            return SourceBoardTests.WaitFor(() => ElectricityM.IsElectricityInitializedFinish && ElectricityM.Entity.IsOnline
+            return WaitWithEvents(() => ElectricityM.IsElectricityInitializedFinish && ElectricityM.Entity.IsOnline
                 && ElectricityS.IsElectricityInitializedFinish && ElectricityS.Entity.IsOnline, 20000);
         }
 
