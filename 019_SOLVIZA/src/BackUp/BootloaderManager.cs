@@ -14,19 +14,19 @@ namespace SOLVIZA.BackUp
         /// <summary>
         /// default program path
         /// </summary>
-        private static string ProgramPath = @"\FlashDisk\SOLVIZA\";
+        private static string ProgramPath = "FlashDisk/SOLVIZA/";
         /// <summary>
         /// the path of check program file
         /// </summary>
-        private static string BootloaderPath = @"\FlashDisk\SOLVIZA\boot_serialport_recovery.exe";
+        private static string BootloaderPath = "FlashDisk/SOLVIZA/boot_serialport_recovery.exe";
         /// <summary>
         /// the path of the Bootloader program which will autorun after updating
         /// </summary>
-        private static string AutorunPath = @"\SD Card\AutoRun\RecoverMonitor.exe";
+        private static string AutorunPath = "SD Card/AutoRun/RecoverMonitor.exe";
         /// <summary>
         /// the path of the Bootloader program running in the SD card
         /// </summary>
-        private static string SDCardBootloaderPath = @"\SD Card\BackUp\Recovery\boot_serialport_recovery.exe";
+        private static string SDCardBootloaderPath = "SD Card/BackUp/Recovery/boot_serialport_recovery.exe";
         /// <summary>
         /// the list of check program file
         /// </summary>
@@ -34,11 +34,11 @@ namespace SOLVIZA.BackUp
         /// <summary>
         /// the list of Autorun program file
         /// </summary>
-        private static string[] AutoRunList = { "AutoRun\\RecoverMonitor.exe", "AutoRun\\RecoveryMonitor.Config" };
+        private static string[] AutoRunList = { "AutoRun/RecoverMonitor.exe", "AutoRun/RecoveryMonitor.Config" };
         /// <summary>
         /// the list of SDCard program file
         /// </summary>
-        private static string[] SDCardBootloaderList = { "BackUp\\Recovery\\boot_serialport_recovery.exe", "BackUp\\Recovery\\Recovery.config" };
+        private static string[] SDCardBootloaderList = { "BackUp/Recovery/boot_serialport_recovery.exe", "BackUp/Recovery/Recovery.config" };
 
         /// <summary>
         /// Does nothing unless the source folder exists. Each group is copied, overwriting, only
@@ -49,7 +49,7 @@ namespace SOLVIZA.BackUp
         {
             try
             {
-                string Local = XmasCE.OS.Utility.StartupPath + @"\Bootloader\";
+                string Local = XmasCE.OS.Utility.StartupPath + "/Bootloader/";
                 if (Directory.Exists(Local))
                 {
                     if (!File.Exists(BootloaderPath))
@@ -65,7 +65,7 @@ namespace SOLVIZA.BackUp
                         {
                             try
                             {
-                                System.IO.FileInfo aFile = new System.IO.FileInfo(@"\SD Card\" + autorun);
+                                System.IO.FileInfo aFile = new System.IO.FileInfo("SD Card/" + autorun);
                                 // A failure to create the folder is ignored here. The copy below
                                 // then throws, and the outer catch ends Check, which skips all
                                 // remaining steps.
@@ -75,7 +75,7 @@ namespace SOLVIZA.BackUp
                                 }
                             }
                             catch { }
-                            File.Copy(Local + autorun, @"\SD Card\" + autorun, true);
+                            File.Copy(Local + autorun, "SD Card/" + autorun, true);
                         }
                     }
                     if (!File.Exists(SDCardBootloaderPath))
@@ -84,14 +84,14 @@ namespace SOLVIZA.BackUp
                         {
                             try
                             {
-                                System.IO.FileInfo aFile = new System.IO.FileInfo(@"\SD Card\" + recoveryProgram);
+                                System.IO.FileInfo aFile = new System.IO.FileInfo("SD Card/" + recoveryProgram);
                                 if (!aFile.Directory.Exists)
                                 {
                                     aFile.Directory.Create();
                                 }
                             }
                             catch { }
-                            File.Copy(Local + recoveryProgram, @"\SD Card\" + recoveryProgram, true);
+                            File.Copy(Local + recoveryProgram, "SD Card/" + recoveryProgram, true);
                         }
                     }
                     // An exception in the version step skips the rest of the updates but is not
@@ -112,7 +112,7 @@ namespace SOLVIZA.BackUp
                             {
                                 CEProcess.Kill(handle);
                             }
-                            File.Copy(Local + AutoRunList[0], @"\SD Card\" + AutoRunList[0], true);
+                            File.Copy(Local + AutoRunList[0], "SD Card/" + AutoRunList[0], true);
                         }
                         Version SDCardVersion = Native.GetProductVersionCe(SDCardBootloaderPath);
                         Version SDCardNewVersion = Native.GetProductVersionCe(Local + SDCardBootloaderList[0]);
@@ -124,7 +124,7 @@ namespace SOLVIZA.BackUp
                                 CEProcess.Kill(handle);
                             }
 
-                            File.Copy(Local + SDCardBootloaderList[0], @"\SD Card\" + SDCardBootloaderList[0], true);
+                            File.Copy(Local + SDCardBootloaderList[0], "SD Card/" + SDCardBootloaderList[0], true);
                         }
                     }
                     catch (System.Exception) { }

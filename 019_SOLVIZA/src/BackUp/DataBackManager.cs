@@ -9,17 +9,17 @@ namespace SOLVIZA.BackUp
     /// </summary>
     public class DataBackManager
     {
-        const string BACKUP_PATH = "\\SD Card\\BackUp\\data\\userdata\\Profiles";
+        const string BACKUP_PATH = "SD Card/BackUp/data/userdata/Profiles/";
         static string[] backupList = new string[]{ "SOLVIZA.Configuration.Host"
                                                  , "SOLVIZA.Host"
                                                  , "Applications.setting"
-                                                 , "SensorLib\\Sensors.db" };
+                                                 , "SensorLib/Sensors.db" };
 
         public static void BackUp()
         {
             try
             {
-                var path = XmasCE.OS.Utility.StartupPath.Substring(0, XmasCE.OS.Utility.StartupPath.LastIndexOf('\\')) + "\\userdata\\Profiles\\";
+                var path = SOLVIZA.Core.FilePath.Profiles + "/";
 
                 foreach (var file in backupList)
                 {
