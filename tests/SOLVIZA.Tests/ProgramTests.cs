@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
@@ -32,6 +33,8 @@ namespace SOLVIZA.Tests
             string readings = Path.GetFullPath("program-readings.ini");
             File.WriteAllText(readings, "[MeasureBoard]\nCurrent = 12.5\n");
             Devices = new Devices(readings, Link, Path.GetFullPath("program-ble"));
+            // The memory card is in.
+            Directory.CreateDirectory(SOLVIZA.Core.FilePath.SDCard);
             MethodInfo main = typeof(MainForm).Assembly.EntryPoint;
             new Thread(delegate() { main.Invoke(null, null); }) { IsBackground = true }.Start();
             FieldInfo mainform = main.DeclaringType.GetField("Mainform");
@@ -96,6 +99,36 @@ namespace SOLVIZA.Tests
         private static T OnHome<T>(Func<T> f)
         {
             return (T)Home.Invoke(f);
+        }
+
+        [DllImport("TdxAllLibrariesDll.dll")]
+        private static extern void Sim_SetI2c(uint slave, uint reg, byte[] data, uint count);
+
+        [DllImport("TdxAllLibrariesDll.dll")]
+        private static extern void Sim_SetGpio(uint pin, int level);
+
+        [Fact]
+        public void WithTheMemoryCardInTheStartBacksUpTheSettings()
+        {
+            Assert.True(WaitFor(() => File.Exists(SOLVIZA.Core.FilePath.SDCard + "/BackUp/data/userdata/Profiles/SOLVIZA.Host"), 10000));
+        }
+
+        [Fact]
+        public void ABatteryRunningLowOffTheAdapterIsWarnedOf()
+        {
+            FieldInfo warned = typeof(MainForm).GetField("isBatterAlarmAlramed", BindingFlags.NonPublic | BindingFlags.Instance);
+            Sim_SetGpio(1, 0);
+            // 700 mAh left: low (under 800), not yet the shutdown limit (600).
+            Sim_SetI2c(0x0B, 0x0F, BitConverter.GetBytes((ushort)700), 2);
+            try
+            {
+                Assert.True(WaitFor(() => (bool)warned.GetValue(Home), 30000));
+            }
+            finally
+            {
+                Sim_SetI2c(0x0B, 0x0F, BitConverter.GetBytes((ushort)3000), 2);
+                Sim_SetGpio(1, 1);
+            }
         }
 
         [Fact]
