@@ -160,6 +160,17 @@ namespace SOLVIZA.Tests
         }
 
         [Fact]
+        public void TheDataManagerAndTheLiveDataAnswerOverUsb()
+        {
+            int count;
+            Assert.True(int.TryParse(Send("DATamanager:COUNt?"), out count));
+            string[] live = Send("DATA:LIVe?").Split(',');
+            Assert.Equal(2, live.Length);
+            Assert.NotEmpty(Convert.FromBase64String(live[1]));
+            Assert.Equal("0,\"No error\"", Send("SYSTem:ERRor?"));
+        }
+
+        [Fact]
         public void CommandErrorsQueueTheirCodesUntilRead()
         {
             Assert.StartsWith(SOLVIZA.Core.Settings.SOLVIZAHost.Name + ",", Send("*IDN?"));

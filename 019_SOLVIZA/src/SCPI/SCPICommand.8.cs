@@ -300,8 +300,8 @@ namespace SOLVIZA.SCPI
                 var original = curValue;
                 // An optional second parameter gives a unit id, and the value is understood in
                 // that unit. It is converted into the channel's unit so the range check below
-                // compares like with like. An empty or omitted parameter keeps the channel unit.
-                if (commandInfo.ParamInfo.Length > 1 && !string.IsNullOrEmpty(commandInfo.ParamInfo[1].Value))
+                // compares like with like. An empty parameter keeps the channel unit.
+                if (!string.IsNullOrEmpty(commandInfo.ParamInfo[1].Value))
                 {
                     targetUnit = Units.GetUnitById(int.Parse(commandInfo.ParamInfo[1].Value));
                     curValue = Units.Convert(curValue, targetUnit, curUnit);

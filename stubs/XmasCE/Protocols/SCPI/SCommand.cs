@@ -167,15 +167,20 @@ namespace XmasCE.Protocols.SCPI
             paramInfo = null;
             if (values.Count > _Items.Count)
                 return CommandError.ParameterNotAllowed;
-            for (int i = 0; i < _Items.Count; i++)
+            // Every parameter of the pattern has its place: one that is omitted ("[SNAPshot,]" in
+            // front, "[,<Numeric>]" behind) stands there with an empty value.
+            int omitted = _Items.Count - values.Count;
+            for (int i = 0, v = 0; i < _Items.Count; i++)
             {
-                if (i >= values.Count)
+                if (v >= values.Count || (omitted > 0 && _Items[i].Optional && MatchParam(_Items[i], values[v], units) == null))
                 {
                     if (!_Items[i].Optional)
                         return CommandError.MissingParameter;
-                    break;
+                    omitted--;
+                    result.Add(new ParamInfo { Value = string.Empty });
+                    continue;
                 }
-                ParamInfo info = MatchParam(_Items[i], values[i], units);
+                ParamInfo info = MatchParam(_Items[i], values[v++], units);
                 if (info == null)
                 {
                     if (_Items[i].Choices.Exists(c => c.StartsWith("<")))
