@@ -63,12 +63,13 @@ namespace SOLVIZA.Tests
         }
 
         /// <summary>The answer lines read at the PC's end of the cable.</summary>
-        private static BlockingCollection<string> ReadAnswers()
+        private static BlockingCollection<string> ReadAnswers(string link = null)
         {
+            link = link ?? Link;
             BlockingCollection<string> answers = new BlockingCollection<string>();
             new Thread(delegate()
             {
-                using (StreamReader reader = new StreamReader(new FileStream(Link, FileMode.Open, FileAccess.Read, FileShare.ReadWrite, 1)))
+                using (StreamReader reader = new StreamReader(new FileStream(link, FileMode.Open, FileAccess.Read, FileShare.ReadWrite, 1)))
                 {
                     string text;
                     while ((text = reader.ReadLine()) != null)
@@ -88,6 +89,13 @@ namespace SOLVIZA.Tests
                 Thread.Sleep(100);
             }
             return true;
+        }
+
+        /// <summary>Whether the home screen shows its calibrator screen.</summary>
+        private static bool CalibratorShown()
+        {
+            Form form = (Form)typeof(MainForm).GetField("CalibratorForm", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Home);
+            return form != null && OnHome(() => form.Visible);
         }
 
         /// <summary>Whether the home screen holds its calibrator screen open.</summary>
@@ -143,7 +151,7 @@ namespace SOLVIZA.Tests
             Assert.True(WaitFor(() => !CalibratorOpen(), 10000));
             ucButton calibrator = tiles.First(t => t.BindingObject.GetType().FullName == "SOLVIZA.App.Calibrator.CalibratorApp");
             Home.BeginInvoke(new Action(delegate { ((IApplication)calibrator.BindingObject).Open(); }));
-            Assert.True(WaitFor(() => CalibratorOpen(), 20000));
+            Assert.True(WaitFor(() => CalibratorShown(), 20000));
             Send("MODE:CALIbrator 0");
             Assert.True(WaitFor(() => !CalibratorOpen(), 10000));
         }
@@ -152,7 +160,7 @@ namespace SOLVIZA.Tests
         public void TheCalibratorOverUsbOpensMeasuresAndCloses()
         {
             Send("MODE:CALIbrator 1");
-            Assert.True(WaitFor(() => CalibratorOpen(), 20000));
+            Assert.True(WaitFor(() => CalibratorShown(), 20000));
             Assert.Equal("DCmA", Send("CALibrator:MEASure:FUNCtion?"));
             Assert.Equal("0,\"No error\"", Send("SYSTem:ERRor?"));
             Send("MODE:CALIbrator 0");
@@ -168,6 +176,33 @@ namespace SOLVIZA.Tests
             Assert.Equal(2, live.Length);
             Assert.NotEmpty(Convert.FromBase64String(live[1]));
             Assert.Equal("0,\"No error\"", Send("SYSTem:ERRor?"));
+        }
+
+        [Fact]
+        public void APhoneConnectedOverBleIsAnswered()
+        {
+            Send("SYSTem:BLUEtooth:STATe 1");
+            Assert.True(WaitFor(() => Devices.Ble.Advertising, 20000));
+            string ble = Path.GetFullPath("program-ble");
+            BlockingCollection<string> answers = ReadAnswers(ble);
+            using (FileStream phone = new FileStream(ble, FileMode.Open, FileAccess.Write, FileShare.ReadWrite, 1))
+            {
+                string answer;
+                Action<string> write = delegate(string line)
+                {
+                    byte[] bytes = Encoding.ASCII.GetBytes(line + "\n");
+                    phone.Write(bytes, 0, bytes.Length);
+                    phone.Flush();
+                };
+                // The first line connects the phone; the program asks it for its code first.
+                write("*IDN?");
+                Assert.True(answers.TryTake(out answer, 10000) && answer == "CODE?", answer);
+                write("@");
+                Thread.Sleep(1000);
+                write("*IDN?");
+                Assert.True(answers.TryTake(out answer, 10000), "no answer over BLE");
+                Assert.StartsWith(SOLVIZA.Core.Settings.SOLVIZAHost.Name + ",", answer);
+            }
         }
 
         [Fact]
