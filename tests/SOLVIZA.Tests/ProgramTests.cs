@@ -157,6 +157,21 @@ namespace SOLVIZA.Tests
         }
 
         [Fact]
+        public void TheHomeScreensHartButtonsOpenTheCommunicatorAndTheAutomaticMode()
+        {
+            Assert.True(WaitFor(() => !CalibratorOpen(), 10000));
+            foreach (var button in new[] { new { Handler = "btnCommunicatorDD_Tapped", Form = "SDCMainHomeForm" }, new { Handler = "btnCalDD_Tapped", Form = "ucCalDDForm" } })
+            {
+                MethodInfo tapped = typeof(MainForm).GetMethod(button.Handler, BindingFlags.NonPublic | BindingFlags.Instance);
+                Home.BeginInvoke(new Action(delegate { tapped.Invoke(Home, new object[] { null, EventArgs.Empty }); }));
+                Form form = null;
+                Assert.True(WaitFor(() => (form = OnHome(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == button.Form && f.Visible))) != null, 20000), button.Form);
+                Home.Invoke(new Action(delegate { form.DialogResult = DialogResult.Cancel; }));
+                Assert.True(WaitFor(() => OnHome(() => !form.Visible), 10000));
+            }
+        }
+
+        [Fact]
         public void TheCalibratorOverUsbOpensMeasuresAndCloses()
         {
             Send("MODE:CALIbrator 1");
