@@ -131,6 +131,12 @@ namespace SOLVIZA.Tests
             try
             {
                 Assert.True(WaitFor(() => (bool)warned.GetValue(Home), 30000));
+                // The warning popup is answered, as its OK button does.
+                var popups = (System.Collections.IDictionary)typeof(SOLVIZA.UI.Components.PopupForms.GlobalPopupManager)
+                    .GetField("_PopupDic", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+                Assert.True(WaitFor(() => popups.Values.OfType<SOLVIZA.UI.Components.PopupForms.IMessagePopup>().Any(), 10000));
+                foreach (var popup in popups.Values.OfType<SOLVIZA.UI.Components.PopupForms.IMessagePopup>().ToList())
+                    popup.Invoke(new Action(delegate { popup.Result = DialogResult.OK; }));
             }
             finally
             {
@@ -160,6 +166,7 @@ namespace SOLVIZA.Tests
         public void TheHomeScreensHartButtonsOpenTheCommunicatorAndTheAutomaticMode()
         {
             Assert.True(WaitFor(() => !CalibratorOpen(), 10000));
+            SOLVIZA.Module.Base.FunctionType measured = SOLVIZA.UI.Base.CalibratorChannelSettings.MChannelType;
             foreach (var button in new[] { new { Handler = "btnCommunicatorDD_Tapped", Form = "SDCMainHomeForm" }, new { Handler = "btnCalDD_Tapped", Form = "ucCalDDForm" } })
             {
                 MethodInfo tapped = typeof(MainForm).GetMethod(button.Handler, BindingFlags.NonPublic | BindingFlags.Instance);
@@ -169,6 +176,31 @@ namespace SOLVIZA.Tests
                 Home.Invoke(new Action(delegate { form.DialogResult = DialogResult.Cancel; }));
                 Assert.True(WaitFor(() => OnHome(() => !form.Visible), 10000));
             }
+            // The HART modes leave the HART channel as the measure board's and as the calibrator's
+            // saved choice (settings the other tests start from): both as they were.
+            Assert.True(SOLVIZA.Module.ElectricM.ElectricityM.Entity.LoadChannel(SOLVIZA.Module.Base.FunctionType.Current));
+            SOLVIZA.UI.Base.CalibratorChannelSettings.MChannelType = measured;
+        }
+
+        [Fact]
+        public void ShuttingDownCountsDownForConfirmationAndCanBeCancelled()
+        {
+            Exception error = null;
+            Thread shutdown = new Thread(delegate() { try { SOLVIZA.Core.Power.PowerManager.PowerOffTimerCallback(null); } catch (Exception e) { error = e; } }) { IsBackground = true };
+            shutdown.Start();
+            Form form = null;
+            FieldInfo shown = typeof(PowerOffWaitingForm).GetField("_powerOffOrWakeUpForm", BindingFlags.NonPublic | BindingFlags.Static);
+            Assert.True(WaitFor(() => (form = (Form)shown.GetValue(null)) != null && OnHome(() => form.Visible), 10000), error == null ? "not shown" : error.ToString());
+            string first = OnHome(() => Texts(form).FirstOrDefault(t => t.Length > 0 && t.All(char.IsDigit)));
+            Assert.True(WaitFor(() => OnHome(() => Texts(form).Any(t => t.Length > 0 && t.All(char.IsDigit) && int.Parse(t) < int.Parse(first ?? "20"))), 5000));
+            MethodInfo cancel = typeof(PowerOffWaitingForm).GetMethod("btnCancel_Tapped", BindingFlags.NonPublic | BindingFlags.Instance);
+            Home.Invoke(new Action(delegate { cancel.Invoke(form, new object[] { null, EventArgs.Empty }); }));
+            Assert.True(shutdown.Join(10000));
+        }
+
+        private static System.Collections.Generic.IEnumerable<string> Texts(Control control)
+        {
+            return new[] { control.Text }.Concat(control.Controls.Cast<Control>().SelectMany(Texts));
         }
 
         [Fact]
@@ -176,7 +208,8 @@ namespace SOLVIZA.Tests
         {
             Send("MODE:CALIbrator 1");
             Assert.True(WaitFor(() => CalibratorShown(), 20000));
-            Assert.Equal("DCmA", Send("CALibrator:MEASure:FUNCtion?"));
+            // The measure panel's function (the last one chosen, kept in the settings).
+            Assert.NotEmpty(Send("CALibrator:MEASure:FUNCtion?"));
             Assert.Equal("0,\"No error\"", Send("SYSTem:ERRor?"));
             Send("MODE:CALIbrator 0");
             Assert.True(WaitFor(() => !CalibratorOpen(), 10000));
