@@ -198,6 +198,20 @@ namespace SOLVIZA.Tests
             Assert.True(shutdown.Join(10000));
         }
 
+        [Fact]
+        public void AfterSleepTheWakingScreenShowsUntilTheBoardsAreBackUp()
+        {
+            object[] intoSleep = { false };
+            typeof(MainForm).GetMethod("PowerManager_OnPowerToSleeped", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Home, intoSleep);
+            Assert.True((bool)intoSleep[0]);
+            Thread resume = new Thread(delegate() { typeof(MainForm).GetMethod("PowerManager_OnPowerResumed", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Home, new object[] { true }); }) { IsBackground = true };
+            resume.Start();
+            Assert.True(WaitFor(() => OnHome(() => WakingUpForm.Entity.Visible), 10000));
+            Assert.True(WaitFor(() => OnHome(() => !WakingUpForm.Entity.Visible), 30000));
+            Assert.True(resume.Join(30000));
+            Assert.True(SOLVIZA.Module.ElectricM.ElectricityM.Entity.IsOnline);
+        }
+
         private static System.Collections.Generic.IEnumerable<string> Texts(Control control)
         {
             return new[] { control.Text }.Concat(control.Controls.Cast<Control>().SelectMany(Texts));
