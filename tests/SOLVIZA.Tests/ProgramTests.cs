@@ -1,0 +1,284 @@
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+using DeviceHost;
+using SOLVIZA.App.Base;
+using SOLVIZA.UI;
+using SOLVIZA.Windows.Forms;
+using Xunit;
+
+namespace SOLVIZA.Tests
+{
+    /// <summary>
+    /// The program (019) as Program.Main starts it, on the device stand-ins of the start command:
+    /// its home screen, and the SCPI lines a PC sends over the USB port.
+    /// </summary>
+    [Collection("GUI")]
+    public class ProgramTests
+    {
+        private static readonly string Link = Path.GetFullPath("program-usb");
+        private static readonly Devices Devices;
+        private static readonly MainForm Home;
+        private static readonly FileStream Usb;
+        private static readonly BlockingCollection<string> Answers;
+
+        static ProgramTests()
+        {
+            string readings = Path.GetFullPath("program-readings.ini");
+            File.WriteAllText(readings, "[MeasureBoard]\nCurrent = 12.5\n");
+            Devices = new Devices(readings, Link, Path.GetFullPath("program-ble"));
+            // The memory card is in.
+            Directory.CreateDirectory(SOLVIZA.Core.FilePath.SDCard);
+            MethodInfo main = typeof(MainForm).Assembly.EntryPoint;
+            new Thread(delegate() { main.Invoke(null, null); }) { IsBackground = true }.Start();
+            FieldInfo mainform = main.DeclaringType.GetField("Mainform");
+            WaitFor(() => mainform.GetValue(null) != null && ((Form)mainform.GetValue(null)).Visible, 90000);
+            Home = (MainForm)mainform.GetValue(null);
+            Answers = ReadAnswers();
+            Usb = new FileStream(Link, FileMode.Open, FileAccess.Write, FileShare.ReadWrite, 1);
+            // The USB port serves SCPI once the start-up, going on behind the home screen, joins it.
+            Thread.Sleep(10000);
+        }
+
+        /// <summary>Sends a line over the USB port; a query's answer line, or null.</summary>
+        private static string Send(string line)
+        {
+            byte[] bytes = Encoding.ASCII.GetBytes(line + "\n");
+            Usb.Write(bytes, 0, bytes.Length);
+            Usb.Flush();
+            if (!line.Contains("?"))
+            {
+                Thread.Sleep(1000);
+                return null;
+            }
+            string answer;
+            Assert.True(Answers.TryTake(out answer, 10000), "no answer to " + line);
+            return answer;
+        }
+
+        /// <summary>The answer lines read at the PC's end of the cable.</summary>
+        private static BlockingCollection<string> ReadAnswers(string link = null)
+        {
+            link = link ?? Link;
+            BlockingCollection<string> answers = new BlockingCollection<string>();
+            new Thread(delegate()
+            {
+                using (StreamReader reader = new StreamReader(new FileStream(link, FileMode.Open, FileAccess.Read, FileShare.ReadWrite, 1)))
+                {
+                    string text;
+                    while ((text = reader.ReadLine()) != null)
+                        answers.Add(text.Trim());
+                }
+            }) { IsBackground = true }.Start();
+            return answers;
+        }
+
+        private static bool WaitFor(Func<bool> condition, int milliseconds)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
+            while (!condition())
+            {
+                if (DateTime.Now > end)
+                    return false;
+                Thread.Sleep(100);
+            }
+            return true;
+        }
+
+        /// <summary>Whether the home screen shows its calibrator screen.</summary>
+        private static bool CalibratorShown()
+        {
+            Form form = (Form)typeof(MainForm).GetField("CalibratorForm", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Home);
+            return form != null && OnHome(() => form.Visible);
+        }
+
+        /// <summary>Whether the home screen holds its calibrator screen open.</summary>
+        private static bool CalibratorOpen()
+        {
+            return SOLVIZA.UI.Base.ChannelManager.Entity.Mode == SOLVIZA.UI.Base.ManagerMode.Calibrator;
+        }
+
+        private static T OnHome<T>(Func<T> f)
+        {
+            return (T)Home.Invoke(f);
+        }
+
+        [DllImport("TdxAllLibrariesDll.dll")]
+        private static extern void Sim_SetI2c(uint slave, uint reg, byte[] data, uint count);
+
+        [DllImport("TdxAllLibrariesDll.dll")]
+        private static extern void Sim_SetGpio(uint pin, int level);
+
+        [Fact]
+        public void WithTheMemoryCardInTheStartBacksUpTheSettings()
+        {
+            Assert.True(WaitFor(() => File.Exists(SOLVIZA.Core.FilePath.SDCard + "/BackUp/data/userdata/Profiles/SOLVIZA.Host"), 10000));
+        }
+
+        [Fact]
+        public void ABatteryRunningLowOffTheAdapterIsWarnedOf()
+        {
+            FieldInfo warned = typeof(MainForm).GetField("isBatterAlarmAlramed", BindingFlags.NonPublic | BindingFlags.Instance);
+            Sim_SetGpio(1, 0);
+            // 700 mAh left: low (under 800), not yet the shutdown limit (600).
+            Sim_SetI2c(0x0B, 0x0F, BitConverter.GetBytes((ushort)700), 2);
+            try
+            {
+                Assert.True(WaitFor(() => (bool)warned.GetValue(Home), 30000));
+                // The warning popup is answered, as its OK button does.
+                var popups = (System.Collections.IDictionary)typeof(SOLVIZA.UI.Components.PopupForms.GlobalPopupManager)
+                    .GetField("_PopupDic", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+                Assert.True(WaitFor(() => popups.Values.OfType<SOLVIZA.UI.Components.PopupForms.IMessagePopup>().Any(), 10000));
+                foreach (var popup in popups.Values.OfType<SOLVIZA.UI.Components.PopupForms.IMessagePopup>().ToList())
+                    popup.Invoke(new Action(delegate { popup.Result = DialogResult.OK; }));
+            }
+            finally
+            {
+                Sim_SetI2c(0x0B, 0x0F, BitConverter.GetBytes((ushort)3000), 2);
+                Sim_SetGpio(1, 1);
+            }
+        }
+
+        [Fact]
+        public void TheHomeScreenHasATileForEachAppThatOpensItsScreen()
+        {
+            Assert.NotNull(Home);
+            var tiles = OnHome(() => Home.Controls.OfType<ucFlipTabControl>().Single().Controls.Cast<Control>()
+                .SelectMany(page => page.Controls.OfType<ucButton>()).ToList());
+            Assert.Equal(Applications.Apps.Count, tiles.Count);
+            Assert.Contains(tiles, t => t.BindingObject.GetType().FullName == "SOLVIZA.App.Calibrator.CalibratorApp");
+            Assert.Contains(tiles, t => t.BindingObject.GetType().FullName == "SOLVIZA.App.Setup.SetupApp");
+            Assert.True(WaitFor(() => !CalibratorOpen(), 10000));
+            ucButton calibrator = tiles.First(t => t.BindingObject.GetType().FullName == "SOLVIZA.App.Calibrator.CalibratorApp");
+            Home.BeginInvoke(new Action(delegate { ((IApplication)calibrator.BindingObject).Open(); }));
+            Assert.True(WaitFor(() => CalibratorShown(), 20000));
+            Send("MODE:CALIbrator 0");
+            Assert.True(WaitFor(() => !CalibratorOpen(), 10000));
+        }
+
+        [Fact]
+        public void TheHomeScreensHartButtonsOpenTheCommunicatorAndTheAutomaticMode()
+        {
+            Assert.True(WaitFor(() => !CalibratorOpen(), 10000));
+            SOLVIZA.Module.Base.FunctionType measured = SOLVIZA.UI.Base.CalibratorChannelSettings.MChannelType;
+            foreach (var button in new[] { new { Handler = "btnCommunicatorDD_Tapped", Form = "SDCMainHomeForm" }, new { Handler = "btnCalDD_Tapped", Form = "ucCalDDForm" } })
+            {
+                MethodInfo tapped = typeof(MainForm).GetMethod(button.Handler, BindingFlags.NonPublic | BindingFlags.Instance);
+                Home.BeginInvoke(new Action(delegate { tapped.Invoke(Home, new object[] { null, EventArgs.Empty }); }));
+                Form form = null;
+                Assert.True(WaitFor(() => (form = OnHome(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == button.Form && f.Visible))) != null, 20000), button.Form);
+                Home.Invoke(new Action(delegate { form.DialogResult = DialogResult.Cancel; }));
+                Assert.True(WaitFor(() => OnHome(() => !form.Visible), 10000));
+            }
+            // The HART modes leave the HART channel as the measure board's and as the calibrator's
+            // saved choice (settings the other tests start from): both as they were.
+            Assert.True(SOLVIZA.Module.ElectricM.ElectricityM.Entity.LoadChannel(SOLVIZA.Module.Base.FunctionType.Current));
+            SOLVIZA.UI.Base.CalibratorChannelSettings.MChannelType = measured;
+        }
+
+        [Fact]
+        public void ShuttingDownCountsDownForConfirmationAndCanBeCancelled()
+        {
+            Exception error = null;
+            Thread shutdown = new Thread(delegate() { try { SOLVIZA.Core.Power.PowerManager.PowerOffTimerCallback(null); } catch (Exception e) { error = e; } }) { IsBackground = true };
+            shutdown.Start();
+            Form form = null;
+            FieldInfo shown = typeof(PowerOffWaitingForm).GetField("_powerOffOrWakeUpForm", BindingFlags.NonPublic | BindingFlags.Static);
+            Assert.True(WaitFor(() => (form = (Form)shown.GetValue(null)) != null && OnHome(() => form.Visible), 10000), error == null ? "not shown" : error.ToString());
+            string first = OnHome(() => Texts(form).FirstOrDefault(t => t.Length > 0 && t.All(char.IsDigit)));
+            Assert.True(WaitFor(() => OnHome(() => Texts(form).Any(t => t.Length > 0 && t.All(char.IsDigit) && int.Parse(t) < int.Parse(first ?? "20"))), 5000));
+            MethodInfo cancel = typeof(PowerOffWaitingForm).GetMethod("btnCancel_Tapped", BindingFlags.NonPublic | BindingFlags.Instance);
+            Home.Invoke(new Action(delegate { cancel.Invoke(form, new object[] { null, EventArgs.Empty }); }));
+            Assert.True(shutdown.Join(10000));
+        }
+
+        [Fact]
+        public void AfterSleepTheWakingScreenShowsUntilTheBoardsAreBackUp()
+        {
+            object[] intoSleep = { false };
+            typeof(MainForm).GetMethod("PowerManager_OnPowerToSleeped", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Home, intoSleep);
+            Assert.True((bool)intoSleep[0]);
+            Thread resume = new Thread(delegate() { typeof(MainForm).GetMethod("PowerManager_OnPowerResumed", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Home, new object[] { true }); }) { IsBackground = true };
+            resume.Start();
+            Assert.True(WaitFor(() => OnHome(() => WakingUpForm.Entity.Visible), 10000));
+            Assert.True(WaitFor(() => OnHome(() => !WakingUpForm.Entity.Visible), 30000));
+            Assert.True(resume.Join(30000));
+            Assert.True(SOLVIZA.Module.ElectricM.ElectricityM.Entity.IsOnline);
+        }
+
+        private static System.Collections.Generic.IEnumerable<string> Texts(Control control)
+        {
+            return new[] { control.Text }.Concat(control.Controls.Cast<Control>().SelectMany(Texts));
+        }
+
+        [Fact]
+        public void TheCalibratorOverUsbOpensMeasuresAndCloses()
+        {
+            Send("MODE:CALIbrator 1");
+            Assert.True(WaitFor(() => CalibratorShown(), 20000));
+            // The measure panel's function (the last one chosen, kept in the settings).
+            Assert.NotEmpty(Send("CALibrator:MEASure:FUNCtion?"));
+            Assert.Equal("0,\"No error\"", Send("SYSTem:ERRor?"));
+            Send("MODE:CALIbrator 0");
+            Assert.True(WaitFor(() => !CalibratorOpen(), 10000));
+        }
+
+        [Fact]
+        public void TheDataManagerAndTheLiveDataAnswerOverUsb()
+        {
+            int count;
+            Assert.True(int.TryParse(Send("DATamanager:COUNt?"), out count));
+            string[] live = Send("DATA:LIVe?").Split(',');
+            Assert.Equal(2, live.Length);
+            Assert.NotEmpty(Convert.FromBase64String(live[1]));
+            Assert.Equal("0,\"No error\"", Send("SYSTem:ERRor?"));
+        }
+
+        [Fact]
+        public void APhoneConnectedOverBleIsAnswered()
+        {
+            Send("SYSTem:BLUEtooth:STATe 1");
+            Assert.True(WaitFor(() => Devices.Ble.Advertising, 20000));
+            string ble = Path.GetFullPath("program-ble");
+            BlockingCollection<string> answers = ReadAnswers(ble);
+            using (FileStream phone = new FileStream(ble, FileMode.Open, FileAccess.Write, FileShare.ReadWrite, 1))
+            {
+                string answer;
+                Action<string> write = delegate(string line)
+                {
+                    byte[] bytes = Encoding.ASCII.GetBytes(line + "\n");
+                    phone.Write(bytes, 0, bytes.Length);
+                    phone.Flush();
+                };
+                // The first line connects the phone; the program asks it for its code first.
+                write("*IDN?");
+                Assert.True(answers.TryTake(out answer, 10000) && answer == "CODE?", answer);
+                write("@");
+                Thread.Sleep(1000);
+                write("*IDN?");
+                Assert.True(answers.TryTake(out answer, 10000), "no answer over BLE");
+                Assert.StartsWith(SOLVIZA.Core.Settings.SOLVIZAHost.Name + ",", answer);
+            }
+        }
+
+        [Fact]
+        public void CommandErrorsQueueTheirCodesUntilRead()
+        {
+            Assert.StartsWith(SOLVIZA.Core.Settings.SOLVIZAHost.Name + ",", Send("*IDN?"));
+            Send("NO:SUCH:HEADer");
+            Assert.StartsWith("-113,", Send("SYSTem:ERRor?"));
+            Send("MODE:CALIbrator 1");
+            Send("CALibrator:OUTPut:VALUE 99");
+            Assert.StartsWith("-220,", Send("SYSTem:ERRor?"));
+            Send("MODE:CALIbrator 0");
+            Assert.Equal("0,\"No error\"", Send("SYSTem:ERRor?"));
+            Assert.True(WaitFor(() => !CalibratorOpen(), 10000));
+        }
+    }
+}
