@@ -1,10 +1,22 @@
 using System;
-using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Threading;
+using System.Linq;
 using System.Windows.Forms;
+using ElectricBoards;
 using FieldbusCommServer;
+using HartModem;
+using SOLVIZA.App.Base;
+using SOLVIZA.Core.Settings;
+using SOLVIZA.Module.ElectricM;
+using SOLVIZA.Module.ElectricM.Hart;
+using SOLVIZA.UI.Components;
+using SOLVIZA.UI.Components.PopupForms;
+using SOLVIZA.UI.HART;
+using SOLVIZA.UI.HART.HartCommunicatorPreConnection;
+using SOLVIZA.Windows.Forms;
 using SOLVIZA.Module.Fieldbus;
 using SOLVIZA.Resources.Themes;
 using SOLVIZA.UI.Fieldbus;
@@ -14,58 +26,321 @@ using Xunit;
 namespace SOLVIZA.Tests
 {
     /// <summary>
-    /// The screens of 006 and 009 as the program opens them: the fieldbus screens against the comm
-    /// server stand-in's segment, the HART screens against the modem stand-in's field device.
+    /// The screens of 006, 009 and 029 as the program opens them: the fieldbus screens (FF) against
+    /// the comm server stand-in's segment, the HART screens against the modem stand-in's field device.
     /// </summary>
     [Collection("GUI")]
-    public class ScreensTests
+    public class ScreensTests : IClassFixture<ScreensTests.MeasureChannel>
     {
+        /// <summary>
+        /// Leaves the measure board on the voltage channel, as the other tests find it at their
+        /// start (the channel chosen is kept in the settings).
+        /// </summary>
+        public class MeasureChannel : IDisposable
+        {
+            public void Dispose()
+            {
+                if (field != null)
+                    ElectricityM.Entity.LoadChannel(SOLVIZA.Module.Base.FunctionType.Voltage);
+            }
+        }
+
         static ScreensTests()
         {
             ThemeResourceManager.CurrentThemeName = "Dark";
         }
 
-        [Fact]
-        public void TheFieldbusSearchFormListsTheDevicesOfTheSegment()
+        // The measure board on COM1 and, on the HART modem (COM2), a field device at address 0.
+        private static MeasureBoardSim board;
+        private static HartFieldDevice field;
+
+        /// <summary>
+        /// Connects to the field device as the HART screens do (once, or again after the device was
+        /// lost): HartPreConnectionForm's wiring (loop powered by the calibrator), its search, and a
+        /// tap on the device found. Returns the row the search listed.
+        /// </summary>
+        private static string ConnectHart()
         {
-            CommServer server = new CommServer(0, Segment.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "FieldbusSegment.ini")));
-            server.Start();
-            FieldbusIpcComm.IpcPort = server.Port;
-            // What ExternalModules sets when the fieldbus module answers on port A.
-            FieldbusService.SerialPortNum = 5;
-            FieldbusService.Entity.FieldbusModuleIsOnline = true;
-            FieldInfo listField = typeof(SearchingForm).GetField("list", BindingFlags.NonPublic | BindingFlags.Instance);
-            string found = null;
-            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
-            DateTime end = DateTime.Now.AddSeconds(20);
-            timer.Tick += (s, e) =>
+            if (field == null)
             {
-                SearchingForm searching = null;
-                foreach (Form form in Application.OpenForms)
-                    searching = form as SearchingForm ?? searching;
-                IList list = searching == null ? null : (IList)listField.GetValue(searching);
-                if (list != null && (list.Count >= 2 || DateTime.Now > end))
+                board = new MeasureBoardSim();
+                field = new HartFieldDevice();
+                ElectricityM.Initializer();
+                Assert.True(SourceBoardTests.WaitFor(() => ElectricityM.IsElectricityInitializedFinish && ElectricityM.Entity.IsOnline, 20000));
+            }
+            if (HartService.Entity.IsHartConnected)
+                return null;
+            // The HART channel is the measure board's channel, as the home screen has it before it opens the form.
+            Assert.True(ElectricityM.Entity.LoadChannel(SOLVIZA.Module.Base.FunctionType.HartCurrentChannel));
+            string found = null;
+            AppsTests.WhenShown<Form>("HartPreConnectionForm", form =>
+            {
+                Touch(UILibsTests.All<ucBaseControl>(form).First(c => c.Tag is int && (int)c.Tag == 12));
+                Assert.True(SourceBoardTests.WaitFor(() => { UILibsTests.Pump(100); return HartList(form).Any(); }, 15000));
+                PollingForm.PollingItem item = HartList(form).First();
+                found = item.DeviceType + " " + item.Device.PollingAddress;
+                UILibsTests.All<ucPageGrid<PollingForm.PollingItem>>(form).First().OnItemClicked(item);
+            });
+            Assert.Equal(DialogResult.OK, HartFormManager.ShowHartForms("PollingForm"));
+            Assert.True(HartService.Entity.IsHartConnected);
+            return found;
+        }
+
+        /// <summary>A tap on the control, as its gesture reports it (wherever the screen shows it).</summary>
+        private static void Touch(ucBaseControl control)
+        {
+            typeof(ucBaseControl).GetMethod("OnTap", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { null });
+            UILibsTests.Pump(300);
+        }
+
+        private static List<PollingForm.PollingItem> HartList(Form form)
+        {
+            return UILibsTests.All<ucPageGrid<PollingForm.PollingItem>>(form).First().GetPageData(0);
+        }
+
+        /// <summary>Taps the row of a HART list form (ItemList, ServiceForm) that stands for name.</summary>
+        private static void TapHartItem(Form form, string name)
+        {
+            ucPageGrid<HartItemInfo> grid = UILibsTests.All<ucPageGrid<HartItemInfo>>(form).First();
+            grid.OnItemClicked(grid.GetPageData(0).First(i => i.Name == name));
+        }
+
+        /// <summary>Edits a setup item in ItemList: the script answers the editor the tap opens.</summary>
+        private static void EditHartItem<T>(string name, Action<T> editor) where T : Form
+        {
+            EditHartItem(name, typeof(T).Name, editor);
+        }
+
+        private static void EditHartItem<T>(string name, string editorName, Action<T> editor) where T : Form
+        {
+            AppsTests.WhenShown<Form>("ItemList", list =>
+            {
+                AppsTests.WhenShown<T>(editorName, e =>
                 {
-                    found = string.Empty;
-                    foreach (SearchDisplayItem item in list)
-                        found += item.DeviceAddress + " " + item.DeviceType + ";";
-                    timer.Stop();
-                    searching.DialogResult = DialogResult.Cancel;
-                }
-            };
-            timer.Start();
+                    editor(e);
+                    UILibsTests.Pump(500);
+                });
+                // The list reads its items first.
+                UILibsTests.Pump(2000);
+                TapHartItem(list, name);
+                UILibsTests.Pump(1000);
+                list.DialogResult = DialogResult.Cancel;
+            });
+            HartFormManager.ShowHartForms("ItemList");
+        }
+
+        /// <summary>
+        /// Sets a number in the editor and, as the program runs it, with the popup manager started
+        /// (here only once the editor is up); gives the text of the message popup that follows,
+        /// answered OK.
+        /// </summary>
+        private static string EnterHartNumberForMessage(string name, double value)
+        {
+            string message = null;
+            Thread reader = new Thread(() =>
+            {
+                if (!SourceBoardTests.WaitFor(() => GlobalPopupManager.PopupDic.Values.OfType<IMessagePopup>().Any(), 20000))
+                    return;
+                IMessagePopup popup = GlobalPopupManager.PopupDic.Values.OfType<IMessagePopup>().First();
+                message = (string)typeof(IMessagePopup).GetField("_message", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(popup);
+                popup.Result = DialogResult.OK;
+            });
             try
             {
-                FieldbusFormManager.ShowFieldbusForms(FieldbusType.FF, FieldbusFormType.SEARCHING);
+                EditHartItem<NewNumericBox>(name, box =>
+                {
+                    AutoResetEvent started = GlobalPopupManager.InitializedEvent;
+                    GlobalPopupManager.Start();
+                    if (started != null) started.WaitOne(5000); else Thread.Sleep(1000);
+                    reader.Start();
+                    box.Value = value;
+                    box.DialogResult = DialogResult.OK;
+                });
+                reader.Join();
             }
             finally
             {
-                timer.Dispose();
-                FieldbusService.Entity.ClearAllDevices();
-                FieldbusService.Entity.IpcServerCloseProc(false);
-                server.Stop();
+                GlobalPopupManager.Stop();
             }
-            Assert.Equal("20 PT-101;21 TT-201;", found);
+            return message;
+        }
+
+        [Fact]
+        public void TheHartScreensConnectShowTheProcessValuesAndSendAnEditedSetupItem()
+        {
+            string found = ConnectHart();
+            Assert.True(found == null || found == "6001 0", found);
+            field.PV = 3.5f;
+            field.PVUnit = 7;
+            string[] process = null;
+            AppsTests.WhenShown<Form>("ProcessForm", form =>
+            {
+                UILibsTests.Pump(3000);
+                process = new[] { "PV", "PVUnit" }.Select(n => HartService.Entity.HART.OnlineHartDDDevice.FindParam(n).ToString()).ToArray();
+                form.DialogResult = DialogResult.Cancel;
+            });
+            HartFormManager.ShowHartForms("ProcessForm");
+            Assert.Equal(new[] { "3.5", "bar" }, process);
+
+            EditHartItem<NewNumericBox>("Damping", box =>
+            {
+                box.Value = 2.5;
+                box.DialogResult = DialogResult.OK;
+            });
+            Assert.Equal(2.5f, field.Damping);
+
+            string[] service = null;
+            AppsTests.WhenShown<Form>("ServiceForm", form =>
+            {
+                service = UILibsTests.All<ucPageGrid<HartItemInfo>>(form).First().GetPageData(0).Select(i => i.Name).ToArray();
+                form.DialogResult = DialogResult.Cancel;
+            });
+            HartFormManager.ShowHartForms("ServiceForm");
+            Assert.Equal(new[] { "LoopTest", "DATrim", "PressureZero", "SensorTrim", "ReRange" }, service);
+        }
+
+        [Fact]
+        public void AHartWriteThatTheDeviceRefusesOrLeavesUnansweredIsReported()
+        {
+            ConnectHart();
+            field.WriteProtected = true;
+            try
+            {
+                string message = EnterHartNumberForMessage("Damping", 1.5);
+                Assert.Equal("In write protect mode", message);
+                Assert.NotEqual(1.5f, field.Damping);
+            }
+            finally
+            {
+                field.WriteProtected = false;
+            }
+
+            // Another device on the loop: the connected one no longer answers.
+            string offline = null;
+            OnNotifyDeviceOfflineEvetHandler handler = type => offline = type;
+            HartService.Entity.OnNotifyDeviceOffline += handler;
+            uint id = field.DeviceId;
+            field.DeviceId = id + 1;
+            try
+            {
+                EditHartItem<NewNumericBox>("Damping", box =>
+                {
+                    box.Value = 1.5;
+                    box.DialogResult = DialogResult.OK;
+                });
+            }
+            finally
+            {
+                field.DeviceId = id;
+                HartService.Entity.OnNotifyDeviceOffline -= handler;
+            }
+            Assert.NotNull(offline);
+        }
+
+        [Fact]
+        public void ThePVUnitListHoldsTheDevicesUnitsOfItsQuantityAndSendsTheOneChosen()
+        {
+            ConnectHart();
+            string[] units = null;
+            EditHartItem<Form>("PVUnit", "RadioListForm", list =>
+            {
+                List<ucRadioButton> buttons = UILibsTests.All<ucRadioButton>(list).ToList();
+                units = buttons.Select(b => b.Text + (b.Checked ? "*" : "")).ToArray();
+                Touch(buttons.First(b => b.Text == "kPa"));
+            });
+            Assert.Equal(new[] { "psi", "bar*", "mbar", "Pa", "kPa" }, units);
+            Assert.Equal(12, field.PVUnit);
+        }
+
+        [Fact]
+        public void TheHartCommunicatorAppIsListedAndOpensItsModeChoiceForTheConnectedDevice()
+        {
+            ConnectHart();
+            ApplicationsConfig.SetAppVisible("SOLVIZA.App.HARTCommunicator", true);
+            IApplication app = Applications.LoadApps().FirstOrDefault(a => a.GetType().FullName == "SOLVIZA.App.HARTCommunicator.HARTCommunicatorApp");
+            Assert.NotNull(app);
+            bool shown = false;
+            AppsTests.WhenShown<Form>("HARTModeSelectForm", form =>
+            {
+                shown = true;
+                form.DialogResult = DialogResult.Cancel;
+            });
+            app.Open();
+            Assert.True(shown);
+        }
+
+        private static CommServer fieldbusServer;
+
+        /// <summary>The comm server stand-in on its segment, and the module online on port A, as ExternalModules finds it.</summary>
+        private static void StartFieldbus()
+        {
+            if (fieldbusServer != null)
+                return;
+            fieldbusServer = new CommServer(0, Segment.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "FieldbusSegment.ini")));
+            fieldbusServer.Start();
+            FieldbusIpcComm.IpcPort = fieldbusServer.Port;
+            FieldbusService.SerialPortNum = 5;
+            FieldbusService.Entity.FieldbusModuleIsOnline = true;
+        }
+
+        /// <summary>
+        /// Searches the segment with SearchingForm and taps the device at the address, which
+        /// connects it; gives the devices listed (address and type).
+        /// </summary>
+        internal static string ConnectFieldbus(FieldbusType type, byte address, int count)
+        {
+            StartFieldbus();
+            string found = null;
+            AppsTests.WhenShown<SearchingForm>("SearchingForm", form =>
+            {
+                ucPageGrid<SearchDisplayItem> grid = UILibsTests.All<ucPageGrid<SearchDisplayItem>>(form).First();
+                Assert.True(SourceBoardTests.WaitFor(() => { UILibsTests.Pump(100); return grid.GetPageData(0).Count >= count; }, 60000), type + " search");
+                found = string.Join(";", grid.GetPageData(0).Select(i => i.DeviceAddress + " " + i.DeviceType));
+                grid.OnItemClicked(grid.GetPageData(0).First(i => i.DeviceAddress == address));
+            });
+            Assert.Equal(DialogResult.OK, FieldbusFormManager.ShowFieldbusForms(type, FieldbusFormType.SEARCHING));
+            return found;
+        }
+
+        /// <summary>The rows (label and value) of a MainMenuForm page that ShowFieldbusForms opens for the connected device.</summary>
+        internal static string[] FieldbusMenu(FieldbusType type, FieldbusFormType menu)
+        {
+            string[] rows = null;
+            AppsTests.WhenShown<Form>("MainMenuForm", form =>
+            {
+                UILibsTests.Pump(3000);
+                rows = UILibsTests.All<ucPageGrid<FieldbusSetupItemInfo>>(form).First().GetPageData(0).Select(i => i.Label + " " + i.Tag).ToArray();
+                form.DialogResult = DialogResult.Cancel;
+            });
+            FieldbusFormManager.ShowFieldbusForms(type, menu);
+            return rows;
+        }
+
+        [Fact]
+        public void TheFFSearchListsTheSegmentAndTheConnectedDevicesMenusShowItsValuesBlocksAndMethods()
+        {
+            Assert.Equal("20 PT-101;21 TT-201", ConnectFieldbus(FieldbusType.FF, 20, 2));
+            Assert.Equal(new[] { "AI_PV 101.33", "AI_OUT 101.33" }, FieldbusMenu(FieldbusType.FF, FieldbusFormType.PROCESS_MENU));
+            Assert.Equal(new[] { "RB Auto", "AI Auto" }, FieldbusMenu(FieldbusType.FF, FieldbusFormType.DEVICE_BASIC_SETUP_MENU));
+            Assert.Equal(new[] { "Sensor Zero Trim", "Sensor Span Trim", "Sensor Reset" },
+                FieldbusMenu(FieldbusType.FF, FieldbusFormType.SERVICE_MENU).Select(r => r.Substring(0, r.Length / 2)));
+        }
+    }
+
+    /// <summary>The fieldbus screens on a PROFIBUS PA segment (a session of its own).</summary>
+    [Collection("GUI")]
+    public class PAScreensTests
+    {
+        static PAScreensTests()
+        {
+            ThemeResourceManager.CurrentThemeName = "Dark";
+        }
+
+        [Fact]
+        public void ThePASearchListsTheSegmentAndTheConnectedDevicesProcessMenuShowsItsValue()
+        {
+            Assert.Equal("5 PT-PA-5", ScreensTests.ConnectFieldbus(FieldbusType.PROFIBUS, 5, 1));
+            Assert.Equal(new[] { "FUNC1_OUT_VALUE 2.50" }, ScreensTests.FieldbusMenu(FieldbusType.PROFIBUS, FieldbusFormType.PROCESS_MENU));
         }
     }
 }
