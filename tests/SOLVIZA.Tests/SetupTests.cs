@@ -46,6 +46,8 @@ namespace SOLVIZA.Tests
         private static bool Start()
         {
             ThemeResourceManager.CurrentThemeName = "Dark";
+            // The calibrator's measure choice as on a new device (a HART test before may have saved HART).
+            CalibratorChannelSettings.MChannelType = FunctionType.Current;
             ElectricityM.Initializer();
             ElectricityS.Initializer();
             return WaitWithEvents(() => ElectricityM.IsElectricityInitializedFinish && ElectricityM.Entity.IsOnline

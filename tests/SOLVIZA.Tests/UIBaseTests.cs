@@ -44,6 +44,8 @@ namespace SOLVIZA.Tests
         private static bool Start()
         {
             ThemeResourceManager.CurrentThemeName = "Dark";
+            // The calibrator's measure choice as on a new device (a HART test before may have saved HART).
+            CalibratorChannelSettings.MChannelType = FunctionType.Current;
             // As ApplicationInitializer starts them: the external modules, the boards, and the
             // status bar handed to each form that becomes active.
             SOLVIZAHost.SelmetraEnable = false;
