@@ -1,14 +1,309 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Drawing;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using ElectricBoards;
+using ExternalModuleSim;
 using SOLVIZA.Core;
+using SOLVIZA.Core.Settings;
+using SOLVIZA.Module.Pressure;
 using SOLVIZA.Module.Base;
+using SOLVIZA.Module.ElectricM;
+using SOLVIZA.Module.ElectricS;
+using SOLVIZA.Resources.Themes;
 using SOLVIZA.UI.Base;
+using SOLVIZA.UI.Base.Channels;
+using SOLVIZA.UI.Components;
+using SOLVIZA.Windows.Forms;
 using XmasCE.IO.Profile;
 using Xunit;
 
+using ModuleSim = ExternalModuleSim.ExternalModuleSim;
+
 namespace SOLVIZA.Tests
 {
-    /// <summary>022 SOLVIZA.UI.Base, as far as it is in the build.</summary>
+    /// <summary>
+    /// 022 SOLVIZA.UI.Base: the channel manager and the measure and source panels on the board
+    /// stand-ins, laid out as the calibrator screen lays them (measure above, source below), driven
+    /// by real taps from a script thread while the screen runs its own modal loop.
+    /// </summary>
     public class UIBaseTests
     {
+        private static readonly MeasureBoardSim MeasureBoard = new MeasureBoardSim();
+        private static readonly SourceBoardSim SourceBoard = new SourceBoardSim();
+        private static readonly ModuleSim PortA = new ModuleSim("COM5", ModuleKind.Pressure);
+        private static readonly ModuleSim PortB = new ModuleSim("COM6", ModuleKind.None);
+        private static readonly bool Started = Start();
+
+        private static bool Start()
+        {
+            ThemeResourceManager.CurrentThemeName = "Dark";
+            // As ApplicationInitializer starts them: the external modules, the boards, and the
+            // status bar handed to each form that becomes active.
+            SOLVIZAHost.SelmetraEnable = false;
+            SOLVIZAHost.PressureEnable = true;
+            ExternalModules.Entity.Start();
+            ucForm.OnucFormActivated = form =>
+            {
+                ucStatusBar.Entity.Parent = form;
+                ucStatusBar.Entity.Weakened = false;
+            };
+            ucForm.OnucFormClosing = () =>
+            {
+                if (ucForm.ucFormList.Count <= 2)
+                    ucStatusBar.Entity.Parent = null;
+            };
+            ElectricityM.Initializer();
+            ElectricityS.Initializer();
+            return SourceBoardTests.WaitFor(() => ElectricityM.IsElectricityInitializedFinish && ElectricityM.Entity.IsOnline
+                && ElectricityS.IsElectricityInitializedFinish && ElectricityS.Entity.IsOnline, 20000);
+        }
+
+        private static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+        }
+
+        private static bool Shows(Control label, double value)
+        {
+            double shown;
+            return double.TryParse(label.Text, out shown) && shown == value;
+        }
+
+        private static T WaitForForm<T>() where T : Form
+        {
+            T form = null;
+            SourceBoardTests.WaitFor(() => (form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible)) != null, 5000);
+            Thread.Sleep(500);
+            return form;
+        }
+
+        /// <summary>Shows the form as a dialog and runs the script on its own thread meanwhile.</summary>
+        private static void ShowWith(Form form, Action script)
+        {
+            form.StartPosition = FormStartPosition.Manual;
+            form.Location = Point.Empty;
+            Exception failure = null;
+            Thread thread = new Thread(() =>
+            {
+                try
+                {
+                    Thread.Sleep(1000);
+                    script();
+                }
+                catch (Exception ex)
+                {
+                    failure = ex;
+                }
+                finally
+                {
+                    form.Invoke((MethodInvoker)delegate { form.DialogResult = DialogResult.Cancel; });
+                }
+            });
+            thread.Start();
+            form.ShowDialog();
+            thread.Join();
+            if (failure != null)
+                throw new Exception("script", failure);
+        }
+
+        /// <summary>
+        /// Opens the panels in the calibrator's mode and runs the script on its own thread while the
+        /// screen is shown; the screen closes when the script ends.
+        /// </summary>
+        private static void WithPanels(Action<ucMeasure, ucSource> script)
+        {
+            Assert.True(Started, "EM " + ElectricityM.Entity.ModuleStatus + ", ES " + ElectricityS.Entity.ModuleStatus);
+            ChannelManager.Entity.Mode = ManagerMode.Measure;
+            using (ucThreadForm form = new ucThreadForm())
+            {
+                form.StartPosition = FormStartPosition.Manual;
+                form.Location = Point.Empty;
+                form.Size = new Size(480, 800);
+                ucMeasure measure = new ucMeasure { Location = new Point(0, 120), Parent = form };
+                ucSource source = new ucSource { Location = new Point(0, 460), Parent = form };
+                Exception failure = null;
+                Thread thread = new Thread(() =>
+                {
+                    try
+                    {
+                        Thread.Sleep(1000);
+                        // Activated as Windows CE activates a dialog it shows (Xvfb has no window
+                        // manager to do it).
+                        form.Invoke((MethodInvoker)delegate
+                        {
+                            typeof(Form).GetMethod("OnActivated", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { EventArgs.Empty });
+                        });
+                        script(measure, source);
+                    }
+                    catch (Exception ex)
+                    {
+                        failure = ex;
+                    }
+                    finally
+                    {
+                        form.Invoke((MethodInvoker)delegate { form.DialogResult = DialogResult.Cancel; });
+                    }
+                });
+                thread.Start();
+                form.ShowDialog();
+                thread.Join();
+                measure.SafeDispose();
+                source.SafeDispose();
+                ChannelManager.Entity.Mode = ManagerMode.Normal;
+                if (failure != null)
+                    throw new Exception("script", failure);
+            }
+        }
+
+        [Fact]
+        public void TheMeasurePanelShowsTheBoardsReadingWithItsUnit()
+        {
+            WithPanels((measure, source) =>
+            {
+                measure.Invoke((MethodInvoker)delegate { Assert.True(ChannelManager.Entity.LoadChannel(FunctionType.Voltage, null)); });
+                Assert.True(SourceBoardTests.WaitFor(() => measure.CurrentChannel == ElectricityM.Entity.CurrentChannel
+                    && measure.CurrentChannel.FunctionType == FunctionType.Voltage, 5000));
+                MeasureBoard.Voltage = 7.25f;
+                ucNumericLabel value = Field<ucNumericLabel>(measure, "lblValue");
+                Assert.True(SourceBoardTests.WaitFor(() => Shows(value, 7.25), 5000), "shown " + value.Text);
+                Assert.Equal("V", Field<ucLabel>(measure, "lblUnit").Text);
+            });
+        }
+
+        [Fact]
+        public void ASetpointTypedOnTheSourcePanelAndItsAutoStepGoOutOnTheBoard()
+        {
+            WithPanels((measure, source) =>
+            {
+                UILibsTests.Tap(Field<Control>(source, "lblValue"), false);
+                NewNumericBox box = WaitForForm<NewNumericBox>();
+                Assert.NotNull(box);
+                box.Invoke((MethodInvoker)delegate { box.Location = Point.Empty; });
+                Thread.Sleep(300);
+                UILibsTests.Type(box, "12.5", false);
+                UILibsTests.Tap(UILibsTests.All<ucTitleBar>(box).First().RightButton, false);
+                Assert.True(SourceBoardTests.WaitFor(() => SourceBoard.Outputs.Last().Target == 12.5f, 5000));
+                Assert.True(SourceBoardTests.WaitFor(() => Math.Abs(source.CurrentChannel.PV.Value - 12.5) < 1e-6, 5000), "PV " + source.CurrentChannel.PV.Value);
+
+                UILibsTests.Tap(Field<Control>(source, "btnMenu"), false);
+                Thread.Sleep(500);
+                UILibsTests.Tap(Field<ucSourceMenu>(source, "menu").MenuAutoStep, false);
+                var settings = WaitForForm<SOLVIZA.UI.Base.SettingForms.AutoStepSettingForm>();
+                Assert.NotNull(settings);
+                settings.Invoke((MethodInvoker)delegate { settings.Location = Point.Empty; });
+                Thread.Sleep(300);
+                int sent = SourceBoard.Outputs.Count;
+                UILibsTests.Tap(UILibsTests.All<ucTitleBar>(settings).First().RightButton, false);
+                // Five points over the range (0~25)mA, each held for its dwell time of 5 s.
+                Assert.True(SourceBoardTests.WaitFor(() => SourceBoard.Outputs.Skip(sent).Any(o => o.Target == 6.25f), 9000),
+                    "sent " + string.Join(",", SourceBoard.Outputs.Skip(sent).Select(o => o.Target)));
+                Assert.Equal(new[] { 0f, 6.25f }, SourceBoard.Outputs.Skip(sent).Select(o => o.Target).Distinct().Take(2));
+            });
+        }
+
+        [Fact]
+        public void APressureModuleOnPortAIsMeasuredAndZeroedInTheMeasurePanel()
+        {
+            PortA.Pressure = 0.25;
+            Assert.True(SourceBoardTests.WaitFor(() => ExternalModules.Entity.ExtPA.IsOnline, 15000), "A " + ExternalModules.Entity.ExtPA.ModuleStatus);
+            WithPanels((measure, source) =>
+            {
+                measure.Invoke((MethodInvoker)delegate { Assert.True(ChannelManager.Entity.LoadChannel(FunctionType.ExternalPressureModuleA, null)); });
+                Assert.True(SourceBoardTests.WaitFor(() => measure.CurrentChannel == ExternalModules.Entity.ExtPA, 5000));
+                ucNumericLabel value = Field<ucNumericLabel>(measure, "lblValue");
+                Assert.True(SourceBoardTests.WaitFor(() => Shows(value, 0.25), 5000), "shown " + value.Text);
+                Assert.Equal("kPa", Field<ucLabel>(measure, "lblUnit").Text);
+                UILibsTests.Tap(measure.btnZero, false);
+                Assert.True(SourceBoardTests.WaitFor(() => PortA.Commands.ToArray().Any(c => c.Contains("W:OZERO")), 5000));
+            });
+        }
+
+        [Fact]
+        public void TheStatusBarOfTheActiveScreenOpensTheControlCentreWithTheModules()
+        {
+            PortA.Pressure = 101.5;
+            Assert.True(SourceBoardTests.WaitFor(() => ExternalModules.Entity.ExtPA.IsOnline, 15000), "A " + ExternalModules.Entity.ExtPA.ModuleStatus);
+            WithPanels((measure, source) =>
+            {
+                Assert.Same(measure.FindForm(), ucStatusBar.Entity.Parent);
+                UILibsTests.Tap(ucStatusBar.Entity, false);
+                ucControlCenter centre = WaitForForm<ucControlCenter>();
+                Assert.NotNull(centre);
+                try
+                {
+                    string[] shown = null;
+                    centre.Invoke((MethodInvoker)delegate
+                    {
+                        shown = UILibsTests.All<ucRuningInfoButton>(centre).Where(c => c.Visible).Select(c => c.UnitText + " " + c.ValueText).ToArray();
+                    });
+                    Assert.Contains(shown, t => t.StartsWith(DateTime.Now.ToString("yyyy-MM-dd")));
+                    Assert.Contains(shown, t => t.StartsWith("kPa ") && double.Parse(t.Substring(4)) == 101.5);
+                }
+                finally
+                {
+                    centre.Invoke((MethodInvoker)delegate { centre.DialogResult = DialogResult.Cancel; });
+                }
+            });
+        }
+
+        [Fact]
+        public void TheDataManagerListsTheSnapshotViewAndOpensIt()
+        {
+            Directory.CreateDirectory(FilePath.SDCard);
+            try
+            {
+                SOLVIZA.Core.Snapshot.Entity.CopyScreen();
+                using (DataManagerForm form = new DataManagerForm())
+                {
+                    ShowWith(form, () =>
+                    {
+                        ucProgressButton button = null;
+                        Assert.True(SourceBoardTests.WaitFor(() => (button = UILibsTests.All<ucProgressButton>(form)
+                            .FirstOrDefault(b => b.BindingObject is SOLVIZA.UI.Snapshot.SnapshotDataManager)) != null, 10000));
+                        Assert.Equal(1, button.ProgressValue);
+                        UILibsTests.Tap(button, false);
+                        var list = WaitForForm<SOLVIZA.UI.Snapshot.SnapshotMgrForm>();
+                        Assert.NotNull(list);
+                        list.Invoke((MethodInvoker)delegate { list.DialogResult = DialogResult.Cancel; });
+                    });
+                }
+            }
+            finally
+            {
+                Directory.Delete(FilePath.SDCard, true);
+            }
+        }
+
+        [Fact]
+        public void TheLiveDataCarriesTheChannelsOfTheChannelManager()
+        {
+            Assert.True(Started);
+            ChannelManager.Entity.Mode = ManagerMode.Measure;
+            try
+            {
+                Assert.True(ChannelManager.Entity.LoadChannel(FunctionType.Voltage, null));
+                MeasureBoard.Voltage = 3.5f;
+                Assert.True(SourceBoardTests.WaitFor(() => ElectricityM.Entity.CurrentChannel.PV.Value == 3.5, 5000), "PV " + ElectricityM.Entity.CurrentChannel.PV.Value);
+                // As DATA:LIVe? answers it: the protobuf bytes of a new Livedata.
+                byte[] answer = new SOLVIZA.RemoteLink.Serialization.ProtobufSerializer().Serialize(new SOLVIZA.RemoteLink.Livedata());
+                var read = new SOLVIZA.RemoteLink.Serialization.ProtobufSerializer().Deserialize<SOLVIZA.RemoteLink.Livedata>(answer);
+                var measured = Assert.IsType<SOLVIZA.RemoteLink.LDEle_Channel>(read.ElectricM.Data);
+                Assert.Equal(3.5, measured.PV.Value);
+                Assert.Equal(ChannelManager.Entity.CurrentChannels[0].FunctionType, read.MeasureType);
+                Assert.Equal(ChannelManager.Entity.CurrentChannels[1].FunctionType, read.SourceType);
+                Assert.Equal(ManagerMode.Calibrator, read.APPType);
+            }
+            finally
+            {
+                ChannelManager.Entity.Mode = ManagerMode.Normal;
+            }
+        }
+
         [Fact]
         public void TheCalibratorsSourceChoiceIsKeptInItsSettingsFile()
         {
