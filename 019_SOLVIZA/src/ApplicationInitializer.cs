@@ -101,7 +101,7 @@ namespace SOLVIZA
             DateTimeEx.Profile = SystemSettings.Profile;
             TimeZoneEx.Initialize(SystemSettings.Profile, true);
             CsvFormatEx.Initialize(SystemSettings.Profile, true);
-            XmasCE.Application.Core.PressureUnit.LoadCustomUnits(new iProfile(string.Format(@"{0}\CustomUnit.config", SOLVIZA.Core.FilePath.Profiles_Config)));
+            XmasCE.Application.Core.PressureUnit.LoadCustomUnits(new iProfile(string.Format(@"{0}/CustomUnit.config", SOLVIZA.Core.FilePath.Profiles_Config)));
             SOLVIZA.Core.Module.SensorInfosMgr.InitializeSensorLib();
             //Initialize Sound Manager
             Sound.Initialize();

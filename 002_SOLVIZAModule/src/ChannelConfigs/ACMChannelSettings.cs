@@ -162,7 +162,7 @@ namespace SOLVIZA.Module.ChannelConfigs
         protected static bool LoadProfile(BaseChannel channel, out ACMChannelSettings config)
         {
             // There is one profile per function type, under the ACM folder.
-            string FilePath = string.Format("{0}\\ChannelSettings\\ACM\\{1}.config", SOLVIZA.Core.FilePath.Profiles_Config, channel.FunctionType.ToString());
+            string FilePath = string.Format("{0}/ChannelSettings/ACM/{1}.config", SOLVIZA.Core.FilePath.Profiles_Config, channel.FunctionType.ToString());
             // Defaults are assigned first, so the out value stays usable if an exception is caught
             // below.
             config = new ACMChannelSettings(channel);
@@ -208,7 +208,7 @@ namespace SOLVIZA.Module.ChannelConfigs
         //保存配置文件
         public static bool SaveProfile(SOLVIZA.Module.Base.FunctionType funcType, ACMChannelSettings config)
         {
-            string FilePath = string.Format("{0}\\ChannelSettings\\ACM\\{1}.config", SOLVIZA.Core.FilePath.Profiles_Config, funcType.ToString());
+            string FilePath = string.Format("{0}/ChannelSettings/ACM/{1}.config", SOLVIZA.Core.FilePath.Profiles_Config, funcType.ToString());
 
             if (!File.Exists(FilePath))
             {

@@ -250,7 +250,7 @@ namespace SOLVIZA.Module.ChannelConfigs
         }
         internal static bool LoadProfile(CurrentClampChannel channel, string sn, out CurrentClampChannelSettingsAdvanced config)
         {
-            string filepath = string.Format("{0}\\ChannelSettings\\CurrentClamp\\{1}.Advancedconfig", FilePath.Profiles_Config, sn);
+            string filepath = string.Format("{0}/ChannelSettings/CurrentClamp/{1}.Advancedconfig", FilePath.Profiles_Config, sn);
             config = new CurrentClampChannelSettingsAdvanced(channel);
             try
             {
@@ -281,7 +281,7 @@ namespace SOLVIZA.Module.ChannelConfigs
         }
         internal static bool SaveProfile(string sn, CurrentClampChannelSettingsAdvanced config)
         {
-            string filepath = string.Format("{0}\\ChannelSettings\\CurrentClamp\\{1}.Advancedconfig", FilePath.Profiles_Config, sn);
+            string filepath = string.Format("{0}/ChannelSettings/CurrentClamp/{1}.Advancedconfig", FilePath.Profiles_Config, sn);
             try
             {
                 if (!File.Exists(filepath))

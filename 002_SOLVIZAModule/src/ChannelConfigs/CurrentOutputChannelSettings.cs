@@ -166,7 +166,7 @@ namespace SOLVIZA.Module.ChannelConfigs
         {
             // There is one profile per serial number, under the CurrentOutput folder. sn is placed
             // into the file name as given.
-            string FilePath = string.Format("{0}\\ChannelSettings\\CurrentOutput\\{1}.config", SOLVIZA.Core.FilePath.Profiles_Config, sn);
+            string FilePath = string.Format("{0}/ChannelSettings/CurrentOutput/{1}.config", SOLVIZA.Core.FilePath.Profiles_Config, sn);
             // Defaults are assigned first, so the caller gets them if loading throws.
             config = new CurrentOutputChannelSettings(channel);
             try
@@ -212,7 +212,7 @@ namespace SOLVIZA.Module.ChannelConfigs
         //保存配置文件
         public static bool SaveProfile(string sn, CurrentOutputChannelSettings config)
         {
-            string FilePath = string.Format("{0}\\ChannelSettings\\CurrentOutput\\{1}.config", SOLVIZA.Core.FilePath.Profiles_Config, sn);
+            string FilePath = string.Format("{0}/ChannelSettings/CurrentOutput/{1}.config", SOLVIZA.Core.FilePath.Profiles_Config, sn);
 
             if (!File.Exists(FilePath))
             {

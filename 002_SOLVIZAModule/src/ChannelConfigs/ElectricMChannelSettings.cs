@@ -190,7 +190,7 @@ namespace SOLVIZA.Module.ChannelConfigs
         protected static bool LoadProfile(BaseChannel channel, out ElectricMChannelSettings config)
         {
             // There is one profile per function type, under the EM folder.
-            string FilePath = string.Format("{0}\\ChannelSettings\\EM\\{1}.config", SOLVIZA.Core.FilePath.Profiles_Config, channel.FunctionType.ToString());
+            string FilePath = string.Format("{0}/ChannelSettings/EM/{1}.config", SOLVIZA.Core.FilePath.Profiles_Config, channel.FunctionType.ToString());
             // Defaults are assigned first, so the out value is set even when an exception is
             // caught.
             config = new ElectricMChannelSettings(channel);
@@ -236,7 +236,7 @@ namespace SOLVIZA.Module.ChannelConfigs
         //保存配置文件
         public static bool SaveProfile(SOLVIZA.Module.Base.FunctionType funcType, ElectricMChannelSettings config)
         {
-            string FilePath = string.Format("{0}\\ChannelSettings\\EM\\{1}.config", SOLVIZA.Core.FilePath.Profiles_Config, funcType.ToString());
+            string FilePath = string.Format("{0}/ChannelSettings/EM/{1}.config", SOLVIZA.Core.FilePath.Profiles_Config, funcType.ToString());
 
             if (!File.Exists(FilePath))
             {

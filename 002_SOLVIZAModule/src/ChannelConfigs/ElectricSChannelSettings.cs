@@ -174,7 +174,7 @@ namespace SOLVIZA.Module.ChannelConfigs
         /// <returns>配置文件读取成功返回TRUE，否则返回FALSE</returns>
         protected static bool LoadProfile(BaseChannel channel, out ElectricSChannelSettings config)
         {
-            string strPath = string.Format("{0}\\ChannelSettings\\ES\\{1}.config", FilePath.Profiles_Config, channel.FunctionType);
+            string strPath = string.Format("{0}/ChannelSettings/ES/{1}.config", FilePath.Profiles_Config, channel.FunctionType);
             // Set before the try, so the out value holds the channel defaults whenever reading or
             // parsing throws.
             config = new ElectricSChannelSettings(channel);
@@ -224,7 +224,7 @@ namespace SOLVIZA.Module.ChannelConfigs
         public static bool SaveProfile(FunctionType funcType, ElectricSChannelSettings config)
         {
             // Same path as LoadProfile, and the directory must already exist.
-            string strPath = string.Format("{0}\\ChannelSettings\\ES\\{1}.config", FilePath.Profiles_Config, funcType);
+            string strPath = string.Format("{0}/ChannelSettings/ES/{1}.config", FilePath.Profiles_Config, funcType);
             // File.Create is outside the try, so a failure here throws to the caller instead of
             // returning false.
             if (!File.Exists(strPath))

@@ -57,7 +57,7 @@ namespace SOLVIZA.Module.ChannelConfigs
         {
             // Same folder as the general file. Only the extension differs, and sn selects the
             // device.
-            string confFileName = string.Format("{0}\\ChannelSettings\\Pressure\\{1}.Advancedconfig", FilePath.Profiles_Config, sn);
+            string confFileName = string.Format("{0}/ChannelSettings/Pressure/{1}.Advancedconfig", FilePath.Profiles_Config, sn);
             config = new PressureChannelSettingAdvanced(channel);
             try
             {
@@ -99,7 +99,7 @@ namespace SOLVIZA.Module.ChannelConfigs
 
         internal static bool SaveProfile(string sn, PressureChannelSettingAdvanced config)
         {
-            string confFilePath = string.Format("{0}\\ChannelSettings\\Pressure\\{1}.Advancedconfig", FilePath.Profiles_Config, sn);
+            string confFilePath = string.Format("{0}/ChannelSettings/Pressure/{1}.Advancedconfig", FilePath.Profiles_Config, sn);
             try
             {
                 if (!File.Exists(confFilePath))

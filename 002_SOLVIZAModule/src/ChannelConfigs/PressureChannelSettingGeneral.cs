@@ -52,7 +52,7 @@ namespace SOLVIZA.Module.ChannelConfigs
         {
             // The file is <Profiles_Config>\ChannelSettings\Pressure\<sn>.generalconfig, one per
             // device serial number.
-            string confFileName = string.Format("{0}\\ChannelSettings\\Pressure\\{1}.generalconfig", FilePath.Profiles_Config, sn);
+            string confFileName = string.Format("{0}/ChannelSettings/Pressure/{1}.generalconfig", FilePath.Profiles_Config, sn);
             config = new PressureChannelSettingGeneral(channel);
             try
             {
@@ -94,7 +94,7 @@ namespace SOLVIZA.Module.ChannelConfigs
 
         internal static bool SaveProfile(string sn, PressureChannelSettingGeneral config)
         {
-            string confFilePath = string.Format("{0}\\ChannelSettings\\Pressure\\{1}.generalconfig", FilePath.Profiles_Config, sn);
+            string confFilePath = string.Format("{0}/ChannelSettings/Pressure/{1}.generalconfig", FilePath.Profiles_Config, sn);
             try
             {
                 if (!File.Exists(confFilePath))

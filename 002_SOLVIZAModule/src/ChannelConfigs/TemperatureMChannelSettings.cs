@@ -167,7 +167,7 @@ namespace SOLVIZA.Module.ChannelConfigs
 
         protected static bool LoadProfile(SOLVIZA.Module.BaseChannels.BaseChannel channel, out TemperatureMChannelSettings config)
         {
-            string path = string.Format("{0}\\ChannelSettings\\TM\\{1}.config", FilePath.Profiles_Config, channel.FunctionType.ToString());
+            string path = string.Format("{0}/ChannelSettings/TM/{1}.config", FilePath.Profiles_Config, channel.FunctionType.ToString());
             config = new TemperatureMChannelSettings(channel);
             try
             {
@@ -205,7 +205,7 @@ namespace SOLVIZA.Module.ChannelConfigs
 
         public static bool SaveProfile(FunctionType funcType, TemperatureMChannelSettings config)
         {
-            string path = string.Format("{0}\\ChannelSettings\\TM\\{1}.config", FilePath.Profiles_Config, funcType.ToString());
+            string path = string.Format("{0}/ChannelSettings/TM/{1}.config", FilePath.Profiles_Config, funcType.ToString());
 
             if (!File.Exists(path))
                 File.Create(path).Close();

@@ -169,7 +169,7 @@ namespace SOLVIZA.Module.ChannelConfigs
         protected static bool LoadProfile(BaseChannel channel, out TemperatureSChannelSettings config)
         {
             // There is one profile per function type, under the TS folder.
-            string FilePath = string.Format("{0}\\ChannelSettings\\TS\\{1}.config", SOLVIZA.Core.FilePath.Profiles_Config, channel.FunctionType.ToString());
+            string FilePath = string.Format("{0}/ChannelSettings/TS/{1}.config", SOLVIZA.Core.FilePath.Profiles_Config, channel.FunctionType.ToString());
             // Defaults are assigned first, so the caller gets them if an exception is caught
             // below.
             config = new TemperatureSChannelSettings(channel);
@@ -219,7 +219,7 @@ namespace SOLVIZA.Module.ChannelConfigs
         //保存配置文件
         public static bool SaveProfile(SOLVIZA.Module.Base.FunctionType funcType, TemperatureSChannelSettings config)
         {
-            string FilePath = string.Format("{0}\\ChannelSettings\\TS\\{1}.config", SOLVIZA.Core.FilePath.Profiles_Config, funcType.ToString());
+            string FilePath = string.Format("{0}/ChannelSettings/TS/{1}.config", SOLVIZA.Core.FilePath.Profiles_Config, funcType.ToString());
 
             if (!File.Exists(FilePath))
             {

@@ -123,7 +123,7 @@ namespace SOLVIZA.UI.Components.Components
             this.ucTitleBar.RightButton.Image = SOLVIZA.Resources.ImagesManager.General.Ok;
             this.ucTitleBar.Title = StringsManager.GetString("Custom_Units");
 
-            profile = new iProfile(String.Format(@"{0}\CustomUnit.config", FilePath.Profiles_Config));
+            profile = new iProfile(String.Format(@"{0}/CustomUnit.config", FilePath.Profiles_Config));
             // Missing keys fall back to the defaults below. double.Parse and int.Parse use the
             // current culture and throw on malformed stored text.
             customUnits = PressureUnit.LoadCustomUnits(profile);

@@ -42,7 +42,7 @@ namespace SOLVIZA.Core.Settings
                 // No lock here. The first use comes from the static constructor, which the runtime
                 // runs once.
                 if (_profile == null)
-                    _profile = new iProfile(string.Format("{0}\\{1}", FilePath.Profiles_Config, "ChannelOverRangeLimit.Config"));
+                    _profile = new iProfile(string.Format("{0}/{1}", FilePath.Profiles_Config, "ChannelOverRangeLimit.Config"));
 
                 return _profile;
             }

@@ -38,7 +38,7 @@ namespace SOLVIZA.Core.Settings
                     {
                         if (_profile == null)
                         {
-                            _profile = new iProfile(string.Format("{0}\\{1}", FilePath.Profiles_Config, "SerialClientConfig.config"));
+                            _profile = new iProfile(string.Format("{0}/{1}", FilePath.Profiles_Config, "SerialClientConfig.config"));
                         }
                     }
                 }

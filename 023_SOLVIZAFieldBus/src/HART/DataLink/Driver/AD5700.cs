@@ -87,7 +87,7 @@ namespace SOLVIZA.Fieldbus.HART.DataLink.Driver
         private Timer burstIntervelTimer = null;
         private SerialPort Hart = new SerialPort();
 
-        const string SysIRQInitTraceFilepath = "\\AD5700.irq";
+        const string SysIRQInitTraceFilepath = "AD5700.irq";
 
         public string GetVersion()
         {
