@@ -63,12 +63,13 @@ namespace SOLVIZA.Tests
         }
 
         /// <summary>The answer lines read at the PC's end of the cable.</summary>
-        private static BlockingCollection<string> ReadAnswers()
+        private static BlockingCollection<string> ReadAnswers(string link = null)
         {
+            link = link ?? Link;
             BlockingCollection<string> answers = new BlockingCollection<string>();
             new Thread(delegate()
             {
-                using (StreamReader reader = new StreamReader(new FileStream(Link, FileMode.Open, FileAccess.Read, FileShare.ReadWrite, 1)))
+                using (StreamReader reader = new StreamReader(new FileStream(link, FileMode.Open, FileAccess.Read, FileShare.ReadWrite, 1)))
                 {
                     string text;
                     while ((text = reader.ReadLine()) != null)
@@ -88,6 +89,13 @@ namespace SOLVIZA.Tests
                 Thread.Sleep(100);
             }
             return true;
+        }
+
+        /// <summary>Whether the home screen shows its calibrator screen.</summary>
+        private static bool CalibratorShown()
+        {
+            Form form = (Form)typeof(MainForm).GetField("CalibratorForm", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Home);
+            return form != null && OnHome(() => form.Visible);
         }
 
         /// <summary>Whether the home screen holds its calibrator screen open.</summary>
@@ -123,6 +131,12 @@ namespace SOLVIZA.Tests
             try
             {
                 Assert.True(WaitFor(() => (bool)warned.GetValue(Home), 30000));
+                // The warning popup is answered, as its OK button does.
+                var popups = (System.Collections.IDictionary)typeof(SOLVIZA.UI.Components.PopupForms.GlobalPopupManager)
+                    .GetField("_PopupDic", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+                Assert.True(WaitFor(() => popups.Values.OfType<SOLVIZA.UI.Components.PopupForms.IMessagePopup>().Any(), 10000));
+                foreach (var popup in popups.Values.OfType<SOLVIZA.UI.Components.PopupForms.IMessagePopup>().ToList())
+                    popup.Invoke(new Action(delegate { popup.Result = DialogResult.OK; }));
             }
             finally
             {
@@ -143,20 +157,100 @@ namespace SOLVIZA.Tests
             Assert.True(WaitFor(() => !CalibratorOpen(), 10000));
             ucButton calibrator = tiles.First(t => t.BindingObject.GetType().FullName == "SOLVIZA.App.Calibrator.CalibratorApp");
             Home.BeginInvoke(new Action(delegate { ((IApplication)calibrator.BindingObject).Open(); }));
-            Assert.True(WaitFor(() => CalibratorOpen(), 20000));
+            Assert.True(WaitFor(() => CalibratorShown(), 20000));
             Send("MODE:CALIbrator 0");
             Assert.True(WaitFor(() => !CalibratorOpen(), 10000));
+        }
+
+        [Fact]
+        public void TheHomeScreensHartButtonsOpenTheCommunicatorAndTheAutomaticMode()
+        {
+            Assert.True(WaitFor(() => !CalibratorOpen(), 10000));
+            SOLVIZA.Module.Base.FunctionType measured = SOLVIZA.UI.Base.CalibratorChannelSettings.MChannelType;
+            foreach (var button in new[] { new { Handler = "btnCommunicatorDD_Tapped", Form = "SDCMainHomeForm" }, new { Handler = "btnCalDD_Tapped", Form = "ucCalDDForm" } })
+            {
+                MethodInfo tapped = typeof(MainForm).GetMethod(button.Handler, BindingFlags.NonPublic | BindingFlags.Instance);
+                Home.BeginInvoke(new Action(delegate { tapped.Invoke(Home, new object[] { null, EventArgs.Empty }); }));
+                Form form = null;
+                Assert.True(WaitFor(() => (form = OnHome(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == button.Form && f.Visible))) != null, 20000), button.Form);
+                Home.Invoke(new Action(delegate { form.DialogResult = DialogResult.Cancel; }));
+                Assert.True(WaitFor(() => OnHome(() => !form.Visible), 10000));
+            }
+            // The HART modes leave the HART channel as the measure board's and as the calibrator's
+            // saved choice (settings the other tests start from): both as they were.
+            Assert.True(SOLVIZA.Module.ElectricM.ElectricityM.Entity.LoadChannel(SOLVIZA.Module.Base.FunctionType.Current));
+            SOLVIZA.UI.Base.CalibratorChannelSettings.MChannelType = measured;
+        }
+
+        [Fact]
+        public void ShuttingDownCountsDownForConfirmationAndCanBeCancelled()
+        {
+            Exception error = null;
+            Thread shutdown = new Thread(delegate() { try { SOLVIZA.Core.Power.PowerManager.PowerOffTimerCallback(null); } catch (Exception e) { error = e; } }) { IsBackground = true };
+            shutdown.Start();
+            Form form = null;
+            FieldInfo shown = typeof(PowerOffWaitingForm).GetField("_powerOffOrWakeUpForm", BindingFlags.NonPublic | BindingFlags.Static);
+            Assert.True(WaitFor(() => (form = (Form)shown.GetValue(null)) != null && OnHome(() => form.Visible), 10000), error == null ? "not shown" : error.ToString());
+            string first = OnHome(() => Texts(form).FirstOrDefault(t => t.Length > 0 && t.All(char.IsDigit)));
+            Assert.True(WaitFor(() => OnHome(() => Texts(form).Any(t => t.Length > 0 && t.All(char.IsDigit) && int.Parse(t) < int.Parse(first ?? "20"))), 5000));
+            MethodInfo cancel = typeof(PowerOffWaitingForm).GetMethod("btnCancel_Tapped", BindingFlags.NonPublic | BindingFlags.Instance);
+            Home.Invoke(new Action(delegate { cancel.Invoke(form, new object[] { null, EventArgs.Empty }); }));
+            Assert.True(shutdown.Join(10000));
+        }
+
+        private static System.Collections.Generic.IEnumerable<string> Texts(Control control)
+        {
+            return new[] { control.Text }.Concat(control.Controls.Cast<Control>().SelectMany(Texts));
         }
 
         [Fact]
         public void TheCalibratorOverUsbOpensMeasuresAndCloses()
         {
             Send("MODE:CALIbrator 1");
-            Assert.True(WaitFor(() => CalibratorOpen(), 20000));
-            Assert.Equal("DCmA", Send("CALibrator:MEASure:FUNCtion?"));
+            Assert.True(WaitFor(() => CalibratorShown(), 20000));
+            // The measure panel's function (the last one chosen, kept in the settings).
+            Assert.NotEmpty(Send("CALibrator:MEASure:FUNCtion?"));
             Assert.Equal("0,\"No error\"", Send("SYSTem:ERRor?"));
             Send("MODE:CALIbrator 0");
             Assert.True(WaitFor(() => !CalibratorOpen(), 10000));
+        }
+
+        [Fact]
+        public void TheDataManagerAndTheLiveDataAnswerOverUsb()
+        {
+            int count;
+            Assert.True(int.TryParse(Send("DATamanager:COUNt?"), out count));
+            string[] live = Send("DATA:LIVe?").Split(',');
+            Assert.Equal(2, live.Length);
+            Assert.NotEmpty(Convert.FromBase64String(live[1]));
+            Assert.Equal("0,\"No error\"", Send("SYSTem:ERRor?"));
+        }
+
+        [Fact]
+        public void APhoneConnectedOverBleIsAnswered()
+        {
+            Send("SYSTem:BLUEtooth:STATe 1");
+            Assert.True(WaitFor(() => Devices.Ble.Advertising, 20000));
+            string ble = Path.GetFullPath("program-ble");
+            BlockingCollection<string> answers = ReadAnswers(ble);
+            using (FileStream phone = new FileStream(ble, FileMode.Open, FileAccess.Write, FileShare.ReadWrite, 1))
+            {
+                string answer;
+                Action<string> write = delegate(string line)
+                {
+                    byte[] bytes = Encoding.ASCII.GetBytes(line + "\n");
+                    phone.Write(bytes, 0, bytes.Length);
+                    phone.Flush();
+                };
+                // The first line connects the phone; the program asks it for its code first.
+                write("*IDN?");
+                Assert.True(answers.TryTake(out answer, 10000) && answer == "CODE?", answer);
+                write("@");
+                Thread.Sleep(1000);
+                write("*IDN?");
+                Assert.True(answers.TryTake(out answer, 10000), "no answer over BLE");
+                Assert.StartsWith(SOLVIZA.Core.Settings.SOLVIZAHost.Name + ",", answer);
+            }
         }
 
         [Fact]
