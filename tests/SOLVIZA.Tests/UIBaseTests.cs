@@ -12,6 +12,8 @@ using SOLVIZA.Core;
 using SOLVIZA.Core.Settings;
 using SOLVIZA.Module.Pressure;
 using SOLVIZA.Module.Base;
+using SOLVIZA.Module.Common;
+using XmasCE.Application.Core;
 using SOLVIZA.Module.ElectricM;
 using SOLVIZA.Module.ElectricS;
 using SOLVIZA.Resources.Themes;
@@ -36,7 +38,7 @@ namespace SOLVIZA.Tests
         private static readonly MeasureBoardSim MeasureBoard = new MeasureBoardSim();
         private static readonly SourceBoardSim SourceBoard = new SourceBoardSim();
         private static readonly ModuleSim PortA = new ModuleSim("COM5", ModuleKind.Pressure);
-        private static readonly ModuleSim PortB = new ModuleSim("COM6", ModuleKind.None);
+        private static readonly ModuleSim PortB = new ModuleSim("COM6", ModuleKind.CurrentClamp);
         private static readonly bool Started = Start();
 
         private static bool Start()
@@ -46,6 +48,7 @@ namespace SOLVIZA.Tests
             // status bar handed to each form that becomes active.
             SOLVIZAHost.SelmetraEnable = false;
             SOLVIZAHost.PressureEnable = true;
+            SOLVIZAHost.CurrentClampEnable = true;
             ExternalModules.Entity.Start();
             ucForm.OnucFormActivated = form =>
             {
@@ -118,6 +121,8 @@ namespace SOLVIZA.Tests
         private static void WithPanels(Action<ucMeasure, ucSource> script)
         {
             Assert.True(Started, "EM " + ElectricityM.Entity.ModuleStatus + ", ES " + ElectricityS.Entity.ModuleStatus);
+            // The calibrator keeps the channels picked in its settings file: they are put back.
+            FunctionType measured = CalibratorChannelSettings.MChannelType, sourced = CalibratorChannelSettings.SChannelType;
             ChannelManager.Entity.Mode = ManagerMode.Measure;
             using (ucThreadForm form = new ucThreadForm())
             {
@@ -131,7 +136,14 @@ namespace SOLVIZA.Tests
                 {
                     try
                     {
-                        Thread.Sleep(1000);
+                        // The mode's start stops the source's outputs (more than once when
+                        // retried): the script begins once the board has had no telegram for 1.5 s.
+                        int count = -1;
+                        for (int i = 0; i < 8 && count != SourceBoard.Outputs.Count; i++)
+                        {
+                            count = SourceBoard.Outputs.Count;
+                            Thread.Sleep(1500);
+                        }
                         // Activated as Windows CE activates a dialog it shows (Xvfb has no window
                         // manager to do it).
                         form.Invoke((MethodInvoker)delegate
@@ -155,6 +167,8 @@ namespace SOLVIZA.Tests
                 measure.SafeDispose();
                 source.SafeDispose();
                 ChannelManager.Entity.Mode = ManagerMode.Normal;
+                CalibratorChannelSettings.MChannelType = measured;
+                CalibratorChannelSettings.SChannelType = sourced;
                 if (failure != null)
                     throw new Exception("script", failure);
             }
@@ -187,7 +201,8 @@ namespace SOLVIZA.Tests
                 Thread.Sleep(300);
                 UILibsTests.Type(box, "12.5", false);
                 UILibsTests.Tap(UILibsTests.All<ucTitleBar>(box).First().RightButton, false);
-                Assert.True(SourceBoardTests.WaitFor(() => SourceBoard.Outputs.Last().Target == 12.5f, 5000));
+                Assert.True(SourceBoardTests.WaitFor(() => SourceBoard.Outputs.Last().Target == 12.5f, 5000),
+                    "sent " + string.Join(",", SourceBoard.Outputs.Select(o => o.Target)));
                 Assert.True(SourceBoardTests.WaitFor(() => Math.Abs(source.CurrentChannel.PV.Value - 12.5) < 1e-6, 5000), "PV " + source.CurrentChannel.PV.Value);
 
                 UILibsTests.Tap(Field<Control>(source, "btnMenu"), false);
@@ -242,7 +257,7 @@ namespace SOLVIZA.Tests
                         shown = UILibsTests.All<ucRuningInfoButton>(centre).Where(c => c.Visible).Select(c => c.UnitText + " " + c.ValueText).ToArray();
                     });
                     Assert.Contains(shown, t => t.StartsWith(DateTime.Now.ToString("yyyy-MM-dd")));
-                    Assert.Contains(shown, t => t.StartsWith("kPa ") && double.Parse(t.Substring(4)) == 101.5);
+                    Assert.Contains(shown, t => t.StartsWith("kPa ") && double.Parse(t.Substring(4)) == ExternalModules.Entity.ExtPA.PV.Value);
                 }
                 finally
                 {
@@ -280,9 +295,33 @@ namespace SOLVIZA.Tests
         }
 
         [Fact]
+        public void TheClampSelfCalibrationShowsTheClampsStoredCalibration()
+        {
+            var clamp = ExternalModules.Entity.ExtCCB;
+            Assert.True(SourceBoardTests.WaitFor(() => clamp.IsOnline, 15000), "B " + clamp.ModuleStatus);
+            // A calibration kept in the clamp for its current range (the user's data, type 70).
+            Assert.True(clamp.CClampCommands.SetCalibrationData(CalibrationRole.COMMISSIONING,
+                new CalibrationData(clamp.CurrentRange, 70, 2, new float[] { -20f, 20f }, new float[] { -19.99f, 20.01f }, new DateTime(2026, 12, 1))));
+            using (var form = new SOLVIZA.UI.Base.SelfCalibration.CurrentClampSelfCalibratorForm(CalibrationRole.COMMISSIONING, clamp))
+            {
+                ShowWith(form, () =>
+                {
+                    string[] cells = null;
+                    form.Invoke((MethodInvoker)delegate
+                    {
+                        ucTable table = Field<ucTable>(form, "tbResult");
+                        cells = table.Rows.SelectMany(r => r.Select(c => c.Text)).ToArray();
+                    });
+                    Assert.Equal(new[] { "-20.000", "-19.990", "20.000", "20.010" }, cells);
+                });
+            }
+        }
+
+        [Fact]
         public void TheLiveDataCarriesTheChannelsOfTheChannelManager()
         {
             Assert.True(Started);
+            FunctionType measured = CalibratorChannelSettings.MChannelType;
             ChannelManager.Entity.Mode = ManagerMode.Measure;
             try
             {
@@ -292,8 +331,8 @@ namespace SOLVIZA.Tests
                 // As DATA:LIVe? answers it: the protobuf bytes of a new Livedata.
                 byte[] answer = new SOLVIZA.RemoteLink.Serialization.ProtobufSerializer().Serialize(new SOLVIZA.RemoteLink.Livedata());
                 var read = new SOLVIZA.RemoteLink.Serialization.ProtobufSerializer().Deserialize<SOLVIZA.RemoteLink.Livedata>(answer);
-                var measured = Assert.IsType<SOLVIZA.RemoteLink.LDEle_Channel>(read.ElectricM.Data);
-                Assert.Equal(3.5, measured.PV.Value);
+                var channel = Assert.IsType<SOLVIZA.RemoteLink.LDEle_Channel>(read.ElectricM.Data);
+                Assert.Equal(3.5, channel.PV.Value);
                 Assert.Equal(ChannelManager.Entity.CurrentChannels[0].FunctionType, read.MeasureType);
                 Assert.Equal(ChannelManager.Entity.CurrentChannels[1].FunctionType, read.SourceType);
                 Assert.Equal(ManagerMode.Calibrator, read.APPType);
@@ -301,6 +340,7 @@ namespace SOLVIZA.Tests
             finally
             {
                 ChannelManager.Entity.Mode = ManagerMode.Normal;
+                CalibratorChannelSettings.MChannelType = measured;
             }
         }
 
