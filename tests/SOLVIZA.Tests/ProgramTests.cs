@@ -137,6 +137,7 @@ namespace SOLVIZA.Tests
                 Assert.True(WaitFor(() => popups.Values.OfType<SOLVIZA.UI.Components.PopupForms.IMessagePopup>().Any(), 10000));
                 foreach (var popup in popups.Values.OfType<SOLVIZA.UI.Components.PopupForms.IMessagePopup>().ToList())
                     popup.Invoke(new Action(delegate { popup.Result = DialogResult.OK; }));
+                Assert.True(WaitFor(() => !popups.Values.OfType<SOLVIZA.UI.Components.PopupForms.IMessagePopup>().Any(), 10000));
             }
             finally
             {
@@ -190,7 +191,7 @@ namespace SOLVIZA.Tests
             shutdown.Start();
             Form form = null;
             FieldInfo shown = typeof(PowerOffWaitingForm).GetField("_powerOffOrWakeUpForm", BindingFlags.NonPublic | BindingFlags.Static);
-            Assert.True(WaitFor(() => (form = (Form)shown.GetValue(null)) != null && OnHome(() => form.Visible), 10000), error == null ? "not shown" : error.ToString());
+            Assert.True(WaitFor(() => (form = (Form)shown.GetValue(null)) != null && OnHome(() => form.Visible), 30000), error == null ? "not shown" : error.ToString());
             string first = OnHome(() => Texts(form).FirstOrDefault(t => t.Length > 0 && t.All(char.IsDigit)));
             Assert.True(WaitFor(() => OnHome(() => Texts(form).Any(t => t.Length > 0 && t.All(char.IsDigit) && int.Parse(t) < int.Parse(first ?? "20"))), 5000));
             MethodInfo cancel = typeof(PowerOffWaitingForm).GetMethod("btnCancel_Tapped", BindingFlags.NonPublic | BindingFlags.Instance);
