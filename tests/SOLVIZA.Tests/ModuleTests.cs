@@ -36,31 +36,19 @@ namespace SOLVIZA.Tests
             return true;
         }
 
-        private static bool WaitFor(Func<bool> condition, int milliseconds)
-        {
-            Stopwatch watch = Stopwatch.StartNew();
-            while (!condition())
-            {
-                if (watch.ElapsedMilliseconds > milliseconds)
-                    return false;
-                Thread.Sleep(50);
-            }
-            return true;
-        }
-
         /// <summary>Port A's pressure module, online and showing kPa, with the stand-in at the reading.</summary>
         private static PressureModule PressureOnA(double kPa)
         {
             PortA.Pressure = kPa;
             PressureModule pm = ExternalModules.Entity.ExtPA;
-            Assert.True(WaitFor(() => pm.ModuleStatus == ModuleStatus.Online, 15000), "status " + pm.ModuleStatus);
+            Assert.True(SourceBoardTests.WaitFor(() => pm.ModuleStatus == ModuleStatus.Online, 15000), "status " + pm.ModuleStatus);
             Assert.True(pm.SetUnit(PressureUnit.kPa));
             return pm;
         }
 
         private static void WaitForPV(PressureModule pm, double value)
         {
-            Assert.True(WaitFor(() => Math.Abs(pm.PV.Value - value) < 1e-6, 5000), "PV " + pm.PV.Value + " " + pm.PV.Unit);
+            Assert.True(SourceBoardTests.WaitFor(() => Math.Abs(pm.PV.Value - value) < 1e-6, 5000), "PV " + pm.PV.Value + " " + pm.PV.Unit);
         }
 
         [Fact]
@@ -69,7 +57,7 @@ namespace SOLVIZA.Tests
             PressureModule pm = PressureOnA(123.4);
             Assert.Equal(FunctionType.ExternalPressureModuleA, ExternalModules.Entity.ExtA_Online_Type);
             Assert.True(pm.SetUnit(PressureUnit.bar));
-            Assert.True(WaitFor(() => Math.Abs(pm.PV.Value - 1.234) < 1e-6, 5000), "PV " + pm.PV.Value + " " + pm.PV.Unit);
+            Assert.True(SourceBoardTests.WaitFor(() => Math.Abs(pm.PV.Value - 1.234) < 1e-6, 5000), "PV " + pm.PV.Value + " " + pm.PV.Unit);
         }
 
         [Fact]
@@ -120,7 +108,7 @@ namespace SOLVIZA.Tests
             string date;
             Assert.True(commands.GetCalDate(pm.Model, pm.SWVersion, CalibrationRole.User, out date));
             Assert.Equal("2026-12-18", date);
-            Assert.True(WaitFor(() => Math.Abs(pm.PV.Value - (100 - 0.5) * 700 / 692.5) < 1e-3, 5000), "PV " + pm.PV.Value);
+            Assert.True(SourceBoardTests.WaitFor(() => Math.Abs(pm.PV.Value - (100 - 0.5) * 700 / 692.5) < 1e-3, 5000), "PV " + pm.PV.Value);
 
             Assert.True(commands.Restore(pm.Model, pm.SWVersion, CalibrationRole.User));
             Assert.True(commands.GetCalState(out manufacturer, out user, out count));
@@ -208,10 +196,10 @@ namespace SOLVIZA.Tests
         {
             PressureModule pm = PressureOnA(200);
             pm.ChannelSettings.StableConfig = new StableConfig(true, PressureUnit.kPa.Id, 1, 0.5);
-            Assert.True(WaitFor(() => pm.Stabled, 6000));
+            Assert.True(SourceBoardTests.WaitFor(() => pm.Stabled, 6000));
             PortA.Pressure = 300;
-            Assert.True(WaitFor(() => !pm.Stabled, 3000));
-            Assert.True(WaitFor(() => pm.Stabled, 6000));
+            Assert.True(SourceBoardTests.WaitFor(() => !pm.Stabled, 3000));
+            Assert.True(SourceBoardTests.WaitFor(() => pm.Stabled, 6000));
             pm.ChannelSettings.StableConfig = new StableConfig(false, PressureUnit.kPa.Id, 1, 0.5);
         }
 
@@ -220,11 +208,11 @@ namespace SOLVIZA.Tests
         {
             PortB.Kind = ModuleKind.Pressure;
             PressureModule pm = ExternalModules.Entity.ExtPB;
-            Assert.True(WaitFor(() => pm.IsOnline, 15000));
+            Assert.True(SourceBoardTests.WaitFor(() => pm.IsOnline, 15000));
             Assert.True(ExternalModules.Entity.ExtB_Online);
 
             PortB.Kind = ModuleKind.None;
-            Assert.True(WaitFor(() => pm.ModuleStatus == ModuleStatus.UnDefine, 10000), "status " + pm.ModuleStatus);
+            Assert.True(SourceBoardTests.WaitFor(() => pm.ModuleStatus == ModuleStatus.UnDefine, 10000), "status " + pm.ModuleStatus);
             Assert.False(pm.IsOnline);
             Assert.False(ExternalModules.Entity.ExtB_Online);
             Assert.Equal(FunctionType.Unknown, ExternalModules.Entity.ExtB_Online_Type);
@@ -236,14 +224,14 @@ namespace SOLVIZA.Tests
             PortB.Current = 12.5;
             PortB.Kind = ModuleKind.CurrentClamp;
             var clamp = ExternalModules.Entity.ExtCCB;
-            Assert.True(WaitFor(() => clamp.ModuleStatus == ModuleStatus.Online, 15000), "status " + clamp.ModuleStatus);
+            Assert.True(SourceBoardTests.WaitFor(() => clamp.ModuleStatus == ModuleStatus.Online, 15000), "status " + clamp.ModuleStatus);
             Assert.Equal(FunctionType.ExternalCurrentClampB, ExternalModules.Entity.ExtB_Online_Type);
-            Assert.True(WaitFor(() => Math.Abs(clamp.PV.Value - 12.5) < 1e-6, 5000), "PV " + clamp.PV.Value + " " + clamp.PV.Unit);
+            Assert.True(SourceBoardTests.WaitFor(() => Math.Abs(clamp.PV.Value - 12.5) < 1e-6, 5000), "PV " + clamp.PV.Value + " " + clamp.PV.Unit);
             Assert.Equal(12.5, clamp.SensorRawVar.Value, 6);
 
             // The zero, a calibration of the range and the refresh rate are kept and change what it reports.
             Assert.True(clamp.Zero());
-            Assert.True(WaitFor(() => Math.Abs(clamp.PV.Value) < 1e-6, 5000), "PV " + clamp.PV.Value);
+            Assert.True(SourceBoardTests.WaitFor(() => Math.Abs(clamp.PV.Value) < 1e-6, 5000), "PV " + clamp.PV.Value);
             Assert.True(clamp.CancelZero());
             var written = new CalibrationData(clamp.CurrentRange, 0, 2, new float[] { 4, 20 }, new float[] { 4, 19.6f }, new DateTime(2026, 12, 18));
             Assert.True(clamp.CClampCommands.SetCalibrationData(CalibrationRole.User, written));
@@ -251,16 +239,16 @@ namespace SOLVIZA.Tests
             Assert.True(clamp.CClampCommands.GetCalibrationData(CalibrationRole.User, clamp.CurrentRange, out read));
             Assert.Equal(written.ActualsPoints, read.ActualsPoints);
             double calibrated = 4 + (12.5 - 4) * 16 / 15.6;
-            Assert.True(WaitFor(() => Math.Abs(clamp.PV.Value - calibrated) < 1e-4, 5000), "PV " + clamp.PV.Value);
+            Assert.True(SourceBoardTests.WaitFor(() => Math.Abs(clamp.PV.Value - calibrated) < 1e-4, 5000), "PV " + clamp.PV.Value);
             Assert.True(clamp.CClampCommands.ClearCalibrationData(CalibrationRole.User, clamp.CurrentRange));
             Assert.False(clamp.CClampCommands.GetCalibrationData(CalibrationRole.User, clamp.CurrentRange, out read));
-            Assert.True(WaitFor(() => Math.Abs(clamp.PV.Value - 12.5) < 1e-6, 5000), "PV " + clamp.PV.Value);
+            Assert.True(SourceBoardTests.WaitFor(() => Math.Abs(clamp.PV.Value - 12.5) < 1e-6, 5000), "PV " + clamp.PV.Value);
             byte period, count;
             Assert.True(clamp.CClampCommands.SetDataRefreshRate(5, 3));
             Assert.True(clamp.CClampCommands.GetDataRefreshRate(out period, out count));
             Assert.Equal(new byte[] { 5, 3 }, new[] { period, count });
             PortB.Kind = ModuleKind.None;
-            Assert.True(WaitFor(() => clamp.ModuleStatus != ModuleStatus.Online, 10000));
+            Assert.True(SourceBoardTests.WaitFor(() => clamp.ModuleStatus != ModuleStatus.Online, 10000));
         }
 
         [Fact]
@@ -268,15 +256,15 @@ namespace SOLVIZA.Tests
         {
             PortB.Kind = ModuleKind.CurrentOutput;
             CurrentOutputModule cop = ExternalModules.Entity.ExtCOB;
-            Assert.True(WaitFor(() => cop.ModuleStatus == ModuleStatus.Online, 15000), "status " + cop.ModuleStatus);
+            Assert.True(SourceBoardTests.WaitFor(() => cop.ModuleStatus == ModuleStatus.Online, 15000), "status " + cop.ModuleStatus);
             int before = PortB.Outputs.Count;
 
             StepConfig config = new StepConfig { DwellTimeSeconds = 1, Stroke = Stroke.NUp, CycleTime = 1, UnitID = ElectricUnit.mA.Id };
             Assert.True(cop.OutputManagerEntity.SetAutoStepManager(config, new List<double> { 4, 12, 20 }, cop));
-            Assert.True(WaitFor(() => PortB.Outputs.Count - before >= 3, 10000), "outputs " + string.Join(",", PortB.Outputs));
+            Assert.True(SourceBoardTests.WaitFor(() => PortB.Outputs.Count - before >= 3, 10000), "outputs " + string.Join(",", PortB.Outputs));
             Assert.Equal(new float[] { 4, 12, 20 }, PortB.Outputs.Skip(before).Take(3).ToArray());
             // After the last point the auto step pauses on it.
-            Assert.True(WaitFor(() => cop.OutputManagerEntity.Type == SOLVIZA.Module.Output.OutputType.AutoStepPause, 5000));
+            Assert.True(SourceBoardTests.WaitFor(() => cop.OutputManagerEntity.Type == SOLVIZA.Module.Output.OutputType.AutoStepPause, 5000));
             cop.OutputManagerEntity.StopAutoStep();
             PortB.Kind = ModuleKind.None;
         }
@@ -286,7 +274,7 @@ namespace SOLVIZA.Tests
         {
             PortB.Kind = ModuleKind.CurrentOutput;
             CurrentOutputModule cop = ExternalModules.Entity.ExtCOB;
-            Assert.True(WaitFor(() => cop.ModuleStatus == ModuleStatus.Online, 15000), "status " + cop.ModuleStatus);
+            Assert.True(SourceBoardTests.WaitFor(() => cop.ModuleStatus == ModuleStatus.Online, 15000), "status " + cop.ModuleStatus);
             // 20 mA asked put out 20.4 mA: the module now asks less to put out the target.
             var written = new CalibrationData(0, 0, 2, new float[] { 4, 20 }, new float[] { 4, 20.4f }, new DateTime(2026, 12, 18));
             Assert.True(cop.Commands.SetCalibrationData(CalibrationRole.Factory, written));
@@ -295,12 +283,12 @@ namespace SOLVIZA.Tests
             Assert.Equal(written.CalibrationPoints, read.CalibrationPoints);
             Assert.True(cop.StartOutput(12));
             double output = 4 + (12 - 4) * 16 / 16.4;
-            Assert.True(WaitFor(() => Math.Abs(PortB.Output - output) < 1e-4 && Math.Abs(cop.PV.Value - output) < 1e-4, 5000), "PV " + cop.PV.Value);
+            Assert.True(SourceBoardTests.WaitFor(() => Math.Abs(PortB.Output - output) < 1e-4 && Math.Abs(cop.PV.Value - output) < 1e-4, 5000), "PV " + cop.PV.Value);
 
             Assert.True(cop.Commands.ClearCalibrationData(CalibrationRole.Factory, 0));
             Assert.False(cop.Commands.GetCalibrationData(CalibrationRole.Factory, 0, out read));
             Assert.True(cop.StartOutput(12));
-            Assert.True(WaitFor(() => Math.Abs(cop.PV.Value - 12) < 1e-6, 5000), "PV " + cop.PV.Value);
+            Assert.True(SourceBoardTests.WaitFor(() => Math.Abs(cop.PV.Value - 12) < 1e-6, 5000), "PV " + cop.PV.Value);
             PortB.Kind = ModuleKind.None;
         }
     }

@@ -38,7 +38,7 @@ namespace SOLVIZA.Tests
             MethodInfo main = typeof(MainForm).Assembly.EntryPoint;
             new Thread(delegate() { main.Invoke(null, null); }) { IsBackground = true }.Start();
             FieldInfo mainform = main.DeclaringType.GetField("Mainform");
-            WaitFor(() => mainform.GetValue(null) != null && ((Form)mainform.GetValue(null)).Visible, 90000);
+            SourceBoardTests.WaitFor(() => mainform.GetValue(null) != null && ((Form)mainform.GetValue(null)).Visible, 90000);
             Home = (MainForm)mainform.GetValue(null);
             Answers = ReadAnswers();
             Usb = new FileStream(Link, FileMode.Open, FileAccess.Write, FileShare.ReadWrite, 1);
@@ -79,18 +79,6 @@ namespace SOLVIZA.Tests
             return answers;
         }
 
-        private static bool WaitFor(Func<bool> condition, int milliseconds)
-        {
-            DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
-            while (!condition())
-            {
-                if (DateTime.Now > end)
-                    return false;
-                Thread.Sleep(100);
-            }
-            return true;
-        }
-
         /// <summary>Whether the home screen shows its calibrator screen.</summary>
         private static bool CalibratorShown()
         {
@@ -118,7 +106,7 @@ namespace SOLVIZA.Tests
         [Fact]
         public void WithTheMemoryCardInTheStartBacksUpTheSettings()
         {
-            Assert.True(WaitFor(() => File.Exists(SOLVIZA.Core.FilePath.SDCard + "/BackUp/data/userdata/Profiles/SOLVIZA.Host"), 10000));
+            Assert.True(SourceBoardTests.WaitFor(() => File.Exists(SOLVIZA.Core.FilePath.SDCard + "/BackUp/data/userdata/Profiles/SOLVIZA.Host"), 10000));
         }
 
         [Fact]
@@ -130,14 +118,14 @@ namespace SOLVIZA.Tests
             Sim_SetI2c(0x0B, 0x0F, BitConverter.GetBytes((ushort)700), 2);
             try
             {
-                Assert.True(WaitFor(() => (bool)warned.GetValue(Home), 30000));
+                Assert.True(SourceBoardTests.WaitFor(() => (bool)warned.GetValue(Home), 30000));
                 // The warning popup is answered, as its OK button does.
                 var popups = (System.Collections.IDictionary)typeof(SOLVIZA.UI.Components.PopupForms.GlobalPopupManager)
                     .GetField("_PopupDic", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-                Assert.True(WaitFor(() => popups.Values.OfType<SOLVIZA.UI.Components.PopupForms.IMessagePopup>().Any(), 10000));
+                Assert.True(SourceBoardTests.WaitFor(() => popups.Values.OfType<SOLVIZA.UI.Components.PopupForms.IMessagePopup>().Any(), 10000));
                 foreach (var popup in popups.Values.OfType<SOLVIZA.UI.Components.PopupForms.IMessagePopup>().ToList())
                     popup.Invoke(new Action(delegate { popup.Result = DialogResult.OK; }));
-                Assert.True(WaitFor(() => !popups.Values.OfType<SOLVIZA.UI.Components.PopupForms.IMessagePopup>().Any(), 10000));
+                Assert.True(SourceBoardTests.WaitFor(() => !popups.Values.OfType<SOLVIZA.UI.Components.PopupForms.IMessagePopup>().Any(), 10000));
             }
             finally
             {
@@ -155,27 +143,27 @@ namespace SOLVIZA.Tests
             Assert.Equal(Applications.Apps.Count, tiles.Count);
             Assert.Contains(tiles, t => t.BindingObject.GetType().FullName == "SOLVIZA.App.Calibrator.CalibratorApp");
             Assert.Contains(tiles, t => t.BindingObject.GetType().FullName == "SOLVIZA.App.Setup.SetupApp");
-            Assert.True(WaitFor(() => !CalibratorOpen(), 10000));
+            Assert.True(SourceBoardTests.WaitFor(() => !CalibratorOpen(), 10000));
             ucButton calibrator = tiles.First(t => t.BindingObject.GetType().FullName == "SOLVIZA.App.Calibrator.CalibratorApp");
             Home.BeginInvoke(new Action(delegate { ((IApplication)calibrator.BindingObject).Open(); }));
-            Assert.True(WaitFor(() => CalibratorShown(), 20000));
+            Assert.True(SourceBoardTests.WaitFor(() => CalibratorShown(), 20000));
             Send("MODE:CALIbrator 0");
-            Assert.True(WaitFor(() => !CalibratorOpen(), 10000));
+            Assert.True(SourceBoardTests.WaitFor(() => !CalibratorOpen(), 10000));
         }
 
         [Fact]
         public void TheHomeScreensHartButtonsOpenTheCommunicatorAndTheAutomaticMode()
         {
-            Assert.True(WaitFor(() => !CalibratorOpen(), 10000));
+            Assert.True(SourceBoardTests.WaitFor(() => !CalibratorOpen(), 10000));
             SOLVIZA.Module.Base.FunctionType measured = SOLVIZA.UI.Base.CalibratorChannelSettings.MChannelType;
             foreach (var button in new[] { new { Handler = "btnCommunicatorDD_Tapped", Form = "SDCMainHomeForm" }, new { Handler = "btnCalDD_Tapped", Form = "ucCalDDForm" } })
             {
                 MethodInfo tapped = typeof(MainForm).GetMethod(button.Handler, BindingFlags.NonPublic | BindingFlags.Instance);
                 Home.BeginInvoke(new Action(delegate { tapped.Invoke(Home, new object[] { null, EventArgs.Empty }); }));
                 Form form = null;
-                Assert.True(WaitFor(() => (form = OnHome(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == button.Form && f.Visible))) != null, 20000), button.Form);
+                Assert.True(SourceBoardTests.WaitFor(() => (form = OnHome(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == button.Form && f.Visible))) != null, 20000), button.Form);
                 Home.Invoke(new Action(delegate { form.DialogResult = DialogResult.Cancel; }));
-                Assert.True(WaitFor(() => OnHome(() => !form.Visible), 10000));
+                Assert.True(SourceBoardTests.WaitFor(() => OnHome(() => !form.Visible), 10000));
             }
             // The HART modes leave the HART channel as the measure board's and as the calibrator's
             // saved choice (settings the other tests start from): both as they were.
@@ -191,9 +179,9 @@ namespace SOLVIZA.Tests
             shutdown.Start();
             Form form = null;
             FieldInfo shown = typeof(PowerOffWaitingForm).GetField("_powerOffOrWakeUpForm", BindingFlags.NonPublic | BindingFlags.Static);
-            Assert.True(WaitFor(() => (form = (Form)shown.GetValue(null)) != null && OnHome(() => form.Visible), 30000), error == null ? "not shown" : error.ToString());
+            Assert.True(SourceBoardTests.WaitFor(() => (form = (Form)shown.GetValue(null)) != null && OnHome(() => form.Visible), 30000), error == null ? "not shown" : error.ToString());
             string first = OnHome(() => Texts(form).FirstOrDefault(t => t.Length > 0 && t.All(char.IsDigit)));
-            Assert.True(WaitFor(() => OnHome(() => Texts(form).Any(t => t.Length > 0 && t.All(char.IsDigit) && int.Parse(t) < int.Parse(first ?? "20"))), 5000));
+            Assert.True(SourceBoardTests.WaitFor(() => OnHome(() => Texts(form).Any(t => t.Length > 0 && t.All(char.IsDigit) && int.Parse(t) < int.Parse(first ?? "20"))), 5000));
             MethodInfo cancel = typeof(PowerOffWaitingForm).GetMethod("btnCancel_Tapped", BindingFlags.NonPublic | BindingFlags.Instance);
             Home.Invoke(new Action(delegate { cancel.Invoke(form, new object[] { null, EventArgs.Empty }); }));
             Assert.True(shutdown.Join(10000));
@@ -207,8 +195,8 @@ namespace SOLVIZA.Tests
             Assert.True((bool)intoSleep[0]);
             Thread resume = new Thread(delegate() { typeof(MainForm).GetMethod("PowerManager_OnPowerResumed", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Home, new object[] { true }); }) { IsBackground = true };
             resume.Start();
-            Assert.True(WaitFor(() => OnHome(() => WakingUpForm.Entity.Visible), 10000));
-            Assert.True(WaitFor(() => OnHome(() => !WakingUpForm.Entity.Visible), 30000));
+            Assert.True(SourceBoardTests.WaitFor(() => OnHome(() => WakingUpForm.Entity.Visible), 10000));
+            Assert.True(SourceBoardTests.WaitFor(() => OnHome(() => !WakingUpForm.Entity.Visible), 30000));
             Assert.True(resume.Join(30000));
             Assert.True(SOLVIZA.Module.ElectricM.ElectricityM.Entity.IsOnline);
         }
@@ -222,12 +210,12 @@ namespace SOLVIZA.Tests
         public void TheCalibratorOverUsbOpensMeasuresAndCloses()
         {
             Send("MODE:CALIbrator 1");
-            Assert.True(WaitFor(() => CalibratorShown(), 20000));
+            Assert.True(SourceBoardTests.WaitFor(() => CalibratorShown(), 20000));
             // The measure panel's function (the last one chosen, kept in the settings).
             Assert.NotEmpty(Send("CALibrator:MEASure:FUNCtion?"));
             Assert.Equal("0,\"No error\"", Send("SYSTem:ERRor?"));
             Send("MODE:CALIbrator 0");
-            Assert.True(WaitFor(() => !CalibratorOpen(), 10000));
+            Assert.True(SourceBoardTests.WaitFor(() => !CalibratorOpen(), 10000));
         }
 
         [Fact]
@@ -245,7 +233,7 @@ namespace SOLVIZA.Tests
         public void APhoneConnectedOverBleIsAnswered()
         {
             Send("SYSTem:BLUEtooth:STATe 1");
-            Assert.True(WaitFor(() => Devices.Ble.Advertising, 20000));
+            Assert.True(SourceBoardTests.WaitFor(() => Devices.Ble.Advertising, 20000));
             string ble = Path.GetFullPath("program-ble");
             BlockingCollection<string> answers = ReadAnswers(ble);
             using (FileStream phone = new FileStream(ble, FileMode.Open, FileAccess.Write, FileShare.ReadWrite, 1))
@@ -279,7 +267,7 @@ namespace SOLVIZA.Tests
             Assert.StartsWith("-220,", Send("SYSTem:ERRor?"));
             Send("MODE:CALIbrator 0");
             Assert.Equal("0,\"No error\"", Send("SYSTem:ERRor?"));
-            Assert.True(WaitFor(() => !CalibratorOpen(), 10000));
+            Assert.True(SourceBoardTests.WaitFor(() => !CalibratorOpen(), 10000));
         }
     }
 }

@@ -128,15 +128,12 @@ namespace SOLVIZA.Tests
             ChannelManager.Entity.Mode = ManagerMode.Measure;
             using (ucThreadForm form = new ucThreadForm())
             {
-                form.StartPosition = FormStartPosition.Manual;
-                form.Location = Point.Empty;
                 form.Size = new Size(480, 800);
                 ucMeasure measure = new ucMeasure { Location = new Point(0, 120), Parent = form };
                 ucSource source = new ucSource { Location = new Point(0, 460), Parent = form };
-                Exception failure = null;
-                Thread thread = new Thread(() =>
+                try
                 {
-                    try
+                    ShowWith(form, () =>
                     {
                         // The mode's start stops the source's outputs (more than once when
                         // retried): the script begins once the board has had no telegram for 1.5 s.
@@ -153,26 +150,16 @@ namespace SOLVIZA.Tests
                             typeof(Form).GetMethod("OnActivated", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { EventArgs.Empty });
                         });
                         script(measure, source);
-                    }
-                    catch (Exception ex)
-                    {
-                        failure = ex;
-                    }
-                    finally
-                    {
-                        form.Invoke((MethodInvoker)delegate { form.DialogResult = DialogResult.Cancel; });
-                    }
-                });
-                thread.Start();
-                form.ShowDialog();
-                thread.Join();
-                measure.SafeDispose();
-                source.SafeDispose();
-                ChannelManager.Entity.Mode = ManagerMode.Normal;
-                CalibratorChannelSettings.MChannelType = measured;
-                CalibratorChannelSettings.SChannelType = sourced;
-                if (failure != null)
-                    throw new Exception("script", failure);
+                    });
+                }
+                finally
+                {
+                    measure.SafeDispose();
+                    source.SafeDispose();
+                    ChannelManager.Entity.Mode = ManagerMode.Normal;
+                    CalibratorChannelSettings.MChannelType = measured;
+                    CalibratorChannelSettings.SChannelType = sourced;
+                }
             }
         }
 
