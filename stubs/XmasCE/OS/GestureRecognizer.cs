@@ -159,8 +159,9 @@ namespace XmasCE.OS
                 base.WndProc(ref m);
                 if (m.Msg == 0x0200 || m.Msg == 0x0201 || m.Msg == 0x0202)
                 {
-                    int lParam = m.LParam.ToInt32();
-                    MouseEventArgs e = new MouseEventArgs(MouseButtons.Left, 1, (short)(lParam & 0xFFFF), (short)(lParam >> 16), 0);
+                    // Where the pointer is: Mono also posts the window a move in its parent's frame.
+                    Point at = owner.control.PointToClient(Control.MousePosition);
+                    MouseEventArgs e = new MouseEventArgs(MouseButtons.Left, 1, at.X, at.Y, 0);
                     if (m.Msg == 0x0201)
                         owner.OnMouseDown(owner.control, e);
                     else if (m.Msg == 0x0200)
