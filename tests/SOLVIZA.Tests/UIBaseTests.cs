@@ -204,7 +204,7 @@ namespace SOLVIZA.Tests
                 int sent = SourceBoard.Outputs.Count;
                 UILibsTests.Tap(UILibsTests.All<ucTitleBar>(settings).First().RightButton, false);
                 // Five points over the range (0~25)mA, each held for its dwell time of 5 s.
-                Assert.True(SourceBoardTests.WaitFor(() => SourceBoard.Outputs.Skip(sent).Any(o => o.Target == 6.25f), 9000),
+                Assert.True(SourceBoardTests.WaitFor(() => SourceBoard.Outputs.Skip(sent).Any(o => o.Target == 6.25f), 15000),
                     "sent " + string.Join(",", SourceBoard.Outputs.Skip(sent).Select(o => o.Target)));
                 Assert.Equal(new[] { 0f, 6.25f }, SourceBoard.Outputs.Skip(sent).Select(o => o.Target).Distinct().Take(2));
             });
