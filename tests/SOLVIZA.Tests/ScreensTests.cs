@@ -269,6 +269,26 @@ namespace SOLVIZA.Tests
             Assert.True(shown);
         }
 
+        [Fact]
+        public void TheHartDeviceDescriptionIsFoundOnTheMemoryCard()
+        {
+            ConnectHart();
+            // The field device: manufacturer 0x60, type 0x6001 (its low byte below universal revision 7), revision 1.
+            string folder = SOLVIZA.Core.FilePath.SDCard + "/hcf/ddl/library/000060/0001";
+            Directory.CreateDirectory(folder);
+            string msg, title;
+            try
+            {
+                File.WriteAllText(folder + "/0101.fm8", "");
+                Assert.True(HartService.Entity.IsSDCDDExists(out title, out msg), msg);
+            }
+            finally
+            {
+                File.Delete(folder + "/0101.fm8");
+            }
+            Assert.False(HartService.Entity.IsSDCDDExists(out title, out msg));
+        }
+
         private static CommServer fieldbusServer;
 
         /// <summary>The comm server stand-in on its segment, and the module online on port A, as ExternalModules finds it.</summary>

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -23,6 +25,7 @@ using SOLVIZA.UI.Components.Components;
 using SOLVIZA.UI.Setup;
 using SOLVIZA.UI.Setup.Services;
 using SOLVIZA.UI.Setup.Services.Maintenance;
+using SOLVIZA.UI.Setup.Service.Maintenance;
 using SOLVIZA.UI.Setup.Service.Update;
 using SOLVIZA.Marketing.Authoriaztion;
 using SOLVIZA.Windows.Forms;
@@ -57,6 +60,7 @@ namespace SOLVIZA.Tests
         [DllImport("libX11.so.6")] private static extern IntPtr XOpenDisplay(string name);
         [DllImport("libX11.so.6")] private static extern int XSync(IntPtr display, bool discard);
         [DllImport("libXtst.so.6")] private static extern int XTestFakeMotionEvent(IntPtr display, int screen, int x, int y, UIntPtr delay);
+        [DllImport("libXtst.so.6")] private static extern int XTestFakeButtonEvent(IntPtr display, uint button, bool isPress, UIntPtr delay);
         private static readonly IntPtr Display = XOpenDisplay(null);
 
         /// <summary>Has the X server take the fake input now (it handles it on its next wake-up).</summary>
@@ -80,6 +84,16 @@ namespace SOLVIZA.Tests
             Flush();
             MethodInfo onTap = control.GetType().GetMethod("OnTap", BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { typeof(GestureEventArgs) }, null);
             control.BeginInvoke((MethodInvoker)(() => onTap.Invoke(control, new object[] { new GestureEventArgs(p.X, p.Y) })));
+        }
+
+        /// <summary>A press and release at the point of the control, as a finger gives it (a list's row takes its tap so).</summary>
+        private static void Press(Control control, Point at)
+        {
+            Point screen = control.PointToScreen(at);
+            XTestFakeMotionEvent(Display, -1, screen.X, screen.Y, UIntPtr.Zero);
+            XTestFakeButtonEvent(Display, 1, true, UIntPtr.Zero);
+            XTestFakeButtonEvent(Display, 1, false, UIntPtr.Zero);
+            Flush();
         }
 
         /// <summary>A step that types the digits into the number box shown, as its key pad does, and enters them.</summary>
@@ -428,6 +442,85 @@ namespace SOLVIZA.Tests
             Assert.Equal("2026-12-18", fields[0]);
             Assert.Equal("19.998", fields[5]);
             Assert.Equal("20", fields[4]);
+        }
+
+        [Fact]
+        public void ARepairRecordAddedIsListedFromItsYearlyFile()
+        {
+            RepairInfo info = new RepairInfo("Seal replaced", "Tester", new DateTime(2026, 12, 18), "");
+            int steps = Run(new RepairInfoMgrForm(CalibrationRole.Engineer),
+                TapOn<RepairInfoMgrForm>("btnRight"),
+                () =>
+                {
+                    RepairInfoForm form = Shown<RepairInfoForm>();
+                    if (form == null)
+                        return false;
+                    form.Info = info;
+                    Tap(Field<ucTitleBar>(form, "titleBar").RightButton);
+                    return true;
+                },
+                () => Shown<RepairInfoForm>() == null && Close<RepairInfoMgrForm>()());
+            Assert.Equal(3, steps);
+            // The screen opened anew reads the record back from the records' folder.
+            using (RepairInfoMgrForm again = new RepairInfoMgrForm(CalibrationRole.Engineer))
+                Assert.Contains(Field<List<RepairInfo>>(again, "_allRepairInfos"), r => r.Id == info.Id && r.Operator == "Tester");
+            TimeSpanJsonProfile<RepairInfo>.Delete(info, FilePath.RepairHistory, "Maintenance", PeriodType.Year, info.RepairDate);
+        }
+
+        [Fact]
+        public void EditConfigListsTheProfilesFoldersAndOpensAConfigFile()
+        {
+            File.WriteAllText(FilePath.Profiles_Config + "/PathsTest.config", "[General]\nKey=1\n");
+            string[] rows = null;
+            EditProfileForm form = new EditProfileForm(0, "EditConfig");
+            // The form opens its one folder (Profiles) at once; a tap on a row opens it.
+            Func<string, Func<bool>> tapRow = name => () =>
+            {
+                int row = Field<List<FileSystemInfo>>(form, "fileSystemInfoList").FindIndex(f => f.Name == name);
+                if (row < 0)
+                    return false;
+                Press(Field<Control>(form, "pnlList"), new Point(240, row * 65 + 30));
+                return true;
+            };
+            int steps = Run(form, tapRow("Config"), tapRow("PathsTest.config"),
+                () =>
+                {
+                    rows = Field<List<ComplexText>>(form, "textList").Select(t => t.Text).ToArray();
+                    return rows.Length > 0 && Close<EditProfileForm>()();
+                });
+            File.Delete(FilePath.Profiles_Config + "/PathsTest.config");
+            Assert.Equal(3, steps);
+            Assert.Equal(new[] { "[General]", "Key=1" }, rows);
+        }
+
+        [Fact]
+        public void TheLogosBesideTheProgramAreOfferedAndTheOneChosenIsTaken()
+        {
+            string logos = Path.Combine(XmasCE.OS.Utility.StartupPath, "Logo");
+            string bootLogos = Path.Combine(XmasCE.OS.Utility.StartupPath, "BootLogo");
+            Directory.CreateDirectory(logos);
+            Directory.CreateDirectory(bootLogos);
+            using (Bitmap bmp = new Bitmap(20, 30))
+                bmp.Save(Path.Combine(logos, "Plant.bmp"), ImageFormat.Bmp);
+            File.WriteAllText(Path.Combine(bootLogos, "Plant.tss"), "boot logo");
+            int steps = Run(new UpdateLogoForm(), () =>
+            {
+                UpdateLogoForm form = Shown<UpdateLogoForm>();
+                if (form == null)
+                    return false;
+                Tap(form.Controls.OfType<ucRadioButton>().Single(b => b.Text == "Plant"));
+                return true;
+            });
+            Assert.Equal(1, steps);
+            Assert.Equal(File.ReadAllBytes(Path.Combine(logos, "Plant.bmp")), File.ReadAllBytes("FlashDisk/Logo.bmp"));
+
+            using (UpdateBootLogoForm form = new UpdateBootLogoForm())
+            {
+                ucPageGrid<string> grid = Field<ucPageGrid<string>>(form, "_pnlList");
+                Assert.Equal(new[] { "Plant.tss" }, grid.GetPageData(0));
+                grid.OnItemClicked("Plant.tss");
+            }
+            Assert.Equal("boot logo", File.ReadAllText(Path.Combine(FilePath.System, "bootlogo.tss")));
         }
     }
 }

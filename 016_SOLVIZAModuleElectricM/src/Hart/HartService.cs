@@ -1280,7 +1280,7 @@ namespace SOLVIZA.Module.ElectricM.Hart
             // Only the low byte of devType names the folder, for example 0x1234 becomes "0034".
             // Any file here whose revision is at or below devRev counts as forward-compatible. An
             // exact match is never reported from here.
-            string dirPath = string.Format("{0}\\{1:X4}", mfcIdDDFilePath, devType & 255);
+            string dirPath = string.Format("{0}/{1:X4}", mfcIdDDFilePath, devType & 255);
             DirectoryInfo devTypeFolder = new DirectoryInfo(dirPath);
 
             if (!devTypeFolder.Exists)
@@ -1310,8 +1310,8 @@ namespace SOLVIZA.Module.ElectricM.Hart
         /// </summary>
         private DDFileExistsStatus GetDeviceDescriptionStatus(string rootPath, ushort mfcId, ushort devType, byte devRev)
         {
-            string mfcIdPath = string.Format("{0}\\{1:X6}", rootPath, mfcId);
-            string dirPath = string.Format("{0}\\{1:X4}", mfcIdPath, devType);
+            string mfcIdPath = string.Format("{0}/{1:X6}", rootPath, mfcId);
+            string dirPath = string.Format("{0}/{1:X4}", mfcIdPath, devType);
             DirectoryInfo devTypeFolder = new DirectoryInfo(dirPath);
 
             if (!devTypeFolder.Exists)
@@ -1449,7 +1449,7 @@ namespace SOLVIZA.Module.ElectricM.Hart
         {
             msg = string.Empty;
             title = string.Empty;
-            string deviceLibPath = FilePath.SDCard + "\\hcf\\ddl\\library";
+            string deviceLibPath = FilePath.SDCard + "/hcf/ddl/library";
             DeviceIdentity devID = ConvertT01DeviceIdentity(this.HART.OnlineHartDDDevice);
             string ddInfo = string.Empty;
             ushort deviceType = devID.wDeviceType;
@@ -1564,7 +1564,7 @@ namespace SOLVIZA.Module.ElectricM.Hart
                 }
                 sdcManager.OnCommunicationTestEvent -= HartCommunicationTest;
                 sdcManager.OnCommunicationTestEvent += HartCommunicationTest;
-                sdcManager.DeviceLibPath = FilePath.SDCard + "\\hcf\\ddl\\library";
+                sdcManager.DeviceLibPath = FilePath.SDCard + "/hcf/ddl/library";
                 sdcManager.CommModule.SendCommandSyncEvent = SendCommandForSDC;
 
                 string lang = Helper.GetHARTCommunicatorLanguageName();
@@ -1638,7 +1638,7 @@ namespace SOLVIZA.Module.ElectricM.Hart
                 ISSDCError = false;
                 sdcManager.OnCommunicationTestEvent -= HartCommunicationTest;
                 sdcManager.OnCommunicationTestEvent += HartCommunicationTest;
-                sdcManager.DeviceLibPath = FilePath.SDCard + "\\hcf\\ddl\\library";
+                sdcManager.DeviceLibPath = FilePath.SDCard + "/hcf/ddl/library";
                 sdcManager.CommModule.SendCommandSyncEvent = SendCommandForSDC;
 
                 String lang = Helper.GetHARTCommunicatorLanguageName();

@@ -94,7 +94,7 @@ namespace SOLVIZA.UI.Setup.Service.Maintenance
             {
                 // A folder is listed only if it, or a subfolder at any depth, holds a file with
                 // one of the postfixes.
-                this.AddFileSystem(FilePath.UserData + "\\" + folder, this.postfixs);
+                this.AddFileSystem(FilePath.UserData + "/" + folder, this.postfixs);
 
             }
             // With no such folder, neither list is set up or parented, so only the title bar
@@ -346,7 +346,7 @@ namespace SOLVIZA.UI.Setup.Service.Maintenance
             {
                 this.layerIndex++;
                 // The file's folder, where Back returns.
-                lastPath = path.Substring(0, path.LastIndexOf("\\"));
+                lastPath = path.Substring(0, path.LastIndexOf(Path.DirectorySeparatorChar));
                 textList.Clear();
                 textList.AddRange(complexTexts);
                 this.pnlTxtList.TotalItemCount = textList.Count;
@@ -366,7 +366,7 @@ namespace SOLVIZA.UI.Setup.Service.Maintenance
             {
                 foreach (string folder in this.folders)
                 {
-                    AddFileSystem(FilePath.UserData + "\\" + folder, postfixs);
+                    AddFileSystem(FilePath.UserData + "/" + folder, postfixs);
 
                 }
             }
@@ -398,7 +398,7 @@ namespace SOLVIZA.UI.Setup.Service.Maintenance
             }
             // This is the parent of path: ...\UserData\Profiles gives ...\UserData. Back from a
             // top folder therefore reaches the root branch above.
-            lastPath = path.Substring(0, path.LastIndexOf("\\"));
+            lastPath = path.Substring(0, path.LastIndexOf(Path.DirectorySeparatorChar));
             this.pnlList.TotalItemCount = this.fileSystemInfoList.Count;
             this.pnlList.Update();
             pnlList.BringToFront();

@@ -154,7 +154,7 @@ namespace SOLVIZA.UI.Setup.Service.Maintenance
         /// </summary>
         public static bool Add(T value, string folder, string fileName, PeriodType periodType, DateTime time)
         {
-            string filePath = string.Format("{0}\\{1}", folder, TimeSpanJsonProfile<T>.GetFileNameByDateTime(fileName, periodType, time));
+            string filePath = string.Format("{0}/{1}", folder, TimeSpanJsonProfile<T>.GetFileNameByDateTime(fileName, periodType, time));
             TimeSpanJsonProfile<T> jsonProfile;
             if (TimeSpanJsonProfile<T>.LoadProfile(filePath, out jsonProfile))
             {
@@ -166,7 +166,7 @@ namespace SOLVIZA.UI.Setup.Service.Maintenance
 
         public static bool Delete(T value, String folder, string fileName, PeriodType periodType, DateTime time)
         {
-            String filePath = string.Format("{0}\\{1}", folder, TimeSpanJsonProfile<T>.GetFileNameByDateTime(fileName, periodType, time));
+            String filePath = string.Format("{0}/{1}", folder, TimeSpanJsonProfile<T>.GetFileNameByDateTime(fileName, periodType, time));
             TimeSpanJsonProfile<T> jsonProfile;
             if (TimeSpanJsonProfile<T>.LoadProfile(filePath, out jsonProfile))
             {

@@ -15,9 +15,9 @@ namespace SOLVIZA.UI.Setup.Service.Update
     public partial class UpdateBootLogoForm : ucForm
     {
         /// <summary>
-        /// The trailing backslash lets a file name be appended directly.
+        /// The trailing slash lets a file name be appended directly.
         /// </summary>
-        private static string BootLogoDic = string.Format(@"{0}\BootLogo\", Utility.StartupPath);
+        private static string BootLogoDic = string.Format(@"{0}/BootLogo/", Utility.StartupPath);
         private static List<string> ImgTypes = new List<string>() { "tss" };
 
         public UpdateBootLogoForm()
@@ -51,7 +51,7 @@ namespace SOLVIZA.UI.Setup.Service.Update
             // The folder and the file are checked again on each tap, so a file removed after
             // listing gives the failure message instead of a SetBootLogo call. If the folder
             // itself is gone, no message is shown.
-            string BootLogoDic = string.Format(@"{0}\BootLogo\", Utility.StartupPath);
+            string BootLogoDic = string.Format(@"{0}/BootLogo/", Utility.StartupPath);
             if (Directory.Exists(BootLogoDic))
             {
                 string BootLogoFilePath = BootLogoDic + fileName;

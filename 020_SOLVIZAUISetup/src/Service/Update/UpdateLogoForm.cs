@@ -18,7 +18,7 @@ namespace SOLVIZA.UI.Setup.Service.Update
         public UpdateLogoForm()
         {
             // Logo bitmaps are read from the Logo folder under the application start-up path.
-            LogoPath = string.Format("{0}\\Logo", Utility.StartupPath);
+            LogoPath = string.Format("{0}/Logo", Utility.StartupPath);
             logoDics = new Dictionary<string, Bitmap>(2);
             InitializeComponent();
             titleBar.Title = StringsManager.GetString("Maintenance_UpdateLogo");
@@ -83,9 +83,9 @@ namespace SOLVIZA.UI.Setup.Service.Update
                 string file = btn.Tag as string;
                 if (!string.IsNullOrEmpty(file) && file.LastIndexOf(".bmp") != -1)
                 {
-                    // The chosen bitmap overwrites FlashDisk\Logo.bmp. The dialog returns OK even
+                    // The chosen bitmap overwrites FlashDisk/Logo.bmp. The dialog returns OK even
                     // when no file was copied.
-                    File.Copy(file, "FlashDisk\\Logo.bmp", true);
+                    File.Copy(file, "FlashDisk/Logo.bmp", true);
                 }
             }
             DialogResult = DialogResult.OK;
