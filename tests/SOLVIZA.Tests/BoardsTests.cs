@@ -19,7 +19,8 @@ namespace SOLVIZA.Tests
     /// </summary>
     public class SourceBoardTests
     {
-        private static readonly SourceBoardSim Board = new SourceBoardSim();
+        // Also the board that a program run in this process (ProgramTests) talks to on COM3.
+        internal static readonly SourceBoardSim Board = new SourceBoardSim();
         private static readonly bool Started = Start();
 
         private static bool Start()

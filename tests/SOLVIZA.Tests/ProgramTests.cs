@@ -46,13 +46,13 @@ namespace SOLVIZA.Tests
             Thread.Sleep(10000);
         }
 
-        /// <summary>Sends a line over the USB port; a query's answer line, or null.</summary>
-        private static string Send(string line)
+        /// <summary>Sends a line over the USB port; a query's (or an answered line's) answer line, or null.</summary>
+        private static string Send(string line, bool answered = false)
         {
             byte[] bytes = Encoding.ASCII.GetBytes(line + "\n");
             Usb.Write(bytes, 0, bytes.Length);
             Usb.Flush();
-            if (!line.Contains("?"))
+            if (!line.Contains("?") && !answered)
             {
                 Thread.Sleep(1000);
                 return null;
@@ -216,6 +216,53 @@ namespace SOLVIZA.Tests
             Assert.Equal("0,\"No error\"", Send("SYSTem:ERRor?"));
             Send("MODE:CALIbrator 0");
             Assert.True(SourceBoardTests.WaitFor(() => !CalibratorOpen(), 10000));
+        }
+
+        [Fact]
+        public void TheCalibratorOverUsbReadsTheMeasureBoardAndSetsTheSourceBoard()
+        {
+            Send("MODE:CALIbrator 1");
+            Assert.True(SourceBoardTests.WaitFor(() => CalibratorShown(), 20000));
+            Send("CALibrator:MEASure:FUNCtion EM_mA");
+            Assert.True(SourceBoardTests.WaitFor(() => float.Parse(Send("CALibrator:MEASure:VALUE?").Split(',')[1]) == 12.5f, 10000));
+            Send("CALibrator:OUTPut:FUNCtion DCmA");
+            Send("CALibrator:OUTPut:VALUE 5");
+            // The program's COM3 is the board of SourceBoardTests, which WaitFor starts in this process.
+            var board = SourceBoardTests.Board;
+            Assert.True(SourceBoardTests.WaitFor(() => board.Outputs.Count > 0 && board.Outputs[board.Outputs.Count - 1].Target == 5f, 10000));
+            Assert.Equal(5f, float.Parse(Send("CALibrator:OUTPut:VALUE?").Split(',')[1]));
+            Assert.Equal("0,\"No error\"", Send("SYSTem:ERRor?"));
+            Send("MODE:CALIbrator 0");
+            Assert.True(SourceBoardTests.WaitFor(() => !CalibratorOpen(), 10000));
+        }
+
+        [Fact]
+        public void TheHartDeviceIsFoundAndReadOverUsbOnceTheMeasureFunctionIsHart()
+        {
+            Send("MODE:CALIbrator 1");
+            Assert.True(SourceBoardTests.WaitFor(() => CalibratorShown(), 20000));
+            Send("CALibrator:MEASure:FUNCtion HART");
+            Send("HART:SEARCH Zero");
+            Assert.True(SourceBoardTests.WaitFor(() => Send("HART:DEVICES?").StartsWith("1;0,"), 20000));
+            Send("HART:CONnect 0");
+            Assert.True(SourceBoardTests.WaitFor(() => Send("HART:ONLDEVice:CONNected?") == "1", 20000));
+            Assert.Equal(Devices.Hart.PV, float.Parse(Send("HART:ONLDEVice:PROCess:VALue? PV").Split(',')[0]));
+            Assert.Equal("0,\"No error\"", Send("SYSTem:ERRor?"));
+            Send("CALibrator:MEASure:FUNCtion EM_mA");
+            Send("MODE:CALIbrator 0");
+            Assert.True(SourceBoardTests.WaitFor(() => !CalibratorOpen(), 10000));
+        }
+
+        [Fact]
+        public void BoardAndModuleCommandsAreForwardedOverUsbAndAnswered()
+        {
+            // Firmware version (code 6) of the measure board, as a whole frame.
+            byte[] frame = new XmasCE.Protocols.Cppi.iCppiV2Telegram(1, 6).GetBytes();
+            string answer = Send("DIAGnostic:FORWard \"EM:" + Convert.ToBase64String(frame) + "\"", true);
+            Assert.StartsWith("EM:", answer);
+            Assert.Equal(Devices.Measure.FirmwareVersion, Encoding.ASCII.GetString(new XmasCE.Protocols.Cppi.iCppiTelegram(Convert.FromBase64String(answer.Substring(3))).Block));
+            // The pressure of the module on port A (address 131).
+            Assert.Equal(Devices.PortA.Pressure, double.Parse(Send("131:R:MRMD", true).Split(':')[3]), 3);
         }
 
         [Fact]

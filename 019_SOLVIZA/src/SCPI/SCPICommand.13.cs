@@ -640,6 +640,12 @@ namespace SOLVIZA.SCPI
                     case FunctionType.JBox:
                     case FunctionType.FrequencyGenerator:
                     case FunctionType.Characterize:
+                    case FunctionType.Current:
+                    case FunctionType.Voltage:
+                    case FunctionType.MilliVoltage:
+                    case FunctionType.Frequency:
+                    case FunctionType.Pulse:
+                    case FunctionType.HARTCurrent:
                         // The reply is "FunctionType,PVText,UnitId".
                         mv = string.Format("{0},{1},{2}", channel.FunctionType.ToString(), channel.PVText, channel.PV.Unit.Id);
                         break;
