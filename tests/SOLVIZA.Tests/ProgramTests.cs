@@ -266,6 +266,13 @@ namespace SOLVIZA.Tests
         }
 
         [Fact]
+        public void TheLogIsListedAndReadOverUsb()
+        {
+            Assert.Contains("log.txt;", Send("TRACe:CATalog?"));
+            Assert.Equal("0,\"No error\"", Send("SYSTem:ERRor?"));
+        }
+
+        [Fact]
         public void TheDataManagerAndTheLiveDataAnswerOverUsb()
         {
             int count;

@@ -178,7 +178,7 @@ namespace SOLVIZA.SCPI
 
         private static bool GetExistLogoImagesName(CommandInfo commandInfo)
         {
-            String strCurentPath = String.Format(@"{0}\Logo\", Utility.StartupPath);
+            String strCurentPath = String.Format(@"{0}/Logo/", Utility.StartupPath);
             if (!System.IO.Directory.Exists(strCurentPath))
             {
                 AddMessageToErrorQueue(CustomError.Directory_not_exist, commandInfo);
@@ -197,7 +197,7 @@ namespace SOLVIZA.SCPI
 
         private static bool SetLogo(CommandInfo commandInfo)
         {
-            String strCurentPath = String.Format(@"{0}\Logo\", Utility.StartupPath);
+            String strCurentPath = String.Format(@"{0}/Logo/", Utility.StartupPath);
             string strLogoImageName = commandInfo.ParamInfo[0].Value.Substring(1, commandInfo.ParamInfo[0].Value.Length - 2);
             if (!strLogoImageName.EndsWith(".bmp"))
                 strLogoImageName += ".bmp";
@@ -213,7 +213,7 @@ namespace SOLVIZA.SCPI
             }
             try
             {
-                System.IO.File.Copy(strCurentPath + strLogoImageName, @"FlashDisk\Logo.bmp", true);
+                System.IO.File.Copy(strCurentPath + strLogoImageName, @"FlashDisk/Logo.bmp", true);
             }
             catch
             {
@@ -225,7 +225,7 @@ namespace SOLVIZA.SCPI
 
         private static bool DeleteLogo(CommandInfo commandInfo)
         {
-            String strCurentPath = String.Format(@"{0}\Logo\", Utility.StartupPath);
+            String strCurentPath = String.Format(@"{0}/Logo/", Utility.StartupPath);
             string strLogoImageName = commandInfo.ParamInfo[0].Value.Substring(1, commandInfo.ParamInfo[0].Value.Length - 2);
             if (!strLogoImageName.EndsWith(".bmp"))
                 strLogoImageName += ".bmp";
@@ -413,7 +413,7 @@ namespace SOLVIZA.SCPI
 
         private static bool xScreenAndAudioCheckCommand(CommandInfo commandInfo)
         {
-            String strCurentPath = String.Format(@"{0}\Tools.ScreenCheck.exe", Utility.StartupPath);
+            String strCurentPath = String.Format(@"{0}/Tools.ScreenCheck.exe", Utility.StartupPath);
             if (!File.Exists(strCurentPath))
             {
                 AddMessageToErrorQueue(CustomError.Execution_Error, commandInfo, "Program name not found.");

@@ -276,7 +276,7 @@ namespace SOLVIZA.SCPI {
         }
         private static bool SetBootLogo(CommandInfo commandInfo)
         {
-            string rootDirectory = string.Format("{0}\\BootLogo\\", Utility.StartupPath);
+            string rootDirectory = string.Format("{0}/BootLogo/", Utility.StartupPath);
             if (Directory.Exists(rootDirectory))
             {
                 string fileName = commandInfo.ParamInfo[0].Value;

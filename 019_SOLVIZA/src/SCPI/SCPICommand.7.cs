@@ -86,7 +86,7 @@ namespace SOLVIZA.SCPI
         #region /* Log Sub System */
         private static bool QueryTraceCatalog(CommandInfo commandInfo)
         {
-            string dir = string.Format(@"{0}\Log", FilePath.UserData);
+            string dir = string.Format(@"{0}/Log", FilePath.UserData);
             System.IO.FileInfo[] itemList = SearchFiles("*.txt", dir);
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
             if (itemList != null)
@@ -119,13 +119,13 @@ namespace SOLVIZA.SCPI
             // queued.
             if (commandInfo.NumericSuffix[0] == 1)
             {
-                file = string.Format(@"{0}\Log\log.txt", FilePath.UserData);
+                file = string.Format(@"{0}/Log/log.txt", FilePath.UserData);
             }
             else
             {
                 // Suffix 1 maps to log.txt and suffix n maps to log.(n-1).txt. For example, suffix
                 // 3 reads log.2.txt.
-                file = string.Format(@"{0}\Log\log.{1}.txt", FilePath.UserData, commandInfo.NumericSuffix[0] - 1);
+                file = string.Format(@"{0}/Log/log.{1}.txt", FilePath.UserData, commandInfo.NumericSuffix[0] - 1);
             }
 
             if (File.Exists(file))

@@ -1,5 +1,6 @@
 // Stand-in for the outside framework's XmasCE.IO.Log.LogHelper: appends "time level type: message"
-// lines to Log/log.txt beside the program while it runs.
+// lines to log.txt in the program's log folder (FlashDisk/SOLVIZA/userdata/Log in the working folder,
+// as the program's FilePath.Log names it) while it runs.
 using System;
 using System.IO;
 using XmasCE.OS;
@@ -12,7 +13,7 @@ namespace XmasCE.IO.Log
 
         public static string LogFile
         {
-            get { return Path.Combine(Path.Combine(Utility.StartupPath, "Log"), "log.txt"); }
+            get { return "FlashDisk/SOLVIZA/userdata/Log/log.txt"; }
         }
 
         public static bool Run { get; private set; }
