@@ -5,7 +5,8 @@
 // sets; with Kind None it stays silent, as an empty port does. Each module keeps what it is told
 // and reports by it: the pressure module its zero, work mode (absolute/gauge), range (chosen or
 // automatic), reading rate and calibrations (points kept by role, applied once submitted); the
-// current clamp its range, zero, calibrations, linear correction and refresh rate; the current
+// current clamp its range, zero, calibrations, linear correction and refresh rate (around the
+// source board's loop, it reads what the board puts out); the current
 // output module its calibrations, which shape the output it puts out.
 using System;
 using System.Collections.Generic;
@@ -84,6 +85,13 @@ namespace ExternalModuleSim
         public bool AutoRange { get; set; }
         /// <summary>A current clamp's reading (mA).</summary>
         public double Current { get; set; }
+        /// <summary>The source board whose output loop the clamp is around: its output is then the clamp's current.</summary>
+        public SourceBoardSim Loop { get; set; }
+
+        private double Measured
+        {
+            get { return Loop != null ? Loop.Reading : Current; }
+        }
         /// <summary>The output values a current output module was told, oldest first.</summary>
         public List<float> Outputs { get; private set; } = new List<float>();
         /// <summary>What a current output module puts out: the last value told, through its calibration.</summary>
@@ -508,7 +516,7 @@ namespace ExternalModuleSim
         /// <summary>The clamp's reading in its range: through its calibration, then its linear correction (not while one is being made), less its zero.</summary>
         private float ClampValue()
         {
-            double value = calibration.Apply(Current, clampRange, true, 71, 72);
+            double value = calibration.Apply(Measured, clampRange, true, 71, 72);
             if (!linearCorrecting)
                 value = calibration.Apply(value, clampRange, false, 73);
             return (float)value - clampZero[clampRange];
@@ -525,7 +533,7 @@ namespace ExternalModuleSim
                 data.Add(clamp ? clampRange : (byte)0);
                 data.AddRange(HighFirst(clamp ? ClampValue() : Output));
                 if (clamp && original)
-                    data.AddRange(HighFirst((float)Current));
+                    data.AddRange(HighFirst((float)Measured));
             }
             return data.ToArray();
         }

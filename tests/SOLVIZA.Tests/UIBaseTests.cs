@@ -20,6 +20,7 @@ using SOLVIZA.Resources.Themes;
 using SOLVIZA.UI.Base;
 using SOLVIZA.UI.Base.Channels;
 using SOLVIZA.UI.Components;
+using SOLVIZA.UI.Components.PopupForms;
 using SOLVIZA.Windows.Forms;
 using XmasCE.IO.Profile;
 using Xunit;
@@ -117,6 +118,20 @@ namespace SOLVIZA.Tests
         }
 
         /// <summary>
+        /// The mode's start stops the source's outputs (more than once when retried): this returns
+        /// once the board has had no telegram for 1.5 s.
+        /// </summary>
+        private static void SourceSettled()
+        {
+            int count = -1;
+            for (int i = 0; i < 8 && count != SourceBoard.Outputs.Count; i++)
+            {
+                count = SourceBoard.Outputs.Count;
+                Thread.Sleep(1500);
+            }
+        }
+
+        /// <summary>
         /// Opens the panels in the calibrator's mode and runs the script on its own thread while the
         /// screen is shown; the screen closes when the script ends.
         /// </summary>
@@ -135,14 +150,7 @@ namespace SOLVIZA.Tests
                 {
                     ShowWith(form, () =>
                     {
-                        // The mode's start stops the source's outputs (more than once when
-                        // retried): the script begins once the board has had no telegram for 1.5 s.
-                        int count = -1;
-                        for (int i = 0; i < 8 && count != SourceBoard.Outputs.Count; i++)
-                        {
-                            count = SourceBoard.Outputs.Count;
-                            Thread.Sleep(1500);
-                        }
+                        SourceSettled();
                         // Activated as Windows CE activates a dialog it shows (Xvfb has no window
                         // manager to do it).
                         form.Invoke((MethodInvoker)delegate
@@ -303,6 +311,69 @@ namespace SOLVIZA.Tests
                     });
                     Assert.Equal(new[] { "-20.000", "-19.990", "20.000", "20.010" }, cells);
                 });
+            }
+        }
+
+        [Fact]
+        public void AClampSelfCalibrationRunMeasuresTheSourcedPointsAndWritesThemToTheClamp()
+        {
+            var clamp = ExternalModules.Entity.ExtCCB;
+            Assert.True(SourceBoardTests.WaitFor(() => clamp.IsOnline, 15000), "B " + clamp.ModuleStatus);
+            Assert.True(ElectricityS.Entity.LoadChannel(FunctionType.ElectricS_Current));
+            SourceSettled();
+            // The clamp is around the source's loop, which puts out 2 % more than asked.
+            PortB.Loop = SourceBoard;
+            Assert.True(ElectricityS.Commands.SetCalibrationData(CalibrationRole.User, new CalibrationData(ElectricityS.Entity.CurrentChannel.ItemCode,
+                70, 2, new float[] { 0, 20 }, new float[] { 0, 20 / 1.02f }, new DateTime(2026, 12, 18))));
+            AutoResetEvent started = GlobalPopupManager.InitializedEvent;
+            GlobalPopupManager.Start();
+            Assert.True(started == null || started.WaitOne(5000));
+            try
+            {
+                using (var form = new SOLVIZA.UI.Base.SelfCalibration.CurrentClampSelfCalibratorForm(CalibrationRole.COMMISSIONING, clamp))
+                {
+                    ShowWith(form, () =>
+                    {
+                        UILibsTests.Tap(Field<Control>(form, "btnright"), false);
+                        for (int i = 0; i < 2; i++)
+                        {
+                            double point = new[] { 4.0, 20.0 }[i];
+                            // The source board's own restarts put it back to 0 now and then: a point
+                            // taken then is taken again (a second tap sooner than the double tap time
+                            // would be a double tap).
+                            for (int tries = 0; tries < 3 && !(Field<CalibrationData>(form, "newCalData").ActualsPoints[i] > 0); tries++)
+                            {
+                                if (tries > 0)
+                                    UILibsTests.Tap(Field<Control>(form, "btnleft"), false);
+                                Thread.Sleep(SystemInformation.DoubleClickTime);
+                                Assert.True(SourceBoardTests.WaitFor(() => ElectricityS.Entity.CurrentChannel.StartOutput(point)
+                                    && SourceBoardTests.WaitFor(() => Math.Abs(Field<double>(form, "CurrentValue") - point * 1.02) < 1e-4, 2000), 8000),
+                                    "read " + Field<double>(form, "CurrentValue"));
+                                UILibsTests.Tap(Field<Control>(form, "btnright"), false);
+                            }
+                        }
+                        Assert.True(SourceBoardTests.WaitFor(() => !GlobalPopupManager.NoPopup, 5000));
+                        Thread.Sleep(500);
+                        Form popup = GlobalPopupManager.PopupDic.Values.First();
+                        ucButton ok = null;
+                        popup.Invoke((MethodInvoker)delegate { ok = UILibsTests.All<ucButton>(popup).First(b => b.Visible && b.Location == new Point(240, 240)); });
+                        UILibsTests.Tap(ok, false);
+                        Assert.True(SourceBoardTests.WaitFor(() => form.DialogResult == DialogResult.OK, 5000));
+                    });
+                }
+                CalibrationData stored;
+                Assert.True(clamp.CClampCommands.GetCalibrationData(CalibrationRole.COMMISSIONING, clamp.CurrentRange, out stored));
+                Assert.Equal(new[] { 4f, 20f }, stored.CalibrationPoints);
+                Assert.Equal(new[] { 4.08f, 20.4f }, stored.ActualsPoints.Select(v => (float)Math.Round(v, 4)));
+                // Through the calibration written, the clamp now reads the loop as the source was asked.
+                Assert.True(SourceBoardTests.WaitFor(() => ElectricityS.Entity.CurrentChannel.StartOutput(12)
+                    && SourceBoardTests.WaitFor(() => Math.Abs(clamp.PV.Value - 12) < 1e-3, 2000), 8000), "PV " + clamp.PV.Value);
+            }
+            finally
+            {
+                PortB.Loop = null;
+                ElectricityS.Commands.ClearCalibrationData(CalibrationRole.User, ElectricityS.Entity.CurrentChannel.ItemCode);
+                GlobalPopupManager.Stop();
             }
         }
 
