@@ -45,7 +45,7 @@ namespace SOLVIZA.UI.HART
                         ItemList.ShowSetupForm(HartMenu.FindChildMenu("SetupMenu", HartService.Entity.HART.OnlineHartDDDevice.Menu));
                         break;
                     case "SupplyConfig":
-                        using (HartPreConnectionForm dlgExporter = new HartPreConnectionForm(true,false))
+                        using (HartPreConnectionForm dlgExporter = new HartPreConnectionForm(true,true))
                         {
                             result = dlgExporter.ShowDialog();
                             // This runs whatever result the dialog returned. With a connected

@@ -100,7 +100,7 @@ namespace SOLVIZA.Tests
         {
             field.PV = 5f;
             HartDDDevice device = Connect();
-            Param current = device.FindParam("LoopCurrent"), urv = device.FindParam("URV"), fixedCurrent = device.FindParam("FixedCurrent");
+            Param current = device.FindParam("PVAO"), urv = device.FindParam("URV"), fixedCurrent = device.FindParam("FixedCurrent");
             Func<float> read = () =>
             {
                 Assert.True(device.SendCommand(current.ReadCommand).IsNoError);

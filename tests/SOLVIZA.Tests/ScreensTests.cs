@@ -11,10 +11,12 @@ using HartModem;
 using SOLVIZA.App.Base;
 using SOLVIZA.Core.Settings;
 using SOLVIZA.Module.ElectricM;
+using SOLVIZA.FieldBus.HART.Device;
 using SOLVIZA.Module.ElectricM.Hart;
 using SOLVIZA.UI.Components;
 using SOLVIZA.UI.Components.PopupForms;
 using SOLVIZA.UI.HART;
+using SOLVIZA.UI.HART.Components;
 using SOLVIZA.UI.HART.HartCommunicatorPreConnection;
 using SOLVIZA.Windows.Forms;
 using SOLVIZA.Module.Fieldbus;
@@ -267,6 +269,178 @@ namespace SOLVIZA.Tests
             });
             app.Open();
             Assert.True(shown);
+        }
+
+        /// <summary>Opens the service method named in ServiceForm and runs the script on the form that its tap opens.</summary>
+        private static void OpenHartService<T>(string name, string formName, Action<T> script) where T : Form
+        {
+            AppsTests.WhenShown<Form>("ServiceForm", service =>
+            {
+                AppsTests.WhenShown<T>(formName, form =>
+                {
+                    script(form);
+                    UILibsTests.Pump(500);
+                });
+                TapHartItem(service, name);
+                service.DialogResult = DialogResult.Cancel;
+            });
+            HartFormManager.ShowHartForms("ServiceForm");
+        }
+
+        /// <summary>Types the value into a service screen's box and taps its send button.</summary>
+        private static void EnterAndSend(Form form, double value)
+        {
+            UILibsTests.All<SOLVIZA.UI.Components.Components.ucFetchNumericSmallBox>(form).First().Value = value;
+            Touch(UILibsTests.All<ucButton>(form).First(b => b.Name == "Send"));
+        }
+
+        private static bool WaitForField(Func<bool> condition)
+        {
+            return SourceBoardTests.WaitFor(() => { UILibsTests.Pump(100); return condition(); }, 10000);
+        }
+
+        [Fact]
+        public void TheLoopTestHoldsTheLoopAtTheCurrentTappedAndShowsItAndLetsItGoOnExit()
+        {
+            ConnectHart();
+            field.PV = 2.5f;
+            float held = 0;
+            string shown = null;
+            OpenHartService<Form>("LoopTest", "DAService", form =>
+            {
+                Touch(UILibsTests.All<ucButton>(form).First(b => (string)b.Tag == "12"));
+                WaitForField(() => field.LoopCurrent == 12f);
+                held = field.LoopCurrent;
+                // The device's loop current, as the screen reads it.
+                WaitForField(() => (shown = UILibsTests.All<ucHartPV>(form).First().lblValue.Text.Trim()) == "12.0000");
+                form.DialogResult = DialogResult.Cancel;
+            });
+            Assert.Equal(12f, held);
+            Assert.Equal("12.0000", shown);
+            Assert.Equal(8f, field.LoopCurrent);
+        }
+
+        /// <summary>
+        /// Each D/A trim holds the loop at its point (4 or 20 mA) and sends the current measured
+        /// there: 0.2 mA more than flows lowers the output by 0.2; the current then measured at 20 mA
+        /// corrects the gain.
+        /// </summary>
+        [Fact]
+        public void TheDATrimsHoldTheLoopAtTheirPointAndCorrectTheOutputByTheCurrentMeasured()
+        {
+            ConnectHart();
+            float[] held = new float[2], error = new float[2];
+            OpenHartService<Form>("DATrim", "DATrim", trim =>
+            {
+                string[] items = { "lstDAZero", "lstDAGain" };
+                for (int i = 0; i < 2; i++)
+                {
+                    AppsTests.WhenShown<Form>("DAService", form =>
+                    {
+                        WaitForField(() => field.LoopCurrent == (i == 0 ? 4f : 20f));
+                        held[i] = field.LoopCurrent;
+                        float expected = i == 0 ? field.AnalogOutput - 0.2f : 20f;
+                        EnterAndSend(form, i == 0 ? field.AnalogOutput + 0.2 : Math.Round(field.AnalogOutput, 4));
+                        WaitForField(() => Math.Abs(field.AnalogOutput - expected) < 1e-4);
+                        error[i] = (float)Math.Round(field.AnalogOutput - expected, 4);
+                        form.DialogResult = DialogResult.Cancel;
+                    });
+                    Touch(UILibsTests.All<ucBaseControl>(trim).First(c => c.Name == items[i]));
+                }
+                trim.DialogResult = DialogResult.Cancel;
+            });
+            Assert.Equal(new[] { 4f, 20f }, held);
+            Assert.Equal(new[] { 0f, 0f }, error);
+        }
+
+        /// <summary>The zero trim (43) and the lower sensor trim (134, in the PV unit) correct the PV the screen shows.</summary>
+        [Fact]
+        public void TheZeroAndSensorTrimsCorrectThePVShown()
+        {
+            ConnectHart();
+            field.PV = 0.3f;
+            List<string> shown = new List<string>();
+            Action<Form, string> read = (form, value) =>
+            {
+                ucNumericLabel label = UILibsTests.All<ucSensorTrimDUTChannelControl>(form).First().lblValue;
+                WaitForField(() => label.Text.Trim() == value);
+                shown.Add(label.Text.Trim());
+            };
+            OpenHartService<Form>("PressureZero", "SensorTrimProceed", form =>
+            {
+                Touch(UILibsTests.All<ucButton>(form).First(b => b.Name == "Send"));
+                read(form, "0.000000");
+                form.DialogResult = DialogResult.Cancel;
+            });
+            field.PV = 0.8f;
+            OpenHartService<Form>("SensorTrim", "SensorTrim", trim =>
+            {
+                AppsTests.WhenShown<Form>("SensorTrimProceed", form =>
+                {
+                    read(form, "0.500000");
+                    EnterAndSend(form, 0.4);
+                    read(form, "0.400000");
+                    form.DialogResult = DialogResult.Cancel;
+                });
+                TapHartItem(trim, "LowTrimPoint");
+                trim.DialogResult = DialogResult.Cancel;
+            });
+            byte[] sent = field.Received.Last(r => r.Key == 134).Value;
+            // The PV reads true again for the other tests.
+            ((HartPresureTransmitterDevice)HartService.Entity.HART.OnlineHartDDDevice).LowTrimPoint = field.PV;
+            Assert.Equal(new[] { "0.000000", "0.500000", "0.400000" }, shown);
+            Assert.Equal(new byte[] { 7, 0x3E, 0xCC, 0xCC, 0xCD }, sent);
+        }
+
+        [Fact]
+        public void TheReRangeSendsTheUpperRangeValueEntered()
+        {
+            ConnectHart();
+            OpenHartService<Form>("ReRange", "ReRangeSelectForm", select =>
+            {
+                AppsTests.WhenShown<Form>("ReRangeService", form =>
+                {
+                    EnterAndSend(form, 16);
+                    Assert.True(WaitForField(() => field.URV == 16f));
+                    form.DialogResult = DialogResult.Cancel;
+                });
+                Touch(UILibsTests.All<ucBaseControl>(select).First(c => c.Name == "liURV"));
+                select.DialogResult = DialogResult.Cancel;
+            });
+            Assert.Equal(16f, field.URV);
+            field.URV = 10f;
+        }
+
+        [Fact]
+        public void TheHartSearchPollsTheAddressesAndListsTheDeviceFound()
+        {
+            ConnectHart();
+            field.PollingAddress = 5;
+            string found = null;
+            AppsTests.WhenShown<Form>("HartPreConnectionForm", form =>
+            {
+                Touch(UILibsTests.All<ucBaseControl>(form).First(c => c.Tag is int && (int)c.Tag == 12));
+                Assert.True(SourceBoardTests.WaitFor(() => { UILibsTests.Pump(100); return HartList(form).Any(); }, 30000));
+                found = string.Join(";", HartList(form).Select(i => i.DeviceType + " " + i.Device.PollingAddress));
+                form.DialogResult = DialogResult.Cancel;
+            });
+            HartFormManager.ShowHartForms("PollingForm");
+            field.PollingAddress = 0;
+            Assert.Equal("6001 5", found);
+        }
+
+        /// <summary>The supply configuration is the wiring choice alone: external loop power turns the board's off, the calibrator's on.</summary>
+        [Fact]
+        public void TheSupplyConfigurationSetsTheBoardsLoopPower()
+        {
+            ConnectHart();
+            foreach (int wiring in new[] { 16, 12 })
+            {
+                AppsTests.WhenShown<Form>("HartPreConnectionForm", form =>
+                    Touch(UILibsTests.All<ucBaseControl>(form).First(c => c.Tag is int && (int)c.Tag == wiring)));
+                Assert.Equal(DialogResult.OK, HartFormManager.ShowHartForms("SupplyConfig"));
+                Assert.Equal(wiring == 12, board.LoopPower);
+            }
         }
 
         private static CommServer fieldbusServer;

@@ -27,11 +27,15 @@ namespace SOLVIZA.Module.ElectricM.Channels
         }
 
         /// <summary>
-        /// The board measures the item from now on; the profile keeps the channel unless noSave.
+        /// The board measures the item from now on (with the loop power that a current input's
+        /// config asks for); the profile keeps the channel unless noSave.
         /// </summary>
         public override bool Load(bool noSave, ChannelConfig config)
         {
             bool withloop = false;
+            // A current input's config (the HART wiring) chooses the loop power.
+            EMmAConfig mAConfig = config as EMmAConfig;
+            if (mAConfig != null) ElectricityM.Entity.SetLoopPower(mAConfig.LoopPowerEnabled);
             if (OnGetLoopPowerEnabled != null) withloop = OnGetLoopPowerEnabled();
             if (ElectricityM.Commands.SetMeasureItem(ItemCode, false, withloop))
             {
