@@ -255,9 +255,9 @@ namespace SOLVIZA.UI.HART.Service
                             case TrimType.High_Trim_DP: targetCommand = "HighTrimPointDP"; sensorNo = 1; break;
                             case TrimType.High_Trim_High: targetCommand = "HighTrimPointPHi"; sensorNo = 1; break;
                             case TrimType.High_Trim_Low: targetCommand = "HighTrimPointPLo"; sensorNo = 1; break;
-                            case TrimType.Low_Trim_DP: targetCommand = "HighTrimPointDP"; sensorNo = 1; break;
-                            case TrimType.Low_Trim_High: targetCommand = "HighTrimPointPHi"; sensorNo = 1; break;
-                            case TrimType.Low_Trim_Low: targetCommand = "HighTrimPointPLo"; sensorNo = 1; break;
+                            case TrimType.Low_Trim_DP: targetCommand = "LowTrimPointDP"; sensorNo = 1; break;
+                            case TrimType.Low_Trim_High: targetCommand = "LowTrimPointPHi"; sensorNo = 1; break;
+                            case TrimType.Low_Trim_Low: targetCommand = "LowTrimPointPLo"; sensorNo = 1; break;
                         }
 
                         trimTarget = targetDevice.FindParam(targetCommand);
