@@ -1,9 +1,9 @@
 // Stand-in of the calibrator's hardware as the device has it at power-on: the device stand-ins on
 // their ports (measure board COM1, HART modem with a field device COM2, source board COM3, a
-// pressure module on port A COM5, a current clamp on port B COM6, the BLE module COM7, the USB
+// pressure module on port A COM5, a current clamp or what readings.ini plugs on port B COM6, the BLE module COM7, the USB
 // function port COM0), each port named to the program by SOLVIZA_COMn, and a user's ends of the
-// USB port and of the BLE link. Their readings come from a settings file that a user edits
-// (readings.ini), taken again whenever it changes.
+// USB port and of the BLE link. Their readings, and the module plugged into each external port,
+// come from a settings file that a user edits (readings.ini), taken again whenever it changes.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -64,12 +64,23 @@ namespace DeviceHost
             Measure.Switch = (float)Value("MeasureBoard", "Switch", Measure.Switch);
             Measure.Pulse = (float)Value("MeasureBoard", "Pulse", Measure.Pulse);
             Measure.DutyCycle = (float)Value("MeasureBoard", "DutyCycle", Measure.DutyCycle);
+            Plug(PortA, "PortA");
+            Plug(PortB, "PortB");
             PortA.Pressure = Value("PressureModule", "Pressure", PortA.Pressure);
             string unit;
             if (readings.TryGetValue("PressureModule.Unit", out unit))
                 PortA.PressureUnit = unit;
             PortB.Current = Value("CurrentClamp", "Current", PortB.Current);
             Hart.PV = (float)Value("HartDevice", "PV", Hart.PV);
+        }
+
+        /// <summary>Plugs the module that the file names for the port, where it is another one.</summary>
+        private void Plug(Module module, string port)
+        {
+            string text;
+            ModuleKind kind;
+            if (readings.TryGetValue("Ports." + port, out text) && Enum.TryParse(text, true, out kind) && kind != module.Kind)
+                module.Kind = kind;
         }
 
         private double Value(string section, string key, double unchanged)

@@ -6,7 +6,9 @@
 // and reports by it: the pressure module its zero, work mode (absolute/gauge), range (chosen or
 // automatic), reading rate and calibrations (points kept by role, applied once submitted); the
 // current clamp its range, zero, calibrations, linear correction and refresh rate; the current
-// output module its calibrations, which shape the output it puts out.
+// output module its calibrations, which shape the output it puts out. A fieldbus communication
+// module (Fieldbus) answers the program's online test frame at 115200 baud; the comm server
+// stand-in (stubs/FieldbusCommServer) is its stack and segment.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -21,7 +23,7 @@ using XmasCE.Protocols.Cppi;
 
 namespace ExternalModuleSim
 {
-    public enum ModuleKind { None, Pressure, CurrentClamp, CurrentOutput }
+    public enum ModuleKind { None, Pressure, CurrentClamp, CurrentOutput, Fieldbus }
 
     public class ExternalModuleSim : IDisposable
     {
@@ -139,6 +141,16 @@ namespace ExternalModuleSim
                         Send(Answer(t));
                     continue;
                 }
+                if (Kind == ModuleKind.Fieldbus && buffer[0] == 0x05)
+                {
+                    // The online test: 05 04, its length (8), the data; the answer is 12 bytes.
+                    if (buffer.Count < 3 || buffer.Count < buffer[2])
+                        return;
+                    byte[] request = buffer.GetRange(0, buffer[2]).ToArray();
+                    buffer.RemoveRange(0, request.Length);
+                    pty.Write(FieldbusAnswer(request));
+                    continue;
+                }
                 int end = buffer.FindIndex(b => b == '\r' || b == '\n');
                 if (end < 0)
                     return;
@@ -154,6 +166,15 @@ namespace ExternalModuleSim
                     pty.Write(Encoding.ASCII.GetBytes(answer + "\r\n"));
                 }
             }
+        }
+
+        /// <summary>The module's answer to a frame: its head and data, the length 12, the FF and PA stacks' versions (2.01.004), a sum.</summary>
+        private static byte[] FieldbusAnswer(byte[] request)
+        {
+            byte[] answer = { request[0], request[1], 12, 0, request.Length > 4 ? request[4] : (byte)0, 0, 2, 1, 4, 2, 1, 0 };
+            for (int i = 0; i < 11; i++)
+                answer[11] += answer[i];
+            return answer;
         }
 
         private void Send(iCppiV2Telegram t)
@@ -173,7 +194,7 @@ namespace ExternalModuleSim
             string[] p = line.Split(':');
             string cmd = p.Length > 1 ? p[1] : string.Empty;
             string ok = "001:F:" + cmd + ":";
-            if (p[0] == "R" && cmd == "OVER")
+            if (p[0] == "R" && cmd == "OVER" && Kind != ModuleKind.Fieldbus)
                 return ok + Version;
             if (Kind != ModuleKind.Pressure)
                 return null;

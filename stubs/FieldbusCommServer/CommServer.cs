@@ -52,7 +52,18 @@ namespace FieldbusCommServer
             string path = args.Length > 1 ? args[1] : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "FieldbusSegment.ini");
             CommServer server = new CommServer(port, Segment.Load(path));
             server.Start();
-            Thread.Sleep(Timeout.Infinite);
+            // The module goes with the program that started it: the server ends when its parent does.
+            string parent = Parent();
+            while (parent == null || Parent() == parent)
+                Thread.Sleep(1000);
+        }
+
+        /// <summary>The parent process's id (Linux), or null where it can't be read.</summary>
+        private static string Parent()
+        {
+            try { return File.ReadAllText("/proc/self/stat").Split(')')[1].Split(' ')[2]; }
+            catch (IOException) { return null; }
+            catch (UnauthorizedAccessException) { return null; }
         }
 
         public void Start()

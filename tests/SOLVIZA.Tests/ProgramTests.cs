@@ -31,7 +31,7 @@ namespace SOLVIZA.Tests
         static ProgramTests()
         {
             string readings = Path.GetFullPath("program-readings.ini");
-            File.WriteAllText(readings, "[MeasureBoard]\nCurrent = 12.5\n");
+            File.WriteAllText(readings, "[Ports]\nPortB = Fieldbus\n[MeasureBoard]\nCurrent = 12.5\n");
             Devices = new Devices(readings, Link, Path.GetFullPath("program-ble"));
             // The memory card is in.
             Directory.CreateDirectory(SOLVIZA.Core.FilePath.SDCard);
@@ -149,6 +149,22 @@ namespace SOLVIZA.Tests
             Assert.True(SourceBoardTests.WaitFor(() => CalibratorShown(), 20000));
             Send("MODE:CALIbrator 0");
             Assert.True(SourceBoardTests.WaitFor(() => !CalibratorOpen(), 10000));
+        }
+
+        [Fact]
+        public void TheFieldbusTilesSearchTheSegmentThroughTheCommModuleOnPortB()
+        {
+            foreach (var tile in new[] { new { App = "SOLVIZA.App.FF.FFApp", Count = 2 }, new { App = "SOLVIZA.App.ProfibusPA.ProfibusPAApp", Count = 1 } })
+            {
+                IApplication app = Applications.Apps.First(a => a.GetType().FullName == tile.App);
+                Home.BeginInvoke(new Action(delegate { app.Open(); }));
+                Form form = null;
+                Assert.True(SourceBoardTests.WaitFor(() => (form = OnHome(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Name == "SearchingForm" && f.Visible))) != null, 60000), tile.App);
+                var grid = OnHome(() => UILibsTests.All<SOLVIZA.Windows.Forms.ucPageGrid<SOLVIZA.UI.Fieldbus.FieldbusUI.SearchDisplayItem>>(form).First());
+                Assert.True(SourceBoardTests.WaitFor(() => OnHome(() => grid.GetPageData(0).Count) == tile.Count, 60000), tile.App);
+                Home.Invoke(new Action(delegate { form.DialogResult = DialogResult.Cancel; }));
+                Assert.True(SourceBoardTests.WaitFor(() => OnHome(() => !form.Visible), 10000));
+            }
         }
 
         [Fact]
