@@ -161,6 +161,9 @@ namespace SOLVIZA.Module.Fieldbus
             bool configured = type == FieldbusType.FF ? FFProtocolStackConfigFlag : type == FieldbusType.PA && PAProtocolStackConfigFlag;
             if (!configured)
             {
+                // The devices found and connected on the other bus are not on this one.
+                if (fieldbusType != type)
+                    Entity.ClearAllDevices();
                 short rc = type == FieldbusType.FF
                     ? FieldbusIpcComm.Call("Stack", type, ffStackConfig.slotTime, ffStackConfig.maxReplyDelay, ffStackConfig.minInterPduDelay, ffStackConfig.firstUnpolledNode, ffStackConfig.numUnpolledNode)
                     : FieldbusIpcComm.Call("Stack", type, paStackConfig.loc_add, paStackConfig.hsa, paStackConfig.tsl, paStackConfig.ttr);

@@ -115,6 +115,16 @@ namespace SOLVIZA.Tests
         }
 
         [Fact]
+        public void TheStackOfTheOtherBusDropsTheDevicesOfTheFirst()
+        {
+            BringUp(FieldbusType.FF);
+            Connect(FieldbusType.FF, 20, "AI_PV");
+            Assert.True(FieldbusService.FieldbusProtocolStackConfig(FieldbusType.PA));
+            Assert.False(service.DeviceIsConnected());
+            Assert.Empty(service.dictOnlineDevice);
+        }
+
+        [Fact]
         public void ANewAddressAndTagAreSeenOnTheNextSearch()
         {
             BringUp(FieldbusType.FF);
