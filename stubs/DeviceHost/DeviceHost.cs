@@ -16,6 +16,8 @@ namespace DeviceHost
             // The program's folders (FlashDisk/SOLVIZA, SD Card) are under the working folder.
             string folder = AppDomain.CurrentDomain.BaseDirectory;
             Directory.SetCurrentDirectory(folder);
+            // The memory card is in.
+            Directory.CreateDirectory(Path.Combine(folder, "SD Card"));
             using (Devices devices = new Devices(Path.Combine(folder, "readings.ini"), Path.Combine(folder, "usb"), Path.Combine(folder, "ble")))
             {
                 Console.WriteLine("readings: {0}; USB port: {1}; BLE: {2}", Path.Combine(folder, "readings.ini"), Path.Combine(folder, "usb"), Path.Combine(folder, "ble"));

@@ -10,6 +10,8 @@ using System.Windows.Forms;
 using DeviceHost;
 using SOLVIZA.App.Base;
 using SOLVIZA.UI;
+using SOLVIZA.UI.Base;
+using SOLVIZA.Windows;
 using SOLVIZA.Windows.Forms;
 using Xunit;
 
@@ -253,6 +255,118 @@ namespace SOLVIZA.Tests
                 write("*IDN?");
                 Assert.True(answers.TryTake(out answer, 10000), "no answer over BLE");
                 Assert.StartsWith(SOLVIZA.Core.Settings.SOLVIZAHost.Name + ",", answer);
+            }
+        }
+
+        /// <summary>
+        /// The control centre of the calibrator screen's status bar, the screen activated as Windows
+        /// CE activates it (Xvfb has no window manager to do it).
+        /// </summary>
+        private static ucControlCenter OpenControlCentre()
+        {
+            if (!CalibratorShown())
+            {
+                Send("MODE:CALIbrator 1");
+                Assert.True(SourceBoardTests.WaitFor(() => CalibratorShown(), 20000));
+                // Its start stops the source's outputs (more than once when retried): the boards
+                // are left to it until the source board has had no telegram for 1.5 s.
+                for (int i = 0, count = -1; i < 8 && count != Devices.Source.Outputs.Count; i++)
+                {
+                    count = Devices.Source.Outputs.Count;
+                    Thread.Sleep(1500);
+                }
+            }
+            Form screen = (Form)typeof(MainForm).GetField("CalibratorForm", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Home);
+            screen.Invoke(new Action(delegate { typeof(Form).GetMethod("OnActivated", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(screen, new object[] { EventArgs.Empty }); }));
+            Assert.Same(screen, ucStatusBar.Entity.Parent);
+            UILibsTests.Tap(ucStatusBar.Entity, false);
+            return WaitForShown<ucControlCenter>();
+        }
+
+        private static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+        }
+
+        private static T WaitForShown<T>() where T : Form
+        {
+            T form = null;
+            Assert.True(SourceBoardTests.WaitFor(() => (form = OnHome(() => Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible))) != null, 10000), typeof(T).Name);
+            Thread.Sleep(500);
+            return form;
+        }
+
+        private static void Close(Form form)
+        {
+            form.Invoke(new Action(delegate { form.DialogResult = DialogResult.Cancel; }));
+            Assert.True(SourceBoardTests.WaitFor(() => OnHome(() => !form.Visible), 10000));
+        }
+
+        [Fact]
+        public void TheStatusBarShowsTheTimeTheBatteryBleAndTheModules()
+        {
+            Close(OpenControlCentre());
+            ucStatusBar bar = ucStatusBar.Entity;
+            OnHome(() =>
+            {
+                Assert.InRange((DateTime.Now.TimeOfDay - TimeSpan.Parse(Field<Control>(bar, "lblTime").Text)).TotalSeconds, -5, 60);
+                var battery = Field<SOLVIZA.UI.Componets.Components.ucBatteryStatusIndicator>(bar, "batteryIndicator").BatteryStatus;
+                Assert.True(battery.LifePercent > 0 && battery.LifePercent == SOLVIZA.Core.Power.PowerManager.BatteryInfo.LifePercent);
+                foreach (string icon in new[] { "lblBluetooth", "lblExtAIndicator", "lblExtBIndicator" })
+                    Assert.True(Field<Control>(bar, icon).Visible, icon);
+                return true;
+            });
+            Send("MODE:CALIbrator 0");
+        }
+
+        [Fact]
+        public void AModuleTileOfTheControlCentreShowsTheModulesInformation()
+        {
+            ucControlCenter centre = OpenControlCentre();
+            UILibsTests.Tap(Field<Control>(centre, "_EPAInfo"), false);
+            var info = WaitForShown<SOLVIZA.UI.Base.ModuleInformation.ModuleInformationForm>();
+            string[] shown = OnHome(() => new[] { "uclbSerialNumber", "uclbFirmwareVersion", "uclbRange" }.Select(n => Field<ucListItem>(info, n).TailText).ToArray());
+            Close(info);
+            Close(centre);
+            Send("MODE:CALIbrator 0");
+            Assert.Equal(new[] { Devices.PortA.SerialNumber, "DPI150 V2.01", "(0~700) kPa" }, shown);
+        }
+
+        [Fact]
+        public void TheControlCentreLocksTheScreenAndItsStatusBarOpensItAgainToUnlock()
+        {
+            try
+            {
+                UILibsTests.Tap(Field<Control>(OpenControlCentre(), "btnLock"), false);
+                Assert.True(SourceBoardTests.WaitFor(() => ScreenLocker.Entity.Locked && ucStatusBar.Entity.Locked, 5000));
+                UILibsTests.Tap(Field<Control>(OpenControlCentre(), "btnLock"), false);
+                Assert.True(SourceBoardTests.WaitFor(() => !ScreenLocker.Entity.Locked, 5000));
+            }
+            finally
+            {
+                ScreenLocker.Entity.Locked = false;
+                Send("MODE:CALIbrator 0");
+            }
+        }
+
+        [Fact]
+        public void TheControlCentreOpensTheExtConfigAndTheDiagnosisCentre()
+        {
+            bool selmetra = SOLVIZA.Core.Settings.SOLVIZAHost.SelmetraEnable;
+            SOLVIZA.Core.Settings.SOLVIZAHost.SelmetraEnable = true;
+            try
+            {
+                ucControlCenter centre = OpenControlCentre();
+                UILibsTests.Tap(Field<Control>(centre, "btnExt"), false);
+                Close(WaitForShown<SOLVIZA.UI.Base.SettingForms.ExternSelmetraConfigForm>());
+                UILibsTests.Tap(Field<Control>(centre, "btnNotify"), false);
+                Close(WaitForShown<SOLVIZA.UI.Diagnosis.DiagnosisCenterForm>());
+                Close(centre);
+            }
+            finally
+            {
+                SOLVIZA.Core.Settings.SOLVIZAHost.SelmetraEnable = selmetra;
+                Send("MODE:CALIbrator 0");
             }
         }
 
