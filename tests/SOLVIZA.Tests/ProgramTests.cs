@@ -167,6 +167,8 @@ namespace SOLVIZA.Tests
                 Home.Invoke(new Action(delegate { form.DialogResult = DialogResult.Cancel; }));
                 Assert.True(SourceBoardTests.WaitFor(() => OnHome(() => !form.Visible), 10000));
             }
+            // Over USB, the comm module's FF and PA stack versions.
+            Assert.Matches("^FF .+;PA .+$", Send("FIELDBUS:FMWVersion?"));
         }
 
         [Fact]
