@@ -665,6 +665,26 @@ namespace SOLVIZA.UI.Base
 		}
 
 		/// <summary>
+		/// The bar is locked with its screen, yet still takes a tap: the control centre it opens
+		/// locked is where the screen is unlocked.
+		/// </summary>
+		protected override IntPtr WndProc(IntPtr hWnd, WM msg, IntPtr wParam, IntPtr lParam)
+		{
+			if (msg == WM.GESTURE && Locked)
+			{
+				GESTUREINFO gi = new GESTUREINFO();
+				gi.cbSize = System.Runtime.InteropServices.Marshal.SizeOf(gi);
+				Native.GetGestureInfo(lParam, ref gi);
+				if (gi.dwID == GID.TAP)
+				{
+					OnTap(new GestureEventArgs(gi.ptsLocation.X, gi.ptsLocation.Y));
+					return IntPtr.Zero;
+				}
+			}
+			return base.WndProc(hWnd, msg, wParam, lParam);
+		}
+
+		/// <summary>
 		/// Locks the controls of the form hosting the bar. A bar with no parent attaches to the
 		/// foreground form, unless that form is the control centre. In that case it attaches to the
 		/// form listed just below it, so the lock applies to the underlying screen rather than the

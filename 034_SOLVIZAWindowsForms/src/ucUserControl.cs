@@ -83,7 +83,7 @@ namespace SOLVIZA.Windows.Forms
         }
 
         private bool locked = false;
-        /// <summary>控件被锁定: a click does nothing but the screen lock prompt.</summary>
+        /// <summary>控件被锁定: a tap does nothing but the screen lock prompt.</summary>
         [DefaultValue(false)]
         public virtual bool Locked
         {
@@ -131,10 +131,10 @@ namespace SOLVIZA.Windows.Forms
                     Native.GetGestureInfo(lParam, ref gi);
                     if (gi.dwID == GID.TAP)
                     {
-                        // A locked control has prompted at the button-down; its tap still
-                        // goes on (the locked status bar's tap opens the control centre).
                         handled = true;
-                        if (Utils.TouchEnabled)
+                        if (Locked)
+                            Utils.IsClickEventHandled(Locked);
+                        else if (Utils.TouchEnabled)
                         {
                             Point pt = PointToClient(new Point(gi.ptsLocation.X, gi.ptsLocation.Y));
                             OnTap(new GestureEventArgs(pt.X, pt.Y));

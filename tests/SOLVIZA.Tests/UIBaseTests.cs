@@ -314,9 +314,10 @@ namespace SOLVIZA.Tests
             }
         }
 
-        [Fact]
-        public void AClampSelfCalibrationRunMeasuresTheSourcedPointsAndWritesThemToTheClamp()
+        /// <summary>Run by ClampSelfCalibrationTests, in a process of its own: the run leaves the source board calibrated and the popups stopped.</summary>
+        internal static void AClampSelfCalibrationRunMeasuresTheSourcedPointsAndWritesThemToTheClamp()
         {
+            Assert.True(Started);
             var clamp = ExternalModules.Entity.ExtCCB;
             Assert.True(SourceBoardTests.WaitFor(() => clamp.IsOnline, 15000), "B " + clamp.ModuleStatus);
             Assert.True(ElectricityS.Entity.LoadChannel(FunctionType.ElectricS_Current));
@@ -412,6 +413,15 @@ namespace SOLVIZA.Tests
             CalibratorChannelSettings.SChannelType = other;
             iProfile file = new iProfile(FilePath.Profiles_Config + "/CalibratorSettings.Config");
             Assert.Equal(((int)other).ToString(), file.GetValue("General", "SChannelType"));
+        }
+    }
+
+    public class ClampSelfCalibrationTests
+    {
+        [Fact]
+        public void AClampSelfCalibrationRunMeasuresTheSourcedPointsAndWritesThemToTheClamp()
+        {
+            UIBaseTests.AClampSelfCalibrationRunMeasuresTheSourcedPointsAndWritesThemToTheClamp();
         }
     }
 }
