@@ -227,22 +227,12 @@ namespace SOLVIZA.Tests
         }
 
         [Fact]
-        public void TheCalibratorOverUsbOpensMeasuresAndCloses()
+        public void TheCalibratorOverUsbReadsTheMeasureBoardAndSetsTheSourceBoard()
         {
             Send("MODE:CALIbrator 1");
             Assert.True(SourceBoardTests.WaitFor(() => CalibratorShown(), 20000));
             // The measure panel's function (the last one chosen, kept in the settings).
             Assert.NotEmpty(Send("CALibrator:MEASure:FUNCtion?"));
-            Assert.Equal("0,\"No error\"", Send("SYSTem:ERRor?"));
-            Send("MODE:CALIbrator 0");
-            Assert.True(SourceBoardTests.WaitFor(() => !CalibratorOpen(), 10000));
-        }
-
-        [Fact]
-        public void TheCalibratorOverUsbReadsTheMeasureBoardAndSetsTheSourceBoard()
-        {
-            Send("MODE:CALIbrator 1");
-            Assert.True(SourceBoardTests.WaitFor(() => CalibratorShown(), 20000));
             Send("CALibrator:MEASure:FUNCtion EM_mA");
             Assert.True(SourceBoardTests.WaitFor(() => float.Parse(Send("CALibrator:MEASure:VALUE?").Split(',')[1]) == 12.5f, 10000));
             Send("CALibrator:OUTPut:FUNCtion DCmA");
