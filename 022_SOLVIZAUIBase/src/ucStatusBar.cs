@@ -278,6 +278,7 @@ namespace SOLVIZA.UI.Base
 					case FunctionType.EXTBUSA: Entity_OnExtAOnlineStatusChanged(ExternalModules.Entity.ExtPA, ExternalModules.Entity.ExtPA.ModuleStatus); break;
 					case FunctionType.EXT_CC_A: Entity_OnExtAOnlineStatusChanged(ExternalModules.Entity.ExtCCA, ExternalModules.Entity.ExtCCA.ModuleStatus); break;
 					case FunctionType.EXT_CO_A: Entity_OnExtAOnlineStatusChanged(ExternalModules.Entity.ExtCOA, ExternalModules.Entity.ExtCOA.ModuleStatus); break;
+					case FunctionType.ExternalFieldbus: Entity_OnExtAOnlineStatusChanged(ExternalModules.Entity.ExtBusA, ExternalModules.Entity.ExtBusA.ModuleStatus); break;
 					default: break;
 				}
 
@@ -286,6 +287,7 @@ namespace SOLVIZA.UI.Base
 					case FunctionType.EXTBUSB: Entity_OnExtBOnlineStatusChanged(ExternalModules.Entity.ExtPB, ExternalModules.Entity.ExtPB.ModuleStatus); break;
 					case FunctionType.EXT_CC_B: Entity_OnExtBOnlineStatusChanged(ExternalModules.Entity.ExtCCB, ExternalModules.Entity.ExtCCB.ModuleStatus); break;
 					case FunctionType.EXT_CO_B: Entity_OnExtBOnlineStatusChanged(ExternalModules.Entity.ExtCOB, ExternalModules.Entity.ExtCOB.ModuleStatus); break;
+					case FunctionType.ExternalFieldbus: Entity_OnExtBOnlineStatusChanged(ExternalModules.Entity.ExtBusB, ExternalModules.Entity.ExtBusB.ModuleStatus); break;
 					default: break;
 				}
 

@@ -374,7 +374,7 @@ namespace SOLVIZA.Tests
                 Assert.InRange((DateTime.Now.TimeOfDay - TimeSpan.Parse(Field<Control>(bar, "lblTime").Text)).TotalSeconds, -5, 60);
                 var battery = Field<SOLVIZA.UI.Componets.Components.ucBatteryStatusIndicator>(bar, "batteryIndicator").BatteryStatus;
                 Assert.True(battery.LifePercent > 0 && battery.LifePercent == SOLVIZA.Core.Power.PowerManager.BatteryInfo.LifePercent);
-                foreach (string icon in new[] { "lblBluetooth", "lblExtAIndicator" })
+                foreach (string icon in new[] { "lblBluetooth", "lblExtAIndicator", "lblExtBIndicator" })
                     Assert.True(Field<Control>(bar, icon).Visible, icon);
                 return true;
             });

@@ -152,6 +152,26 @@ namespace SOLVIZA.Tests
             }
         }
 
+        [Fact]
+        public void TheProgramStartedInAProcessOfItsOwnEndsWhenTheUpdaterAsksItToExit()
+        {
+            System.Diagnostics.ProcessStartInfo start = new System.Diagnostics.ProcessStartInfo("mono", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DeviceHost.exe")) { UseShellExecute = false };
+            using (System.Diagnostics.Process program = System.Diagnostics.Process.Start(start))
+            {
+                try
+                {
+                    Assert.True(SourceBoardTests.WaitFor(() => XmasCE.OS.Native.FindWindow(null, FilePathHelper.AppMainFormText) != IntPtr.Zero, 120000));
+                    UpdateEntity.KillApp();
+                    Assert.True(program.WaitForExit(30000));
+                }
+                finally
+                {
+                    if (!program.HasExited)
+                        program.Kill();
+                }
+            }
+        }
+
         /// <summary>Starts the updater without arguments and taps OK, package B, OK as the screens come; returns the taps.</summary>
         private static int DriveRecovery()
         {

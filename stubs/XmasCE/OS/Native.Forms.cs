@@ -75,7 +75,11 @@ namespace XmasCE.OS
             else
             {
                 if (!currentProc.ContainsKey(hWnd))
+                {
                     GestureRecognizer.Attach(Control.FromHandle(hWnd));
+                    if (Control.FromHandle(hWnd) is Form)
+                        PublishWindows();
+                }
                 currentProc[hWnd] = dwNewLong;
             }
             return previous;
@@ -282,13 +286,13 @@ namespace XmasCE.OS
         }
         #endregion
 
-        /// <summary>The open form whose title is windowName (the class name is not kept).</summary>
+        /// <summary>The open form whose title is windowName, else another process's (the class name is not kept).</summary>
         public static IntPtr FindWindow(string className, string windowName)
         {
             foreach (Form form in System.Windows.Forms.Application.OpenForms)
                 if (form.Text == windowName)
                     return form.Handle;
-            return IntPtr.Zero;
+            return FindOtherWindow(windowName);
         }
 
         /// <summary>There is no task bar or input panel beside the program's window: nothing to hide.</summary>
