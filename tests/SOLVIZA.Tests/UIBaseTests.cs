@@ -314,6 +314,50 @@ namespace SOLVIZA.Tests
             }
         }
 
+        /// <summary>
+        /// Run by HartAutomaticTests, in a process of its own with the HART modem stand-in. HART
+        /// automatic mode as the home screen's button opens it: the device found, its PV read at each
+        /// point that the source panel's manual step puts out on the board.
+        /// </summary>
+        internal static void TheHartAutomaticModeReadsTheDevicesPVAtEachPointTheSourceStepsTo()
+        {
+            Assert.True(Started);
+            var device = new HartModem.HartFieldDevice();
+            FunctionType measured = CalibratorChannelSettings.MChannelType;
+            ChannelManager.Entity.Mode = ManagerMode.HartAutomatic;
+            try
+            {
+                using (var form = new SOLVIZA.UI.Base.CalDD.ucCalDDForm())
+                {
+                    ChannelManager.Entity.LoadChannel(FunctionType.HartCurrentChannel, ElectricityM.ChannelDic[FunctionType.HartCurrentChannel].CurrentConfig);
+                    SOLVIZA.Module.ElectricM.Hart.HartService.Entity.SetProccessItem(SOLVIZA.Module.ElectricM.Hart.HartService.Entity.ProccessItem);
+                    ShowWith(form, () =>
+                    {
+                        Control measure = Field<Control>(form, "measure"), step = Field<Control>(Field<Control>(form, "source"), "ucManualStep");
+                        ucNumericLabel value = Field<ucNumericLabel>(measure, "lblValue");
+                        // The source's points, 25 % of its range 3.8~21 mA apart, and the pressure at the device at each.
+                        foreach (var point in new[] { new { mA = 8.1f, PV = 2.5f }, new { mA = 12.4f, PV = 5f } })
+                        {
+                            device.PV = point.PV;
+                            UILibsTests.Tap(Field<Control>(step, "btnNextStep"), false);
+                            Assert.True(SourceBoardTests.WaitFor(() => Math.Abs(SourceBoard.Outputs.Last().Target - point.mA) < 1e-4, 5000), "sent " + SourceBoard.Outputs.Last().Target);
+                            Assert.True(SourceBoardTests.WaitFor(() => Shows(value, point.PV), 15000), "shown " + value.Text);
+                        }
+                        // In the unit of the device's PV (7: bar), not the loop current's.
+                        Assert.Equal("bar", Field<ucLabel>(measure, "lblUnit").Text);
+                    });
+                }
+            }
+            finally
+            {
+                ChannelManager.Entity.Mode = ManagerMode.Normal;
+                // The HART channel leaves the measure board's and the calibrator's saved choice as they were.
+                Assert.True(ElectricityM.Entity.LoadChannel(FunctionType.Current));
+                CalibratorChannelSettings.MChannelType = measured;
+                device.Dispose();
+            }
+        }
+
         /// <summary>Run by ClampSelfCalibrationTests, in a process of its own: the run leaves the source board calibrated and the popups stopped.</summary>
         internal static void AClampSelfCalibrationRunMeasuresTheSourcedPointsAndWritesThemToTheClamp()
         {
@@ -422,6 +466,15 @@ namespace SOLVIZA.Tests
         public void AClampSelfCalibrationRunMeasuresTheSourcedPointsAndWritesThemToTheClamp()
         {
             UIBaseTests.AClampSelfCalibrationRunMeasuresTheSourcedPointsAndWritesThemToTheClamp();
+        }
+    }
+
+    public class HartAutomaticTests
+    {
+        [Fact]
+        public void TheHartAutomaticModeReadsTheDevicesPVAtEachPointTheSourceStepsTo()
+        {
+            UIBaseTests.TheHartAutomaticModeReadsTheDevicesPVAtEachPointTheSourceStepsTo();
         }
     }
 }

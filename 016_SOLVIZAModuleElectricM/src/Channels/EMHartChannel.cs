@@ -70,6 +70,26 @@ namespace SOLVIZA.Module.ElectricM.Channels
         }
 
         /// <summary>
+        /// While the channel is loaded (HartService reads its device), the process item HartService
+        /// reads, with PvDecimals; the loop current for the loop current item, as before it is loaded.
+        /// </summary>
+        public override string PVText
+        {
+            get
+            {
+                if (ElectricityM.Entity.CurrentChannel != this || HartService.Entity.ProccessItem == HartProcessItem.LoopCurrent)
+                    return base.PVText;
+                return SOLVIZA.Core.TextFormat.Format(HartService.Entity.HartPVValue, PvDecimals);
+            }
+        }
+
+        /// <summary>While the channel is loaded, the unit of the process item HartService reads.</summary>
+        public override Unit Unit
+        {
+            get { return ElectricityM.Entity.CurrentChannel == this ? ProcessItemUnit : base.Unit; }
+        }
+
+        /// <summary>
         /// Tells the screens the unit of the process item now read.
         /// </summary>
         public void RefreshTVarUnits()

@@ -48,7 +48,7 @@ namespace XmasCE.Conversion
         /// <summary>The count of digits of the integer (1 for 0).</summary>
         public static int Integerbits(long value)
         {
-            return Math.Abs(value).ToString(Invariant).TrimStart('-').Length;
+            return value.ToString(Invariant).TrimStart('-').Length;
         }
 
         /// <summary>-1, 0 or 1 as a is below, at or above b.</summary>

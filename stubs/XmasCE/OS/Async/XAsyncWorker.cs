@@ -1,5 +1,6 @@
 // Stand-in for the outside framework's XmasCE.OS.Async.XAsyncWorker: one thread that runs the
-// queued calls in turn, can be paused or stopped, and drops a call once its runs or retries are used up.
+// queued calls in turn, can be paused or stopped, and drops a call once its runs or retries are used up
+// or the list is cleared (also while the call runs).
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -12,6 +13,8 @@ namespace XmasCE.OS.Async
         private readonly ThreadPriority priority;
         private Thread thread;
         private bool paused;
+        /// <summary>The call now running: clearing the list drops it too.</summary>
+        private XAsyncCall running;
 
         public XAsyncWorker() : this(ThreadPriority.Normal)
         {
@@ -45,6 +48,8 @@ namespace XmasCE.OS.Async
             lock (calls)
             {
                 calls.ForEach(c => c.RequiredToCall = false);
+                if (running != null)
+                    running.RequiredToCall = false;
                 calls.Clear();
             }
         }
@@ -83,6 +88,7 @@ namespace XmasCE.OS.Async
                     {
                         call = calls[0];
                         calls.RemoveAt(0);
+                        running = call;
                     }
                 }
                 if (call == null)
@@ -101,7 +107,8 @@ namespace XmasCE.OS.Async
                 }
                 lock (calls)
                 {
-                    if (Again(call, result) && thread == Thread.CurrentThread)
+                    running = null;
+                    if (call.RequiredToCall && Again(call, result) && thread == Thread.CurrentThread)
                         calls.Add(call);
                     else
                         call.RequiredToCall = false;
