@@ -339,8 +339,9 @@ namespace SOLVIZA.Tests
                         foreach (var point in new[] { new { mA = 8.1f, PV = 2.5f }, new { mA = 12.4f, PV = 5f } })
                         {
                             device.PV = point.PV;
+                            int sent = SourceBoard.Outputs.Count;
                             UILibsTests.Tap(Field<Control>(step, "btnNextStep"), false);
-                            Assert.True(SourceBoardTests.WaitFor(() => Math.Abs(SourceBoard.Outputs.Last().Target - point.mA) < 1e-4, 5000), "sent " + SourceBoard.Outputs.Last().Target);
+                            Assert.True(SourceBoardTests.WaitFor(() => SourceBoard.Outputs.Skip(sent).Any(o => Math.Abs(o.Target - point.mA) < 1e-4), 5000), "sent " + SourceBoard.Outputs.Last().Target);
                             Assert.True(SourceBoardTests.WaitFor(() => Shows(value, point.PV), 15000), "shown " + value.Text);
                         }
                         // In the unit of the device's PV (7: bar), not the loop current's.
