@@ -72,6 +72,7 @@ namespace DeviceHost
                 PortA.PressureUnit = unit;
             PortB.Current = Value("CurrentClamp", "Current", PortB.Current);
             Hart.PV = (float)Value("HartDevice", "PV", Hart.PV);
+            Measure.Loop = Value("HartDevice", "Wired", Measure.Loop != null ? 1 : 0) != 0 ? (Func<float>)(() => Hart.AnalogOutput) : null;
         }
 
         /// <summary>Plugs the module that the file names for the port, where it is another one.</summary>

@@ -3,7 +3,8 @@
 // each item at its own input reading that a test or a run sets, and uploads the raw reading and
 // the calibrated one: the user calibration of the item (code 71) where one is kept, else the
 // factory one (72), less the item's zero (code 51). It keeps the calibrations written and gives
-// them back (78, 79) until cleared (81, 82), and keeps the 24 V loop power (50, 52, 53).
+// them back (78, 79) until cleared (81, 82), and keeps the 24 V loop power (50, 52, 53). A device
+// wired into the mA input (Loop, a HART field device's loop current) gives the mA reading.
 using System;
 using System.Collections.Generic;
 using XmasCE.Protocols.Cppi;
@@ -33,7 +34,9 @@ namespace ElectricBoards
         /// <summary>The input readings of the items, in the item's unit.</summary>
         public float Voltage { get { return readings[0]; } set { readings[0] = value; } }
         public float MilliVoltage { get { return readings[1]; } set { readings[1] = value; } }
-        public float Current { get { return readings[2]; } set { readings[2] = value; } }
+        public float Current { get { return Loop != null ? Loop() : readings[2]; } set { readings[2] = value; } }
+        /// <summary>The current of a device wired into the mA input (null: none, the reading set stands).</summary>
+        public Func<float> Loop { get; set; }
         public float Frequency { get { return readings[3]; } set { readings[3] = value; } }
         /// <summary>The switch at the input: 0 open, 1 closed.</summary>
         public float Switch { get { return readings[4]; } set { readings[4] = value; } }
@@ -41,10 +44,15 @@ namespace ElectricBoards
         /// <summary>The duty cycle (%) of a frequency at the input.</summary>
         public float DutyCycle { get; set; }
 
+        private float Input(byte item)
+        {
+            return item == 2 ? Current : readings[item];
+        }
+
         /// <summary>The item's reading through its calibration, less its zero.</summary>
         private float Measured(byte item)
         {
-            return (float)calibration.Apply(readings[item], item, true, 71, 72) - zeros[item];
+            return (float)calibration.Apply(Input(item), item, true, 71, 72) - zeros[item];
         }
 
         protected override bool Answer(iCppiV2Telegram t, out byte[] block)
@@ -97,7 +105,7 @@ namespace ElectricBoards
             var data = new List<byte> { 0x00, item };
             lock (sync)
             {
-                data.AddRange(HighFirst(BitConverter.GetBytes(readings[item])));
+                data.AddRange(HighFirst(BitConverter.GetBytes(Input(item))));
                 data.AddRange(HighFirst(BitConverter.GetBytes(Measured(item))));
             }
             data.AddRange(HighFirst(BitConverter.GetBytes(DutyCycle)));

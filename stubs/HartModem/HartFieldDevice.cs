@@ -5,9 +5,12 @@
 // one sensor: it answers the HART universal and common-practice commands from its state (the
 // identity and the process value a test or a run sets, and what the program wrote), keeps every
 // write (polling address 6, message 17, tag 18, final assembly number 19, long tag 22, damping
-// 34, range 35, fixed current 40, PV zero 43, unit 44, loop current trims 45/46, and its own
-// sensor trims 134/135), drives its loop current from the PV and the range (or the fixed current),
-// and records every command it gets; another device-specific command is accepted as it comes.
+// 34, range 35, fixed current 40, PV zero 43, unit 44, loop current trims 45/46, the sensor's
+// trims 82 and 83 (its guidelines read by 81), and its own sensor trims 134/135), drives its loop
+// current from the PV and the range (or the fixed current), and records every command it gets;
+// another device-specific command is accepted as it comes. With the identity of a temperature
+// transmitter (DeviceType 0x373D, a temperature PV unit and classification), the description that
+// it ships for that type makes the program take it as one.
 // With WriteProtected, every write is refused with response code 7 (in write protect mode); with
 // CorruptReplies the line garbles the checksum of each reply. Creating the stand-in points the
 // native libraries of the modem path (Coredll.dll, TdxAllLibrariesDll.dll and Mono's serial
@@ -28,7 +31,7 @@ namespace HartModem
         [DllImport("__Internal")] private static extern void mono_dllmap_insert(IntPtr assembly, string dll, string func, string tdll, string tfunc);
         [DllImport("libhartmodem.so")] private static extern void Modem_RaiseInterrupt(uint sysIntr);
 
-        private static readonly int[] ReadCommands = { 0, 1, 2, 3, 7, 8, 9, 11, 12, 13, 14, 15, 16, 20, 48 };
+        private static readonly int[] ReadCommands = { 0, 1, 2, 3, 7, 8, 9, 11, 12, 13, 14, 15, 16, 20, 48, 81 };
         private static readonly object plugLock = new object();
         private static bool plugged;
 
@@ -74,7 +77,7 @@ namespace HartModem
         private float _PV = 1.25f;
         /// <summary>The sensor's trim: the reading is gain * PV + offset.</summary>
         private float _SensorGain = 1f, _SensorOffset = 0f;
-        /// <summary>The PV of the last zero or lower trim (43, 134), about which the upper trim (135) turns.</summary>
+        /// <summary>The PV of the last zero or lower trim (43, 82, 134), about which the upper trim (82, 135) turns.</summary>
         private float _LowTrimPV = 0f;
         private float _FixedCurrent = 0f;
         private float _DacGain = 1f;
@@ -367,7 +370,7 @@ namespace HartModem
         private IEnumerable<byte> Answer(ushort command, byte[] request, out byte code)
         {
             List<byte> a = new List<byte>();
-            int[] requestLengths = { 6, 1, 17, 24, 18, 21, 19, 3, 22, 32, 34, 4, 35, 9, 40, 4, 44, 1, 45, 4, 46, 4 };
+            int[] requestLengths = { 6, 1, 17, 24, 18, 21, 19, 3, 22, 32, 34, 4, 35, 9, 40, 4, 44, 1, 45, 4, 46, 4, 81, 1, 82, 7, 83, 1 };
             for (int i = 0; i < requestLengths.Length; i += 2)
             {
                 if (requestLengths[i] == command && request.Length < requestLengths[i + 1])
@@ -541,27 +544,42 @@ namespace HartModem
                 case 48:
                     a.AddRange(AdditionalStatus());
                     break;
+                case 81:
+                    // The sensor (device variable 0): both trim points, each within its limits, at least the minimum span apart.
+                    if (request[0] != 0)
+                    {
+                        code = 2;
+                        break;
+                    }
+                    a.AddRange(new byte[] { 0, 3, PVUnit });
+                    foreach (float limit in new[] { SensorLowerLimit, SensorUpperLimit, SensorLowerLimit, SensorUpperLimit, SensorMinimumSpan })
+                        a.AddRange(Float(limit));
+                    break;
+                case 82:
+                    // The sensor's trim (variable, trim point 1 lower / 2 upper, unit, value).
+                    if (request[0] != 0 || request[1] < 1 || request[1] > 2)
+                        code = 2;
+                    else
+                        code = Trim(request[1] == 2, ToFloat(request, 3));
+                    if (code == 0) a.AddRange(request.Take(7));
+                    break;
+                case 83:
+                    // The sensor's trim back to the factory's.
+                    if (request[0] != 0)
+                    {
+                        code = 2;
+                        break;
+                    }
+                    _SensorGain = 1f;
+                    _SensorOffset = 0f;
+                    _LowTrimPV = 0f;
+                    a.Add(0);
+                    break;
                 case 134:
                 case 135:
-                    // This device's sensor trims (unit, value): the applied process is to read as
-                    // the value; the lower trim moves the reading, the upper one turns it about the
-                    // point of the last lower or zero trim.
+                    // This device's sensor trims (unit, value).
                     float value = request.Length >= 5 ? ToFloat(request, 1) : float.NaN;
-                    if (float.IsNaN(value))
-                        code = 5;
-                    else if (command == 135 && _PV == _LowTrimPV)
-                        code = 10;
-                    else if (command == 134)
-                    {
-                        _SensorOffset += value - Reading;
-                        _LowTrimPV = _PV;
-                    }
-                    else
-                    {
-                        float low = _SensorGain * _LowTrimPV + _SensorOffset;
-                        _SensorGain = (value - low) / (_PV - _LowTrimPV);
-                        _SensorOffset = low - _SensorGain * _LowTrimPV;
-                    }
+                    code = float.IsNaN(value) ? (byte)5 : Trim(command == 135, value);
                     if (code == 0) a.AddRange(request);
                     break;
                 default:
@@ -570,6 +588,29 @@ namespace HartModem
                     break;
             }
             return a;
+        }
+
+        /// <summary>
+        /// A sensor trim: the applied process is to read as the value; the lower trim moves the
+        /// reading, the upper one turns it about the point of the last lower or zero trim (10, the
+        /// applied process too low, where that is the same point).
+        /// </summary>
+        private byte Trim(bool upper, float value)
+        {
+            if (upper && _PV == _LowTrimPV)
+                return 10;
+            if (!upper)
+            {
+                _SensorOffset += value - Reading;
+                _LowTrimPV = _PV;
+            }
+            else
+            {
+                float low = _SensorGain * _LowTrimPV + _SensorOffset;
+                _SensorGain = (value - low) / (_PV - _LowTrimPV);
+                _SensorOffset = low - _SensorGain * _LowTrimPV;
+            }
+            return 0;
         }
 
         private static byte[] Float(float value)

@@ -67,6 +67,8 @@ namespace SOLVIZA.Tests
             {
                 board = new MeasureBoardSim();
                 field = new HartFieldDevice();
+                // The device's loop is wired into the mA input.
+                board.Loop = () => field.AnalogOutput;
                 ElectricityM.Initializer();
                 Assert.True(SourceBoardTests.WaitFor(() => ElectricityM.IsElectricityInitializedFinish && ElectricityM.Entity.IsOnline, 20000));
             }
@@ -86,6 +88,13 @@ namespace SOLVIZA.Tests
             Assert.Equal(DialogResult.OK, HartFormManager.ShowHartForms("PollingForm"));
             Assert.True(HartService.Entity.IsHartConnected);
             return found;
+        }
+
+        /// <summary>Connects to the device on the loop again: leaving the HART channel drops the one connected.</summary>
+        private static string ConnectHartAgain()
+        {
+            Assert.True(ElectricityM.Entity.LoadChannel(SOLVIZA.Module.Base.FunctionType.Voltage));
+            return ConnectHart();
         }
 
         /// <summary>A tap on the control, as its gesture reports it (wherever the screen shows it).</summary>
@@ -326,17 +335,21 @@ namespace SOLVIZA.Tests
             field.PV = 2.5f;
             float held = 0;
             string shown = null;
+            double measured = 0, flowing = 0;
             OpenHartService<Form>("LoopTest", "DAService", form =>
             {
                 Touch(UILibsTests.All<ucButton>(form).First(b => (string)b.Tag == "12"));
                 WaitForField(() => field.LoopCurrent == 12f);
                 held = field.LoopCurrent;
-                // The device's loop current, as the screen reads it.
+                // The device's loop current, as the screen reads it, and as the mA input measures it.
                 WaitForField(() => (shown = UILibsTests.All<ucHartPV>(form).First().lblValue.Text.Trim()) == "12.0000");
+                flowing = field.AnalogOutput;
+                WaitForField(() => Math.Abs((measured = double.Parse(UILibsTests.All<ucTestModule>(form).First().lblValue.Text)) - flowing) < 1e-4);
                 form.DialogResult = DialogResult.Cancel;
             });
             Assert.Equal(12f, held);
             Assert.Equal("12.0000", shown);
+            Assert.Equal(flowing, measured, 4);
             Assert.Equal(8f, field.LoopCurrent);
         }
 
@@ -410,6 +423,52 @@ namespace SOLVIZA.Tests
             ((HartPresureTransmitterDevice)HartService.Entity.HART.OnlineHartDDDevice).LowTrimPoint = field.PV;
             Assert.Equal(new[] { "0.000000", "0.500000", "0.400000" }, shown);
             Assert.Equal(new byte[] { 7, 0x3E, 0xCC, 0xCC, 0xCD }, sent);
+        }
+
+        /// <summary>
+        /// A temperature transmitter (the driver VDD_0037_373D that its description names) trims its
+        /// sensor on its own trim screen: the lower trim point, in the sensor's unit, with command 82.
+        /// </summary>
+        [Fact]
+        public void ATemperatureTransmittersSensorTrimCorrectsTheSensorValueShown()
+        {
+            ConnectHart();
+            Action<ushort, byte, byte> identity = (type, classification, unit) =>
+            {
+                field.DeviceType = type;
+                field.PVClassification = classification;
+                field.PVUnit = field.RangeUnit = unit;
+                ConnectHartAgain();
+            };
+            field.PV = 12.5f;
+            List<string> shown = new List<string>();
+            try
+            {
+                // A temperature sensor in °C.
+                identity(0x373D, 64, 32);
+                OpenHartService<Form>("SensorTrim", "SensorTrim", trim =>
+                {
+                    AppsTests.WhenShown<Form>("SensorTrimProceed", form =>
+                    {
+                        ucNumericLabel label = UILibsTests.All<ucSensorTrimDUTChannelControl>(form).First().lblValue;
+                        WaitForField(() => label.Text.Trim() == "12.50000");
+                        shown.Add(label.Text.Trim());
+                        EnterAndSend(form, 12);
+                        WaitForField(() => label.Text.Trim() == "12.00000");
+                        shown.Add(label.Text.Trim());
+                        form.DialogResult = DialogResult.Cancel;
+                    });
+                    TapHartItem(trim, "SensorLowerTrimPoint01");
+                    trim.DialogResult = DialogResult.Cancel;
+                });
+                Assert.Equal(new byte[] { 0, 1, 32, 0x41, 0x40, 0, 0 }, field.Received.Last(r => r.Key == 82).Value);
+                ((HartTemperatureTransmitterDevice)HartService.Entity.HART.OnlineHartDDDevice).SensorTrimRestore01 = 0;
+            }
+            finally
+            {
+                identity(0x6001, 65, 7);
+            }
+            Assert.Equal(new[] { "12.50000", "12.00000" }, shown);
         }
 
         [Fact]
