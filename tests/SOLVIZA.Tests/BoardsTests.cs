@@ -21,7 +21,9 @@ namespace SOLVIZA.Tests
     {
         // Also the board that a program run in this process (ProgramTests) talks to on COM3.
         internal static readonly SourceBoardSim Board = new SourceBoardSim();
-        private static readonly bool Started = Start();
+        // Started by this class's tests alone: a program run in this process starts the driver
+        // itself, and a second start (a second init thread) re-initialises the board every 1.3 s.
+        private static readonly Lazy<bool> Started = new Lazy<bool>(Start);
 
         private static bool Start()
         {
@@ -44,7 +46,7 @@ namespace SOLVIZA.Tests
         [Fact]
         public void ACurrentOutputIsSetOnTheBoardAndReadBack()
         {
-            Assert.True(Started, "ES status " + ElectricityS.Entity.ModuleStatus);
+            Assert.True(Started.Value, "ES status " + ElectricityS.Entity.ModuleStatus);
             Assert.True(ElectricityS.Entity.LoadChannel(FunctionType.ElectricS_Current));
             ElectricSChannel channel = ElectricityS.Entity.CurrentChannel;
             Assert.True(channel.StartOutput(12.5));
@@ -60,7 +62,7 @@ namespace SOLVIZA.Tests
         [Fact]
         public void AUserCalibrationIsKeptReadBackAndCorrectsTheOutputUntilCleared()
         {
-            Assert.True(Started, "ES status " + ElectricityS.Entity.ModuleStatus);
+            Assert.True(Started.Value, "ES status " + ElectricityS.Entity.ModuleStatus);
             Assert.True(ElectricityS.Entity.LoadChannel(FunctionType.ElectricS_Current));
             ElectricSChannel channel = ElectricityS.Entity.CurrentChannel;
             byte item = channel.ItemCode;
@@ -84,7 +86,7 @@ namespace SOLVIZA.Tests
         [Fact]
         public void AFrequencyGoesOutWithTheItemOfItsWaveAndItsDutyCycle()
         {
-            Assert.True(Started, "ES status " + ElectricityS.Entity.ModuleStatus);
+            Assert.True(Started.Value, "ES status " + ElectricityS.Entity.ModuleStatus);
             Assert.True(ElectricityS.Entity.isES2);
             Assert.True(ElectricityS.Entity.LoadChannel(FunctionType.ElectricS_Frequency));
             var channel = (ESFrequencyChannel)ElectricityS.Entity.CurrentChannel;

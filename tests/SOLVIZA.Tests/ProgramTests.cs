@@ -433,6 +433,40 @@ namespace SOLVIZA.Tests
         }
 
         [Fact]
+        public void TheControlCentreSwitchesTheLoopPowerAndBleAndSavesASnapshot()
+        {
+            var measure = SOLVIZA.Module.ElectricM.ElectricityM.Entity;
+            bool loop = Devices.Measure.LoopPower, ble = Devices.Ble.Advertising;
+            try
+            {
+                ucControlCenter centre = OpenControlCentre();
+                UILibsTests.Tap(Field<Control>(centre, "btnBlueTooth"), false);
+                Assert.True(SourceBoardTests.WaitFor(() => Devices.Ble.Advertising != ble, 20000), "BLE");
+                // Off the middle: a press at the same point of a window of the same size within
+                // the double-click time is a double click to Mono.
+                Control power = Field<Control>(centre, "btn24V");
+                UILibsTests.TapAt(OnHome(() => power.PointToScreen(new System.Drawing.Point(power.Width / 4, power.Height / 4))), false);
+                Assert.True(SourceBoardTests.WaitFor(() => Devices.Measure.LoopPower != loop && measure.LoopPowerEnabled != loop, 5000), "24 V");
+                DateTime tapped = DateTime.Now.AddSeconds(-1);
+                UILibsTests.Tap(Field<Control>(centre, "btnSnapShot"), false);
+                Assert.True(SourceBoardTests.WaitFor(() => Directory.Exists(SOLVIZA.Core.FilePath.Snapshots)
+                    && new DirectoryInfo(SOLVIZA.Core.FilePath.Snapshots).GetFiles("*.png").Any(f => f.LastWriteTime >= tapped), 10000));
+                Assert.True(SourceBoardTests.WaitFor(() => OnHome(() => !centre.Visible), 10000));
+            }
+            finally
+            {
+                foreach (ucControlCenter open in OnHome(() => Application.OpenForms.OfType<ucControlCenter>().Where(f => f.Visible).ToList()))
+                    Close(open);
+                measure.SetLoopPower(loop);
+                Send("SYSTem:BLUEtooth:STATe " + (ble ? 1 : 0));
+                // The memory card stays behind for the classes run after (the data manager counts its snapshots).
+                if (Directory.Exists(SOLVIZA.Core.FilePath.Snapshots))
+                    Directory.Delete(SOLVIZA.Core.FilePath.Snapshots, true);
+                Send("MODE:CALIbrator 0");
+            }
+        }
+
+        [Fact]
         public void CommandErrorsQueueTheirCodesUntilRead()
         {
             Assert.StartsWith(SOLVIZA.Core.Settings.SOLVIZAHost.Name + ",", Send("*IDN?"));
