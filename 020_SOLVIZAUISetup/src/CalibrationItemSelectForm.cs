@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Drawing;
 using System.Windows.Forms;
 using SOLVIZA.Core;
@@ -29,25 +30,16 @@ namespace SOLVIZA.UI.Setup
             }
             else if (this.Module is SOLVIZA.Module.ElectricS.ElectricityS)
             {
-                // ES2 units offer the two-wire and high-current channels; other source modules
-                // offer high and low current. The static arrays are rebuilt from ChannelDic every
-                // time a form opens for an ElectricityS module.
+                // The static arrays are rebuilt from ChannelDic (which holds the channels of the
+                // board's generation) every time a form opens for an ElectricityS module.
                 if (SOLVIZA.Module.ElectricS.ElectricityS.Entity.isES2)
                 {
-                    ES2CanCalbrateChannels = new SOLVIZA.Module.ElectricS.Channels.ElectricSChannel[]
-                    {
-                        SOLVIZA.Module.ElectricS.ElectricityS.ChannelDic[SOLVIZA.Module.Base.FunctionType.EStwowire],
-                        SOLVIZA.Module.ElectricS.ElectricityS.ChannelDic[SOLVIZA.Module.Base.FunctionType.EScurrenthigh]
-                    };
+                    ES2CanCalbrateChannels = SourceItems();
                     Items.AddRange(ES2CanCalbrateChannels);
                 }
                 else
                 {
-                    ESCanCalibrateChannels = new SOLVIZA.Module.ElectricS.Channels.ElectricSChannel[]
-                    {
-                        SOLVIZA.Module.ElectricS.ElectricityS.ChannelDic[SOLVIZA.Module.Base.FunctionType.EScurrenthigh],
-                        SOLVIZA.Module.ElectricS.ElectricityS.ChannelDic[SOLVIZA.Module.Base.FunctionType.EScurrentlow]
-                    };
+                    ESCanCalibrateChannels = SourceItems();
                     Items.AddRange(ESCanCalibrateChannels);
                 }
             }
@@ -143,32 +135,32 @@ namespace SOLVIZA.UI.Setup
                     // together, so channels that share a FunctionType can map to different items.
                     var calItemInfo = SOLVIZA.Module.ElectricS.ElectricityS.GetCalItemInfo(thisChannel.FunctionType, thisChannel.ItemCode);
                     SOLVIZA.Module.ChannelConfigs.ChannelConfig cfg = null;
-                    // The config passed to LoadChannel depends on the FunctionType. ESawavehigh
+                    // The config passed to LoadChannel depends on the FunctionType. Frequency
                     // gets a Hz frequency config built with 5, switched to a triangle wave when
-                    // ItemCode equals 9. Low voltage and two-wire get a default unit config, high
-                    // voltage gets mV, and any other type passes a null cfg.
+                    // ItemCode equals 9. The small and huge span voltages get a default unit
+                    // config, the millivoltage gets mV, and any other type passes a null cfg.
                     switch (thisChannel.FunctionType)
                     {
-                        case SOLVIZA.Module.Base.FunctionType.ESawavehigh:
+                        case SOLVIZA.Module.Base.FunctionType.ElectricS_Frequency:
                             {
                                 cfg = new SOLVIZA.Module.ChannelConfigs.ESFrequencyConfig(XmasCE.Application.Core.ElectricUnit.Hz, 5);
                                 if (thisChannel.ItemCode == 9)
                                 {
                                     (cfg as SOLVIZA.Module.ChannelConfigs.ESFrequencyConfig).Wave = SOLVIZA.Module.ChannelConfigs.ESWaveShape.Triangle;
                                 }
-                                // The dialog receives the shared ESawavehigh channel from
+                                // The dialog receives the shared frequency channel from
                                 // ChannelDic in place of the clicked channel. Its title still uses
                                 // the clicked channel's name.
-                                channel = SOLVIZA.Module.ElectricS.ElectricityS.ChannelDic[SOLVIZA.Module.Base.FunctionType.ESawavehigh];
+                                channel = SOLVIZA.Module.ElectricS.ElectricityS.ChannelDic[SOLVIZA.Module.Base.FunctionType.ElectricS_Frequency];
                                 break;
                             }
-                        case SOLVIZA.Module.Base.FunctionType.ESvoltagelow:
-                        case SOLVIZA.Module.Base.FunctionType.EStwowire:
+                        case SOLVIZA.Module.Base.FunctionType.ElectricS_SmallSpanVoltage:
+                        case SOLVIZA.Module.Base.FunctionType.ElectricS_HugeSpanVoltage:
                             {
                                 cfg = new SOLVIZA.Module.ChannelConfigs.ESVUnitConfig();
                                 break;
                             }
-                        case SOLVIZA.Module.Base.FunctionType.ESvoltagehigh:
+                        case SOLVIZA.Module.Base.FunctionType.ElectricS_MillVoltage:
                             {
                                 cfg = new SOLVIZA.Module.ChannelConfigs.ESVUnitConfig(XmasCE.Application.Core.ElectricUnit.mV);
                                 break;
@@ -203,14 +195,18 @@ namespace SOLVIZA.UI.Setup
         private SOLVIZA.Module.Base.IModule Module;
 
         /// <summary>
-        /// The EM list is built once, when the class is first used, from ChannelDic. ChannelDic
-        /// must already hold the EM current-low and current-high entries by then.
+        /// The EM list is built once, when the class is first used, from ChannelDic: the channels
+        /// that have a calibration item (ElectricityM.GetCalItemInfo).
         /// </summary>
-        public static SOLVIZA.Module.ElectricM.Channels.ElectricMChannel[] EMCanCalibrateChannels = new SOLVIZA.Module.ElectricM.Channels.ElectricMChannel[]
+        public static SOLVIZA.Module.ElectricM.Channels.ElectricMChannel[] EMCanCalibrateChannels = SOLVIZA.Module.ElectricM.ElectricityM.ChannelDic.Values
+            .Where(c => SOLVIZA.Module.ElectricM.ElectricityM.GetCalItemInfo(c.FunctionType) != null).ToArray();
+
+        /// <summary>The source channels that have a calibration item (ElectricityS.GetCalItemInfo).</summary>
+        public static SOLVIZA.Module.ElectricS.Channels.ElectricSChannel[] SourceItems()
         {
-            SOLVIZA.Module.ElectricM.ElectricityM.ChannelDic[SOLVIZA.Module.Base.FunctionType.EMcurrentlow]
-            ,SOLVIZA.Module.ElectricM.ElectricityM.ChannelDic[SOLVIZA.Module.Base.FunctionType.EMcurrenthigh]
-        };
+            return SOLVIZA.Module.ElectricS.ElectricityS.ChannelDic.Values
+                .Where(c => SOLVIZA.Module.ElectricS.ElectricityS.GetCalItemInfo(c.FunctionType, c.ItemCode) != null).ToArray();
+        }
         /// <summary>
         /// This stays null until a form is built for a non-ES2 ElectricityS module.
         /// ES2CanCalbrateChannels is only set for ES2.

@@ -107,6 +107,7 @@ namespace SOLVIZA.UI.Setup
             this.CalItem = caliItemInfo.FunType;
             this.UnitStr = caliItemInfo.CaliItemUnit.Name;
             this.decimals = caliItemInfo.Channel.Decimals;
+            this.CaltoStandarlimit = caliItemInfo.CalPointsLimit;
             this.pointsCount = caliItemInfo.DefaultCalPoints.Length;
             InitMaxError();
 
@@ -1079,6 +1080,10 @@ namespace SOLVIZA.UI.Setup
                 case FunctionType.MinimumMeasurement:
                 case FunctionType.MaximumMeasurement:
                 case FunctionType.MeasurementFlow:
+                case FunctionType.Current:
+                case FunctionType.Voltage:
+                case FunctionType.MilliVoltage:
+                case FunctionType.Frequency:
                     ElectricityM.Commands.GetCalibrationData(Role, CalItemId, out historyCal);
                     break;
                 case FunctionType.SourceBMVADC:
@@ -1087,6 +1092,12 @@ namespace SOLVIZA.UI.Setup
                 case FunctionType.SourceBMVAC:
                 case FunctionType.SourceUMVAC:
                 case FunctionType.SourceIMAAC:
+                case FunctionType.ElectricS_Current:
+                case FunctionType.ElectricS_Voltage:
+                case FunctionType.ElectricS_MillVoltage:
+                case FunctionType.ElectricS_SmallSpanVoltage:
+                case FunctionType.ElectricS_HugeSpanVoltage:
+                case FunctionType.ElectricS_Frequency:
                     ElectricityS.Commands.GetCalibrationData(Role, CalItemId, out historyCal);
                     break;
                 case FunctionType.AllType:

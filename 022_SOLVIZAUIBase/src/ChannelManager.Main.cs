@@ -391,6 +391,10 @@ namespace SOLVIZA.UI.Base
             {
                 case FunctionType.EPMADC:
                 case FunctionType.EPMAIEE:
+                case FunctionType.EPMAOIEE:
+                case FunctionType.EPMAOIA:
+                case FunctionType.EPMAIMP:
+                case FunctionType.GSWITCH:
                 case FunctionType.HART:
                     {
                         // On success, targetChannel is the module's CurrentChannel after the load.
@@ -404,6 +408,10 @@ namespace SOLVIZA.UI.Base
                 case FunctionType.ESCSourceIn:
                 case FunctionType.ESCSourceEx:
                 case FunctionType.ESMPOA:
+                case FunctionType.ESMPOR:
+                case FunctionType.ESMPI:
+                case FunctionType.ESCSinkEx:
+                case FunctionType.ESCSinkIn:
                     {
                         if (ElectricityS.Entity.LoadChannel(type, isOriginal, noSave, config))
                         {

@@ -32,6 +32,8 @@ using SOLVIZA.Windows.Forms;
 using XmasCE.Application.Core;
 using XmasCE.IO.Profile;
 using Xunit;
+using SOLVIZA.UI.Setup.Calibration;
+using SOLVIZA.Module.ChannelConfigs;
 
 namespace SOLVIZA.Tests
 {
@@ -43,8 +45,8 @@ namespace SOLVIZA.Tests
     public class SetupTests
     {
         private static readonly MeasureBoardSim MeasureBoard = new MeasureBoardSim();
-        private static readonly SourceBoardSim SourceBoard = new SourceBoardSim();
-        private static readonly bool Started = Start();
+        internal static readonly SourceBoardSim SourceBoard = new SourceBoardSim();
+        internal static readonly bool Started = Start();
 
         private static bool Start()
         {
@@ -116,7 +118,7 @@ namespace SOLVIZA.Tests
             };
         }
 
-        private static T Field<T>(object owner, string name)
+        internal static T Field<T>(object owner, string name)
         {
             for (Type type = owner.GetType(); type != null; type = type.BaseType)
             {
@@ -129,7 +131,7 @@ namespace SOLVIZA.Tests
         }
 
         /// <summary>The form of the type shown last, or null.</summary>
-        private static T Shown<T>() where T : Form
+        internal static T Shown<T>() where T : Form
         {
             return Application.OpenForms.OfType<T>().LastOrDefault(f => f.Visible);
         }
@@ -139,7 +141,7 @@ namespace SOLVIZA.Tests
         /// once the step before it has acted (a step answers whether it acted). Answers the number
         /// of steps taken; after 40 s the dialogs are closed.
         /// </summary>
-        private static int Run(Form form, params Func<bool>[] stepsAndLists)
+        internal static int Run(Form form, params Func<bool>[] stepsAndLists)
         {
             Func<bool>[] steps = stepsAndLists.Cast<Func<bool>>().ToArray();
             int done = 0;
@@ -162,7 +164,7 @@ namespace SOLVIZA.Tests
         }
 
         /// <summary>A step that taps the control of the form of type T once it shows.</summary>
-        private static Func<bool> TapOn<T>(string control) where T : Form
+        internal static Func<bool> TapOn<T>(string control) where T : Form
         {
             return () =>
             {
@@ -175,7 +177,7 @@ namespace SOLVIZA.Tests
         }
 
         /// <summary>A step that closes the form of type T once it shows.</summary>
-        private static Func<bool> Close<T>() where T : Form
+        internal static Func<bool> Close<T>() where T : Form
         {
             return () =>
             {
@@ -521,6 +523,132 @@ namespace SOLVIZA.Tests
                 grid.OnItemClicked("Plant.tss");
             }
             Assert.Equal("boot logo", File.ReadAllText(Path.Combine(FilePath.System, "bootlogo.tss")));
+        }
+        /// <summary>The steps that tap the item's row in the calibration list and then the entry of its calibration screen.</summary>
+        internal static Func<bool>[] OpenItem(CalibrationItemSelectForm list, IChannel item, string entry)
+        {
+            int row = Field<List<IChannel>>(list, "Items").IndexOf(item);
+            return new Func<bool>[]
+            {
+                () => { Press(Field<Control>(list, "liBox"), new Point(240, row * 70 + 35)); return true; },
+                TapOn<CalibrationSelectForm>(entry)
+            };
+        }
+
+        /// <summary>The source board's frequency as the triangle wave (item 9) that the sine and linear corrections calibrate.</summary>
+        internal static CalibrationItemSelectForm TriangleFrequencyList()
+        {
+            ChannelManager.Entity.Mode = ManagerMode.Setup;
+            Assert.True(ChannelManager.Entity.LoadChannel(FunctionType.ElectricS_Frequency) && ElectricityS.ChannelDic[FunctionType.ElectricS_Frequency]
+                .SetConfig(new ESFrequencyConfig { Wave = ESWaveShape.Triangle }));
+            return new CalibrationItemSelectForm(CalibrationRole.Engineer, ElectricityS.Entity);
+        }
+
+        [Fact]
+        public void ASourceItemFromTheListIsSourcedAtEachPointAndItsCalibrationReadBack()
+        {
+            Assert.True(Started);
+            ChannelManager.Entity.Mode = ManagerMode.Setup;
+            // The measure list offers the measure board's items.
+            using (CalibrationItemSelectForm measure = new CalibrationItemSelectForm(CalibrationRole.User, ElectricityM.Entity))
+                Assert.Equal(4, Field<List<IChannel>>(measure, "Items").Count);
+            CalibrationItemSelectForm list = new CalibrationItemSelectForm(CalibrationRole.User, ElectricityS.Entity);
+            int before = SourceBoard.Outputs.Count;
+            var steps = OpenItem(list, ElectricityS.ChannelDic[FunctionType.ElectricS_HugeSpanVoltage], "liCalibration").Concat(new[]
+            {
+                TapOn<ElectricCalibrationForm>("btnright"),
+                TapOn<ElectricCalibrationForm>("btnright"),
+                () =>
+                {
+                    // The actual output at the second point, as the reference meter reads it.
+                    ucTable table = Field<ucTable>(Shown<ElectricCalibrationForm>(), "tbProcess");
+                    Tap(table, new Point(400, table.ColumnHeadHeight + 75));
+                    return true;
+                },
+                Enter("0.02"),
+                () => Shown<NewNumericBox>() == null && TapOn<ElectricCalibrationForm>("btnright")(),
+                TapOn<ElectricCalibrationForm>("btnright"),
+                TapOn<ElectricCalibrationForm>("btnright"),
+                () => Shown<ElectricCalibrationForm>() == null && Close<CalibrationSelectForm>()(),
+                Close<CalibrationItemSelectForm>()
+            }).ToArray();
+            Assert.Equal(steps.Length, Run(list, steps));
+            ChannelManager.Entity.Mode = ManagerMode.Normal;
+
+            CalibrationItemInfo item = ElectricityS.GetCalItemInfo(FunctionType.ElectricS_HugeSpanVoltage, 7);
+            Assert.Contains("7:-15 7:0 7:15", string.Join(" ", SourceBoard.Outputs.Skip(before).Where(o => o.Item == 7).Select(o => o.Item + ":" + o.Target)));
+            using (ElectricCalibrationForm again = new ElectricCalibrationForm(CalibrationRole.User, ModuleType.ElectricS, item))
+                Assert.Equal("0.02", Field<ucTable>(again, "tbResult")[1][1].Text);
+            Assert.True(ElectricityS.Commands.ClearCalibrationData(CalibrationRole.User, 7));
+            foreach (FileInfo record in new DirectoryInfo(CalibrationRecordManager.ElectricSCaliRecordFolder).GetFiles("7_*.txt"))
+                record.Delete();
+        }
+
+        [Fact]
+        public void TheTriangleFrequencysSineCorrectionSourcesItsPointsAndWritesTheActualsGiven()
+        {
+            Assert.True(Started);
+            CalibrationItemSelectForm list = TriangleFrequencyList();
+            int before = SourceBoard.Outputs.Count;
+            string[] actuals = { "5.01", "40.02", "70.03", "50001" };
+            var steps = OpenItem(list, ElectricityS.ChannelDic[FunctionType.ElectricS_Frequency], "liCalibration").ToList();
+            steps.Add(TapOn<ESFrenquencySineCorrectForm>("btnright"));
+            for (int i = 0; i < 4; i++)
+            {
+                int row = i;
+                steps.Add(() =>
+                {
+                    ucTable table = Field<ucTable>(Shown<ESFrenquencySineCorrectForm>(), "CurrentTable");
+                    Tap(table, new Point(385, 50 + row * 60 + 30));
+                    return true;
+                });
+                steps.Add(Enter(actuals[i]));
+                steps.Add(() => Shown<NewNumericBox>() == null && TapOn<ESFrenquencySineCorrectForm>("btnright")());
+            }
+            steps.Add(() => Shown<ESFrenquencySineCorrectForm>() == null && Close<CalibrationSelectForm>()());
+            steps.Add(Close<CalibrationItemSelectForm>());
+            Assert.Equal(steps.Count, Run(list, steps.ToArray()));
+            ChannelManager.Entity.Mode = ManagerMode.Normal;
+
+            Assert.Contains("9:5 9:40 9:70 9:50000", string.Join(" ", SourceBoard.Outputs.Skip(before).Where(o => o.Item == 9).Select(o => o.Item + ":" + o.Target)));
+            CalibrationData stored;
+            Assert.True(ElectricityS.Commands.GetCalibrationData(CalibrationRole.Engineer, 9, out stored));
+            Assert.Equal(new float[] { 5, 40, 70, 50000 }, stored.CalibrationPoints);
+            Assert.Equal(new float[] { 5.01f, 40.02f, 70.03f, 50001 }, stored.ActualsPoints);
+            ElectricityS.Commands.ClearCalibrationData(CalibrationRole.Engineer, 9);
+            foreach (FileInfo record in new DirectoryInfo(CalibrationRecordManager.ElectricSCaliRecordFolder).GetFiles("9_*.txt"))
+                record.Delete();
+        }
+    }
+
+    /// <summary>
+    /// The source board's linear correction, in a test process of its own: after SetupTests' update
+    /// test the source board's initialisation thread keeps reloading the board's saved channel.
+    /// </summary>
+    [Collection("GUI")]
+    public class SetupLinearCorrectionTests
+    {
+        [Fact]
+        public void TheLinearCorrectionOfTheTriangleFrequencySetsEachAmplitudeAndIsReadBack()
+        {
+            Assert.True(SetupTests.Started);
+            CalibrationItemSelectForm list = SetupTests.TriangleFrequencyList();
+            int before = SetupTests.SourceBoard.Outputs.Count;
+            var steps = SetupTests.OpenItem(list, ElectricityS.ChannelDic[FunctionType.ElectricS_Frequency], "liLinearCorrect").ToList();
+            // Run shows the points, Start sources the first, Next the others; the last Next leaves Save.
+            for (int i = 0; i < 7; i++)
+                steps.Add(SetupTests.TapOn<CalibrationLinearCorrectForm>("btnright"));
+            steps.Add(() => SetupTests.Shown<CalibrationLinearCorrectForm>() == null && SetupTests.Close<CalibrationSelectForm>()());
+            steps.Add(SetupTests.Close<CalibrationItemSelectForm>());
+            Assert.Equal(steps.Count, SetupTests.Run(list, steps.ToArray()));
+            ChannelManager.Entity.Mode = ManagerMode.Normal;
+
+            // At 10000 Hz, the amplitudes 0, 5, 10 and 15 V.
+            Assert.Contains("10000/0 10000/5 10000/10 10000/15", string.Join(" ", SetupTests.SourceBoard.Outputs.Skip(before).Select(o => o.Target + "/" + o.Amplitude)));
+            CalibrationItemInfo item = ElectricityS.GetLinearCorrectInfo(FunctionType.ElectricS_Frequency, 9);
+            using (CalibrationLinearCorrectForm again = new CalibrationLinearCorrectForm(ModuleType.ElectricS, item))
+                Assert.Equal("15", SetupTests.Field<ucTable>(again, "tbResult")[3][0].Text);
+            Assert.True(ElectricityS.Commands.RestoreLinearCorrectData(10));
         }
     }
 }

@@ -49,9 +49,9 @@ namespace SOLVIZA.UI.Setup.Calibration
 
             this.titleBar.LeftButton.DialogResult = DialogResult.None;
             this.titleBar.LeftButton.Tapped += new EventHandler(this.LeftButton_Tapped);
-            CalibrationScreen.AddControls(this, 370, new EventHandler(this.btnleft_Tapped), new EventHandler(this.btnright_Tapped),
+            CalibrationScreen.AddControls(this, 480, new EventHandler(this.btnleft_Tapped), new EventHandler(this.btnright_Tapped),
                 out this.lblTime, out this.tbResult, out this.tbProcess, out this.btnleft, out this.btnright);
-            this.State = CalibrationState.Ready;
+            this.State = CalibrationState.None;
         }
         /// <summary>
         /// This placeholder is shown for a point that has no stored value.
@@ -835,13 +835,14 @@ namespace SOLVIZA.UI.Setup.Calibration
 
         private void GetHistroyData()
         {
-            // The RS2 functions read their history from the device. Other items only filter an
+            // The RS2 functions and the frequency read their history from the device. Other items only filter an
             // already loaded historyCal by role. With no data loaded, they stay null.
             switch (CalItem)
             {
                 case FunctionType.VoltForRS2:
                 case FunctionType.CurrentForRS2:
                 case FunctionType.ResistanceForRS2:
+                case FunctionType.ElectricS_Frequency:
                     ElectricityS.Commands.GetLinearCorrectData(CalItemId, out historyCal);
                     break;
                 default:

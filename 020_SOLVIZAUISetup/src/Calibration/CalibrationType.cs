@@ -31,7 +31,7 @@ namespace SOLVIZA.UI.Setup
     /// <summary>Calibration item codes of the source board.</summary>
     public static class ESElectIndex
     {
-        /// <summary>The frequency item with its four points (ElectricityS.GetCalItemInfo).</summary>
-        public const byte Freq_Pulse = 9;
+        /// <summary>The linear correction of the frequency item 9 (ElectricityS.GetLinearCorrectInfo builds it with item code 10).</summary>
+        public const byte Freq_Pulse = 10;
     }
 }

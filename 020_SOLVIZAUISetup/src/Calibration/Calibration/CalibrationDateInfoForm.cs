@@ -121,11 +121,8 @@ namespace SOLVIZA.UI.Setup.Calibration.Calibration
 				//电压电流模块
 				if (_bExitRunningThread == false && ElectricityS.Entity.IsOnline)
 				{
-					// On ES2 the volt and DC current channels are read. Otherwise the DC current
-					// and frequency channels are read.
-					ElectricSChannel[] channels = ElectricityS.Entity.isES2 ?
-						new ElectricSChannel[] { ElectricityS.ChannelDic[FunctionType.ELECTRIC_VOLT], ElectricityS.ChannelDic[FunctionType.ELECTRIC_DC_CURRENT] } :
-						new ElectricSChannel[] { ElectricityS.ChannelDic[FunctionType.ELECTRIC_DC_CURRENT], ElectricityS.ChannelDic[FunctionType.ELECTRIC_FREQ], };
+					// The channels of the board's generation that have a calibration item.
+					ElectricSChannel[] channels = CalibrationItemSelectForm.SourceItems();
 
 					CalibrationData data = null;
 					IChannel channel;
@@ -234,10 +231,7 @@ namespace SOLVIZA.UI.Setup.Calibration.Calibration
 		public bool _bExitRunningThread = false;
 
 		/// <summary> 可校准的电学模块通道 </summary>
-		public static ElectricMChannel[] EMCanCalibrateChannels = new ElectricMChannel[]
-		{
-			ElectricityM.ChannelDic[FunctionType.ELECTRIC_DC_VOLT], ElectricityM.ChannelDic[FunctionType.ELECTRIC_K_TEMP]
-		};
+		public static ElectricMChannel[] EMCanCalibrateChannels = CalibrationItemSelectForm.EMCanCalibrateChannels;
 
 		private int width = 235;
 		ucTitleBar ucTitleBar;
