@@ -835,8 +835,8 @@ namespace SOLVIZA.UI.Setup.Calibration
 
         private void GetHistroyData()
         {
-            // The RS2 functions and the frequency read their history from the device. Other items only filter an
-            // already loaded historyCal by role. With no data loaded, they stay null.
+            // The RS2 functions and the frequency read their history from the device. Other items
+            // only filter an already loaded historyCal by role. With no data loaded, they stay null.
             switch (CalItem)
             {
                 case FunctionType.VoltForRS2:
