@@ -1,8 +1,17 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Text;
+using System.Threading;
+using System.Windows.Forms;
 using FieldbusCommServer;
 using SOLVIZA.Module.Fieldbus;
+using SOLVIZA.UI.Components;
+using SOLVIZA.UI.Components.Components;
+using SOLVIZA.UI.Components.PopupForms;
+using SOLVIZA.UI.Fieldbus;
+using SOLVIZA.UI.Fieldbus.FieldbusUI;
+using SOLVIZA.Windows.Forms;
 using Xunit;
 
 namespace SOLVIZA.Tests
@@ -24,6 +33,9 @@ namespace SOLVIZA.Tests
             service.IpcServerCloseProc(false);
             service.ClearAllDevices();
             FieldbusIpcComm.IpcPort = server.Port;
+            // The comm module on the external port, online, as the screens find it.
+            FieldbusService.SerialPortNum = 5;
+            service.FieldbusModuleIsOnline = true;
         }
 
         public void Dispose()
@@ -279,6 +291,100 @@ namespace SOLVIZA.Tests
                 service.IpcServerCloseProc(true);
             }
             Assert.False(FieldbusIpcApi.IpcCommTest(IPC_TEST_CODE.IPC_CONNECTION_TEST));
+        }
+
+        /// <summary>Taps the method in the connected device's service menu and runs the script on the screen it opens.</summary>
+        private static void RunMethod(string method, string screen, Action<Form> script)
+        {
+            AppsTests.WhenShown<Form>("MainMenuForm", menu =>
+            {
+                var grid = UILibsTests.All<ucPageGrid<FieldbusSetupItemInfo>>(menu).First();
+                AppsTests.WhenShown<Form>(screen, form =>
+                {
+                    script(form);
+                    form.DialogResult = DialogResult.Cancel;
+                });
+                grid.OnItemClicked(grid.GetPageData(0).First(i => i.Label == method));
+                menu.DialogResult = DialogResult.Cancel;
+            });
+            FieldbusFormManager.ShowFieldbusForms(FieldbusType.FF, FieldbusFormType.Service);
+        }
+
+        private static ucButton Button(Form form, string name)
+        {
+            return UILibsTests.All<ucButton>(form).First(b => b.Name == name);
+        }
+
+        /// <summary>
+        /// The service menu's trims as the calibrator's measure panel opens them (after the search,
+        /// with the process value read): each screen's send changes what the device holds.
+        /// </summary>
+        [Fact]
+        public void TheTrimScreensZeroSpanAndResetTheDevicesSensor()
+        {
+            ScreensTests.SearchAndTap(FieldbusType.FF, 20, 2);
+            service.StartToReadProcessInfo();
+            Assert.True(SourceBoardTests.WaitFor(() => service.dictOnlineDevice[20].deviceStatus == DeviceStatus.Online, 5000));
+            SimParam pv = server.Segment.Devices[0].Param("AI_PV");
+            RunMethod("Sensor Zero Trim", "SensorZeroTrimForm", form => ScreensTests.Touch(Button(form, "Reset Zero")));
+            Assert.Equal("0,128", pv.Value);
+            RunMethod("Sensor Span Trim", "SensorSpanTrimForm", form =>
+            {
+                AppsTests.WhenShown<NewNumericBox>("NewNumericBox", box => { box.Value = 150; box.DialogResult = DialogResult.OK; });
+                ScreensTests.Touch(UILibsTests.All<ucFetchNumericSmallBox>(form).First().ucTextBox);
+                ScreensTests.Touch(Button(form, "Send"));
+                Assert.True(SourceBoardTests.WaitFor(() => { UILibsTests.Pump(50); return pv.Value == "150,128"; }, 5000));
+            });
+            Assert.Equal("150", server.Segment.Devices[0].Param("AI_CAL_POINT").Value);
+            RunMethod("Sensor Reset", "SensorResetForm", form => ScreensTests.Touch(Button(form, "Send")));
+            Assert.Equal("101.3254,128", pv.Value);
+        }
+
+        /// <summary>
+        /// After a session with the connected device's process menu, the search screen's address
+        /// and tag editor moves the device, and the search that follows lists it so.
+        /// </summary>
+        [Fact]
+        public void TheAddressAndTagScreensMoveTheDeviceAndTheNextSearchListsIt()
+        {
+            ScreensTests.SearchAndTap(FieldbusType.FF, 20, 2);
+            ScreensTests.FieldbusMenu(FieldbusType.FF, FieldbusFormType.PROCESS_MENU);
+            string found = null;
+            AppsTests.WhenShown<SearchingForm>("SearchingForm", search =>
+            {
+                var grid = UILibsTests.All<ucPageGrid<SearchDisplayItem>>(search).First();
+                AppsTests.WhenShown<Form>("SetDeviceForm", devices =>
+                {
+                    AppsTests.WhenShown<Form>("SetAddrTagForm", form =>
+                    {
+                        var rows = UILibsTests.All<ucPageGrid<FieldbusConfigItemInfo>>(form).First();
+                        AppsTests.WhenShown<NewNumericBox>("NewNumericBox", box => { box.Value = 30; box.DialogResult = DialogResult.OK; });
+                        rows.OnItemClicked(rows.GetPageData(0)[0]);
+                        AppsTests.WhenShown<KeypadBox>("KeypadBox", box => { box.PadText = "PT-102"; box.DialogResult = DialogResult.OK; });
+                        rows.OnItemClicked(rows.GetPageData(0)[1]);
+                        // The change is confirmed in a popup.
+                        var started = GlobalPopupManager.InitializedEvent;
+                        GlobalPopupManager.Start();
+                        started.WaitOne(5000);
+                        new Thread(() =>
+                        {
+                            if (SourceBoardTests.WaitFor(() => GlobalPopupManager.PopupDic.Values.OfType<IMessagePopup>().Any(), 10000))
+                                GlobalPopupManager.PopupDic.Values.OfType<IMessagePopup>().First().Result = DialogResult.OK;
+                        }).Start();
+                        ScreensTests.Touch(UILibsTests.All<ucTitleBar>(form).First().RightButton);
+                    });
+                    var list = UILibsTests.All<ucPageGrid<FieldbusSetDevice>>(devices).First();
+                    list.OnItemClicked(list.GetPageData(0).First(d => d.Addr == "20"));
+                });
+                ScreensTests.Touch(UILibsTests.All<ucTitleBar>(search).First(t => t.Name == "SearchSetAddrTagBar").LeftButton);
+                GlobalPopupManager.Stop();
+                SourceBoardTests.WaitFor(() => { UILibsTests.Pump(100); return grid.GetPageData(0).Count == 2; }, 20000);
+                found = string.Join(";", grid.GetPageData(0).Select(i => i.DeviceAddress + " " + i.DeviceType));
+                search.DialogResult = DialogResult.Cancel;
+            });
+            FieldbusFormManager.ShowFieldbusForms(FieldbusType.FF, FieldbusFormType.SEARCHING);
+            Assert.Equal("21 TT-201;30 PT-102", found);
+            Assert.Equal("PT-102", server.Segment.Devices[0].Tag);
         }
     }
 }

@@ -89,7 +89,7 @@ namespace SOLVIZA.Tests
         }
 
         /// <summary>A tap on the control, as its gesture reports it (wherever the screen shows it).</summary>
-        private static void Touch(ucBaseControl control)
+        internal static void Touch(ucBaseControl control)
         {
             typeof(ucBaseControl).GetMethod("OnTap", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { null });
             UILibsTests.Pump(300);
@@ -484,6 +484,12 @@ namespace SOLVIZA.Tests
         internal static string ConnectFieldbus(FieldbusType type, byte address, int count)
         {
             StartFieldbus();
+            return SearchAndTap(type, address, count);
+        }
+
+        /// <summary>SearchingForm's search and the tap, on the comm server that FieldbusIpcComm.IpcPort names.</summary>
+        internal static string SearchAndTap(FieldbusType type, byte address, int count)
+        {
             string found = null;
             AppsTests.WhenShown<SearchingForm>("SearchingForm", form =>
             {

@@ -1,5 +1,6 @@
 // Stand-in for the outside framework's XmasCE.OS.Async.XAsyncWorker: one thread that runs the
-// queued calls in turn, can be paused or stopped, and drops a call once its runs or retries are used up.
+// queued calls in turn (a call that runs again after a short pause), can be paused or stopped, and
+// drops a call once its runs or retries are used up.
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -12,6 +13,8 @@ namespace XmasCE.OS.Async
         private readonly ThreadPriority priority;
         private Thread thread;
         private bool paused;
+        /// <summary>The pause after a call that stays in the queue, in ms.</summary>
+        private const int RepeatPause = 20;
 
         public XAsyncWorker() : this(ThreadPriority.Normal)
         {
@@ -99,13 +102,19 @@ namespace XmasCE.OS.Async
                 {
                     result = XAsyncCallResult.Error;
                 }
+                bool again;
                 lock (calls)
                 {
-                    if (Again(call, result) && thread == Thread.CurrentThread)
+                    again = Again(call, result) && thread == Thread.CurrentThread;
+                    if (again)
                         calls.Add(call);
                     else
                         call.RequiredToCall = false;
                 }
+                // A call that runs again (a value read over and over) gives the other threads a
+                // turn: its screen updates must not flood the UI thread's queue.
+                if (again)
+                    Thread.Sleep(RepeatPause);
             }
         }
 
