@@ -140,6 +140,8 @@ namespace SOLVIZA.Tests
             Assert.True(Started, "EM " + ElectricityM.Entity.ModuleStatus + ", ES " + ElectricityS.Entity.ModuleStatus);
             // The calibrator keeps the channels picked in its settings file: they are put back.
             FunctionType measured = CalibratorChannelSettings.MChannelType, sourced = CalibratorChannelSettings.SChannelType;
+            // The panels start on the source's mA, whatever another test left picked.
+            CalibratorChannelSettings.SChannelType = FunctionType.ElectricS_Current;
             ChannelManager.Entity.Mode = ManagerMode.Measure;
             using (ucThreadForm form = new ucThreadForm())
             {
