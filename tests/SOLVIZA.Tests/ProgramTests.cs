@@ -473,6 +473,7 @@ namespace SOLVIZA.Tests
             Send("NO:SUCH:HEADer");
             Assert.StartsWith("-113,", Send("SYSTem:ERRor?"));
             Send("MODE:CALIbrator 1");
+            Send("CALibrator:OUTPut:FUNCtion DCmA");
             Send("CALibrator:OUTPut:VALUE 99");
             Assert.StartsWith("-220,", Send("SYSTem:ERRor?"));
             Send("MODE:CALIbrator 0");
