@@ -289,10 +289,8 @@ namespace XmasCE.OS
         /// <summary>The open form whose title is windowName, else another process's (the class name is not kept).</summary>
         public static IntPtr FindWindow(string className, string windowName)
         {
-            foreach (Form form in System.Windows.Forms.Application.OpenForms)
-                if (form.Text == windowName)
-                    return form.Handle;
-            return FindOtherWindow(windowName);
+            IntPtr own = OpenForm(windowName);
+            return own != IntPtr.Zero ? own : FindOtherWindow(windowName);
         }
 
         /// <summary>There is no task bar or input panel beside the program's window: nothing to hide.</summary>
