@@ -268,10 +268,10 @@ namespace SOLVIZA.SCPI
                 case FunctionType.pm_generator_hm:
                 case FunctionType.pm_generator_wm:
                     // The reply is "function,PVText,unitId".
-                    result = string.Format("{0},{1},{2}", measureChannel.FunctionType.ToString(), measureChannel.PVText, measureChannel.PV.Unit.Id);
+                    result = string.Format("{0},{1},{2}", ChannelName(measureChannel.FunctionType), measureChannel.PVText, measureChannel.PV.Unit.Id);
                     break;
                 case FunctionType.em_relayio:
-                    result = string.Format("{0},{1}", measureChannel.FunctionType.ToString(), (measureChannel as EMSwitchChannel).CurrentStatus.ToString());
+                    result = string.Format("{0},{1}", ChannelName(measureChannel.FunctionType), (measureChannel as EMSwitchChannel).CurrentStatus.ToString());
                     break;
                 default:
                     AddMessageToErrorQueue(ExecutionError.COMMAND_EXEC_ERROR, commandInfo);
@@ -282,9 +282,8 @@ namespace SOLVIZA.SCPI
         }
 
         /// <summary>
-        /// An empty argument, or one made only of quotes, builds a default list from FunctionType
-        /// names. These produce output only when they equal a case label in GetChannelStr, so
-        /// renaming enum members changes what this query returns. ExtPA and ExtPB are always
+        /// An empty argument, or one made only of quotes, builds a default list of the channels'
+        /// names (ChannelName, the case labels of GetChannelStr). ExtPA and ExtPB are always
         /// listed. ExtDiff is listed only when enabled in settings, and the BMP channel only when
         /// online.
         /// </summary>
@@ -297,11 +296,11 @@ namespace SOLVIZA.SCPI
             if (string.IsNullOrEmpty(split))
             {
                 List<string> channelsA = new List<string>();
-                if (ElectricM.ElectricityM.IsElectricityInitializedOk) channelsA.Add(ElectricM.ElectricityM.Entity.CurrentChannel.FunctionType.ToString());
-                channelsA.Add(ExternalModules.Entity.ExtPA.FunctionType.ToString());
-                channelsA.Add(ExternalModules.Entity.ExtPB.FunctionType.ToString());
-                if (Settings.DifferentialPressureModuleConfig.Enable) channelsA.Add(ExternalModules.Entity.ExtDiff.FunctionType.ToString());
-                if (BMP.Entity.IsOnline) channelsA.Add(BMP.Entity.FunctionType.ToString());
+                if (ElectricM.ElectricityM.IsElectricityInitializedOk) channelsA.Add(ChannelName(ElectricM.ElectricityM.Entity.CurrentChannel.FunctionType));
+                channelsA.Add(ChannelName(ExternalModules.Entity.ExtPA.FunctionType));
+                channelsA.Add(ChannelName(ExternalModules.Entity.ExtPB.FunctionType));
+                if (Settings.DifferentialPressureModuleConfig.Enable) channelsA.Add(ChannelName(ExternalModules.Entity.ExtDiff.FunctionType));
+                if (BMP.Entity.IsOnline) channelsA.Add(ChannelName(BMP.Entity.FunctionType));
                 channels = channelsA.ToArray();
             }
             else
@@ -317,6 +316,10 @@ namespace SOLVIZA.SCPI
 
             return false;
         }
+
+        /// <summary>The names GetChannelStr takes; FunctionType.ToString() may give another alias of the same value.</summary>
+        static readonly string[] ChannelNames = { "EM_mA", "EM_mV", "EM_V", "EM_Pulse", "EM_Hz", "EM_HART", "EM_Switch", "PM_ExtA", "PM_ExtB", "PM_Diff", "PM_ATM" };
+        static string ChannelName(FunctionType type) { return ChannelNames.FirstOrDefault(n => (FunctionType)Enum.Parse(typeof(FunctionType), n) == type) ?? type.ToString(); }
 
         /// <summary>
         /// Builds one entry per requested channel, joined by ';' with the trailing one removed.
@@ -342,7 +345,7 @@ namespace SOLVIZA.SCPI
                         case "EM_Pulse":
                         case "EM_Hz":
                         case "EM_HART":
-                            if (channel.Equals(ElectricM.ElectricityM.Entity.CurrentChannel.FunctionType.ToString(), StringComparison.OrdinalIgnoreCase))
+                            if (channel.Equals(ChannelName(ElectricM.ElectricityM.Entity.CurrentChannel.FunctionType), StringComparison.OrdinalIgnoreCase))
                             {
                                 // The trailing 1 in value mode is a fixed flag for the EM channel.
                                 channel = TrueValueFalseRanges
@@ -352,7 +355,7 @@ namespace SOLVIZA.SCPI
                             }
                             break;
                         case "EM_Switch":
-                            if (channel.Equals(ElectricM.ElectricityM.Entity.CurrentChannel.FunctionType.ToString(), StringComparison.OrdinalIgnoreCase))
+                            if (channel.Equals(ChannelName(ElectricM.ElectricityM.Entity.CurrentChannel.FunctionType), StringComparison.OrdinalIgnoreCase))
                             {
                                 // EM_Switch gives output only in value mode and only while the EM
                                 // channel runs em_relayio. In range mode nothing is appended for
@@ -438,11 +441,11 @@ namespace SOLVIZA.SCPI
             if (string.IsNullOrEmpty(split))
             {
                 List<string> channelsA = new List<string>();
-                if (ElectricM.ElectricityM.IsElectricityInitializedOk) channelsA.Add(ElectricM.ElectricityM.Entity.CurrentChannel.FunctionType.ToString());
-                channelsA.Add(ExternalModules.Entity.ExtPA.FunctionType.ToString());
-                channelsA.Add(ExternalModules.Entity.ExtPB.FunctionType.ToString());
-                if (Settings.DifferentialPressureModuleConfig.Enable) channelsA.Add(ExternalModules.Entity.ExtDiff.FunctionType.ToString());
-                if (BMP.Entity.IsOnline) channelsA.Add(BMP.Entity.FunctionType.ToString());
+                if (ElectricM.ElectricityM.IsElectricityInitializedOk) channelsA.Add(ChannelName(ElectricM.ElectricityM.Entity.CurrentChannel.FunctionType));
+                channelsA.Add(ChannelName(ExternalModules.Entity.ExtPA.FunctionType));
+                channelsA.Add(ChannelName(ExternalModules.Entity.ExtPB.FunctionType));
+                if (Settings.DifferentialPressureModuleConfig.Enable) channelsA.Add(ChannelName(ExternalModules.Entity.ExtDiff.FunctionType));
+                if (BMP.Entity.IsOnline) channelsA.Add(ChannelName(BMP.Entity.FunctionType));
                 channels = channelsA.ToArray();
             }
             else
