@@ -26,7 +26,7 @@ namespace XmasCE.Protocols.SCPI
             public bool Optional;
         }
 
-        private static readonly Regex NodeRegex = new Regex(@"(\[?):?([*A-Za-z][A-Za-z0-9_]*)(#\((-?\d+)(?::(-?\d+))?\))?\]?");
+        private static readonly Regex NodeRegex = new Regex(@"(\[?):?([*A-Za-z0-9][A-Za-z0-9_]*)(#\((-?\d+)(?::(-?\d+))?\))?\]?");
         private static readonly Regex NumberRegex = new Regex(@"^([+-]?(?:\d+\.?\d*|\.\d+)(?:[eE][+-]?\d+)?)\s*([A-Za-z%]*)$");
 
         private readonly List<Node> _Nodes = new List<Node>();
