@@ -1432,8 +1432,8 @@ namespace SOLVIZA.UI.Base
 					}
 					else
 					{
-						BLEService.Instance.StartBroadcasting();	
 						SOLVIZA.Core.Settings.Configs.BLESettings.IsOpened = true;
+						BLEService.Instance.StartBroadcasting();	
 					}
 
 				},

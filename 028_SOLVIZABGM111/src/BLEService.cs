@@ -708,15 +708,15 @@ namespace SOLVIZA.BGM111
                     }
                     break;
                 case BLEOperation.StopBroadcasting:
+                    if (Status == BLEServiceStatus.Connected)
+                        if (StopConnnect(ConnectionHandle))
+                            Status = BLEServiceStatus.Broadcasting;
+
                     if (StopBroadcast(BroadcastHandle))
                     {
                         Status = BLEServiceStatus.Booted;
                         Operation = BLEOperation.None;
                     }
-
-                    if (Status == BLEServiceStatus.Connected)
-                        if (StopConnnect(ConnectionHandle))
-                            Status = BLEServiceStatus.Broadcasting;
                     break;
                 case BLEOperation.Reset:
                     Ble_Reset();

@@ -833,14 +833,14 @@ namespace SOLVIZA.SCPI
 
             if (commandInfo.ParamInfo[0].Value == "1" || commandInfo.ParamInfo[0].Value == "ON")
             {
+                // The BLE service starts broadcasting only while the state is open.
+                BLESettings.IsOpened = true;
                 bool result = BLEService.Instance.StartBroadcasting();
                 if (!result)
                 {
                     AddMessageToErrorQueue(CustomError.Open_BlueTooth_Failed, commandInfo);
                     return false;
                 }
-                // The state is recorded as open only after broadcasting actually started.
-                BLESettings.IsOpened = true;
             }
             else if (commandInfo.ParamInfo[0].Value == "0" || commandInfo.ParamInfo[0].Value == "OFF")
             {

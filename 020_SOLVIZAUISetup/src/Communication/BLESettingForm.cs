@@ -36,8 +36,8 @@ namespace SOLVIZA.UI.Setup.Communication
             this.lbEnable.Enabled = false;
             if (this.lbEnable.SwitchOn == true)
             {
-                BLEService.Instance.StartBroadcasting();
                 SOLVIZA.Core.Settings.Configs.BLESettings.IsOpened = true;
+                BLEService.Instance.StartBroadcasting();
             }
             else
             {
