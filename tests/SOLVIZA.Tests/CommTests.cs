@@ -3,22 +3,33 @@ using System.Diagnostics;
 using System.Text;
 using System.Threading;
 using CommDevices;
+using ElectricBoards;
+using ExternalModuleSim;
 using SOLVIZA.BGM111;
 using SOLVIZA.Communication.Comm;
 using SOLVIZA.Core.Settings;
+using SOLVIZA.Module.Base;
+using SOLVIZA.Module.ElectricM;
+using SOLVIZA.Module.Pressure;
 using XmasCE.OS;
 using Xunit;
+
+using ModuleSim = ExternalModuleSim.ExternalModuleSim;
 
 namespace SOLVIZA.Tests
 {
     /// <summary>
     /// The PC on the USB virtual COM port and the BLE module, both stand-ins, with the program's
-    /// remote command transport started as ApplicationInitializer starts it.
+    /// remote command transport and commands started as ApplicationInitializer starts them, over
+    /// the measure board and a pressure module on port A.
     /// </summary>
     public class CommFixture : IDisposable
     {
         public readonly UsbHost Usb = new UsbHost();
         public readonly Bgm111Module Ble = new Bgm111Module();
+        public readonly MeasureBoardSim Measure = new MeasureBoardSim();
+        public readonly ModuleSim PortA = new ModuleSim("COM5", ModuleKind.Pressure);
+        public readonly ModuleSim PortB = new ModuleSim("COM6", ModuleKind.None);
         // The power manager's events of communication activity, made as it makes them.
         public readonly IntPtr CommActive = Native.CreateEvent(IntPtr.Zero, true, false, "PowerManager/CommActivity_Active");
         public readonly IntPtr CommInActive = Native.CreateEvent(IntPtr.Zero, true, true, "PowerManager/CommActivity_InActive");
@@ -27,6 +38,10 @@ namespace SOLVIZA.Tests
         {
             SOLVIZAHost.BTEnable = true;
             SOLVIZA.Core.Settings.Configs.BLESettings.IsOpened = true;
+            SOLVIZAHost.PressureEnable = true;
+            ExternalModules.Entity.Start();
+            ElectricityM.Initializer();
+            SOLVIZA.SCPI.SCPICommand.InitialApplicationCommands();
             SOLVIZA.Communication.SCPI.SCPICommand.InitialSystemCommands();
             CommClients.Initialize();
         }
@@ -36,6 +51,9 @@ namespace SOLVIZA.Tests
             CommClients.ExitThread();
             Usb.Dispose();
             Ble.Dispose();
+            Measure.Dispose();
+            PortA.Dispose();
+            PortB.Dispose();
         }
     }
 
@@ -51,6 +69,12 @@ namespace SOLVIZA.Tests
         private static string Identity
         {
             get { return string.Format("{0},{1},{2},{3}", SOLVIZAHost.Name, SOLVIZAHost.Model, SOLVIZAHost.SerialNumber, SOLVIZAHost.AppVersion); }
+        }
+
+        private string Send(string line)
+        {
+            _Devices.Usb.WriteLine(line);
+            return line.Contains("?") ? _Devices.Usb.ReadLine(5000) : null;
         }
 
         private static void WaitFor(Func<bool> condition)
@@ -136,6 +160,57 @@ namespace SOLVIZA.Tests
             WaitFor(() => !_Devices.Ble.Advertising && BLEService.Instance.Status == BLEServiceStatus.Booted);
             BLEService.Instance.StartBroadcasting();
             WaitFor(() => _Devices.Ble.Advertising);
+        }
+    
+        [Fact]
+        public void BluetoothOnAdvertisesAtOnceAndOffClosesTheLink()
+        {
+            WaitFor(() => BLEService.Instance.Status == BLEServiceStatus.Broadcasting);
+            Thread.Sleep(200);
+            Send("SYSTem:BLUEtooth:STATe OFF");
+            WaitFor(() => !_Devices.Ble.Advertising && BLEService.Instance.Status == BLEServiceStatus.Booted);
+            for (int i = 0; i < 2; i++)
+            {
+                Send("SYSTem:BLUEtooth:STATe ON");
+                WaitFor(() => _Devices.Ble.Advertising);
+                _Devices.Ble.Connect();
+                Assert.Equal("CODE?\r\n", _Devices.Ble.ReadNotification(5000));
+                _Devices.Ble.Write("@");
+                _Devices.Ble.Write("*IDN?\r\n");
+                Assert.Equal(Identity + "\r\n", ReadBleAnswer());
+                Send("SYSTem:BLUEtooth:STATe OFF");
+                WaitFor(() => !_Devices.Ble.Connected && !_Devices.Ble.Advertising);
+            }
+            Send("SYSTem:BLUEtooth:STATe ON");
+            WaitFor(() => _Devices.Ble.Advertising);
+        }
+
+        [Fact]
+        public void AHeaderNodeMayStartWithADigit()
+        {
+            WaitFor(() => ElectricityM.IsElectricityInitializedFinish && ElectricityM.Entity.IsOnline);
+            Assert.True(ElectricityM.Entity.LoadChannel(FunctionType.Voltage));
+            Send("Diagnosis:24V 1");
+            Assert.Equal("1", Send("DIAG:24V?"));
+            Assert.True(_Devices.Measure.LoopPower);
+        }
+
+        [Fact]
+        public void MeasureQueriesAnswerTheChannelsReadingsUnderTheirNames()
+        {
+            _Devices.Measure.Voltage = 7.5f;
+            _Devices.PortA.Pressure = 123.4;
+            WaitFor(() => ElectricityM.IsElectricityInitializedFinish && ElectricityM.Entity.IsOnline);
+            Assert.True(ElectricityM.Entity.LoadChannel(FunctionType.Voltage));
+            // The pressure module reads in kPa until a unit is chosen.
+            WaitFor(() => ElectricityM.Entity.CurrentChannel.PV.Value == 7.5 && Math.Abs(ExternalModules.Entity.ExtPA.PV.Value - 123.4) < 1e-4);
+            string[] em = Send("MEASure:VALUE? EM").Split(',');
+            Assert.Equal("EM_V", em[0]);
+            Assert.Equal(7.5, double.Parse(em[1]));
+            string[] exta = Send("MEASure:VALUE? EXTA").Split(',');
+            Assert.Equal("PM_ExtA", exta[0]);
+            Assert.Equal(123.4, double.Parse(exta[1]));
+            Assert.Matches("^EM_V, *7.5.*;PM_ExtA,", Send("MEASure:CHANnel:VALUE?"));
         }
     }
 }
