@@ -169,6 +169,8 @@ namespace SOLVIZA.Marketing.Authoriaztion
 
             this.titleBar.LeftButton.Visible = false;
             this.titleBar.RightButton.Visible = false;
+            // Home (the key, or BackToHome/BackToMain from above) is taken here and does nothing.
+            this.InterceptHomeKey = true;
 
             this.IsExpire = isExpire;
 
@@ -182,7 +184,7 @@ namespace SOLVIZA.Marketing.Authoriaztion
             // Once expired, dismissing is not offered; the password is then the only way out.
             this.btnIgnore.Visible = !isExpire;
             btnIgnore.LocalizableTextKeyword = StringsManager.GetString("Expire_Ignore");
-            this.titleBar.Text = StringsManager.GetString("Expire_ExpireReminding");
+            this.titleBar.Title = StringsManager.GetString("Expire_ExpireReminding");
             this.lblCode.Text = StringsManager.GetString("Expire_code");
 
             this.lblPassword.Text = StringsManager.GetString("Expire_AuthorizationWithColon");
@@ -208,6 +210,17 @@ namespace SOLVIZA.Marketing.Authoriaztion
             }
 
             return true;
+        }
+
+        /// <summary>
+        ///     Neither the Enter nor the Escape key closes the prompt (ucForm's would give OK or Cancel).
+        /// </summary>
+        protected override void FormEnterTapped()
+        {
+        }
+
+        protected override void FormEscapeTapped()
+        {
         }
 
         /// <summary>

@@ -62,8 +62,9 @@ namespace SOLVIZA.UI.Components
 		CalibrationAdvanced = BackRightCustom, DeleteAll_Exit = BackRightCustom,
 		TitleIconLeftRightBar = BackRightCustom, TitleLeftRightBar = BackRightCustom,
 		BackTitle1Button = BackRightCustom, SaveBack = BackRightCustom,
-		// 005's names: the expiry prompt hides its buttons itself; its setting screen goes back.
-		NoButton = None,
+		// 005's names: the expiry prompt has no button on its title bar, not even home (only its
+		// own buttons leave it); its setting screen goes back.
+		NoButton = 8,
 		Detailed = Back,
 		// 006's names (the fieldbus screens): back only (a screen titled only has no other way
 		// back), back and a right button the screen sets up, both buttons its own, or cancel and

@@ -145,7 +145,7 @@ namespace SOLVIZA.UI.Components
 			set
 			{
 				// Setting the current style again does nothing. Every listed style except
-				// LeftCustomRightCustom gives the left button DialogResult.Cancel.
+				// LeftCustomRightCustom and NoButton gives the left button DialogResult.Cancel.
 				if (this._style != value)
 				{
 					this._style = value;
@@ -204,6 +204,14 @@ namespace SOLVIZA.UI.Components
 							this.btnLeft.Visible = true;
 							this.btnRight.DialogResult = DialogResult.None;
 							this.btnRight.Visible = true;
+							break;
+						// No button at all, the home button neither.
+						case TitleBarStyle.NoButton:
+							this.IsShowHome = false;
+							this.btnLeft.DialogResult = DialogResult.None;
+							this.btnLeft.Visible = false;
+							this.btnRight.DialogResult = DialogResult.None;
+							this.btnRight.Visible = false;
 							break;
 					}
 				}

@@ -118,8 +118,12 @@ namespace XmasCE.OS
                     control.Refresh();
                     break;
                 case WM.CLOSE:
+                    // Windows closes a disabled window too; Mono's Form.Close passes over it.
                     if (control is Form)
+                    {
+                        control.Enabled = true;
                         ((Form)control).Close();
+                    }
                     break;
                 case WM.KEYDOWN:
                 case WM.KEYUP:
