@@ -10,23 +10,23 @@ namespace SOLVIZA.Module.Output
         ProcessOutput,
         AutoStepRunning,
         AutoStepPause,
-        AutoStepingNoOut,
         SlopeRunning,
         SlopePause,
         Manual,
         Fixed,
-        PV,
         Pulse,
-        E1Pulse,
-        E2Pulse,
 
         None = Normal,
+        PV = Normal,
         Source = Normal,
         Active = Normal,
-        AutoSteping = AutoStepRunning,
+        AutoStepingNoOut = AutoStepRunning,
+        AutoSteping = AutoStepPause,
         AutoTest = AutoStepRunning,
         SlopeRun = SlopeRunning,
         Slope = SlopeRunning,
-        LimitVariation = SlopePause
+        LimitVariation = SlopePause,
+        E1Pulse = SlopeRunning,
+        E2Pulse = SlopePause
     }
 }

@@ -13,8 +13,9 @@ namespace SOLVIZA.Core.Snapshot
     public delegate void OnSnapshotStateChangedEventHandler(bool succeed, string message, bool isSDC);
 
     /// <summary>
-    /// 画面快照: the screen saved as a PNG image in FilePath.Snapshots on the SD card, named
-    /// "SOLVIZA_SNAP" + the time ("yyyy-MM-dd HH_mm_ss") + ".png", as the snapshot screens read it.
+    /// 画面快照: the screen saved as a PNG image in FilePath.Snapshots on the SD card, with its
+    /// record (SnapshotHeader, JSON) in FilePath.SnapshotHeaders, both named by the record's id, as
+    /// the snapshot screens and the DATamanager commands read them.
     /// </summary>
     public static class Entity
     {
@@ -22,8 +23,6 @@ namespace SOLVIZA.Core.Snapshot
         /// The most snapshots the card keeps.
         /// </summary>
         public const int Max = 100;
-
-        private const string Prefix = "SOLVIZA_SNAP";
 
         /// <summary>
         /// Set before CopyScreen by the screen that takes the snapshot.
@@ -45,14 +44,19 @@ namespace SOLVIZA.Core.Snapshot
                 else
                 {
                     Directory.CreateDirectory(FilePath.Snapshots);
+                    Guid id = Guid.NewGuid();
                     Rectangle bounds = Screen.PrimaryScreen.Bounds;
                     using (Bitmap image = new Bitmap(bounds.Width, bounds.Height))
                     {
                         using (Graphics g = Graphics.FromImage(image))
                             g.CopyFromScreen(bounds.Location, Point.Empty, bounds.Size);
-                        string name = Prefix + DateTime.Now.ToString("yyyy'-'MM'-'dd HH'_'mm'_'ss") + ".png";
-                        image.Save(Path.Combine(FilePath.Snapshots, name), ImageFormat.Png);
+                        image.Save(Path.Combine(FilePath.Snapshots, id + ".png"), ImageFormat.Png);
                     }
+                    // Named as the snapshot list names a picture it finds without a record.
+                    SnapshotHeader header = new SnapshotHeader(id, "Snapshot" + Directory.GetFiles(FilePath.Snapshots).Length.ToString("000"),
+                        DateTime.Now.ToString("yyyy'-'MM'-'dd'T'HH':'mm':'ss"));
+                    Directory.CreateDirectory(FilePath.SnapshotHeaders);
+                    File.WriteAllText(Path.Combine(FilePath.SnapshotHeaders, id + ".json"), Newtonsoft.Json.JsonConvert.SerializeObject(header));
                     succeed = true;
                 }
             }

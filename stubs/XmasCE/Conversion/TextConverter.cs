@@ -83,10 +83,11 @@ namespace XmasCE.Conversion
                 && IsLessEqual(value, Math.Round(high, Math.Max(0, Math.Min(15, highDecimals))));
         }
 
-        /// <summary>True for a number written with an exponent, such as "1.5E-3".</summary>
+        /// <summary>True for a decimal number, with or without an exponent: "4", "-0.5", "1.5E-3"
+        /// (the range boxes parse what the keypad typed only where this holds).</summary>
         public static bool IsScienticNumber(string text)
         {
-            return text != null && Regex.IsMatch(text.Trim(), @"^[-+]?(\d+\.?\d*|\.\d+)[eE][-+]?\d+$");
+            return text != null && Regex.IsMatch(text.Trim(), @"^[-+]?(\d+\.?\d*|\.\d+)([eE][-+]?\d+)?$");
         }
 
         public static bool IsInteger(string text)

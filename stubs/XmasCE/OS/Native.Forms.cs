@@ -278,12 +278,43 @@ namespace XmasCE.OS
             return 1;
         }
 
-        /// <summary>Mono hands out no device context that can be read back: nothing is copied.</summary>
+        /// <summary>Draws the source rectangle stretched over the destination rectangle. The device
+        /// contexts that Mono's Graphics.GetHdc hands out are libgdiplus's graphics, whose cairo
+        /// context follows their first field: the source context's surface is painted through the
+        /// destination's (over it: the placeholder images are transparent).</summary>
         public static bool StretchBlt(IntPtr hdcDest, int nXOriginDest, int nYOriginDest, int nWidthDest, int nHeightDest,
             IntPtr hdcSrc, int nXOriginSrc, int nYOriginSrc, int nWidthSrc, int nHeightSrc, uint dwRop)
         {
-            return false;
+            if (hdcDest == IntPtr.Zero || hdcSrc == IntPtr.Zero || nWidthSrc <= 0 || nHeightSrc <= 0)
+                return false;
+            IntPtr dest = Marshal.ReadIntPtr(hdcDest, IntPtr.Size);
+            IntPtr source = cairo_get_target(Marshal.ReadIntPtr(hdcSrc, IntPtr.Size));
+            cairo_surface_flush(source);
+            cairo_save(dest);
+            cairo_identity_matrix(dest);
+            cairo_rectangle(dest, nXOriginDest, nYOriginDest, nWidthDest, nHeightDest);
+            cairo_clip(dest);
+            cairo_translate(dest, nXOriginDest, nYOriginDest);
+            cairo_scale(dest, (double)nWidthDest / nWidthSrc, (double)nHeightDest / nHeightSrc);
+            cairo_set_source_surface(dest, source, -nXOriginSrc, -nYOriginSrc);
+            cairo_paint(dest);
+            cairo_restore(dest);
+            return cairo_status(dest) == 0;
         }
+
+        private const string Cairo = "libcairo.so.2";
+        [DllImport(Cairo)] private static extern IntPtr cairo_get_target(IntPtr cr);
+        [DllImport(Cairo)] private static extern void cairo_surface_flush(IntPtr surface);
+        [DllImport(Cairo)] private static extern void cairo_save(IntPtr cr);
+        [DllImport(Cairo)] private static extern void cairo_restore(IntPtr cr);
+        [DllImport(Cairo)] private static extern void cairo_identity_matrix(IntPtr cr);
+        [DllImport(Cairo)] private static extern void cairo_rectangle(IntPtr cr, double x, double y, double width, double height);
+        [DllImport(Cairo)] private static extern void cairo_clip(IntPtr cr);
+        [DllImport(Cairo)] private static extern void cairo_translate(IntPtr cr, double x, double y);
+        [DllImport(Cairo)] private static extern void cairo_scale(IntPtr cr, double x, double y);
+        [DllImport(Cairo)] private static extern void cairo_set_source_surface(IntPtr cr, IntPtr surface, double x, double y);
+        [DllImport(Cairo)] private static extern void cairo_paint(IntPtr cr);
+        [DllImport(Cairo)] private static extern int cairo_status(IntPtr cr);
         #endregion
 
         /// <summary>The open form whose title is windowName, else another process's (the class name is not kept).</summary>

@@ -28,9 +28,12 @@ namespace XmasCE.Application.Core
             }
         }
 
-        /// <summary>The unit with the id; null where none has it.</summary>
+        /// <summary>The unit with the id; for 0 a new TextualUnit (a scale's own unit, which its
+        /// caller names); null where none has it.</summary>
         public static Unit GetUnitById(int id)
         {
+            if (id == 0)
+                return new TextualUnit(string.Empty);
             return All.Find(u => u.Id == id);
         }
 
