@@ -302,7 +302,10 @@ namespace SOLVIZA.Module.Fieldbus
             SetProcessVariableName(name, name);
         }
 
-        /// <summary>Chooses the process value to read, with the label the screens show for it.</summary>
+        /// <summary>
+        /// Chooses the process value to read, with the label the screens show for it, and reads it
+        /// from the connected device (the communicator's menus need a device that answers).
+        /// </summary>
         public void SetProcessVariableName(string name, string label)
         {
             processVariable.Name = name;
@@ -310,6 +313,7 @@ namespace SOLVIZA.Module.Fieldbus
             processVariable.Value = string.Empty;
             if (!dictProcessVariableResolution.ContainsKey(name))
                 dictProcessVariableResolution[name] = Decimals;
+            StartToReadProcessInfo();
         }
 
         /// <summary>The connected device's description (PHYS_TAG_DESC), or its type name where it has none.</summary>
@@ -379,6 +383,7 @@ namespace SOLVIZA.Module.Fieldbus
                         UpdateProcessVariableUnit();
                     if (device != null && device.deviceStatus != DeviceStatus.Connected)
                         device.deviceStatus = DeviceStatus.Online;
+                    TriggerFieldbusProcessItemChangedEvent(processVariable);
                 }
                 else if (rc > 0 && ++processReadFailures > ReadParamMaxRetryTimes)
                 {

@@ -79,9 +79,9 @@ namespace SOLVIZA.UI.Base
                         // preMode is updated before the new mode is set up, so anything that reads
                         // it during initialisation sees the mode being left.
                         preMode = _Mode;
-                        // Home, AnologTransmitter and AirTightness assign _Mode here. Every other
-                        // mode relies on its Initialize method to assign it. Task initialises
-                        // nothing.
+                        // Home, AnologTransmitter, AirTightness and the fieldbus communicators
+                        // assign _Mode here. Every other mode relies on its Initialize method to
+                        // assign it. Task initialises nothing.
                         switch (value)
                         {
                             case ManagerMode.Home:
@@ -110,6 +110,8 @@ namespace SOLVIZA.UI.Base
                                 break;
                             case ManagerMode.PACommunicator:
                             case ManagerMode.FFCommunicator:
+                                // its Initialize picks the bus by the mode it enters
+                                this._Mode = value;
                                 this.InitializeFieldbusCommunicator();
                                 break;
                             case ManagerMode.HARTCommunicator:

@@ -2,7 +2,11 @@ using SOLVIZA.App.Base;
 using SOLVIZA.Resources;
 using System.Drawing;
 using SOLVIZA.Module.Fieldbus;
-using SOLVIZA.UI.Fieldbus;
+using SOLVIZA.UI.Fieldbus.FieldbusUI;
+using SOLVIZA.UI.Base;
+using SOLVIZA.UI.Components.PopupForms;
+using SOLVIZA.Core.Settings;
+using System.Windows.Forms;
 
 namespace SOLVIZA.App.FF
 {
@@ -24,11 +28,27 @@ namespace SOLVIZA.App.FF
 		}
 
         /// <summary>
-        /// Opens the FOUNDATION fieldbus H1 device search, where its screens start.
+        /// The communicator: ChannelManager's FFCommunicator mode and the device search with the
+        /// calibrator's menu flag clear, so that connecting opens the device's menus. The feature
+        /// and module checks are FieldbusFormManager.ShowFieldbusForms'.
         /// </summary>
         public override void Open()
 		{
-			FieldbusFormManager.ShowFieldbusForms(FieldbusType.FF, FieldbusFormType.SEARCHING);
+			string message = !SOLVIZAHost.FieldbusEnable ? "Fieldbus Disable"
+				: !FieldbusService.Entity.FieldbusModuleIsOnline ? "Fieldbus_CommModulePoweroff" : null;
+			if (message != null)
+			{
+				GlobalPopupManager.ShowMessagePopup(StringsManager.GetString(message), StringsManager.GetString("Fieldbus_FF_H1"),
+					MessageBoxButtons.OK, MessageBoxIcon.Information);
+				return;
+			}
+			FieldbusService.Entity.FieldbusModuleOfflineTipCount = 0;
+			ChannelManager.Entity.Mode = ManagerMode.FFCommunicator;
+			using (SearchingForm form = new SearchingForm(FieldbusType.FF))
+			{
+				form.ShowDialog();
+			}
+			ChannelManager.Entity.Mode = ManagerMode.Normal;
 		}
 	}
 }
