@@ -26,7 +26,7 @@ namespace SOLVIZA.Tests
     {
         private static readonly string Link = Path.GetFullPath("program-usb");
         private static readonly Devices Devices;
-        private static readonly MainForm Home;
+        internal static readonly MainForm Home;
         private static readonly FileStream Usb;
         private static readonly BlockingCollection<string> Answers;
 
@@ -49,7 +49,7 @@ namespace SOLVIZA.Tests
         }
 
         /// <summary>Sends a line over the USB port; a query's (or an answered line's) answer line, or null.</summary>
-        private static string Send(string line, bool answered = false)
+        internal static string Send(string line, bool answered = false)
         {
             byte[] bytes = Encoding.ASCII.GetBytes(line + "\n");
             Usb.Write(bytes, 0, bytes.Length);
@@ -94,7 +94,7 @@ namespace SOLVIZA.Tests
             return SOLVIZA.UI.Base.ChannelManager.Entity.Mode == SOLVIZA.UI.Base.ManagerMode.Calibrator;
         }
 
-        private static T OnHome<T>(Func<T> f)
+        internal static T OnHome<T>(Func<T> f)
         {
             return (T)Home.Invoke(f);
         }
