@@ -50,8 +50,10 @@ namespace SOLVIZA.UI.Components
 			}
 			else
 			{
-				// The new dialog is owned by the one currently on top so that it stays above it.
-				if (_SDCFormList.Count > 0)
+				// The new dialog is owned by the one currently on top so that it stays above it. An
+				// SDCBaseForm has entered the list already and is not made its own owner (Mono moves
+				// a shown form whose owner changes under its hidden foster window).
+				if (_SDCFormList.Count > 0 && _SDCFormList.Last() != this)
 				{
 					this.Owner = _SDCFormList.Last();
 				}

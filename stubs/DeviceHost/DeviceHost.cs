@@ -20,10 +20,32 @@ namespace DeviceHost
             Directory.CreateDirectory(Path.Combine(folder, "SD Card"));
             using (Devices devices = new Devices(Path.Combine(folder, "readings.ini"), Path.Combine(folder, "usb"), Path.Combine(folder, "ble")))
             {
+                DDLibrary(Path.Combine(folder, "SD Card"), devices.Hart);
                 Console.WriteLine("readings: {0}; USB port: {1}; BLE: {2}", Path.Combine(folder, "readings.ini"), Path.Combine(folder, "usb"), Path.Combine(folder, "ble"));
                 MethodInfo main = Assembly.LoadFrom(Path.Combine(folder, "SOLVIZA.exe")).EntryPoint;
                 main.Invoke(null, main.GetParameters().Length == 0 ? null : new object[] { args });
             }
+        }
+
+        /// <summary>
+        /// The card's HART DD library, where it has none: the field device's entry for the one
+        /// description that the DD engine stand-in (stubs/SDCDll) serves, as the library screens and
+        /// HartService read it: HCF/DDL/Library/manufacturer/device type (its low byte before universal
+        /// revision 7)/device revision and DD revision.fm8, named in DDList/DDList.csv.
+        /// </summary>
+        static void DDLibrary(string card, HartModem.HartFieldDevice hart)
+        {
+            string library = Path.Combine(card, "HCF/DDL/Library");
+            string list = Path.Combine(library, "DDList/DDList.csv");
+            if (File.Exists(list))
+                return;
+            int type = hart.UniversalRevision < 7 ? hart.DeviceType & 0xFF : hart.DeviceType;
+            string model = Path.Combine(library, string.Format("{0:X6}/{1:X4}", hart.Manufacturer, type));
+            Directory.CreateDirectory(model);
+            Directory.CreateDirectory(Path.GetDirectoryName(list));
+            File.WriteAllText(Path.Combine(model, string.Format("{0:X2}01.fm8", hart.DeviceRevision)), "The DD engine stand-in's built-in description (stubs/SDCDll/sdcdll.c).\n");
+            File.WriteAllLines(list, new[] { "Manufacturer,_Code,_Device,_DeviceCode,_Revision,_DD",
+                string.Format("Stand-in,_0x{0:X6},_Stand-in PT,_0x{1:X4},_{2},_{2:X2}01", hart.Manufacturer, type, hart.DeviceRevision) });
         }
     }
 }

@@ -402,11 +402,12 @@ EXPORT void SDChCddbDeviceCommitUIChanges(Device *d)
         if (allItems[i]->edited) writeItem(allItems[i]);
 }
 
+/* edits not yet sent: what Send would write, and what leaving the screens asks about */
 EXPORT int SDChCddbDeviceIsVariablesChanged(Device *d)
 {
     (void)d;
     for (int i = 0; i < ITEM_COUNT; i++)
-        if (allItems[i]->changed) return 1;
+        if (allItems[i]->edited) return 1;
     return 0;
 }
 
@@ -426,9 +427,11 @@ EXPORT int SDChCddbDeviceRefreshActiveVariableList(Device *d, Item **items, int 
     return RC_SUCCESS;
 }
 
+/* only the dynamic ones: the others keep the value read until they are written */
 EXPORT int SDChCddbDeviceStaleActiveVariables(Device *d)
 {
-    for (int i = 0; i < d->activeCount; i++) d->active[i]->state = IDS_STALE;
+    for (int i = 0; i < d->activeCount; i++)
+        if (d->active[i]->classes & CLASS_DYNAMIC) d->active[i]->state = IDS_STALE;
     return RC_SUCCESS;
 }
 

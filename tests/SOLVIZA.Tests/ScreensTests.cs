@@ -285,7 +285,7 @@ namespace SOLVIZA.Tests
         {
             ConnectHart();
             // The field device: manufacturer 0x60, type 0x6001 (its low byte below universal revision 7), revision 1.
-            string folder = SOLVIZA.Core.FilePath.SDCard + "/hcf/ddl/library/000060/0001";
+            string folder = SOLVIZA.Core.FilePath.SDCard + "/HCF/DDL/Library/000060/0001";
             Directory.CreateDirectory(folder);
             string msg, title;
             try

@@ -1449,7 +1449,7 @@ namespace SOLVIZA.Module.ElectricM.Hart
         {
             msg = string.Empty;
             title = string.Empty;
-            string deviceLibPath = FilePath.SDCard + "/hcf/ddl/library";
+            string deviceLibPath = FilePath.SDCard + "/HCF/DDL/Library";
             DeviceIdentity devID = ConvertT01DeviceIdentity(this.HART.OnlineHartDDDevice);
             string ddInfo = string.Empty;
             ushort deviceType = devID.wDeviceType;
@@ -1564,7 +1564,7 @@ namespace SOLVIZA.Module.ElectricM.Hart
                 }
                 sdcManager.OnCommunicationTestEvent -= HartCommunicationTest;
                 sdcManager.OnCommunicationTestEvent += HartCommunicationTest;
-                sdcManager.DeviceLibPath = FilePath.SDCard + "/hcf/ddl/library";
+                sdcManager.DeviceLibPath = FilePath.SDCard + "/HCF/DDL/Library";
                 sdcManager.CommModule.SendCommandSyncEvent = SendCommandForSDC;
 
                 string lang = Helper.GetHARTCommunicatorLanguageName();
@@ -1638,7 +1638,7 @@ namespace SOLVIZA.Module.ElectricM.Hart
                 ISSDCError = false;
                 sdcManager.OnCommunicationTestEvent -= HartCommunicationTest;
                 sdcManager.OnCommunicationTestEvent += HartCommunicationTest;
-                sdcManager.DeviceLibPath = FilePath.SDCard + "/hcf/ddl/library";
+                sdcManager.DeviceLibPath = FilePath.SDCard + "/HCF/DDL/Library";
                 sdcManager.CommModule.SendCommandSyncEvent = SendCommandForSDC;
 
                 String lang = Helper.GetHARTCommunicatorLanguageName();

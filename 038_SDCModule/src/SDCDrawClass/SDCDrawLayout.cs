@@ -128,7 +128,8 @@ namespace SDCModule.SDCDrawClass
         }
 
         /// <summary>
-        /// The DD's upload-variables menu once GenerateUploadVariableMenu found it.
+        /// The DD's upload-variables menu once GenerateUploadVariableMenu found it; it is drawn into
+        /// the root table's DrawList too, where the main form looks it up by its symbol.
         /// </summary>
         public SDCDrawLayout UploadVariableMenu { get; protected set; }
 
@@ -158,6 +159,7 @@ namespace SDCModule.SDCDrawClass
             }
             UploadVariableMenu = new SDCDrawLayout(menu);
             UploadVariableMenu.FillSelfForTable(UploadVariableMenu.SymbolID, new menuHist() { parentStyle = menuItemDrawingStyles.mds_menu });
+            DrawList.Add(UploadVariableMenu);
             return UploadVariableMenu.DrawList.Count > 0;
         }
 
@@ -167,10 +169,6 @@ namespace SDCModule.SDCDrawClass
         public void UpdateFromRootTable(UpdateType updateType, int symbolID)
         {
             Update(updateType, symbolID);
-            if (UploadVariableMenu != null)
-            {
-                UploadVariableMenu.Update(updateType, symbolID);
-            }
         }
 
         public void DestroyAllTables()

@@ -38,6 +38,9 @@ namespace SDCModule.SDCDrawClass
         public bool IsInputValid(int key, string text, int index, bool isTextSelected)
         {
             char c = (char)key;
+            // The delete key (Keys.Back, '\b') of both keypads edits what is typed in any type.
+            if (c == '\b')
+                return true;
             switch (CurrentType)
             {
                 case variableType.Integer:

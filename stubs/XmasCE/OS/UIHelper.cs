@@ -83,7 +83,16 @@ namespace XmasCE.OS
                     nonUIThreadCode();
             }
             else if (control.InvokeRequired)
-                control.BeginInvoke(code);
+            {
+                // A control whose window is gone with its closed screen, not yet disposed (the SDC
+                // status bar after the SDC screens), is gone too.
+                try { control.BeginInvoke(code); }
+                catch (InvalidOperationException)
+                {
+                    if (nonUIThreadCode != null)
+                        nonUIThreadCode();
+                }
+            }
             else
                 code();
         }

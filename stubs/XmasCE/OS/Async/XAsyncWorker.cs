@@ -1,6 +1,7 @@
 // Stand-in for the outside framework's XmasCE.OS.Async.XAsyncWorker: one thread that runs the
-// queued calls in turn (a call that runs again after a short pause), can be paused or stopped, and
-// drops a call once its runs or retries are used up or the list is cleared (also while the call runs).
+// queued calls in turn (a call that runs again after a short pause), can be paused (the calls queued
+// then wait; those added after still run) or stopped, and drops a call once its runs or retries are
+// used up or the list is cleared (also while the call runs).
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -12,7 +13,6 @@ namespace XmasCE.OS.Async
         private readonly List<XAsyncCall> calls = new List<XAsyncCall>();
         private readonly ThreadPriority priority;
         private Thread thread;
-        private bool paused;
         /// <summary>The call now running: clearing the list drops it too.</summary>
         private XAsyncCall running;
         /// <summary>The pause after a call that stays in the queue, in ms.</summary>
@@ -64,17 +64,29 @@ namespace XmasCE.OS.Async
             ClearList();
         }
 
-        /// <summary>Holds the queue after the running call until RestartThread.</summary>
+        /// <summary>
+        /// Holds the calls now queued or running (the background reads) until RestartThread; the calls
+        /// added after it run meanwhile: the caller pauses the reads to send its own (HartService's SDC
+        /// commands, a fieldbus edit's reads). Clearing the list drops the held calls too.
+        /// </summary>
         public void PauseThread()
         {
             lock (calls)
-                paused = true;
+            {
+                calls.ForEach(c => c.Held = true);
+                if (running != null)
+                    running.Held = true;
+            }
         }
 
         public void RestartThread()
         {
             lock (calls)
-                paused = false;
+            {
+                calls.ForEach(c => c.Held = false);
+                if (running != null)
+                    running.Held = false;
+            }
         }
 
         private void Run()
@@ -86,10 +98,10 @@ namespace XmasCE.OS.Async
                 {
                     if (thread != Thread.CurrentThread)
                         return;
-                    if (!paused && calls.Count > 0)
+                    call = calls.Find(c => !c.Held);
+                    if (call != null)
                     {
-                        call = calls[0];
-                        calls.RemoveAt(0);
+                        calls.Remove(call);
                         running = call;
                     }
                 }
@@ -132,6 +144,12 @@ namespace XmasCE.OS.Async
                 case XAsyncCallResult.Abort:
                 case XAsyncCallResult.RemoveFromList:
                     return false;
+                case XAsyncCallResult.Completed:
+                case XAsyncCallResult.None:
+                case XAsyncCallResult.Null:
+                    if (call.Times == XAsyncCall.UntilDone)
+                        return false;
+                    break;
                 case XAsyncCallResult.Execute:
                 case XAsyncCallResult.Processing:
                 case XAsyncCallResult.NotExecuted:
@@ -143,11 +161,10 @@ namespace XmasCE.OS.Async
                 case XAsyncCallResult.FAULT:
                 case XAsyncCallResult.NG:
                 case XAsyncCallResult.IncorrectFormat:
-                    return call.Times < 0 || ++call.Failures < call.Retries;
-                default:
-                    call.Failures = 0;
-                    return call.Times < 0 || --call.Times > 0;
+                    return call.Times <= 0 || ++call.Failures < call.Retries;
             }
+            call.Failures = 0;
+            return call.Times <= 0 || --call.Times > 0;
         }
     }
 }
