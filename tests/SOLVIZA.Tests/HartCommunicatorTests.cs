@@ -41,7 +41,8 @@ namespace SOLVIZA.Tests
             FieldInfo mainform = main.DeclaringType.GetField("Mainform");
             SourceBoardTests.WaitFor(() => mainform.GetValue(null) != null && ((Form)mainform.GetValue(null)).Visible, 90000);
             Home = (MainForm)mainform.GetValue(null);
-            SourceBoardTests.WaitFor(() => SOLVIZA.Module.ElectricM.ElectricityM.IsElectricityInitializedFinish, 60000);
+            // The start-up goes on behind the home screen for a while (as ProgramTests waits).
+            Thread.Sleep(10000);
         }
 
         public void Dispose()
@@ -59,6 +60,9 @@ namespace SOLVIZA.Tests
         [Fact]
         public void HartOnlineConnectsThroughThePausedWorkerAndOpensTheRootMenu()
         {
+            // The HART manual mode needs the measure board up (MainForm's StartConnectHartDeviceProcess).
+            Assert.True(SourceBoardTests.WaitFor(() => SOLVIZA.Module.ElectricM.ElectricityM.IsElectricityInitializedFinish
+                && SOLVIZA.Module.ElectricM.ElectricityM.IsElectricityInitializedOk, 90000));
             // The DD library's entry for the device, as the start makes it on the card.
             typeof(Devices).Assembly.GetType("DeviceHost.Program").GetMethod("DDLibrary", BindingFlags.NonPublic | BindingFlags.Static)
                 .Invoke(null, new object[] { SOLVIZA.Core.FilePath.SDCard, Devices.Hart });
