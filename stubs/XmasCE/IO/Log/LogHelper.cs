@@ -1,6 +1,7 @@
-// Stand-in for the outside framework's XmasCE.IO.Log.LogHelper: appends "time level type: message"
-// lines to log.txt in the program's log folder (FlashDisk/SOLVIZA/userdata/Log in the working folder,
-// as the program's FilePath.Log names it) while it runs.
+// Stand-in for the outside framework's XmasCE.IO.Log.LogHelper: appends a line "time level
+// type: message" to log.txt in the program's log folder (FlashDisk/SOLVIZA/userdata/Log in the working
+// folder, as the program's FilePath.Log names it) while it runs; its three fields are split by U+00A0,
+// as the log viewer (012 ViewLogForm) reads them, and a message's line breaks become spaces.
 using System;
 using System.IO;
 using XmasCE.OS;
@@ -43,8 +44,9 @@ namespace XmasCE.IO.Log
                 try
                 {
                     Directory.CreateDirectory(Path.GetDirectoryName(LogFile));
-                    File.AppendAllText(LogFile, string.Format("{0:yyyy-MM-dd HH:mm:ss.fff} {1} {2}: {3}{4}",
-                        DateTime.Now, level, type == null ? string.Empty : type.FullName, message, Environment.NewLine));
+                    File.AppendAllText(LogFile, string.Format("{0:yyyy-MM-dd HH:mm:ss}\u00A0{1}\u00A0{2}: {3}{4}",
+                        DateTime.Now, level, type == null ? string.Empty : type.FullName,
+                        (message ?? string.Empty).Replace("\r\n", " ").Replace('\n', ' ').Replace('\r', ' '), Environment.NewLine));
                 }
                 catch (IOException)
                 {
