@@ -16,7 +16,9 @@ namespace ElectricBoards
         private readonly Pty pty;
         private volatile bool stopped;
         private int uploadMs;
-        private DateTime nextUpload;
+        // By the board's own clock: the device's clock may be set.
+        private readonly System.Diagnostics.Stopwatch uptime = System.Diagnostics.Stopwatch.StartNew();
+        private long nextUpload;
         protected readonly object sync = new object();
 
         protected BoardSim(string portName, string deviceType, string firmware)
@@ -70,9 +72,9 @@ namespace ElectricBoards
         {
             while (!stopped)
             {
-                if (uploadMs > 0 && DateTime.Now >= nextUpload)
+                if (uploadMs > 0 && uptime.ElapsedMilliseconds >= nextUpload)
                 {
-                    nextUpload = DateTime.Now.AddMilliseconds(uploadMs);
+                    nextUpload = uptime.ElapsedMilliseconds + uploadMs;
                     Send(new iCppiV2Telegram(1, 31, LiveData()));
                 }
                 Thread.Sleep(5);

@@ -32,7 +32,9 @@ namespace ExternalModuleSim
         private readonly object sync = new object();
         private volatile bool stopped;
         private int uploadMs;
-        private DateTime nextUpload;
+        // By the board's own clock: the device's clock may be set.
+        private readonly System.Diagnostics.Stopwatch uptime = System.Diagnostics.Stopwatch.StartNew();
+        private long nextUpload;
         private bool uploadOriginal;
 
         // The pressure module's state.
@@ -124,9 +126,9 @@ namespace ExternalModuleSim
         {
             while (!stopped)
             {
-                if (uploadMs > 0 && DateTime.Now >= nextUpload)
+                if (uploadMs > 0 && uptime.ElapsedMilliseconds >= nextUpload)
                 {
-                    nextUpload = DateTime.Now.AddMilliseconds(uploadMs);
+                    nextUpload = uptime.ElapsedMilliseconds + uploadMs;
                     Send(new iCppiV2Telegram(1, 31, LiveData(uploadOriginal)));
                 }
                 Thread.Sleep(5);
