@@ -25,6 +25,12 @@ namespace DeviceHost
             using (Devices devices = new Devices(Path.Combine(folder, "readings.ini"), Path.Combine(folder, "usb"), Path.Combine(folder, "ble")))
             {
                 Console.WriteLine("readings: {0}; USB port: {1}; BLE: {2}", Path.Combine(folder, "readings.ini"), Path.Combine(folder, "usb"), Path.Combine(folder, "ble"));
+                // The kill pin cuts the power: the program ends where it is.
+                devices.PoweredOff += delegate
+                {
+                    Console.WriteLine("the kill pin is set: the device is off");
+                    System.Diagnostics.Process.GetCurrentProcess().Kill();
+                };
                 MethodInfo main = Assembly.LoadFrom(Path.Combine(folder, "SOLVIZA.exe")).EntryPoint;
                 main.Invoke(null, main.GetParameters().Length == 0 ? null : new object[] { args });
             }

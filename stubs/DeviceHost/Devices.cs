@@ -3,11 +3,14 @@
 // pressure module on port A COM5, a current clamp or what readings.ini plugs on port B COM6, the BLE module COM7, the USB
 // function port COM0), each port named to the program by SOLVIZA_COMn, and a user's ends of the
 // USB port and of the BLE link. Their readings, and the module plugged into each external port,
-// come from a settings file that a user edits (readings.ini), taken again whenever it changes.
+// come from a settings file that a user edits (readings.ini), taken again whenever it changes; so do
+// the power key, the adapter and the battery's charge (the Toradex library stand-in's pins and
+// battery gauge). The kill pin set high cuts the power (PoweredOff).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Runtime.InteropServices;
 using System.Threading;
 using CommDevices;
 using ElectricBoards;
@@ -28,6 +31,21 @@ namespace DeviceHost
         public readonly Cable Usb;
         public readonly BleClient Phone;
 
+        /// <summary>Called once the program sets the kill pin (GPIO 5): the device's power is cut.</summary>
+        public event Action PoweredOff;
+
+        private const uint AdapterPin = 1, PowerKeyPin = 2, PowerKeyHeldPin = 3, KillPin = 5;
+        private const uint Battery = 0x0B, BatteryCharge = 0x0F, BatteryStatus = 0x16;
+
+        [DllImport("TdxAllLibrariesDll.dll")]
+        private static extern void Sim_SetGpio(uint pin, int level);
+
+        [DllImport("TdxAllLibrariesDll.dll")]
+        private static extern int Sim_GetGpio(uint pin);
+
+        [DllImport("TdxAllLibrariesDll.dll")]
+        private static extern void Sim_SetI2c(uint slave, uint reg, byte[] data, uint count);
+
         private readonly string readingsPath;
         private Dictionary<string, string> readings = new Dictionary<string, string>();
         private DateTime readAt;
@@ -47,6 +65,14 @@ namespace DeviceHost
             Phone = new BleClient(Ble, bleLink);
             Follow();
             new Thread(delegate() { while (!stopped) { Thread.Sleep(500); Follow(); } }) { IsBackground = true, Name = "readings" }.Start();
+            new Thread(delegate()
+            {
+                while (!stopped && Sim_GetGpio(KillPin) == 0)
+                    Thread.Sleep(100);
+                Action off = PoweredOff;
+                if (!stopped && off != null)
+                    off();
+            }) { IsBackground = true, Name = "kill pin" }.Start();
         }
 
         /// <summary>Reads the file again when it changed, and gives each device its reading.</summary>
@@ -73,6 +99,23 @@ namespace DeviceHost
             PortB.Current = Value("CurrentClamp", "Current", PortB.Current);
             Hart.PV = (float)Value("HartDevice", "PV", Hart.PV);
             Measure.Loop = Value("HartDevice", "Wired", Measure.Loop != null ? 1 : 0) != 0 ? (Func<float>)(() => Hart.AnalogOutput) : null;
+            Pin(AdapterPin, "Adapter");
+            Pin(PowerKeyPin, "PowerKey");
+            Pin(PowerKeyHeldPin, "PowerKeyHeld");
+            double charge = Value("Power", "Charge", -1);
+            if (charge >= 0)
+                Sim_SetI2c(Battery, BatteryCharge, BitConverter.GetBytes((ushort)charge), 2);
+            // The battery reports that it discharges (status bit 6) while the adapter is out.
+            if (readings.ContainsKey("Power.Adapter"))
+                Sim_SetI2c(Battery, BatteryStatus, BitConverter.GetBytes((ushort)(Sim_GetGpio(AdapterPin) != 0 ? 0x80 : 0xC0)), 2);
+        }
+
+        /// <summary>Sets the pin to the file's 0 or 1 under [Power], where the file gives one.</summary>
+        private void Pin(uint pin, string key)
+        {
+            double level = Value("Power", key, -1);
+            if (level >= 0)
+                Sim_SetGpio(pin, level != 0 ? 1 : 0);
         }
 
         /// <summary>Plugs the module that the file names for the port, where it is another one.</summary>

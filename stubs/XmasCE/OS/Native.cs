@@ -1,6 +1,7 @@
 // Stand-in for the outside framework's XmasCE.OS.Native, its non-GUI members (the GUI members are
-// in Native.Forms.cs): Windows CE named events kept in this process, file versions, locale, wave
-// volume, disk space. A device driver call (DeviceIoControl) fails: there is no driver here.
+// in Native.Forms.cs): Windows CE named events kept in this process (with the power manager's user
+// activity events, UserActivity.cs), file versions, locale, wave volume, disk space. A device
+// driver call (DeviceIoControl) fails: there is no driver here.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -63,6 +64,8 @@ namespace XmasCE.OS
         /// <summary>The event created under the name; IntPtr.Zero where none is.</summary>
         public static IntPtr OpenEvent(uint desiredAccess, bool inheritHandle, string name)
         {
+            if (name != null && name.StartsWith(UserActivity.Prefix))
+                UserActivity.Start();
             lock (Events)
             {
                 IntPtr handle;
