@@ -37,7 +37,7 @@ namespace XmasCE.Application.Core
         {
             if (string.IsNullOrEmpty(ClockFile))
                 return false;
-            TimeSpan change = (DateTime)time - DateTime.Now;
+            TimeSpan change = (DateTime)time - DateTimeEx.Now;
             // Written whole, then put in the old file's place: the clock reads it at any time.
             File.WriteAllText(ClockFile + ".new", (Offset + change).TotalSeconds.ToString("+0.000;-0.000", CultureInfo.InvariantCulture) + "\n");
             if (File.Exists(ClockFile))
