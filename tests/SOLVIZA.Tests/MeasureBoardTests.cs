@@ -23,6 +23,8 @@ namespace SOLVIZA.Tests
 
         private static bool Start()
         {
+            // The board starts on the channel saved last (another test class may have left HART).
+            EMChannelProfile.ChannelType = FunctionType.Current;
             ElectricityM.Initializer();
             return SourceBoardTests.WaitFor(() => ElectricityM.IsElectricityInitializedFinish && ElectricityM.Entity.IsOnline, 20000);
         }
