@@ -121,6 +121,8 @@ namespace SOLVIZA
             ucControlCenter.OnDiagnosisCenterTapped = new EventHandler(ucControlCenter_OnDiagnosisCenterTapped);
             ucControlCenter.OnSystemDateTimeInfoTapped = new EventHandler(ucControlCenter_OnSystemDateTimeInfoTapped);
             ucControlCenter.OnBatteryInfoTapped = new EventHandler(ucControlCentrol_OnBatteryInfoTapped);
+            SOLVIZA.Windows.Keyboard.OnHomeKeyPressHandler = new EventHandler(Keyboard_OnHomeKeyPress);
+            SOLVIZA.Windows.Keyboard.OnSetupKeyPressHandler = new EventHandler(Keyboard_OnSetupKeyPress);
            
             //initialize wire help
             ThreadPool.QueueUserWorkItem(x =>
@@ -260,21 +262,25 @@ namespace SOLVIZA
             ucStatusBar.Entity.Weakened = false;
         }
 
-        private static void OnucFormClosing()
+        private static void OnucFormClosing(ucForm form)
         {
             lock (ucForm.FormListLocker)
             {
                 ucStatusBar.Entity.ResetFormKeyboardFunctions();
                 List<ucForm> _ucFormList = ucForm.ucFormList;
+                // The forms listed above the closing one close with it (Home closes several at
+                // once; a dialog closed goes on handling the closes of those below before it ends).
+                int closing = _ucFormList.Contains(form) ? _ucFormList.IndexOf(form) : _ucFormList.Count - 1;
 
-                // Index 0 and the last index are never chosen. With 4 forms, index 2 and then
-                // index 1 are tried. With 2 or fewer forms, the bar is detached.
-                if (_ucFormList.Count > 2)
+                // Index 0, the closing form's and a form closed already (hidden) are never chosen.
+                // With the 4th form closing, index 2 and then index 1 are tried. With the 2nd or
+                // the 1st closing, the bar is detached.
+                if (closing > 1)
                 {
                     bool found = false;
-                    for (int i = _ucFormList.Count - 2; i > 0; i--)
+                    for (int i = closing - 1; i > 0; i--)
                     {
-                        if (_ucFormList[i].StatusBarVisible)
+                        if (_ucFormList[i].StatusBarVisible && _ucFormList[i].Visible)
                         {
                             ucStatusBar.Entity.Parent = _ucFormList[i];
                             found = true;
@@ -311,6 +317,27 @@ namespace SOLVIZA
             {
                 frm.ShowDialog();
             }
+        }
+
+        /// <summary>
+        /// The home key goes home as the title bar's Home does. A screen that takes the key over and
+        /// hands it on here (a ucThreadForm) first stops holding it back, or Home would post it to
+        /// that screen again.
+        /// </summary>
+        private static void Keyboard_OnHomeKeyPress(object sender, EventArgs e)
+        {
+            ucForm form = sender as ucForm;
+            if (form != null)
+                form.InterceptHomeKey = false;
+            ucForm.BackToHome();
+        }
+
+        private static void Keyboard_OnSetupKeyPress(object sender, EventArgs e)
+        {
+            UIHelper.UIThread(Program.Mainform, delegate
+            {
+                Program.Mainform.StartApp(StringsManager.GetString("Setup"));
+            }, null);
         }
 
         private static void InitializePowerManager()

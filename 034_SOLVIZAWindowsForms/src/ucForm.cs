@@ -15,7 +15,7 @@ namespace SOLVIZA.Windows.Forms
         #region Public Event
         #region The enent indicate the changing from one form to another
         public delegate void OnucFormActivatedEventHandler(ucForm form);
-        public delegate void OnucFormClosingEventHandler();
+        public delegate void OnucFormClosingEventHandler(ucForm form);
         public static OnucFormActivatedEventHandler OnucFormActivated = null;
         public static OnucFormClosingEventHandler OnucFormClosing = null;
 
@@ -1033,10 +1033,10 @@ namespace SOLVIZA.Windows.Forms
             if (!e.Cancel)
             {
                 if (OnucFormClosing != null && StatusBarVisible)
-                    OnucFormClosing();
+                    OnucFormClosing(this);
 
                 if (OnSDCucFormClosing != null && SDCStatusBarVisible)
-                    OnSDCucFormClosing();
+                    OnSDCucFormClosing(this);
             }
         }
 

@@ -58,7 +58,7 @@ namespace SOLVIZA.Tests
                 ucStatusBar.Entity.Parent = form;
                 ucStatusBar.Entity.Weakened = false;
             };
-            ucForm.OnucFormClosing = () =>
+            ucForm.OnucFormClosing = form =>
             {
                 if (ucForm.ucFormList.Count <= 2)
                     ucStatusBar.Entity.Parent = null;

@@ -868,7 +868,7 @@ namespace SOLVIZA.UI
             SOLVIZA.UI.Base.ucStatusBar.SDCEntity.SetKeyboardFunctions(form.StatusBarRow, 0);
         }
 
-        private static void OnSDCucFormClosing()
+        private static void OnSDCucFormClosing(SOLVIZA.Windows.Forms.ucForm form)
         {
             SOLVIZA.UI.Base.ucStatusBar.SDCEntity.ResetFormKeyboardFunctions();
             System.Collections.Generic.List<SOLVIZA.Windows.Forms.ucForm> formsList = SOLVIZA.UI.Components.ucThreadForm.SDCFormList;

@@ -345,6 +345,7 @@ namespace SOLVIZA.UI.Base.CalDD {
             // title bar
             this.titleBar.Location = new System.Drawing.Point(0, 50);
             this.titleBar.Size = new System.Drawing.Size(480, 70);
+            this.titleBar.Style = TitleBarStyle.Back;
 
             // Panel
             this.panel.Size = new System.Drawing.Size(480, 130);

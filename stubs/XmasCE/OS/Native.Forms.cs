@@ -118,8 +118,12 @@ namespace XmasCE.OS
                     control.Refresh();
                     break;
                 case WM.CLOSE:
+                    // A disabled window closes too, as on Windows CE (Mono's Close leaves it open).
                     if (control is Form)
+                    {
+                        control.Enabled = true;
                         ((Form)control).Close();
+                    }
                     break;
                 case WM.KEYDOWN:
                 case WM.KEYUP:
