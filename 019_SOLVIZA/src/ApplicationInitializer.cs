@@ -121,6 +121,8 @@ namespace SOLVIZA
             ucControlCenter.OnDiagnosisCenterTapped = new EventHandler(ucControlCenter_OnDiagnosisCenterTapped);
             ucControlCenter.OnSystemDateTimeInfoTapped = new EventHandler(ucControlCenter_OnSystemDateTimeInfoTapped);
             ucControlCenter.OnBatteryInfoTapped = new EventHandler(ucControlCentrol_OnBatteryInfoTapped);
+            //the keys' hook (it hands each key to the screen in front) and the function keys
+            SOLVIZA.Windows.Keyboard.Initialize(IntPtr.Zero);
             SOLVIZA.Windows.Keyboard.OnHomeKeyPressHandler = new EventHandler(Keyboard_OnHomeKeyPress);
             SOLVIZA.Windows.Keyboard.OnSetupKeyPressHandler = new EventHandler(Keyboard_OnSetupKeyPress);
            
