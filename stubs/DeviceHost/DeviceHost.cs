@@ -1,8 +1,9 @@
 // Stand-in of the device's start: the device's hardware is up before its program starts. This
 // brings up the device stand-ins (Devices), then runs the program (SOLVIZA.exe beside it) in this
 // process, where the HART modem's pins and interrupt are shared with it, and stops the stand-ins
-// when the program ends. The process runs with the device's real-time clock (clock.c, preloaded):
-// this machine's clock plus the clock set on the device, kept in the file rtc.
+// when the program ends. Its screens are activated as the device's window manager does it. The
+// process runs with the device's real-time clock (clock.c, preloaded): this machine's clock plus
+// the clock set on the device, kept in the file rtc.
 using System;
 using System.IO;
 using System.Linq;
@@ -22,6 +23,7 @@ namespace DeviceHost
             Directory.SetCurrentDirectory(folder);
             // The memory card is in.
             Directory.CreateDirectory(Path.Combine(folder, "SD Card"));
+            WindowManager.Start();
             using (Devices devices = new Devices(Path.Combine(folder, "readings.ini"), Path.Combine(folder, "usb"), Path.Combine(folder, "ble")))
             {
                 DDLibrary(Path.Combine(folder, "SD Card"), devices.Hart);
