@@ -42,6 +42,8 @@ namespace SOLVIZA.Tests
         private static bool Start()
         {
             ThemeResourceManager.CurrentThemeName = "Dark";
+            // The board starts on the channel saved last (a HART test before may have saved HART).
+            SOLVIZA.Module.ElectricM.Channels.EMChannelProfile.ChannelType = FunctionType.Current;
             ElectricityM.Initializer();
             ElectricityS.Initializer();
             return SourceBoardTests.WaitFor(() => ElectricityM.IsElectricityInitializedFinish && ElectricityM.Entity.IsOnline

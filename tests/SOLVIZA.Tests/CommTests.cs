@@ -40,6 +40,8 @@ namespace SOLVIZA.Tests
             SOLVIZA.Core.Settings.Configs.BLESettings.IsOpened = true;
             SOLVIZAHost.PressureEnable = true;
             ExternalModules.Entity.Start();
+            // The board starts on the channel saved last (a HART test before may have saved HART).
+            SOLVIZA.Module.ElectricM.Channels.EMChannelProfile.ChannelType = FunctionType.Current;
             ElectricityM.Initializer();
             SOLVIZA.SCPI.SCPICommand.InitialApplicationCommands();
             SOLVIZA.Communication.SCPI.SCPICommand.InitialSystemCommands();
