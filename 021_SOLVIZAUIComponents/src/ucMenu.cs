@@ -28,6 +28,16 @@ namespace SOLVIZA.UI.Components
             BackColor = Color.Black;
         }
 
+        /// <summary>
+        /// Windows CE scales a form by the screen's DPI alone: the items of a menu whose designer
+        /// code names AutoScaleMode.Font keep their sizes (Mono would scale them by the font's
+        /// size against the designer's 96x96, to a few pixels).
+        /// </summary>
+        protected override bool ScaleChildren
+        {
+            get { return AutoScaleMode != AutoScaleMode.Font; }
+        }
+
         protected override void OnControlAdded(ControlEventArgs e)
         {
             base.OnControlAdded(e);

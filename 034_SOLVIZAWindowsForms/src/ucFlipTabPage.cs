@@ -101,7 +101,12 @@ namespace SOLVIZA.Windows.Forms
             gi.cbSize = Marshal.SizeOf(gi);
             Native.GetGestureInfo(lParam, ref gi);
 
-            switch (gi.dwID)
+            // A pan ends with a GID.PAN flagged GF_END, and GF_INERTIA too when flicked, as the
+            // other controls read it: those are the PAN | END and PAN | INERTIA cases below.
+            int id = gi.dwID;
+            if (id == GID.PAN && (gi.dwFlags & GF.GF_END) != 0)
+                id |= (gi.dwFlags & GF.GF_INERTIA) != 0 ? GID.INERTIA : GID.END;
+            switch (id)
             {
                 case GID.BEGIN:
                     // _IsPageTurning starts true and is cleared only on gesture begin. Once it is
@@ -111,12 +116,9 @@ namespace SOLVIZA.Windows.Forms
                     _PanStartPt = gi.ptsLocation;
                     break;
                 case GID.PAN:
-                    if (!_IsPageTurning)
+                    if ((gi.dwFlags & GF.GF_BEGIN) != 0)
                     {
-                        // The first pan message sets the flag, so later end or inertia messages of
-                        // the same gesture do nothing. Only a gesture that ends without a pan
-                        // message reaches the distance check.
-                        _IsPageTurning = true;
+                        // The pan's first message lays the neighbouring page beside this one.
                         if (_owner != null)
                         {
                             _owner.PanPage(0);
@@ -166,14 +168,14 @@ namespace SOLVIZA.Windows.Forms
                         int scrollVel = Native.GetGIDScrollVelocity(gi.ullArguments);
 
                         // Flicks need a velocity above 100, and only left and right directions
-                        // act.
+                        // act: a flick to the left scrolls RIGHT, to the next page.
                         if (scrollVel > 100)
                         {
                             if (_owner != null)
                             {
-                                if (scrollDir == GID_SCROLL_DIR.RIGHT)
+                                if (scrollDir == GID_SCROLL_DIR.LEFT)
                                     _IsPageTurning = _owner.ScrollPage(false, 0);
-                                else if (scrollDir == GID_SCROLL_DIR.LEFT)
+                                else if (scrollDir == GID_SCROLL_DIR.RIGHT)
                                     _IsPageTurning = _owner.ScrollPage(true, 0);
                             }
                         }
