@@ -387,14 +387,16 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI
                         }
 
                         byte decimals = FieldbusService.Entity.Decimals;
-                        // A five-byte value arrives as "status,value". The status goes to Status
-                        // and the value is rounded to the decimals set for that process variable,
-                        // if one is listed. An empty reply shows "----".
+                        // A five-byte value arrives as "status,value", on FF as "value,status" (as
+                        // the process menu reads it). The status goes to Status and the value is
+                        // rounded to the decimals set for that process variable, if one is listed.
+                        // An empty reply shows "----".
                         if (item.param.size == 5)
                         {
                             if (!string.IsNullOrEmpty(paramValue))
                             {
                                 List<string> listvalue = new List<string>(paramValue.Split(new char[] { ',' }));
+                                if (fieldbusType == FieldbusType.FOUNDATION_H1) listvalue.Reverse();
                                 item.Status = listvalue[0];
 
                                 if (listvalue.Count > 1)
@@ -1271,6 +1273,7 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI
                 if (!string.IsNullOrEmpty(paramValue))
                 {
                     List<string> listvalue = new List<string>(paramValue.Split(new char[] { ',' }));
+                    if (fieldbusType == FieldbusType.FOUNDATION_H1) listvalue.Reverse();
                     item.Status = listvalue[0];
 
                     if (listvalue.Count > 1)

@@ -292,12 +292,13 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI
                         {
                             List<string> splitValueList = new List<string>(paramValue.Split(new char[] { ',' }));
                             byte decimals = FieldbusService.Entity.Decimals;
-                            // Dynamic size-5 values are read as two fields. The first field goes
-                            // to non-float parts, and the second field, rounded to the
-                            // per-parameter resolution, goes to float parts. A reply with fewer
-                            // than two fields shows "--".
+                            // Dynamic size-5 values are read as two fields, "status,value" (on FF
+                            // "value,status"). The status goes to non-float parts, and the value,
+                            // rounded to the per-parameter resolution, goes to float parts. A reply
+                            // with fewer than two fields shows "--".
                             if (item.IsDynamic && currentStructParam.size == 5)
                             {
+                                if (fieldbusType == FieldbusType.FOUNDATION_H1) splitValueList.Reverse();
                                 if (splitValueList.Count > 1)
                                 {
                                     if (item.param.emParmCode != FFParmCode.E_FLOAT)

@@ -340,6 +340,28 @@ namespace SOLVIZA.Tests
             Assert.Equal("101.3254,128", pv.Value);
         }
 
+        /// <summary>The setup menu's AI block shows the number of an FF value and status ("value,status"), not its status.</summary>
+        [Fact]
+        public void TheSetupMenuShowsTheValueOfAnFFProcessValue()
+        {
+            ScreensTests.SearchAndTap(FieldbusType.FF, 20, 2);
+            string shown = null;
+            AppsTests.WhenShown<Form>("MainMenuForm", menu =>
+            {
+                var blocks = UILibsTests.All<ucPageGrid<FieldbusSetupItemInfo>>(menu).First();
+                AppsTests.WhenShown<Form>("SetupForm", setup =>
+                {
+                    var rows = UILibsTests.All<ucPageGrid<FieldbusSetupItemInfo>>(setup).First();
+                    SourceBoardTests.WaitFor(() => { UILibsTests.Pump(100); return (shown = (string)rows.GetPageData(0).First(i => i.Name == "AI_PV").Tag) != null; }, 10000);
+                    setup.DialogResult = DialogResult.Cancel;
+                });
+                blocks.OnItemClicked(blocks.GetPageData(0).First(i => i.Label == "AI"));
+                menu.DialogResult = DialogResult.Cancel;
+            });
+            FieldbusFormManager.ShowFieldbusForms(FieldbusType.FF, FieldbusFormType.DEVICE_BASIC_SETUP_MENU);
+            Assert.Equal("101.33", shown);
+        }
+
         /// <summary>
         /// After a session with the connected device's process menu, the search screen's address
         /// and tag editor moves the device, and the search that follows lists it so.
