@@ -443,7 +443,7 @@ namespace FieldbusCommServer
             string[] fields = pv.Value.Split(',');
             int at = device.Bus == PA && fields.Length > 1 ? 1 : 0;
             double reading = double.Parse(fields[at], CultureInfo.InvariantCulture);
-            SimParam offset = device.Param(method.Pv + ".TRIM") ?? AddTrim(device, method.Pv);
+            SimParam offset = device.Param("TRIM." + method.Pv) ?? AddTrim(device, method.Pv);
             double trim = double.Parse(offset.Value, CultureInfo.InvariantCulture);
             double target = method.Type == 4 ? 0
                 : method.Type == 5 ? reading - trim
@@ -454,9 +454,10 @@ namespace FieldbusCommServer
             return Ok;
         }
 
+        /// <summary>The trims' offset of a process value, under a name that no block or record lists (not a member of it).</summary>
         private static SimParam AddTrim(SimDevice device, string pv)
         {
-            SimParam trim = new SimParam { Name = pv + ".TRIM", Label = "Trim", Value = "0", Access = 1 };
+            SimParam trim = new SimParam { Name = "TRIM." + pv, Label = "Trim", Value = "0", Access = 1 };
             device.Params.Add(trim);
             return trim;
         }
