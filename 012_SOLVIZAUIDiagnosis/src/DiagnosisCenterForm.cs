@@ -46,6 +46,7 @@ namespace SOLVIZA.UI.Diagnosis
         public DiagnosisCenterForm()
         {
             InitializeComponent();
+            titleBar.Title = StringsManager.GetString("DiagnosisCenter");
             titleBar.RightButton.Image = ImagesManager.General.DetailArrow;
             titleBar.RightButton.Tapped += RightButton_Tapped;
             titleBar.HomeButton.Tapped -= titleBar.btnHome_Tapped;

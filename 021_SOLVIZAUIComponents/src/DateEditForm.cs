@@ -87,6 +87,7 @@ namespace SOLVIZA.UI.Components
         {
             // Detach from the clock event so it no longer calls into this form after it closes.
             SystemClock.OnDateTimeChanged -= SystemClock_OnDateTimeChanged;
+            base.OnClosing(e);
         }
 
         private void Ok_Click(object sender, EventArgs e)

@@ -117,6 +117,7 @@ namespace SOLVIZA.UI.Components
         protected override void OnClosing(CancelEventArgs e)
         {
             SystemClock.OnDateTimeChanged -= new OnDateTimeChangedHandler(SystemClock_OnDateTimeChanged);
+            base.OnClosing(e);
         }
 
         private void SystemClock_OnDateTimeChanged(object sender, DateTimeEx dt)

@@ -88,5 +88,18 @@ namespace SOLVIZA.Tests
             UILibsTests.Tap(Field<ucTitleBar>(Shown<DateTimeForm>(), "titleBar").HomeButton, false);
             AtHome();
         }
+
+        [Fact]
+        public void TheDateEditorClosingHandsTheStatusBarBackToTheDateTimeScreen()
+        {
+            UILibsTests.Tap(Field<Control>(OpenSetup(), "liPersonal"), false);
+            UILibsTests.Tap(Field<Control>(Shown<PersonalizationForm>(), "liDate"), false);
+            DateTimeForm dateTime = Shown<DateTimeForm>();
+            UILibsTests.Tap(Field<Control>(dateTime, "lbDate"), false);
+            UILibsTests.Tap(Field<ucTitleBar>(Shown<DateEditForm>(), "titleBar").LeftButton, false);
+            Assert.Same(dateTime, Shown<DateTimeForm>());
+            UILibsTests.Tap(Field<ucTitleBar>(dateTime, "titleBar").HomeButton, false);
+            AtHome();
+        }
     }
 }
