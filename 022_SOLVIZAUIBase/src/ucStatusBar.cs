@@ -155,8 +155,6 @@ namespace SOLVIZA.UI.Base
 
 			lblTime.IsForwardingClickToParent = true;
 			lblTime.Font = new Font("Arial", 16, FontStyle.Bold);
-			// Where Arial is missing (the font put in its place is wider), the time shrinks to one line.
-			lblTime.AutoAdjustmentFont = true;
 
 			this.btnLock.Image = ImagesManager.StatusBar.Lock;
 			this.btnLock.Visible = Locked;
