@@ -60,6 +60,41 @@ namespace SOLVIZA.Tests
             }
         }
 
+        /// <summary>
+        /// A splash popup closed just before the next screen opens modally (the HART pre-connection's
+        /// "connecting", then the mode choice) is gone, not left hidden behind it.
+        /// </summary>
+        [Fact]
+        public void ASplashClosedBeforeAModalScreenOpensIsGone()
+        {
+            GlobalPopupManager.Start();
+            Form splash = null;
+            Thread screen = new Thread(() =>
+            {
+                using (ucForm form = new ucForm())
+                {
+                    form.Shown += delegate
+                    {
+                        Guid id = Guid.NewGuid();
+                        while (GlobalPopupManager.ShowSplashingPopup(id, "Connecting", "HART") == Guid.Empty)
+                            Thread.Sleep(100);
+                        splash = GlobalPopupManager.PopupDic[id];
+                        GlobalPopupManager.CloseSplashingPopup(id);
+                        using (ucForm next = new ucForm())
+                        {
+                            next.Shown += delegate { UILibsTests.Pump(2000); next.Close(); };
+                            next.ShowDialog();
+                        }
+                        form.Close();
+                    };
+                    form.ShowDialog();
+                }
+            }) { IsBackground = true };
+            screen.Start();
+            Assert.True(screen.Join(20000));
+            Assert.True(splash.IsDisposed);
+        }
+
         [Fact]
         public void AFactoryResetPutsAChangedSettingBack()
         {

@@ -185,10 +185,11 @@ namespace SOLVIZA.UI.Components.PopupForms
 
         private void closeTimer_Tick(object sender, EventArgs e)
         {
-            // Disposes itself on the first tick, so the popup is closed exactly once.
+            // Disposes itself on the first tick, so the popup is closed exactly once. Disposed, not
+            // closed: a screen shown modally meanwhile leaves it disabled, and Mono's Close passes over it.
             this.closeTimer.Enabled = false;
             this.closeTimer.Dispose(); this.closeTimer = null;
-            this.Close();
+            this.Dispose();
         }
 
         #endregion
