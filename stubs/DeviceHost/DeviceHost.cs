@@ -19,6 +19,10 @@ namespace DeviceHost
         {
             // The program's folders (FlashDisk/SOLVIZA, SD Card) are under the working folder.
             string folder = AppDomain.CurrentDomain.BaseDirectory;
+            // The device has no X input method (its keyboard is the program's own). Mono's input
+            // contexts, made on focus outside its X lock, freed libX11's event filters while another
+            // UI thread (the popup manager's, the start-up screen's) filtered events: a SIGSEGV.
+            Environment.SetEnvironmentVariable("MONO_WINFORMS_XIM_STYLE", "disabled");
             RunOnTheDevicesClock(Path.Combine(folder, "rtc"));
             Directory.SetCurrentDirectory(folder);
             // The memory card is in.
