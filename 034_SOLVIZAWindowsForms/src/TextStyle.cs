@@ -9,7 +9,7 @@ namespace SOLVIZA.Windows.Forms
         Normal,
         NORMAL = Normal, STRING = Normal, All = Normal, LocalText = Normal, SingleLine = Normal, Style2 = Normal, Special = Normal,
         Password,
-        SECURITY = Password, Hidden = Password,
+        SECURITY = Password,
         Integer,
         INTEGER = Integer, Int = Integer, IntegerOrInt = Integer,
         Decimal,
@@ -19,7 +19,7 @@ namespace SOLVIZA.Windows.Forms
         MultiLine,
         Big,
         Small,
-        /// <summary>No particular kind (020's page number box).</summary>
-        None = Normal,
+        /// <summary>No particular kind (020's and 027's page number boxes).</summary>
+        None = Normal, Hidden = Normal,
     }
 }

@@ -519,7 +519,8 @@ namespace HartModem
                     _LowTrimPV = _PV;
                     break;
                 case 44:
-                    PVUnit = request[0];
+                    // The unit of the PV and of its range values.
+                    PVUnit = RangeUnit = request[0];
                     a.Add(PVUnit);
                     break;
                 case 45:

@@ -31,6 +31,7 @@ static int levels[256];
 static uint32_t adc_uv[5];
 static uint32_t registers[1024];
 static uint32_t pwm_duty;
+static void *pwm_port;
 
 static void reset_state(void)
 {
@@ -193,9 +194,17 @@ uint32_t Adc_Read(void *h, uint32_t *microVolts, uint32_t maxBytes)
 
 /* ---- PWM ---- */
 int Pwm_SetConfigInt(void *h, const char *name, uint32_t value, int storage) { return h != NULL; }
-void *Imx7Pwm_Init(const char *portName) { return new_port(portName); }
+void *Imx7Pwm_Init(const char *portName) { return pwm_port = new_port(portName); }
 int Imx7Pwm_Open(void *h) { return set_open(h, 1); }
 int Imx7Pwm_SetPwm(void *h, uint32_t period, uint32_t duty) { if (!h) return 0; pwm_duty = duty; return 1; }
+/* The driver call on the PWM channel: code 2 reads the duty last set (the backlight's level). */
+int DeviceIoControl(void *h, uint32_t code, void *in, uint32_t inSize, void *out, uint32_t outSize, uint32_t *returned, void *overlapped)
+{
+    if (!h || h != pwm_port || code != 2 || !out || outSize < 4) return 0;
+    memcpy(out, &pwm_duty, 4);
+    if (returned) *returned = 4;
+    return 1;
+}
 
 /* ---- mapped registers ---- */
 void *Map_Init(void) { return new_port("MAP"); }

@@ -506,8 +506,10 @@ namespace SOLVIZA.SCPI
         {
             try
             {
-                // The package uploaded to the update folder is handed to the updater.
-                string[] packages = Directory.GetFiles(FilePath.AppUpdateZipPath, "*" + UpdateHelper.AppExtension);
+                // The package uploaded to the update folder is handed to the updater; its extension
+                // is matched in any case, as the device's file system does (the default name is
+                // SOLVIZA.HFCupdate).
+                string[] packages = Array.FindAll(Directory.GetFiles(FilePath.AppUpdateZipPath), p => p.EndsWith(UpdateHelper.AppExtension, StringComparison.OrdinalIgnoreCase));
                 return Update(packages.Length > 0 ? packages[0] : null, true, true, commandInfo);
             }
             catch

@@ -87,7 +87,8 @@ namespace SOLVIZA.Core.Platform
     /// <returns></returns>
     public static uint GetBackLightPercent()
     {
-      uint p = ((GetBackLightRawValue() - BACKLIGHT_MIN) * 100) / (BACKLIGTH_MAX - BACKLIGHT_MIN);
+      // Rounded, so the percent set by SetBackLightPercent (whose raw value is truncated) reads back.
+      uint p = ((GetBackLightRawValue() - BACKLIGHT_MIN) * 100 + (BACKLIGTH_MAX - BACKLIGHT_MIN) / 2) / (BACKLIGTH_MAX - BACKLIGHT_MIN);
       return p > 100 ? 100 : p;
     }
 

@@ -1,11 +1,13 @@
 // Stand-in for the outside framework's XmasCE.OS.Native, its non-GUI members (the GUI members are
 // in Native.Forms.cs): Windows CE named events kept in this process (with the power manager's user
 // activity events, UserActivity.cs), file versions, locale, wave volume, disk space. A device
-// driver call (DeviceIoControl) fails: there is no driver here.
+// driver call (DeviceIoControl) goes to the device library's stand-in (TdxAllLibrariesDll), whose
+// PWM channel answers it; it fails on any other handle.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
+using System.Runtime.InteropServices;
 using System.IO;
 using System.Text;
 using System.Threading;
@@ -150,8 +152,18 @@ namespace XmasCE.OS
         public static bool DeviceIoControl(IntPtr device, uint ioControlCode, IntPtr inBuffer, int inBufferSize, byte[] outBuffer, int outBufferSize, ref int bytesReturned, IntPtr overlapped)
         {
             bytesReturned = 0;
-            return false;
+            try
+            {
+                return TdxDeviceIoControl(device, ioControlCode, inBuffer, inBufferSize, outBuffer, outBufferSize, ref bytesReturned, overlapped);
+            }
+            catch (DllNotFoundException)
+            {
+                return false;
+            }
         }
+
+        [DllImport("TdxAllLibrariesDll.dll", EntryPoint = "DeviceIoControl")]
+        private static extern bool TdxDeviceIoControl(IntPtr device, uint ioControlCode, IntPtr inBuffer, int inBufferSize, byte[] outBuffer, int outBufferSize, ref int bytesReturned, IntPtr overlapped);
 
         /// <summary>The product version of the program file; 0.0 where the file has none.</summary>
         public static Version GetProductVersionCe(string path)
