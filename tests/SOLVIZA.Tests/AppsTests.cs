@@ -65,12 +65,13 @@ namespace SOLVIZA.Tests
         }
 
         [Fact]
-        public void TheWireHelpAppOpensTheBasicListWhoseItemsShowTheirDiagrams()
+        public void TheWireHelpAppOpensTheBasicListWhoseItemsShowTheirDiagramsAndItsPageBoxTakesOnlyAPageItHas()
         {
             ApplicationsConfig.SetAppVisible("SOLVIZA.App.WireHelp", true);
             IApplication app = Load("SOLVIZA.App.WireHelp.WireHelpApp");
             string title = null, caption = null;
-            int pages = 0;
+            int pages = 0, page = -1;
+            bool refused = false;
             WhenShown<Form>("BasicWireForm", list =>
             {
                 title = UILibsTests.All<SOLVIZA.UI.Components.ucTitleBar>(list).First().Title;
@@ -79,6 +80,17 @@ namespace SOLVIZA.Tests
                 {
                     ucFlipTabNewControl tabs = UILibsTests.All<ucFlipTabNewControl>(diagram).First();
                     caption = UILibsTests.All<ucLabel>(tabs.TabPages[tabs.SelectedIndex]).First().Text;
+                    // The page number box (1~19): 25 is refused, 6 goes to the sixth page.
+                    WhenShown<Form>("NewNumericBox", box =>
+                    {
+                        UILibsTests.Type(box, "25");
+                        UILibsTests.Tap(UILibsTests.All<SOLVIZA.UI.Components.ucTitleBar>(box).First().RightButton);
+                        refused = box.Visible && box.DialogResult == DialogResult.None;
+                        UILibsTests.Type(box, "6");
+                        UILibsTests.Tap(UILibsTests.All<SOLVIZA.UI.Components.ucTitleBar>(box).First().RightButton);
+                    });
+                    UILibsTests.Tap(UILibsTests.All<ucButton>(tabs).First(b => b.Text == "1/19"));
+                    page = tabs.SelectedIndex;
                     diagram.DialogResult = DialogResult.Cancel;
                 });
                 // The voltage measure (Tag 0), the first item of its page.
@@ -90,6 +102,8 @@ namespace SOLVIZA.Tests
             Assert.Equal(StringsManager.GetString("BasicWireHelp"), title);
             Assert.True(pages >= 2);
             Assert.Equal(SOLVIZA.UI.WireHelper.Helper.channelWires[0].Name, caption);
+            Assert.True(refused);
+            Assert.Equal(5, page);
         }
 
         [Fact]
