@@ -9,7 +9,7 @@ namespace App.Updater
         public static readonly string Boot_Dll = "FlashDisk/SOLVIZA/boot.dll";
         public static readonly string Boot_Data = "FlashDisk/SOLVIZA/boot.data";
         public static readonly string AppMainFormText = "SOLVIZA";
-        public static readonly string AppExe = "SOLVIZA.EXE";
+        public static readonly string AppExe = "SOLVIZA.exe";
         public static readonly string UpdateLog = "UpdateLog";
         /// <summary>
         /// Built during static initialization from UpdateLog, giving "UpdateLog\UpdateLog.ini".

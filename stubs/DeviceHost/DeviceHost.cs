@@ -23,6 +23,9 @@ namespace DeviceHost
             // contexts, made on focus outside its X lock, freed libX11's event filters while another
             // UI thread (the popup manager's, the start-up screen's) filtered events: a SIGSEGV.
             Environment.SetEnvironmentVariable("MONO_WINFORMS_XIM_STYLE", "disabled");
+            // The device's system libraries (the Toradex library, ...) are found by every program it
+            // runs, as Windows CE's \Windows: also by the updater that starts from its package's folder.
+            Environment.SetEnvironmentVariable("LD_LIBRARY_PATH", (folder + ":" + Environment.GetEnvironmentVariable("LD_LIBRARY_PATH")).TrimEnd(':'));
             RunOnTheDevicesClock(Path.Combine(folder, "rtc"));
             Directory.SetCurrentDirectory(folder);
             // The memory card is in.

@@ -480,5 +480,38 @@ namespace SOLVIZA.Tests
             Assert.Equal("0,\"No error\"", Send("SYSTem:ERRor?"));
             Assert.True(SourceBoardTests.WaitFor(() => !CalibratorOpen(), 10000));
         }
+
+        [Fact]
+        public void AnUpdatePackageDownloadedUnderItsDefaultNameIsHandedToTheUpdater()
+        {
+            // The package holds an App.Updater.exe that writes down its arguments (the registry
+            // initializer's stand-in under the updater's name).
+            string content = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(content);
+            File.Copy("App.InitialRegistry.exe", Path.Combine(content, "App.Updater.exe"));
+            string zipped = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            dynamic zip = Activator.CreateInstance(Type.GetType("ICSharpCode.SharpZipLib.Zip.FastZip, ICSharpCode.SharpZipLib"));
+            zip.Password = "UPDATE_PACKAGE_PASSWORD";
+            zip.CreateZip(zipped, content, true, null);
+            byte[] package = File.ReadAllBytes(zipped);
+            Assert.Equal("1", Send("UPDate:INIt", true));
+            for (int i = 0; i < package.Length; i += 3000)
+            {
+                byte[] chunk = package.Skip(i).Take(3000).ToArray();
+                Assert.Equal("1", Send("UPDate:DOWNload " + Convert.ToBase64String(chunk) + "," + new XmasCE.CRC.CRCEntity(XmasCE.CRC.CRCCoding.Method_CRC_16).Sum(chunk), true));
+            }
+            Assert.Equal(package.Length.ToString(), Send("UPDate:INFo?"));
+            DateTime start = DateTime.Now.AddSeconds(-1);
+
+            Send("UPDate:STARt");
+            Assert.Equal("0,\"No error\"", Send("SYSTem:ERRor?"));
+            string log = null;
+            Assert.True(SourceBoardTests.WaitFor(() => (log = new DirectoryInfo(SOLVIZA.Core.FilePath.AppUpdateZipPath + "/Temp").GetDirectories("Update*")
+                .Where(d => d.CreationTime >= start).Select(d => Path.Combine(d.FullName, "App.InitialRegistry.log")).FirstOrDefault(File.Exists)) != null, 20000));
+            // Asked to confirm and to show the result.
+            Assert.Contains(";ShowResult=True", File.ReadAllText(log));
+            Assert.DoesNotContain("NeedComfirm=False", File.ReadAllText(log));
+            Assert.Equal("1", Send("UPDate:INIt", true));
+        }
     }
 }
