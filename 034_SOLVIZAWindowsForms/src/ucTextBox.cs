@@ -23,8 +23,8 @@ namespace SOLVIZA.Windows.Forms
 
         public ucTextBox()
         {
-            BackColor = ThemesManager.Theme.IPTextBoxBackClr;
-            ForeColor = ThemesManager.Theme.IPTextBoxForeClr;
+            BackColor = ThemesManager.Theme.TextBoxBackColor;
+            ForeColor = ThemesManager.Theme.TextBoxForeColor;
             BorderColor = Color.FromArgb(93, 120, 151);
             Font = new Font("Arial", 24, FontStyle.Regular);
         }
