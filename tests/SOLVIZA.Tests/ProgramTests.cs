@@ -241,6 +241,12 @@ namespace SOLVIZA.Tests
             var board = SourceBoardTests.Board;
             Assert.True(SourceBoardTests.WaitFor(() => board.Outputs.Count > 0 && board.Outputs[board.Outputs.Count - 1].Target == 5f, 10000));
             Assert.Equal(5f, float.Parse(Send("CALibrator:OUTPut:VALUE?").Split(',')[1]));
+            // OUTPut:VALUE? answers the source board's setpoint: the current's with its unit, then
+            // the voltage's that the source panel's menu and number pad put out.
+            Assert.Equal(new[] { "5", XmasCE.Application.Core.ElectricUnit.mA.Id.ToString() }, Send("OUTPut:VALUE?").Split(',').Skip(1));
+            Assert.True(OnHome(() => ChannelManager.Entity.LoadChannel(SOLVIZA.Module.Base.FunctionType.ESMPOA, null, false)));
+            Assert.True(OnHome(() => ChannelManager.Entity.StartOutput(1, 1.25)));
+            Assert.Equal("1.25", Send("OUTPut:VALUE?").Split(',')[1]);
             Assert.Equal("0,\"No error\"", Send("SYSTem:ERRor?"));
             Send("MODE:CALIbrator 0");
             Assert.True(SourceBoardTests.WaitFor(() => !CalibratorOpen(), 10000));
