@@ -342,6 +342,7 @@ namespace SOLVIZA.Module.Base
         ASmallSpanVoltageOutput = ElectricS_SmallSpanVoltage,
         ES_V_L = ElectricS_SmallSpanVoltage,
         PWM = ElectricS_SmallSpanVoltage,
+        GenerateVoltageSource = ElectricS_SmallSpanVoltage,
         ESMPOR = ElectricS_HugeSpanVoltage,
         AHughSpanVoltageOutput = ElectricS_HugeSpanVoltage,
         ElectricS_H = ElectricS_HugeSpanVoltage,
