@@ -328,7 +328,6 @@ namespace SOLVIZA.Module.Base
         VOutput = ElectricS_Voltage,
         ElectricS_V = ElectricS_Voltage,
         ES_V = ElectricS_Voltage,
-        GenerateVoltageSource = ElectricS_Voltage,
         Voltage_Source = ElectricS_Voltage,
         VoltageOutput = ElectricS_Voltage,
         ValveDCVoltage = ElectricS_Voltage,
