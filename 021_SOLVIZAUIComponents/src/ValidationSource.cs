@@ -108,14 +108,15 @@ namespace SOLVIZA.UI.Components
 		// 030's name: the snapshot list has only its back button.
 		OnlyLeftButton = Back,
 		// 041's and 033's names (the HART communicator's screens): back only, back and a right
-		// button the screen sets up itself, or cancel and OK.
+		// button the screen sets up itself, back and OK (the message form, whose callers read OK:
+		// the loop warning, unsent changes), or cancel and OK.
 		AboutBackButton = Back,
 		BackButtonOnly = Back,
 		Title_text_with_back_button = Back,
 		OnlyClose = Back,
 		WithHelpButton = Back,
 		Dialogue = Back,
-		Form = Back,
+		Form = BackOK,
 		PageSubPage = Back,
 		LftLabelRgtNone = Back,
 		OnOnlyTitle = Back,

@@ -55,7 +55,8 @@ namespace SOLVIZA.Tests
         /// <summary>
         /// HART manual mode, HART online: the engine's commands go through HartService's worker
         /// while the device's reads are paused, the DD check finds the card's library entry, the
-        /// device's root menu opens with its values; after the session the worker reads the PV again.
+        /// device's root menu opens with its values, and a PV unit chosen there (its loop warning
+        /// answered OK) is sent; after the session the worker reads the PV again.
         /// </summary>
         [Fact]
         public void HartOnlineConnectsThroughThePausedWorkerAndOpensTheRootMenu()
@@ -104,6 +105,17 @@ namespace SOLVIZA.Tests
                 string[] heads = (string[])session.Invoke(new Func<string[]>(() => list.SDCItemList.Select(i => i.HeadText).ToArray()));
                 Assert.Equal(new[] { "PV", "PV Unit", "Long Tag", "Damping" }, heads.Take(4));
 
+                // The PV unit chosen (kPa), its loop warning answered OK, then sent.
+                session.BeginInvoke(new Action(() => list.OnItemClicked(list.SDCItemList[1])));
+                Form select = WaitForForm(session, "SDCSingleSelectForm");
+                SDCComboBox units = UILibsTests.All<SDCComboBox>(select).First();
+                select.Invoke(new Action(() => units.OnItemClicked(units.SDCItemList.First(i => i.HeadText == "kPa"))));
+                UILibsTests.Tap(RightButton(select), false);
+                UILibsTests.Tap(RightButton(WaitForForm(session, "SDCMessageForm")), false);
+                Assert.True(SourceBoardTests.WaitFor(() => !select.Visible, 10000), "the unit's form stayed open");
+                UILibsTests.Tap(RightButton(session), false);
+                Assert.True(SourceBoardTests.WaitFor(() => Devices.Hart.PVUnit == 12, 20000), "PV unit " + Devices.Hart.PVUnit);
+
                 session.Invoke(new Action(session.Close));
                 Assert.True(SourceBoardTests.WaitFor(() => SDCMainForm.SDCMainFormInstanceRunTime == null, 20000), "the session did not close");
                 home.Invoke(new Action(delegate { sdcHome.DialogResult = DialogResult.Cancel; }));
@@ -123,6 +135,22 @@ namespace SOLVIZA.Tests
                 // Other classes find the card as they left it.
                 Directory.Delete(SOLVIZA.Core.FilePath.SDCard + "/HCF", true);
             }
+        }
+
+        /// <summary>The form named that the session's thread shows.</summary>
+        private static Form WaitForForm(Form session, string name)
+        {
+            Form form = null;
+            Assert.True(SourceBoardTests.WaitFor(() => (form = (Form)session.Invoke(new Func<Form>(() =>
+                Application.OpenForms.OfType<Form>().FirstOrDefault(f => f.Visible && f.GetType().Name == name)))) != null, 20000), name);
+            Thread.Sleep(500);
+            return form;
+        }
+
+        /// <summary>The right button of an SDC screen's title bar.</summary>
+        private static ucButton RightButton(Form form)
+        {
+            return ((SOLVIZA.UI.Components.ucTitleBar)typeof(ucHFCSDCBaseForm).GetField("titleBar", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form)).RightButton;
         }
 
         /// <summary>
