@@ -105,10 +105,20 @@ namespace SOLVIZA.Tests
                 string[] heads = (string[])session.Invoke(new Func<string[]>(() => list.SDCItemList.Select(i => i.HeadText).ToArray()));
                 Assert.Equal(new[] { "PV", "PV Unit", "Long Tag", "Damping" }, heads.Take(4));
 
-                // The PV unit chosen (kPa), its loop warning answered OK, then sent.
+                // The PV unit chosen (kPa), its loop warning answered Back (the list undone: each
+                // unit once, the stored one checked), then chosen again, answered OK and sent.
                 session.BeginInvoke(new Action(() => list.OnItemClicked(list.SDCItemList[1])));
                 Form select = WaitForForm(session, "SDCSingleSelectForm");
                 SDCComboBox units = UILibsTests.All<SDCComboBox>(select).First();
+                Func<string> shown = () => (string)select.Invoke(new Func<string>(() => string.Join(",", units.SDCItemList.Select(i => i.HeadText + (i.Checked ? "*" : "")))));
+                string stored = shown();
+                select.Invoke(new Action(() => units.OnItemClicked(units.SDCItemList.First(i => i.HeadText == "kPa"))));
+                UILibsTests.Tap(RightButton(select), false);
+                Form warning = WaitForForm(session, "SDCMessageForm");
+                UILibsTests.Tap(((SOLVIZA.UI.Components.ucTitleBar)typeof(ucHFCSDCBaseForm).GetField("titleBar", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(warning)).LeftButton, false);
+                Assert.True(SourceBoardTests.WaitFor(() => !warning.Visible, 10000), "the warning stayed open");
+                Assert.Equal("psi,bar*,kPa", stored);
+                Assert.Equal(stored, shown());
                 select.Invoke(new Action(() => units.OnItemClicked(units.SDCItemList.First(i => i.HeadText == "kPa"))));
                 UILibsTests.Tap(RightButton(select), false);
                 UILibsTests.Tap(RightButton(WaitForForm(session, "SDCMessageForm")), false);

@@ -68,6 +68,29 @@ namespace SOLVIZA.SDCControls.BaseComponent
             return index;
         }
 
+        /// <summary>The items stand where the device's list keeps its item controls: clearing the
+        /// controls (the select forms' undo) clears the items too.</summary>
+        protected override System.Windows.Forms.Control.ControlCollection CreateControlsInstance()
+        {
+            return new ItemControls(this);
+        }
+
+        private class ItemControls : System.Windows.Forms.Control.ControlCollection
+        {
+            private readonly ucSDCBasePageGrid<T> grid;
+
+            public ItemControls(ucSDCBasePageGrid<T> owner) : base(owner)
+            {
+                grid = owner;
+            }
+
+            public override void Clear()
+            {
+                base.Clear();
+                grid.RemoveAllItems();
+            }
+        }
+
         public virtual void RemoveAllItems()
         {
             foreach (T item in _SDCItemList)
