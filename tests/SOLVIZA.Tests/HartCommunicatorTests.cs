@@ -103,7 +103,7 @@ namespace SOLVIZA.Tests
                     return (bool)session.Invoke(new Func<bool>(() => list.SDCItemList.Count > 0 && list.SDCItemList[0].TailText.Trim() == "1.25"));
                 }, 60000), "the online session did not open");
                 string[] heads = (string[])session.Invoke(new Func<string[]>(() => list.SDCItemList.Select(i => i.HeadText).ToArray()));
-                Assert.Equal(new[] { "PV", "PV Unit", "Long Tag", "Damping" }, heads.Take(4));
+                Assert.Equal(new[] { "PV", "PV Unit", "Long Tag", "Damping", "Device Status" }, heads.Take(5));
 
                 // The PV unit chosen (kPa), its loop warning answered Back (the list undone: each
                 // unit once, the stored one checked), then chosen again, answered OK and sent.
@@ -125,6 +125,15 @@ namespace SOLVIZA.Tests
                 Assert.True(SourceBoardTests.WaitFor(() => !select.Visible, 10000), "the unit's form stayed open");
                 UILibsTests.Tap(RightButton(session), false);
                 Assert.True(SourceBoardTests.WaitFor(() => Devices.Hart.PVUnit == 12, 20000), "PV unit " + Devices.Hart.PVUnit);
+
+                // Device Status (a read-only bit enumeration) opens the list of its bits; Back returns.
+                session.BeginInvoke(new Action(() => list.OnItemClicked(list.SDCItemList[4])));
+                Form bits = WaitForForm(session, "SDCDrawBitEnumDisplayForm");
+                ucSDCDrawBasePageGrid bitList = (ucSDCDrawBasePageGrid)bits.Controls.Find("subItemListBox", true)[0];
+                Assert.Equal(new[] { "Maintenance required", "Device variable alert", "Critical power failure" },
+                    (string[])bits.Invoke(new Func<string[]>(() => bitList.SDCItemList.Select(i => i.HeadText).ToArray())));
+                UILibsTests.Tap(((SOLVIZA.UI.Components.ucTitleBar)typeof(ucHFCSDCBaseForm).GetField("titleBar", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(bits)).LeftButton, false);
+                Assert.True(SourceBoardTests.WaitFor(() => !bits.Visible, 10000), "the bits' list stayed open");
 
                 session.Invoke(new Action(session.Close));
                 Assert.True(SourceBoardTests.WaitFor(() => SDCMainForm.SDCMainFormInstanceRunTime == null, 20000), "the session did not close");
