@@ -123,8 +123,13 @@ namespace SOLVIZA.Tests
                 UILibsTests.Tap(RightButton(select), false);
                 UILibsTests.Tap(RightButton(WaitForForm(session, "SDCMessageForm")), false);
                 Assert.True(SourceBoardTests.WaitFor(() => !select.Visible, 10000), "the unit's form stayed open");
-                UILibsTests.Tap(RightButton(session), false);
-                Assert.True(SourceBoardTests.WaitFor(() => Devices.Hart.PVUnit == 12, 20000), "PV unit " + Devices.Hart.PVUnit);
+                // Send (a tap while the unit's form is still closing is lost; sending again with
+                // nothing changed sends nothing).
+                Assert.True(SourceBoardTests.WaitFor(() =>
+                {
+                    UILibsTests.Tap(RightButton(session), false);
+                    return SourceBoardTests.WaitFor(() => Devices.Hart.PVUnit == 12, 3000);
+                }, 20000), "PV unit " + Devices.Hart.PVUnit);
 
                 // Device Status (a read-only bit enumeration) opens the list of its bits; Back returns.
                 session.BeginInvoke(new Action(() => list.OnItemClicked(list.SDCItemList[4])));
