@@ -68,6 +68,9 @@ namespace SOLVIZA.Tests
         public void ASplashClosedBeforeAModalScreenOpensIsGone()
         {
             GlobalPopupManager.Start();
+            // The manager (started anew where another test stopped it) is up before the screen
+            // opens, as at the program's start: else it, not the screen, becomes the foreground form.
+            Assert.True(SourceBoardTests.WaitFor(() => ucForm.ucFormList.LastOrDefault() is GlobalPopupManager && ucForm.ucFormList.Last().IsHandleCreated, 10000));
             Form splash = null;
             Thread screen = new Thread(() =>
             {
@@ -76,8 +79,12 @@ namespace SOLVIZA.Tests
                     form.Shown += delegate
                     {
                         Guid id = Guid.NewGuid();
-                        while (GlobalPopupManager.ShowSplashingPopup(id, "Connecting", "HART") == Guid.Empty)
+                        // Shown again until the popup manager, just started, has its window to show it on.
+                        while (!GlobalPopupManager.PopupDic.ContainsKey(id))
+                        {
+                            GlobalPopupManager.ShowSplashingPopup(id, "Connecting", "HART");
                             Thread.Sleep(100);
+                        }
                         splash = GlobalPopupManager.PopupDic[id];
                         GlobalPopupManager.CloseSplashingPopup(id);
                         using (ucForm next = new ucForm())
