@@ -115,7 +115,7 @@ namespace SOLVIZA.Tests
                 select.Invoke(new Action(() => units.OnItemClicked(units.SDCItemList.First(i => i.HeadText == "kPa"))));
                 UILibsTests.Tap(RightButton(select), false);
                 Form warning = WaitForForm(session, "SDCMessageForm");
-                UILibsTests.Tap(((SOLVIZA.UI.Components.ucTitleBar)typeof(ucHFCSDCBaseForm).GetField("titleBar", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(warning)).LeftButton, false);
+                UILibsTests.Tap(TitleBar(warning).LeftButton, false);
                 Assert.True(SourceBoardTests.WaitFor(() => !warning.Visible, 10000), "the warning stayed open");
                 Assert.Equal("psi,bar*,kPa", stored);
                 Assert.Equal(stored, shown());
@@ -137,7 +137,7 @@ namespace SOLVIZA.Tests
                 ucSDCDrawBasePageGrid bitList = (ucSDCDrawBasePageGrid)bits.Controls.Find("subItemListBox", true)[0];
                 Assert.Equal(new[] { "Maintenance required", "Device variable alert", "Critical power failure" },
                     (string[])bits.Invoke(new Func<string[]>(() => bitList.SDCItemList.Select(i => i.HeadText).ToArray())));
-                UILibsTests.Tap(((SOLVIZA.UI.Components.ucTitleBar)typeof(ucHFCSDCBaseForm).GetField("titleBar", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(bits)).LeftButton, false);
+                UILibsTests.Tap(TitleBar(bits).LeftButton, false);
                 Assert.True(SourceBoardTests.WaitFor(() => !bits.Visible, 10000), "the bits' list stayed open");
 
                 session.Invoke(new Action(session.Close));
@@ -171,10 +171,15 @@ namespace SOLVIZA.Tests
             return form;
         }
 
-        /// <summary>The right button of an SDC screen's title bar.</summary>
+        /// <summary>An SDC screen's title bar.</summary>
+        private static SOLVIZA.UI.Components.ucTitleBar TitleBar(Form form)
+        {
+            return (SOLVIZA.UI.Components.ucTitleBar)typeof(ucHFCSDCBaseForm).GetField("titleBar", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+        }
+
         private static ucButton RightButton(Form form)
         {
-            return ((SOLVIZA.UI.Components.ucTitleBar)typeof(ucHFCSDCBaseForm).GetField("titleBar", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form)).RightButton;
+            return TitleBar(form).RightButton;
         }
 
         /// <summary>

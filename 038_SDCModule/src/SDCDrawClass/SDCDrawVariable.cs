@@ -47,9 +47,9 @@ namespace SDCModule.SDCDrawClass
         public SDCDrawBitEnum(IntPtr item) : base(item)
         {
             // The bits are drawn as the bit enumeration's children.
-            for (int i = 0; i < SDChCVarInterface.hCVarGetEnumCount(item); i++)
+            foreach (EnumData bit in SDCVariable.GetEnumList(item))
             {
-                DrawList.Add(new SDCDrawBit(item, new EnumData() { EnumValue = SDChCVarInterface.hCVarGetEnumValue(item, i), DescriptionString = SDChCVarInterface.hCVarGetEnumLabel(item, i) }));
+                DrawList.Add(new SDCDrawBit(item, bit));
             }
         }
     }

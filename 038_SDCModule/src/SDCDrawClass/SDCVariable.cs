@@ -235,6 +235,16 @@ namespace SDCModule.SDCDrawClass
 
         private List<EnumData> GetEnumList(out uint value)
         {
+            List<EnumData> enumList = GetEnumList(hCVar);
+            value = SDChCVarInterface.hCVarGetEnumSelection(hCVar);
+            return enumList;
+        }
+
+        /// <summary>
+        /// The entries of an enumeration, or the bits of a bit enumeration, that the engine holds.
+        /// </summary>
+        internal static List<EnumData> GetEnumList(IntPtr hCVar)
+        {
             List<EnumData> enumList = new List<EnumData>();
             int count = SDChCVarInterface.hCVarGetEnumCount(hCVar);
             for (int i = 0; i < count; i++)
@@ -245,7 +255,6 @@ namespace SDCModule.SDCDrawClass
                     DescriptionString = SDChCVarInterface.hCVarGetEnumLabel(hCVar, i)
                 });
             }
-            value = SDChCVarInterface.hCVarGetEnumSelection(hCVar);
             return enumList;
         }
     }
