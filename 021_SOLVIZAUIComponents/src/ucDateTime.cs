@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
+using SOLVIZA.Resources;
 using SOLVIZA.Windows.Forms;
 
 namespace SOLVIZA.UI.Components
@@ -23,6 +24,7 @@ namespace SOLVIZA.UI.Components
             MaxHours = 9999;
             Is24Hour = true;
             TimeDateStr = string.Empty;
+            ForeColor = ThemesManager.Theme.ForeColor;
             Size = new Size(430, 300);
         }
 

@@ -485,7 +485,7 @@ namespace XmasCE.OS
             if (string.IsNullOrEmpty(text) || font == null)
                 return Size.Empty;
             return TextRenderer.MeasureText(text, font, new Size(rect.Width, int.MaxValue),
-                System.Windows.Forms.TextFormatFlags.WordBreak | System.Windows.Forms.TextFormatFlags.NoPadding);
+                System.Windows.Forms.TextFormatFlags.WordBreak | System.Windows.Forms.TextFormatFlags.NoPadding | System.Windows.Forms.TextFormatFlags.NoPrefix);
         }
 
         public static Size MeasureString(Graphics g, string text, Rectangle rect, Font font)
@@ -497,7 +497,7 @@ namespace XmasCE.OS
         {
             if (string.IsNullOrEmpty(text) || font == null)
                 return Size.Empty;
-            System.Windows.Forms.TextFormatFlags flags = System.Windows.Forms.TextFormatFlags.NoPadding;
+            System.Windows.Forms.TextFormatFlags flags = System.Windows.Forms.TextFormatFlags.NoPadding | System.Windows.Forms.TextFormatFlags.NoPrefix;
             if (wordBreak)
                 flags |= System.Windows.Forms.TextFormatFlags.WordBreak;
             return TextRenderer.MeasureText(g, text, font, new Size(wordBreak ? rect.Width : int.MaxValue, int.MaxValue), flags);
