@@ -32,6 +32,8 @@ namespace HartModem
         [DllImport("libhartmodem.so")] private static extern void Modem_RaiseInterrupt(uint sysIntr);
 
         private static readonly int[] ReadCommands = { 0, 1, 2, 3, 7, 8, 9, 11, 12, 13, 14, 15, 16, 20, 48, 81 };
+        /// <summary>Pascals per unit of the pressure units of the device's description (psi, bar, mbar, Pa, kPa).</summary>
+        private static readonly Dictionary<byte, float> Pascals = new Dictionary<byte, float> { { 6, 6894.757f }, { 7, 100000f }, { 8, 100f }, { 11, 1f }, { 12, 1000f } };
         private static readonly object plugLock = new object();
         private static bool plugged;
 
@@ -365,7 +367,8 @@ namespace HartModem
         /// The data of the reply to a command, from the device's state, which a write changes
         /// first. A response code other than 0 fails the command: 2 invalid selection, 3/4 value
         /// too large/small, 5 too few data bytes, 9 wrong loop current mode or value (or an
-        /// invalid date), 11 in multidrop mode.
+        /// invalid date), 11 in multidrop mode; for the range (35) 9/10 the lower range value too
+        /// high/low, 11/12 the upper one too high/low.
         /// </summary>
         private IEnumerable<byte> Answer(ushort command, byte[] request, out byte code)
         {
@@ -494,10 +497,25 @@ namespace HartModem
                     a.AddRange(Float(Damping));
                     break;
                 case 35:
-                    RangeUnit = request[0];
-                    URV = ToFloat(request, 1);
-                    LRV = ToFloat(request, 5);
-                    a.AddRange(request.Take(9));
+                    // Range values that are no number or outside the sensor's limits (in the PV
+                    // unit, to which a range in another pressure unit is converted) are refused.
+                    float upper = ToFloat(request, 1), lower = ToFloat(request, 5);
+                    float toPV = Pascals.ContainsKey(request[0]) && Pascals.ContainsKey(PVUnit) ? Pascals[request[0]] / Pascals[PVUnit] : 1f;
+                    if (!(lower * toPV <= SensorUpperLimit))
+                        code = 9;
+                    else if (!(lower * toPV >= SensorLowerLimit))
+                        code = 10;
+                    else if (!(upper * toPV <= SensorUpperLimit))
+                        code = 11;
+                    else if (!(upper * toPV >= SensorLowerLimit))
+                        code = 12;
+                    else
+                    {
+                        RangeUnit = request[0];
+                        URV = upper;
+                        LRV = lower;
+                        a.AddRange(request.Take(9));
+                    }
                     break;
                 case 40:
                     float current = ToFloat(request, 0);

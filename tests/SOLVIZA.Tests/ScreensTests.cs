@@ -411,8 +411,12 @@ namespace SOLVIZA.Tests
                 AppsTests.WhenShown<Form>("SensorTrimProceed", form =>
                 {
                     read(form, "0.500000");
+                    // An empty box trims nothing.
+                    int trims = field.Received.Count(r => r.Key == 134);
+                    EnterAndSend(form, double.NaN);
                     EnterAndSend(form, 0.4);
                     read(form, "0.400000");
+                    Assert.Equal(trims + 1, field.Received.Count(r => r.Key == 134));
                     form.DialogResult = DialogResult.Cancel;
                 });
                 TapHartItem(trim, "LowTrimPoint");

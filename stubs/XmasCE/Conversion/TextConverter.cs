@@ -96,14 +96,19 @@ namespace XmasCE.Conversion
             return long.TryParse(text, NumberStyles.Integer, Invariant, out value);
         }
 
+        /// <summary>A text that is no number gives NaN (the callers start from NaN and test it).</summary>
         public static bool TryParse(string text, out double value)
         {
-            return double.TryParse(text, NumberStyles.Float, Invariant, out value);
+            bool parsed = double.TryParse(text, NumberStyles.Float, Invariant, out value);
+            if (!parsed) value = double.NaN;
+            return parsed;
         }
 
         public static bool TryParse(string text, out float value)
         {
-            return float.TryParse(text, NumberStyles.Float, Invariant, out value);
+            bool parsed = float.TryParse(text, NumberStyles.Float, Invariant, out value);
+            if (!parsed) value = float.NaN;
+            return parsed;
         }
 
         public static bool TryParse(string text, out int value)
