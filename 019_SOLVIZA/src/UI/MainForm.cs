@@ -127,7 +127,6 @@ namespace SOLVIZA.UI
             this.pnl = new SOLVIZA.Windows.Forms.ucPanel();
             this.btnCalDD = new ucHartOperationInfoButton();
             this.btnCommunicatorDD = new ucHartOperationInfoButton();
-            this.pnl.SuspendLayout();
             this.SuspendLayout();
             // 
             // pnl
@@ -138,6 +137,9 @@ namespace SOLVIZA.UI
             this.pnl.Location = new System.Drawing.Point(0, 50);
             this.pnl.Name = "pnl";
             this.pnl.Size = new System.Drawing.Size(480, 358);
+            // Only now: ucPanel.SuspendLayout reads Handle and so makes the panel's window, which is
+            // made at these bounds rather than at a panel's default size and then moved.
+            this.pnl.SuspendLayout();
             // 
             // btnCalDD
             // 

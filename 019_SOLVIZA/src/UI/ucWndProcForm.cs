@@ -26,7 +26,7 @@ namespace SOLVIZA.Windows.Forms
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(96F, 96F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Dpi;
-            this.ClientSize = new System.Drawing.Size(478, 775);
+            this.ClientSize = new System.Drawing.Size(480, 800);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.None;
             this.Name = "ucWndProcForm";
             this.Text = "ucWndProcForm";
