@@ -109,7 +109,8 @@ namespace SOLVIZA.UI.Components
 		OnlyLeftButton = Back,
 		// 041's and 033's names (the HART communicator's screens): back only, back and a right
 		// button the screen sets up itself, back and OK (the message form, whose callers read OK:
-		// the loop warning, unsent changes), or cancel and OK.
+		// the loop warning, unsent changes), cancel and OK, or both buttons the screen's own (the
+		// session's root, whose Back asks about unsent changes before it closes).
 		AboutBackButton = Back,
 		BackButtonOnly = Back,
 		Title_text_with_back_button = Back,
@@ -124,7 +125,6 @@ namespace SOLVIZA.UI.Components
 		Titled = Back,
 		Velledex = Back,
 		Style2 = Back,
-		All = BackRightCustom,
 		OneButtonLeftOneButtonRightAndText = BackRightCustom,
 		LftNothingRgtImg = BackRightCustom,
 		Dash = BackRightCustom,
@@ -138,6 +138,7 @@ namespace SOLVIZA.UI.Components
 		Save = CancelOK,
 		OnlyMethodEdit = CancelOK,
 		Style7 = LeftCustomRightCustom,
+		All = LeftCustomRightCustom,
 		// 022's names: back only (the data manager's home button, the module information and
 		// configuration screens, the clamp calibration that runs its own left button); back and OK
 		// where the caller reads OK (the setting forms, the step points, the help form's OK closes);

@@ -56,7 +56,9 @@ namespace SOLVIZA.Tests
         /// HART manual mode, HART online: the engine's commands go through HartService's worker
         /// while the device's reads are paused, the DD check finds the card's library entry, the
         /// device's root menu opens with its values, and a PV unit chosen there (its loop warning
-        /// answered OK) is sent; after the session the worker reads the PV again.
+        /// answered OK) is sent (Back before it, the warning answered Back, keeps the session);
+        /// Device Status's bits follow the device's status; after the session the worker reads the
+        /// PV again.
         /// </summary>
         [Fact]
         public void HartOnlineConnectsThroughThePausedWorkerAndOpensTheRootMenu()
@@ -123,6 +125,13 @@ namespace SOLVIZA.Tests
                 UILibsTests.Tap(RightButton(select), false);
                 UILibsTests.Tap(RightButton(WaitForForm(session, "SDCMessageForm")), false);
                 Assert.True(SourceBoardTests.WaitFor(() => !select.Visible, 10000), "the unit's form stayed open");
+                // Back with the unit unsent: the warning's Back keeps the session and the unit pending.
+                UILibsTests.Tap(TitleBar(session).LeftButton, false);
+                Form unsent = WaitForForm(session, "SDCMessageForm");
+                UILibsTests.Tap(TitleBar(unsent).LeftButton, false);
+                Assert.True(SourceBoardTests.WaitFor(() => !unsent.Visible, 10000), "the warning stayed open");
+                Thread.Sleep(1000);
+                Assert.True(session.Visible && session.IsRunning && Devices.Hart.PVUnit == 7, "the session was left");
                 // Send (a tap while the unit's form is still closing is lost; sending again with
                 // nothing changed sends nothing).
                 Assert.True(SourceBoardTests.WaitFor(() =>
@@ -137,10 +146,16 @@ namespace SOLVIZA.Tests
                 ucSDCDrawBasePageGrid bitList = (ucSDCDrawBasePageGrid)bits.Controls.Find("subItemListBox", true)[0];
                 Assert.Equal(new[] { "Maintenance required", "Device variable alert", "Critical power failure" },
                     (string[])bits.Invoke(new Func<string[]>(() => bitList.SDCItemList.Select(i => i.HeadText).ToArray())));
+                // Each bit follows the device (the PV outside the sensor's limits sets the alert).
+                Func<bool, bool> alertShown = on => SourceBoardTests.WaitFor(() => (bool)bits.Invoke(new Func<bool>(() => bitList.SDCItemList[1].Checked == on)), 15000);
+                Devices.Hart.PV = 25f;
+                Assert.True(alertShown(true), "alert set");
+                Devices.Hart.PV = 2.5f;
+                Assert.True(alertShown(false), "alert cleared");
                 UILibsTests.Tap(TitleBar(bits).LeftButton, false);
                 Assert.True(SourceBoardTests.WaitFor(() => !bits.Visible, 10000), "the bits' list stayed open");
 
-                session.Invoke(new Action(session.Close));
+                UILibsTests.Tap(TitleBar(session).LeftButton, false);
                 Assert.True(SourceBoardTests.WaitFor(() => SDCMainForm.SDCMainFormInstanceRunTime == null, 20000), "the session did not close");
                 home.Invoke(new Action(delegate { sdcHome.DialogResult = DialogResult.Cancel; }));
                 // The session left no call of the worker held: the PV, asked for again as the HART

@@ -46,10 +46,13 @@ namespace SDCModule.SDCDrawClass
     {
         public SDCDrawBitEnum(IntPtr item) : base(item)
         {
-            // The bits are drawn as the bit enumeration's children.
+            // The bits are drawn as the bit enumeration's children, each updated with it under
+            // its own key.
             foreach (EnumData bit in SDCVariable.GetEnumList(item))
             {
-                DrawList.Add(new SDCDrawBit(item, bit));
+                SDCDrawBit drawBit = new SDCDrawBit(item, bit);
+                SDCControlUpdateEvent += delegate(UpdateType updateType, int symbolID) { return drawBit.Update(updateType, (int)drawBit.SymbolID); };
+                DrawList.Add(drawBit);
             }
         }
     }
@@ -65,6 +68,8 @@ namespace SDCModule.SDCDrawClass
         {
             this.bit = bit;
             DisplayType = menuItemDrawingStyles.mds_bit;
+            // A list keys its rows by symbol ID: a bit's is its bit enumeration's with its mask above.
+            SymbolID |= bit.EnumValue << 16;
         }
 
         public override string GetLabel()

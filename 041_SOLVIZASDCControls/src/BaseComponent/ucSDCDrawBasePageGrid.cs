@@ -330,8 +330,8 @@ namespace SOLVIZA.SDCControls.BaseComponent
             if (ddDrawData != null && ddDrawData.IsDisposed == false)
             {
                 // DisplayType decides which events reach this grid. Menu and container styles get
-                // rebuild and delete, most trend, text and list styles get update and delete, and
-                // EVENTLIST and unlisted styles get nothing.
+                // rebuild and delete, most trend, text, list and bit styles get update and delete,
+                // and EVENTLIST and unlisted styles get nothing.
                 switch (ddDrawData.DisplayType)
                 {
                     case menuItemDrawingStyles.SDC_MENU_ITEM_DRAW_MENU:
@@ -373,6 +373,8 @@ namespace SOLVIZA.SDCControls.BaseComponent
                         RegisterDeleteElementEvent(ddDrawData);
                         break;
                     case menuItemDrawingStyles.SDC_MENU_ITEM_DRAW_LIST:
+                    case menuItemDrawingStyles.BitEnumeration:
+                    case menuItemDrawingStyles.Bit:
                         RegisterUpdateEvent(ddDrawData);
                         RegisterDeleteElementEvent(ddDrawData);
                         break;

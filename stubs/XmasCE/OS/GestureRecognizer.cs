@@ -4,9 +4,11 @@
 // double tap, hold, or a pan (begin, moves, end) with a flick (GID.SCROLL) when released moving.
 // A form's procedure also gets WM_ACTIVATE when Mono activates or deactivates the form. The mouse is
 // watched on the window's messages, not the Mouse* events, which a control's own OnMouse* overrides
-// may keep from being raised (on Windows CE the gesture comes whatever those overrides do).
+// may keep from being raised (on Windows CE the gesture comes whatever those overrides do). A
+// disabled form is deactivated too, as on Windows (Mono's Form passes over it).
 using System;
 using System.Drawing;
+using System.Reflection;
 using System.Windows.Forms;
 
 namespace XmasCE.OS
@@ -157,6 +159,11 @@ namespace XmasCE.OS
             protected override void WndProc(ref Message m)
             {
                 base.WndProc(ref m);
+                // Windows deactivates a disabled form too (a dialog's owner, which Mono's ShowDialog
+                // disables before the dialog shows); Mono's Form passes over it, so the owner stayed
+                // active and was not told when it was active again.
+                if (m.Msg == 0x0006 && m.WParam == IntPtr.Zero && owner.control is Form)
+                    typeof(Form).GetProperty("IsActive", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(owner.control, false, null);
                 if (m.Msg == 0x0200 || m.Msg == 0x0201 || m.Msg == 0x0202)
                 {
                     // Where the pointer is: Mono also posts the window a move in its parent's frame.
