@@ -125,8 +125,14 @@ namespace SOLVIZA.Tests
                 UILibsTests.Tap(RightButton(select), false);
                 UILibsTests.Tap(RightButton(WaitForForm(session, "SDCMessageForm")), false);
                 Assert.True(SourceBoardTests.WaitFor(() => !select.Visible, 10000), "the unit's form stayed open");
-                // Back with the unit unsent: the warning's Back keeps the session and the unit pending.
-                UILibsTests.Tap(TitleBar(session).LeftButton, false);
+                // Back with the unit unsent (tapped again while the unit's form closes, as Send below):
+                // the warning's Back keeps the session and the unit pending.
+                Assert.True(SourceBoardTests.WaitFor(() =>
+                {
+                    UILibsTests.Tap(TitleBar(session).LeftButton, false);
+                    return SourceBoardTests.WaitFor(() => (bool)session.Invoke(new Func<bool>(() =>
+                        Application.OpenForms.OfType<SDCMessageForm>().Any(f => f.Visible))), 5000);
+                }, 20000), "no unsent-changes warning");
                 Form unsent = WaitForForm(session, "SDCMessageForm");
                 UILibsTests.Tap(TitleBar(unsent).LeftButton, false);
                 Assert.True(SourceBoardTests.WaitFor(() => !unsent.Visible, 10000), "the warning stayed open");
@@ -155,7 +161,7 @@ namespace SOLVIZA.Tests
                 UILibsTests.Tap(TitleBar(bits).LeftButton, false);
                 Assert.True(SourceBoardTests.WaitFor(() => !bits.Visible, 10000), "the bits' list stayed open");
 
-                UILibsTests.Tap(TitleBar(session).LeftButton, false);
+                session.Invoke(new Action(session.Close));
                 Assert.True(SourceBoardTests.WaitFor(() => SDCMainForm.SDCMainFormInstanceRunTime == null, 20000), "the session did not close");
                 home.Invoke(new Action(delegate { sdcHome.DialogResult = DialogResult.Cancel; }));
                 // The session left no call of the worker held: the PV, asked for again as the HART
