@@ -5,8 +5,9 @@
 // A form's procedure also gets WM_ACTIVATE when Mono activates or deactivates the form. The mouse is
 // watched on the window's messages, not the Mouse* events, which a control's own OnMouse* overrides
 // may keep from being raised (on Windows CE the gesture comes whatever those overrides do). A
-// disabled form is deactivated too, as on Windows (Mono's Form passes over it).
+// form disabled under a dialog is deactivated too, as on Windows (Mono's Form passes over it).
 using System;
+using System.Collections;
 using System.Drawing;
 using System.Reflection;
 using System.Windows.Forms;
@@ -161,9 +162,15 @@ namespace XmasCE.OS
                 base.WndProc(ref m);
                 // Windows deactivates a disabled form too (a dialog's owner, which Mono's ShowDialog
                 // disables before the dialog shows); Mono's Form passes over it, so the owner stayed
-                // active and was not told when it was active again.
+                // active and was not told when it was active again. The top dialog, disabled while a
+                // popup shows, stays active as Mono leaves it: its activation after the popup went
+                // would come after its own close.
                 if (m.Msg == 0x0006 && m.WParam == IntPtr.Zero && owner.control is Form)
-                    typeof(Form).GetProperty("IsActive", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(owner.control, false, null);
+                {
+                    ArrayList dialogs = (ArrayList)typeof(Form).GetField("modal_dialogs", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+                    if (dialogs.Count == 0 || dialogs[dialogs.Count - 1] != owner.control)
+                        typeof(Form).GetProperty("IsActive", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(owner.control, false, null);
+                }
                 if (m.Msg == 0x0200 || m.Msg == 0x0201 || m.Msg == 0x0202)
                 {
                     // Where the pointer is: Mono also posts the window a move in its parent's frame.
