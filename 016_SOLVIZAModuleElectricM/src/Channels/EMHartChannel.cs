@@ -90,17 +90,6 @@ namespace SOLVIZA.Module.ElectricM.Channels
         }
 
         /// <summary>
-        /// At each reading, PV (whose unit the control centre and SCPI show) is the loop current
-        /// while the channel shows it, else the process item read, in its unit.
-        /// </summary>
-        public override bool SetProcessValues(params double[] processValues)
-        {
-            Unit unit = Unit;
-            PV = unit == base.Unit ? ScaledVar : new TVar(HartService.Entity.HartPVValue, unit, Digits, PvDecimals, Digits);
-            return base.SetProcessValues(processValues);
-        }
-
-        /// <summary>
         /// Tells the screens the unit of the process item now read.
         /// </summary>
         public void RefreshTVarUnits()
