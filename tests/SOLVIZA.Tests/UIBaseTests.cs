@@ -348,6 +348,8 @@ namespace SOLVIZA.Tests
                         }
                         // In the unit of the device's PV (7: bar), not the loop current's.
                         Assert.Equal("bar", Field<ucLabel>(measure, "lblUnit").Text);
+                        // The unit that the control centre's tile and MEAS:VALUE? take from the channel's PV.
+                        Assert.Equal("bar", ElectricityM.Entity.CurrentChannel.PV.UnitName);
                     });
                 }
             }

@@ -70,14 +70,27 @@ namespace SOLVIZA.Module.ElectricM.Channels
         }
 
         /// <summary>
-        /// While the channel is loaded (HartService reads its device), the process item HartService
-        /// reads, with PvDecimals; the loop current for the loop current item, as before it is loaded.
+        /// The channel shows the loop current before it is loaded (HartService reads its device) and
+        /// while the process item is the loop current or the loop test (the D/A screens).
+        /// </summary>
+        bool ShowsLoopCurrent
+        {
+            get
+            {
+                return ElectricityM.Entity.CurrentChannel != this || HartService.Entity.ProccessItem == HartProcessItem.LoopCurrent
+                    || HartService.Entity.ProccessItem == HartProcessItem.LoopTest;
+            }
+        }
+
+        /// <summary>
+        /// Unless the channel shows the loop current, the process item HartService reads, with
+        /// PvDecimals.
         /// </summary>
         public override string PVText
         {
             get
             {
-                if (ElectricityM.Entity.CurrentChannel != this || HartService.Entity.ProccessItem == HartProcessItem.LoopCurrent)
+                if (ShowsLoopCurrent)
                     return base.PVText;
                 return SOLVIZA.Core.TextFormat.Format(HartService.Entity.HartPVValue, PvDecimals);
             }
@@ -90,10 +103,27 @@ namespace SOLVIZA.Module.ElectricM.Channels
         }
 
         /// <summary>
-        /// Tells the screens the unit of the process item now read.
+        /// PV (whose value and unit the control centre, SCPI and the D/A screens show) is the loop
+        /// current while the channel shows it, else the process item read, in its unit.
+        /// </summary>
+        void SetPV()
+        {
+            PV = ShowsLoopCurrent ? ScaledVar : new TVar(HartService.Entity.HartPVValue, Unit, Digits, PvDecimals, Digits);
+        }
+
+        /// <summary>PV follows each reading.</summary>
+        public override bool SetProcessValues(params double[] processValues)
+        {
+            SetPV();
+            return base.SetProcessValues(processValues);
+        }
+
+        /// <summary>
+        /// Sets PV and tells the screens the unit of the process item now read.
         /// </summary>
         public void RefreshTVarUnits()
         {
+            SetPV();
             TriggerOnChannelUnitChanged(ProcessItemUnit);
         }
 

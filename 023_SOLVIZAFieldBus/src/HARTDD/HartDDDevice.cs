@@ -122,10 +122,10 @@ namespace SOLVIZA.FieldBus.HARTDD
             if (type != null && type.Value == "method")
                 menu.MenuType = MenuType.MethodMenu;
             else if (node.SelectNodes("menu").Count == 0)
-            {
                 menu.MenuType = MenuType.ParamMenu;
+            // A leaf is the parameter of its name, if any: a process item's method reads it.
+            if (node.SelectNodes("menu").Count == 0)
                 menu.Tag = FindParam(menu.Name);
-            }
             foreach (XmlNode child in node.SelectNodes("menu"))
                 menu.ChildMenuList.Add(ParseMenu(child));
             return menu;

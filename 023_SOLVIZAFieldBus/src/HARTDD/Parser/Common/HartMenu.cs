@@ -5,7 +5,8 @@ namespace SOLVIZA.FieldBus.HARTDD.Parser.Common
 {
     /// <summary>
     /// A menu of a device description: &lt;menu name= label=&gt; whose children are menus, or
-    /// entries naming a parameter (&lt;menu name="PV"/&gt;) or a method (&lt;menu name= type="method"/&gt;).
+    /// entries naming a parameter (&lt;menu name="PV"/&gt;) or a method (&lt;menu name= type="method"/&gt;;
+    /// in ProcessMenu, a process item that reads the parameter of its name).
     /// </summary>
     public class HartMenu
     {
