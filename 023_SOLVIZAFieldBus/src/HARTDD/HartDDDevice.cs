@@ -119,12 +119,13 @@ namespace SOLVIZA.FieldBus.HARTDD
             XmlAttribute label = node.Attributes["label"];
             XmlAttribute type = node.Attributes["type"];
             HartMenu menu = new HartMenu(name == null ? node.Name : name.Value, label == null ? null : label.Value);
+            bool leaf = node.SelectNodes("menu").Count == 0;
             if (type != null && type.Value == "method")
                 menu.MenuType = MenuType.MethodMenu;
-            else if (node.SelectNodes("menu").Count == 0)
+            else if (leaf)
                 menu.MenuType = MenuType.ParamMenu;
             // A leaf is the parameter of its name, if any: a process item's method reads it.
-            if (node.SelectNodes("menu").Count == 0)
+            if (leaf)
                 menu.Tag = FindParam(menu.Name);
             foreach (XmlNode child in node.SelectNodes("menu"))
                 menu.ChildMenuList.Add(ParseMenu(child));
