@@ -140,6 +140,11 @@ namespace SOLVIZA.RemoteLink
             }
         }
 
+        public LDHart_Channel()
+            : base()
+        {
+        }
+
         /// <summary>
         /// Uses base() rather than the copying constructor. Filter, scale and statistics flags stay
         /// false, and only the fields set here are filled.
