@@ -180,7 +180,7 @@ namespace SOLVIZA.Module.Base
         {
             v = new iVersion();
             iCppiV2Telegram telegram = Dispatcher.Execute(new iCppiV2Telegram(Address, (ushort)TelegramCode.GetFirmWareVersion)) as iCppiV2Telegram;
-            if (telegram.Status == iCppiV2TelegramStatus.Ok)
+            if (iCppiV2Telegram.IsStatusOk(telegram))
             {
                 string version = Encoding.ASCII.GetString(telegram.Block, 0, telegram.Length);
                 // Strips NUL, CR and LF padding from both ends of the reply.
