@@ -247,6 +247,9 @@ namespace SOLVIZA.Module.BaseChannels
                     TRange.SetDigits(Range, value);
                     TVar.SetDigits(FilterVar, Digits, Decimals);
                     TVar.SetDigits(TaredVar, Digits, Decimals);
+                    // A scaled variable keeps the output resolution of its scale config.
+                    if (TxferFunc == null)
+                        TVar.SetDigits(ScaledVar, Digits, Decimals);
                     SaveChannelSettings();
                     TriggerOnResolutionChanged(Range.Digits, Range.Decimals);
                 }
