@@ -247,6 +247,7 @@ namespace SOLVIZA.Module.ChannelConfigs
             DataStatisticsConfig = settings.DataStatisticsConfig;
             FilterConfig = settings.FilterConfig;
             StableConfig = settings.StableConfig;
+            ScaleConfig = settings.ScaleConfig;
         }
         internal static bool LoadProfile(CurrentClampChannel channel, string sn, out CurrentClampChannelSettingsAdvanced config)
         {
