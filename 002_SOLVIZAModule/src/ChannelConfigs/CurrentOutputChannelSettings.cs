@@ -202,8 +202,8 @@ namespace SOLVIZA.Module.ChannelConfigs
             }
             catch (Exception ex)
             {
-                // Only the stack trace is logged. The caller still receives the defaults.
-                LogHelper.WriteDebug(typeof(CurrentClampChannelSettings), ex.StackTrace);
+                // The full exception is logged. The caller still receives the defaults.
+                LogHelper.WriteDebug(typeof(CurrentOutputChannelSettings), ex.ToString());
 
                 return false;
             }
