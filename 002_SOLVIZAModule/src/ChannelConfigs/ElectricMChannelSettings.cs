@@ -227,8 +227,9 @@ namespace SOLVIZA.Module.ChannelConfigs
                 // config cannot be null here, so only an exception produces false.
                 return config != null ? true : false;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                LogHelper.WriteDebug(typeof(ElectricMChannelSettings), ex.ToString());
                 return false;
             }
         }
