@@ -146,10 +146,9 @@ namespace SOLVIZA.Module.ChannelConfigs
                 result = false;
             }
 
-            // This branch does not test for a missing config. Whenever the channel supports
-            // scaling, the scale config is replaced with the default and the file is saved again,
-            // so a stored scale setting is not kept across loads.
-            if (channel.ScaleSupport)
+            // When the channel supports scaling and no scale config was stored, the default is
+            // filled in and the file is saved again.
+            if (channel.ScaleSupport && ScaleConfig == null)
             {
                 ScaleConfig = new ScaleConfig(false,//功能在显示界面初始化
                                               Common.XferFunType.Linear,
