@@ -46,6 +46,7 @@ namespace SOLVIZA.Module.ChannelConfigs
             this.Digits = settings.Digits;
             this.PType = settings.PType;
             this.PMReadingRate = settings.PMReadingRate;
+            this.canSetReadRate = settings.CanSetReadRate;
         }
 
         internal static bool LoadProfile(PressureChannel channel, string sn, out PressureChannelSettingGeneral config)
