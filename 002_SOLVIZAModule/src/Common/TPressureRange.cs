@@ -148,7 +148,7 @@ namespace SOLVIZA.Module.Common
                         lrvLimit = 0;
                     urvLimit += baroPressure;
                 }
-                else
+                else if (range.IsAbsolute)
                 {
                     lrv -= baroPressure;
                     urv -= baroPressure;
