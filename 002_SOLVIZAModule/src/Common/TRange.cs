@@ -334,7 +334,7 @@ namespace SOLVIZA.Module.Common
         public static bool IsUnitFit(TRange range, Unit unit)
         {
             // Fails when the new unit is of a different type than the range's unit.
-            if (range == null || unit.GetType().Equals(range.Unit.GetType()) == false)
+            if (range == null || unit == null || range.Unit == null || unit.GetType().Equals(range.Unit.GetType()) == false)
             {
                 return false;
             }
