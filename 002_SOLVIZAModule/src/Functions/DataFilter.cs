@@ -98,7 +98,7 @@ namespace SOLVIZA.Module.Functions
                         RemoveFirst();
                     }
 
-                    UpdateFirstOrderFilterData(value, config);
+                    UpdateFirstOrderFilterData(value, tempConfig);
                 }
                 else
                 {
