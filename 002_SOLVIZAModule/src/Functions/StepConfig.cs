@@ -231,7 +231,7 @@ namespace SOLVIZA.Module.Functions
                     double absStepValue = Math.Abs(this.StepValue);
                     int ptCount = (int)((this.RangeUpper - this.RangeLower) / absStepValue);
 
-                    double temp1 = (ptCount * this.StepValue);
+                    double temp1 = (ptCount * absStepValue);
                     double temp2 = (this.RangeUpper - this.RangeLower);
 
                     if (TextConverter.IsGreaterEqual(temp1, temp2))
@@ -264,7 +264,7 @@ namespace SOLVIZA.Module.Functions
                         ptCount += 2;
                     for (int i = 0; i < ptCount; i++)
                     {
-                        double value = RangeLower + i * this.StepValue;
+                        double value = RangeLower - i * absStepValue;
                         if (value < RangeUpper)
                         {
                             ptList.Add(RangeUpper);
