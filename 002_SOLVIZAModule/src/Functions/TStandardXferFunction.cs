@@ -216,7 +216,7 @@ namespace SOLVIZA.Module.Functions
                     }
                 }
 
-                if (m != 0)
+                if (k != 0)
                     n = AntiPowerN((output - this.OutputLrv) / k, this._funType);
 
                 double temp = n * m;
