@@ -62,8 +62,9 @@ namespace SOLVIZA.Module.Functions
         }
 
         /// <summary>
-        /// Null equals only null. Otherwise both must have the same runtime type and FunType. Only
-        /// TStandardXferFunction pairs are compared further; any other pair of types is unequal.
+        /// Null equals only null, and an instance equals itself. Otherwise both must have the same
+        /// runtime type and FunType. Only TStandardXferFunction and TFormulaXferFunction pairs are
+        /// compared further; any other pair of distinct instances is unequal.
         /// </summary>
         public static bool operator ==(TXferFunction xfun1, TXferFunction xfun2)
         {
@@ -73,6 +74,7 @@ namespace SOLVIZA.Module.Functions
             }
             else
             {
+                if (Object.ReferenceEquals(xfun1, xfun2)) return true;
                 if (xfun1.GetType() != xfun2.GetType()) return false;
                 if (xfun1.FunType != xfun2.FunType) return false;
 
@@ -80,6 +82,11 @@ namespace SOLVIZA.Module.Functions
                 {
                     TStandardXferFunction a = xfun1 as TStandardXferFunction, b = xfun2 as TStandardXferFunction;
                     return a == b;
+                }
+
+                if (xfun1 is TFormulaXferFunction && (xfun2 is TFormulaXferFunction))
+                {
+                    return (TFormulaXferFunction)xfun1 == (TFormulaXferFunction)xfun2;
                 }
 
                 return false;
@@ -97,6 +104,7 @@ namespace SOLVIZA.Module.Functions
             }
             else
             {
+                if (Object.ReferenceEquals(xfun1, xfun2)) return false;
                 if (xfun1.GetType() != xfun2.GetType()) return true;
                 if (xfun1.FunType != xfun2.FunType) return true;
 
@@ -104,6 +112,11 @@ namespace SOLVIZA.Module.Functions
                 {
                     TStandardXferFunction a = xfun1 as TStandardXferFunction, b = xfun2 as TStandardXferFunction;
                     return a != b;
+                }
+
+                if (xfun1 is TFormulaXferFunction && (xfun2 is TFormulaXferFunction))
+                {
+                    return (TFormulaXferFunction)xfun1 != (TFormulaXferFunction)xfun2;
                 }
 
                 return true;
