@@ -380,7 +380,7 @@ namespace SOLVIZA.Module.Testing
             if (RepeatIndex == Repeats - 1 && RunningPointsIndex == RunningPointsCount - 1)
             {
                 RepeatIndex = 0;
-                RunningPointsIndex = 0;
+                RunningPointsIndex = -1;
             }
 
             int runningPointsIndex = RunningPointsIndex;
@@ -464,11 +464,12 @@ namespace SOLVIZA.Module.Testing
         {
             int index = 0;
             double minDifference = Math.Abs((float)(target - RunningPoints[0].Value));
-            // While rising or idle, only indices below RunningPointsCount / 2 are searched; while
-            // falling, only the upper indices are. Differences are compared as float.
+            // While rising or idle, only the up-leg indices are searched (below RunningPointsCount / 2
+            // when there is a down leg); while falling, only the upper indices are. Differences are
+            // compared as float.
             if (RunningTestingPoint == null || RunningTestingPoint.IsUpProcess)
             {
-                for (int i = 1; i < RunningPointsCount / 2; i++)
+                for (int i = 1; i < (Stroke == Stroke.NUpNDown ? RunningPointsCount / 2 : RunningPointsCount); i++)
                 {
                     if (Math.Abs((float)(target - RunningPoints[i].Value)) < minDifference)
                     {
@@ -478,22 +479,25 @@ namespace SOLVIZA.Module.Testing
                         // below both 50 and 100, so nextOffset -1 makes the next step output 50
                         // itself. Target 60 lies between 50 and 100, so the next step goes on to
                         // 100.
-                        if (minDifference < Math.Abs((float)(target - RunningPoints[i + 1].Value)) && (float)((target - RunningPoints[i].Value) * (target - RunningPoints[i + 1].Value)) > 0f)
+                        if (i + 1 < RunningPointsCount && minDifference < Math.Abs((float)(target - RunningPoints[i + 1].Value)) && (float)((target - RunningPoints[i].Value) * (target - RunningPoints[i + 1].Value)) > 0f)
                         {
                             nextOffset = -1;
                             preoffset = 0;
                         }
                         else
                         {
+                            // Short of the last point, target lies between it and the one before.
+                            if (i + 1 == RunningPointsCount && (float)((target - RunningPoints[i].Value) * (target - RunningPoints[i - 1].Value)) < 0f)
+                                index = i - 1;
                             nextOffset = 0;
-                            preoffset = -1;
+                            preoffset = 1;
                         }
                     }
                 }
             }
             else
             {
-                index = RunningPointsCount;
+                index = RunningPointsCount - 1;
                 for (int i = RunningPointsCount - 1; i > RunningPointsCount / 2 - 1; i--)
                 {
                     if (Math.Abs((float)(target - RunningPoints[i].Value)) < minDifference)
