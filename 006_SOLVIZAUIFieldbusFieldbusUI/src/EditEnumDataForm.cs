@@ -34,6 +34,7 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI
         private ushort paramIndex = 0;
         private byte paramSubIndex = 0;
         private List<EnumParam> list = new List<EnumParam>();
+        private List<int> checkedPages = new List<int>();
         private ucPageGrid<EnumParam> pageList = new ucPageGrid<EnumParam>();
         private IContainer components = null;
 
@@ -205,6 +206,11 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI
                     count = pageList.ItemsPerPage;
                 else if (count <= 0)
                     count = 0;
+                // A page takes its checks from the initial value only on its first visit.
+                if (checkedPages.Contains(currentPageIndex))
+                    count = 0;
+                else
+                    checkedPages.Add(currentPageIndex);
                 List<string> contValueList = null;
                 if (curParam.emParmCode == FFParmCode.ContainedValueList20)
                     contValueList = new List<string>(curParamValue.Split('|'));
