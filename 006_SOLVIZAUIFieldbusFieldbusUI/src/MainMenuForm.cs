@@ -1283,11 +1283,11 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI
                                 FieldbusService.Entity.AsyncWorker.Add(call);
                             }
                         }
-                        GlobalPopupManager.ShowMessagePopup(StringsManager.GetString("Write IO block schedule OK!"), FieldbusService.ShowMessagePopupTitle, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        GlobalPopupManager.ShowMessagePopup(StringsManager.GetString("Write IO block schedule OK!"), FieldbusService.ShowMessagePopupTitle, MessageBoxButtons.OK, MessageBoxIcon.Information);
                     }
                     else
                     {
-                        GlobalPopupManager.ShowMessagePopup(StringsManager.GetString("Failed to write IO block schedule"), FieldbusService.ShowMessagePopupTitle, MessageBoxButtons.OK, MessageBoxIcon.Information);
+                        GlobalPopupManager.ShowMessagePopup(StringsManager.GetString("Failed to write IO block schedule"), FieldbusService.ShowMessagePopupTitle, MessageBoxButtons.OK, MessageBoxIcon.Error);
                     }
 
                 }
