@@ -113,6 +113,7 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI.MethodUI
                 }
                 catch (Exception ex)
                 {
+                    GlobalPopupManager.CloseSplashingPopup(_WritingPopupID);
                     Sound.Error();
                     GlobalPopupManager.ShowMessagePopup(StringsManager.GetString(ex.Message), FieldbusService.ShowMessagePopupTitle,
                                         MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
