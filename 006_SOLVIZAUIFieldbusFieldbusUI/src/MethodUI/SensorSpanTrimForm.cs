@@ -686,6 +686,7 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI.MethodUI
 
                 if (refChannelControl == null)
                 {
+                    ResumeLayout();
                     return;
                 }
                 refChannelControl.Location = new System.Drawing.Point(0, 325); // 120+200
