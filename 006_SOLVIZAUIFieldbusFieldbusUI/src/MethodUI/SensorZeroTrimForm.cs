@@ -209,6 +209,8 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI.MethodUI
             }
 
             PopupForms.GlobalPopupManager.ShowSplashingPopup(_FieldbusSensorInitPopupID, StringsManager.GetString("HART_Initial_Sensor_Trim_Proceed"), FieldbusService.ShowMessagePopupTitle);
+            try
+            {
 
             T_CaliServiceReq request = new T_CaliServiceReq(CalInfo.currAddress, CalInfo.FuncNum, fieldbusType);
             T_CalDisplayItem response = new T_CalDisplayItem();
@@ -243,6 +245,13 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI.MethodUI
             SetChannelStyle();
 
             PopupForms.GlobalPopupManager.CloseSplashingPopup(_FieldbusSensorInitPopupID);
+            }
+            catch (Exception ex)
+            {
+                PopupForms.GlobalPopupManager.CloseSplashingPopup(_FieldbusSensorInitPopupID);
+                Sound.Error();
+                GlobalPopupManager.ShowMessagePopup(StringsManager.GetString(ex.Message), FieldbusService.ShowMessagePopupTitle, MessageBoxButtons.OK, MessageBoxIcon.Information);
+            }
 
         }
 
@@ -303,7 +312,17 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI.MethodUI
 
             T_CaliServiceReq request = new T_CaliServiceReq(CalInfo.currAddress, CalInfo.FuncNum, fieldbusType);
             T_CaliServiceRes response = new T_CaliServiceRes();
-            FieldbusIpcMethod.SensorTrimProceed(ref request, ref response);
+            try
+            {
+                FieldbusIpcMethod.SensorTrimProceed(ref request, ref response);
+            }
+            catch (Exception ex)
+            {
+                PopupForms.GlobalPopupManager.CloseSplashingPopup(_WritingPopupID);
+                Sound.Error();
+                GlobalPopupManager.ShowMessagePopup(StringsManager.GetString(ex.Message), FieldbusService.ShowMessagePopupTitle, MessageBoxButtons.OK, MessageBoxIcon.Information);
+                return;
+            }
             // Closed before the result is checked, so an error popup is not covered by the splash.
             PopupForms.GlobalPopupManager.CloseSplashingPopup(_WritingPopupID);
             if (response.rc != 0)
