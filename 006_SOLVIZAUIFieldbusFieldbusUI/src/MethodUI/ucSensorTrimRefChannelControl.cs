@@ -211,6 +211,11 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI.MethodUI
                             _RefChannel = value;
                             _RefChannelType = RefType.PressureM;
                         }
+                        else
+                        {
+                            _RefChannel = value;
+                            _RefChannelType = RefType.ExtRef;
+                        }
                         lblRange.Image = _RefChannel.ActiveImage;
                         _RefChannel_OnChannelConfigChanged(_RefChannel, _RefChannel.CurrentConfig);
                     }
