@@ -377,7 +377,7 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI
                         byte errorId = (byte)FieldbusService.Entity.GetParamReadWriteErrorInfo(result, ref info);
                         if (errorId == (byte)FieldbusModuleErrorID.ErrorReadWrite_RefreshConnect_Error)
                         {
-                            lblValue.Text = "------";
+                            UIHelper.UIThread(this, delegate { lblValue.Text = "------"; }, delegate { });
                             callResult = XAsyncCallResult.Error;
 
                             readParamFailedCnt++;
@@ -401,7 +401,7 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI
                             byte errorId = (byte)FieldbusService.Entity.GetParamReadWriteErrorInfo(result, ref info);
                             if (errorId == (byte)FieldbusModuleErrorID.ErrorReadWrite_RefreshConnect_Error)
                             {
-                                lblValue.Text = string.Empty;
+                                UIHelper.UIThread(this, delegate { lblValue.Text = string.Empty; }, delegate { });
                                 callResult = XAsyncCallResult.Error;
 
                                 readParamFailedCnt++;
