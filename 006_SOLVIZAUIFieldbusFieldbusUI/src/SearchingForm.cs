@@ -646,7 +646,7 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI
 
         private void SetProcessVariable(FieldbusDevice fieldbusDevice)
         {
-            if ((fieldbusDevice != null) && (fieldbusDevice.processMenu.subMenu.Count > 0))
+            if ((fieldbusDevice != null) && (fieldbusDevice.processMenu != null) && (fieldbusDevice.processMenu.subMenu.Count > 0))
             {
                 // With a generic DD, a non-pressure device uses a fixed process variable per
                 // protocol. Otherwise the first process submenu is used. The protocol comes from
@@ -1074,11 +1074,10 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI
                                 // digits for the manufacturer id, then 4 for the device type. For
                                 // example, "A1B2C3D4E5..." gives 0xA1B2C3 and 0xD4E5, and
                                 // "A1B2C3D4E5" is stored as the device id.
-                                string devIdent = deviceIdTag.Substring(0, 6);
-                                string devMfrType = deviceIdTag.Substring(6, 4);
-
                                 try
                                 {
+                                    string devIdent = deviceIdTag.Substring(0, 6);
+                                    string devMfrType = deviceIdTag.Substring(6, 4);
                                     uint devIdTemp = Convert.ToUInt32(devIdent, 16);
                                     UInt16 devMfrTypeTemp = Convert.ToUInt16(devMfrType, 16);
                                     DeviceType devType = DeviceType.GetHDeviceTypeById(devIdTemp, devMfrTypeTemp);
@@ -1103,7 +1102,16 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI
                                 }
                                 // Only reached after dictOnlineDevice accepted the address, so
                                 // every key here also exists there.
-                                dicDeviceSet.Add(temp[i], devTag.Trim());
+                                byte devAddr = temp[i];
+                                string devTagName = devTag.Trim();
+                                UIHelper.UIThread(this,
+                                    () =>
+                                    {
+                                        dicDeviceSet[devAddr] = devTagName;
+                                    },
+                                    () =>
+                                    {
+                                    });
                             }
                         }
                     }
@@ -1138,7 +1146,16 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI
 
                                     FieldbusService.Entity.dictOnlineDevice.Add(temp[i], fbDevice);
 
-                                    dicDeviceSet.Add(temp[i], deviceIdTag.Trim());
+                                    byte devAddr = temp[i];
+                                    string devTagName = deviceIdTag.Trim();
+                                    UIHelper.UIThread(this,
+                                        () =>
+                                        {
+                                            dicDeviceSet[devAddr] = devTagName;
+                                        },
+                                        () =>
+                                        {
+                                        });
                                 }
                                 catch (Exception)
                                 {
@@ -1157,6 +1174,18 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI
                     string errMsg = null;
                     if (0 == FieldbusService.Entity.GetParamReadWriteErrorInfo(searchRlt, ref errMsg))
                     {
+                        UIHelper.UIThread(this,
+                            () =>
+                            {
+                                Sound.Error();
+                                GlobalPopupManager.ShowMessagePopup(StringsManager.GetString(errMsg),
+                                    FieldbusService.ShowMessagePopupTitle,
+                                    MessageBoxButtons.OK,
+                                    MessageBoxIcon.Information);
+                            },
+                            () =>
+                            {
+                            });
                     }
                 }
 
