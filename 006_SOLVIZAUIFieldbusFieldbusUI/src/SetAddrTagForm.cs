@@ -255,13 +255,13 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI
 							{
 								tip = FBApiErrorCode.GetFBApiErrorName(error);
 								// Only a null name together with -1 maps to the conflict text.
-								// Every other result shows the number, e.g. -5 gives "error
+								// Any other null name shows the number, e.g. -5 gives "error
 								// code:-5".
 								if(tip == null && error == -1)
 								{
 									tip = "set address conflict";
 								}
-								else
+								else if(tip == null)
 									tip = "error code:" + error.ToString();
 							}
 						}
@@ -277,6 +277,10 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI
 				{
 					Sound.Error();
 					LogHelper.WriteDebug(typeof(SetAddrTagForm), "SetPADeviceAddrTag() Excute Err: " + ex.Message);
+					GlobalPopupManager.CloseSplashingPopup(_FieldbusConnectingPopupID);
+					GlobalPopupManager.ShowMessagePopup(ex.Message,
+						FieldbusService.ShowMessagePopupTitle,
+						MessageBoxButtons.OK, MessageBoxIcon.Information);
 				}
 			}
 		 	
@@ -323,11 +327,11 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI
 					var firstUnpolledNode = FieldbusService.ffStackConfig.firstUnpolledNode;
 					var numUnpolledNode = FieldbusService.ffStackConfig.numUnpolledNode;
 					// The unpolled range is rejected inclusive at both ends. With first=200 and
-					// num=10, addresses 200..210 are refused and the previous value is restored.
-					if(deviceAddressTag.newAddress >= firstUnpolledNode && deviceAddressTag.newAddress <= firstUnpolledNode + numUnpolledNode)
+					// num=10, addresses 200..209 are refused and the previous value is restored.
+					if(deviceAddressTag.newAddress >= firstUnpolledNode && deviceAddressTag.newAddress < firstUnpolledNode + numUnpolledNode)
 					{
 						deviceAddressTag.newAddress = oldAddr;
-						string TipStr = String.Format("Address cannot be set from {0} to {1}", firstUnpolledNode, firstUnpolledNode + numUnpolledNode);
+						string TipStr = String.Format("Address cannot be set from {0} to {1}", firstUnpolledNode, firstUnpolledNode + numUnpolledNode - 1);
 						GlobalPopupManager.ShowMessagePopup(TipStr, FieldbusService.ShowMessagePopupTitle, MessageBoxButtons.OK, MessageBoxIcon.Warning);
 						return;
 					}
