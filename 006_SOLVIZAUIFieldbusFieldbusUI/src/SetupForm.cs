@@ -418,21 +418,20 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI
                         else if (item.param.size == 11)
                         {
                             // Each comma-separated piece holding a decimal point after its first
-                            // character is rounded and put back into the string. Replace swaps
-                            // every occurrence of that piece.
+                            // character is rounded and put back into the string. The pieces are
+                            // then joined again with commas.
                             if (!string.IsNullOrEmpty(paramValue) && paramValue.IndexOf(',') > 0)
                             {
                                 List<string> listvalue = new List<string>(paramValue.Split(new char[] { ',' }));
-                                foreach (string str in listvalue)
+                                for (int i = 0; i < listvalue.Count; i++)
                                 {
                                     // 舍掉第二位开始以后小数位数
-                                    if (str.IndexOf('.') > 0)
+                                    if (listvalue[i].IndexOf('.') > 0)
                                     {
-                                        string newstr = FieldbusService.ParamRound(str, decimals, true);
-                                        paramValue = paramValue.Replace(str, newstr);
+                                        listvalue[i] = FieldbusService.ParamRound(listvalue[i], decimals, true);
                                     }
                                 }
-                                item.Tag = paramValue;
+                                item.Tag = string.Join(",", listvalue.ToArray());
                             }
                             else
                                 item.Tag = paramValue;
@@ -647,7 +646,7 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI
                     MessageBoxIcon.Error,
                     5000);
             }
-            else if (obj.param.emAccess == FFAccessCode.ACCESS_READ_ONLY && obj.param.emParmCode != FFParmCode.ENUM && obj.param.emParmCode != FFParmCode.DATE && obj.param.emParmCode != FFParmCode.STRUCT)
+            else if (obj.param != null && obj.param.emAccess == FFAccessCode.ACCESS_READ_ONLY && obj.param.emParmCode != FFParmCode.ENUM && obj.param.emParmCode != FFParmCode.DATE && obj.param.emParmCode != FFParmCode.STRUCT)
             {
                 // Read-only values longer than 21 characters are repeated in the popup text above
                 // the never-writable message.
@@ -658,9 +657,9 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI
                 else
                     GlobalPopupManager.ShowMessagePopup(StringsManager.GetString("E_Data_Never_Writeable"), FieldbusService.ShowMessagePopupTitle, MessageBoxButtons.OK, MessageBoxIcon.Information);
             }
-            else if (obj.Tag.ToString().Equals("----") || string.IsNullOrEmpty(obj.Tag.ToString()) && obj.param.emParmCode != FFParmCode.VISIBLE_STRING && obj.param.emParmCode != FFParmCode.DATE)
+            else if (obj.Tag == null || obj.Tag.ToString().Equals("----") || string.IsNullOrEmpty(obj.Tag.ToString()) && obj.param != null && obj.param.emParmCode != FFParmCode.VISIBLE_STRING && obj.param.emParmCode != FFParmCode.DATE)
             {
-                LogHelper.WriteDebug(typeof(SetupForm), obj.Name + " value err:" + obj.Tag.ToString());
+                LogHelper.WriteDebug(typeof(SetupForm), obj.Name + " value err:" + obj.Tag);
             }
             else if (obj.IsMenu || obj.IsCanEdit || obj.param != null && (obj.param.emParmCode == FFParmCode.STRUCT || obj.param.emParmCode == FFParmCode.ENUM || obj.param.emParmCode == FFParmCode.DATE))
             {
@@ -774,7 +773,7 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI
                             exeWriteSuccess = EditNumericParam(obj.param, TextStyle.Decimal, float.Parse(value), float.MinValue, float.MaxValue);
                             break;
                         case FFParmCode.INT8:
-                            exeWriteSuccess = EditNumericParam(obj.param, TextStyle.Integer, float.Parse((string)obj.Tag), -127, 127);
+                            exeWriteSuccess = EditNumericParam(obj.param, TextStyle.Integer, float.Parse((string)obj.Tag), -128, 127);
                             break;
                         case FFParmCode.UINT8:
                             exeWriteSuccess = EditNumericParam(obj.param, TextStyle.Integer, float.Parse((string)obj.Tag), 0, 255);
@@ -1218,7 +1217,7 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI
                     // Integer styles drop the fractional part before writing.
                     if (style == TextStyle.Integer)
                     {
-                        msg = ((int)form.Value).ToString();
+                        msg = ((long)form.Value).ToString();
                     }
 
                     // Cancel at the confirmation returns false without writing.
