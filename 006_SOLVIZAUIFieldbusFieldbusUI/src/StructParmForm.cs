@@ -132,10 +132,13 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI
                 }
             }
             currentStructParam = null;
-            if (paramChangeFlag)
-                DialogResult = DialogResult.OK;
-            else
-                DialogResult = DialogResult.Cancel;
+            if (DialogResult != DialogResult.Abort && DialogResult != DialogResult.Retry)
+            {
+                if (paramChangeFlag)
+                    DialogResult = DialogResult.OK;
+                else
+                    DialogResult = DialogResult.Cancel;
+            }
 
             base.OnClosing(e);
         }
@@ -487,7 +490,7 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI
                             isChanged = SetupForm.EditNumericParam(obj.param, TextStyle.Decimal, float.Parse((string)obj.Tag), float.MinValue, float.MaxValue);
                             break;
                         case FFParmCode.E_I8:
-                            isChanged = SetupForm.EditNumericParam(obj.param, TextStyle.Integer, float.Parse((string)obj.Tag), -127f, 127f);
+                            isChanged = SetupForm.EditNumericParam(obj.param, TextStyle.Integer, float.Parse((string)obj.Tag), sbyte.MinValue, sbyte.MaxValue);
                             break;
                         case FFParmCode.E_U8:
                             isChanged = SetupForm.EditNumericParam(obj.param, TextStyle.Integer, float.Parse((string)obj.Tag), byte.MinValue, byte.MaxValue);
