@@ -279,6 +279,7 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI.SubUI
 
         void ucSensorTrimDUTChannelControl_Disposed(object sender, EventArgs e)
         {
+            FieldbusService.Entity.OnNotifyFieldbusModuleOfflineEvent -= OnNotifyFieldbusModuleOffline;
             if (Worker != null)
             {
                 Worker.ClearList();
@@ -382,6 +383,7 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI.SubUI
             catch (Exception e)
             {
                 callResult = XAsyncCallResult.Execute | XAsyncCallResult.RemoveFromList;
+                LogHelper.WriteDebug(typeof(ucSensorTrimDUTChannelControl), e.StackTrace + "\n error info:" + e.Message);
             }
             finally
             {
