@@ -60,9 +60,10 @@ namespace App.Updater
     public bool GetFirmwareVersion(out iVersion v)
     {
       v = new iVersion();
-      // Uses the CPPI V2 telegram (1, 6) through the loader Dispatcher rather than a loader
-      // command number.
-      iCppiV2Telegram response = Dispatcher.Execute(new iCppiV2Telegram(1, 6), new iCppiV2Policy(1000)) as iCppiV2Telegram;
+      // Uses the CPPI V2 telegram (1, 6) through a CPPI V2 dispatcher on the same client rather
+      // than a loader command number.
+      iCppiV2Dispatcher dispatcher = new iCppiV2Dispatcher(Client);
+      iCppiV2Telegram response = dispatcher.Execute(new iCppiV2Telegram(1, 6), new iCppiV2Policy(1000)) as iCppiV2Telegram;
       if (response.Status == iCppiV2TelegramStatus.NONE)
       {
         // Only Length bytes of Block are decoded. Trailing NUL, CR and LF are trimmed from both
