@@ -42,6 +42,7 @@ namespace App.Updater
                     }
                     catch
                     {
+                        throw;
                     }
                 }
             }

@@ -74,7 +74,15 @@ namespace App.Updater
             if (Directory.Exists(soureDir))
             {
                 Log.WriteLine("Program", "Copy Directory: from" + soureDir + " to " + targetDir);
-                DirectoryEx.Copy(soureDir, targetDir);
+                try
+                {
+                    DirectoryEx.Copy(soureDir, targetDir);
+                }
+                catch (Exception ex)
+                {
+                    Log.WriteLine("Program", "Copy Directory Exception:" + ex.Message);
+                    return;
+                }
                 Log.WriteLine("Program", "Copy Directory  Commpleted.");
             }
         }

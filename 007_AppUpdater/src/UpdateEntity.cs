@@ -146,7 +146,15 @@ namespace App.Updater
                 Splash.Entity.ShowMessage(StrResources.GetString("Update_CopyLogo"));
                 Log.WriteLine("Program", "Uppdate Logo Start.");
                 Log.WriteLine("Program", "Copy Files.");
-                DirectoryEx.Copy(string.Format("{0}/{1}", servicePath, FilePathHelper.LogoPath), FilePathHelper.FlashDisk);
+                try
+                {
+                    DirectoryEx.Copy(string.Format("{0}/{1}", servicePath, FilePathHelper.LogoPath), FilePathHelper.FlashDisk);
+                }
+                catch (Exception ex)
+                {
+                    Log.WriteLine("Program", "Copy Logo Exception:" + ex.Message);
+                    return;
+                }
                 Log.WriteLine("Program", "Uppdate Logo Commpleted.");
             }
         }
@@ -367,7 +375,21 @@ namespace App.Updater
                 FactoryRestore(factoryRestore, userdataPath);
                 Splash.Entity.ShowMessage(StrResources.GetString("AppUpdater_UpdatingApplicationMessage"));
                 Log.WriteLine("Program", "Copy Files.");
-                DirectoryEx.Copy(string.Format("{0}/{1}",servicePath,FilePathHelper.ServiceApp), targetApplicationStartup);
+                try
+                {
+                    DirectoryEx.Copy(string.Format("{0}/{1}",servicePath,FilePathHelper.ServiceApp), targetApplicationStartup);
+                }
+                catch (Exception ex)
+                {
+                    // A file not copied fails the update, so the backup slot is not made active.
+                    Log.WriteLine("Program", "Copy Files Exception:" + ex.Message);
+                    ErrorMessage error = new ErrorMessage();
+                    error.ErrorCode = 100;
+                    error.Message = ex.Message;
+                    resultInfo.Message = error;
+                    resultInfo.Code = UpdateResult.Fail;
+                    return resultInfo;
+                }
                 resultInfo.Code = UpdateResult.Success;
                 Log.WriteLine("Program", "Uppdate Application Commpleted.");
             }
