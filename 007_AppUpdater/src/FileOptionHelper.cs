@@ -106,9 +106,9 @@ namespace App.Updater
                     }
 
                     FileInfo soureFile = new FileInfo(soureFileName);
-                    if ((soureFile.Attributes & FileAttributes.ReadOnly) == FileAttributes.ReadOnly)
+                    if (targetfile.Exists && (targetfile.Attributes & FileAttributes.ReadOnly) == FileAttributes.ReadOnly)
                     {
-                        soureFile.Attributes &= ~FileAttributes.ReadOnly;
+                        targetfile.Attributes &= ~FileAttributes.ReadOnly;
                     }
                     File.Copy(soureFileName, targetFileName, true);
                 }
