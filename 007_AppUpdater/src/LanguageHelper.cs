@@ -23,7 +23,7 @@ namespace App.Updater {
           Log.WriteLine( "Program", "Update Language..." );
           Splash.Entity.ShowMessage( StrResources.GetString ("Update_Language") );
 
-          RegistryKey regKeyLanguage = Registry.CurrentUser.OpenSubKey( "\\MUI", true );
+          using( RegistryKey regKeyLanguage = Registry.CurrentUser.OpenSubKey( "\\MUI", true ) ) {
           int oldValue = (int)regKeyLanguage.GetValue( "CurLang" );
           // CultureInfo throws for an unknown name. The outer catch only logs it, so the
           // appended-language step below is skipped too.
@@ -40,6 +40,7 @@ namespace App.Updater {
             {
               Log.WriteLine("Program", "CultureInfo Not Support Language!");
             }
+          }
           }
 
           Log.WriteLine( "Program", "Update Language Complete !" );
