@@ -325,7 +325,7 @@ namespace App.Updater
             FileSystemInfo[] infos = parent.GetFileSystemInfos();
             if (infos == null) return null;
 
-            searchPattern = searchPattern.Replace("*", @"\S*");
+            string regexPattern = searchPattern.Replace("*", @"\S*");
             foreach (FileSystemInfo info in infos)
             {
                 if (info is DirectoryInfo)
@@ -335,7 +335,7 @@ namespace App.Updater
                 }
                 else if (info is FileInfo)
                 {
-                    System.Text.RegularExpressions.Match match = System.Text.RegularExpressions.Regex.Match(info.Name, searchPattern,System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+                    System.Text.RegularExpressions.Match match = System.Text.RegularExpressions.Regex.Match(info.Name, regexPattern,System.Text.RegularExpressions.RegexOptions.IgnoreCase);
                     if (match.Success)
                     {
                         result.Add((FileInfo)info);
