@@ -64,7 +64,7 @@ namespace App.Updater
             base.StartPosition = FormStartPosition.Manual;
             this.SuspendLayout();
             base.AutoScaleDimensions = new SizeF(96f, 96f);
-            base.AutoScaleMode = AutoScaleMode.Font;
+            base.AutoScaleMode = AutoScaleMode.Dpi;
             this.BackColor = ThemesManager.Theme.FormBackColor;
             base.ClientSize = new Size(0x320, 800);
             base.ControlBox = false;
