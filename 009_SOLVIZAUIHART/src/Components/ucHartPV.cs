@@ -173,7 +173,7 @@ namespace SOLVIZA.UI.HART.Components
             hartChannel = channel;
             _hart = HartService.Entity.HART;
 
-
+            RelayOut();
             ResumeLayout(false);
 
         }
@@ -206,7 +206,7 @@ namespace SOLVIZA.UI.HART.Components
 
                         // The default of -1 keeps the device's own text; 0 or more re-formats the
                         // reading through TextFormat.Format.
-                        if (!(_Decimal < 0))
+                        if (!(_Decimal < 0) && label == lblValue)
                         {
                             valueText = SOLVIZA.Core.TextFormat.Format(Double.Parse(valueText), Decimal);
                         }
@@ -276,7 +276,8 @@ namespace SOLVIZA.UI.HART.Components
                     // setter's plain ToString.
                     _value = ((float)nb.Value);
                     lblValue.Text = TextConverter.Format(nb.Value, 4);
-                    OnNumericBoxPadEnterEvent(_value);
+                    if (OnNumericBoxPadEnterEvent != null)
+                        OnNumericBoxPadEnterEvent(_value);
 
                 }
 
