@@ -167,15 +167,19 @@ namespace SOLVIZA.UI.HART.Components
         #region event handlers
         protected override void OnMouseDown(System.Windows.Forms.MouseEventArgs e)
         {
-            // Needs Width >= Columns and Height >= Rows. Otherwise the integer cell size is 0 and
-            // the division below throws.
-            int buttonWidth = Width / Columns;
-            int buttonHeight = Height / Rows;
+            if (!Enabled || Locked)
+            {
+                return;
+            }
+            // Cell sizes are kept as floats, as in IndexToRectangle, so the computed column stays
+            // below Columns.
+            float buttonWidth = (float)Width / (float)Columns;
+            float buttonHeight = (float)Height / (float)Rows;
 
             int xColumn;
             int xRow;
-            xColumn = e.X / buttonWidth;
-            xRow = e.Y / buttonHeight;
+            xColumn = (int)(e.X / buttonWidth);
+            xRow = (int)(e.Y / buttonHeight);
 
             // Row-major index. Example: Width 300, Height 400, 3 columns and 10 rows give 100 x 40
             // cells, so a touch at (250, 85) is column 2, row 2, index 8.
@@ -229,7 +233,7 @@ namespace SOLVIZA.UI.HART.Components
         {
             // A unit is chosen only if the pointer is still inside the cell pressed on mouse down.
             // Sliding off cancels the choice.
-            if(_SelectedIndex>Items.Count-1 || !Items[_SelectedIndex].Enabled )
+            if(Locked || _SelectedIndex>Items.Count-1 || !Items[_SelectedIndex].Enabled )
             {
                 return;
             }
@@ -320,6 +324,7 @@ namespace SOLVIZA.UI.HART.Components
             }
             // Mouse handlers pass null so the cell is drawn straight onto the control outside a
             // paint cycle.
+            bool ownsGraphics = g == null;
             if (g == null)
                 g = CreateGraphics();
 
@@ -376,7 +381,8 @@ namespace SOLVIZA.UI.HART.Components
                 drawTextColor = Color.DimGray;
                 g.FillRectangle(brush, btnRectangle);
             }
-            g.DrawRectangle(new Pen(borderColor), btnRectangle.Left, btnRectangle.Top, btnRectangle.Width - 1, btnRectangle.Height - 1);
+            using (Pen borderPen = new Pen(borderColor))
+                g.DrawRectangle(borderPen, btnRectangle.Left, btnRectangle.Top, btnRectangle.Width - 1, btnRectangle.Height - 1);
 
             string drawText = Items[index].Name;
             if (!string.IsNullOrEmpty(drawText))
@@ -385,8 +391,13 @@ namespace SOLVIZA.UI.HART.Components
                 // Centers the label in the cell using its measured size.
                 float textLeft = ((btnRectangle.Width - stringSize.Width) / 2) + btnRectangle.Left;
                 float textTop = ((btnRectangle.Height - stringSize.Height) / 2) + btnRectangle.Top;
-                g.DrawString(drawText, this.Font, new SolidBrush(drawTextColor), textLeft, textTop);
+                using (Brush textBrush = new SolidBrush(drawTextColor))
+                    g.DrawString(drawText, this.Font, textBrush, textLeft, textTop);
             }
+            if (brush != null)
+                brush.Dispose();
+            if (ownsGraphics)
+                g.Dispose();
         }
         #endregion
 
