@@ -28,6 +28,7 @@ namespace SOLVIZA.UI.HART.Components
         private bool _IsZeroTrim = false;
         private double _InitialTargetValue = double.NaN;
         private string errorString = "------";
+        private Font _valueFont = new Font("Arial", 70, FontStyle.Regular);
 
         /// <summary>
         /// These references are taken once, when the control is constructed. The as casts give null
@@ -230,8 +231,10 @@ namespace SOLVIZA.UI.HART.Components
                         }
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    System.Console.WriteLine(ex.StackTrace);
+                    SOLVIZA.Core.Sound.Error();
                 }
             }
         }
@@ -255,7 +258,7 @@ namespace SOLVIZA.UI.HART.Components
                     // 260 / 2 - 45 puts the value at 85 px. The other styles use Height / 2 - 25,
                     // which gives 100 px at 250 and 95 px at 240.
                     this.lblValue.Location = new Point(0, this.Height / 2 - 45);
-                    this.lblValue.Font = new Font("Arial", 70, FontStyle.Regular);
+                    this.lblValue.Font = _valueFont;
 
                     this.lblUnit.Size = new Size(220, 50);
                     // 480 - 220 - 40 puts the unit's left edge at 220 px.
@@ -281,7 +284,7 @@ namespace SOLVIZA.UI.HART.Components
                     this.lblValue.Alignment = Alignment.BottomRight;
                     this.lblValue.Size = new Size(420, 100);
                     this.lblValue.Location = new Point(0, this.Height / 2 - 25);
-                    this.lblValue.Font = new Font("Arial", 70, FontStyle.Regular);
+                    this.lblValue.Font = _valueFont;
 
                     this.lblUnit.Size = new Size(220, 50);
                     this.lblUnit.Left = this.Width - this.lblUnit.Width - 40;
@@ -302,7 +305,7 @@ namespace SOLVIZA.UI.HART.Components
                     this.lblValue.Alignment = Alignment.BottomRight;
                     this.lblValue.Size = new Size(420, 100);
                     this.lblValue.Location = new Point(0, this.Height / 2 - 25);
-                    this.lblValue.Font = new Font("Arial", 70, FontStyle.Regular);
+                    this.lblValue.Font = _valueFont;
 
                     this.lblUnit.Size = new Size(220, 50);
                     this.lblUnit.Left = this.Width - this.lblUnit.Width - 40;
@@ -393,6 +396,11 @@ namespace SOLVIZA.UI.HART.Components
                                 }
                             }
                         }
+                    }
+                    else
+                    {
+                        this._RefChannel = value;
+                        this._RefChannelType = RefType.ExtRef;
                     }
 
                     this.lblRange.Image = _RefChannel.ActiveImage;
