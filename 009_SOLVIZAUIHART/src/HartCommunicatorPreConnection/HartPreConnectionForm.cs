@@ -343,14 +343,22 @@ namespace SOLVIZA.UI.HART.HartCommunicatorPreConnection
 						{
 							success = ChannelManager.Entity.LoadChannel(
 							FunctionType.ESCurrent, null);
-							(ElectricityS.ChannelDic[FunctionType.ESCurrent] as ESCurrentChannel).Mode = CurrentMode.读取并调整;
-
-							//success
-							if (this._onlyChangeWiring)
+							if (success)
 							{
-								DialogResult = DialogResult.OK;
+								(ElectricityS.ChannelDic[FunctionType.ESCurrent] as ESCurrentChannel).Mode = CurrentMode.读取并调整;
+
+								//success
+								if (this._onlyChangeWiring)
+								{
+									DialogResult = DialogResult.OK;
+								}
+								this.HartChannelConfiged = true;
 							}
-							this.HartChannelConfiged = true;
+							else
+							{
+								//faild
+								Sound.Error();
+							}
 						}
 						break;
 					#endregion
@@ -379,7 +387,7 @@ namespace SOLVIZA.UI.HART.HartCommunicatorPreConnection
 			}
 			else//search
 			{
-				SearchDevice(_IsSearchStarted);
+				RightButton_Tapped(null, null);
 			}
 		}
 
@@ -463,7 +471,8 @@ namespace SOLVIZA.UI.HART.HartCommunicatorPreConnection
 			else
 			{
 				Sound.Error();
-				GlobalPopupManager.ShowMessagePopup(StringsManager.GetString("HART_ConnecttingFailed"), StringsManager.GetString("HART"), MessageBoxButtons.OK, MessageBoxIcon.Information);
+				if (obj.Device == null)
+					GlobalPopupManager.ShowMessagePopup(StringsManager.GetString("HART_ConnecttingFailed"), StringsManager.GetString("HART"), MessageBoxButtons.OK, MessageBoxIcon.Information);
 			}
 		}
 
