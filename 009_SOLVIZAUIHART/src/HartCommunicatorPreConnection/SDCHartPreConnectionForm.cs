@@ -517,8 +517,6 @@ namespace SOLVIZA.UI.HART.HartCommunicatorPreConnection
             //Connect Device
             if (!HartService.Entity.ConnectToHartDevice(ddDevice, false))
             {
-                GlobalPopupManager.ShowMessagePopup(StringsManager.GetString("HART_ConnecttingFailed"), StringsManager.GetString("HART"), MessageBoxButtons.OK, MessageBoxIcon.Information);
-
                 return New;
             }
             // A running scan is stopped once a device is connected.
