@@ -27,13 +27,14 @@ namespace SOLVIZA.UI.HART
                 {
                     case "ProcessForm":
                         string sOutValue = string.Empty;
-                        if (ProcessForm.ShowProcessForm(HartMenu.FindChildMenu("ProcessMenu", HartService.Entity.HART.OnlineHartDDDevice.Menu), false, out sOutValue) == System.Windows.Forms.DialogResult.OK)
+                        if (HartService.Entity.HART.OnlineHartDDDevice != null && ProcessForm.ShowProcessForm(HartMenu.FindChildMenu("ProcessMenu", HartService.Entity.HART.OnlineHartDDDevice.Menu), false, out sOutValue) == System.Windows.Forms.DialogResult.OK)
                         {
                             result = sOutValue;
                         }
                         break;
                     case "ServiceForm":
-                        ServiceForm.ShowServiceForm(HartMenu.FindChildMenu("ServiceMenu", HartService.Entity.HART.OnlineHartDDDevice.Menu), channel);
+                        if (HartService.Entity.HART.OnlineHartDDDevice != null)
+                            ServiceForm.ShowServiceForm(HartMenu.FindChildMenu("ServiceMenu", HartService.Entity.HART.OnlineHartDDDevice.Menu), channel);
                         break;
                     case "PollingForm":
                         using (HartPreConnectionForm dlgExporter = new HartPreConnectionForm())
@@ -42,7 +43,8 @@ namespace SOLVIZA.UI.HART
                         }
                         break;
                     case "ItemList":
-                        ItemList.ShowSetupForm(HartMenu.FindChildMenu("SetupMenu", HartService.Entity.HART.OnlineHartDDDevice.Menu));
+                        if (HartService.Entity.HART.OnlineHartDDDevice != null)
+                            ItemList.ShowSetupForm(HartMenu.FindChildMenu("SetupMenu", HartService.Entity.HART.OnlineHartDDDevice.Menu));
                         break;
                     case "SupplyConfig":
                         using (HartPreConnectionForm dlgExporter = new HartPreConnectionForm(true,true))
