@@ -120,7 +120,7 @@ namespace SOLVIZA.UI.HART
             //draw deviceType
             DrawText(g, deviceType, _MainFont, _MainHeaderBrush,
                new Rectangle(itemRect.Left + _MarginOfLineInfo + _MarginOfAddrAndType + _AddressWidth, itemRect.Top,
-               itemRect.Width / 2 - _MarginOfAddrAndType - _MarginOfLineInfo, itemRect.Height),
+               itemRect.Width / 2 - _MarginOfAddrAndType - _MarginOfLineInfo - _AddressWidth, itemRect.Height),
                Alignment.MiddleLeft);
 
             //draw manufacture
