@@ -69,6 +69,7 @@ namespace SOLVIZA.UI.HART
         protected override void OnClosed(EventArgs e)
         {
             HartService.Entity.AsyncWorker.ClearList();
+            base.OnClosed(e);
         }
 
         private void InitialForm(HartMenu menu)
@@ -357,8 +358,10 @@ namespace SOLVIZA.UI.HART
                 if(_HartNoResponse > 0)
                     HartService.Entity.TriggerOnNotifyDeviceOfflineEventHandler(((HartUniversalDevice)HartService.Entity.HART.OnlineHartDDDevice).DeviceType);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                _showSplashingPopupFlag = false;
+                LogHelper.WriteDebug(GetType(), " ParmItem_Click() err:" + ex.Message);
                 GlobalPopupManager.CloseSplashingPopup(_SetParamPopupID);
             }
 
@@ -519,9 +522,9 @@ namespace SOLVIZA.UI.HART
         private bool EditNumericParam(Param param, TextStyle style, float value, float lower, float upper)
         {
             // Parameter limits apply only when HasLimit is set and the bound is not NaN, rounded
-            // to 7 places; otherwise that side is open at Double.MinValue or Double.MaxValue.
-            using (NewNumericBox nbox = new NewNumericBox(param.HasLimit && !Double.IsNaN(param.Lower) ? Math.Round(param.Lower, 7) : Double.MinValue
-                                                , param.HasLimit && !Double.IsNaN(param.Upper) ? Math.Round(param.Upper, 7) : Double.MaxValue, 7))
+            // to 7 places; otherwise that side falls back to the lower or upper argument.
+            using (NewNumericBox nbox = new NewNumericBox(param.HasLimit && !Double.IsNaN(param.Lower) ? Math.Round(param.Lower, 7) : lower
+                                                , param.HasLimit && !Double.IsNaN(param.Upper) ? Math.Round(param.Upper, 7) : upper, 7))
             {
                 nbox.Style = style;
                 if (style == TextStyle.Float)
@@ -649,7 +652,7 @@ namespace SOLVIZA.UI.HART
             // without a dialog.
             if (propertyParam.Value.GetType() == typeof(byte))
             {
-                using (NewNumericBox nbox = new NewNumericBox(param.HasLimit ? param.Lower : -127, param.HasLimit ? param.Upper : 127, 7))
+                using (NewNumericBox nbox = new NewNumericBox(param.HasLimit ? param.Lower : 0, param.HasLimit ? param.Upper : 255, 7))
                 {
                     nbox.Style = TextStyle.Integer;
                     nbox.Value = Convert.ToDouble(propertyParam.Value);
