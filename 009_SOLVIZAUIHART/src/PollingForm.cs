@@ -96,6 +96,7 @@ namespace SOLVIZA.UI.HART
         private ucPageGrid<PollingItem> pageList = new ucPageGrid<PollingItem>();
         private Timer t = null;
         private int callBackCount = 0;
+        private bool connectSucceeded = false;
         #endregion
 
         #region 释放资源
@@ -383,7 +384,8 @@ namespace SOLVIZA.UI.HART
         {
             this.ConnectToDevice(obj.Device);
             // Setting DialogResult on the modal form closes it, and ShowBox returns OK.
-            this.DialogResult = DialogResult.OK;
+            if (this.connectSucceeded)
+                this.DialogResult = DialogResult.OK;
         }
 
         #region 操作函数
@@ -445,6 +447,7 @@ namespace SOLVIZA.UI.HART
         /// <param name="device">Hart设备</param>
         private void ConnectToDevice(HartUniversalDevice device)
         {
+            this.connectSucceeded = false;
             if (device == null || t != null)
                 return;
 
@@ -464,6 +467,7 @@ namespace SOLVIZA.UI.HART
             else
             {
                 //连接成功之后,停止搜索
+                this.connectSucceeded = true;
                 if (_IsSearchStarted)
                     SearchDevice(true);
                 GlobalPopupManager.ShowSplashingPopup(_ConnectingID, StringsManager.GetString(StringsManager.Keys.HART_Connectting), StringsManager.GetString(StringsManager.Keys.HART));
@@ -618,6 +622,25 @@ namespace SOLVIZA.UI.HART
             }
             catch
             {
+                try
+                {
+                    UIHelper.UIThreadInvoke(this, delegate
+                    {
+                        if (_IsSearchStarted)
+                        {
+                            if (pollingAddress == 0 && pollingAddress != this.endAddress)
+                            {
+                                for (byte i = 1; i <= this.endAddress; i++)
+                                    HartService.Entity.AsyncWorker.Add(new XAsyncCall(i, this.PollingHartDevcieCallBack, 1, retryTimes, null));
+                            }
+                            else if (pollingAddress == this.endAddress)
+                                SearchDevice(true);
+                        }
+                    }, delegate { });
+                }
+                catch
+                {
+                }
             }
         }
 
@@ -737,13 +760,15 @@ namespace SOLVIZA.UI.HART
         {
             // Any form still open is closed first, so at most one instance is polling.
             CloseBox();
-            entity = new PollingForm(startAddress, endAddress);
-            entity.delayTime = delayTime;
+            PollingForm form = new PollingForm(startAddress, endAddress);
+            entity = form;
+            form.delayTime = delayTime;
             // This blocks until the form closes. The instance is disposed and dropped here, so
             // entity is null again when this returns.
-            DialogResult result = entity.ShowDialog();
-            entity.Dispose();
-            entity = null;
+            DialogResult result = form.ShowDialog();
+            form.Dispose();
+            if (entity == form)
+                entity = null;
             return result;
         }
 
