@@ -332,9 +332,13 @@ namespace SOLVIZA.UI.HART
                     _HartNoResponse = 0;
                     callResult = XAsyncCallResult.OK;
                 }else if( PVError.ErrorCode == HartErrorCode.NoResponse && PercentOfRangeError.ErrorCode == HartErrorCode.NoResponse){
-                    HartService.Entity.TriggerOnNotifyDeviceOfflineEventHandler(HartService.Entity.HART.OnlineHartDDDevice.DeviceType);
-                    HartService.Entity.HART.ClearAllConnectedDevices();
-                    HartService.Entity.AsyncWorker.ClearList();
+                    _HartNoResponse++;
+                    if (_HartNoResponse >= 3)
+                    {
+                        HartService.Entity.TriggerOnNotifyDeviceOfflineEventHandler(HartService.Entity.HART.OnlineHartDDDevice.DeviceType);
+                        HartService.Entity.HART.ClearAllConnectedDevices();
+                        HartService.Entity.AsyncWorker.ClearList();
+                    }
                 }
                 UIHelper.UIThread(this, delegate()
                 {
