@@ -350,6 +350,7 @@ namespace SOLVIZA.UI.HART.Service
             }          
             else
             {
+                GlobalPopupManager.CloseSplashingPopup(_WritingPopupID);
                 GlobalPopupManager.ShowMessagePopup(StringsManager.GetString("HART_Param_Null"), StringsManager.GetString("HART"), MessageBoxButtons.OK, MessageBoxIcon.Information);
                 // Without a FixedCurrent write command no exit write is possible, so the form
                 // closes straight away with Cancel.
@@ -399,6 +400,10 @@ namespace SOLVIZA.UI.HART.Service
                         if (homeKeyPressed || GlobalPopupManager.ShowMessagePopup(StringsManager.GetString("HART_DA_ExitFailed"), StringsManager.GetString("HART"), MessageBoxButtons.YesNo, MessageBoxIcon.Information) == DialogResult.Yes)
                         {
                             DialogResult = DialogResult.Cancel;
+                        }
+                        else
+                        {
+                            _exitDAButtonClickFlag = false;
                         }
                     });
                 }
