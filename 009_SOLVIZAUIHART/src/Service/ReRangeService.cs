@@ -142,7 +142,7 @@ namespace SOLVIZA.UI.HART.Service
             {
                 this.RefModule = this._epmB;
             }
-            else
+            else if (this._epmDiff.IsOnline)
             {
                 this.RefModule = this._epmDiff;
             }
@@ -238,6 +238,11 @@ namespace SOLVIZA.UI.HART.Service
 
         private void SendButton_Tapped(object sender, EventArgs e)
         {
+            if (double.IsNaN(Value))
+            {
+                Sound.Error();
+                return;
+            }
             ProceedReRange(ucInputBox.Value);
         }
 
@@ -433,8 +438,17 @@ namespace SOLVIZA.UI.HART.Service
 
             Unit pvUnit;
             float URV, LRV;
-            if (!HartService.Entity.GetHartRange(out URV, out LRV, out pvUnit))
+            try
             {
+                if (!HartService.Entity.GetHartRange(out URV, out LRV, out pvUnit))
+                {
+                    readingSensorInfoException = new Exception(StringsManager.GetString("HART_Reading_SensorsInfo"));
+                    return result;
+                }
+            }
+            catch (Exception ex)
+            {
+                readingSensorInfoException = ex;
                 return result;
             }
 
@@ -748,7 +762,10 @@ namespace SOLVIZA.UI.HART.Service
             get
             {
                 double ret = double.NaN;
-                TextConverter.TryParse(this.ucInputBox.ValueText, out ret);
+                if (!TextConverter.TryParse(this.ucInputBox.ValueText, out ret))
+                {
+                    ret = double.NaN;
+                }
                 return ret;
             }
             set
