@@ -35,6 +35,10 @@ namespace SOLVIZA.UI.HART.Service
         /// </summary>
         EMHartChannel hartChannel = null;
         /// <summary>
+        /// The device that was online when this screen was built.
+        /// </summary>
+        private HartUniversalDevice trimDevice = null;
+        /// <summary>
         /// Display order of the grid. GetPageData slices it by page and OnItemClicked gets one of
         /// its entries, so positions here are positions on screen.
         /// </summary>
@@ -47,6 +51,7 @@ namespace SOLVIZA.UI.HART.Service
         {
             InitializeComponent();
             hartChannel = channel;
+            trimDevice = HartService.Entity.HART.OnlineHartDDDevice;
             ucTitleBar.Title = StringsManager.GetString(StringsManager.Keys.HART_Sensor_Trim);
 
             // Suspends layout while the grid is set up, so the many property assignments below do
@@ -191,9 +196,10 @@ namespace SOLVIZA.UI.HART.Service
         private void PageList_OnItemClicked(HartItemInfo obj)
         {
             HartUniversalDevice device = HartService.Entity.HART.OnlineHartDDDevice;
-            // With no online device, the click is dropped. The user is told to reconnect, and
+            // With no online device, or one other than this screen was built for, the click is
+            // dropped. The user is told to reconnect, and
             // polling and reading are started again; the chosen action is not retried afterwards.
-            if (device == null || !device.IdentifierInfo.IsEqual(HartService.Entity.HART.OnlineHartDDDevice.IdentifierInfo))
+            if (device == null || trimDevice == null || !device.IdentifierInfo.IsEqual(trimDevice.IdentifierInfo))
             {
                 Sound.Error();
                 GlobalPopupManager.ShowMessagePopup(StringsManager.GetString(StringsManager.Keys.SDC_Device_Reconnect_Message),
@@ -451,13 +457,14 @@ namespace SOLVIZA.UI.HART.Service
         }
 
         /// <summary>
-        /// Looks up only the SensorTrimRestore parameter; sender is never read. The entry is
+        /// Looks up the parameter named by sender when sender is a string, otherwise the
+        /// SensorTrimRestore parameter. The entry is
         /// silently skipped when the device lacks the parameter or the parameter has no write
         /// command.
         /// </summary>
         private void lstTrimReset_Click(object sender, EventArgs e)
         {
-            Param trimRestParam = HartService.Entity.HART.OnlineHartDDDevice.FindParam("SensorTrimRestore");
+            Param trimRestParam = HartService.Entity.HART.OnlineHartDDDevice.FindParam(sender as string ?? "SensorTrimRestore");
             if (trimRestParam != null && trimRestParam.WriteCommand != null)
             {
                 using (SensorTrimReset trimrst = new SensorTrimReset())
