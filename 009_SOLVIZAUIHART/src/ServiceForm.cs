@@ -109,8 +109,9 @@ namespace SOLVIZA.UI.HART
 
         private List<HartItemInfo> PageList_GetPageData(int pageIndex)
         {
-            int count = this.list.Count;
-            return this.list.GetRange(0, count <= 0 ? 0 : (count < this.liboxHartItems.ItemsPerPage ? count : this.liboxHartItems.ItemsPerPage));
+            int start = pageIndex * this.liboxHartItems.ItemsPerPage;
+            int count = this.list.Count - start;
+            return this.list.GetRange(count <= 0 ? 0 : start, count <= 0 ? 0 : (count < this.liboxHartItems.ItemsPerPage ? count : this.liboxHartItems.ItemsPerPage));
         }
 
         private void PageList_OnDrawItem(Graphics g, HartItemInfo obj, Rectangle itemRect, Font textFont, Brush textBrush)
