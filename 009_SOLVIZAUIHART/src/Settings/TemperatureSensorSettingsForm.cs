@@ -86,6 +86,7 @@ namespace SOLVIZA.UI.HART.Settings
             this.lblPageNo.TabIndex = 15;
             this.lblPageNo.TextImageRelationStyle = SOLVIZA.Windows.Forms.TextImageRelationStyle.Overlay;
             this.lblPageNo.Visible = false;
+            this.lblPageNo.Tapped += new System.EventHandler(this.lblPageNo_Tapped);
 
             // 
             // btnPagePre
@@ -97,6 +98,7 @@ namespace SOLVIZA.UI.HART.Settings
             this.btnPagePre.TextHeight = 50;
             this.btnPagePre.TransParent = true;
             this.btnPagePre.Visible = false;
+            this.btnPagePre.Tapped += new System.EventHandler(this.btnPagePre_Tapped);
 
             // 
             // ucPageIndicator
@@ -119,6 +121,7 @@ namespace SOLVIZA.UI.HART.Settings
             this.btnPageNext.TextHeight = 50;
             this.btnPageNext.TransParent = true;
             this.btnPageNext.Visible = false;
+            this.btnPageNext.Tapped += new System.EventHandler(this.btnPageNext_Tapped);
 
             // 
             // ucTitleBar1
@@ -430,8 +433,8 @@ namespace SOLVIZA.UI.HART.Settings
             pageList.RightMargin = 0;
             pageList.ColumnCount = 1;
             pageList.RowCount = 8;
-            // Starts from the unfiltered count. Later refreshes set TotalItemCount to ilist.Count.
-            pageList.TotalItemCount = list.Count;
+            // Starts from the filtered count, as later refreshes do.
+            pageList.TotalItemCount = ilist.Count;
             pageList.ItemBackgroundColor = ThemesManager.Theme.ListBackClr;
             pageList.ItemActiveBackgroundColor = ThemesManager.Theme.ButtonActivedBackClr;
             pageList.BackColor = ThemesManager.Theme.ListBackClr;
@@ -584,7 +587,12 @@ namespace SOLVIZA.UI.HART.Settings
                                             // param is not modified directly by SetValue.
                                             Param cloneParam = ss.param.Clone();
 
-                                            if (cloneParam.SetValue(nb.ValueF) != -1)
+                                            if (cloneParam.SetValue(nb.ValueF) == -1)
+                                            {
+                                                writeSensorSettingException = new ArgumentOutOfRangeException(cloneParam.Name);
+                                                SensorSettingWritten.Invoke(cloneParam);
+                                            }
+                                            else
                                             {
                                                 try
                                                 {
@@ -640,7 +648,12 @@ namespace SOLVIZA.UI.HART.Settings
                                         {
                                             writeSensorSettingException = null;
                                             Param cloneParam = ss.param.Clone();
-                                            if (cloneParam.SetValue((uint)nb.Value) != -1)
+                                            if (cloneParam.SetValue((uint)nb.Value) == -1)
+                                            {
+                                                writeSensorSettingException = new ArgumentOutOfRangeException(cloneParam.Name);
+                                                SensorSettingWritten.Invoke(cloneParam);
+                                            }
+                                            else
                                             {
                                                 try
                                                 {
@@ -805,7 +818,12 @@ namespace SOLVIZA.UI.HART.Settings
 
                                             // The chosen row index is turned back into the device
                                             // code before writing.
-                                            if (cloneParam.SetValue(iParams[rlf.SelectedIndex]) != -1)
+                                            if (cloneParam.SetValue(iParams[rlf.SelectedIndex]) == -1)
+                                            {
+                                                writeSensorSettingException = new ArgumentOutOfRangeException(cloneParam.Name);
+                                                SensorSettingWritten.Invoke(cloneParam);
+                                            }
+                                            else
                                             {
                                                 try
                                                 {
@@ -1190,8 +1208,15 @@ namespace SOLVIZA.UI.HART.Settings
         {
             if (param != null && param.ReadCommand != null)
             {
-                HartError newError = HartHelper.HART.OnlineHartDDDevice.SendCommand(param.ReadCommand, null);
-                if (newError.IsNoError && param.IsGood)
+                HartError newError = null;
+                try
+                {
+                    newError = HartHelper.HART.OnlineHartDDDevice.SendCommand(param.ReadCommand, null);
+                }
+                catch (HartException)
+                {
+                }
+                if (newError != null && newError.IsNoError && param.IsGood)
                 {
                     _HartNoResponse = 0;
                     if (param.Name.Equals("SensorType01", StringComparison.OrdinalIgnoreCase))
