@@ -190,6 +190,8 @@ namespace SOLVIZA.Documenting.Base
         {
             foreach (Dictionary<int, TResultContactPoint> dict in List)
             {
+                if (dict == null)
+                    continue;
                 foreach (TResultContactPoint point in dict.Values)
                 {
                     if (point != null)
@@ -208,7 +210,7 @@ namespace SOLVIZA.Documenting.Base
             int count = Count;
             if (count == 0)
                 return null;
-            List<DITResultContactPoint> list = new List<DITResultContactPoint>(_List.Sum(l => l.Count));
+            List<DITResultContactPoint> list = new List<DITResultContactPoint>(_List.Sum(l => l == null ? 0 : l.Count));
             foreach (Dictionary<int, TResultContactPoint> dict in _List)
             {
                 if (dict != null)
