@@ -269,11 +269,11 @@ namespace SOLVIZA.Documenting.DataAccess
         internal static void ResetResultCountSearchKey()
         {
             // Rebuilds searchKey from name, sn, note, owner and location, joined by four spaces;
-            // model is not part of it. In SQLite, || gives NULL if any operand is NULL, so one
-            // empty column makes the whole key NULL, and LIKE never matches NULL. Only these two
+            // model is not part of it. In SQLite, || gives NULL if any operand is NULL, so each
+            // column is read through ifnull as empty text, since LIKE never matches NULL. Only these two
             // columns change; binaryData is not rewritten. The table name is written out here and
             // must stay equal to tableName.
-            string cmdText = "update instrumentTable set resultCount=0,searchKey=name||'    '||sn||'    '||note||'    '||owner||'    '||location";
+            string cmdText = "update instrumentTable set resultCount=0,searchKey=ifnull(name,'')||'    '||ifnull(sn,'')||'    '||ifnull(note,'')||'    '||ifnull(owner,'')||'    '||ifnull(location,'')";
             SQLiteHelper.Execute(TSQLiteHelper.Connection, cmdText);
         }
 
@@ -430,6 +430,8 @@ namespace SOLVIZA.Documenting.DataAccess
 
             // Newest inserted rows come first, because rowid grows with each insert. offset and
             // count page through that order.
+            if (isFirstCondition)
+                condition.Append("1=1");
             condition.AppendFormat(" order by rowid desc limit {0} offset {1}", count, offset);
 
             DataSet ds = SQLiteHelper.ExecuteDataSet(TSQLiteHelper.Connection, condition.ToString(), null);
@@ -546,7 +548,8 @@ namespace SOLVIZA.Documenting.DataAccess
                 condition.AppendFormat("updateTime > '{0}'", time.ToString("yyyy-MM-dd"));
             }
 
-
+            if (isFirstCondition)
+                condition.Append("1=1");
 
             DataSet ds = SQLiteHelper.ExecuteDataSet(TSQLiteHelper.Connection, condition.ToString(), null);
             return ds.Tables[0].Rows.Count;
