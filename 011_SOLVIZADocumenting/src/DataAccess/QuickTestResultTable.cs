@@ -132,6 +132,8 @@ namespace SOLVIZA.Documenting.DataAccess
                             }
                             catch (Exception)
                             {
+                                binaryData.Dispose();
+                                throw;
                             }
                         }
                         // The stream is closed after the deserialise attempt, whether it produced
