@@ -519,11 +519,26 @@ namespace SOLVIZA.Documenting.DataAccess
                 builder.Append("'");
             }
 
-            // With LatestCount set, results are ordered by time and the page size is min(count,
-            // LatestCount). For example, count 50 and LatestCount 20 give 20 rows. Without it, no
+            if (condication.TaskID != Guid.Empty)
+            {
+                if (isAddWhere == false)
+                {
+                    builder.Append(" where ");
+                    isAddWhere = true;
+                }
+                else
+                    builder.Append(" and ");
+
+                builder.Append("resultTable.taskID = '");
+                builder.Append(condication.TaskID.ToString());
+                builder.Append("'");
+            }
+
+            // With LatestCount set, results are ordered by time, newest first, and the page size is
+            // min(count, LatestCount - offset). For example, count 50 and LatestCount 20 give 20 rows. Without it, no
             // order is requested, so row order is whatever SQLite returns.
             if (condication.LatestCount > 0)
-                builder.Append(" order by executeTime limit '" + Math.Min(count, condication.LatestCount).ToString() + "' offset '" + offset.ToString() + "'");
+                builder.Append(" order by executeTime desc limit '" + Math.Max(0, Math.Min(count, condication.LatestCount - offset)).ToString() + "' offset '" + offset.ToString() + "'");
             else
                 builder.Append(" limit '" + count.ToString() + "' offset '" + offset.ToString() + "'");
 
