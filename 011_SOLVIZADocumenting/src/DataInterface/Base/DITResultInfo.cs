@@ -72,7 +72,7 @@ namespace SOLVIZA.Documenting.DataInterface.Base
             set { _executeDateTime = value; }
         }
 
-        [ProtoMember(7)]
+        [ProtoMember(7, IsRequired = true)]
         public Double Temperature
         {
             get { return _Temperature; }
@@ -87,7 +87,7 @@ namespace SOLVIZA.Documenting.DataInterface.Base
             set { _tempUnitID = value; }
         }
 
-        [ProtoMember(9)]
+        [ProtoMember(9, IsRequired = true)]
         public Double Humidity
         {
             get { return _Humidity; }
