@@ -9,7 +9,7 @@ namespace SOLVIZA.Documenting.DataInterface.Base
     /// Header of one result: id, owning instrument, pass flag, result type, operator, time, note
     /// and category. Tags 1 to 8 identify stored fields, so they must not be renumbered.
     /// </summary>
-    [ProtoContract]
+    [ProtoContract(SkipConstructor = true)]
     public class DITRsultInfoHeader
     {
         public DITRsultInfoHeader(Guid id, Guid instrumentID, bool isPassed, ResultType resultType, string executePerson, DateTime executeTime, string note,InstrumentCategory category)
