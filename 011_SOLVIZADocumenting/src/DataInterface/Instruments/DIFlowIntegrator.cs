@@ -99,8 +99,8 @@ namespace SOLVIZA.Documenting.DataInterface.Instruments
             Category = category;
             // The upper range value is flow / k capped at 99999. Flow 5000 with k 2 gives 2500,
             // and flow 500000 with k 2 gives 99999. A k of 0 with positive flow gives infinity,
-            // which caps to 99999, while 0 / 0 gives NaN, which Math.Min passes through.
-            InputRange = new DITRange("", 3, 0, Math.Min(99999, flow / k), 0, 99999, (DIUnit)ElectricUnit.Hz, "");
+            // which caps to 99999, while 0 / 0 gives NaN, which is taken as 0.
+            InputRange = new DITRange("", 3, 0, double.IsNaN(flow / k) ? 0 : Math.Min(99999, flow / k), 0, 99999, (DIUnit)ElectricUnit.Hz, "");
 
             // The output range is always 0 to 99999 with 6 digits, in the flow unit.
             OutputRange = new DITRange("", 6, 0, 99999, 0, 99999, (DIUnit)flowUnit, "");
@@ -136,7 +136,7 @@ namespace SOLVIZA.Documenting.DataInterface.Instruments
             Model = instrument.Model;
             CreationFlag = instrument.CreationFlag;
             Category = instrument.InstrumentCategory;
-            InputRange = new DITRange("", 3, 0, Math.Min(99999, instrument.TotalFlow / instrument.KParam), 0, 99999, (DIUnit)XmasCE.Application.Core.ElectricUnit.Hz, "");
+            InputRange = new DITRange("", 3, 0, double.IsNaN(instrument.TotalFlow / instrument.KParam) ? 0 : Math.Min(99999, instrument.TotalFlow / instrument.KParam), 0, 99999, (DIUnit)XmasCE.Application.Core.ElectricUnit.Hz, "");
             OutputRange = new DITRange("", 6, 0, 99999, 0, 99999, (DIUnit)instrument.FlowUnit, "");
             XferFunction = (DIXferFunction)instrument.XferFunction;
             // These casts rely on the record types' conversion operators. For TError a null
