@@ -73,7 +73,7 @@ namespace SOLVIZA.Documenting.DataInterface.QuickTest
         /// The setters are protected, so outside code cannot change the ambient conditions; the
         /// conversion constructor and protobuf-net set them.
         /// </summary>
-        [ProtoMember(5)]
+        [ProtoMember(5, IsRequired = true)]
         public double Temperature
         {
             get { return _Temperature; }
@@ -87,7 +87,7 @@ namespace SOLVIZA.Documenting.DataInterface.QuickTest
             protected set { _TemperatureUnit = value; }
         }
 
-        [ProtoMember(7)]
+        [ProtoMember(7, IsRequired = true)]
         public double Humidity
         {
             get { return _Humidity; }
