@@ -44,13 +44,13 @@ namespace SOLVIZA.Documenting.Error
         }
 
         /// <summary>
-        /// The band scales with the reading, and span does not enter. Accuracy.Value is multiplied
-        /// as it stands, so 0.01 with an ideal value of -50 gives -0.5 and +0.5. An ideal value of
+        /// The band scales with the reading, and span does not enter. Accuracy.Value is a percent,
+        /// so 1 with an ideal value of -50 gives -0.5 and +0.5. An ideal value of
         /// zero gives a band of zero width.
         /// </summary>
         public override void GetAbsoluteTolerance(double span, double idealValue, out double toleranceLower, out double toleranceUpper)
         {
-            double absoluteTolerance = Accuracy.Value * Math.Abs(idealValue);
+            double absoluteTolerance = Accuracy.Value / 100.0 * Math.Abs(idealValue);
             toleranceLower = -absoluteTolerance;
             toleranceUpper = absoluteTolerance;
         }
