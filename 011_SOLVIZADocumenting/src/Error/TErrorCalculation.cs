@@ -530,7 +530,7 @@ namespace SOLVIZA.Documenting.Error
                 {
                     TValue tempError = point.GetTappedDisplacement();
                     //如果获取到的误差，则作出如下判断
-                    if (rstError.IsIllegalValue)
+                    if (rstError == null || rstError.IsIllegalValue)
                         rstError = tempError;
                     else
                     {
@@ -613,9 +613,9 @@ namespace SOLVIZA.Documenting.Error
                         double downOutputValue = ((double)downPoint.OutputSecondValue + ratio * ((double)downPoint.SetValue - (double)downPoint.InputValue));
                         //获取误差
                         double tempErr = downOutputValue - upOutputValue;
-                        // The pair difference is turned into a percent of the input span. This
+                        // The pair difference is turned into a percent of the output span. This
                         // percentage is what is compared, and later stored.
-                        double tempErrPercent = tempErr / (double)device.InputRange.Span * 100;
+                        double tempErrPercent = tempErr / (double)device.OutputRange.Span * 100;
                         //如果误差绝对值较大
                         if (Math.Abs(errValue) <= Math.Abs(tempErrPercent))
                         {
