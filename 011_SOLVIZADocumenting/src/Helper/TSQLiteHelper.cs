@@ -251,10 +251,10 @@ namespace SOLVIZA.Documenting.Helper
             List<string> commamds = new List<string>();
             foreach (string column in columns)
             {
-                // The index is named idx_ plus the column name, so "taskID" gives idx_taskID.
-                // SQLite index names are shared across the whole database, so the same column name
-                // on a second table hits IF NOT EXISTS and gets no index of its own.
-                string command = string.Format("Create Index if not exists idx_{0} on {1}({0})", column, tableName);
+                // The index is named idx_ plus the table and column names, so "taskID" on resultTable
+                // gives idx_resultTable_taskID. SQLite index names are shared across the whole
+                // database, so the table name keeps indexes on different tables apart.
+                string command = string.Format("Create Index if not exists idx_{1}_{0} on {1}({0})", column, tableName);
                 commamds.Add(command);
             }
             ExcuteCommand(commamds);
@@ -446,7 +446,8 @@ namespace SOLVIZA.Documenting.Helper
         {
             using (SQLiteTransaction transAction = connection.BeginTransaction())
             {
-                SQLiteCommand cmd = new SQLiteCommand(connection);
+                using (SQLiteCommand cmd = new SQLiteCommand(connection))
+                {
                 cmd.Transaction = transAction;
                 try
                 {
@@ -471,6 +472,7 @@ namespace SOLVIZA.Documenting.Helper
                     // 0 can mean either a failure or no rows affected.
                     transAction.Rollback();
                     return 0;
+                }
                 }
             }
         }
