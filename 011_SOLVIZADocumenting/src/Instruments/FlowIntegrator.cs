@@ -79,8 +79,8 @@ namespace SOLVIZA.Documenting.Instruments
         }
 
         /// <summary>
-        /// Takes the ranges as given and builds the transfer function from the input range on both
-        /// sides. Edit and loading from storage later replace both ranges with derived ones.
+        /// Takes the ranges as given and builds the transfer function from the output and input
+        /// ranges. Edit and loading from storage later replace both ranges with derived ones.
         /// </summary>
         public FlowIntegrator(String name, String sn, String note,
                               String owner, String location, String model, CreationFlag creationFlag,
@@ -88,7 +88,7 @@ namespace SOLVIZA.Documenting.Instruments
                               int resultCount, TaskFuzzySearchKey searchKey, int decimalNum,
                               TextualUnit flowUnit, ElectricUnit frequencyUnit, double frequency, double volt, double k, double flow, double errorP)
             : base(name, sn, note, owner, location, model, creationFlag, input, output,
-            new TStandardXferFunction(XferFunType.LINEAR, input, input), error, testInfo, groupID, resultCount, searchKey, decimalNum)
+            new TStandardXferFunction(XferFunType.LINEAR, output, input), error, testInfo, groupID, resultCount, searchKey, decimalNum)
         {
             FlowUnit = flowUnit;
 
