@@ -343,6 +343,7 @@ namespace SOLVIZA.Documenting.Instruments
             this._wire = wire;
 
             this.CJCType = cjcType;
+            this.InnerCJCEnable = innerCjc;
             this.CJCSensorName = cjcSensorName;
             this.CJCSensorSN = cjcSensorSN;
             // The fixed value is kept only for fixed-value compensation. Other types leave
@@ -366,6 +367,7 @@ namespace SOLVIZA.Documenting.Instruments
             this._wire = device._wire;
 
             this.CJCType = device.CJCType;
+            this.InnerCJCEnable = device.InnerCJCEnable;
             this.CJCSensorName = device.CJCSensorName;
             this.CJCSensorSN = device.CJCSensorSN;
             if (this.CJCType == CJCType.FixedValue)
@@ -390,6 +392,7 @@ namespace SOLVIZA.Documenting.Instruments
                 this.TSensorName = srcInstr.TSensorName;
                 this.TSensorSN = srcInstr.TSensorSN;
                 this.CJCType = srcInstr.CJCType;
+                this.InnerCJCEnable = srcInstr.InnerCJCEnable;
                 this.Wire = srcInstr.Wire;
                 this.CJCSensorName = srcInstr.CJCSensorName;
                 this.CJCSensorSN = srcInstr.CJCSensorSN;
