@@ -46,6 +46,14 @@ namespace SOLVIZA.Module.Fieldbus
 		private UInt32 m_unFirmwareVersion;
 
 		/// <summary>
+		/// Liefert den Index des Programmcodes.
+		/// </summary>
+		public UInt32 FirmwareVersion
+		{
+			get { return m_unFirmwareVersion; }
+		}
+
+		/// <summary>
 		/// Versionsbeschreibung des Programmcodes
 		/// </summary>
 		[MarshalAs(UnmanagedType.ByValArray, SizeConst=64)]
