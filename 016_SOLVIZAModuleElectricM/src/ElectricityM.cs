@@ -534,6 +534,7 @@ namespace SOLVIZA.Module.ElectricM
 
                 if (!PowerOn())
                     Entity.ModuleStatus = ModuleStatus.PowerOff;
+                CommClient.Client.BaudRate = DefaultBaudRate;
 
                 Thread.Sleep(1000);
 
@@ -728,12 +729,13 @@ namespace SOLVIZA.Module.ElectricM
                     if (type == FunctionType.Current && CurrentChannel != null && CurrentChannel.FunctionType == FunctionType.HARTCurrent)
                         type = FunctionType.HARTCurrent;
 
-                    ElectricMChannel channel = ChannelDic[type];
-                    channel.SetProcessValues(new double[] { 
-                        this.LiveData.MeasureRawValue,
-                        this.LiveData.MeasureValue,
-                        this.LiveData.FrequencyDutyCycle
-                    });
+                    ElectricMChannel channel;
+                    if (ChannelDic.TryGetValue(type, out channel))
+                        channel.SetProcessValues(new double[] { 
+                            this.LiveData.MeasureRawValue,
+                            this.LiveData.MeasureValue,
+                            this.LiveData.FrequencyDutyCycle
+                        });
                 }
                 else
                     dropCounter++;
