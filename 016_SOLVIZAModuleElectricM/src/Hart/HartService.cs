@@ -998,6 +998,7 @@ namespace SOLVIZA.Module.ElectricM.Hart
 					RegisterParamsEvent(false);
 					DeviceConnectedPublished(HART.OnlineDevice, false);
                     HART.ClearAllConnectedDevices();
+                    _HartNoResponseCount = 0;
                     StartToPollDevice();
                 }
             }
@@ -1753,6 +1754,8 @@ namespace SOLVIZA.Module.ElectricM.Hart
                     uint threadId = (uint)sdcThread.ManagedThreadId;
                     IntPtr threadHandle = Native.OpenThread(0x1F03FF, false, threadId);
                     Native.CeSetThreadAffinity(threadHandle, 1u);
+                    if (threadHandle != IntPtr.Zero)
+                        Native.CloseHandle(threadHandle);
                 }
 
                 Thread.Sleep(10);
