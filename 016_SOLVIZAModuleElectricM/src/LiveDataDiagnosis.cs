@@ -162,9 +162,9 @@ namespace SOLVIZA.Module.ElectricM
             const int diagnosisCount = 8;
             const int floatCount = 4;
             _diagnosisBytes = new byte[diagnosisCount];
-            // Requires strictly more than startIndex + 24 bytes. Example: startIndex 3 needs at
-            // least 28 bytes although only 24 are read.
-            if (bytes != null && bytes.Length > startIndex + diagnosisCount + floatCount * 4)
+            // Requires at least startIndex + 24 bytes. Example: startIndex 3 needs at
+            // least 27 bytes, of which 24 are read.
+            if (bytes != null && bytes.Length >= startIndex + diagnosisCount + floatCount * 4)
             {
                 for (int i = 0, j = startIndex; i >= 0 && i < diagnosisCount; i++, j++)
                 {
