@@ -266,7 +266,7 @@ namespace SOLVIZA.Module.ElectricS.Channels
 
                 _ampType = (ESWaveShapeAmplitudeType)int.Parse(Profile.GetValue(Frequency, "AmpType", "0"));
 
-                _dutyCycle = double.Parse(Profile.GetValue(Frequency, "DutyCycle", "0.5"));
+                _dutyCycle = double.Parse(Profile.GetValue(Frequency, "DutyCycle", "50"));
                 // ESV and ES15V default to the volt unit id, and ES150mV defaults to the millivolt
                 // id.
                 ESChannelProfile.unitID = int.Parse(Profile.GetValue(ESV, "unit", ElectricUnit.V.Id.ToString()));
