@@ -58,7 +58,7 @@ namespace SOLVIZA.Module.ElectricS.Channels
         {
             get
             {
-                return new ESVUnitConfig(Units.GetUnitById(ESChannelProfile.ESVUnitID));
+                return new ESVUnitConfig(Units.GetUnitById(ESChannelProfile.ES150mVUnitID));
             }
         }
 
