@@ -122,6 +122,7 @@ namespace SOLVIZA.Module.ElectricS.Channels
                 {
                     //for support ES2 
                     byte currentFunctionCode = ItemCode;
+                    bool currentIsRisingEdge = IsRisingEdge;
                     if (isES2)
                     {
                         // Wave shapes other than Rectangle and Triangle leave ItemCode unchanged.
@@ -141,6 +142,7 @@ namespace SOLVIZA.Module.ElectricS.Channels
                     if (!result)
                     {
                         ItemCode = currentFunctionCode;
+                        IsRisingEdge = currentIsRisingEdge;
                     }
                     else
                     {
