@@ -19,6 +19,8 @@ namespace SOLVIZA.Module.ElectricS.Channels
         /// </summary>
         static Dictionary<Unit, bool> unitDic = new Dictionary<Unit, bool> { { ElectricUnit.V, true }, { ElectricUnit.mV, true } };
 
+        private bool skipUnitSave;
+
         public override Dictionary<XmasCE.Application.Core.Unit, bool> UnitOptions
         {
             get
@@ -69,10 +71,10 @@ namespace SOLVIZA.Module.ElectricS.Channels
             if (config == this.CurrentConfig)
                 return true;
 
-            // Any ESVUnitConfig is applied with noSave set. Other config types return false.
+            // Any ESVUnitConfig is applied and its unit saved. Other config types return false.
             if (config != null && config is ESVUnitConfig)
             {
-                OnConfigChanged(config, true);
+                OnConfigChanged(config, false);
                 result = true;
             }
 
@@ -83,7 +85,15 @@ namespace SOLVIZA.Module.ElectricS.Channels
         {
             // The unit changes before the base handler runs, so the base handler sees the new
             // unit.
-            SetUnit((newConfig as ESVUnitConfig).Unit);
+            skipUnitSave = noSave;
+            try
+            {
+                SetUnit((newConfig as ESVUnitConfig).Unit);
+            }
+            finally
+            {
+                skipUnitSave = false;
+            }
             base.OnConfigChanged(newConfig, noSave);
         }
 
@@ -108,9 +118,10 @@ namespace SOLVIZA.Module.ElectricS.Channels
                         TVar.SetUnit(FilterVar, Range.Unit, Range.Digits, Range.Decimals);
                         TVar.SetUnit(TaredVar, Range.Unit, Range.Digits, Range.Decimals);
                         TVar.SetUnit(ScaledVar, Range.Unit, Range.Digits, Range.Decimals);
-                        // Saved only after the ranges and variables are reformatted. The change
-                        // event is raised last.
-                        ESChannelProfile.ESVUnitID = targetUnit.Id;
+                        // Saved, unless a config is applied with noSave, only after the ranges and
+                        // variables are reformatted. The change event is raised last.
+                        if (!skipUnitSave)
+                            ESChannelProfile.ESVUnitID = targetUnit.Id;
                         TriggerOnChannelUnitChanged(targetUnit);
 
                         return true;
