@@ -315,6 +315,7 @@ namespace SOLVIZA.Module.ElectricS
                 Thread.Sleep(100);
                 if (!PowerOn())
                     Entity.ModuleStatus = ModuleStatus.Sleeping;
+                CommClient.Client.BaudRate = DefaultBaudRate;
                 Thread.Sleep(1000);
 
                 bool IsCommOK = false;
@@ -716,7 +717,7 @@ namespace SOLVIZA.Module.ElectricS
                 return new CalibrationItemInfo(ChannelDic[type], ChannelDic[type].ItemCode, "(0~15)V", ElectricUnit.V, 1, new double[] { 0.1, 7.5, 15 }, new double[] { 0.05, 6.5, 10 }, new double[] { 1, 8.5, 15 });
             
             if (type == FunctionType.ElectricS_HugeSpanVoltage)
-                return new CalibrationItemInfo(ChannelDic[type], ChannelDic[type].ItemCode, "(-15~15)V", ElectricUnit.V, 1, new double[] { -15, 0, 15 }, new double[] { -16, -1, 14 }, new double[] { 14, 1, 16 });
+                return new CalibrationItemInfo(ChannelDic[type], ChannelDic[type].ItemCode, "(-15~15)V", ElectricUnit.V, 1, new double[] { -15, 0, 15 }, new double[] { -16, -1, 14 }, new double[] { -14, 1, 16 });
             if (type == FunctionType.ElectricS_SmallSpanVoltage)
                 return new CalibrationItemInfo(ChannelDic[type], ChannelDic[type].ItemCode, "(-1.5~1.5)V", ElectricUnit.V, 1, new double[] { -1.5, 0, 1.5 }, new double[] { -1.6, -0.1, 1.4 }, new double[] { -1.4, 0.1, 1.6 });
             if (type == FunctionType.ElectricS_MillVoltage)
