@@ -53,9 +53,9 @@ namespace SOLVIZA.Module.ElectricS
             int floatByteLen = 4;
 
             _diagnosisBytes = new byte[DiagnosisLen];
-            // With startIndex 0, the buffer must be longer than 24 bytes. Otherwise the flags stay
+            // With startIndex 0, the buffer must hold at least 24 bytes. Otherwise the flags stay
             // zero and the readings stay NaN.
-            if (bytes != null && bytes.Length > (startIndex + DiagnosisLen + 4 * floatByteLen))
+            if (bytes != null && bytes.Length >= (startIndex + DiagnosisLen + 4 * floatByteLen))
             {
                 for (int i = 0, sourceIndex = startIndex; i >= 0 && i < DiagnosisLen; i++, sourceIndex++)
                     _diagnosisBytes[i] = bytes[sourceIndex];
