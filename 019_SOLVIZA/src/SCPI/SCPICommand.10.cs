@@ -442,6 +442,12 @@ namespace SOLVIZA.SCPI
 
         private static bool QueryDiskFreeSize(CommandInfo commandInfo)
         {
+            if (commandInfo.ParamInfo[0].Value.Length < 2)
+            {
+                AddMessageToErrorQueue(CustomError.InvalidPath, commandInfo);
+                return false;
+            }
+
             string rootPath = commandInfo.ParamInfo[0].Value.Substring(1,
                 commandInfo.ParamInfo[0].Value.Length - 2);
 
@@ -564,9 +570,18 @@ namespace SOLVIZA.SCPI
 
                 FileMode fileMode = commandInfo.ParamInfo[2].Value == "APPend" ?
                                     FileMode.Append : FileMode.Truncate;
+                byte[] stuff;
+                try
+                {
+                    stuff = Convert.FromBase64String(data);
+                }
+                catch (FormatException)
+                {
+                    AddMessageToErrorQueue(CustomError.ParameterOutOfRange, commandInfo);
+                    return false;
+                }
                 using (FileStream fs = new FileStream(path, fileMode, FileAccess.Write))
                 {
-                    byte[] stuff = Convert.FromBase64String(data);
                     fs.Write(stuff, 0, stuff.Length);
                 }
 
