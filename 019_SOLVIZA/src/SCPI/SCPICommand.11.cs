@@ -294,13 +294,13 @@ namespace SOLVIZA.SCPI
         /// <returns></returns>
         private static bool QueryHartDeviceProcessValue(CommandInfo commandInfo)
         {
-            if (!HartOperationEnabled(commandInfo))
+            if (!IsInHartChannel(commandInfo))
             {
                 return false;
             }
 
             HartProcessItem proccesitem = HartProcessItem.PV;
-            // PV unit is the default, and it stays in effect when no parameter is given.
+            // PV unit is the default. With no parameter, the selected process item's unit is used.
             Unit unit = HartService.Entity.PVUnit;
             if (commandInfo.ParamInfo != null && commandInfo.ParamInfo.Length > 0)
             {
@@ -366,6 +366,25 @@ namespace SOLVIZA.SCPI
             else
             {
                 proccesitem = HartService.Entity.ProccessItem;
+                switch (proccesitem)
+                {
+                    case HartProcessItem.PVAO:
+                    case HartProcessItem.LoopCurrent:
+                        unit = ElectricUnit.mA;
+                        break;
+                    case HartProcessItem.SV:
+                        unit = HartService.Entity.SVUnit;
+                        break;
+                    case HartProcessItem.TV:
+                        unit = HartService.Entity.TVUnit;
+                        break;
+                    case HartProcessItem.FV:
+                        unit = HartService.Entity.FVUnit;
+                        break;
+                    case HartProcessItem.PercentOfRange:
+                        unit = new TextualUnit("%");
+                        break;
+                }
             }
 
             if (proccesitem == HartProcessItem.LoopCurrent)
