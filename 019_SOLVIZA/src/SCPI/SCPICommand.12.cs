@@ -619,8 +619,10 @@ namespace SOLVIZA.SCPI
             }
             catch (Exception)
             {
+                AddMessageToErrorQueue(CustomError.Execution_Error, commandInfo);
+                return false;
             }
-            // This is always true, even when the setup above throws.
+            // This is true once the extraction thread has been started.
             bool result = true;
             return result;
         }
