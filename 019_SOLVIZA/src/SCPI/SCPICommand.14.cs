@@ -252,9 +252,14 @@ namespace SOLVIZA.SCPI
 							// TCAdapter need nothing beyond index 3.
 							if (commandInfo.ParamInfo.Length >= 4)
 							{
-								// Casting an int to an enum is not range-checked, so any integer
-								// becomes a CJCType value here.
+								// Casting an int to an enum is not range-checked, so the value is
+								// checked against the defined CJCType values here.
 								cjcType = (CJCType)int.Parse(commandInfo.ParamInfo[3].Value);
+								if (!Enum.IsDefined(typeof(CJCType), cjcType))
+								{
+									AddMessageToErrorQueue(ExecutionError.InvalidParameter, commandInfo);
+									return false;
+								}
 								//固定值
 								if (cjcType == CJCType.Fixed && !string.IsNullOrEmpty(commandInfo.ParamInfo[4].Value))
 								{
