@@ -517,6 +517,8 @@ namespace SOLVIZA.SCPI
                             // The background worker is paused for the direct IPC read and
                             // restarted after both the success and the failure branches below.
                             FieldbusService.Entity.AsyncWorker.PauseThread();
+                            try
+                            {
                             string value = string.Empty;
                             short result = FieldbusIpcApi.GetParamValue(FieldbusService.fieldbusType, deviceAddress, name, ref value);
                             if (result == 0 && !string.IsNullOrEmpty(value))
@@ -595,7 +597,11 @@ namespace SOLVIZA.SCPI
                                     FieldbusIpcApi.ClearDevice(deviceAddress);
                                 }
                             }
-                            FieldbusService.Entity.AsyncWorker.RestartThread();
+                            }
+                            finally
+                            {
+                                FieldbusService.Entity.AsyncWorker.RestartThread();
+                            }
                         }
                     }
                     else
@@ -751,7 +757,7 @@ namespace SOLVIZA.SCPI
                         entity = FieldbusService.Entity.dictOnlineDevice[deviceAddress];
                     }
                 }
-                if (entity != null && entity.processMenu != null)
+                if (entity != null && entity.processMenu != null && entity.setupMenu != null)
                 {
                     // If no block name matches, the reply is empty rather than "0". Blocks sharing
                     // a name are appended one after another.
