@@ -445,9 +445,9 @@ namespace SOLVIZA.SCPI
                 return result;
             }
 
-            Byte oldPDTagAddr = Byte.Parse(commandInfo.ParamInfo[0].Value);
+            Byte oldPDTagAddr;
             FieldbusDevice device = null;
-            if (FieldbusService.Entity.dictOnlineDevice.ContainsKey(oldPDTagAddr))
+            if (Byte.TryParse(commandInfo.ParamInfo[0].Value, out oldPDTagAddr) && FieldbusService.Entity.dictOnlineDevice.ContainsKey(oldPDTagAddr))
             {
                 device = FieldbusService.Entity.dictOnlineDevice[oldPDTagAddr];
             }
@@ -458,10 +458,10 @@ namespace SOLVIZA.SCPI
                 return result;
             }
 
-            Byte newPDTagAddr = Byte.Parse(commandInfo.ParamInfo[1].Value);
+            Byte newPDTagAddr;
             // New address must lie in 17..247. Outside that range the reply is -3 and nothing is
             // sent to the device.
-            if (newPDTagAddr > 247 || newPDTagAddr < 17)
+            if (!Byte.TryParse(commandInfo.ParamInfo[1].Value, out newPDTagAddr) || newPDTagAddr > 247 || newPDTagAddr < 17)
             {
                 AddMessageToErrorQueue(ExecutionError.FIELDBUS_PARAM_ERROR, commandInfo);
                 ScpiListener.Entity.WriteToOutBuffer("-3");
@@ -484,8 +484,11 @@ namespace SOLVIZA.SCPI
             System.Array.Copy(tempArray, 0, newDeviceAddrBytes, 1, tempArray.Length < newDeviceAddrBytes[0] ? tempArray.Length : newDeviceAddrBytes[0]);
 
             FieldbusService.Entity.AsyncWorker.PauseThread();
+            Int16 resultReturn;
+            try
+            {
             FieldbusService.Entity.TriggerOnNotifyDeviceStatusEvet("SetFFDeviceAddrTag ...");
-            Int16 resultReturn = FieldbusIpcApi.SetFFDeviceAddrTag(oldPDTagAddr, newPDTagAddr, newDeviceAddrBytes);
+            resultReturn = FieldbusIpcApi.SetFFDeviceAddrTag(oldPDTagAddr, newPDTagAddr, newDeviceAddrBytes);
             if (0 == resultReturn)
             {
                 // Renaming the connected device ends the connection, so every connected device is
@@ -502,6 +505,10 @@ namespace SOLVIZA.SCPI
                 }
                 FieldbusService.Entity.TriggerOnNotifyDeviceStatusEvet("HART_ManuSearch_Info");
                 result = true;
+            }
+            }
+            finally
+            {
                 FieldbusService.Entity.AsyncWorker.RestartThread();
             }
             ScpiListener.Entity.WriteToOutBuffer(resultReturn.ToString());
@@ -611,7 +618,7 @@ namespace SOLVIZA.SCPI
                         String StrTag = null;
                         for (Byte i = 0; i < cnt; i++)
                         {
-                            if (0 == FieldbusIpcApi.GetFFDeviceIdTag(addList[i], ref TagStr, ref StrTag))
+                            if (addList[i] >= TA_Address_start && addList[i] <= TA_Address_end && 0 == FieldbusIpcApi.GetFFDeviceIdTag(addList[i], ref TagStr, ref StrTag))
                             {
                                 // The first 6 hex characters of the id give the manufacturer id
                                 // and the next 4 give the device type. A tag that is too short or
@@ -762,6 +769,7 @@ namespace SOLVIZA.SCPI
             {
                 fieldbusUpdateTimer.Change(-1, 2000);
                 FieldbusService.Entity.FieldbusModuleIsUpdate = false;
+                commModuleResetFlag = false;
                 TimeOutCount = 0;
             }
         }
