@@ -57,9 +57,9 @@ namespace SOLVIZA.SCPI
                         deviceAddr = byte.Parse(commandInfo.ParamInfo[0].Value);
 
                     FieldbusDevice device = FieldbusService.Entity.dictOnlineDevice[deviceAddr];
-                    // Only a device whose status is Online gets the six-field reply; any other
-                    // status, Connected included, answers "0".
-                    if (device.deviceStatus == SOLVIZA.Module.Fieldbus.DeviceStatus.Online)
+                    // Only a device whose status is Online or Connected gets the six-field reply;
+                    // any other status answers "0".
+                    if (device.deviceStatus == SOLVIZA.Module.Fieldbus.DeviceStatus.Online || device.deviceStatus == SOLVIZA.Module.Fieldbus.DeviceStatus.Connected)
                     {
                         //设备地址
                         sb.Append(deviceAddr.ToString()); sb.Append(Split);
@@ -346,7 +346,7 @@ namespace SOLVIZA.SCPI
                         device = FieldbusService.Entity.dictOnlineDevice[deviceAddr];
                     }
                 }
-                if (device != null && device.processMenu != null)
+                if (device != null && device.setupMenu != null)
                 {
                     foreach (FieldbusMenu menu in device.setupMenu.subMenu)
                     {
