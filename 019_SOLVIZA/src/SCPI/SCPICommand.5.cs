@@ -369,7 +369,7 @@ namespace SOLVIZA.SCPI
                 AddMessageToErrorQueue(ExecutionError.Parameter_Error, commandInfo);
                 return false;
             }
-            return false;
+            return true;
         }
 
         #endregion "SET:SYSTem"
@@ -627,8 +627,16 @@ namespace SOLVIZA.SCPI
                                         etxFindModule = false;
                                     }
                                     break;
-                                case "W:OUNIT:2":
-                                    ScpiListener.Entity.WriteToOutBuffer(string.Format("{0}:E:OUNIT:1024", address.ToString("D3")));
+                                case "W:OUNIT":
+                                    if (parts.Length >= 3 && parts[2] == "2")
+                                    {
+                                        ScpiListener.Entity.WriteToOutBuffer(string.Format("{0}:E:OUNIT:1024", address.ToString("D3")));
+                                    }
+                                    else
+                                    {
+                                        ScpiListener.Entity.WriteToOutBuffer(string.Format("{0}:E:{1}:1018", address.ToString("D3"), parts[1]));
+                                        etxFindModule = false;
+                                    }
                                     break;
                                 default:
                                     ScpiListener.Entity.WriteToOutBuffer(string.Format("{0}:E:{1}:1018", address.ToString("D3"), parts[1]));
@@ -667,7 +675,7 @@ namespace SOLVIZA.SCPI
                     }
                     else
                     {
-                        ScpiListener.Entity.WriteToOutBuffer(string.Format("{0}:E:1019", 1));
+                        ScpiListener.Entity.WriteToOutBuffer(string.Format("{0}:E:1019", address.ToString("D3")));
                         etxFindModule = false;
                     }
                 }
