@@ -141,7 +141,7 @@ namespace SOLVIZA.SCPI {
                 errorinfo.Append(ex.ErrorCode);
                 errorinfo.Append(',');
             }
-            if(errorinfo.Length>2)
+            if(errorinfo.Length>0)
                 errorinfo.Remove(errorinfo.Length-1,1);
             else if(errorinfo.Length == 0)
                 errorinfo.Append("NOError");
@@ -203,7 +203,7 @@ namespace SOLVIZA.SCPI {
             }
             if (fileSystemInfos == null) return null;
 
-            searchPattern = searchPattern.Replace("*", @"\S*");
+            string regexPattern = searchPattern.Replace("*", @"\S*");
 
             foreach (System.IO.FileSystemInfo fileSystemInfo in fileSystemInfos)
             {
@@ -215,7 +215,7 @@ namespace SOLVIZA.SCPI {
                 }
                 else if (fileSystemInfo is System.IO.FileInfo)
                 {
-                    System.Text.RegularExpressions.Match m = System.Text.RegularExpressions.Regex.Match(fileSystemInfo.Name, searchPattern, System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+                    System.Text.RegularExpressions.Match m = System.Text.RegularExpressions.Regex.Match(fileSystemInfo.Name, regexPattern, System.Text.RegularExpressions.RegexOptions.IgnoreCase);
                     if (m.Success)
                     {
                         fileList.Add((System.IO.FileInfo)fileSystemInfo);
@@ -777,7 +777,7 @@ namespace SOLVIZA.SCPI {
                 ScpiListener.Entity.WriteToOutBuffer("1" + ",\"" + strResult + "\"");
                 return true;
             }
-            ScpiListener.Entity.WriteToOutBuffer("0" +",\""+result.Message+"\"");
+            ScpiListener.Entity.WriteToOutBuffer("0" +",\""+(result != null ? result.Message : ExecutionError.SettingsConflict.ToString().Replace("_", " "))+"\"");
             return false;
         }
 
@@ -799,7 +799,7 @@ namespace SOLVIZA.SCPI {
                     }
                 }
                 AddMessageToErrorQueue(ExecutionError.Invalid_parameters, commandInfo);
-                return true;
+                return false;
             }
             catch
             {
