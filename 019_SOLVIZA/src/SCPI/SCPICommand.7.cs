@@ -637,10 +637,10 @@ namespace SOLVIZA.SCPI
             }
             else if (commandInfo.ParamInfo[0].Value == "Value")
             {
-                // Converts a raw value in 200..4096 to a percent and truncates it. For example,
-                // 200 gives 0, 2148 gives (1948 * 100 / 3896) = 50, and 4096 gives 100. Results
+                // Converts a raw value in 2000..65535 to a percent and truncates it. For example,
+                // 2000 gives 0, 33768 gives (31768 * 100 / 63535) = 50, and 65535 gives 100. Results
                 // outside that span are clamped to 0 or 100.
-                float percent = (val - 200) * 100 / (4096f - 200);
+                float percent = (val - 2000) * 100 / (65535f - 2000);
                 if (percent > 100)
                     brightness = 100;
                 else if (percent < 0)
