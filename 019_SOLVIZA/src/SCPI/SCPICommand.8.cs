@@ -488,9 +488,9 @@ namespace SOLVIZA.SCPI
                     // the output channel at index 1. && binds tighter than ||, so each type is
                     // paired with its own check.
                     if (functionType == FunctionType.RTD && UI.Base.ChannelManager.Entity.CurrentChannels.Exists(_
-                            => _.FunctionType == FunctionType.V2WG || _.FunctionType == FunctionType.V4WG)
+                            => _ != null && (_.FunctionType == FunctionType.V2WG || _.FunctionType == FunctionType.V4WG))
                         || functionType == FunctionType.TC && UI.Base.ChannelManager.Entity.CurrentChannels.Exists(_
-                            => _.FunctionType == FunctionType.V2WG || _.FunctionType == FunctionType.V4WG))
+                            => _ != null && (_.FunctionType == FunctionType.V2WG || _.FunctionType == FunctionType.V4WG)))
                     {
                         AddMessageToErrorQueue(ExecutionError.GenericError, commandInfo);
                         return false;
