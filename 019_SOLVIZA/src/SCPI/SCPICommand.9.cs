@@ -107,7 +107,7 @@ namespace SOLVIZA.SCPI
                                 {
                                     //external, should identify type and wire
                                     var SensorRTD = GetRTDSensorBySensorName(commandInfo.ParamInfo[5].Value);
-                                    if (TCType != null)
+                                    if (SensorRTD != null)
                                     {
                                         cjcType_RTD = SensorRTD;
                                     }
