@@ -32,7 +32,7 @@ namespace SOLVIZA.SCPI
             {
                 ucForm.BackToMain();
             });
-            return false;
+            return true;
         }
         private static bool BackToHome(CommandInfo commandInfo)
         {
@@ -463,6 +463,7 @@ namespace SOLVIZA.SCPI
 
                 // No records gives a reply of "0" alone, without the object.
                 ScpiListener.Entity.WriteToOutBuffer(ret == null || ret.Count <= 0 ? "0" : ret.Count + "," + sbdata);
+                return true;
             }
             catch (Exception ex)
             {
