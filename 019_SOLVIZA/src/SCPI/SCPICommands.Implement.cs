@@ -48,7 +48,7 @@ namespace SOLVIZA.SCPI
 
             if (File.Exists(filename))
             {
-                FileStream fs = new FileStream(filename, FileMode.Open);
+                FileStream fs = new FileStream(filename, FileMode.Open, FileAccess.Read);
                 byte[] buf = new byte[fs.Length];
                 fs.Read(buf, 0, buf.Length);
                 fs.Close();
