@@ -1017,8 +1017,7 @@ namespace SOLVIZA.SCPI
                         if (cfg.StableConfig.Enable != enabled)
                         {
                             cfg.StableConfig.Enable = enabled;
-                            module.SetConfig(cfg);
-                            return true;
+                            return module.SetConfig(cfg);
                         }
                         return true;
                     }
