@@ -260,6 +260,7 @@ namespace SOLVIZA.UI
             catch (Exception ex)
             {
                 LogHelper.WriteInfo(this.GetType(), string.Format("SearchConnectHartDeviceForm got exception {0}", ex.ToString()));
+                return false;
             }
             return true;
         }
@@ -506,6 +507,7 @@ namespace SOLVIZA.UI
                         catch (Exception ex)
                         {
                             LogHelper.WriteDebug(typeof(MainForm), ex.StackTrace);
+                            index++;
                         }
                     }
                 }
@@ -552,7 +554,8 @@ namespace SOLVIZA.UI
                 {
                     // Setting DialogResult ends the modal ShowDialog in btnCalibrator_Tapped,
                     // which then clears CalibratorForm.
-                    CalibratorForm.DialogResult = DialogResult.Cancel;
+                    if (CalibratorForm != null)
+                        CalibratorForm.DialogResult = DialogResult.Cancel;
                 }, null);
             }
         }
@@ -585,6 +588,9 @@ namespace SOLVIZA.UI
             catch (Exception ex)
             {
                 LogHelper.WriteInfo(typeof(int), ex.Message + ex.StackTrace);
+                CalibratorForm = null;
+                ScreenLocker.Entity.Enabled = false;
+                ChannelManager.Entity.Mode = ManagerMode.Normal;
             }
         }
 
@@ -925,8 +931,11 @@ namespace SOLVIZA.UI
             if (false == createCalForm)
             {
                 calibratorForm.ShowDialog();
-                calibratorForm.Dispose();
-                calibratorForm = null;
+                if (null != calibratorForm)
+                {
+                    calibratorForm.Dispose();
+                    calibratorForm = null;
+                }
             }
             else
             {
