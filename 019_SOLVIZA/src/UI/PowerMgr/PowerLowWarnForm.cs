@@ -101,6 +101,11 @@ namespace SOLVIZA.UI.PowerMgr
                 components.Dispose();
             }
 
+            if (disposing && (_timer != null))
+            {
+                _timer.Dispose();
+            }
+
             base.Dispose(disposing);
         }
 
