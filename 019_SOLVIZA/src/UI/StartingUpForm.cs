@@ -131,6 +131,7 @@ namespace SOLVIZA.UI
                                 _ChargingTimeUpdateTimer.Enabled = true;
 
                                 _ChargingBattery.Visible = true;
+                                _lblRemainingTimeToFull.Visible = true;
                                 lblDate.Visible = lblTime.Visible = true;
                                 this.iAnimation.Visible = false;
                             });
@@ -180,6 +181,7 @@ namespace SOLVIZA.UI
             Native.SetWindowLong(this.Handle, GWL.EXSTYLE, nseWs);
 
             if (Style == StartupStyle.Waiting) StartintUpClosedEvent.Set();
+            base.OnLoad(e);
         }
 
         #region On/Off and Charging Status Helper
@@ -241,6 +243,9 @@ namespace SOLVIZA.UI
             {
                 components.Dispose();
             }
+            if (disposing && _PowerButtonPressTimer != null) _PowerButtonPressTimer.Dispose();
+            if (disposing && _OnOffDetectTimer != null) _OnOffDetectTimer.Dispose();
+            if (disposing && _ChargingTimeUpdateTimer != null) _ChargingTimeUpdateTimer.Dispose();
             base.Dispose(disposing);
         }
 
