@@ -85,7 +85,7 @@ namespace solviza
         /*======================================================================*/
         public void string2glyphs()
         {
-            IsciiString = UniCode2ISCII();
+            IsciiString = UniCode2ISCII() ?? "";
             /* Now that we have the IsciiString we need to convert it into an IsfocString */
             int sz = IsciiString.Length;
 
@@ -475,7 +475,7 @@ namespace solviza
             }
             catch
             {
-                return null;
+                throw;
             }
         }
         /*************************************************************************/
