@@ -133,7 +133,7 @@ namespace SOLVIZA.UI.Setup.Calibration
                     BMP388.InitialCalibrationData();
                     GlobalPopupManager.ShowMessagePopup(successStr,
                         StringsManager.GetString("Services_Calibration"),
-                        MessageBoxButtons.OK, MessageBoxIcon.Error
+                        MessageBoxButtons.OK, MessageBoxIcon.Information
                     );
                 }
             }
