@@ -109,6 +109,7 @@ namespace SOLVIZA.UI.Setup.Calibration
                         btnright.Image = ImagesManager.BottomWhiteButton.Run;
                         tbProcess.Visible = false;
                         tbResult.Visible = true;
+                        lblTime.Visible = true;
                         // pointsCount must be set here, before the history and process tables and
                         // arrays are built from it: 2 points for multi-point, 1 for single-point.
                         pointsCount = _isMultiCalibration ? 2 : 1;
