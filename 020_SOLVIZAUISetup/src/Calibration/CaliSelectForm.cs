@@ -77,7 +77,7 @@ namespace SOLVIZA.UI.Setup.Calibration
                 // The status event is passed through UIThreadSafe before any popup is shown.
                 XmasCE.OS.UIHelper.UIThreadSafe(this, delegate
                 {
-                  if (!this.PM.IsOnline && status == ModuleStatus.Online)
+                  if (!this.PM.IsOnline && (status == ModuleStatus.Offline || status == ModuleStatus.UnDefineNotConnect))
                     GlobalPopupManager.ShowMessagePopup(StringsManager.GetString("Calibration_Ext_Offline"), StringsManager.GetString("Services_Calibration"), MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 });
         }
