@@ -207,7 +207,7 @@ namespace SOLVIZA.UI.Setup.Calibration.Calibration
 					pm = ExternalModules.Entity.ExtPB;
 					if (pm.PMCommands.GetCalDate(pm.Model, pm.SWVersion, Role, out date))
 					{
-						UpdateRecord(string.Format("ExtB{0}", pm.Name), date);
+						UpdateRecord(string.Format("ExtB({0})", pm.Name), date);
 					}
 				}
 
