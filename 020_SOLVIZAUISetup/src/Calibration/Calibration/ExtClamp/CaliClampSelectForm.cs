@@ -329,7 +329,7 @@ namespace SOLVIZA.UI.Setup.Calibration.Calibration.ExtClamp
                         {
                             // Reported as a success only when both ranges cleared.
                             GlobalPopupManager.ShowMessagePopup(StringsManager.GetString("Calibration_Msg_CancelZeroSuccessed"),
-                            StringsManager.GetString("Services_Calibration"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                            StringsManager.GetString("Services_Calibration"), MessageBoxButtons.OK, MessageBoxIcon.Information);
                         }
                         // Restores the saved range whether or not the second clear succeeded.
                         this.Channel.CClampCommands.SetRange(range);
