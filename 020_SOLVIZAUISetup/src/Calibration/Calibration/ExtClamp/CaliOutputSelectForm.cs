@@ -121,7 +121,7 @@ namespace SOLVIZA.UI.Setup.Calibration.Calibration.ExtClamp
 					}
 					else
 					{
-						GlobalPopupManager.ShowMessagePopup(StringsManager.GetString("Calibration_Msg_RestoreSucceed"), StringsManager.GetString("Services_Calibration"), MessageBoxButtons.OK, MessageBoxIcon.Error);
+						GlobalPopupManager.ShowMessagePopup(StringsManager.GetString("Calibration_Msg_RestoreSucceed"), StringsManager.GetString("Services_Calibration"), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
 						Channel.CancelZero();
 					}
 				}
