@@ -321,7 +321,7 @@ namespace SOLVIZA.UI.Setup.Calibration.Calibration.ExtClamp
                         ReturnValue = CC.CClampCommands.RestoreLinearCorrectData(_itemID);
                         if (ReturnValue)
                         {
-                            GlobalPopupManager.ShowMessagePopup(StringsManager.GetString("Calibration_Msg_RestoreSucceed"), StringsManager.GetString("Services_Calibration"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                            GlobalPopupManager.ShowMessagePopup(StringsManager.GetString("Calibration_Msg_RestoreSucceed"), StringsManager.GetString("Services_Calibration"), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                             // After a restore there is no stored correction to show, so the table
                             // is redrawn with placeholders.
                             historyCal = null;
@@ -482,7 +482,7 @@ namespace SOLVIZA.UI.Setup.Calibration.Calibration.ExtClamp
         {
             tbProcess.Clear();
             // Setup view: point number plus an editable target value for each of pointsCount rows.
-            tbProcess.AddColumn(string.Format("{0})", StringsManager.GetString("PumpEfficiencyTest_Index")), 160);
+            tbProcess.AddColumn(string.Format("{0}", StringsManager.GetString("PumpEfficiencyTest_Index")), 160);
             tbProcess.AddColumn(string.Format("{0}\r\n({1})", StringsManager.GetString("Calibration_Reference"), UnitStr), 200);
             for (int i = 0; i < pointsCount; i++)
             {
