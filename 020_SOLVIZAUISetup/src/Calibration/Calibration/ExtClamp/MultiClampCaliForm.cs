@@ -105,6 +105,7 @@ namespace SOLVIZA.UI.Setup.Calibration.Calibration.ExtClamp
 
                         tbProcess.Visible = false;
                         tbResult.Visible = true;
+                        lblTime.Visible = true;
 
                         CC.CClampCommands.GetCalibrationData(Role, CalItemId, out historyCal);
                         // Stored data is only shown when its type fits the role. Factory data is
@@ -159,6 +160,7 @@ namespace SOLVIZA.UI.Setup.Calibration.Calibration.ExtClamp
                         // The index must be 0 before the table and the new data are built, because
                         // the highlight loop below and the value handler both index with it.
                         currentCalIndex = 0;
+                        CurrentValue = double.NaN;
                         Measure_InittbProcessAndNewData();
 
 
@@ -302,7 +304,7 @@ namespace SOLVIZA.UI.Setup.Calibration.Calibration.ExtClamp
                     if (result)
                     {
                         GlobalPopupManager.ShowMessagePopup(StringsManager.GetString("Calibration_Msg_RestoreSucceed"),
-                            StringsManager.GetString("Services_Calibration"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                            StringsManager.GetString("Services_Calibration"), MessageBoxButtons.OK, MessageBoxIcon.Information);
                         // The local history is dropped instead of being read again, so the table
                         // shows placeholders and the default date text.
                         historyCal = null;
@@ -502,6 +504,7 @@ namespace SOLVIZA.UI.Setup.Calibration.Calibration.ExtClamp
             }
 
             currentCalIndex--;
+            CurrentValue = double.NaN;
             for (int i = 0; i < 3; i++)
             {
                 var tempCell = tbProcess[currentCalIndex][i];
@@ -521,7 +524,13 @@ namespace SOLVIZA.UI.Setup.Calibration.Calibration.ExtClamp
             if (state == CalibrationState.Ready)
             {
                 // The range is switched before calibrating, and OnClosing undoes it.
-                CC.CClampCommands.SetRange(_itemID);
+                if (!CC.CClampCommands.SetRange(_itemID))
+                {
+                    GlobalPopupManager.ShowMessagePopup(StringsManager.GetString("Calibration_Msg_SwitchRangeFailed"),
+                       StringsManager.GetString("Services_Calibration"),
+                       MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    return;
+                }
                 State = CalibrationState.Calibrating;
                 return;
             }
@@ -539,9 +548,14 @@ namespace SOLVIZA.UI.Setup.Calibration.Calibration.ExtClamp
             }
 
 
-            // This captures the last value the handler stored. Before any reading arrives, it is
-            // NaN.
+            // This captures the last value the handler stored for this row. Before any reading
+            // arrives, it is NaN and Next waits for a reading.
             double value = CurrentValue;
+            if (double.IsNaN(value))
+            {
+                refreshProcessValue = true;
+                return;
+            }
 
             newCalData.ActualsPoints[currentCalIndex] = NumericConverter.ConvertToFloat(value);
             tbProcess.SetCellText(currentCalIndex, 2, TextConverter.Format(value, decimals, false));
@@ -555,6 +569,7 @@ namespace SOLVIZA.UI.Setup.Calibration.Calibration.ExtClamp
             }
 
             currentCalIndex++;
+            CurrentValue = double.NaN;
             // Refresh stays off past the last row. Otherwise the handler would index the row one
             // past the end.
             if (currentCalIndex >= pointsCount)
