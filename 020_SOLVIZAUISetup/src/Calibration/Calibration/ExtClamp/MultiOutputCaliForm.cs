@@ -126,6 +126,7 @@ namespace SOLVIZA.UI.Setup.Calibration.Calibration.ExtClamp
 
                         tbProcess.Visible = false;
                         tbResult.Visible = true;
+                        lblTime.Visible = true;
                         // The stored data is filtered by role before it is shown. OEM data is
                         // never shown, factory data is hidden from Operator, and user data is
                         // hidden from Service and Admin.
@@ -160,6 +161,13 @@ namespace SOLVIZA.UI.Setup.Calibration.Calibration.ExtClamp
                         break;
 
                     case CalibrationState.Calibrating:
+                        if (!CO.StartOutput(CaliItemInfo.DefaultCalPoints[0], true))
+                        {
+                            Sound.Error();
+                            state = CalibrationState.Ready;
+                            break;
+                        }
+
                         // Home is intercepted only while calibrating. Ready turns the interception
                         // off again.
                         InterceptHomeKey = true;
@@ -285,9 +293,8 @@ namespace SOLVIZA.UI.Setup.Calibration.Calibration.ExtClamp
                     // to un-highlight.
                     if (currentCalIndex < CaliItemInfo.DefaultCalPoints.Length)
                     {
-                        if (!CO.StartOutput(CaliItemInfo.DefaultCalPoints[currentCalIndex], true))
+                        if (!CO.StartOutput(CaliItemInfo.DefaultCalPoints[currentCalIndex - 1], true))
                         {
-                            currentCalIndex++;
                             return;
                         }
 
