@@ -261,6 +261,7 @@ namespace SOLVIZA.UI.Setup.Calibration
                     {
                         CalPoints.RemoveRange(pointsCount, CalPoints.Count - pointsCount);
                     }
+                    ChangeCalCount();
                     // The old handlers are detached before the table is rebuilt.
                     // SourceInitProcesstable then attaches them once per new row.
                     ProcessTableCloseEvents();
@@ -333,7 +334,7 @@ namespace SOLVIZA.UI.Setup.Calibration
                         {
                             GlobalPopupManager.ShowMessagePopup(StringsManager.GetString(StringsManager.Keys.Calibration_Msg_RestoreSucceed),
                                 StringsManager.GetString(StringsManager.Keys.Services_Calibration),
-                                MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                                MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                             // After a restore, historyCal is cleared so every row shows the
                             // placeholder instead of the replaced data.
                             historyCal = null;
@@ -449,7 +450,7 @@ namespace SOLVIZA.UI.Setup.Calibration
         private void SourceInitProcesstable()
         {
             tbProcess.Clear();
-            tbProcess.AddColumn(String.Format("{0})", StringsManager.GetString(StringsManager.Keys.PumpEfficiencyTest_Index)), 160);
+            tbProcess.AddColumn(String.Format("{0}", StringsManager.GetString(StringsManager.Keys.PumpEfficiencyTest_Index)), 160);
             tbProcess.AddColumn(String.Format("{0}\r\n({1})", StringsManager.GetString(StringsManager.Keys.Calibration_Reference), UnitStr), 200);
 
             for (int i = 0; i < pointsCount; i++)
