@@ -396,7 +396,7 @@ namespace SOLVIZA.UI.Setup.Calibration
 						StringsManager.GetString("Calibration_Msg_RestoreSucceed"),
 						StringsManager.GetString("Services_Calibration"),
 						MessageBoxButtons.OK,
-						MessageBoxIcon.Hand);
+						MessageBoxIcon.Information);
 					// Clearing the cached record keeps FilltbResult from showing the erased
 					// values.
 					this.historyCal = null;
@@ -422,6 +422,11 @@ namespace SOLVIZA.UI.Setup.Calibration
 			// again.
 			if (currentCalIndex == -1)
 			{
+				this.CurrentTable.Rows[CurrentRow][2].OnTableCellClick -= this.ESFrenquencySineCorrectForm_OnTableCellClick;
+				this.CurrentTable.Rows[CurrentRow][3].OnTableCellClick -= this.ESFrenquencySineCorrectForm_OnTableCellClick;
+				this.CurrentTable.Visible = false;
+				this.btnright.Size = new System.Drawing.Size(240, 60);
+				this.btnright.Location = new System.Drawing.Point(240, 740);
 				this.FilltbResult();
 				this.State = CalibrationState.Ready;
 			}
@@ -489,8 +494,9 @@ namespace SOLVIZA.UI.Setup.Calibration
 				CurrentTable.Update();
 				return;
 			}
-			// This is reached when the index passes the last row. If Save does not close the form,
-			// the index stays past the end, so the next tap calls Save again.
+			// This is reached when the index passes the last row. The index is moved back to the
+			// last row first, so if Save does not close the form it stays in step with CurrentRow.
+			currentCalIndex--;
 			this.Save();
 		}
 
@@ -532,8 +538,8 @@ namespace SOLVIZA.UI.Setup.Calibration
 			{
 				for (int i = 0; i < pointsCount; i++)
 				{
-					// An empty or non-numeric cell makes float.Parse throw. The exception is only
-					// logged, nothing is sent to the device and the form stays open.
+					// An empty or non-numeric cell makes float.Parse throw. The exception is
+					// logged with an error beep, nothing is sent to the device and the form stays open.
 					this.newCalData.CalibrationPoints[i] = float.Parse(this.CurrentTable.Rows[i][2].Text);
 					this.newCalData.ActualsPoints[i] = float.Parse(this.CurrentTable.Rows[i][3].Text);
 				}
@@ -542,13 +548,14 @@ namespace SOLVIZA.UI.Setup.Calibration
                 if (result)
                 {
 					// The local record is written only after the device has accepted the data.
-					CalibrationRecordManager.SaveElectricSCaliRecord(this.Role, frequencyInfo, newCalData);
+					CalibrationRecordManager.SaveElectricSCaliRecord(this.Role, currentInfo, newCalData);
                     this.CloseForm();
                 } else Sound.Error();
 			}
 			catch (Exception e)
 			{
 				LogHelper.WriteInfo(typeof(short), "SAVE:" + e.Message + e.StackTrace);
+				Sound.Error();
 			}
 		}
 
@@ -601,6 +608,7 @@ namespace SOLVIZA.UI.Setup.Calibration
 			{
 				this.InitialFrequencyProcessTable();
 				this.CurrentTable = this.tbFrequency;
+				this.decimals = 6;
 			}
 			else
 			{
@@ -608,7 +616,7 @@ namespace SOLVIZA.UI.Setup.Calibration
 				this.CurrentTable = this.tbAmplitude;
 				SOLVIZA.UI.Base.ChannelManager.Entity.StartOutput(0, 10000d);
 				// From here on, values are written with 3 decimals, in the result table too.
-				// Nothing in this form sets it back to 6.
+				// A frequency run sets it back to 6.
 				this.decimals = 3;
 			}
 			// The process table has to exist before this call, because the Calibrating setter
@@ -745,7 +753,7 @@ namespace SOLVIZA.UI.Setup.Calibration
                         this.currentInfo.DefaultCalPoints[currentCalIndex] = box.Value;
                     }
 
-                    // The entered value is shown with the current decimals (6, or 3 after an
+                    // The entered value is shown with the current decimals (6, or 3 during an
                     // amplitude run). Save later parses this text, so the stored value has that
                     // precision.
                     var reval = TextFormat.Format((float)box.Value, decimals);
