@@ -213,7 +213,7 @@ namespace SOLVIZA.UI.Setup.Calibration
                         if (Restore(PM.Model, PM.SWVersion, Role))
                         {
                             GlobalPopupManager.ShowMessagePopup(StringsManager.GetString("Calibration_Msg_RestoreSucceed"),
-                                            StringsManager.GetString("Services_Calibration"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                                            StringsManager.GetString("Services_Calibration"), MessageBoxButtons.OK, MessageBoxIcon.Information);
                             // As after a save, the zero is cancelled and the stored points are
                             // read again.
                             PM.CancelZero();
@@ -950,7 +950,7 @@ namespace SOLVIZA.UI.Setup.Calibration
         /// zero first point: 0 to min(120 kPa, 0.95 × end). Absolute with any other first point:
         /// start ± 5 % of span, clamped to at least 0 below; the top is at least 120 kPa but never
         /// above end − 5 % of span. Every later absolute point, intermediate multi-range points
-        /// included, gets end ± 5 % of span. Example: absolute 20..700 kPa gives span 680, so the
+        /// included, gets its own setpoint ± 5 % of span. Example: absolute 20..700 kPa gives span 680, so the
         /// first point allows 0..120 and later points 666..734.
         /// </summary>
         private void GetStdLimit(out double low, out double high)
@@ -979,8 +979,8 @@ namespace SOLVIZA.UI.Setup.Calibration
                 }
                 else
                 {
-                    low = end - span * 0.05;
-                    high = end + span * 0.05;
+                    low = _setpoints[RunningIndex] - span * 0.05;
+                    high = _setpoints[RunningIndex] + span * 0.05;
                     return;
                 }
             }
