@@ -70,7 +70,6 @@ namespace SOLVIZA.UI.Setup.Calibration
             _row[0].OnTableCellClick += new EventHandler(SingleCaliForm_OnTableCellClick);
             runningTable.SetCellText(_row[0], null, runningTable.Font, TableCell.ActiveForeColor, TableCell.ActiveBackColor, false);
             runningTable.SetCellText(_row[1], null, runningTable.Font, TableCell.ActiveForeColor, TableCell.ActiveBackColor, false);
-            runningTable.SetCellText(_row[2], null, runningTable.Font, TableCell.ActiveForeColor, TableCell.ActiveBackColor, false);
             // Removed again in OnClosed, so the module stops updating this form once it has
             // closed.
             PM.OnProcessValueChanged += new OnProcessValueChangedEventHandler(PM_OnProcessValueChanged);
