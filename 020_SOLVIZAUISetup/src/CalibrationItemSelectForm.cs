@@ -97,6 +97,7 @@ namespace SOLVIZA.UI.Setup
                     new RectangleF(lbItem.Rect.X + xS, lbItem.Rect.Y,
                         lbItem.Rect.Width, lbItem.Rect.Height),
                     strFormat);
+                strFormat.Dispose();
 
             }
         }
