@@ -185,6 +185,7 @@ namespace SOLVIZA.UI.Setup
                             // With no record, the label shows the date format pattern itself as a
                             // placeholder.
                             lblTime.Text = DateTimeEx.FinalDateFormat;
+                            lblTime.Visible = true;
                         }
                         FilltbResult();
                         break;
@@ -836,7 +837,7 @@ namespace SOLVIZA.UI.Setup
                 {
                     GlobalPopupManager.ShowMessagePopup(StringsManager.GetString("Calibration_SetTargetFailedMessage"),
                         StringsManager.GetString("Services_Calibration"), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
-                    StandarMeasureValue = CalPoints[currentCalIndex];
+                    StandarMeasureValue = CalPoints[Math.Min(currentCalIndex, pointsCount - 1)];
                     refreshProcessValue = true;
                     return;
                 }
