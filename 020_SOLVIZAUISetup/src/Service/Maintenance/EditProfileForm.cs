@@ -315,7 +315,6 @@ namespace SOLVIZA.UI.Setup.Service.Maintenance
 
         private void ShowFile(string path)
         {
-            currentPath = path;
             // FileShare.ReadWrite lets a file that is still open for writing elsewhere be read.
             FileStream stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
             byte[] bytes = new byte[(int)stream.Length];
@@ -345,6 +344,7 @@ namespace SOLVIZA.UI.Setup.Service.Maintenance
             if (complexTexts != null && complexTexts.Count > 0)
             {
                 this.layerIndex++;
+                currentPath = path;
                 // The file's folder, where Back returns.
                 lastPath = path.Substring(0, path.LastIndexOf(Path.DirectorySeparatorChar));
                 textList.Clear();
@@ -421,7 +421,7 @@ namespace SOLVIZA.UI.Setup.Service.Maintenance
             {
                 return null;
             }
-            searchPattern = searchPattern.Replace("*", @"\S*");
+            string regexPattern = searchPattern.Replace("*", @"\S*");
             foreach (FileSystemInfo systemInfo in systemInfoTemp)
             {
                 if (systemInfo is DirectoryInfo)
@@ -434,7 +434,7 @@ namespace SOLVIZA.UI.Setup.Service.Maintenance
                 }
                 else if (systemInfo is FileInfo)
                 {
-                    Match match = Regex.Match(systemInfo.Name, searchPattern, RegexOptions.IgnoreCase);
+                    Match match = Regex.Match(systemInfo.Name, regexPattern, RegexOptions.IgnoreCase);
                     if (match.Success)
                     {
                         return systemInfo as FileInfo;
@@ -468,6 +468,7 @@ namespace SOLVIZA.UI.Setup.Service.Maintenance
                     {
                         return;
                     }
+                    textChanged = false;
                 }
                 layerIndex--;
                 this.NextFolder(lastPath);
@@ -480,18 +481,21 @@ namespace SOLVIZA.UI.Setup.Service.Maintenance
 
         private void btnSave_Click(object sender, EventArgs e)
         {
+            if (!File.Exists(currentPath))
+                return;
             if (GlobalPopupManager.ShowMessagePopup("Do you want to save the modification ?", "", MessageBoxButtons.OKCancel, MessageBoxIcon.Hand) == DialogResult.OK)
             {
                 LogHelper.WriteInfo(this.GetType(), "Local: Edit ConfigFile");
                 // File.CreateText truncates the file, and the whole file is rewritten from
                 // textList.
                 StreamWriter writer = File.CreateText(currentPath);
+                bool continuation = false;
                
                 foreach (ComplexText textTemp in textList)
                 {
                     // Blank lines were dropped on reading, so one is put back before each section
                     // header starting with '['.
-                    if (textTemp.Text.StartsWith("["))
+                    if (!continuation && textTemp.Text.StartsWith("["))
                         writer.WriteLine();
 
                     // Truncated slices are written without a line break. Rows of 80, 80 and 40
@@ -504,6 +508,7 @@ namespace SOLVIZA.UI.Setup.Service.Maintenance
                     {
                         writer.WriteLine(textTemp.Text);
                     }
+                    continuation = textTemp.Truncation;
                 }
                 writer.Close();
                 this.textChanged = false;
