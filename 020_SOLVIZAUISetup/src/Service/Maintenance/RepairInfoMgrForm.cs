@@ -211,7 +211,7 @@ namespace SOLVIZA.UI.Setup.Service.Maintenance
             }
             else// Show detail info 
             {
-                GlobalPopupManager.ShowMessagePopup(info.RepairContent, StringsManager.GetString("Maintenance_RepairContent"), MessageBoxButtons.OK, MessageBoxIcon.Error);         
+                GlobalPopupManager.ShowMessagePopup(info.RepairContent, StringsManager.GetString("Maintenance_RepairContent"), MessageBoxButtons.OK, MessageBoxIcon.Information);         
             }
         }
 
