@@ -57,7 +57,7 @@ namespace SOLVIZA.UI.Setup.Service.Update
                 string BootLogoFilePath = BootLogoDic + fileName;
                 if (File.Exists(BootLogoFilePath) && SOLVIZA.Core.Platform.PlatformHelper.SetBootLogo(BootLogoFilePath))
                 {
-                    GlobalPopupManager.ShowMessagePopup(StringsManager.GetString("Maintenance_UpdateBootLogo_Success"), StringsManager.GetString("Maintenance_UpdateBootLogo"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                    GlobalPopupManager.ShowMessagePopup(StringsManager.GetString("Maintenance_UpdateBootLogo_Success"), StringsManager.GetString("Maintenance_UpdateBootLogo"), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                     // Only a successful SetBootLogo closes the form. A failure keeps it open for
                     // another choice.
                     DialogResult = DialogResult.OK;
@@ -82,6 +82,7 @@ namespace SOLVIZA.UI.Setup.Service.Update
 
         void pnlList_PageIndexChanged(int currentPage, int count)
         {
+            pageIndicator.TotalPageNo = count;
             pageIndicator.SelectedPageIndex = currentPage;
         }
 
@@ -90,6 +91,7 @@ namespace SOLVIZA.UI.Setup.Service.Update
             // The passed brush is replaced by the theme's info text colour.
             textBrush = new SolidBrush(SOLVIZA.Resources.ThemesManager.Theme.InfoTextClr);
             g.DrawString(obj, textFont, textBrush, new Rectangle(itemRect.Left + 4, itemRect.Top, itemRect.Width, itemRect.Height), ucGenericPageList<ucListItem, ucListItem>.MiddleLeftFormat);
+            textBrush.Dispose();
         }
 
         private void UpdateBootLogoForm_Load(object sender, EventArgs e)
