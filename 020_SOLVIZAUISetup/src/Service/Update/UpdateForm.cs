@@ -39,6 +39,9 @@ namespace SOLVIZA.UI.Setup.Service.Update
             {
                 if (components != null)
                     components.Dispose();
+                if (UpdateHelper.ShowUpdateMessage != null
+                    && UpdateHelper.ShowUpdateMessage.Target == this)
+                    UpdateHelper.ShowUpdateMessage = null;
             }
 
             base.Dispose(disposing);
@@ -194,10 +197,10 @@ namespace SOLVIZA.UI.Setup.Service.Update
         {
             // The package search and install start as soon as the form loads, without waiting for
             // a tap.
-            liUsbUpdate_Click(null, new EventArgs());
             // UpdateHelper reports progress through this callback. A null message means finished
             // and closes the form.
             UpdateHelper.ShowUpdateMessage = ShowUpdateMessage;
+            liUsbUpdate_Click(null, new EventArgs());
         }
 
         /// <summary>
