@@ -54,7 +54,7 @@ namespace SOLVIZA.UI.Setup.Service.Update
                     ZipHelper helper = new ZipHelper();
                     bool Result = false;
                     if (string.Compare(Path.GetExtension(SoureServicePack), DDLibraryExtension, true) == 0)
-                        Result = true;
+                        Result = helper.Extract(ServiceFilename, "UPDATE_PACKAGE_PASSWORD", ServicePath);
                     else
                     {
                         Result = helper.Extract(ServiceFilename, "UPDATE_PACKAGE_PASSWORD", ServicePath);
@@ -144,14 +144,16 @@ namespace SOLVIZA.UI.Setup.Service.Update
                         ShowUpdateMessage(null);
                         GlobalPopupManager.ShowMessagePopup(StringsManager.GetString("Update_ServicePackUnavailableMessage"), StringsManager.GetString("Update_Service_Update"), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                     }
-                    ShowUpdateMessage(null);
+                    PowerManager.SetAutoSleepEnable(true);
                 }
+                ShowUpdateMessage(null);
                 return false;
             }
             catch (Exception ex)
             {
                 ShowUpdateMessage(null);
                 LogHelper.WriteFatal(typeof(UpdateHelper), string.Format("{0}\r\n{1}\r\n", ex.Message, ex.StackTrace));
+                PowerManager.SetAutoSleepEnable(true);
                 return false;
             }
         }
@@ -171,7 +173,7 @@ namespace SOLVIZA.UI.Setup.Service.Update
                 List<string> args = new List<string>();
                 args.Add(string.Format(@"LocalAppFilePath={0}", appPath));
                 args.Add(string.Format(@"ApplicationVersion={0}", SOLVIZAHost.AppVersion));
-                args.Add(string.Format(@"IndependentUpdate={0}", "True"));
+                args.Add(string.Format(@"IndependentUpdate={0}", IndependentUpdate));
 
                 if (SOLVIZA.Module.ElectricM.ElectricityM.Entity.IsOnline)
                 {
@@ -324,7 +326,7 @@ namespace SOLVIZA.UI.Setup.Service.Update
                 args.Add(string.Format(@"UserDataPath={0}", FilePath.UserData));
 
                 string argText = string.Format("\"{0}\"", String.Join(";", args.ToArray()));
-                LogHelper.WriteInfo(typeof(int), "argText:" + argText);
+                LogHelper.WriteInfo(typeof(UpdateHelper), "argText:" + argText);
                 System.Diagnostics.Process.Start(AppUpdatePath, argText);
             }
         }
