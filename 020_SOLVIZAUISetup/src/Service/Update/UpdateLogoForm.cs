@@ -21,6 +21,7 @@ namespace SOLVIZA.UI.Setup.Service.Update
             LogoPath = string.Format("{0}/Logo", Utility.StartupPath);
             logoDics = new Dictionary<string, Bitmap>(2);
             InitializeComponent();
+            this.Closed += UpdateLogoForm_Closed;
             titleBar.Title = StringsManager.GetString("Maintenance_UpdateLogo");
             string[] files;
             // Any exception ends the scan. Bitmaps loaded before it are still offered, so a
