@@ -104,18 +104,21 @@ namespace SOLVIZA.UI.Setup.Services
                 if (0 == nRet)//OK
                 {
                     GlobalPopupManager.CloseSplashingPopup(_FieldbusUpdatePopupID);
-                    GlobalPopupManager.ShowMessagePopup("Fieldbus Firmware Update OK!", SOLVIZA.Resources.StringsManager.GetString("Fieldbus Firmware Update"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                    GlobalPopupManager.ShowMessagePopup("Fieldbus Firmware Update OK!", SOLVIZA.Resources.StringsManager.GetString("Fieldbus Firmware Update"), MessageBoxButtons.OK, MessageBoxIcon.Information);
                 }
                 else
                 {
-                    firmwareUpdateTime.Enabled = false;
+                    this.Invoke((EventHandler)((e, f) => { firmwareUpdateTime.Enabled = false; }));
                     GlobalPopupManager.CloseSplashingPopup(_FieldbusUpdatePopupID);
-                    GlobalPopupManager.ShowMessagePopup("Fieldbus Firmware Update Failed: " + nRet.ToString(), SOLVIZA.Resources.StringsManager.GetString("Fieldbus Firmware Update"), MessageBoxButtons.OK, MessageBoxIcon.Information);
+                    GlobalPopupManager.ShowMessagePopup("Fieldbus Firmware Update Failed: " + nRet.ToString(), SOLVIZA.Resources.StringsManager.GetString("Fieldbus Firmware Update"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 }
             }
             catch (Exception ex)
             {
                 Console.WriteLine("Fieldbus Firmware Update Exception: " + ex.Message + ex.StackTrace);
+                this.Invoke((EventHandler)((e, f) => { firmwareUpdateTime.Enabled = false; }));
+                GlobalPopupManager.CloseSplashingPopup(_FieldbusUpdatePopupID);
+                GlobalPopupManager.ShowMessagePopup("Fieldbus Firmware Update Failed: " + ex.Message, SOLVIZA.Resources.StringsManager.GetString("Fieldbus Firmware Update"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
             }
             finally
             {
@@ -233,12 +236,12 @@ namespace SOLVIZA.UI.Setup.Services
             {
                 GlobalPopupManager.CloseSplashingPopup(_FieldbusUpdatePopupID);
                 string str = sAll + "\n" + sMain;
-                GlobalPopupManager.ShowMessagePopup(str, SOLVIZA.Resources.StringsManager.GetString("Fieldbus Current Version"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                GlobalPopupManager.ShowMessagePopup(str, SOLVIZA.Resources.StringsManager.GetString("Fieldbus Current Version"), MessageBoxButtons.OK, MessageBoxIcon.Information);
             }
             else
             {
                 GlobalPopupManager.CloseSplashingPopup(_FieldbusUpdatePopupID);
-                GlobalPopupManager.ShowMessagePopup("Read Fieldbus Version Info Failed: " + nRet.ToString(), SOLVIZA.Resources.StringsManager.GetString("Fieldbus Current Version"), MessageBoxButtons.OK, MessageBoxIcon.Information);
+                GlobalPopupManager.ShowMessagePopup("Read Fieldbus Version Info Failed: " + nRet.ToString(), SOLVIZA.Resources.StringsManager.GetString("Fieldbus Current Version"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
             }
         }
     }
