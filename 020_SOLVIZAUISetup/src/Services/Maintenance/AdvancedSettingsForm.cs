@@ -31,6 +31,7 @@ namespace SOLVIZA.UI.Setup.Services.Maintenance
                 // operation.
                 lbMultiCPU.Visible = false;
             }
+            this.ResumeLayout();
         }
 
         private void lbMultiCPU_OnOptionsSelectedChanged(object sender, EventArgs e)
