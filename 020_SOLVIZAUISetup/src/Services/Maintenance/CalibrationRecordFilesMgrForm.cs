@@ -297,6 +297,8 @@ namespace SOLVIZA.UI.Setup.Services.Maintenance
                     }
                     this.GetAllInfos();
                     this._pageList.TotalItemCount = this._fileInfos.Count;
+                    this.Indicator.TotalPageNo = this._pageList.TotalPageCount;
+                    this.pnlList_PageIndexChanged(this._pageList.CurrentPageIndex, this._pageList.TotalPageCount);
                     this._pageList.Update();
                     // Leaving delete mode also clears the selection.
                     this.SetDeleteMode(false);
@@ -318,6 +320,8 @@ namespace SOLVIZA.UI.Setup.Services.Maintenance
         {
             this.DeleteMode = isDelete;
             this.menu.ChangeMode(isDelete);
+            this._selectedAll = false;
+            this.menu.MenuSelectAll.Image = ImagesManager.BottomWhiteButton.AllSelect;
             if (isDelete)
             {
                 this.titleBar.Alignment = Alignment.VMiddle_HRight;
