@@ -20,6 +20,7 @@ namespace SOLVIZA.UI.Setup.Services.Maintenance
         public RecordDisplayForm(string filePath)
         {
             InitializeComponent();
+            this.Disposed += (s, e) => _font.Dispose();
 
             this._filePath = filePath;
             base.SuspendLayout();
