@@ -16,7 +16,7 @@ namespace SOLVIZA.UI.Components.Chart
         public double YMax { get; private set; } = 0;
 
         /// <summary>
-        /// Only AddDataPoint takes this lock.
+        /// AddDataPoint, Clear and GetDisplayPoints take this lock.
         /// </summary>
         private object _locker = new object();
         private List<DPoint> _sampledDataList = new List<DPoint>();
@@ -119,10 +119,13 @@ namespace SOLVIZA.UI.Components.Chart
         /// </summary>
         public void Clear()
         {
-            _totalCount = 0;
-            _sampledDataList.Clear();
-            _compressionRadio = 1;
-            _singleCollectedCount = 0;
+            lock (_locker)
+            {
+                _totalCount = 0;
+                _sampledDataList.Clear();
+                _compressionRadio = 1;
+                _singleCollectedCount = 0;
+            }
         }
 
         public void AddDataPoint(DPoint point)
@@ -179,8 +182,11 @@ namespace SOLVIZA.UI.Components.Chart
             var displayPoints = new List<DPoint>();
             // The first point is always shown, even after it has been thinned out of the sampled
             // list.
-            displayPoints.Add(_firstPoint);
-            displayPoints.AddRange(_sampledDataList);
+            lock (_locker)
+            {
+                displayPoints.Add(_firstPoint);
+                displayPoints.AddRange(_sampledDataList);
+            }
             return displayPoints;
         }
     }
