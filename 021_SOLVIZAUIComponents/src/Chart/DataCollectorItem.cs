@@ -170,7 +170,7 @@ namespace SOLVIZA.UI.Components.Chart
             this._peakToPeak = this._max - this._min;
             // Population standard deviation as sqrt(mean of squares − mean²). Example: Ys 1 and 3
             // give sums 4 and 10 and mean 2, so 10/2 − 4 = 1, and the deviation is 1.
-            this._standardDeviation = Math.Pow(this._yySum / this._itemPoints.Count - Math.Pow(this._average, 2), 0.5);
+            this._standardDeviation = Math.Pow(Math.Max(0, this._yySum / this._itemPoints.Count - Math.Pow(this._average, 2)), 0.5);
         }
 
         /// <summary>
