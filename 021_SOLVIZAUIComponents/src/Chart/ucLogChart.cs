@@ -24,7 +24,7 @@ namespace SOLVIZA.UI.Components.Chart
         private Dictionary<string, DLine> lines = new Dictionary<string, DLine>();
         private Dictionary<string, SplitLine> splitLines = new Dictionary<string, SplitLine>();
         private bool _splitEnable = false;
-        private static Image _image;
+        private Image _image;
         private bool _isTimeXAxis = true;
 
         public ucLogChart()
@@ -269,8 +269,8 @@ namespace SOLVIZA.UI.Components.Chart
             if ( _image != null )
                 _image.Dispose();
             // Keep a copy of the finished frame for the Image property; a copy is needed because
-            // bitmap is disposed next. The field is static, so all chart instances share the most
-            // recent paint.
+            // bitmap is disposed next. The field belongs to this instance, so each chart keeps its
+            // own most recent paint.
             _image = new Bitmap(bitmap);
             bitmap.Dispose();
             bitmap2.Dispose();
