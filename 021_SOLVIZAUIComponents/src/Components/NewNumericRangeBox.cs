@@ -322,7 +322,7 @@ namespace SOLVIZA.UI.Components.Components
 			UnitCanChange.IsDefaultColorKey = true;
 			Unit = unit;
 			
-			RangeText = $"({TextConverter.Format(this.lowLimit, LowLimitDisplayDecimals, false)}~{TextConverter.Format(this.highLimit, HighLimitDisplayDecimals, false)}){ this.unit.Name }";
+			RangeText = $"({TextConverter.Format(this.lowLimit, LowLimitDisplayDecimals, false)}~{TextConverter.Format(this.highLimit, HighLimitDisplayDecimals, false)}){ this.unit?.Name }";
 			IsLRVLessThanURV = lrvLessUrv;
 			UnitClickHandle = unitEditHandler;
 
@@ -418,7 +418,8 @@ namespace SOLVIZA.UI.Components.Components
 				UnitClickHandle(this, btnUnit, Unit);
 				// Button text is reread from Unit after the handler returns, so a unit the handler
 				// assigned is shown.
-				btnUnit.Text = Unit.Name;
+				if (Unit != null)
+					btnUnit.Text = Unit.Name;
 			}
 		}
 
@@ -494,7 +495,7 @@ namespace SOLVIZA.UI.Components.Components
 			Unit = unit;
 			// Rebuilds the range text even when the Unit setter skipped a null unit, using the
 			// unit already held.
-			RangeText = $"({TextConverter.Format(this.lowLimit, LowLimitDisplayDecimals, false)}~{TextConverter.Format(this.highLimit, HighLimitDisplayDecimals, false)}){ this.unit.Name }";
+			RangeText = $"({TextConverter.Format(this.lowLimit, LowLimitDisplayDecimals, false)}~{TextConverter.Format(this.highLimit, HighLimitDisplayDecimals, false)}){ this.unit?.Name }";
 			Refresh();
 		}
 		#endregion
