@@ -303,7 +303,7 @@ namespace SOLVIZA.UI.Components.Components
         public bool IsScientificNum
         {
             get { return isScientificNum; }
-            set { this.numericKeyPad.IsScientificNum = value; }
+            set { this.isScientificNum = value; this.numericKeyPad.IsScientificNum = value; }
         }
 
         private string _rangeText = string.Empty;
@@ -487,7 +487,7 @@ namespace SOLVIZA.UI.Components.Components
             if (UnitClickHandle != null)
             {
                 UnitClickHandle(this, btnUnit, Unit);
-                btnUnit.Text = Unit.Name;
+                if (Unit != null) btnUnit.Text = Unit.Name;
             }
         }
 
