@@ -48,6 +48,7 @@ namespace SOLVIZA.UI.Components.Components
             InitializeComponent();
             this.SuspendLayout();
             selectedIndex = selIdx;
+            this.multiplePageDisplay = multiplePageDisplay;
 
             ucTitleBar1.Title = title;
             if (multiplePageDisplay)
@@ -60,7 +61,7 @@ namespace SOLVIZA.UI.Components.Components
 
             if (multiplePageDisplay)
             {
-                CreateTabControls(options, selIdx, false);
+                CreateTabControls(options, selIdx, isSupportCustom);
             }
             else //1 page
             {
@@ -305,19 +306,18 @@ namespace SOLVIZA.UI.Components.Components
                         {
                             if (e.KeyCode == Keys.Up || e.KeyCode == Keys.Left)
                             {
-                                // Tag % 8 is taken as the button's slot in its page. With string
-                                // options Tag is the overall index, so Tag 15 is slot 7 of the
-                                // second page. Up/Left on slot 0 flips back a page, and Down/Right
-                                // on slot 7 flips forward. The key is still passed to the base
-                                // class afterwards.
-                                if ((int)cur.Tag % itemPerTabPage == 0 && this._tabControl.SelectedIndex > 0)
+                                // The button's slot in its page is counted from the buttons above
+                                // it on that page. Up/Left on slot 0 flips back a page, and
+                                // Down/Right on slot 7 flips forward. The key is still passed to
+                                // the base class afterwards.
+                                if (SlotInPage(cur) == 0 && this._tabControl.SelectedIndex > 0)
                                 {
                                     this._tabControl.SetSelectedPage(this._tabControl.SelectedIndex - 1);
                                 }
                             }
                             else //Down, Right
                             {
-                                if ((int)cur.Tag % itemPerTabPage == itemPerTabPage - 1 && this._tabControl.SelectedIndex < this._tabControl.TabpageCount - 1)
+                                if (SlotInPage(cur) == itemPerTabPage - 1 && this._tabControl.SelectedIndex < this._tabControl.TabpageCount - 1)
                                 {
                                     this._tabControl.SetSelectedPage(this._tabControl.SelectedIndex + 1);
                                 }
@@ -327,6 +327,16 @@ namespace SOLVIZA.UI.Components.Components
                 }
             }
             return base.ProcessKeyUp(e);
+        }
+
+        private int SlotInPage(Control btn)
+        {
+            int slot = 0;
+            foreach (Control c in btn.Parent.Controls)
+            {
+                if (c is ucRadioButton && c.Top < btn.Top) slot++;
+            }
+            return slot;
         }
 
         private float customValue;
