@@ -128,7 +128,7 @@ namespace SOLVIZA.UI.Components.Components
 
             if (multiplePageDisplay)
             {
-                CreateTabControls(options, selIdx, false);
+                CreateTabControls(options, selIdx, isSupportCustom);
             }
             else
             {
@@ -187,7 +187,7 @@ namespace SOLVIZA.UI.Components.Components
 
             if (multiplePageDisplay)
             {
-                CreateTabControls(items, selIdx, false);
+                CreateTabControls(items, selIdx, isSupportCustom);
             }
             else
             {
@@ -334,9 +334,8 @@ namespace SOLVIZA.UI.Components.Components
 
         /// <summary>
         /// In paged mode, arrowing off the first or last row of a page flips to the neighbouring
-        /// page. The row test uses Tag modulo 8, which matches the row only when the Tag is the
-        /// overall position, as with string options. The key is always passed on to the base
-        /// handler afterwards.
+        /// page. The row is taken from the button's position on its page, so it holds for any
+        /// Tag. The key is always passed on to the base handler afterwards.
         /// </summary>
         protected override bool ProcessKeyUp(XKeyEventArgs e)
         {
@@ -352,11 +351,12 @@ namespace SOLVIZA.UI.Components.Components
 
                         if (ctrl != null)
                         {
+                            int row = (int)Math.Round((ctrl.Top - mTop) / (double)(ctrl.Height + mSpace));
                             if (e.KeyCode == Keys.Up || e.KeyCode == Keys.Left)
                             {
-                                // Tag 16 is the first row of the third page, so Up or Left flips
-                                // back, unless already on page 0.
-                                if ((int)ctrl.Tag % itemPerTabPage == 0 && _tabControl.SelectedIndex > 0)
+                                // Row 0 is the first on a page, so Up or Left flips back, unless
+                                // already on page 0.
+                                if (row == 0 && _tabControl.SelectedIndex > 0)
                                 {
                                     _tabControl.SetSelectedPage(_tabControl.SelectedIndex - 1);
                                 }
@@ -365,7 +365,7 @@ namespace SOLVIZA.UI.Components.Components
                             {
                                 // Row 7 is the last on a page; flip forward only if a later page
                                 // exists.
-                                if ((int)ctrl.Tag % itemPerTabPage == (itemPerTabPage - 1) && _tabControl.SelectedIndex < _tabControl.TabpageCount - 1)
+                                if (row == (itemPerTabPage - 1) && _tabControl.SelectedIndex < _tabControl.TabpageCount - 1)
                                 {
                                     _tabControl.SetSelectedPage(_tabControl.SelectedIndex + 1);
                                 }
