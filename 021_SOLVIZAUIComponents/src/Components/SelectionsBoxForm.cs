@@ -198,9 +198,8 @@ namespace SOLVIZA.UI.Components.Components
                 }
                 Buttons.Add(button);
                 j++;
-                // A new page starts after every 16 buttons, so an exact multiple of 16 leaves an
-                // empty last page.
-                if (j >= perPageCount)
+                // A new page starts after every 16 buttons, but only while more units remain.
+                if (j >= perPageCount && Buttons.Count < source.Count)
                 {
                     flip = new ucFlipTabPage();
                     flip.AutoScroll = false;
@@ -211,7 +210,7 @@ namespace SOLVIZA.UI.Components.Components
             }
             // Converts the one-based position to a page. For example, 16 gives page 0 and 17 gives
             // page 1.
-            tabButtons.SelectedIndex = index % perPageCount == 0? index / perPageCount-1:index / perPageCount;
+            tabButtons.SelectedIndex = index == 0 ? 0 : (index % perPageCount == 0? index / perPageCount-1:index / perPageCount);
             this.ResumeLayout(false);
             InterceptHomeKey = false;
        
@@ -290,7 +289,7 @@ namespace SOLVIZA.UI.Components.Components
                     if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                     {
                         // After OK, the list is narrowed to units valid for the range when
-                        // requested. Cancel always restores the full list.
+                        // requested. Cancel keeps a narrowed list, otherwise restores the full list.
                         if (IsAValidPressureUnits && TPrange != null)
                             Source = UnitSelectHelp.GetAValidPressureUnits(TPrange.PUnit, TPrange.LRV, TPrange.URV, TPrange.DigitsLimit);
                         else
@@ -298,7 +297,8 @@ namespace SOLVIZA.UI.Components.Components
                     }
                     else
                     {
-                        Source = UnitSelectHelp.PressureUnits;
+                        if (!(IsAValidPressureUnits && TPrange != null))
+                            Source = UnitSelectHelp.PressureUnits;
                     }
                     RefreshUnit(Source);
                 }
