@@ -166,7 +166,11 @@ namespace SOLVIZA.UI.Components.Components
             {
                 // When locked, the grayscale copy replaces the bitmap that is copied to the
                 // screen.
-                image = SOLVIZA.Windows.Drawing.ImageConverter.ConvertToGrayWithoutDefaultKeyColor(image);
+                Bitmap grayImage = SOLVIZA.Windows.Drawing.ImageConverter.ConvertToGrayWithoutDefaultKeyColor(image);
+                g.Dispose();
+                image.Dispose();
+                image = grayImage;
+                g = System.Drawing.Graphics.FromImage(image);
             }
 
             //画SELECT
