@@ -220,6 +220,9 @@ namespace SOLVIZA.UI.Components.Components
 
         protected override void OnMouseUp(MouseEventArgs e)
         {
+            if (holdTimer != null)
+                holdTimer.Enabled = false;
+
             if (Enabled && !Locked)
             {
                 Active = false;
@@ -311,6 +314,11 @@ namespace SOLVIZA.UI.Components.Components
             if (disposing && (components != null))
             {
                 components.Dispose();
+            }
+            if (disposing && (holdTimer != null))
+            {
+                holdTimer.Dispose();
+                holdTimer = null;
             }
             base.Dispose(disposing);
         }
