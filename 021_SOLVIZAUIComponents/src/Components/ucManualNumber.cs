@@ -735,6 +735,16 @@ namespace SOLVIZA.UI.Components.Components
                 touchTimer.Tick -= new EventHandler(touchTimer_Tick);
                 touchTimer.Dispose();
             }
+            if (disposing && _gImage != null)
+            {
+                _gImage.Dispose();
+                _gImage = null;
+            }
+            if (disposing && _image != null)
+            {
+                _image.Dispose();
+                _image = null;
+            }
             base.Dispose(disposing);
         }
 
