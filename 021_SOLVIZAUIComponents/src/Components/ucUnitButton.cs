@@ -20,10 +20,15 @@ namespace SOLVIZA.UI.Components.Components
 		protected override void OnPaint(PaintEventArgs e)
 		{
 			// Everything is composed off-screen and copied to the screen once at the end.
-			Bitmap bmp = new Bitmap(Width, Height);
-			Graphics bufg = Graphics.FromImage(bmp);
+			Bitmap bmp = null;
+			Graphics bufg = null;
+			Region reg = null;
+			try
+			{
+			bmp = new Bitmap(Width, Height);
+			bufg = Graphics.FromImage(bmp);
 
-			Region reg = new Region(ClientRectangle);
+			reg = new Region(ClientRectangle);
 			bufg.Clip = reg;
 
 			Color textClr = ForeColor;
@@ -194,7 +199,7 @@ namespace SOLVIZA.UI.Components.Components
 					// Convert.ToInt32 rounds halves to even, so 1 row gets offset 0 and 4 rows get
 					// offsets -2, -1, 0, 1.
 					RectangleF drawRect_1 = new RectangleF(drawRect.Left + textLeft, drawRect.Top + textTop + (i - Convert.ToInt32(Rows / 2)) * drawRect_.Height, drawRect_.Width, drawRect_.Height);
-					string content_ = content.Substring(i * charCountPerRow, charCountPerRow);
+					string content_ = content.Substring(Math.Min(i * charCountPerRow, content.Length), Math.Max(0, Math.Min(charCountPerRow, content.Length - i * charCountPerRow)));
 					bufg.DrawString(content_, fnt, myBrush, drawRect_1, drawFormat);
 				}
 				RectangleF drawRect_2 = new RectangleF(drawRect.Left + textLeft, drawRect.Top + textTop + (i - Convert.ToInt32(Rows / 2)) * drawRect_.Height, drawRect_.Width, drawRect_.Height);
@@ -231,9 +236,16 @@ namespace SOLVIZA.UI.Components.Components
 			}
 
 			e.Graphics.DrawImage(bmp, 0, 0);
-			bufg.Dispose();
-			bmp.Dispose();
-			reg.Dispose();
+			}
+			finally
+			{
+				if (bufg != null)
+					bufg.Dispose();
+				if (bmp != null)
+					bmp.Dispose();
+				if (reg != null)
+					reg.Dispose();
+			}
 		}
 	}
 }
