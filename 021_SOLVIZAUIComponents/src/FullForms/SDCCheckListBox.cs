@@ -221,6 +221,8 @@ namespace SOLVIZA.UI.Components.FullForms
             this.SuspendLayout();
 
             titleBar.Title = title;
+            this.titleBar.LeftButton.Tapped += LeftButton_Tapped;
+            this.titleBar.RightButton.Tapped += RightButton_Tapped;
             int i = 0;
             // Paging turns on automatically above 8 items. Otherwise the field keeps its default
             // of false.
@@ -263,7 +265,7 @@ namespace SOLVIZA.UI.Components.FullForms
             // for single ui style
             ucListItem button = new ucListItem();
             button.Size = new System.Drawing.Size(470, 70);
-            button.LocalizableTextKeyword = text;
+            button.LocalizableTextKeyword = string.IsNullOrEmpty(localizableTextKeyword) ? text : localizableTextKeyword;
             button.ItemStyle = ListItemStyle.Single;
             // The name is derived from the bound value, so duplicate values give duplicate control
             // names.
