@@ -342,6 +342,7 @@ namespace SOLVIZA.UI.Components
             }
 
             textBox.TextSelected = true;
+            base.OnLoad(e);
         }
 
         protected override bool ProcessKeyUp(XKeyEventArgs e)
