@@ -200,6 +200,7 @@ namespace SOLVIZA.UI.Components.PopupForms
             pen2.Dispose();
 
             e.Graphics.DrawImage(mem, 0, 0);
+            strFormat.Dispose();
             memG.Dispose();
             mem.Dispose();
         }
