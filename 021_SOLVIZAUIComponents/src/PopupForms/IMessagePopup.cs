@@ -151,8 +151,8 @@ namespace SOLVIZA.UI.Components.PopupForms
             {
                 btnDone.LocalizableTextKeyword = "Yes";
                 btnCancel.LocalizableTextKeyword = "No";
-                btnDone.LocalizableTextKeyword = "Ok";
-                btnCancel.LocalizableTextKeyword = "Cancel";
+                btnDone.LocalizableTextKeyword = "Yes";
+                btnCancel.LocalizableTextKeyword = "No";
                 btnDone.Image = Resources.ImagesManager.Message.PopBtn_240w;
                 btnDone.ActiveImage = Resources.ImagesManager.Message.PopBtn_240w_Active;
                 btnCancel.Image = Resources.ImagesManager.Message.PopBtn_240w;
@@ -167,7 +167,7 @@ namespace SOLVIZA.UI.Components.PopupForms
                 btnDone.LocalizableTextKeyword = "Retry";
                 btnCancel.LocalizableTextKeyword = "No";
 
-                btnDone.LocalizableTextKeyword = "Ok";
+                btnDone.LocalizableTextKeyword = "Retry";
                 btnCancel.LocalizableTextKeyword = "Cancel";
                 btnDone.Width = 239;
                 btnCancel.Width = 240;
@@ -179,7 +179,7 @@ namespace SOLVIZA.UI.Components.PopupForms
                 this.btnCancel.Location = new Point(0, 240);
             }
 
-            // Asterisk maps to the error image. Any value not matched here falls back to the info
+            // Error maps to the error image. Any value not matched here falls back to the info
             // image.
             if (icon == MessageBoxIcon.Warning)
             {
@@ -189,7 +189,7 @@ namespace SOLVIZA.UI.Components.PopupForms
             {
                 infoImage = Resources.ImagesManager.Message.Question;
             }
-            else if (icon == MessageBoxIcon.Asterisk)
+            else if (icon == MessageBoxIcon.Error)
             {
                 infoImage = Resources.ImagesManager.Message.Error;
             }
