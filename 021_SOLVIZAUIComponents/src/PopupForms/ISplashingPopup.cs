@@ -75,9 +75,9 @@ namespace SOLVIZA.UI.Components.PopupForms
                 // 30, so h = 400 gives 550.
                 if (size.Height > this._messageRectangle.Height)
                 {
-                    if (size.Height > Screen.PrimaryScreen.Bounds.Height)
+                    if (size.Height > Screen.PrimaryScreen.Bounds.Height - (this._messageRectangle.Top + 20 + 10))
                     {
-                        // The font is shrunk only when the text is taller than the whole screen.
+                        // The font is shrunk only when the popup would be taller than the screen.
                         // It steps down from 14 pt by 0.5 pt, and if nothing fits, the last size
                         // tried is kept.
                         for (float szFnt = this._messageFont.Size; szFnt > 0; szFnt -= 0.5f)
@@ -86,7 +86,7 @@ namespace SOLVIZA.UI.Components.PopupForms
                             this._messageFont.Dispose();
                             this._messageFont = newFontSz;
                             size = Native.MeasureString(this.Handle, this._message, this._messageRectangle, this._messageFont);
-                            if (size.Height <= Screen.PrimaryScreen.Bounds.Width - 200) //480-200
+                            if (size.Height <= Screen.PrimaryScreen.Bounds.Height - (this._messageRectangle.Top + 20 + 10)) //height minus top and bottom margins
                             {
                                 break;
                             }
