@@ -159,7 +159,7 @@ namespace SOLVIZA.UI.Components.PopupForms
                 System.Drawing.Size size = Native.MeasureString(Handle, _message, _messageRectangle, _messageFont);
                 if (size.Height > _messageRectangle.Height)
                 {
-                    if (size.Height > System.Windows.Forms.Screen.PrimaryScreen.Bounds.Height)
+                    if (size.Height > System.Windows.Forms.Screen.PrimaryScreen.Bounds.Height - 200)
                     {
                         //文本内容高度超过屏幕高度
                         float size2 = _messageFont.Size;
@@ -174,7 +174,7 @@ namespace SOLVIZA.UI.Components.PopupForms
                             _messageFont.Dispose();
                             _messageFont = font2;
                             size = Native.MeasureString(Handle, _message, _messageRectangle, _messageFont);
-                            if ((size.Height <= (Screen.PrimaryScreen.Bounds.Width - 200)))
+                            if ((size.Height <= (Screen.PrimaryScreen.Bounds.Height - 200)))
                             {
                                 break;
                             }
