@@ -141,7 +141,15 @@ namespace SOLVIZA.UI.Components.PopupForms
         {
             get
             {
-                return new Dictionary<Guid, ucForm>(_PopupDic);
+                Dictionary<Guid, ucForm> copy = null;
+                UIThreadDelegate action = () => { copy = new Dictionary<Guid, ucForm>(_PopupDic); };
+                UIThreadDelegate nonUIThreadAction = () => { copy = new Dictionary<Guid, ucForm>(_PopupDic); };
+                GlobalPopupManager entity = _Entity;
+                if (entity != null)
+                    UIHelper.UIThreadInvoke(entity, action, nonUIThreadAction);
+                else
+                    nonUIThreadAction();
+                return copy;
             }
         }
 
@@ -209,7 +217,7 @@ namespace SOLVIZA.UI.Components.PopupForms
         /// </summary>
         private void CloseAll()
         {
-            foreach (ucForm popup in _PopupDic.Values)
+            foreach (ucForm popup in _PopupDic.Values.ToList())
             {
                 if (popup is IMessagePopup)
                 {
@@ -542,9 +550,13 @@ namespace SOLVIZA.UI.Components.PopupForms
         {
             if (_Entity != null && id != Guid.Empty)
             {
+                bool known;
                 lock (_Locker)
                 {
-                    if (_SplashingPopupProgressShowEnabledDic.Keys.Contains(id))
+                    known = _SplashingPopupProgressShowEnabledDic.Keys.Contains(id);
+                }
+                {
+                    if (known)
                     {
                         UIThreadDelegate action = () =>
                         {
