@@ -25,6 +25,8 @@ namespace SOLVIZA.UI.Components
         private bool _isSupportLanguageChange = false;
         private bool _isChineseInput = false;
 
+        private static readonly Font singleLineFont = new Font("Bitstream Vera Sans Mono", 36, FontStyle.Regular);
+
         private System.ComponentModel.IContainer components = null;
 
         protected override void Dispose(bool disposing)
@@ -203,7 +205,7 @@ namespace SOLVIZA.UI.Components
                 this.keypadTextBox.Height = 90;
                 // A single-line box uses a 36 pt monospace font. A multi-line box keeps the
                 // default font in a taller box.
-                this.keypadTextBox.Font = new Font("Bitstream Vera Sans Mono", 36, FontStyle.Regular);
+                this.keypadTextBox.Font = singleLineFont;
             }
             if (this._isSupportLanguageChange)
             {
