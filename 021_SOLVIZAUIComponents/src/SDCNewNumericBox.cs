@@ -350,6 +350,7 @@ namespace SOLVIZA.UI.Components
 
         protected override void OnLoad(EventArgs e)
         {
+            base.OnLoad(e);
             // Password entry starts blank. Other styles prefill ValueText, which reads "0" until
             // Value is set.
             if (Style != TextStyle.SECURITY)
