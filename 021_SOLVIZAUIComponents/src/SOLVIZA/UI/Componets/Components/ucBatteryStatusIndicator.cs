@@ -53,6 +53,7 @@ namespace SOLVIZA.UI.Componets.Components
                     _fillRec = new Rectangle(4, 8, 34, 17);
                     _background = ImagesManager.Battery.Background;
                     _background_Red = ImagesManager.Battery.Background_Red;
+                    _adapter = ImagesManager.Battery.Adapter;
                     adapter_x = 47;
                     adapter_y = 0;
                 }
@@ -346,6 +347,12 @@ namespace SOLVIZA.UI.Componets.Components
 				{
 					alarmBursh.Dispose();
 					alarmBursh = null;
+				}
+
+				if (chargeBrush != null)
+				{
+					chargeBrush.Dispose();
+					chargeBrush = null;
 				}
 
 				if (lowPowerTimer != null)
