@@ -167,7 +167,7 @@ namespace SOLVIZA.UI.Components
 				{
 					_pointsCount = value;
 					_points.Clear();
-					_points.AddRange(GetTestPoints((float)_lrv, (float)_urv, _pointsCount));
+					_points.AddRange(GetTestPoints(_lrv, _urv, _pointsCount));
 
 					pnlPoints.SuspendLayout();
 					ShowPoints(_points, _decimalsOrDigits);
