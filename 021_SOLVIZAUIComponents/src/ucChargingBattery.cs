@@ -127,6 +127,9 @@ namespace SOLVIZA.UI.Components
                 _scaledLightingImageWidth = (int)(this._LastLightingImage.Width * ratioX);
                 _scaledLightingImageHeight = (int)(this._LastLightingImage.Height * ratioY);
             }
+
+            base.OnResize(e);
+            this.Invalidate();
         }
 
 
@@ -175,10 +178,15 @@ namespace SOLVIZA.UI.Components
 
                 SOLVIZA.Windows.Forms.GraphicsHelper.DrawImageWithDefaultColorKey(BMPgraph, this._BatBackgroundImg, new Rectangle(0, 0, this.Width, this.Height));
 
-                BMPgraph.FillRectangle(new SolidBrush(ThemesManager.Theme.StartingUpBatteryPercentClr), new Rectangle(_scaledLeft, _scaledBottom - height, _scaledRight - _scaledLeft, height));
+                using (SolidBrush fillBrush = new SolidBrush(ThemesManager.Theme.StartingUpBatteryPercentClr))
+                {
+                    BMPgraph.FillRectangle(fillBrush, new Rectangle(_scaledLeft, _scaledBottom - height, _scaledRight - _scaledLeft, height));
+                }
 
                 if (ligthingImage != null)
                 {
+                    _scaledLightingImageWidth = (int)(ligthingImage.Width * ((float)this.Width / this._BatBackgroundImg.Width));
+                    _scaledLightingImageHeight = (int)(ligthingImage.Height * ((float)this.Height / this._BatBackgroundImg.Height));
                     // Centres the lighting image inside the scaled fill area.
                     SOLVIZA.Windows.Forms.GraphicsHelper.DrawImageWithDefaultColorKey(BMPgraph, ligthingImage, new Rectangle(_scaledLeft + (_scaledRight - _scaledLeft - _scaledLightingImageWidth) / 2, _scaledTop + (_scaledBottom - _scaledTop - _scaledLightingImageHeight) / 2, _scaledLightingImageWidth, _scaledLightingImageHeight));
                 }
