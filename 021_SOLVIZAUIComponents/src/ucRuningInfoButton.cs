@@ -459,7 +459,7 @@ namespace SOLVIZA.UI.Components
             // The same fill rule is used in DrawValueText, so the value patch matches this
             // background.
             if (Enabled)
-                fillColor = Active ? ThemesManager.Theme.LabelBoxActivedBackColor : ThemesManager.Theme.ucRunningInfoBackClr;
+                fillColor = Active ? ThemesManager.Theme.LabelBoxActivedBackColor : BoxBackColor;
             else
                 fillColor = this.BackColor;
 
@@ -533,7 +533,7 @@ namespace SOLVIZA.UI.Components
             }
             if (!string.IsNullOrEmpty(UnitText))
             {
-                GraphicsHelper.DrawString(g, UnitText, isBig ? Big_Unit_Font : Small_Unit_Font, headerColor, r0, SOLVIZA.Windows.Forms.Alignment.VerticalRight, true, true);
+                GraphicsHelper.DrawString(g, UnitText, isBig ? Big_Unit_Font : Small_Unit_Font, (Locked || !Enabled) ? headerColor : UnitColor, r0, SOLVIZA.Windows.Forms.Alignment.VerticalRight, true, true);
             }
 
             // Image takes priority over ValueText when both are set.
@@ -545,7 +545,11 @@ namespace SOLVIZA.UI.Components
             // A locked tile is converted to grayscale.
             if (Locked)
             {
-                bmp = SOLVIZA.Windows.Drawing.ImageConverter.ConvertToGrayWithoutDefaultKeyColor(bmp);
+                Bitmap gray = SOLVIZA.Windows.Drawing.ImageConverter.ConvertToGrayWithoutDefaultKeyColor(bmp);
+                g.Dispose();
+                bmp.Dispose();
+                bmp = gray;
+                g = Graphics.FromImage(bmp);
             }
             if (Selected)
             {
@@ -663,7 +667,7 @@ namespace SOLVIZA.UI.Components
             Graphics g = Graphics.FromImage(bmp);
             Color fillColor;
             if (Enabled)
-                fillColor = Active ? ThemesManager.Theme.LabelBoxActivedBackColor : ThemesManager.Theme.ucRunningInfoBackClr;
+                fillColor = Active ? ThemesManager.Theme.LabelBoxActivedBackColor : BoxBackColor;
             else
                 fillColor = this.BackColor;
 
@@ -675,7 +679,13 @@ namespace SOLVIZA.UI.Components
                 // px area is offset by 16.
                 GraphicsHelper.DrawImageWithDefaultColorKey(g, Image, new Rectangle((r.Width - Image.Width) / 2, (r.Height - Image.Height) / 2, Image.Width, Image.Height));
                 if (Locked)
-                    bmp = SOLVIZA.Windows.Drawing.ImageConverter.ConvertToGrayWithoutDefaultKeyColor(bmp);
+                {
+                    Bitmap gray = SOLVIZA.Windows.Drawing.ImageConverter.ConvertToGrayWithoutDefaultKeyColor(bmp);
+                    g.Dispose();
+                    bmp.Dispose();
+                    bmp = gray;
+                    g = Graphics.FromImage(bmp);
+                }
             }
             else
             {
