@@ -305,7 +305,7 @@ namespace SOLVIZA.UI.Components
 			int formIndex = _SDCFormList.IndexOf(form);
 			int index = _SDCFormList.Count - 1;
 			ucForm childForm = null;
-			while (index >= formIndex)
+			while (index >= formIndex && index >= 0)
 			{
 				try
 				{
