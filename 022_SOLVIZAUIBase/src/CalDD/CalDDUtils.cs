@@ -141,9 +141,9 @@ namespace SOLVIZA.UI.Base.CalDD
                     return;
                 }
             }
-            catch
+            catch (Exception ex)
             {
-
+                LogHelper.WriteFatal(GetType(), ex.ToString());
             }
             // Reached only when a form could not be opened or an exception was thrown.
             Sound.Error();
