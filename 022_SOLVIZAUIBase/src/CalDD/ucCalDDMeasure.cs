@@ -154,7 +154,7 @@ namespace SOLVIZA.UI.Base.CalDD
             {
                 // The stabled argument is not used. A stability change only re-applies the
                 // over-range colour.
-                if (this.CurrentChannel.IsOverRange)
+                if (ChannelManager.Entity.Mode != ManagerMode.DataLogger && this.CurrentChannel.IsOverRange)
                 {
                     this.lblValue.ForeColor = ThemesManager.Theme.AlarmTextClr;
                 }
