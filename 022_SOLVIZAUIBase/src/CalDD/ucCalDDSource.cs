@@ -289,6 +289,8 @@ namespace SOLVIZA.UI.Base.CalDD
                 ChannelManager.Entity.OnEXTASChanged += new OnEXTASChangedEventHandler(ChannelManager_OnEXTASChanged);
                 ChannelManager.Entity.OnEXTBSChanged += new OnEXTBSChangedEventHandler(ChannelManager_OnEXTBSChanged);
 
+                ChannelManager.Entity.OnNullSChanged += new OnNullSourceChangedEvnetHandler(Entity_OnNullSChanged);
+
 
                 // Only for function type values 20 to 23 inclusive is the channel taken straight
                 // from ElectricityS at registration time.
@@ -337,6 +339,7 @@ namespace SOLVIZA.UI.Base.CalDD
                         CurrentChannel.OnStabledStatusChanged += new OnStabledStatusChangedEventHandler(CurrentChannel_OnStabledStatusChanged);
                         _currentChannel.OnProcessValueChanged += new OnProcessValueChangedEventHandler(_currentChannel_OnProcessValueChanged);
                         _currentChannel.OnChannelConfigChanged += new OnConfigChangedEventHandler(_currentChannel_OnChannelConfigChanged);
+                        _currentChannel.OnOverrangeChanged += new OnOverrangeChangedEventHandler(_currentChannel_OnOverrangeChanged);
                         // Replay order matters. Over-range colours first, then the config handler
                         // refreshes the texts and, for pressure channels, recolours from stable
                         // status. The PV text comes last.
