@@ -266,6 +266,7 @@ namespace SOLVIZA.Module.ChannelConfigs
                 }
                 JsonSerializerSettings _settings = new JsonSerializerSettings();
                 _settings.TypeNameHandling = TypeNameHandling.All;
+                _settings.SerializationBinder = new ProfileTypeBinder();
                 StreamReader sw = new StreamReader(filepath, Encoding.UTF8);
                 string data = sw.ReadToEnd();
                 sw.Close();
