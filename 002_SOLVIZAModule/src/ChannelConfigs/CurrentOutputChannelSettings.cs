@@ -183,7 +183,8 @@ namespace SOLVIZA.Module.ChannelConfigs
 
                 var settins = new JsonSerializerSettings
                 {
-                    TypeNameHandling = TypeNameHandling.All
+                    TypeNameHandling = TypeNameHandling.All,
+                    SerializationBinder = new ProfileTypeBinder()
                 };
                 StreamReader sr = new StreamReader(FilePath, Encoding.UTF8);
                 string jsonstr = sr.ReadToEnd();
