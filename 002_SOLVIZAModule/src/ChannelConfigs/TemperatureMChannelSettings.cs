@@ -182,7 +182,7 @@ namespace SOLVIZA.Module.ChannelConfigs
                 }
 
 
-                JsonSerializerSettings jsonSettings = new JsonSerializerSettings() { TypeNameHandling = TypeNameHandling.All };
+                JsonSerializerSettings jsonSettings = new JsonSerializerSettings() { TypeNameHandling = TypeNameHandling.All, SerializationBinder = new ProfileTypeBinder() };
 
                 StreamReader sr = new StreamReader(path, Encoding.UTF8);
                 string jsonStr = sr.ReadToEnd();
