@@ -189,7 +189,8 @@ namespace SOLVIZA.Module.ChannelConfigs
 
                 var settins = new JsonSerializerSettings
                 {
-                    TypeNameHandling = TypeNameHandling.All
+                    TypeNameHandling = TypeNameHandling.All,
+                    SerializationBinder = new ProfileTypeBinder()
                 };
 
                 StreamReader sr = new StreamReader(FilePath, Encoding.UTF8);
