@@ -66,9 +66,9 @@ namespace SOLVIZA.Module.ExternalModules {
             int diagnosisFloatSize = 4;
             _diagnosisBytes = new byte[diagnosisSize];
 
-            // The length must be strictly greater than startIndex + 24, e.g. at least 25 bytes for
-            // startIndex 0. Otherwise all flags stay false.
-            if (bytes != null && bytes.Length > startIndex + diagnosisSize + diagnosisFloatSize * 4) {
+            // The length must be at least startIndex + 24, e.g. 24 bytes for startIndex 0.
+            // Otherwise all flags stay false.
+            if (bytes != null && bytes.Length >= startIndex + diagnosisSize + diagnosisFloatSize * 4) {
                 for (int i = 0, j = startIndex; i >= 0 && i < diagnosisSize; i++, j++) {
                     _diagnosisBytes[i] = bytes[j];
                 }
