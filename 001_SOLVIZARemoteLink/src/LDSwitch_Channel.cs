@@ -80,6 +80,11 @@ namespace SOLVIZA.RemoteLink
             set { this.thisSwitch_List = value; }
         }
 
+        public LDSwitch_Channel()
+            : base()
+        {
+        }
+
         public LDSwitch_Channel(EMSwitchChannel channel)
             : base(channel)
         {
