@@ -10,6 +10,7 @@ using SOLVIZA.Module.Common;
 using SOLVIZA.Module.CurrentOutput;
 using SOLVIZA.Module.Functions;
 using SOLVIZA.Module.Pressure;
+using SOLVIZA.Module.Testing;
 using XmasCE.Application.Core;
 using Xunit;
 using Sim = ExternalModuleSim.ExternalModuleSim;
@@ -270,6 +271,32 @@ namespace SOLVIZA.Tests
         }
 
         [Fact]
+        public void ASetpointTypedDuringAnAutoStepIsSteppedOnFromAndTheEndStartsAgain()
+        {
+            PortB.Kind = ModuleKind.CurrentOutput;
+            CurrentOutputModule cop = ExternalModules.Entity.ExtCOB;
+            Assert.True(SourceBoardTests.WaitFor(() => cop.ModuleStatus == ModuleStatus.Online, 15000), "status " + cop.ModuleStatus);
+            StepConfig config = new StepConfig { DwellTimeSeconds = 60, Stroke = Stroke.NUp, CycleTime = 1, UnitID = ElectricUnit.mA.Id };
+            Assert.True(cop.OutputManagerEntity.SetAutoStepManager(config, new List<double> { 4, 12, 20 }, cop));
+            SimpleAutoTestMethod method = cop.OutputManagerEntity.AutoTestMethod;
+            // 19 lies between 12 and 20: the next step puts out 20, the previous one 12.
+            method.SetVagueValue(19);
+            Assert.True(SourceBoardTests.WaitFor(() => PortB.Output == 19, 5000), "output " + PortB.Output);
+            Assert.True(method.MoveToNext());
+            Assert.True(SourceBoardTests.WaitFor(() => PortB.Output == 20, 5000), "output " + PortB.Output);
+            method.SetVagueValue(19);
+            Assert.True(method.MoveToPrevious());
+            Assert.True(SourceBoardTests.WaitFor(() => PortB.Output == 12, 5000), "output " + PortB.Output);
+            // A step on from the last point starts again at the first.
+            Assert.True(method.MoveToNext());
+            Assert.True(method.MoveToNext());
+            Assert.True(SourceBoardTests.WaitFor(() => PortB.Output == 4, 5000), "output " + PortB.Output);
+            cop.OutputManagerEntity.StopAutoStep();
+            PortB.Kind = ModuleKind.None;
+            Assert.True(SourceBoardTests.WaitFor(() => cop.ModuleStatus != ModuleStatus.Online, 10000));
+        }
+
+        [Fact]
         public void ACalibrationOfTheCurrentOutputModuleIsReadBackAndShapesItsOutput()
         {
             PortB.Kind = ModuleKind.CurrentOutput;
@@ -308,6 +335,15 @@ namespace SOLVIZA.Tests
             Assert.Equal((102 + 98 + 100 + 104) / 4.0, result, 9);
             // A step larger than 0.1 % of the span starts the average again from the new value.
             Assert.Equal(300, filter.GetFilterResult(300, 1000), 9);
+        }
+
+        [Fact]
+        public void StepsByValuePutEachPointOnceBetweenTheEnds()
+        {
+            StepConfig up = new StepConfig { StepMode = StepMode.ValueMode, RangeLower = 0, RangeUpper = 10, StepValue = -5 };
+            Assert.Equal(new List<double> { 0, 5, 10 }, up.GetStepPointList());
+            StepConfig down = new StepConfig { StepMode = StepMode.ValueMode, RangeLower = 10, RangeUpper = 0, StepValue = 5 };
+            Assert.Equal(new List<double> { 10, 5, 0 }, down.GetStepPointList());
         }
 
         [Fact]
