@@ -8,6 +8,7 @@ using SOLVIZA.Module.ChannelConfigs;
 using SOLVIZA.Module.Common;
 using SOLVIZA.Module.ElectricS;
 using SOLVIZA.Module.ElectricS.Channels;
+using SOLVIZA.Module.Functions;
 using XmasCE.Application.Core;
 using Xunit;
 
@@ -108,6 +109,25 @@ namespace SOLVIZA.Tests
             Assert.Equal(3, sent.Item);
             Assert.Equal(25f, sent.FrequencyOrDuty);
             Assert.Equal(25, ESChannelProfile.DutyCycle);
+        }
+
+        [Fact]
+        public void AScaleSetOnASourceChannelIsReadBackFromItsProfile()
+        {
+            Assert.True(Started.Value, "ES status " + ElectricityS.Entity.ModuleStatus);
+            Assert.True(ElectricityS.Entity.LoadChannel(FunctionType.ElectricS_Current));
+            ElectricSChannel channel = ElectricityS.Entity.CurrentChannel;
+            ScaleConfig kept = channel.ChannelSettings.ScaleConfig;
+            try
+            {
+                channel.ChannelSettings.ScaleConfig = new ScaleConfig(kept) { InputLrv = 4, InputUrv = 20, OutputUrv = 250 };
+                ScaleConfig read = ElectricSChannelSettings.GetElectricChSettings(channel).ScaleConfig;
+                Assert.Equal(new double[] { 4, 20, 250 }, new[] { read.InputLrv, read.InputUrv, read.OutputUrv });
+            }
+            finally
+            {
+                channel.ChannelSettings.ScaleConfig = kept;
+            }
         }
     }
 }
