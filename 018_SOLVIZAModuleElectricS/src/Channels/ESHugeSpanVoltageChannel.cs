@@ -19,6 +19,8 @@ namespace SOLVIZA.Module.ElectricS.Channels
         /// </summary>
         static Dictionary<Unit, bool> unitDic = new Dictionary<Unit, bool> { { ElectricUnit.V, true }, { ElectricUnit.mV, true } };
 
+        private bool skipUnitSave;
+
         public override Dictionary<XmasCE.Application.Core.Unit, bool> UnitOptions
         {
             get
@@ -69,10 +71,10 @@ namespace SOLVIZA.Module.ElectricS.Channels
             if (config == this.CurrentConfig)
                 return true;
 
-            // Any ESVUnitConfig is applied with noSave set. Other config types return false.
+            // Any ESVUnitConfig is applied and its unit saved. Other config types return false.
             if (config != null && config is ESVUnitConfig)
             {
-                OnConfigChanged(config, true);
+                OnConfigChanged(config, false);
                 result = true;
             }
 
@@ -83,7 +85,9 @@ namespace SOLVIZA.Module.ElectricS.Channels
         {
             // The unit changes before the base handler runs, so the base handler sees the new
             // unit.
+            skipUnitSave = noSave;
             SetUnit((newConfig as ESVUnitConfig).Unit);
+            skipUnitSave = false;
             base.OnConfigChanged(newConfig, noSave);
         }
 
@@ -110,7 +114,8 @@ namespace SOLVIZA.Module.ElectricS.Channels
                         TVar.SetUnit(ScaledVar, Range.Unit, Range.Digits, Range.Decimals);
                         // Saved only after the ranges and variables are reformatted. The change
                         // event is raised last.
-                        ESChannelProfile.ES15VUnitID = targetUnit.Id;
+                        if (!skipUnitSave)
+                            ESChannelProfile.ES15VUnitID = targetUnit.Id;
                         TriggerOnChannelUnitChanged(targetUnit);
 
                         return true;
