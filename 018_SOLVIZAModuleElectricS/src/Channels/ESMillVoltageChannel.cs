@@ -19,6 +19,8 @@ namespace SOLVIZA.Module.ElectricS.Channels
         /// </summary>
         private static Dictionary<Unit, bool> unitDic;
 
+        private bool skipUnitSave;
+
         static ESMillVoltageChannel()
         {
             unitDic = new Dictionary<Unit, bool>();
@@ -75,7 +77,7 @@ namespace SOLVIZA.Module.ElectricS.Channels
                 // Null and other config types are rejected with false.
                 if (config != null && config is ESVUnitConfig)
                 {
-                    OnConfigChanged(config, true);
+                    OnConfigChanged(config, false);
                     ret = true;
 
                 }
@@ -88,7 +90,9 @@ namespace SOLVIZA.Module.ElectricS.Channels
         {
             // The unit is set before the base handler runs, so the base sees the new unit. The
             // cast relies on SetConfig admitting only ESVUnitConfig.
+            skipUnitSave = noSave;
             SetUnit((newConfig as ESVUnitConfig).Unit);
+            skipUnitSave = false;
             base.OnConfigChanged(newConfig, noSave);
         }
 
@@ -120,7 +124,8 @@ namespace SOLVIZA.Module.ElectricS.Channels
                     TVar.SetUnit(ScaledVar, Range.Unit, Range.Digits, Range.Decimals);
 
                     // Stored so the next channel instance starts in the same unit.
-                    ESChannelProfile.ES150mVUnitID = targetUnit.Id;
+                    if (!skipUnitSave)
+                        ESChannelProfile.ES150mVUnitID = targetUnit.Id;
 
                     TriggerOnChannelUnitChanged(targetUnit);
 
