@@ -144,9 +144,9 @@ namespace SOLVIZA.Documenting.Instruments
 
                 // The input span is TotalFlow / KParam, capped at 99999, in Hz with 3 decimals.
                 // For example, 500 / 0.1 gives 0 to 5000 Hz. KParam 0 with positive flow gives
-                // infinity, which the cap turns into 99999. A 0/0 result gives NaN, which Math.Min
-                // passes through.
-                InputRange = new TRange("", 3, 0d, Math.Min(99999d, TotalFlow / KParam), ElectricUnit.Hz, "", 0d, 99999d);
+                // infinity, which the cap turns into 99999. A 0/0 result gives NaN, which is taken
+                // as 0.
+                InputRange = new TRange("", 3, 0d, double.IsNaN(TotalFlow / KParam) ? 0d : Math.Min(99999d, TotalFlow / KParam), ElectricUnit.Hz, "", 0d, 99999d);
                 // The output range is always 0 to 99999 in the flow unit, with 6 decimals.
                 OutputRange = new TRange("", 6, 0d, 99999d, FlowUnit, "", 0d, 99999d);
             }
@@ -209,7 +209,7 @@ namespace SOLVIZA.Documenting.Instruments
 
             PermissibleeError = diInstrument.PermissibleeError;
 
-            InputRange = new TRange("", 3, 0d, Math.Min(99999d, TotalFlow / KParam), ElectricUnit.Hz, "", 0d, 99999d);
+            InputRange = new TRange("", 3, 0d, double.IsNaN(TotalFlow / KParam) ? 0d : Math.Min(99999d, TotalFlow / KParam), ElectricUnit.Hz, "", 0d, 99999d);
             OutputRange = new TRange("", 6, 0d, 99999d, FlowUnit, "", 0d, 99999d);
 
         }
