@@ -109,6 +109,40 @@ namespace SOLVIZA.Tests
         }
 
         [Fact]
+        public void TheRemoteSearchOfATasksResultsListsItsOwnNewestFirst()
+        {
+            DIPressureTransmitter mine = NewTransmitter(Guid.NewGuid().ToString("N").Substring(0, 8));
+            DIPressureTransmitter other = NewTransmitter(Guid.NewGuid().ToString("N").Substring(0, 8));
+            InstrumentTableManager.Add(mine);
+            InstrumentTableManager.Add(other);
+            DITResultInfo newer = new DITResultInfo { ID = Guid.NewGuid(), InstrumentID = mine.ID, ExecuteDateTime = DateTime.Now };
+            DITResultInfo older = new DITResultInfo { ID = Guid.NewGuid(), InstrumentID = mine.ID, ExecuteDateTime = DateTime.Now.AddDays(-1) };
+            ResultTableManager.Add(newer);
+            ResultTableManager.Add(older);
+            ResultTableManager.Add(new DITResultInfo { ID = Guid.NewGuid(), InstrumentID = other.ID, ExecuteDateTime = DateTime.Now });
+
+            // As the SCPI command reads "5,<id>", then "4,1;5,<id>" (the latest one).
+            SCPIResultSearchCondition condition = new SCPIResultSearchCondition { TaskID = mine.ID };
+            Assert.Equal(2, ResultTableManager.GetSCPISearchCount(condition));
+            List<DITRsultInfoHeader> found = ResultTableManager.GetSCPISearchResults(condition, 0, 10);
+            Assert.Equal(2, found.Count);
+            Assert.All(found, h => Assert.Equal(mine.ID, h.InstrumentID));
+
+            condition.LatestCount = 1;
+            Assert.Equal(newer.ID, Assert.Single(ResultTableManager.GetSCPISearchResults(condition, 0, 10)).ID);
+            Assert.Empty(ResultTableManager.GetSCPISearchResults(condition, 1, 10));
+        }
+
+        [Fact]
+        public void AResultTakenAtZeroDegreesReadsBackZero()
+        {
+            DITResultInfo result = new DITResultInfo { ID = Guid.NewGuid(), InstrumentID = Guid.NewGuid(), ExecuteDateTime = DateTime.Now, Temperature = 0 };
+            ResultTableManager.Add(result);
+
+            Assert.Equal(0, ResultTableManager.Load(result.ID).Temperature);
+        }
+
+        [Fact]
         public void AFolderCountsItsTasksAndDeletingItDeletesThem()
         {
             TGroup parent = new TGroup("plant", CreationFlag.Personal, 1, Guid.Empty);
@@ -159,6 +193,21 @@ namespace SOLVIZA.Tests
                 new TResultProcessPoint(new TValue(50, 0), 0, ProcessDirection.DOWN, 1, 1, new TValue(50, 2), new TValue(11.9, 3)) } });
             Assert.Equal(-0.1, TErrorCalculation.CalculateMaxError(transmitter, run).AbsoluteError.Value, 6);
             Assert.Equal(-0.14, TErrorCalculation.CalcMaxHysteresis(transmitter, run).AbsoluteError.Value, 6);
+        }
+
+        [Fact]
+        public void AReadingToleranceIsThatPercentOfTheIdealReading()
+        {
+            DIPressureTransmitter t = NewTransmitter("rd");
+            t.TError = new DITError(ErrorDivideType.Value, ErrorCalType.Output, new[] {
+                new DISegmentError(new SegmentError(ErrorType.RELATIVETOREADING,
+                    new SegmentInfo(new TValue(0, 0), new TValue(100, 0), PressureUnit.kPa), new ReadingErrorTolerance(new TValue(1, 1)))) });
+            Instrument transmitter = t.ConvertToInstrument();
+
+            // 50 kPa should give 12 mA; ±1 %RD of it is ±0.12 mA, so 12.2 mA is over.
+            ErrorResult over = TErrorCalculation.CalculateError(transmitter, new TValue(50, 2), new TValue(12.2, 3));
+            Assert.Equal(0.12, over.ToleranceUpper, 6);
+            Assert.True(over.IsOver);
         }
 
         [Fact]
