@@ -129,5 +129,22 @@ namespace SOLVIZA.Tests
                 channel.ChannelSettings.ScaleConfig = kept;
             }
         }
+
+        [Fact]
+        public void AVoltageUnitPickedInTheSettingsStaysSavedThroughAChannelCalibration()
+        {
+            Assert.True(Started.Value, "ES status " + ElectricityS.Entity.ModuleStatus);
+            Assert.True(ElectricityS.Entity.LoadChannel(FunctionType.ElectricS_SmallSpanVoltage));
+            ElectricSChannel channel = ElectricityS.Entity.CurrentChannel;
+            // The channel's settings form hands the pick to SetConfig: it is saved.
+            Assert.True(channel.SetConfig(new ESVUnitConfig(ElectricUnit.mV)));
+            Assert.Equal(ElectricUnit.mV.Id, ESChannelProfile.ESVUnitID);
+
+            // Channel calibration loads it in V without saving (original, noSave).
+            Assert.True(ElectricityS.Entity.LoadChannel(FunctionType.ElectricS_SmallSpanVoltage, true, true, new ESVUnitConfig()));
+            Assert.Equal(ElectricUnit.V, channel.Unit);
+            Assert.Equal(ElectricUnit.mV.Id, ESChannelProfile.ESVUnitID);
+            channel.SetConfig(new ESVUnitConfig(ElectricUnit.V));
+        }
     }
 }
