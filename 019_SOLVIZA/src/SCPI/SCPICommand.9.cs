@@ -88,6 +88,11 @@ namespace SOLVIZA.SCPI
                             if (commandInfo.ParamInfo.Length >= 4)
                             {
                                 cjctype = (CJCType)int.Parse(commandInfo.ParamInfo[3].Value);
+                                if (!Enum.IsDefined(typeof(CJCType), cjctype))
+                                {
+                                    AddMessageToErrorQueue(ExecutionError.DataOutRangeError, commandInfo);
+                                    return false;
+                                }
 
                                 // A Fixed type with an empty fourth value keeps the existing fixed
                                 // CJC temperature instead of clearing it.
