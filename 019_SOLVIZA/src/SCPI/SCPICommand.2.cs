@@ -149,6 +149,11 @@ namespace SOLVIZA.SCPI
                             if (commandInfo.ParamInfo.Length >= 4)
                             {
                                 cjcType = (CJCType)int.Parse(commandInfo.ParamInfo[3].Value);
+                                if (!Enum.IsDefined(typeof(CJCType), cjcType))
+                                {
+                                    AddMessageToErrorQueue(ExecutionError.InvalidParameter_ParameterOutOfRange, commandInfo);
+                                    return false;
+                                }
                                 // CJC type arrives as the numeric enum value, while the query
                                 // replies with a word (Auto, Fixed, Ext, TCAdapter), so a client
                                 // cannot echo a query reply back unchanged.
@@ -441,6 +446,11 @@ namespace SOLVIZA.SCPI
                             {
 
                                 cjcType = (CJCType)int.Parse(commandInfo.ParamInfo[3].Value);
+                                if (!Enum.IsDefined(typeof(CJCType), cjcType))
+                                {
+                                    AddMessageToErrorQueue(ExecutionError.InvalidParameter_ParameterOutOfRange, commandInfo);
+                                    return false;
+                                }
                                 if (cjcType == CJCType.Fixed && !string.IsNullOrEmpty(commandInfo.ParamInfo[4].Value))
                                 {
                                     fixedValue = double.Parse(commandInfo.ParamInfo[4].Value);
