@@ -286,11 +286,9 @@ namespace SOLVIZA.SCPI
                 ScpiListener.Entity.WriteToOutBuffer("-1");
                 return retval;
             }
-            // These Byte.Parse calls are outside the try, so a non-numeric value or one over 255
-            // throws out of this handler instead of producing a numbered reply.
-            byte currentAddr = Byte.Parse(commandInfo.ParamInfo[0].Value);
+            byte currentAddr;
             FieldbusDevice targetDevice = null;
-            if (FieldbusService.Entity.dictOnlineDevice.ContainsKey(currentAddr))
+            if (Byte.TryParse(commandInfo.ParamInfo[0].Value, out currentAddr) && FieldbusService.Entity.dictOnlineDevice.ContainsKey(currentAddr))
             {
                 targetDevice = FieldbusService.Entity.dictOnlineDevice[currentAddr];
             }
@@ -300,9 +298,9 @@ namespace SOLVIZA.SCPI
                 ScpiListener.Entity.WriteToOutBuffer("-2");
                 return retval;
             }
-            byte newAddr = Byte.Parse(commandInfo.ParamInfo[1].Value);
+            byte newAddr;
             // The new address must be 1 to 125. Search, by contrast, accepts up to 126.
-            if (newAddr > 125 || newAddr < 1)
+            if (!Byte.TryParse(commandInfo.ParamInfo[1].Value, out newAddr) || newAddr > 125 || newAddr < 1)
             {
                 AddMessageToErrorQueue(ExecutionError.Parameter_error, commandInfo);
                 ScpiListener.Entity.WriteToOutBuffer("-3");
@@ -342,7 +340,6 @@ namespace SOLVIZA.SCPI
                     FieldbusService.Entity.TriggerOnNotifyDeviceStatusEvet("HART_ManuSearch_Info");
 
                     retval = true;
-                    FieldbusService.Entity.AsyncWorker.RestartThread();
                 }
             }
             catch (Exception ex)
@@ -351,6 +348,7 @@ namespace SOLVIZA.SCPI
             }
             finally
             {
+                FieldbusService.Entity.AsyncWorker.RestartThread();
                 ScpiListener.Entity.WriteToOutBuffer(result.ToString());
             }
 
