@@ -289,6 +289,38 @@ namespace SOLVIZA.Tests
         }
 
         [Fact]
+        public void AFileWrittenOverUsbKeepsItsContentWhenTheDataIsNotBase64()
+        {
+            string path = Path.GetFullPath("program-mmem.txt");
+            File.WriteAllText(path, "kept");
+            Send("MMEMory:DATA \"" + path + "\",@@@@,TRUNcate");
+            Assert.Equal("kept", File.ReadAllText(path));
+            Assert.NotEqual("0,\"No error\"", Send("SYSTem:ERRor?"));
+            Send("MMEMory:DATA \"" + path + "\"," + Convert.ToBase64String(Encoding.ASCII.GetBytes("new")) + ",TRUNcate");
+            Assert.Equal("new", File.ReadAllText(path));
+            Assert.Equal("0,\"No error\"", Send("SYSTem:ERRor?"));
+        }
+
+        [Fact]
+        public void TheBrightnessSetByItsRawValueIsTheOneQueried()
+        {
+            string percent = Send("SYSTem:BRIGhtness? Percentage");
+            try
+            {
+                Send("SYSTem:BRIGhtness Percentage,60");
+                string value = Send("SYSTem:BRIGhtness? Value");
+                Send("SYSTem:BRIGhtness Percentage,20");
+                Send("SYSTem:BRIGhtness Value," + value);
+                Assert.Equal("60", Send("SYSTem:BRIGhtness? Percentage"));
+                Assert.Equal("0,\"No error\"", Send("SYSTem:ERRor?"));
+            }
+            finally
+            {
+                Send("SYSTem:BRIGhtness Percentage," + percent);
+            }
+        }
+
+        [Fact]
         public void TheDataManagerAndTheLiveDataAnswerOverUsb()
         {
             int count;
