@@ -141,7 +141,7 @@ namespace SOLVIZA.UI.Components.Components
 
             if (multiplePageDisplay)
             {
-                CreateTabControls(items, selIdx, false);
+                CreateTabControls(items, selIdx, isSupportCustom);
             }
             else ////1 page
             {
