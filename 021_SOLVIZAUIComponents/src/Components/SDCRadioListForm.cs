@@ -109,6 +109,7 @@ namespace SOLVIZA.UI.Components.Components
             InitializeComponent();
             this.SuspendLayout();
             this.selectedIndex = selIdx;
+            this.multiplePageDisplay = multiplePageDisplay;
             this.ucTitleBar1.Title = title;
             this.ucTitleBar1.HomeButton.Image = ImagesManager.General.HartHome;
             // Detach the title bar's own home handler before attaching this form's, otherwise one
