@@ -360,6 +360,7 @@ namespace SOLVIZA.UI.Components
 
         protected override void OnLoad(EventArgs e)
         {
+            base.OnLoad(e);
             // A password field always starts empty. Other styles start with ValueText, which is
             // "0" until Value is set.
             if (Style != TextStyle.SECURITY)
