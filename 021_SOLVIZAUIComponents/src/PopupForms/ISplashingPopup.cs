@@ -180,6 +180,7 @@ namespace SOLVIZA.UI.Components.PopupForms
 
             e.Graphics.DrawImage(surface, 0, 0);
 
+            s.Dispose();
             surfaceg.Dispose(); surface.Dispose();
         }
 
