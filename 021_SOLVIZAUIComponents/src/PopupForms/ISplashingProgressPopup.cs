@@ -267,6 +267,7 @@ namespace SOLVIZA.UI.Components.PopupForms
                 _messageBrush.Dispose();
             }
             e.Graphics.DrawImage(bmpBack, 0, 0);
+            stringFormat.Dispose();
             backGraphics.Dispose();
             bmpBack.Dispose();
         }
