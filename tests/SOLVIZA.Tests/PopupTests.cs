@@ -102,6 +102,22 @@ namespace SOLVIZA.Tests
             Assert.True(splash.IsDisposed);
         }
 
+        /// <summary>
+        /// A Yes/No question (HART DA's "exit failed") and a Retry/Cancel one show their own answers
+        /// on the buttons that return them, not OK and Cancel.
+        /// </summary>
+        [Fact]
+        public void AYesNoOrRetryQuestionShowsTheAnswersItsButtonsReturn()
+        {
+            foreach (Tuple<MessageBoxButtons, string, string> ask in new[] { Tuple.Create(MessageBoxButtons.YesNo, "Yes", "No"), Tuple.Create(MessageBoxButtons.RetryCancel, "Retry", "Cancel") })
+                using (IMessagePopup popup = new IMessagePopup("HART DA exit failed", "HART", ask.Item1, MessageBoxIcon.Information, 0, false))
+                {
+                    ucButton[] buttons = UILibsTests.All<ucButton>(popup).ToArray();
+                    Assert.Equal(ask.Item2, buttons.First(b => b.Location == new System.Drawing.Point(240, 240)).LocalizableTextKeyword);
+                    Assert.Equal(ask.Item3, buttons.First(b => b.Location == new System.Drawing.Point(0, 240)).LocalizableTextKeyword);
+                }
+        }
+
         [Fact]
         public void AFactoryResetPutsAChangedSettingBack()
         {
