@@ -494,6 +494,29 @@ namespace SOLVIZA.Tests
             field.URV = 10f;
         }
 
+        /// <summary>The sensor trim and the re-range show the device's range low end first.</summary>
+        [Fact]
+        public void TheSensorTrimAndTheReRangeShowTheRangeLowEndFirst()
+        {
+            ConnectHart();
+            List<string> shown = new List<string>();
+            Action<Form> read = form => shown.Add(((ucLabel)typeof(ucSensorTrimDUTChannelControl).GetField("lblChOptions", BindingFlags.NonPublic | BindingFlags.Instance)
+                .GetValue(UILibsTests.All<ucSensorTrimDUTChannelControl>(form).First())).Text);
+            OpenHartService<Form>("SensorTrim", "SensorTrim", trim =>
+            {
+                AppsTests.WhenShown<Form>("SensorTrimProceed", form => { read(form); form.DialogResult = DialogResult.Cancel; });
+                TapHartItem(trim, "LowTrimPoint");
+                trim.DialogResult = DialogResult.Cancel;
+            });
+            OpenHartService<Form>("ReRange", "ReRangeSelectForm", select =>
+            {
+                AppsTests.WhenShown<Form>("ReRangeService", form => { read(form); form.DialogResult = DialogResult.Cancel; });
+                Touch(UILibsTests.All<ucBaseControl>(select).First(c => c.Name == "liURV"));
+                select.DialogResult = DialogResult.Cancel;
+            });
+            Assert.Equal(new[] { "(0.000000~10.000000)bar", "(0~10)bar" }, shown);
+        }
+
         [Fact]
         public void TheHartSearchPollsTheAddressesAndListsTheDeviceFound()
         {
