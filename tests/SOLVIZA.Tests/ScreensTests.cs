@@ -354,6 +354,50 @@ namespace SOLVIZA.Tests
         }
 
         /// <summary>
+        /// An exit from the loop test that the device leaves unanswered, where the user keeps the
+        /// screen, still lets the loop go when the screen is left once the device answers again.
+        /// </summary>
+        [Fact]
+        public void ALoopTestKeptAfterAnUnansweredExitLetsTheLoopGoWhenLeft()
+        {
+            ConnectHart();
+            field.PV = 2.5f;
+            uint id = field.DeviceId;
+            bool asked = false;
+            try
+            {
+                OpenHartService<Form>("LoopTest", "DAService", form =>
+                {
+                    Touch(UILibsTests.All<ucButton>(form).First(b => (string)b.Tag == "12"));
+                    WaitForField(() => field.LoopCurrent == 12f);
+                    AutoResetEvent started = GlobalPopupManager.InitializedEvent;
+                    GlobalPopupManager.Start();
+                    if (started != null) started.WaitOne(5000); else Thread.Sleep(1000);
+                    Thread reader = new Thread(() =>
+                    {
+                        if (!SourceBoardTests.WaitFor(() => GlobalPopupManager.PopupDic.Values.OfType<IMessagePopup>().Any(), 60000))
+                            return;
+                        asked = true;
+                        GlobalPopupManager.PopupDic.Values.OfType<IMessagePopup>().First().Result = DialogResult.No;
+                    });
+                    reader.Start();
+                    field.DeviceId = id + 1;
+                    Touch(UILibsTests.All<ucTitleBar>(form).First().LeftButton);
+                    SourceBoardTests.WaitFor(() => { UILibsTests.Pump(100); return !reader.IsAlive; }, 70000);
+                    field.DeviceId = id;
+                    form.DialogResult = DialogResult.Cancel;
+                });
+            }
+            finally
+            {
+                field.DeviceId = id;
+                GlobalPopupManager.Stop();
+            }
+            Assert.True(asked);
+            Assert.Equal(8f, field.LoopCurrent);
+        }
+
+        /// <summary>
         /// Each D/A trim holds the loop at its point (4 or 20 mA) and sends the current measured
         /// there: 0.2 mA more than flows lowers the output by 0.2; the current then measured at 20 mA
         /// corrects the gain.
