@@ -111,7 +111,7 @@ namespace SOLVIZA.UI.Setup.Calibration
                         }
                         else
                         {
-                            GlobalPopupManager.ShowMessagePopup(StringsManager.GetString("Calibration_Msg_CancelZeroSuccessed"), StringsManager.GetString("Services_Calibration"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                            GlobalPopupManager.ShowMessagePopup(StringsManager.GetString("Calibration_Msg_CancelZeroSuccessed"), StringsManager.GetString("Services_Calibration"), MessageBoxButtons.OK, MessageBoxIcon.Information);
                         }
                     }
                 }
@@ -157,7 +157,7 @@ namespace SOLVIZA.UI.Setup.Calibration
                     }
                     else
                     {
-                        GlobalPopupManager.ShowMessagePopup(StringsManager.GetString("Calibration_Msg_RestoreSucceed"), StringsManager.GetString("Services_Calibration"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                        GlobalPopupManager.ShowMessagePopup(StringsManager.GetString("Calibration_Msg_RestoreSucceed"), StringsManager.GetString("Services_Calibration"), MessageBoxButtons.OK, MessageBoxIcon.Information);
                         // A successful restore is followed by a zero cancel. Its result is not
                         // reported, and the success popup has already been shown by then.
                         pm.CancelZero();
