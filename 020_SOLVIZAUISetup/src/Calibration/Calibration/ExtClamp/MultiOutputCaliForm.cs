@@ -255,7 +255,7 @@ namespace SOLVIZA.UI.Setup.Calibration.Calibration.ExtClamp
                     if (result == true)
                     {
                         GlobalPopupManager.ShowMessagePopup(StringsManager.GetString("Calibration_Msg_RestoreSucceed"),
-                            StringsManager.GetString("Services_Calibration"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                            StringsManager.GetString("Services_Calibration"), MessageBoxButtons.OK, MessageBoxIcon.Information);
 
                         // Dropping the history makes FilltbResult show placeholders in every row.
                         historyCal = null;
