@@ -128,7 +128,7 @@ namespace SOLVIZA.UI.Setup.Calibration
                     if (((BaseChannel)this.channel).CancelZero())
                     {
                         GlobalPopupManager.ShowMessagePopup(StringsManager.GetString("Calibration_Msg_CancelZeroSuccessed"),
-                            StringsManager.GetString("Services_Calibration"), MessageBoxButtons.OK, MessageBoxIcon.Hand); 
+                            StringsManager.GetString("Services_Calibration"), MessageBoxButtons.OK, MessageBoxIcon.Information); 
                     }
                     else
                     {
@@ -221,7 +221,7 @@ namespace SOLVIZA.UI.Setup.Calibration
                     if (b)
                     {
                         GlobalPopupManager.ShowMessagePopup(StringsManager.GetString("Calibration_Msg_RestoreSucceed"),
-                        StringsManager.GetString("Services_Calibration"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                        StringsManager.GetString("Services_Calibration"), MessageBoxButtons.OK, MessageBoxIcon.Information);
                     }
                     else
                     {
