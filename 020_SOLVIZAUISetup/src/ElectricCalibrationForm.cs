@@ -314,7 +314,7 @@ namespace SOLVIZA.UI.Setup
                         {
 
                             GlobalPopupManager.ShowMessagePopup(StringsManager.GetString("Calibration_Msg_RestoreSucceed"),
-                                StringsManager.GetString("Services_Calibration"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                                StringsManager.GetString("Services_Calibration"), MessageBoxButtons.OK, MessageBoxIcon.Information);
 
                             // After a successful clear, the table drops back to placeholders and
                             // the label to the format pattern.
