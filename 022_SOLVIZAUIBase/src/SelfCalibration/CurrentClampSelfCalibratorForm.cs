@@ -345,7 +345,7 @@ namespace SOLVIZA.UI.Base.SelfCalibration
                     bSucc = bSucc = CC.CClampCommands.RestoreCalibrationData(this.Role, this._itemID);
                     if (bSucc)
                     {
-                        GlobalPopupManager.ShowMessagePopup(StringsManager.GetString("Calibration_Msg_RestoreSucceed"), StringsManager.GetString("Services_Calibration"), MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        GlobalPopupManager.ShowMessagePopup(StringsManager.GetString("Calibration_Msg_RestoreSucceed"), StringsManager.GetString("Services_Calibration"), MessageBoxButtons.OK, MessageBoxIcon.Information);
                         // After a successful restore, the stored record is cleared locally without
                         // being read back from the device.
                         this.historyCal = null;
