@@ -165,6 +165,7 @@ namespace SOLVIZA.UI.Setup.Service.Maintenance
         /// </summary>
         private void pnlList_PageIndexChanged(int currentPage, int count)
         {
+            pageIndicator.TotalPageNo = count;
             pageIndicator.SelectedPageIndex = currentPage;
             if (DeleteMode)
             {
