@@ -78,7 +78,7 @@ namespace SOLVIZA.Tests
         /// passes it on: the pointer is moved there and the control's OnTap runs from the message
         /// loop (the X input and gesture stand-in are FormsTests' part).
         /// </summary>
-        private static void Tap(Control control, Point? at = null)
+        internal static void Tap(Control control, Point? at = null)
         {
             Point p = at ?? new Point(control.Width / 2, control.Height / 2);
             Point screen = control.PointToScreen(p);
@@ -99,7 +99,7 @@ namespace SOLVIZA.Tests
         }
 
         /// <summary>A step that types the digits into the number box shown, as its key pad does, and enters them.</summary>
-        private static Func<bool> Enter(string digits)
+        internal static Func<bool> Enter(string digits)
         {
             return () =>
             {
@@ -649,6 +649,33 @@ namespace SOLVIZA.Tests
             using (CalibrationLinearCorrectForm again = new CalibrationLinearCorrectForm(ModuleType.ElectricS, item))
                 Assert.Equal("15", SetupTests.Field<ucTable>(again, "tbResult")[3][0].Text);
             Assert.True(ElectricityS.Commands.RestoreLinearCorrectData(10));
+        }
+
+        [Fact]
+        public void APointAddedByTheCountTakesItsReferenceDuringTheLinearCorrection()
+        {
+            Assert.True(SetupTests.Started);
+            CalibrationItemSelectForm list = SetupTests.TriangleFrequencyList();
+            var steps = SetupTests.OpenItem(list, ElectricityS.ChannelDic[FunctionType.ElectricS_Frequency], "liLinearCorrect").ToList();
+            // Run shows the 4 points; the count makes them 5, Start sources the first, Next 4 times reaches the fifth.
+            steps.Add(SetupTests.TapOn<CalibrationLinearCorrectForm>("btnright"));
+            steps.Add(SetupTests.TapOn<CalibrationLinearCorrectForm>("btnCount"));
+            steps.Add(SetupTests.Enter("5"));
+            for (int i = 0; i < 5; i++)
+                steps.Add(() => SetupTests.Shown<NewNumericBox>() == null && SetupTests.TapOn<CalibrationLinearCorrectForm>("btnright")());
+            steps.Add(() =>
+            {
+                ucTable table = SetupTests.Field<ucTable>(SetupTests.Shown<CalibrationLinearCorrectForm>(), "tbProcess");
+                SetupTests.Tap(table, new Point(240, table.ColumnHeadHeight + 4 * 50 + 25));
+                return true;
+            });
+            // The fifth point's reference opens its number box (within the added point 0 ± 1).
+            steps.Add(() => SetupTests.Shown<NewNumericBox>() != null && SetupTests.Close<NewNumericBox>()());
+            steps.Add(() => SetupTests.Shown<NewNumericBox>() == null && SetupTests.Close<CalibrationLinearCorrectForm>()());
+            steps.Add(SetupTests.Close<CalibrationSelectForm>());
+            steps.Add(SetupTests.Close<CalibrationItemSelectForm>());
+            Assert.Equal(steps.Count, SetupTests.Run(list, steps.ToArray()));
+            ChannelManager.Entity.Mode = ManagerMode.Normal;
         }
     }
 }
