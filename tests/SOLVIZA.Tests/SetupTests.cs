@@ -619,6 +619,44 @@ namespace SOLVIZA.Tests
             foreach (FileInfo record in new DirectoryInfo(CalibrationRecordManager.ElectricSCaliRecordFolder).GetFiles("9_*.txt"))
                 record.Delete();
         }
+
+        [Fact]
+        public void TheSineCorrectionsAmplitudeRunIsRecordedUnderTheAmplitudeItem()
+        {
+            Assert.True(Started);
+            CalibrationItemSelectForm list = TriangleFrequencyList();
+            DirectoryInfo records = new DirectoryInfo(CalibrationRecordManager.ElectricSCaliRecordFolder);
+            Func<string, string[]> named = pattern => records.Exists ? records.GetFiles(pattern).Select(f => f.Name).ToArray() : new string[0];
+            string[] frequencyRecords = named("9_*.txt"), amplitudeRecords = named("10_*.txt");
+            string[] actuals = { "1.01", "25.02" };
+            var steps = OpenItem(list, ElectricityS.ChannelDic[FunctionType.ElectricS_Frequency], "liCalibration").ToList();
+            steps.Add(TapOn<ESFrenquencySineCorrectForm>("btnAmplitude"));
+            steps.Add(TapOn<ESFrenquencySineCorrectForm>("btnright"));
+            for (int i = 0; i < 2; i++)
+            {
+                int row = i;
+                steps.Add(() =>
+                {
+                    ucTable table = Field<ucTable>(Shown<ESFrenquencySineCorrectForm>(), "CurrentTable");
+                    Tap(table, new Point(385, 50 + row * 60 + 30));
+                    return true;
+                });
+                steps.Add(Enter(actuals[i]));
+                steps.Add(() => Shown<NewNumericBox>() == null && TapOn<ESFrenquencySineCorrectForm>("btnright")());
+            }
+            steps.Add(() => Shown<ESFrenquencySineCorrectForm>() == null && Close<CalibrationSelectForm>()());
+            steps.Add(Close<CalibrationItemSelectForm>());
+            Assert.Equal(steps.Count, Run(list, steps.ToArray()));
+            ChannelManager.Entity.Mode = ManagerMode.Normal;
+
+            // The amplitude is item 10: its record is 10_*.txt, and no frequency record is added.
+            string[] added = named("10_*.txt").Except(amplitudeRecords).ToArray();
+            Assert.Equal(frequencyRecords, named("9_*.txt"));
+            Assert.Single(added);
+            ElectricityS.Commands.ClearCalibrationData(CalibrationRole.Engineer, 10);
+            foreach (string record in added)
+                File.Delete(Path.Combine(records.FullName, record));
+        }
     }
 
     /// <summary>
