@@ -167,6 +167,7 @@ namespace SOLVIZA.UI.Setup.Calibration
                             else
                             {
                                 lblTime.Text = DateTimeEx.FinalDateFormat;
+                                lblTime.Visible = true;
                             }
 
                             FilltbResult();
