@@ -94,6 +94,7 @@ namespace SOLVIZA.UI.Setup.Calibration.Calibration.ExtClamp
                                 // With no stored correction, the format pattern itself is shown as
                                 // the empty timestamp.
                                 lblTime.Text = DateTimeEx.FinalDateFormat;
+                                lblTime.Visible = true;
                             }
                             FilltbResult();
 
