@@ -254,6 +254,7 @@ namespace SOLVIZA.UI.Setup.Calibration
 							this.lblTime.Visible = true;
 						}
                         else this.lblTime.Text = DateTimeEx.FinalDateFormat;
+                        this.lblTime.Visible = true;
                         this.FilltbResult();
 						break;
 					case CalibrationState.Calibrating:
