@@ -332,7 +332,7 @@ namespace SOLVIZA.SDCControls.Forms
                                SOLVIZA.SDCControls.Resources.SDCControlResourceManager.GetString("SDC_Save_UploadVar_OK"),
                                SOLVIZA.SDCControls.Resources.SDCControlResourceManager.GetString("SDC_HART_Setup"),
                                System.Windows.Forms.MessageBoxButtons.OK,
-                               System.Windows.Forms.MessageBoxIcon.Hand,5000
+                               System.Windows.Forms.MessageBoxIcon.Information,5000
                             );
                         }
                     }
@@ -437,7 +437,7 @@ namespace SOLVIZA.SDCControls.Forms
                                     SOLVIZA.SDCControls.Resources.SDCControlResourceManager.GetString("SDC_GET_UploadVar_Failed"),
                                     SOLVIZA.SDCControls.Resources.SDCControlResourceManager.GetString("SDC_HART_Setup"),
                                     System.Windows.Forms.MessageBoxButtons.OK,
-                                    System.Windows.Forms.MessageBoxIcon.Information, 5000
+                                    System.Windows.Forms.MessageBoxIcon.Hand, 5000
                                 );
                                 return false;
                             }
@@ -496,7 +496,7 @@ namespace SOLVIZA.SDCControls.Forms
                                 SOLVIZA.SDCControls.Resources.SDCControlResourceManager.GetString("SDC_GET_UploadVar_OK"),
                                 SOLVIZA.SDCControls.Resources.SDCControlResourceManager.GetString("SDC_HART_Setup"),
                                 System.Windows.Forms.MessageBoxButtons.OK,
-                                System.Windows.Forms.MessageBoxIcon.Hand, 5000
+                                System.Windows.Forms.MessageBoxIcon.Information, 5000
                             );
                         }
                     }
@@ -661,7 +661,7 @@ namespace SOLVIZA.SDCControls.Forms
                                     SOLVIZA.SDCControls.Resources.SDCControlResourceManager.GetString("SDC_Send_UploadVar_OK"),
                                     SOLVIZA.SDCControls.Resources.SDCControlResourceManager.GetString("SDC_HART_Setup"),
                                     System.Windows.Forms.MessageBoxButtons.OK,
-                                    System.Windows.Forms.MessageBoxIcon.Hand, 5000
+                                    System.Windows.Forms.MessageBoxIcon.Information, 5000
                                 );
 
                             }, delegate() { });
@@ -760,7 +760,7 @@ namespace SOLVIZA.SDCControls.Forms
                                     SOLVIZA.SDCControls.Resources.SDCControlResourceManager.GetString("SDC_Write_UploadVar_Failed"),
                                     SOLVIZA.SDCControls.Resources.SDCControlResourceManager.GetString("SDC_HART_Setup"),
                                     System.Windows.Forms.MessageBoxButtons.OK,
-                                    System.Windows.Forms.MessageBoxIcon.Information, 5000
+                                    System.Windows.Forms.MessageBoxIcon.Hand, 5000
                                 );
 
                             }, delegate() { });
@@ -839,7 +839,7 @@ namespace SOLVIZA.SDCControls.Forms
                         SOLVIZA.SDCControls.Resources.SDCControlResourceManager.GetString("SDC_GET_UploadVar_Timeout"),
                         SOLVIZA.SDCControls.Resources.SDCControlResourceManager.GetString("SDC_HART_Setup"),
                         System.Windows.Forms.MessageBoxButtons.OK,
-                        System.Windows.Forms.MessageBoxIcon.Information, 5000
+                        System.Windows.Forms.MessageBoxIcon.Hand, 5000
                     );
                 }
                 else
@@ -874,7 +874,7 @@ namespace SOLVIZA.SDCControls.Forms
                                 SOLVIZA.SDCControls.Resources.SDCControlResourceManager.GetString("SDC_GET_UploadVar_OK"),
                                 SOLVIZA.SDCControls.Resources.SDCControlResourceManager.GetString("SDC_HART_Setup"),
                                 System.Windows.Forms.MessageBoxButtons.OK,
-                                System.Windows.Forms.MessageBoxIcon.Hand, 5000
+                                System.Windows.Forms.MessageBoxIcon.Information, 5000
                             );
                     }
                 }
@@ -895,7 +895,7 @@ namespace SOLVIZA.SDCControls.Forms
                     SOLVIZA.SDCControls.Resources.SDCControlResourceManager.GetString("SDC_UploadVarFile_NotExist"),
                     SOLVIZA.SDCControls.Resources.SDCControlResourceManager.GetString("SDC_HART_Setup"),
                     System.Windows.Forms.MessageBoxButtons.OK,
-                    System.Windows.Forms.MessageBoxIcon.Information, 5000
+                    System.Windows.Forms.MessageBoxIcon.Hand, 5000
                 );
                 return;
             }
