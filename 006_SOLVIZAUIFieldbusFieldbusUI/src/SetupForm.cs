@@ -650,7 +650,7 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI
             {
                 // Read-only values longer than 21 characters are repeated in the popup text above
                 // the never-writable message.
-                if (!string.IsNullOrEmpty(obj.Tag.ToString()) && obj.Tag.ToString().Length > 21)
+                if (obj.Tag != null && !string.IsNullOrEmpty(obj.Tag.ToString()) && obj.Tag.ToString().Length > 21)
                 {
                     GlobalPopupManager.ShowMessagePopup(obj.Tag + "\n\n" + StringsManager.GetString("E_Data_Never_Writeable"), FieldbusService.ShowMessagePopupTitle, MessageBoxButtons.OK, MessageBoxIcon.Information);
                 }
