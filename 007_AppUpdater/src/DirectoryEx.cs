@@ -33,10 +33,10 @@ namespace App.Updater
                 {
                     try
                     {
-                        FileInfo sourcefile = new FileInfo(file);
-                        if ((sourcefile.Attributes & FileAttributes.ReadOnly) == FileAttributes.ReadOnly)
+                        FileInfo targetfile = new FileInfo(destPath + Path.GetFileName(file));
+                        if (targetfile.Exists && (targetfile.Attributes & FileAttributes.ReadOnly) == FileAttributes.ReadOnly)
                         {
-                            sourcefile.Attributes &= ~FileAttributes.ReadOnly;
+                            targetfile.Attributes &= ~FileAttributes.ReadOnly;
                         }
                         File.Copy(file, destPath + Path.GetFileName(file), true);
                     }
