@@ -32,7 +32,7 @@ namespace App.Updater
             this.lblMessage.Size = new System.Drawing.Size(480, 300);
             this.lblMessage.TabIndex = 0;
             base.AutoScaleDimensions = new System.Drawing.SizeF(96f, 96f);
-            base.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+            base.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Dpi;
             base.ClientSize = new System.Drawing.Size(480, 800);
             base.ControlBox = false;
             base.Controls.Add(this.lblMessage);
