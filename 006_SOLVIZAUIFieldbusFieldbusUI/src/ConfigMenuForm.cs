@@ -171,13 +171,13 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI
             if (ret == 0)
             {
                 GlobalPopupManager.ShowMessagePopup(StringsManager.GetString("Fieldbus Write IO block schedule OK!"), FieldbusService.ShowMessagePopupTitle,
-                                                        MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                                                        MessageBoxButtons.OK, MessageBoxIcon.Information);
                 return;
             }
             else
             {
                 GlobalPopupManager.ShowMessagePopup(StringsManager.GetString("Fieldbus_Failed to write IO block schedule"), FieldbusService.ShowMessagePopupTitle,
-                                                        MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                                                        MessageBoxButtons.OK, MessageBoxIcon.Error);
 
             }
         }
