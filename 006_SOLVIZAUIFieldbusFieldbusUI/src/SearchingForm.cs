@@ -644,6 +644,21 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI
             }
         }
 
+        /// <summary>
+        /// Keeps a found device's tag on the UI thread, which reads the set, from the search thread.
+        /// </summary>
+        private void SetDeviceTag(byte address, string tag)
+        {
+            UIHelper.UIThread(this,
+                () =>
+                {
+                    dicDeviceSet[address] = tag;
+                },
+                () =>
+                {
+                });
+        }
+
         private void SetProcessVariable(FieldbusDevice fieldbusDevice)
         {
             if ((fieldbusDevice != null) && (fieldbusDevice.processMenu != null) && (fieldbusDevice.processMenu.subMenu.Count > 0))
@@ -1102,16 +1117,7 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI
                                 }
                                 // Only reached after dictOnlineDevice accepted the address, so
                                 // every key here also exists there.
-                                byte devAddr = temp[i];
-                                string devTagName = devTag.Trim();
-                                UIHelper.UIThread(this,
-                                    () =>
-                                    {
-                                        dicDeviceSet[devAddr] = devTagName;
-                                    },
-                                    () =>
-                                    {
-                                    });
+                                SetDeviceTag(temp[i], devTag.Trim());
                             }
                         }
                     }
@@ -1146,16 +1152,7 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI
 
                                     FieldbusService.Entity.dictOnlineDevice.Add(temp[i], fbDevice);
 
-                                    byte devAddr = temp[i];
-                                    string devTagName = deviceIdTag.Trim();
-                                    UIHelper.UIThread(this,
-                                        () =>
-                                        {
-                                            dicDeviceSet[devAddr] = devTagName;
-                                        },
-                                        () =>
-                                        {
-                                        });
+                                    SetDeviceTag(temp[i], deviceIdTag.Trim());
                                 }
                                 catch (Exception)
                                 {

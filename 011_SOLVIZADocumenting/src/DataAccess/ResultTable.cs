@@ -519,6 +519,7 @@ namespace SOLVIZA.Documenting.DataAccess
                 builder.Append("'");
             }
 
+            SQLiteParameter taskParameter = null;
             if (condication.TaskID != Guid.Empty)
             {
                 if (isAddWhere == false)
@@ -529,9 +530,8 @@ namespace SOLVIZA.Documenting.DataAccess
                 else
                     builder.Append(" and ");
 
-                builder.Append("resultTable.taskID = '");
-                builder.Append(condication.TaskID.ToString());
-                builder.Append("'");
+                builder.Append("resultTable.taskID = @taskID");
+                taskParameter = new SQLiteParameter("@taskID", condication.TaskID.ToString());
             }
 
             // With LatestCount set, results are ordered by time, newest first, and the page size is
@@ -542,7 +542,8 @@ namespace SOLVIZA.Documenting.DataAccess
             else
                 builder.Append(" limit '" + count.ToString() + "' offset '" + offset.ToString() + "'");
 
-            DataSet dataSet = SQLiteHelper.ExecuteDataSet(TSQLiteHelper.Connection, builder.ToString());
+            DataSet dataSet = taskParameter == null ? SQLiteHelper.ExecuteDataSet(TSQLiteHelper.Connection, builder.ToString())
+                : SQLiteHelper.ExecuteDataSet(TSQLiteHelper.Connection, builder.ToString(), taskParameter);
 
             List<DITRsultInfoHeader> list = new List<DITRsultInfoHeader>(dataSet.Tables[0].Rows.Count);
             foreach (DataRow row in dataSet.Tables[0].Rows)

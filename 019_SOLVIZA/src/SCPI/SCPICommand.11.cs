@@ -300,91 +300,66 @@ namespace SOLVIZA.SCPI
             }
 
             HartProcessItem proccesitem = HartProcessItem.PV;
-            // PV unit is the default. With no parameter, the selected process item's unit is used.
+            // PV unit is the default.
             Unit unit = HartService.Entity.PVUnit;
-            if (commandInfo.ParamInfo != null && commandInfo.ParamInfo.Length > 0)
+            string keyword = commandInfo.ParamInfo != null && commandInfo.ParamInfo.Length > 0 ? commandInfo.ParamInfo[0].Value : null;
+            // Unlike the other HART keyword switches, this match is case-sensitive.
+            switch (keyword)
             {
-                // Unlike the other HART keyword switches, this match is case-sensitive.
-                switch (commandInfo.ParamInfo[0].Value)
-                {
-                    case "PV":
-                        proccesitem = HartProcessItem.PV;
-                        break;
-                    case "AO":
-                        proccesitem = HartProcessItem.PVAO;
-                        unit = ElectricUnit.mA;
-                        break;
-                    case "%":
-                        proccesitem = HartProcessItem.PercentOfRange;
-                        unit = new TextualUnit("%");
-                        break;
-                    case "SV":
-                        proccesitem = HartProcessItem.SV;
-                        unit = HartService.Entity.SVUnit;
-                        break;
-                    case "TV":
-                        proccesitem = HartProcessItem.TV;
-                        unit = HartService.Entity.TVUnit;
-                        break;
-                    case "FV":
-                        proccesitem = HartProcessItem.FV;
-                        unit = HartService.Entity.FVUnit;
-                        break;
-                    case "LoopCurrent":
-                        proccesitem = HartProcessItem.LoopCurrent;
-                        unit = ElectricUnit.mA;
-                        break;
-                    // An unrecognised keyword is not an error. It falls back to the currently
-                    // selected process item and that item's unit.
-                    default:
-                        proccesitem = HartService.Entity.ProccessItem;
-                        switch (proccesitem)
-                        {
-                            case HartProcessItem.PVAO:
-                            case HartProcessItem.LoopCurrent:
-                                unit = ElectricUnit.mA;
-                                break;
-                            case HartProcessItem.PV:
-                                unit = HartService.Entity.PVUnit;
-                                break;
-                            case HartProcessItem.SV:
-                                unit = HartService.Entity.SVUnit;
-                                break;
-                            case HartProcessItem.TV:
-                                unit = HartService.Entity.TVUnit;
-                                break;
-                            case HartProcessItem.FV:
-                                unit = HartService.Entity.FVUnit;
-                                break;
-                            case HartProcessItem.PercentOfRange:
-                                unit = new TextualUnit("%");
-                                break;
-                        }
-                        break;
-                }
-            }
-            else
-            {
-                proccesitem = HartService.Entity.ProccessItem;
-                switch (proccesitem)
-                {
-                    case HartProcessItem.PVAO:
-                    case HartProcessItem.LoopCurrent:
-                        unit = ElectricUnit.mA;
-                        break;
-                    case HartProcessItem.SV:
-                        unit = HartService.Entity.SVUnit;
-                        break;
-                    case HartProcessItem.TV:
-                        unit = HartService.Entity.TVUnit;
-                        break;
-                    case HartProcessItem.FV:
-                        unit = HartService.Entity.FVUnit;
-                        break;
-                    case HartProcessItem.PercentOfRange:
-                        unit = new TextualUnit("%");
-                        break;
-                }
+                case "PV":
+                    proccesitem = HartProcessItem.PV;
+                    break;
+                case "AO":
+                    proccesitem = HartProcessItem.PVAO;
+                    unit = ElectricUnit.mA;
+                    break;
+                case "%":
+                    proccesitem = HartProcessItem.PercentOfRange;
+                    unit = new TextualUnit("%");
+                    break;
+                case "SV":
+                    proccesitem = HartProcessItem.SV;
+                    unit = HartService.Entity.SVUnit;
+                    break;
+                case "TV":
+                    proccesitem = HartProcessItem.TV;
+                    unit = HartService.Entity.TVUnit;
+                    break;
+                case "FV":
+                    proccesitem = HartProcessItem.FV;
+                    unit = HartService.Entity.FVUnit;
+                    break;
+                case "LoopCurrent":
+                    proccesitem = HartProcessItem.LoopCurrent;
+                    unit = ElectricUnit.mA;
+                    break;
+                // No keyword, or an unrecognised one (not an error), falls back to the currently
+                // selected process item and that item's unit.
+                default:
+                    proccesitem = HartService.Entity.ProccessItem;
+                    switch (proccesitem)
+                    {
+                        case HartProcessItem.PVAO:
+                        case HartProcessItem.LoopCurrent:
+                            unit = ElectricUnit.mA;
+                            break;
+                        case HartProcessItem.PV:
+                            unit = HartService.Entity.PVUnit;
+                            break;
+                        case HartProcessItem.SV:
+                            unit = HartService.Entity.SVUnit;
+                            break;
+                        case HartProcessItem.TV:
+                            unit = HartService.Entity.TVUnit;
+                            break;
+                        case HartProcessItem.FV:
+                            unit = HartService.Entity.FVUnit;
+                            break;
+                        case HartProcessItem.PercentOfRange:
+                            unit = new TextualUnit("%");
+                            break;
+                    }
+                    break;
             }
 
             if (proccesitem == HartProcessItem.LoopCurrent)

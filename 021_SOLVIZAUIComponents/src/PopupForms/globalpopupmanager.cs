@@ -143,12 +143,11 @@ namespace SOLVIZA.UI.Components.PopupForms
             {
                 Dictionary<Guid, ucForm> copy = null;
                 UIThreadDelegate action = () => { copy = new Dictionary<Guid, ucForm>(_PopupDic); };
-                UIThreadDelegate nonUIThreadAction = () => { copy = new Dictionary<Guid, ucForm>(_PopupDic); };
                 GlobalPopupManager entity = _Entity;
                 if (entity != null)
-                    UIHelper.UIThreadInvoke(entity, action, nonUIThreadAction);
+                    UIHelper.UIThreadInvoke(entity, action, action);
                 else
-                    nonUIThreadAction();
+                    action();
                 return copy;
             }
         }
@@ -555,21 +554,19 @@ namespace SOLVIZA.UI.Components.PopupForms
                 {
                     known = _SplashingPopupProgressShowEnabledDic.Keys.Contains(id);
                 }
+                if (known)
                 {
-                    if (known)
+                    UIThreadDelegate action = () =>
                     {
-                        UIThreadDelegate action = () =>
+                        ISplashingProgressPopup popup = null;
+                        if (_PopupDic.ContainsKey(id))
                         {
-                            ISplashingProgressPopup popup = null;
-                            if (_PopupDic.ContainsKey(id))
-                            {
-                                popup = (ISplashingProgressPopup)_PopupDic[id];
-                                popup.setProgress(progress);
-                            }
-                        };
-                        UIThreadDelegate nonUIThreadAction = () => { };
-                        UIHelper.UIThreadInvoke(_Entity, action, nonUIThreadAction);
-                    }
+                            popup = (ISplashingProgressPopup)_PopupDic[id];
+                            popup.setProgress(progress);
+                        }
+                    };
+                    UIThreadDelegate nonUIThreadAction = () => { };
+                    UIHelper.UIThreadInvoke(_Entity, action, nonUIThreadAction);
                 }
             }
         }
