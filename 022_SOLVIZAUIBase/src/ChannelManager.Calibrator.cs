@@ -36,8 +36,6 @@ namespace SOLVIZA.UI.Base
                     ElectricityS.Entity.CurrentChannel //idx 1
                 };
 
-                _Mode = ManagerMode.FFCommunicator;
-
                 // The saved source type goes through the communicator loader forced, which stops
                 // any running outputs before the load.
                 if (!this.HARTCommunicatorLoadChannel(CalibratorChannelSettings.SChannelType, true, null))
