@@ -104,6 +104,8 @@ namespace SOLVIZA.UI.Base.Channels
                         disposeBtn.Dispose();
                     }
                 }
+                _flipTabControl.Controls.Remove(_secondPage);
+                _secondPage.Visible = false;
             }
             else
             {
@@ -134,11 +136,10 @@ namespace SOLVIZA.UI.Base.Channels
 
                     curPage.Controls.Add(btn);
 
-                    no += 1;
                     // Move to the second page only once this page holds 10 buttons and the list
                     // has more channels than that. With exactly 10 channels, no second page is
                     // shown.
-                    if ((++count) >= TOTAL_ITEM_PER_PAGE && count < _channelList.Count)
+                    if ((++count) >= TOTAL_ITEM_PER_PAGE && curPage == _firstPage && count < _channelList.Count)
                     {
                         count = 0;
                         curPage = _secondPage;
@@ -146,6 +147,7 @@ namespace SOLVIZA.UI.Base.Channels
                         _flipTabControl.Controls.Add(_secondPage);
                     }
                 }
+                no += 1;
             }
         }
 
