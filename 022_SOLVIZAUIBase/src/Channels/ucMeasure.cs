@@ -801,9 +801,10 @@ namespace SOLVIZA.UI.Base.Channels
             UIHelper.UIThread(this, () =>
             {                
                 this.StatisticBar.ChangeVisible(new bool[] { CurrentChannel.SVVisible, CurrentChannel.TVVisible, CurrentChannel.FVVisible, CurrentChannel.FifthVVisible, CurrentChannel.SixthVVisible });
-                // The zero button sits at 215 when the bar has four items and at 272 otherwise, so
-                // it stays clear of the taller bar.
-                this.btnZero.Top = StatisticBar.HasFourItem ? 215 : 272;
+                // In the normal layout the zero button sits at 215 when the bar has four items and
+                // at 272 otherwise, so it stays clear of the taller bar.
+                if (ChannelManager.Entity.Mode != ManagerMode.AirTightness && ChannelManager.Entity.Mode != ManagerMode.DataLogger)
+                    this.btnZero.Top = StatisticBar.HasFourItem ? 215 : 272;
                 if (this.CurrentChannel.StatisticSupport)
                 {
                     this.btnReset.Visible = this.CurrentChannel.ChannelSettings.DataStatisticsConfig.Enable;
