@@ -450,7 +450,8 @@ namespace SOLVIZA.UI.Base.Channels
 					g.LeftBorderColor = _index % 2 == 0 ? g.BackColor : ThemesManager.Theme.MenuSeparateLineClr;
 					// Removing before adding keeps a single subscription to the same handler
 					// across repeated rebuilds.
-					g.ClickedHandler -= ChannelManager.Entity.Mode == ManagerMode.HARTCommunicator ? new EventHandler(SDCitem_Click) : new EventHandler(item_Click);
+					g.ClickedHandler -= new EventHandler(SDCitem_Click);
+					g.ClickedHandler -= new EventHandler(item_Click);
 					g.ClickedHandler += ChannelManager.Entity.Mode == ManagerMode.HARTCommunicator ? new EventHandler(SDCitem_Click) : new EventHandler(item_Click);
 					// Two 196-wide columns with 96-high rows; index 5 lands at (196, 192).
 					g.Location = new Point((_index % 2) == 0 ? 0 : 196, (_index / 2) * 96);
