@@ -867,6 +867,7 @@ namespace SOLVIZA.UI.Base.Channels
                     if (frm.ShowDialog() == DialogResult.OK)
                     {
                         Measure.CurrentChannel.ChannelSettings.ScaleConfig = frm.Config;
+                        Measure.CurrentChannel.SaveChannelSettings();
                     }
                 }
             }
