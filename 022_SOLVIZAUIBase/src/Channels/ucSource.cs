@@ -341,7 +341,7 @@ namespace SOLVIZA.UI.Base.Channels
         {
             if (!ChannelManager.Entity.StartOutput(1, value))
             {
-
+                Sound.Error();
             }
             // Down is disabled once the value reaches LRV as adjusted by Helper.Ceiling at the
             // range decimals; up mirrors this with Helper.Floor on URV.
@@ -590,7 +590,11 @@ namespace SOLVIZA.UI.Base.Channels
                 }
                 if (this.CurrentChannel.FunctionType == FunctionType.CurrentOutputB)
                 {
-                    ExternalModules.Entity.ExtCOA.OnModuleStatusChanged -=new OnModuleStatusChangedEventHandler(ExtP_OnModuleStatusChanged);
+                    ExternalModules.Entity.ExtCOB.OnModuleStatusChanged -=new OnModuleStatusChangedEventHandler(ExtP_OnModuleStatusChanged);
+                }
+                if (this.CurrentChannel.FunctionType == FunctionType.PressureModuleDiff)
+                {
+                    ExternalModules.Entity.ExtDiff.OnModuleStatusChanged -=new OnModuleStatusChangedEventHandler(ExtP_OnModuleStatusChanged);
                 }
                 if (initial)
                 {
@@ -627,11 +631,11 @@ namespace SOLVIZA.UI.Base.Channels
                     }
                     if (this.CurrentChannel.FunctionType == FunctionType.CurrentOutputA)
                     {
-                        ExternalModules.Entity.ExtCOA.OnModuleStatusChanged -=new OnModuleStatusChangedEventHandler(ExtP_OnModuleStatusChanged);
+                        ExternalModules.Entity.ExtCOA.OnModuleStatusChanged +=new OnModuleStatusChangedEventHandler(ExtP_OnModuleStatusChanged);
                     }
                     if (this.CurrentChannel.FunctionType == FunctionType.CurrentOutputB)
                     {
-                        ExternalModules.Entity.ExtCOA.OnModuleStatusChanged -=new OnModuleStatusChangedEventHandler(ExtP_OnModuleStatusChanged);
+                        ExternalModules.Entity.ExtCOB.OnModuleStatusChanged +=new OnModuleStatusChangedEventHandler(ExtP_OnModuleStatusChanged);
                     }
                     // A channel without a TareConfig is reported as "taring off" so the Iconbar
                     // never keeps a taring mark left over from the previous channel.
