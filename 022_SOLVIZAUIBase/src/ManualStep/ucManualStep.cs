@@ -450,7 +450,7 @@ namespace SOLVIZA.UI.Base.ManualStep
                     if (!ChannelManager.Entity.StartOutput(1, CurrentValue, null))
                     {
                         Core.Sound.Error();
-                        this.CurrentValue = currentValue;
+                        this.CurrentValue = currentValue; return;
                     }
 
                 if (isValve)
@@ -529,11 +529,11 @@ namespace SOLVIZA.UI.Base.ManualStep
                 {
                     // Index of the last point at or below value, found as the first point above it
                     // minus one. With points 0, 25, 50, 75, 100 and value 60 that is 2. FindIndex
-                    // returns -1 when no point is above, giving -2, which is mapped to Count.
+                    // returns -1 when no point is above, giving -2, which is mapped to the last index.
                     index = _ManualPointsList.FindIndex(i => i > value) - 1;
                     if (index == -2)
                     {
-                        index = _ManualPointsList.Count;
+                        index = _ManualPointsList.Count - 1;
                     }
                 }
             }
@@ -548,7 +548,7 @@ namespace SOLVIZA.UI.Base.ManualStep
                     index = _ManualPointsList.FindIndex(i => i < value) - 1;
                     if (index == -2)
                     {
-                        index = _ManualPointsList.Count;
+                        index = _ManualPointsList.Count - 1;
                     }
                 }
             }
@@ -567,7 +567,7 @@ namespace SOLVIZA.UI.Base.ManualStep
             if (isValve)
             {
                 btnPreStep.Text = _ManualPointsList[index == 0 ? _ManualPointsList.Count - 1 : index].ToString("0.00");
-                btnNextStep.Text = _ManualPointsList[index + 1 < _ManualPointsList.Count - 1 ? index + 1 : 0].ToString("0.00");
+                btnNextStep.Text = _ManualPointsList[index + 1 < _ManualPointsList.Count ? index + 1 : 0].ToString("0.00");
             }
         }
         #endregion
@@ -634,12 +634,13 @@ namespace SOLVIZA.UI.Base.ManualStep
                         {
                             nextStep = _ManualPointsList[listForm.SelectedIndex + 1];
                         }
+                        double oldValue = this.CurrentValue;
                         this.CurrentValue = _ManualPointsList[listForm.SelectedIndex];
                         if (OutputManager != null)
                             if (!ChannelManager.Entity.StartOutput(1, CurrentValue, null))
                             {
                                 Core.Sound.Error();
-                                this.CurrentValue = preStep;
+                                this.CurrentValue = oldValue; return;
                             }
                         if (isValve)
                         {
