@@ -81,8 +81,9 @@ namespace SOLVIZA.UI.Base.MutilChannel
         {
             if (points != null)
             {
-                // Unlike the Setpoints setter, this appends in the given order without sorting.
+                // Like the Setpoints setter, the list is kept sorted after appending.
                 setPoints.AddRange(points);
+                setPoints.Sort();
 
                 if (recordValueChangeHandler != null)
                 {
@@ -362,7 +363,8 @@ namespace SOLVIZA.UI.Base.MutilChannel
             {
                 isRunning = true;
                 recordIndex = 0;
-                ThreadPool.QueueUserWorkItem(new WaitCallback(RecordThread));
+                ++runId;
+                ThreadPool.QueueUserWorkItem(new WaitCallback(RecordThread), runId);
             }
 
             // Backlight auto-off is disabled while recording; Stop puts back the value saved by
@@ -380,20 +382,25 @@ namespace SOLVIZA.UI.Base.MutilChannel
             SystemSettings.AutoBacklightOffOption = AutoBacklightOffOption;
         }
         private int recordIndex = 0;
+        private volatile int runId = 0;
         private string pointValue = "0";
 
         /// <summary>
-        /// Runs on a pool thread. Requires a clock channel, because the first read below is outside
-        /// any try block.
+        /// Runs on a pool thread. Without a clock channel it sends a stop notice at once.
         /// </summary>
         public void RecordThread(object status)
         {
-            if (setPoints.Count > 0)
+            int run = status is int ? (int)status : runId;
+            if (setPoints.Count > 0 && clockChannel != null)
             {
 
                 recordIndex = 0;
                 // Waits 500 ms before the first comparison.
                 Thread.Sleep(500);
+                if (run != runId)
+                {
+                    return;
+                }
 
                 double point = setPoints[recordIndex];
                 double value = clockChannel.PV.Value;
@@ -410,7 +417,7 @@ namespace SOLVIZA.UI.Base.MutilChannel
                     }
                 }
 
-                while (isRunning)
+                while (isRunning && run == runId)
                 {
                     if (recordIndex >= setPoints.Count)
                     {
@@ -421,10 +428,10 @@ namespace SOLVIZA.UI.Base.MutilChannel
                     {
                         value = clockChannel.PV.Value;
 
-                        // Later points need the same whole second, e.g. point 10 matches clock
-                        // values from 10.0 up to 10.99. Polling every 30 ms gives about 33 checks
-                        // within each second.
-                        if (Math.Floor(point) == Math.Floor(value))
+                        // Later points fire once the clock reaches their whole second, e.g. point
+                        // 10 matches clock values from 10.0 on. Polling every 30 ms gives about 33
+                        // checks within each second.
+                        if (Math.Floor(point) <= Math.Floor(value))
                         {
                             SaveTimeData();
                             ++recordIndex;
@@ -441,10 +448,13 @@ namespace SOLVIZA.UI.Base.MutilChannel
 
                 // Reached when every point is recorded or isRunning is cleared by Stop or IsAuto;
                 // true tells subscribers that recording has stopped.
-                if (stopRecordHandler != null)
-                    stopRecordHandler(true);
+                if (run == runId)
+                {
+                    if (stopRecordHandler != null)
+                        stopRecordHandler(true);
 
-                isRunning = false;
+                    isRunning = false;
+                }
             }
             else
             {
