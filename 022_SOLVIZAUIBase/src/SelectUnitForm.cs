@@ -70,7 +70,7 @@ namespace SOLVIZA.UI.Base {
             // FlowBTN
             // 
             this.FlowBTN.AutoAdjustmentFont = true;
-            this.FlowBTN.LocalizableTextKeyword = "Electric_Units";
+            this.FlowBTN.LocalizableTextKeyword = "Flow";
             this.FlowBTN.Location = new System.Drawing.Point(311, 347);
             this.FlowBTN.Name = "FlowBTN";
             this.FlowBTN.Size = new System.Drawing.Size(110, 55);
