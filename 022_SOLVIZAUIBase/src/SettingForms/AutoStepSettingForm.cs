@@ -60,12 +60,12 @@ namespace SOLVIZA.UI.Base.SettingForms
             double lower = Unit.Convert(stepConfig.RangeUpper, _SourceUnit, _TargetUnit);
 
             //处理由于范围限制导致转换结果超出inputRange.LRV或inputRange.URV上下限的情况
-            if (double.IsNaN(upper) || upper < inputRange.LRV)
+            if (double.IsNaN(upper) || (inputRange.LRV <= inputRange.URV ? upper < inputRange.LRV : upper > inputRange.LRV))
             {
                 // A NaN conversion result also falls back to the input range limit.
                 upper = inputRange.LRV;
             }
-            if (double.IsNaN(lower) || lower > inputRange.URV)
+            if (double.IsNaN(lower) || (inputRange.LRV <= inputRange.URV ? lower > inputRange.URV : lower < inputRange.URV))
             {
                 lower = inputRange.URV;
             }
@@ -698,14 +698,14 @@ namespace SOLVIZA.UI.Base.SettingForms
             // to 9 by 3, adds no duplicate end point.
             if (TextConverter.IsGreaterEqual(_ShowRange.URV, _ShowRange.LRV))
             {
-                if (list[num] < _ShowRange.URV)
+                if (Math.Round(list[num], inputRange.Decimals) < Math.Round(_ShowRange.URV, inputRange.Decimals))
                 {
                     list.Add(_ShowRange.URV);
                 }
             }
             else
             {
-                if (list[num] > _ShowRange.URV)
+                if (Math.Round(list[num], inputRange.Decimals) > Math.Round(_ShowRange.URV, inputRange.Decimals))
                 {
                     list.Add(_ShowRange.URV);
                 }
