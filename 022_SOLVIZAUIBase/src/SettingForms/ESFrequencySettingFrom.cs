@@ -246,17 +246,17 @@ namespace SOLVIZA.UI.Base.SettingForms
         private void liAmpType_OnOptionsSelectedChanged(object sender, EventArgs e)
         {
             _ESFrequencyConfig.AmpType = (ESWaveShapeAmplitudeType)liAmpType.SelectedIndex;
-            var convertValue = _ESFrequencyConfig.AmpType == ESWaveShapeAmplitudeType.Vpp ? ESFrequencyConfig.ConvertVppToRMS(this.ESFrequencyConfig.AmplitudeV, this.ESFrequencyConfig.Wave) : ESFrequencyConfig.ConvertRMSToVpp(this.ESFrequencyConfig.AmplitudeV, this.ESFrequencyConfig.Wave);
+            var convertValue = _ESFrequencyConfig.AmpType == ESWaveShapeAmplitudeType.RMS ? ESFrequencyConfig.ConvertVppToRMS(this.ESFrequencyConfig.AmplitudeV, this.ESFrequencyConfig.Wave) : this.ESFrequencyConfig.AmplitudeV;
             // With abnormal false the limits stay the unconverted Vpp range. A value outside it
             // resets the amplitude to 0.
-            if (!CheckAmplitude(convertValue, false))
+            if (!CheckAmplitude(this.ESFrequencyConfig.AmplitudeV, false))
             {
                 this.ESFrequencyConfig.AmplitudeV = 0;
                 AmplitudeItem.TailText = Math.Round(_ESFrequencyConfig.AmplitudeV, 3) + "V";
             }
             else
             {
-                this.ESFrequencyConfig.AmplitudeV = convertValue;
+                AmplitudeItem.TailText = Math.Round(convertValue, 3) + "V";
             }
         }
 
