@@ -31,7 +31,7 @@ namespace SOLVIZA.UI.Base.SettingForms
             ResolutionItem.SelectedIndex = this.Decimals;
 
             this.FilterSignal = (this.channel as ElectricMChannel).FilterSignal;
-            lbfilterSignal.TailText = string.Format("{0} {1}", this.FilterSignal, this.channel.InnerRange.Name);
+            lbfilterSignal.TailText = string.Format("{0} {1}", this.FilterSignal, this.channel.InnerRange.UnitName);
         }
 
         #endregion 构造函数
