@@ -92,22 +92,22 @@ namespace SOLVIZA.UI.Base.SettingForms
         /// </summary>
         private void FitDecimal(double lrv, double urv)
         {
-            if (InputLrvWithDisplay == double.NegativeInfinity)
+            if (lrv == double.NegativeInfinity)
             {
-                InputLrvWithDisplay = 0;
+                lrv = 0;
             }
-            else if (InputLrvWithDisplay == double.PositiveInfinity)
+            else if (lrv == double.PositiveInfinity)
             {
-                InputLrvWithDisplay = Max;
+                lrv = Max;
             }
 
-            if (InputUrvWithDisplay == double.NegativeInfinity)
+            if (urv == double.NegativeInfinity)
             {
-                InputUrvWithDisplay = 0;
+                urv = 0;
             }
-            else if (InputUrvWithDisplay == double.PositiveInfinity)
+            else if (urv == double.PositiveInfinity)
             {
-                InputUrvWithDisplay = Max;
+                urv = Max;
             }
             // The larger magnitude of the two bounds sets the digit count.
             int bits = TextConverter.Integerbits((long)Math.Max(Math.Abs(lrv), Math.Abs(urv)));
