@@ -41,10 +41,11 @@ namespace SOLVIZA.UI.Base
             SwitchInfos.Add(ucSwitchInfo10);
             
             // Rows stay hidden until filled, so exactly the first count rows are visible.
+            _rowFont = new System.Drawing.Font("Lucida Sans Unicode", 16F, System.Drawing.FontStyle.Regular);
             foreach (ucSwitchInfo info in SwitchInfos)
             {
                 info.Visible = false;
-                info.Font = new System.Drawing.Font("Lucida Sans Unicode", 16F, System.Drawing.FontStyle.Regular);
+                info.Font = _rowFont;
             }
 
             ucTitleBar.RightButton.Tapped += RightButton_Tapped;
@@ -82,6 +83,7 @@ namespace SOLVIZA.UI.Base
         private List<ucSwitchInfo> SwitchInfos = new List<ucSwitchInfo>();
         private ucSwitchInfo ucSwitchInfo1;
         private int _height;
+        private System.Drawing.Font _rowFont;
 
         /// <summary>
         /// Number of filled rows, 0 to 10; also the index of the next free row.
@@ -113,11 +115,20 @@ namespace SOLVIZA.UI.Base
 
         protected override void Dispose(bool disposing)
         {
+            if (disposing && CurrentChannel != null)
+            {
+                CurrentChannel.OnSwitchStatusChanged -= SwitchInfosForm_OnSwitchStatusChanged;
+            }
             if (disposing && (components != null))
             {
                 components.Dispose();
             }
             base.Dispose(disposing);
+            if (disposing && _rowFont != null)
+            {
+                _rowFont.Dispose();
+                _rowFont = null;
+            }
         }
 
         #endregion Dispose：释放资源
