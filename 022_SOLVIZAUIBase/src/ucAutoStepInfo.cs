@@ -244,8 +244,12 @@ namespace SOLVIZA.UI.Base
         {
             // Follows the selected channel, so the buttons act on the new channel's output
             // manager.
+            RegisterAutoStepEvent(false);
+            RegisterEvent(false);
             currentChannel = electricity.CurrentChannel;
             _outputManager = electricity.CurrentChannel.OutputManagerEntity;
+            RegisterEvent(true);
+            RegisterAutoStepEvent(true);
         }
 
         void electricity_OnSourceChannelOutputTypeChanged(ElectricityS electricity, OutputType type, OutputType preType)
@@ -430,6 +434,15 @@ namespace SOLVIZA.UI.Base
         {
             if (disposing && (components != null)) {
                 components.Dispose();
+            }
+            if (disposing)
+            {
+                RegisterAutoStepEvent(false);
+                RegisterEvent(false);
+                btnBreak.Dispose();
+                btnPre.Dispose();
+                btnNext.Dispose();
+                btnPause.Dispose();
             }
             base.Dispose(disposing);
         }
