@@ -427,7 +427,7 @@ namespace SOLVIZA.UI.Base
                 }
 			}, () => // finalized
 			{
-				_ATMInfo.Tapped -= new EventHandler(_ATMInfo_Tapped);
+				_TempInfo.Tapped -= new EventHandler(_TempInfo_Tapped);
 			}
 			);
 		}
@@ -1549,6 +1549,7 @@ namespace SOLVIZA.UI.Base
 		void ucRunningInfoForm_Disposed(object sender, EventArgs e)
 		{
 			RegisterEvents(false);
+			RegisterModule(false);
 		}
 
 		protected override void OnClosing(CancelEventArgs e)
@@ -1556,6 +1557,7 @@ namespace SOLVIZA.UI.Base
 			// RegisterEvents(false) also runs on dispose. It only removes handlers, so running it
 			// twice is harmless.
 			RegisterEvents(false);
+			RegisterModule(false);
 			base.OnClosing(e);
 		}
 
