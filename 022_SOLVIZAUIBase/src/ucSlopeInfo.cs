@@ -67,6 +67,11 @@ namespace SOLVIZA.UI.Base
         private BaseChannel _currentChannel;
         private OutputManagerWithSlope slopeOutputManager;
         private ucUserControl sourceForm;
+        /// <summary>
+        /// The source channel whose slope status handler is attached, so it is detached from that
+        /// channel after ElectricityS has moved to another one.
+        /// </summary>
+        private SOLVIZA.Module.ElectricS.Channels.ElectricSChannel slopeChannel;
         #region ----------------- 构造及析构 -----------------
 
         public ucSlopeInfo(BaseChannel currentChannel, ucUserControl sourceForm)
@@ -111,6 +116,7 @@ namespace SOLVIZA.UI.Base
         {
             // Acts only in SlopeRun or SlopePause, so other output types ignore the tap. A refused
             // request plays the error sound.
+            if (this.slopeOutputManager == null) { return; }
             if (this.slopeOutputManager.Type == OutputType.SlopeRun)
             {
                 if (!slopeOutputManager.PauseSlope())
@@ -129,7 +135,7 @@ namespace SOLVIZA.UI.Base
 
         private void btnBreak_Tapped(object sender, EventArgs e)
         {
-            if (!slopeOutputManager.StopSlope())
+            if (slopeOutputManager != null && !slopeOutputManager.StopSlope())
             {
                 Core.Sound.Error();
             }
@@ -145,6 +151,8 @@ namespace SOLVIZA.UI.Base
             if (!XmasCE.OS.Utility.IsDesignTime)
             {
                 electricity.CurrentChannel.OnSlopeStatusChanged -= new OnSlopeStatusChangedEventHandler(CurrentChannel_OnSlopeStatusChanged);
+                if (slopeChannel != null)
+                    slopeChannel.OnSlopeStatusChanged -= new OnSlopeStatusChangedEventHandler(CurrentChannel_OnSlopeStatusChanged);
                 ElectricityS.Entity.OnChannelOutputTypeChanged -= new OnChannelOutputTypeChangedEventHandler(Entity_OnChannelOutputTypeChanged);
                 if (_currentChannel is SOLVIZA.Module.CurrentOutput.CurrentOutputModule)
                 {
@@ -159,6 +167,7 @@ namespace SOLVIZA.UI.Base
                 {
                     electricity.CurrentChannel.OnSlopeStatusChanged -= new OnSlopeStatusChangedEventHandler(CurrentChannel_OnSlopeStatusChanged);
                     electricity.CurrentChannel.OnSlopeStatusChanged += new OnSlopeStatusChangedEventHandler(CurrentChannel_OnSlopeStatusChanged);
+                    slopeChannel = electricity.CurrentChannel;
                     ElectricityS.Entity.OnChannelChanged += new OnChannelChangedEventHandler(Entity_OnChannelChanged);
                     ChannelManager.Entity.OnEXTASChanged += new OnEXTASChangedEventHandler(Entity_OnEXTASChanged);
                     ChannelManager.Entity.OnEXTBSChanged += new OnEXTBSChangedEventHandler(Entity_OnEXTBSChanged);
@@ -179,6 +188,7 @@ namespace SOLVIZA.UI.Base
         /// </summary>
         void Entity_OnEXTBSChanged(BaseChannel channel)
         {
+            RegisterEvent(false);
             this._currentChannel = channel;
             this.slopeOutputManager = ((channel as SOLVIZA.Module.CurrentOutput.CurrentOutputModule).OutputManagerEntity as OutputManagerWithSlope);
             RegisterEvent(true);
@@ -189,6 +199,7 @@ namespace SOLVIZA.UI.Base
         /// </summary>
         void Entity_OnEXTASChanged(BaseChannel channel)
         {
+            RegisterEvent(false);
             this._currentChannel = channel;
             this.slopeOutputManager = ((channel as SOLVIZA.Module.CurrentOutput.CurrentOutputModule).OutputManagerEntity as OutputManagerWithSlope);
             RegisterEvent(true);
@@ -208,6 +219,7 @@ namespace SOLVIZA.UI.Base
 
         void Entity_OnChannelChanged(ElectricityS electricity)
         {
+            RegisterEvent(false);
             this._currentChannel = electricity.CurrentChannel;
             this.slopeOutputManager = electricity.CurrentChannel.OutputManagerEntity as OutputManagerWithSlope;
             RegisterEvent(true);
