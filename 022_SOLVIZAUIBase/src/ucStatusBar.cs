@@ -227,7 +227,7 @@ namespace SOLVIZA.UI.Base
 				if (SOLVIZAHost.BTEnable)
 				{
 					BLEService.Instance.OnStatusChanged += new BLEService.OnStatusChangedHandle(Entity_OnBLEStateChanged);
-					Entity_OnBLEStateChanged(this.BLEstate, BLEService.Instance.Status);
+					Entity_OnBLEStateChanged(BLEService.Instance.Status, this.BLEstate);
 				}
 
 				ExceptionManager.OnExceptionDiagnosingStatusChanged += ExceptionDiagnosingStatusChanged;
@@ -518,7 +518,7 @@ namespace SOLVIZA.UI.Base
 					  // Stopping the blink leaves the label in whichever phase the last tick set,
 					  // possibly with no image. The image is therefore restored explicitly.
 					  ExtAOverrangeTimer.Enabled = false;
-					  lblExtAIndicator.Image = ImagesManager.StatusBar.ExtASmallActive;
+					  lblExtAIndicator.Image = (ExternalModules.Entity.ExtA_Online_Type == FunctionType.EXT_CC_A ? ImagesManager.StatusBar.ExtASmallActive_Clamp : ImagesManager.StatusBar.ExtASmallActive);
 				  }
 			  }, delegate()
 				{
