@@ -178,7 +178,7 @@ namespace SOLVIZA.FieldBus.HART.Common
             new HUnit((byte)71 ,"g/min"),
             new HUnit((byte)72 ,"g/h"),
             new HUnit((byte)73 ,"kg/s"),
-            new HUnit((byte)74 ,"kg/m"),
+            new HUnit((byte)74 ,"kg/min"),
             new HUnit((byte)75 ,"kg/h"),
             new HUnit((byte)76 ,"kg/d"),
             new HUnit((byte)77 ,"t/min"),
