@@ -98,6 +98,8 @@ namespace SOLVIZA.Fieldbus.HART.DataLink.Driver
         private UARTBUF UartBuf = new UARTBUF();		// UART 버퍼
         private HARTRECV_PKG HartPkg = new HARTRECV_PKG();		// 최종 Master수신 HART프레임
         private HARTRECV_PKG HartPkgBurst = new HARTRECV_PKG();
+        private readonly object burstLock = new object();
+        private bool burstFrameParsed = false;
         private bool HartSendAvailable = true;
         public ushort Cmd = 0;
 
@@ -124,6 +126,26 @@ namespace SOLVIZA.Fieldbus.HART.DataLink.Driver
         }
 
         private static readonly byte[] PollingBytes = { 255, 255, 255, 255, 255, 255, 0x02, 0x80, 0x00, 0x00, 0x82 };
+
+        private int FailInitialize(int code, bool releaseIrq)
+        {
+            if (hEvent != IntPtr.Zero)
+            {
+                CloseHandle(hEvent);
+                hEvent = IntPtr.Zero;
+            }
+            if (releaseIrq)
+            {
+                Int.Int_ReleaseSysIntr(hIntr, sysIrq);
+                if (System.IO.File.Exists(SysIRQInitTraceFilepath)) System.IO.File.Delete(SysIRQInitTraceFilepath);
+            }
+            if (hIntr != IntPtr.Zero) Int.Int_Deinit(hIntr);
+            hIntr = IntPtr.Zero;
+            gDrv.Gpio_Close(hGPIO);
+            gDrv.Gpio_Deinit(hGPIO);
+            if (Hart.IsOpen) Hart.Close();
+            return code;
+        }
 
 		/// <summary>
 		/// Driver 초기화
@@ -223,17 +245,14 @@ namespace SOLVIZA.Fieldbus.HART.DataLink.Driver
                 hEvent = CreateEvent(IntPtr.Zero, false, false, null);
                 if (hEvent == IntPtr.Zero)
                 {
-                    return -3;
+                    return FailInitialize(-3, false);
                 }
-
-                bool IsExisted = false;
 
                 // The file holds the system interrupt number left by an earlier Initialize that
                 // was not followed by Deinitialize. That number is released before a new one is
                 // requested. 0x1B is used when the file is empty or cannot be parsed.
                 if (System.IO.File.Exists(SysIRQInitTraceFilepath))
                 {
-                    IsExisted = true;
                     sysIrq = 0x1B;
 
                     FileStream InputStream = null;
@@ -270,27 +289,23 @@ namespace SOLVIZA.Fieldbus.HART.DataLink.Driver
 
                 if (sysIrq == 0)
                 {
-                    return -4;
+                    return FailInitialize(-4, false);
                 }
                 else
                 {
-                    // The number is written only when no file existed, so an existing file keeps
-                    // its old content.
-                    if (!IsExisted)
-                    {
-                        FileStream OutputStream = new FileStream(SysIRQInitTraceFilepath, FileMode.OpenOrCreate);
-                        StreamWriter OutputStreamWriter = new StreamWriter(OutputStream, System.Text.Encoding.ASCII);
-                        OutputStreamWriter.WriteLine(sysIrq.ToString());
-                        OutputStreamWriter.Close();
-                        OutputStream.Close();
-                    }
+                    // The number is written every time, replacing any old content.
+                    FileStream OutputStream = new FileStream(SysIRQInitTraceFilepath, FileMode.Create);
+                    StreamWriter OutputStreamWriter = new StreamWriter(OutputStream, System.Text.Encoding.ASCII);
+                    OutputStreamWriter.WriteLine(sysIrq.ToString());
+                    OutputStreamWriter.Close();
+                    OutputStream.Close();
                 }
 
                 retFlage = Int.Int_InterruptInitialize(hIntr, sysIrq, hEvent, IntPtr.Zero, 0x00);
 
                 if (!retFlage)
                 {
-                    return -5;
+                    return FailInitialize(-5, true);
                 }
                 // The flag tells the receive loop and Deinitialize that the interrupt is set up.
                 // InterruptDone then lets the first interrupt through.
@@ -488,17 +503,20 @@ namespace SOLVIZA.Fieldbus.HART.DataLink.Driver
         {
             dataBytes = null;
 
-            if (HartPkgBurst.OK) // 프레임 수신 완료
+            lock (burstLock)
             {
-                int nLength = HartPkgBurst.length;
-                dataBytes = new byte[nLength];
-                Buffer.BlockCopy(HartPkgBurst.allbytes, 0, dataBytes, 0, nLength);
-                HartPkgBurst.OK = false;	// 하나 읽었으니 이제 수신 완료했다는 플래그를 제거
+                if (HartPkgBurst.OK) // 프레임 수신 완료
+                {
+                    int nLength = HartPkgBurst.length;
+                    dataBytes = new byte[nLength];
+                    Buffer.BlockCopy(HartPkgBurst.allbytes, 0, dataBytes, 0, nLength);
+                    HartPkgBurst.OK = false;	// 하나 읽었으니 이제 수신 완료했다는 플래그를 제거
 
-                return nLength;
+                    return nLength;
+                }
+                else
+                    return 0;
             }
-            else
-                return 0;
         }
 
         public void ClearBurst()
@@ -639,11 +657,15 @@ namespace SOLVIZA.Fieldbus.HART.DataLink.Driver
                     (buf[del_addr + 1] & 0x40) == 0x40 && //Burst Mode일 경우
                     buf[del_addr + 1] != 0xFF)
                 {
-                    HartPkgBurst.delimiter = buf[del_addr];
-                    HartPkgBurst.cmd = buf[del_addr + 6];
-                    HartPkgBurst.length = (byte)(end_addr - pre_addr);
-                    Buffer.BlockCopy(buf, (int)pre_addr, HartPkgBurst.allbytes, 0, HartPkgBurst.length);
-                    HartPkgBurst.OK = true;
+                    lock (burstLock)
+                    {
+                        HartPkgBurst.delimiter = buf[del_addr];
+                        HartPkgBurst.cmd = buf[del_addr + 6];
+                        HartPkgBurst.length = (byte)(end_addr - pre_addr);
+                        Buffer.BlockCopy(buf, (int)pre_addr, HartPkgBurst.allbytes, 0, HartPkgBurst.length);
+                        HartPkgBurst.OK = true;
+                    }
+                    burstFrameParsed = true;
                 }
                 else  //일반 패킷
                 {
@@ -685,11 +707,15 @@ namespace SOLVIZA.Fieldbus.HART.DataLink.Driver
 				buf[del_addr+1] != 0xFF)
                 {
                     //Slave로 부터 Burst data를 받으면 HartPkgBurst에 담는다.
-                    HartPkgBurst.delimiter = buf[del_addr];
-                    HartPkgBurst.cmd = buf[del_addr + 2];
-                    HartPkgBurst.length = (byte)(end_addr - pre_addr);
-                    Buffer.BlockCopy(buf, (int)pre_addr, HartPkgBurst.allbytes, 0, HartPkgBurst.length);
-                    HartPkgBurst.OK = true;
+                    lock (burstLock)
+                    {
+                        HartPkgBurst.delimiter = buf[del_addr];
+                        HartPkgBurst.cmd = buf[del_addr + 2];
+                        HartPkgBurst.length = (byte)(end_addr - pre_addr);
+                        Buffer.BlockCopy(buf, (int)pre_addr, HartPkgBurst.allbytes, 0, HartPkgBurst.length);
+                        HartPkgBurst.OK = true;
+                    }
+                    burstFrameParsed = true;
                 }
                 else //일반 패킷
                 {
@@ -740,6 +766,7 @@ namespace SOLVIZA.Fieldbus.HART.DataLink.Driver
                     Thread.Sleep(12);        //읽어들이기 전에 잠시 10msec이상 기다려준다.
 
                     //Read
+                    burstFrameParsed = false;
                     int nReadByteCount = Hart.BytesToRead;
                     // Four bytes is the minimum that holds three preamble bytes and a delimiter.
                     // Fewer bytes stay in the port buffer and are counted again on the next
@@ -778,7 +805,7 @@ namespace SOLVIZA.Fieldbus.HART.DataLink.Driver
                     HartSendAvailable = true;
 
                     // Burst Data이면 40msec 후 송신을 막는다.
-                    if (HartPkgBurst.OK)
+                    if (burstFrameParsed)
                     {
                         // After a burst frame, the timer blocks sending again 40 ms later. Only
                         // the next interrupt or the wait timeout in Write releases it.
