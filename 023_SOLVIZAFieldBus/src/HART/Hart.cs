@@ -401,6 +401,8 @@ namespace SOLVIZA.FieldBus.HART
         /// <returns></returns>
         public bool ConnectToDevice(byte address)
         {
+            lock (_DeviceLocker)
+            {
             // The loop runs over a copy, so replacing the entry at this address below does not
             // disturb the enumeration.
             List<HartUniversalDevice> deviceList = Devices;
@@ -448,6 +450,7 @@ namespace SOLVIZA.FieldBus.HART
                 }
             }
             return false;
+            }
         }
 
         /// <summary>
@@ -538,11 +541,12 @@ namespace SOLVIZA.FieldBus.HART
                                 // including its spelling. Any load failure is ignored, and the
                                 // device stays without a description.
                                 string manifestName = Assembly.GetExecutingAssembly().GetName().Name + ".Device.HartCommonDevcie.xml";
-                                Stream stmDescriptor = Assembly.GetExecutingAssembly().
-                                    GetManifestResourceStream(manifestName);
-
+                                using (Stream stmDescriptor = Assembly.GetExecutingAssembly().
+                                    GetManifestResourceStream(manifestName))
+                                {
                                 dd = new XmlDocument();
                                 dd.Load(stmDescriptor);
+                                }
                                 runDevcie.DeviceDescription = dd;
                             }
                             catch
