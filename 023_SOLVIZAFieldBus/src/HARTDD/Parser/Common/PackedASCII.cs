@@ -49,7 +49,7 @@ namespace SOLVIZA.FieldBus.HARTDD.Parser.Common
                 for (j = 0; j < 4; j++)
                 {
                     // different with origin table
-                    if (startIndex + j < ascLen)
+                    if (j < ascLen % 4)
                         uiWord |= (byte)(ascs[startIndex + j] << 2);
                     else
                         uiWord |= (byte)(0x80);
