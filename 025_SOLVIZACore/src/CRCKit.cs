@@ -238,7 +238,7 @@ namespace SOLVIZA.Core
       {
         for (i = start; i <= end; i++)
         {
-          crc = (ulong)(((int)(crc >> 8) | (data[i] << (order - 8))) ^ (int)crcTable[crc & 0xFF]);
+          crc = ((crc >> 8) | ((ulong)data[i] << (order - 8))) ^ crcTable[crc & 0xFF];
         }
       }
 
