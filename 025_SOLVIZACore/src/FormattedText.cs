@@ -453,7 +453,7 @@ namespace SOLVIZA.Core
                                 for (int i = 1; i < Math.Abs(log); i++)
                                 {
                                     num += '0';
-                                    if (num.Length > 17)
+                                    if (num.Length > 21)
                                     {
                                         break;
                                     }
@@ -488,7 +488,7 @@ namespace SOLVIZA.Core
                                     else
                                         num += t[i];
                                 }
-                                int length = num.Length;
+                                int length = num.TrimStart('-').Length;
                                 // Pads zeros until the digit count is floor(log) + 1. Example:
                                 // 1.5e16 gives digits "15" plus 15 zeros, 17 digits in all.
                                 for (int i = 0; i < (int)log - length + 1; i++)
@@ -562,7 +562,7 @@ namespace SOLVIZA.Core
                                 StringBuilder result = new StringBuilder();
                                 int t = Convert.ToInt32(Math.Floor(log));
                                 double dNum = Math.Round(Math.Abs(x) / Math.Pow(10, t), decimals);
-                                double dB = Math.Abs(x) / Math.Pow(10, t);
+                                double dB = dNum;
                                 // Rounding can carry the mantissa up to 10, and then the exponent
                                 // is raised. Example: 9996 at 2 decimals gives 9.996, which rounds
                                 // to 10.00, so t goes from 3 to 4 and the mantissa becomes 1.00.
