@@ -99,6 +99,7 @@ namespace SOLVIZA.Core.Module
             // The record is re-read by Id, so the result is built from the values stored in the
             // table, not from the fields of the passed-in object.
             sensorInfo = TableUUTSensor.GetSensor(sensorInfo.Id);
+            if (sensorInfo == null) return sensor;
             switch (sensorInfo.Type)
             {
                 case SensorType.ClassicalRTD:
