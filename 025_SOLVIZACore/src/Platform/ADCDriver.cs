@@ -45,7 +45,13 @@ namespace SOLVIZA.Core.Platform
             _hAdc4 = TdxAllLibraries.adc.Adc_Init("ADC4");
 
             if (!IsHandleValid)
+            {
+                ReleaseHandle(ref _hAdc1);
+                ReleaseHandle(ref _hAdc2);
+                ReleaseHandle(ref _hAdc3);
+                ReleaseHandle(ref _hAdc4);
                 return -1;
+            }
 
             // 12-bit resolution with 8-sample averaging on every channel. &= runs every call even
             // after a failure. The key strings are passed to the library exactly as written.
@@ -72,8 +78,17 @@ namespace SOLVIZA.Core.Platform
             return 0;
         }
 
+        private static void ReleaseHandle(ref IntPtr handle)
+        {
+            if (handle != System.IntPtr.Zero && handle != XmasCE.OS.Native.INVALID_HANDLE_VALUE)
+                TdxAllLibraries.adc.Adc_Deinit(handle);
+            handle = IntPtr.Zero;
+        }
+
         public static bool Deinitialize()
         {
+            lock (syncObject)
+            {
             // Releases only when all four handles are usable. Otherwise it returns false and
             // leaves them as they are.
             if (IsHandleValid)
@@ -94,6 +109,7 @@ namespace SOLVIZA.Core.Platform
             }
             else
                 return false;
+            }
         }
 
         /// <summary>
