@@ -54,7 +54,7 @@ namespace SOLVIZA.Core.Platform.BMP
             Handle = i2c_imx7.Imx7I2c_Init("I2C2");
             if (!IsHandleValid) return -1;
 
-            if (!i2c_imx7.Imx7I2c_Open(Handle)) return -2;
+            if (!i2c_imx7.Imx7I2c_Open(Handle)) { ReleaseHandle(false); return -2; }
 
             // The &= operator does not short-circuit, so all three settings are attempted even
             // after one fails. The caller only learns that at least one failed.
@@ -63,15 +63,22 @@ namespace SOLVIZA.Core.Platform.BMP
             bOk &= i2c_imx7.Imx7I2c_SetConfigInt(Handle, "RegisterAddrSize", 8, TdxCommon.ParamStorageType.StoreVolatile);
             bOk &= i2c_imx7.Imx7I2c_SetConfigInt(Handle, "BitRateHz", (uint)100000, TdxCommon.ParamStorageType.StoreVolatile);
 
-            if (!bOk) return -3;
+            if (!bOk) { ReleaseHandle(true); return -3; }
             // Set separately from the bus settings so an address failure gets its own code, -4.
-            if (!i2c_imx7.Imx7I2c_SetConfigInt(Handle, "SlaveAddr", 0x76, TdxCommon.ParamStorageType.StoreVolatile)) return -4;
+            if (!i2c_imx7.Imx7I2c_SetConfigInt(Handle, "SlaveAddr", 0x76, TdxCommon.ParamStorageType.StoreVolatile)) { ReleaseHandle(true); return -4; }
 
             // ChipId stays 0 when the read fails, and 0 is also what ReadID returns without a
             // handle.
             ChipId = ReadID();
 
             return 0;
+        }
+
+        private static void ReleaseHandle(bool opened)
+        {
+            if (opened) i2c_imx7.Imx7I2c_Close(Handle);
+            i2c_imx7.Imx7I2c_Deinit(Handle);
+            Handle = IntPtr.Zero;
         }
 
         private static byte ReadID()
