@@ -126,7 +126,7 @@ namespace SOLVIZA.Core.Platform.BMP
             Array.Clear(Bytes, 0, Bytes.Length);
             Bytes[0] = Flag;
             Bytes[1] = _dataFlag = (isUser ? (byte)0x02 : (byte)0x01);
-            Bytes[2] = count = 0x02;
+            Bytes[2] = count = 0x01;
             Bytes[3] = reserve;
             // 单片机为大端模式，win 为小端模式...
             var refData = SingleArrayToBytes(RefValues);
@@ -147,9 +147,11 @@ namespace SOLVIZA.Core.Platform.BMP
         /// </summary>
         public void SetFlagFalse()
         {
-            //=24处为flag
+            //=0处为flag
             Flag = 0x00;
-            Bytes[24] = Flag;
+            Bytes[0] = Flag;
+            Crc8 = CRC8.Calculate(Bytes, Bytes.Length - 1);
+            Bytes[32] = Crc8;
         }
 
         /// <summary>
