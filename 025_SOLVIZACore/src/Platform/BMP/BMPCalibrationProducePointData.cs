@@ -142,6 +142,8 @@ namespace SOLVIZA.Core.Platform.BMP {
         public void SetFlagFalse() {
             this.Flag = 0x00;
             this.Bytes[24] = this.Flag;
+            this.Crc8 = CRC8.Calculate(this.Bytes, BYTES_SIZE - 1);
+            this.Bytes[25] = this.Crc8;
         }
 
         /// <summary>
@@ -170,7 +172,7 @@ namespace SOLVIZA.Core.Platform.BMP {
             // Returns 0 for a missing record. 0 is also a possible CRC value, so it cannot mark
             // absence.
             if (caliData != null && caliData.Bytes != null)
-                return CRC8.Calculate(caliData.Bytes, caliData.Bytes.Length - 1);
+                return CRC8.Calculate(caliData.Bytes, BYTES_SIZE - 1);
             return 0x00;
         }
 
@@ -200,7 +202,7 @@ namespace SOLVIZA.Core.Platform.BMP {
 
         /// <summary>
         /// Reads only the first reference value and the first measured value. The CRC check still
-        /// spans every byte but the last.
+        /// spans bytes 0..24.
         /// </summary>
         public static BMPCalibrationProducePointData ParseToSingle(byte[] bytes) {
             if (bytes == null || bytes.Length < BYTES_SIZE)
