@@ -65,7 +65,8 @@ namespace SOLVIZA.Core.Platform
             ushort x = GetWaveOutVolume();
             // Example with VolumeMax 0xFFFF: raw 45875 gives (45875 - 26214) * 100 / 39321, about
             // 50.
-            uint percent = (uint)Math.Round((((uint)x - Multimedia.WAV_VOLUME_MIN) * 100.0) / (uint)(SOLVIZAConfiguration.VolumeMax - Multimedia.WAV_VOLUME_MIN), 0);
+            double rawPercent = Math.Round((((double)x - Multimedia.WAV_VOLUME_MIN) * 100.0) / (uint)(SOLVIZAConfiguration.VolumeMax - Multimedia.WAV_VOLUME_MIN), 0);
+            uint percent = rawPercent < 0 ? 0 : (uint)rawPercent;
             return percent > 100 ? 100 : percent;
         }
 
