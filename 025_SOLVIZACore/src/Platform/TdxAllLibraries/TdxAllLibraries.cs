@@ -220,7 +220,7 @@ namespace SOLVIZA.Core.Platform.TdxAllLibraries {
         /// Sequential layout keeps id, flags and length in their declared order, ahead of the
         /// inline data.
         /// </summary>
-        [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Auto)]
+        [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
         public struct tCanMsg {
           public   uint id;
           public   uint canMsgFlags;
