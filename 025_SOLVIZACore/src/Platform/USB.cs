@@ -6,8 +6,8 @@ namespace SOLVIZA.Core.Platform
     public static class USB
     {
         /// <summary>
-        /// Set to SLAVE by the static constructor. SetMode only drives the GPIOs and leaves this
-        /// field as it is.
+        /// Set to SLAVE by the static constructor. SetMode drives the GPIOs and updates this
+        /// field.
         /// </summary>
         private static USBMode usbMode;
 
@@ -43,13 +43,13 @@ namespace SOLVIZA.Core.Platform
                 // order and removes power first.
                 Gpios.EnableUSBHost(true);
                 Gpios.EnableUSBHostPower(true);
-                mode = USBMode.SLAVE;
+                usbMode = USBMode.HOST;
             }
             else if (mode == USBMode.SLAVE)
             {
                 Gpios.EnableUSBHostPower(false);
                 Gpios.EnableUSBHost(false);
-                mode = USBMode.HOST;
+                usbMode = USBMode.SLAVE;
             }
         }
     }
