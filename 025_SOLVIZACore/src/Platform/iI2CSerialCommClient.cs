@@ -100,6 +100,13 @@ namespace SOLVIZA.Core.Platform
         {
             try
             {
+                if (ClientValid)
+                {
+                    if (_initializeResult != 1 && _initializeResult != -2)
+                        i2c_imx7.Imx7I2c_Close(_Client);
+                    i2c_imx7.Imx7I2c_Deinit(_Client);
+                    _Client = IntPtr.Zero;
+                }
                 _Client = i2c_imx7.Imx7I2c_Init(_PortName);
                 if (ClientValid)
                     _initializeResult = 1;
@@ -274,9 +281,9 @@ namespace SOLVIZA.Core.Platform
 
                 if (_ReceivedBuffer.Count > offset + size)
                 {
-                    List<byte> data = _ReceivedBuffer.GetRange(offset, size);
-                    _ReceivedBuffer.RemoveRange(offset, size);
-                    Array.Copy(data.ToArray(), buffer, data.Count);
+                    List<byte> data = _ReceivedBuffer.GetRange(0, size);
+                    _ReceivedBuffer.RemoveRange(0, size);
+                    Array.Copy(data.ToArray(), 0, buffer, offset, data.Count);
 
                     return data.Count;
                 }
@@ -287,7 +294,7 @@ namespace SOLVIZA.Core.Platform
                     int count = Math.Min(size, _ReceivedBuffer.Count);
                     List<byte> data = _ReceivedBuffer.GetRange(0, count);
                     _ReceivedBuffer.RemoveRange(0, count);
-                    Array.Copy(data.ToArray(), buffer, data.Count);
+                    Array.Copy(data.ToArray(), 0, buffer, offset, data.Count);
                     return data.Count;
                 }
                 else
@@ -323,7 +330,15 @@ namespace SOLVIZA.Core.Platform
         {
             lock (this)
             {
-                bool result = i2c_imx7.Imx7I2c_Write(_Client, buffer, (uint)buffer.Length) == buffer.Length;
+                byte[] data = buffer;
+                if (offset != 0 || size != buffer.Length)
+                {
+                    data = new byte[size];
+                    Array.Copy(buffer, offset, data, 0, size);
+                }
+                bool result = i2c_imx7.Imx7I2c_Write(_Client, data, (uint)data.Length) == data.Length;
+                if (!result)
+                    throw new Exception("Write failed");
             }
         }
 
