@@ -410,8 +410,9 @@ namespace SOLVIZA.Core.Power
                     }
                     // Listeners are called every tick, even when nothing changed, on this
                     // background thread and with a null sender.
-                    if (_onBatteryStatusInfoChanged != null)
-                        _onBatteryStatusInfoChanged(null, BatteryInfo);
+                    OnBatteryStatusInfoChangedHandler handler = _onBatteryStatusInfoChanged;
+                    if (handler != null)
+                        handler(null, BatteryInfo);
                 }
                 loopCount++;
                 if (loopCount >= 20)
@@ -656,7 +657,7 @@ namespace SOLVIZA.Core.Power
                 }
             }
 
-            _IsPowerStatusScannerExit = false;
+            _IsPowerStatusScannerExit = true;
 
             StopBatteryInfoDaemonThread();
             StopPowerShutDownThreads();
@@ -1376,8 +1377,13 @@ namespace SOLVIZA.Core.Power
 
         private static bool _IsPowerStatusScannerExit = false;
 
+        private static int _powerScannerGeneration = 0;
+
         public static void StartPowerStatusScanner()
         {
+            _IsPowerStatusScannerExit = false;
+            int generation = Interlocked.Increment(ref _powerScannerGeneration);
+
             // Read once on the caller's thread so the state is set before Initialize continues.
             IsACOnline = GetACOnlineStatus();
             IsBatteryOnline = GetBatteryOnlineStatus();
@@ -1386,7 +1392,7 @@ namespace SOLVIZA.Core.Power
             {
                 // With no battery, each pass takes about 4 s: three 1 s retries plus this 1 s
                 // pause.
-                while (!_IsPowerStatusScannerExit)
+                while (!_IsPowerStatusScannerExit && generation == _powerScannerGeneration)
                 {
                     IsACOnline = GetACOnlineStatus();
                     IsBatteryOnline = GetBatteryOnlineStatus();
