@@ -279,7 +279,7 @@ namespace SOLVIZA.Core.Settings
             get { return _HumidityEnable; }
             set
             {
-                if (Profile.SetValue(FuncSection, "Humidity", value))
+                if (Profile.SetValue(FuncSection, "HumidityEnable", value))
                 {
                     _HumidityEnable = value;
 
