@@ -140,7 +140,7 @@ namespace SOLVIZA.Core.Settings
                     BaudRate = int.Parse(Profile.GetValue(GeneralSection, "BaudRate", "9600"));
                     Parity = (Parity)int.Parse(Profile.GetValue(GeneralSection, "Parity", "0"));
                     DataBits = int.Parse(Profile.GetValue(GeneralSection, "DataBits", "8"));
-                    StopBits = (StopBits)int.Parse(Profile.GetValue(GeneralSection, "StopBits", "0"));
+                    StopBits = (StopBits)int.Parse(Profile.GetValue(GeneralSection, "StopBits", "1"));
                     IsA = bool.Parse(Profile.GetValue(GeneralSection, "IsA", "true"));
                 }
                 catch (Exception) { }
