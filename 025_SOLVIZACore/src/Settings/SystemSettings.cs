@@ -619,6 +619,7 @@ namespace SOLVIZA.Core.Settings
                         _autoSleepOption = 0;
                     _sleepTimeout = GetSleepTimeout(_autoSleepOption);
 
+                    _EnabledDataSecurity = bool.Parse(Profile.GetValue(GeneralSection, "EnabledDataSecurity", "False"));
                     _EnabledSensorDataSecurity = bool.Parse(Profile.GetValue(GeneralSection, "EnabledSensorDataSecurity", "False"));
                     _EnabledBlockDataSecurity = bool.Parse(Profile.GetValue(GeneralSection, "EnabledBlockDataSecurity", "False"));
                     _EnabledTaskDataSecurity = bool.Parse(Profile.GetValue(GeneralSection, "EnabledTaskDataSecurity", "False"));
