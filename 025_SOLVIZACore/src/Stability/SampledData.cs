@@ -205,9 +205,14 @@ namespace SOLVIZA.Core.Stability
 		/// </summary>
 		public void Clear()
 		{
-			for (int i = 0; i < this._Capacity; i++)
+			lock (this.syncObj)
 			{
-				this._Datas[i] = Double.NaN;
+				for (int i = 0; i < this._Capacity; i++)
+				{
+					this._Datas[i] = Double.NaN;
+				}
+				if (this._Statistics.SampledData == this)
+					this._Statistics.Update(this, this.Current);
 			}
 		}
 

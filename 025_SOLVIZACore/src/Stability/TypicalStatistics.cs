@@ -5,7 +5,7 @@ namespace SOLVIZA.Core.Stability
     /// <summary>
     /// Statistics over a window of SampledData.Datas. The window is bounded by Tail and Head, which
     /// are both inclusive ring indices in [0, Capacity). It may wrap past the end of the buffer,
-    /// and results are cached until the window moves.
+    /// and results are cached until the window moves or is attached again.
     /// </summary>
     internal class TypicalStatistics : IStatistics
     {
@@ -87,12 +87,8 @@ namespace SOLVIZA.Core.Stability
             lock (this.syncObj)
             {
                 this.Data = data;
-
-                if (this.Tail != tail ||
-                    this.Head != head)
-                {
-                    this.DataChanged = true;
-                }
+                // Also on the same window: its samples may have changed (SampledData.Clear).
+                this.DataChanged = true;
 
                 // Both laps are reset so the wrap state comes only from the new raw indices, not
                 // from earlier moves.
