@@ -25,11 +25,11 @@ namespace SOLVIZA.UI.WireHelper
         public WireDisplayNewForm(List<Pair> imageList, int startIndex)
         {
             InitializeComponent();
-            // This copy only gives the page count for the page-number dialog; pages are built from
-            // imageList.
-            showList = new List<Pair>(imageList);
-            // Any failure while building is logged by stack trace only, and the form still opens
-            // with the pages added so far.
+            // This copy only gives the page count for the page-number dialog and holds one entry per
+            // page added; pages are built from imageList.
+            showList = new List<Pair>();
+            // Any failure while building is logged with its message and stack trace, and the form
+            // still opens with the pages added so far.
             try
             {
                 titleBar.Title = StringsManager.GetString("WireHelp");
@@ -47,6 +47,7 @@ namespace SOLVIZA.UI.WireHelper
                     tabPage.Location = new System.Drawing.Point(0, 0);
                     tabPage.Size = new System.Drawing.Size(480, 620);
                     tabPage.Parent = tabControl;
+                    showList.Add(imageList[i]);
 
                     ucPictureBox picBox = new ucPictureBox();
                     picBox.KeyColor = Color.Empty;
@@ -73,7 +74,7 @@ namespace SOLVIZA.UI.WireHelper
             }
             catch (Exception e)
             {
-                LogHelper.WriteDebug(typeof(WireDisplayNewForm), e.StackTrace);
+                LogHelper.WriteDebug(typeof(WireDisplayNewForm), e.ToString());
             }
         }
 
