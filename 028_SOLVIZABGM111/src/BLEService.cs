@@ -196,7 +196,7 @@ namespace SOLVIZA.BGM111
                     int curLength = 0;
                     foreach (string part in modelparts)
                     {
-                        if ((curLength + 1 + part.Length) < maxLength)
+                        if ((curLength + (curLength > 0 ? 1 : 0) + part.Length) <= maxLength)
                         {
                             if (curLength > 0) modelSB.Append('-');
                             modelSB.Append(part);
@@ -721,7 +721,7 @@ namespace SOLVIZA.BGM111
                 case BLEOperation.Reset:
                     Ble_Reset();
                     System.Threading.Thread.Sleep(1000);
-                    Operation = BLEOperation.None;
+                    Operation = BLEOperation.StartBroadcasting;
 
                     _SerialComm.BaudRate = 9600;
                     _SerialComm.Close();
@@ -841,7 +841,9 @@ namespace SOLVIZA.BGM111
                     Status = BLEServiceStatus.Broadcasting;
             if (SDKVersion == BLESDKVersion.BGMSDK2_11_5)
             {
+                StopLiveDataSendTimer();
                 Reset();
+                return;
             }
             StartBroadcasting();
         }
