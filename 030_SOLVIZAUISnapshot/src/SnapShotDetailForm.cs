@@ -105,13 +105,18 @@ namespace SOLVIZA.UI.Snapshot
             // The header name drops the last four characters of the picture name, so "shot01.png"
             // becomes "shot01.json". A name shorter than four characters throws.
             string strLocalHeader = string.Format("{0}/{1}.json", FilePath.SnapshotHeaders, strName.Substring(0,strName.Length-4));
+            Image shownImage = flipPanel.Image;
+            if (shownImage != null)
+            {
+                shownImage.Dispose();
+            }
+            File.Delete(fileInfos[currentIndex].FullName);
             if (File.Exists(strLocalHeader))
             {
                 // The details entry is removed only when its header file exists.
                 infosDic.Remove(strName);
                 File.Delete(strLocalHeader);
             }
-            File.Delete(fileInfos[currentIndex].FullName);
             fileInfos.Remove(fileInfos[currentIndex]);
             // Closing here keeps the code below from indexing an empty list.
             if (fileInfos.Count == 0)
