@@ -293,7 +293,7 @@ namespace SOLVIZA.UI.Snapshot
         {
             if (DeleteMode) {
                 if (_selectedInfos.Exists(x => x.Name == info.Name))
-                    _selectedInfos.Remove(info);
+                    _selectedInfos.RemoveAll(x => x.Name == info.Name);
                 else
                     _selectedInfos.Add(info);
                 JudgeBtnSelectAllState();
@@ -354,8 +354,8 @@ namespace SOLVIZA.UI.Snapshot
             GetAllInfos();
             GetFileInfos();
             _pnlList.TotalItemCount = _fileInfos.Count;
-            _pnlList.UpdateCurrentPage();
             pageIndicator.TotalPageNo = _pnlList.TotalPageCount;
+            _pnlList.UpdateCurrentPage();
         }
         private void Entity_OnSnapshotStateChanged(bool succeed, string message, bool isSDC)
         {
