@@ -174,6 +174,8 @@ namespace BradaTia.FieldBus.HART.Device.DD
                         _iSensor_Lower_Limit_01.Status = HValueStatus.Good;
                         _iSensor_Damping_01.Value = Hart.BytesToFloat(rcvFrame.Data, 13);
                         _iSensor_Damping_01.Status = HValueStatus.Good;
+                        _iSensor_Min_Span_01.Value = Hart.BytesToFloat(rcvFrame.Data, 17);
+                        _iSensor_Min_Span_01.Status = HValueStatus.Good;
                         break;
                     default:
                         break;
@@ -922,7 +924,7 @@ namespace BradaTia.FieldBus.HART.Device.DD
             }
             else if (sensorNo == 2)
             {
-                byte position = 1;
+                byte position = 2;
                 byte[] b_data = BitConverter.GetBytes(value);
                 Array.Reverse(b_data);
                 List<byte> data = new List<byte>();
@@ -1315,7 +1317,7 @@ namespace BradaTia.FieldBus.HART.Device.DD
             }
             catch (Exception)
             {
-                isSuss = true;
+                isSuss = false;
             }
             return isSuss;
         }
