@@ -199,7 +199,7 @@ namespace SOLVIZA.SDC
         {
             //If the value types defined in structure is by default is equals to zero including strings set it to string empty 
             //otherwise blank value will be shown.
-            DeviceID.clear();
+            m_DeviceID.clear();
             DeviceLanguage = string.Empty;
             DeviceLibPath = string.Empty;
             WaitSDCModuleCloseTimeInMS = 0;
