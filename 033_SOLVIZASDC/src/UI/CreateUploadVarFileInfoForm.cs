@@ -153,7 +153,7 @@ namespace SOLVIZA.SDC.UI
                 SolidBrush solidBrush = new SolidBrush(fontColor);
                 int lineHeight = (int)g.MeasureString(" ", font).Height;
                 g.DrawString(obj.fileInfo.Name, font, solidBrush, new Rectangle(currentX, (itemRect.Height - lineHeight) / 2 + itemRect.Top, itemRect.Width - currentX - arrow.Width - 10, lineHeight), stringFormat);
-                textBrush.Dispose();
+                solidBrush.Dispose();
 
                 // The arrow is drawn only while taps on files are allowed, which SetDDTappedEnable
                 // controls.
@@ -186,7 +186,7 @@ namespace SOLVIZA.SDC.UI
                     former = font;
                 }
                 g.DrawString(obj.text, font, solidBrush, new Rectangle(itemRect.Left + 10, itemRect.Top + (itemRect.Height - renderSize.Height) / 2, itemRect.Width - 20, renderSize.Height), stringFormat);
-                textBrush.Dispose();
+                solidBrush.Dispose();
             }
             font.Dispose();
         }
@@ -416,7 +416,7 @@ namespace SOLVIZA.SDC.UI
             List<string> selectModelInfo;
 
             // Device types can only be chosen after a manufacturer has been picked.
-            if (selectFac == null)
+            if (string.IsNullOrEmpty(selectFac))
             {
                 return;
             }
@@ -560,6 +560,14 @@ namespace SOLVIZA.SDC.UI
                     this.pageGrid.CurrentPageIndex = 0;
                     this.pageGrid.UpdateCurrentPage();
                 }
+                else
+                {
+                    indicator.TotalPageNo = 1;
+                    indicator.SelectedPageIndex = 0;
+                    this.pageGrid.TotalItemCount = 0;
+                    this.pageGrid.CurrentPageIndex = 0;
+                    this.pageGrid.UpdateCurrentPage();
+                }
             }
             catch (Exception ex)
             {
@@ -669,6 +677,11 @@ namespace SOLVIZA.SDC.UI
             if (disposing && (components != null))
             {
                 components.Dispose();
+            }
+            if (disposing && menu != null)
+            {
+                menu.Dispose();
+                menu = null;
             }
             base.Dispose(disposing);
         }
