@@ -76,7 +76,7 @@ namespace SOLVIZA.SDC.UI
                 string ddFacPath = Path.Combine(SDCUploadVarMenuSupport.ddLibraryFolderPath, facList[i]);
                 List<string> modelStrList = getDirFiles(ddFacPath);
                 // Models are sorted so GetModelsList returns them in string order.
-                List<string> filteredDir = (from j in modelStrList orderby j select j).ToList();
+                List<string> filteredDir = (from j in (modelStrList ?? new List<string>()) orderby j select j).ToList();
 
                 if (filteredDir == null || filteredDir.Count == 0)
                     continue;
@@ -127,9 +127,9 @@ namespace SOLVIZA.SDC.UI
             catch (Exception ex)
             {
                 LogHelper.WriteDebug(GetType(), string.Format("GetModelsList:{0}\r\n{1}  ", ex.Message, ex.StackTrace) + facCode);
-                return new List<string>(modelsList);
+                return new List<string>(modelsList ?? new List<string>());
             }
-            return new List<string>(modelsList);
+            return new List<string>(modelsList ?? new List<string>());
 
         }
         public List<FileInfo> GetDDList(string facCode, string model)
@@ -142,9 +142,9 @@ namespace SOLVIZA.SDC.UI
             catch (Exception ex)
             {
                 LogHelper.WriteDebug(GetType(), string.Format("GetDDList:{0}\r\n{1}  ", ex.Message, ex.StackTrace) + facCode + model);
-                return new List<FileInfo>(ddFilesList);
+                return new List<FileInfo>(ddFilesList ?? new List<FileInfo>());
             }
-            return new List<FileInfo>(ddFilesList);
+            return new List<FileInfo>(ddFilesList ?? new List<FileInfo>());
 
         }
 
