@@ -223,9 +223,9 @@ namespace SOLVIZA.SDC.UI
                             return; ;
                         }
                     }
-                    else if (sdcInstance == null || sdcMamager.GetSDCModule() == null)
+                    else
                     {
-                        //if cannot Connect variable device, change language directly. we don't known startupDevice in advance
+                        //if no reboot is needed, change language directly. we don't known startupDevice in advance
                         Helper.SetHARTCommunicatorLanguageName(hartLanguage);
                     }
                 }
