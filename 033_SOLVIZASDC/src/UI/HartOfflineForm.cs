@@ -311,8 +311,8 @@ namespace SOLVIZA.SDC.UI
                     this.pageGrid.TotalItemCount = this.Filteredinfos.Count;
                     this.pageGrid.UpdateCurrentPage();
                     Indicator.Visible = false;
-                    DeleteMode = false;
                     titleBar.Title = string.Format("{0}{1}", StringsManager.GetString("Selected"), _selectedInfos.Count);
+                    DeleteMode = false;
                 }
             }
         }
@@ -488,7 +488,7 @@ namespace SOLVIZA.SDC.UI
             int start = pageIndex * pageGrid.ItemsPerPage;
             int itemCount = Filteredinfos.Count - start;
 
-            return this.Filteredinfos.GetRange(pageIndex * pageGrid.ItemsPerPage, itemCount > pageGrid.ItemsPerPage ? pageGrid.ItemsPerPage : itemCount < 0 ? 0:itemCount);
+            return this.Filteredinfos.GetRange(Math.Min(start, Filteredinfos.Count), itemCount > pageGrid.ItemsPerPage ? pageGrid.ItemsPerPage : itemCount < 0 ? 0:itemCount);
         }
 
         private void liCustom_Tapped(object sender, EventArgs e)
