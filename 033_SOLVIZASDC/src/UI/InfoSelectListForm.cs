@@ -133,7 +133,7 @@ namespace SOLVIZA.SDC.UI
                 flags = 0x48000;
                 flags |= Native.DT_CENTER;
                 flags |= Native.DT_VCENTER;
-                Native.DrawText(g, obj.ToString(), titleFont, Color.White, itemRect, flags);
+                Native.DrawText(g, objs[0].ToString(), titleFont, Color.White, itemRect, flags);
             }
             else
             {
