@@ -289,10 +289,10 @@ namespace SOLVIZA.Windows.Forms
 
     /// <summary>
     /// Goes through the constructor that keeps colours as given, so empty colours are copied as
-    /// empty. The font instance is shared, not copied, and the image is not carried over.
+    /// empty. The copy gets its own font with the same name, size and style, and the image is not carried over.
     /// </summary>
     public BaseTableCell(BaseTableCell cell)
-      : this(cell.Text, cell.RowNumber, cell.ColumnNumber, cell.X, cell.Y, cell.Width, cell.Height, cell.Font, cell.ForeColor, cell.Alignment, cell.BackColor, cell.BorderColor, cell.BorderWidth)
+      : this(cell.Text, cell.RowNumber, cell.ColumnNumber, cell.X, cell.Y, cell.Width, cell.Height, cell.Font == null ? null : new Font(cell.Font.Name, cell.Font.Size, cell.Font.Style), cell.ForeColor, cell.Alignment, cell.BackColor, cell.BorderColor, cell.BorderWidth)
     {
     }
 
