@@ -213,6 +213,7 @@ namespace SOLVIZA.Windows.Forms
 
             //釋放記憶體。
             brush.Dispose();
+            format.Dispose();
 
             // Only a font created here is released. The caller's font is left untouched.
             if (bNeedDispose)
@@ -379,6 +380,7 @@ namespace SOLVIZA.Windows.Forms
 
                 //釋放記憶體。
                 brush.Dispose();
+                format.Dispose();
             }
 
             if (bNeedDispose)
@@ -515,6 +517,7 @@ namespace SOLVIZA.Windows.Forms
 
             //繪上字串。      
             Native.DrawText(g, text, textFont, textColor, textRC, textFormatFlags);
+            format.Dispose();
 
             if (bNeedDispose)
                 textFont.Dispose();
@@ -601,7 +604,7 @@ namespace SOLVIZA.Windows.Forms
             // inside rc.
             int shrink = (penWidth + 1) / 2 + penWidth / 2 + (penWidth + 1) % 2;
 
-            Native.RoundRect(g, DashStyle.Solid, penWidth, penColor,
+            Native.RoundRect(g, lineStyle, penWidth, penColor,
                 new Rectangle(rc.Left + halfWidth, rc.Top + halfWidth,
                 rc.Width - shrink, rc.Height - shrink),
                 roundWitdh, roundHeight);
@@ -632,6 +635,7 @@ namespace SOLVIZA.Windows.Forms
 
                 // The source part, in pixels, is stretched to fill destRect.
                 g.DrawImage(image, destRect, srcRect.Left, srcRect.Top, srcRect.Width, srcRect.Height, GraphicsUnit.Pixel, imageAttr);
+                imageAttr.Dispose();
             }
         }
 
@@ -699,6 +703,7 @@ namespace SOLVIZA.Windows.Forms
                 imageAttr.SetColorKey(color, color);
 
                 DrawImage(g, image, destRect, srcRect, align, imageAttr);
+                imageAttr.Dispose();
             }
         }
 
@@ -1253,15 +1258,15 @@ namespace SOLVIZA.Windows.Forms
                     }
                     else if (adjustTextList.Count == 2)
                     {// 2行不夠用3行show
-                        if (hasSurface)
+                        if (hasSurface && adjustTextList[0].Contains("~"))
                         {
                             // The three-line form splits the first line again at '~'. The new
-                            // second line starts two characters after the '~', so the character
-                            // right after it is dropped. "1~ 5)" becomes "1~" and "5)", and the
-                            // old second line moves to the third.
+                            // second line starts after the '~', with leading spaces trimmed.
+                            // "1~ 5)" becomes "1~" and "5)", and the old second line moves to
+                            // the third.
                             int indexOfBreak = adjustTextList[0].IndexOf('~');
                             adjustTextList.Add(adjustTextList[1]);
-                            adjustTextList[1] = adjustTextList[0].Substring(indexOfBreak + 2).TrimStart();
+                            adjustTextList[1] = adjustTextList[0].Substring(indexOfBreak + 1).TrimStart();
                             adjustTextList[0] = adjustTextList[0].Substring(0, indexOfBreak + 1);
                         }
                         else
@@ -1404,6 +1409,9 @@ namespace SOLVIZA.Windows.Forms
                         adjustText = GetAdjustText(adjustTextList);
                         textSize = g.MeasureString(adjustText, srcFont).ToSize();
                     }
+
+                    if (adjustFont != null && adjustFont != srcFont)
+                        adjustFont.Dispose();
 
                     adjustFont = srcFont;
 
