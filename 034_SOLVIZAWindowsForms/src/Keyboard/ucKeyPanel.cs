@@ -155,7 +155,8 @@ namespace SOLVIZA.Windows.Forms.Keyboard
             int keyCode = 0;
             if (this.ActiveKeyButton != null)
             {
-                if (x >= this.ActiveKeyButton.DestinateRec.Left &&
+                if (this.ActiveKeyButton.Enable &&
+                    x >= this.ActiveKeyButton.DestinateRec.Left &&
                     x <= this.ActiveKeyButton.DestinateRec.Left + this.ActiveKeyButton.DestinateRec.Width &&
                     y >= this.ActiveKeyButton.DestinateRec.Top &&
                     y <= this.ActiveKeyButton.DestinateRec.Top + this.ActiveKeyButton.DestinateRec.Height)
