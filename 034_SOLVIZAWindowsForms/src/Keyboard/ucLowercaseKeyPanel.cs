@@ -56,7 +56,7 @@ namespace SOLVIZA.Windows.Forms.Keyboard
         }
 
         /// <summary>
-        /// Only the space slot at index 1 of row 4 is rebuilt here. Its width is 154 or 224 px,
+        /// Only the space slot at index 1 of row 4, and the language key at index 2 when present, are rebuilt here. The space width is 154 or 224 px,
         /// depending on whether the language key shares the row.
         /// </summary>
         public override void RefreshPanelKey(bool isChineseInput)
@@ -66,7 +66,7 @@ namespace SOLVIZA.Windows.Forms.Keyboard
             {
                 KeyButtons[4].RemoveAt(1);
                 KeyButtons[4].Insert(1, new ucKeyButton(ucKeyType.BackgroundFunction, ' ', new Rectangle(124, 267, 154, 65)));
-                KeyButtons[4].Insert(1, new ucKeyButton(ucKeyType.Function, (char)17, new Rectangle(278, 267, 68, 65)));
+                KeyButtons[4][2] = new ucKeyButton(ucKeyType.Function, (char)17, new Rectangle(278, 267, 68, 65));
             }
             else
             {
