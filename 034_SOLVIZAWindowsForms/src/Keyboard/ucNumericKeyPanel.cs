@@ -16,7 +16,7 @@ namespace SOLVIZA.Windows.Forms.Keyboard
         {
             // Only this constructor sets DisableBackground. isSupportCH decides whether the bottom
             // row is replaced.
-            this.InitialPanelKeys(true); 
+            this.InitialPanelKeys(isSupportCH); 
         }
 
         public ucNumericKeyPanel(bool isScient, bool isCodePanel, Image normal, Image active)
