@@ -161,7 +161,7 @@ namespace SOLVIZA.Windows.Forms.ListBox {
             var frame = GetFrame(idx, false);
             // Drops the cached frame under the current position so the next creating draw rebuilds
             // it.
-            if (frame != null) Frames.Remove(frame.OffsetTotalItemIndex); // redraw
+            if (frame != null) { Frames.Remove(frame.OffsetTotalItemIndex); frame.Dispose(); } // redraw
         }
 
         /// <summary>
@@ -409,8 +409,14 @@ namespace SOLVIZA.Windows.Forms.ListBox {
         /// </summary>
         private void GetDataProc(Object state) {
             AsynCreator dl = state as AsynCreator;
-            dl.List = GetData.Invoke(GetFrameOffsetTotalIndex(dl.NewIndex), dl.Count);
-            if (GetDataCompletedHandle != null) GetDataCompletedHandle.Invoke(dl);
+            try {
+                dl.List = GetData.Invoke(GetFrameOffsetTotalIndex(dl.NewIndex), dl.Count);
+            } catch {
+                dl.List = null;
+            }
+            try {
+                if (GetDataCompletedHandle != null) GetDataCompletedHandle.Invoke(dl);
+            } catch { }
         }
 
         /// <summary>
