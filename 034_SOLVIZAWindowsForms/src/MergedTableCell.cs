@@ -143,7 +143,7 @@ namespace SOLVIZA.Windows.Forms
             if (disposing)
             {
                 if (Cells != null)
-                    Cells = null;
+                    _Cells = null;
             }
             base.Dispose(disposing);
         }
