@@ -156,9 +156,9 @@ namespace SOLVIZA.Windows.Forms
             // A zero range is treated as 1 so the divisions below cannot divide by zero.
             range = (range == 0) ? 1 : range;
 
-            // Thumb position and length scale by nPage, not by the control height. For example,
-            // nPos 50, nPage 100 and range 400 give y = 12 (truncated from 12.5) and height 25.
-            int rcBar = Scroller.ScrollInfo.nPage;
+            // Thumb position and length scale by the control height. For example, height 296,
+            // nPos 50, nPage 100 and range 400 give y = 37 and height 74.
+            int rcBar = Height;
             int y = Scroller.ScrollInfo.nPos * rcBar / range;
             int height = Scroller.ScrollInfo.nPage * rcBar / range;
 
