@@ -135,8 +135,8 @@ namespace SOLVIZA.Windows.Forms
                         {
                             SelectedPageIndex = _TotalPageNo - 1;
                         }
-                        else if (_pageIndicator.SelectedPageIndex >= _TotalPageNo)
-                            _pageIndicator.SelectedPageIndex = _TotalPageNo - 1;
+                        else
+                            _pageIndicator.SelectedPageIndex = _SelectedPageIndex;
 
                         lblLeft.Visible = lblRight.Visible = btnPageNo.Visible = false;
                     }
