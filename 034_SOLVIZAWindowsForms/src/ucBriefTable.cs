@@ -143,7 +143,7 @@ namespace SOLVIZA.Windows.Forms{
 
         private bool ShouldSerializeColumnHeadAlwaysVisible()
         {
-            return !_ColumnHeadAlwaysVisible;
+            return _ColumnHeadAlwaysVisible;
         }
 
         private bool enabled = false;
@@ -224,7 +224,7 @@ namespace SOLVIZA.Windows.Forms{
                     Graphics g = Graphics.FromImage(Frame);
                     Rectangle rect = cell.SetText(g, Handle, text, null, textColor, Color.Empty);
                     g.Dispose();
-                    InvalidateFrame(rect);
+                    if (ColumnHeadAlwaysVisible) Invalidate(); else InvalidateFrame(rect);
                 }
                 else cell.SetText(null, IntPtr.Zero, text, null, textColor, Color.Empty);
             }
@@ -408,6 +408,9 @@ namespace SOLVIZA.Windows.Forms{
         }
         public void RemoveAllRows()
         {
+            foreach (TableRow row in rows)
+                if (row != null)
+                    row.Dispose();
             rows.Clear();
             // Dropping the frame disposes it, and the next paint rebuilds it from the empty row
             // list.
@@ -522,6 +525,8 @@ namespace SOLVIZA.Windows.Forms{
             }
             Rows.Clear();
             ColumnHead.Clear();
+            Frame = null;
+            modifiedNumber++;
             HScroller.Pos = 0;
             VScroller.Pos = 0;
         }
@@ -675,11 +680,12 @@ namespace SOLVIZA.Windows.Forms{
         /// <summary>
         /// Frame coordinates are client coordinates shifted by scroll position and padding. For
         /// example, client (10, 50) with HScroller.Pos 0, VScroller.Pos 100, PaddingLeft 0 and
-        /// PaddingTop 2 maps to frame (10, 148).
+        /// PaddingTop 2 maps to frame (10, 148). A point on a pinned header is not shifted by the
+        /// vertical position.
         /// </summary>
         public Point ClientPointToFrame(Point clientPt){
             int x = clientPt.X + HScroller.Pos - PaddingLeft;
-            int y = clientPt.Y + VScroller.Pos - PaddingTop;
+            int y = clientPt.Y + ((ColumnHeadAlwaysVisible && clientPt.Y < PaddingTop + ColumnHeadHeight) ? 0 : VScroller.Pos) - PaddingTop;
             return new Point(x, y);
         }
 
@@ -985,9 +991,9 @@ namespace SOLVIZA.Windows.Forms{
         }
 
         protected override void OnTap(GestureEventArgs e){
-            // The cell is found from the current cursor position, converted by walking up the
-            // parent chain and subtracting each ancestor's Location.
-            Point mousePosition = GetPositionInThisControl(this, MousePosition);
+            // The cell is found from the current cursor position, converted from screen to
+            // client coordinates.
+            Point mousePosition = PointToClient(MousePosition);
             Point framePt = ClientPointToFrame(mousePosition);
             TableCell cell = GetCellFromFramePoint(framePt.X, framePt.Y);
             if (cell != null){
