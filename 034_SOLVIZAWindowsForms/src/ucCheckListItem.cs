@@ -156,7 +156,7 @@ namespace SOLVIZA.Windows.Forms
                 else if (this.HeadTextAlign == VerticalAlignment.Middle)
                     top = (Height - textHeight) / 2;
                 else
-                    top = Height - 4;
+                    top = Height - textHeight - 4;
             }
             Rectangle textDestRect = new Rectangle(imageLeft, top, textWidth, textHeight);
             
@@ -200,6 +200,7 @@ namespace SOLVIZA.Windows.Forms
                 SolidBrush sbr = new SolidBrush(this.ForeColor);
                 g.DrawString(displayText, displayFont, sbr, textDestRect, sf);
                 sbr.Dispose();
+                sf.Dispose();
                 if (isNewFont)
                     displayFont.Dispose();
             }
@@ -311,7 +312,8 @@ namespace SOLVIZA.Windows.Forms
                 if (this.TailAdditionalTextColor == ThemesManager.Theme.InfoTextClr)
                     gImage.DrawString(TailText, displayFont, this.textBrush, titleRect, strFormat);
                 else
-                    gImage.DrawString(TailText, displayFont, new SolidBrush(TailAdditionalTextColor), titleRect, strFormat);
+                    using (SolidBrush tailBrush = new SolidBrush(TailAdditionalTextColor))
+                        gImage.DrawString(TailText, displayFont, tailBrush, titleRect, strFormat);
 
                 if (isNewFont)
                 {
@@ -359,6 +361,7 @@ namespace SOLVIZA.Windows.Forms
                     displayFont.Dispose();
                 }
             }
+            strFormat.Dispose();
         }
 
         #region Events
