@@ -313,9 +313,9 @@ namespace SOLVIZA.Windows.Forms
     {
       get
       {
-        // When keywords are set, the array is rebuilt and translated again on every read, so texts
-        // assigned through the setter are replaced. An empty keyword yields an empty string.
-        if (LocalizeableOptionsTextKeywords == null) return _OptionTexts;
+        // When a non-empty keyword array is set, the array is rebuilt and translated again on every
+        // read, so texts assigned through the setter are replaced. An empty keyword yields an empty string.
+        if (LocalizeableOptionsTextKeywords == null || LocalizeableOptionsTextKeywords.Length == 0) return _OptionTexts;
 
         _OptionTexts = new string[LocalizeableOptionsTextKeywords.Length];
 
@@ -796,11 +796,13 @@ namespace SOLVIZA.Windows.Forms
     private void ShowComboOptions()
     {
       // The popup is cached until the options change or it is closed. Its top is reset to just
-      // below the control on every show.
+      // below the control on every show when it fits there.
       if (OptionsForm == null)
         OptionsForm = new ComboButtonOptionsForm(this);
 
-      OptionsForm.Top = this.PointToScreen(new Point(0, 0)).Y + this.Height;
+      int belowTop = this.PointToScreen(new Point(0, 0)).Y + this.Height;
+      if (belowTop + OptionsForm.Height <= Utils.ScreenRectangle.Height)
+        OptionsForm.Top = belowTop;
       OptionsForm.Show(this);
     }
     private void CloseComboOptions()
