@@ -55,8 +55,8 @@ namespace SOLVIZA.Windows.Forms
 
         private bool ShouldSerializeFont()
         {
-            return !this.Font.Name.Equals( "Lucida Sans Unicode" ) &&
-                this.Font.Size != 12 &&
+            return !this.Font.Name.Equals( "Lucida Sans Unicode" ) ||
+                this.Font.Size != 16 ||
                 !(this.Font.Style == FontStyle.Regular);
         }
 
@@ -626,7 +626,9 @@ namespace SOLVIZA.Windows.Forms
                         frombit = frombit | 0x00000008;
                     }
 
-                    XmasCE.OS.Native.DrawText( gImage , text , textFont , this.ForeColor , drawTextRect , frombit );
+                    XmasCE.OS.Native.DrawText( gImage , text , textFont , textColor , drawTextRect , frombit );
+
+                    if ( isNewFont ) textFont.Dispose();
                 }
                 else
                 {
