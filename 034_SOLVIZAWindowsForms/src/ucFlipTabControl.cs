@@ -111,6 +111,8 @@ namespace SOLVIZA.Windows.Forms
                 else if (value >= tabCount)
                     value = tabCount - 1;
 
+                if (_refreshTimer != null)
+                    _refreshTimer.Enabled = false;
                 _selectedIndex = value;
                 // Every page is returned to the origin and only the selected one stays visible.
                 // This also ends any slide in progress. The event fires even when the index is
