@@ -97,7 +97,6 @@ namespace SOLVIZA.Windows.Forms
             if (TabpageCount > 5)
             {
                 e.Graphics.Clear(this.BackColor);
-                e.Graphics.Dispose();
 
                 // Buttons sit 60 px above the bottom edge at fixed x offsets; the right button
                 // spans x = 410 to 470.
