@@ -59,19 +59,23 @@ namespace SOLVIZA.Windows.Forms
 		public void Insert(int index, ucFlipTabPage tabPage)
 		{
 			_pages.Insert(index, tabPage);
+			Owner.Controls.Add(tabPage);
+			Owner.Refresh();
 		}
 
 		/// <summary>
-		/// Out-of-range indices are ignored. The selection is stepped back before the page is
-		/// removed, so SelectedIndex still refers to the old list. Removing the selected first page
-		/// assigns -1.
+		/// Out-of-range indices are ignored. The page leaves the list before the selection is
+		/// stepped back, so SelectedIndex refers to the new list and the page leaving the owner's
+		/// Controls is no longer found. Removing the selected first page assigns -1.
 		/// </summary>
 		public void RemoveAt(int index)
 		{
 			if (index < 0 || index >= _pages.Count) return;
-			if (index == Owner.SelectedIndex)
-				Owner.SelectedIndex -= 1;
+			ucFlipTabPage page = _pages[index];
 			_pages.RemoveAt(index);
+			if (index <= Owner.SelectedIndex)
+				Owner.SelectedIndex -= 1;
+			Owner.Controls.Remove(page);
 		}
 
 		void System.Collections.ICollection.CopyTo(Array dest, int index)
@@ -150,7 +154,7 @@ namespace SOLVIZA.Windows.Forms
 		}
 		void System.Collections.IList.Clear()
 		{
-			_pages.Clear();
+			Clear();
 		}
 		bool System.Collections.IList.IsReadOnly
 		{
@@ -158,7 +162,7 @@ namespace SOLVIZA.Windows.Forms
 		}
 		void System.Collections.IList.RemoveAt(int index)
 		{
-			_pages.RemoveAt(index);
+			RemoveAt(index);
 		}
 
 		int System.Collections.ICollection.Count
