@@ -162,7 +162,8 @@ namespace SOLVIZA.Windows.Forms
                         g = Graphics.FromImage(background);
                         g.Clear(BackColor);
                         if (Border)
-                            GraphicsHelper.DrawRectangle(g, new Pen(ThemesManager.Theme.LineClr, 2), ClientRectangle);
+                            using (Pen pen = new Pen(ThemesManager.Theme.LineClr, 2))
+                                GraphicsHelper.DrawRectangle(g, pen, ClientRectangle);
                         g.Dispose();
                     }
                 }
