@@ -91,7 +91,8 @@ namespace SOLVIZA.Windows.Forms
         public string IPAddressText
         {
             // Groups above 255 are rewritten to "255" in the stored value while reading, so this
-            // getter also changes state. int.Parse throws if a group holds non-digits.
+            // getter also changes state. Each group is written without leading zeros, as "092"
+            // reads 92. int.Parse throws if a group holds non-digits.
             get
             {
                 StringBuilder ip = new StringBuilder();
@@ -102,7 +103,7 @@ namespace SOLVIZA.Windows.Forms
                         ipAddressList[i].Length = 0;
                         ipAddressList[i].Append("255");
                     }
-                    ip.Append((ipAddressList[i]).ToString());
+                    ip.Append(int.Parse((ipAddressList[i]).ToString()));
                     if (i < ipAddressList.Length - 1)
                         ip.Append(".");
                 }
