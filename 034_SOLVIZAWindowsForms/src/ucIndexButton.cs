@@ -313,8 +313,11 @@ namespace SOLVIZA.Windows.Forms
             {
                 StringFormat sf = new StringFormat();
                 sf.LineAlignment = StringAlignment.Center;
+                SolidBrush indexBrush = new SolidBrush(indexTextColor);
                 gphCache.DrawString(IndexText, indexTextFont,
-                    new SolidBrush(indexTextColor), indexRect, sf);
+                    indexBrush, indexRect, sf);
+                indexBrush.Dispose();
+                sf.Dispose();
             }
             #endregion
 
@@ -409,6 +412,7 @@ namespace SOLVIZA.Windows.Forms
                     brush,
                     textRect, stringFormat);
                 brush.Dispose();
+                stringFormat.Dispose();
                 // 释放临时自定义字体对象
                 if (customFont)
                 {
