@@ -253,10 +253,10 @@ namespace SOLVIZA.Windows.Forms
                             break;
                     }
 
-                    // While composing, the first candidate is committed with _tempChar appended,
-                    // not str, so a shortcut key is not expanded here.
+                    // While composing, the first candidate is committed with str appended,
+                    // so a shortcut key is expanded here too.
                     if (!string.IsNullOrEmpty(InputText) && candidates.Count > 0)
-                        str=candidates[0].CandidateText+_tempChar.ToString() ;
+                        str=candidates[0].CandidateText+str ;
 
                     if (_onCandidateClick != null)
                         _onCandidateClick(str);
@@ -565,6 +565,8 @@ namespace SOLVIZA.Windows.Forms
 
             // Press state is cleared on every release, whatever was hit.
             isMouseDown = false;
+            _isCloseBtnDown = false;
+            _isExpandBtnDown = false;
             activeCandidate = null;
             Refresh();
         }
@@ -634,8 +636,11 @@ namespace SOLVIZA.Windows.Forms
                 OnDrawFrame();
                 // The frame is drawn first and the input row is filled over it, so rows scrolled
                 // up under the input row are covered.
-                g_cache.DrawImage(Frame, frameLocation.X, frameLocation.Y, new Rectangle(0, 0, Frame.Width, Frame.Height), System.Drawing.GraphicsUnit.Pixel);
-                g_cache.FillRectangle(new SolidBrush(BackColor), new Rectangle(0, 0, this.Width, INPUT_HEIGHT));
+                if (Frame != null)
+                    g_cache.DrawImage(Frame, frameLocation.X, frameLocation.Y, new Rectangle(0, 0, Frame.Width, Frame.Height), System.Drawing.GraphicsUnit.Pixel);
+                SolidBrush bb = new SolidBrush(BackColor);
+                g_cache.FillRectangle(bb, new Rectangle(0, 0, this.Width, INPUT_HEIGHT));
+                bb.Dispose();
                 g_cache.DrawLine(p, 0, INPUT_HEIGHT, this.Width, INPUT_HEIGHT);
                 if (!string.IsNullOrEmpty(InputText))
                     g_cache.DrawString(InputText, inputFont, sb, new Rectangle(margin, margin, this.Width - margin - btnWidth, this.Height));
@@ -658,6 +663,8 @@ namespace SOLVIZA.Windows.Forms
                         GraphicsHelper.DrawHollowRoundRectangle(g_cache, System.Drawing.Drawing2D.DashStyle.Solid, 2, ThemesManager.Theme.LabelBoxSelectedBorderClr, new Rectangle(closeRect.X + 1, closeRect.Y + 1, closeRect.Width - 2, closeRect.Height - 2), 24, 24);
                     }
                 }
+                sb.Dispose();
+                p.Dispose();
             }
             g.DrawImage(cache, 0, 0);
 
@@ -686,6 +693,11 @@ namespace SOLVIZA.Windows.Forms
             {
                 inputFont.Dispose();
                 inputFont = null;
+            }
+            if (frame != null)
+            {
+                frame.Dispose();
+                frame = null;
             }
             base.Dispose(disposing);
         }
