@@ -49,7 +49,7 @@ namespace SOLVIZA.Windows.Forms
             {
                 // Support only turns on when StringsManager.IsSimplifiedChinese is true. Whenever
                 // support is off, Chinese input is forced off.
-                if (value && StringsManager.IsSimplifiedChinese)
+                if (!value || StringsManager.IsSimplifiedChinese)
                     isSupportLanguageChange = value;
                 if(! isSupportLanguageChange)
                     IsChinese = false;
@@ -222,6 +222,7 @@ namespace SOLVIZA.Windows.Forms
                         if (_holdingTimer != null)
                         {
                             _holdingTimer.Enabled = false;
+                            _holdingTimer.Dispose();
                             _holdingTimer = null;
                         }
                         if (OnKeyboardEnter != null)
