@@ -499,6 +499,9 @@ namespace SOLVIZA.Windows.Forms
                 Active = false;
 
                 base.OnMouseUp(e);
+
+                if (ClientRectangle.Contains(e.X, e.Y))
+                    _Click(this, EventArgs.Empty);
             }
         }
 
@@ -803,6 +806,8 @@ namespace SOLVIZA.Windows.Forms
                     else
                         g.DrawString(text, f, brush2, retrunRect, sf);
 
+                    brush2.Dispose();
+
                     // f is disposed only when it is a font created during layout; the control's
                     // own Font must stay alive.
                     if (f != Font)
@@ -823,6 +828,9 @@ namespace SOLVIZA.Windows.Forms
                     // not drawn and resultTextArray[1] is never read.
                     if (!isCreateNewFont || resultTextArray.Count < 1)
                     {
+                        if (isCreateNewFont && f != null && f != Font)
+                            f.Dispose();
+                        isCreateNewFont = false;
                         textSize = g.MeasureString(text, Font).ToSize();
                         f = Font;
                         isPrimaryInvisible = false;
@@ -1066,9 +1074,12 @@ namespace SOLVIZA.Windows.Forms
                         }
                         #endregion
 
-                        Native.DrawText(g, text, f, ForeColor,
+                        Native.DrawText(g, text, f, c,
                             retrunRect,
                         textFalgs);
+
+                        if (isCreateNewFont)
+                            f.Dispose();
 
                     }
                     else
