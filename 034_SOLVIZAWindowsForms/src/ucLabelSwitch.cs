@@ -53,7 +53,7 @@ namespace SOLVIZA.Windows.Forms
         }
         private bool ShouldSerializeSwitchOn()
         {
-            return !_SwitchOn;
+            return _SwitchOn;
         }
 
         #region Switch area
@@ -101,7 +101,7 @@ namespace SOLVIZA.Windows.Forms
         }
         private bool ShouldSerializeTopBorder()
         {
-            return !TopBorder;
+            return TopBorder;
         }
         private bool _BottomBorder = false;
         public bool BottomBorder
@@ -111,7 +111,7 @@ namespace SOLVIZA.Windows.Forms
         }
         private bool ShouldSerializeBottomBorder()
         {
-            return !_BottomBorder;
+            return _BottomBorder;
         }
         private bool _LeftBorder = true;
         public bool LeftBorder
