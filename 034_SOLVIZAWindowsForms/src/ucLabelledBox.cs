@@ -90,7 +90,7 @@ namespace SOLVIZA.Windows.Forms
 
         private bool ShouldSerializeTopBorder()
         {
-            return !TopBorder;
+            return TopBorder;
         }
 
 
