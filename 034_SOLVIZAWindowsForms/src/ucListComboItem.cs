@@ -139,7 +139,7 @@ namespace SOLVIZA.Windows.Forms
 		Font textFont = new Font("Lucida Sans Unicode", 16, FontStyle.Bold);
 		bool ShouldSerializeFont()
 		{
-			return !Font.Name.Equals("Lucida Sans Unicode") && Font.Size != 16 && Font.Style != FontStyle.Bold;
+			return !Font.Name.Equals("Lucida Sans Unicode") || Font.Size != 16 || Font.Style != FontStyle.Bold;
 		}
 
 		/// <summary>
@@ -810,7 +810,8 @@ namespace SOLVIZA.Windows.Forms
 					item.Tapped += new EventHandler(item_Tapped);
 					item.Size = new Size(ItemWidth, ItemHeight);
 					item.Location = new Point(BorderWidth, i * ItemHeight + tempoY);
-					item.Text = ListComboItem.OptionsTexts[i];
+					string[] optionTexts = ListComboItem.OptionsTexts;
+					item.Text = optionTexts != null ? optionTexts[i] : string.Empty;
 					item.BorderWidth = 1;
 					if (i == ListComboItem.SelectedIndex)
 						item.Checked = true;
