@@ -156,7 +156,7 @@ namespace SOLVIZA.Windows.Forms {
         #region Font (列項字體)		
 
         private Boolean ShouldSerializeFont() {
-            return (!this.Font.Name.Equals("Lucida Sans Unicode") && this.Font.Size != 16 && this.Font.Style != FontStyle.Bold);
+            return (!this.Font.Name.Equals("Lucida Sans Unicode") || this.Font.Size != 16 || this.Font.Style != FontStyle.Bold);
         }
 
         #endregion
@@ -268,7 +268,7 @@ namespace SOLVIZA.Windows.Forms {
             }
         }
 
-        private Boolean ShouldSerializeLocalizableTextKeyword() {
+        private Boolean ShouldSerializeLocalizableHeadTextKeyword() {
             return !string.IsNullOrEmpty(LocalizableHeadTextKeyword);
         }
         #endregion
@@ -424,8 +424,8 @@ namespace SOLVIZA.Windows.Forms {
 
         #region Fields
         /// <summary>
-        /// Carries ListTailForeClr. It is shared by the second head row and by tail texts drawn in
-        /// their default colour, and it is released in Dispose.
+        /// Carries ListTailForeClr. It is shared by the second head row and by the tail text drawn in
+        /// its default colour, and it is released in Dispose.
         /// </summary>
         protected Brush textBrush = null;
         #endregion
@@ -615,7 +615,7 @@ namespace SOLVIZA.Windows.Forms {
                 else if (headTextAlign == VerticalAlignment.Middle)
                     headY = (Height - fontHeight) / 2;
                 else//.Bottom
-                    headY = Height - 4;
+                    headY = Height - fontHeight - 4;
             }
             #endregion
 
@@ -746,7 +746,8 @@ namespace SOLVIZA.Windows.Forms {
                 if(TailTextColor == ThemesManager.Theme.ListTailForeClr)
                     gImage.DrawString(TailText, txtFont, this.textBrush, tailTextRect, format);
                 else
-                    gImage.DrawString(TailText, txtFont, new SolidBrush(TailTextColor), tailTextRect, format);
+                    using (SolidBrush tailBrush = new SolidBrush(TailTextColor))
+                        gImage.DrawString(TailText, txtFont, tailBrush, tailTextRect, format);
 
                 if (fontHasNewed) {
                     txtFont.Dispose();
@@ -780,10 +781,8 @@ namespace SOLVIZA.Windows.Forms {
                     }
                 }
 
-                if(TailAdditionalTextColor == ThemesManager.Theme.InfoTextClr)
-                    gImage.DrawString(TailAdditionalText, txtFont, this.textBrush, addTailTextRect, format);
-                else
-                    gImage.DrawString(TailAdditionalText, txtFont, new SolidBrush(TailAdditionalTextColor), addTailTextRect, format);
+                using (SolidBrush addTailBrush = new SolidBrush(TailAdditionalTextColor))
+                    gImage.DrawString(TailAdditionalText, txtFont, addTailBrush, addTailTextRect, format);
 
                 if (fontHasNewed) {
                     txtFont.Dispose();
