@@ -211,7 +211,7 @@ namespace SOLVIZA.Windows.Forms
 		}
 		private bool ShouldSerializeFont()
 		{
-			return ! this.Font.Name.Equals( "Lucida Sans Unicode" ) && this.Font.Size != 16 && this.Font.Style != FontStyle.Bold;
+			return ! this.Font.Name.Equals( "Lucida Sans Unicode" ) || this.Font.Size != 14 || this.Font.Style != FontStyle.Bold;
 		}
 		/// <summary>
 		/// Get or set the head text font.
