@@ -37,7 +37,7 @@ namespace SOLVIZA.Windows.Forms
                 // The initial value is stored only when its integer part fits below
                 // 10^(Digits-Decimals). Otherwise it is ignored.
                 int maxValue = (int)Math.Pow(10, (Digits - Decimals));
-                if ((int)value < maxValue)
+                if ((int)Math.Abs(value) < maxValue)
                 {
                     if (_value != value)
                     {
@@ -358,13 +358,13 @@ namespace SOLVIZA.Windows.Forms
             }
 
             //Handling pressing up/down digit operation.
-            if (labelContainer[selectDigit].Contains(e.X, this.Height / 2) && e.Y <= labelContainer[selectDigit].Y + 53)
+            if (labelContainer[selectDigit].Contains(e.X, this.Height / 2) && e.Y <= labelContainer[selectDigit].Y + labelContainer[selectDigit].Height / 2)
             {
                 upperMouseDown = true;
                 upRec = new Rectangle(labelContainer[selectDigit].X, 0, lblWidth, this.Height / 2);
                 this.upTimer.Enabled = true;
             }
-            else if (labelContainer[selectDigit].Contains(e.X, this.Height / 2) && e.Y >= labelContainer[selectDigit].Y + 53)
+            else if (labelContainer[selectDigit].Contains(e.X, this.Height / 2) && e.Y >= labelContainer[selectDigit].Y + labelContainer[selectDigit].Height / 2)
             {
                 lowerMouseDown = true;
                 downRec = new Rectangle(labelContainer[selectDigit].X, this.Height / 2, lblWidth, this.Height / 2);
@@ -545,11 +545,11 @@ namespace SOLVIZA.Windows.Forms
                             }
                             else if (labels[i] == ".") //decimal label
                             {
-                                g.FillRectangle(new SolidBrush(textColor), r.Left + 5, r.Height * 3 / 5 + topMargin, decimalWidth, decimalWidth);
+                                using (SolidBrush pointBrush = new SolidBrush(textColor)) g.FillRectangle(pointBrush, r.Left + 5, r.Height * 3 / 5 + topMargin, decimalWidth, decimalWidth);
                             }
                             else if (labels[i] == "-") //minus sign label
                             {
-                                g.FillRectangle(new SolidBrush(textColor), r.Left + (r.Width - minusWidth) / 2, (r.Height - 10) / 2 + topMargin, minusWidth, 10);
+                                using (SolidBrush minusBrush = new SolidBrush(textColor)) g.FillRectangle(minusBrush, r.Left + (r.Width - minusWidth) / 2, (r.Height - 10) / 2 + topMargin, minusWidth, 10);
                             }
                             else //numeric label
                             {
