@@ -100,6 +100,7 @@ namespace SOLVIZA.Windows.Forms {
                 }
                 b.Dispose();
                 b2.Dispose();
+                format.Dispose();
             }
             e.Graphics.DrawImage(bmp, 0, 0);
             bmp.Dispose();
