@@ -69,12 +69,12 @@ namespace SOLVIZA.Windows.Forms
 				GraphicsHelper.DrawImageWithDefaultColorKey(g,
 					img,
 					new System.Drawing.Rectangle(itemRect.Left + itemRect.Width - 2 - img.Width, itemRect.Top + (itemRect.Height - img.Height) / 2, img.Width, img.Height), Alignment.MiddleCenter);
-			// With a mark, the text area shrinks by img.Width - 6, so a 16 px image takes 10 px.
+			// With a mark, the text area shrinks by img.Width + 2, so a 16 px image takes 18 px.
 			if (OnDrawItem != null)
 				OnDrawItem(g, bindingObj, new System.Drawing.Rectangle(
 					itemRect.Left,
 					itemRect.Top,
-					itemRect.Width - (img == null ? 0 : img.Width - 6),
+					itemRect.Width - (img == null ? 0 : img.Width + 2),
 					itemRect.Height
 					), textFont, secondtextFont, textBrush);
 		}
