@@ -455,6 +455,7 @@ namespace SOLVIZA.Windows.Forms
             {
                 // Sends WM_PAINT directly so the repaint happens now instead of waiting for the
                 // message queue.
+                this.Invalidate(true);
                 Native.SendMessage(this.Handle, WM.WM_PAINT, IntPtr.Zero, IntPtr.Zero);
             }
         }
@@ -531,6 +532,7 @@ namespace SOLVIZA.Windows.Forms
 
         protected override void OnResize(EventArgs e)
         {
+            base.OnResize(e);
             // The scroll page size equals Height, so the range is recomputed on every resize.
             this.InitializeScrollBar();
         }
@@ -594,7 +596,7 @@ namespace SOLVIZA.Windows.Forms
 
         public void InitializeScrollBar()
         {
-            if (!IsDesignMode && this.AutoScroll)
+            if (!IsDesignMode && this.AutoScroll && VScrollBar != null)
             {
                 int nMax = 0;
                 int nMin = 0;
