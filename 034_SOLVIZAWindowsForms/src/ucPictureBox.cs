@@ -130,6 +130,7 @@ namespace SOLVIZA.Windows.Forms
 						// become transparent.
 						imageAttributes.SetColorKey(keyColor, this.KeyColor);
 						g.DrawImage(this.image, drawRect, persen.Left, persen.Top, persen.Width, persen.Height, System.Drawing.GraphicsUnit.Pixel, imageAttributes);
+						imageAttributes.Dispose();
 						break;
 					case ImageDrawingMode.DefaultKeyColor:
 						GraphicsHelper.DrawImageWithDefaultColorKey(g, Image, drawRect, persen);
