@@ -23,7 +23,7 @@ namespace SOLVIZA.Windows.Forms
         private string _progressText = "";
 
         /// <summary>
-        /// OnPaint divides by this value, so it must not be 0.
+        /// OnPaint divides by this value only when it is not 0.
         /// </summary>
         public int ProgressMax
         {
@@ -128,23 +128,25 @@ namespace SOLVIZA.Windows.Forms
             gp.FillRectangle(progressBackBrush, progressRect);
             // Bar width example: Width 300, value 40, max 100 gives (300 - 30) * 40 / 100 = 108
             // px. Multiplying before dividing keeps integer precision.
-            gp.FillRectangle(progressBarBrush, new Rectangle(15, Height - _progressAreaHeight + (_progressAreaHeight - _progressHeight)/2, (Width - 30) * ProgressValue / ProgressMax, _progressHeight));
+            gp.FillRectangle(progressBarBrush, new Rectangle(15, Height - _progressAreaHeight + (_progressAreaHeight - _progressHeight)/2, ProgressMax != 0 ? (Width - 30) * ProgressValue / ProgressMax : 0, _progressHeight));
 
             StringFormat progressFormat = new StringFormat();
+            Font progressFont = new Font("Arial", 10f);
             progressFormat.Alignment = StringAlignment.Far;
             // With no ProgressText the strip shows "value/max", for example "40/100". It is
             // right-aligned in a rectangle ending at Width - 45.
             if (string.IsNullOrEmpty(_progressText))
             {
-                gp.DrawString(string.Format("{0}/{1}", ProgressValue, ProgressMax), new Font("Arial", 10f), progressTextBrush, new Rectangle(15, Height - _progressAreaHeight + (_progressAreaHeight - _progressHeight) / 2, Width - 60, _progressHeight), progressFormat);
+                gp.DrawString(string.Format("{0}/{1}", ProgressValue, ProgressMax), progressFont, progressTextBrush, new Rectangle(15, Height - _progressAreaHeight + (_progressAreaHeight - _progressHeight) / 2, Width - 60, _progressHeight), progressFormat);
             }
             else
             {
-                gp.DrawString(_progressText, new Font("Arial", 10f), progressTextBrush, new Rectangle(15, Height - _progressAreaHeight + (_progressAreaHeight - _progressHeight) / 2, Width - 60, _progressHeight), progressFormat);
+                gp.DrawString(_progressText, progressFont, progressTextBrush, new Rectangle(15, Height - _progressAreaHeight + (_progressAreaHeight - _progressHeight) / 2, Width - 60, _progressHeight), progressFormat);
             }
             progressBarBrush.Dispose();
             progressBackBrush.Dispose();
             progressTextBrush.Dispose();
+            progressFont.Dispose();
 
 
 
@@ -216,6 +218,7 @@ namespace SOLVIZA.Windows.Forms
                     textRect.Width - 4 > wSize.Width ? wSize.Width : textRect.Width - 4,
                     wSize.Height);
                 gp.DrawString(text, wFont, brush, wRect, format);
+                brush.Dispose();
                 if (isCreateFont)
                     wFont.Dispose();
             }
