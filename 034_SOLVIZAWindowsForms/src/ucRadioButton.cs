@@ -108,8 +108,8 @@ namespace SOLVIZA.Windows.Forms
 
         private bool ShouldSerializeFont()
         {
-            return !Font.Name.Equals("Lucida Sans Unicode") &&
-                                                  Font.Size != 15f &&
+            return !Font.Name.Equals("Lucida Sans Unicode") ||
+                                                  Font.Size != 15f ||
                                                   Font.Style != FontStyle.Bold;
         }
 
@@ -510,6 +510,7 @@ namespace SOLVIZA.Windows.Forms
                 SolidBrush textBrush = new SolidBrush(localTextColor);
                 graph.DrawString(outputString, Font, textBrush, textRect, format);
                 textBrush.Dispose();
+                format.Dispose();
             }
 
             // Darkens the whole finished image, including text and border; the undarkened bitmap
