@@ -131,7 +131,7 @@ namespace SOLVIZA.Windows.Forms
 
         private bool ShouldSerializeTextImageRelationStyle()
         {
-            return TextImageRelationStyle != Forms.TextImageRelationStyle.Overlay;
+            return TextImageRelationStyle != Forms.TextImageRelationStyle.ImageBeforeText;
         }
 
         private bool active = false;
