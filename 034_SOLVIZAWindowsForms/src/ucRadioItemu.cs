@@ -167,7 +167,7 @@ namespace SOLVIZA.Windows.Forms
 		}
         private bool ShouldSerializeTextImageRelationStyle()
         {
-            return this.TextImageRelationStyle != TextImageRelationStyle.Overlay;
+            return this.TextImageRelationStyle != TextImageRelationStyle.ImageBeforeText;
         }
 		#endregion
 
@@ -259,7 +259,7 @@ namespace SOLVIZA.Windows.Forms
 					// For example, with the last point (10,10) inside a 470x65 control and a new
 					// point (480,10), the two Contains results differ, so Active becomes false;
 					// moving back inside sets it true again.
-					if (this.ClientRectangle.Contains(e.X, e.Y))
+					if (this.ClientRectangle.Contains(e.X, e.Y) && e.Button != MouseButtons.None)
 						this.Active = true;
 					else
 						this.Active = false;
