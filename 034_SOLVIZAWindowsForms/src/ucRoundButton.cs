@@ -210,6 +210,7 @@ namespace SOLVIZA.Windows.Forms
                                                 size.Height);
                 graph.DrawString(txt, font, sBrush, drawRct,
                                  strFmt);
+                sBrush.Dispose();
                 if (isNewFont)
                     font.Dispose();
             }
