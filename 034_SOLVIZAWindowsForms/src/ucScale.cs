@@ -184,6 +184,7 @@ namespace SOLVIZA.Windows.Forms
          public void Reset()
          {
              SelectedIndex = SCALE_NUM * 2;
+             _preSelect = SelectedIndex;
              _frameLocation = new Point(-402, 0);
              Refresh();
          }
@@ -218,12 +219,12 @@ namespace SOLVIZA.Windows.Forms
                 if (_frameLocation.X + dx <= SCALE_WIDTH - FRAME_WIDTH)
                 {
                     _frameLocation.X = SCALE_WIDTH - FRAME_WIDTH;
-                    _startPoint = new Point(SCALE_WIDTH - FRAME_WIDTH,e.Y);
+                    _startPoint = new Point(e.X, e.Y);
                 }
                 else if (_frameLocation.X + dx >= 0)
                 {
                     _frameLocation.X = 0;
-                    _startPoint = new Point(0, e.Y );
+                    _startPoint = new Point(e.X, e.Y );
                 }
                 else
                 {
@@ -254,6 +255,7 @@ namespace SOLVIZA.Windows.Forms
                 // another item selects nothing.
                 if(index>=0 && index==_mouseDownIndex)
                 SelectedIndex = index;
+                _preSelect = SelectedIndex;
 
                 _isMouseDown = false;
                 this.Refresh();
@@ -378,6 +380,7 @@ namespace SOLVIZA.Windows.Forms
                 _labelFont.Dispose();
                 _labelFont = null;
             }
+            Frame = null;
             base.Dispose(disposing);
         }
 
