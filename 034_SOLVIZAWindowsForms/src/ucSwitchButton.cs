@@ -51,7 +51,7 @@ namespace SOLVIZA.Windows.Forms
         }
         private bool ShouldSerializeSwitchOn()
         {
-            return (!_SwitchOn);
+            return (_SwitchOn);
         }
 
         private Color _BoxBackColor = Resources.ThemesManager.Theme.LabelBoxBackColor;
