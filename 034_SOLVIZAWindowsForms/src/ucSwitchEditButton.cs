@@ -84,7 +84,7 @@ namespace SOLVIZA.Windows.Forms
 
         private bool ShouldSerializeSwitchOn()
         {
-            return !_SwitchOn;
+            return _SwitchOn;
         }
 
         private bool _EditZoneEnabledWhenSwitchOn = true;
@@ -208,8 +208,8 @@ namespace SOLVIZA.Windows.Forms
 
         private bool ShouldSerializeFont()
         {
-            return !Font.Name.Equals("Lucida Sans Unicode") &&
-                                                  Font.Size != 16f &&
+            return !Font.Name.Equals("Lucida Sans Unicode") ||
+                                                  Font.Size != 16f ||
                                                   Font.Style != FontStyle.Bold;
         }
 
