@@ -148,11 +148,16 @@ namespace SOLVIZA.Windows.Forms {
 					color = ForeColor;
 
 					GraphicsHelper.DrawBackground(cachedGraphics, this);
+					if (BackgroundImage != null) {//has background image
+						Image image = BackgroundImage;
+						cachedGraphics.DrawImage(image, ClientRectangle, new Rectangle(0, 0, image.Width, image.Height), GraphicsUnit.Pixel);
+					}
 					// Unpressed tabs get grey one-pixel lines at the left and right edges to
 					// separate neighbouring tabs.
 					Pen pen = new Pen(Color.FromArgb(112, 112, 112), 1.0F);
 					cachedGraphics.DrawLine(pen, 0, 0, 0, Height);
 					cachedGraphics.DrawLine(pen, Width - 1, 0, Width - 1, Height);
+					pen.Dispose();
 
 					if (Image != null) {
 						Rectangle imageRect = TextImageRelation.CalculateTextImageRelationRectangle(TextImageRelationStyle, ClientRectangle, Image, out rectangle);
