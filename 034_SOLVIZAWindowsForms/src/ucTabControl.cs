@@ -109,10 +109,12 @@ namespace SOLVIZA.Windows.Forms
             public void RemoveAt(int index)
             {
                 if (index < 0 || index >= pages.Count) return;
-                // The selection steps back before removal. Removing a selected index 0 stays at 0,
-                // because the setter clamps -1 to 0 and sees no change.
+                // The selection steps back before removal. Removing a selected index 0 shows the
+                // next page, which then becomes index 0.
                 if (index == Owner.SelectedIndex)
-                    Owner.SelectedIndex--;
+                    Owner.SelectedIndex = (index == 0) ? 1 : index - 1;
+                if (index < Owner.SelectedIndex)
+                    Owner.selectedIndex = Owner.SelectedIndex - 1;
                 pages.RemoveAt(index);
             }
 
@@ -139,8 +141,8 @@ namespace SOLVIZA.Windows.Forms
                 if (page != null)
                 {
                     Add(page);
-                    // Count - 1 is the index of the page just appended.
-                    return pages.Count - 1;
+                    // IndexOf gives the position of the page in the list.
+                    return pages.IndexOf(page);
                 }
 
                 return -1;
@@ -446,6 +448,7 @@ namespace SOLVIZA.Windows.Forms
                 page.Location = new Point(1, HeadRectangle.Height);
                 page.Size = new Size(this.Width - 2, this.Height - HeadRectangle.Height);
             }
+            base.OnResize(e);
         }
         #endregion
 
@@ -467,7 +470,7 @@ namespace SOLVIZA.Windows.Forms
                 Rectangle headerArea = HeadRectangle;
                 int tabIndex = (mouseE.X - headerArea.Left) / TabWidth;
 
-                if (tabIndex < tabPages.Count)
+                if (mouseE.X >= headerArea.Left && tabIndex < tabPages.Count)
                 {
                     SelectedIndex = tabIndex;
                     // This is raised on every header tap, even on the tab already selected, since
