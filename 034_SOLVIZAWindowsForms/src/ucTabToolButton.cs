@@ -482,6 +482,8 @@ namespace SOLVIZA.Windows.Forms
 				// line.
 				System.Drawing.RectangleF rectangle = new System.Drawing.RectangleF(textRect.Left + xPos, textRect.Top + yPos, textRect.Width - 4 > size.Width ? size.Width : textRect.Width - 4, size.Height);
 				g.DrawString(txt, drawFont, brush, rectangle, focus);
+				brush.Dispose();
+				focus.Dispose();
 				if (improvisation) drawFont.Dispose();
 			}
 			e.Graphics.DrawImage(drawingImage, 0, 0);
