@@ -161,8 +161,8 @@ namespace SOLVIZA.Windows.Forms
         }
         private bool ShouldSerializeColumnHeadAlwaysVisible()
         {
-            // This property is written by the designer only when it is false.
-            return !_ColumnHeadAlwaysVisible;
+            // This property is written by the designer only when it is true.
+            return _ColumnHeadAlwaysVisible;
         }
         public bool Enabled
         {
@@ -381,6 +381,12 @@ namespace SOLVIZA.Windows.Forms
                 int y = PaddingTop + (ColumnHeadAlwaysVisible ? ColumnHeadHeight : 0);
 				Rectangle rcFrameOnClient = new Rectangle(PaddingLeft, y,
                     Width - PaddingLeft, Height - y);
+                bool inHead = ColumnHeadAlwaysVisible && rcFrame.Y < ColumnHeadHeight;
+                if (inHead)
+                {
+                    rcClient.Offset(0, VScroller.Pos);
+                    rcFrameOnClient = new Rectangle(PaddingLeft, PaddingTop, Width - PaddingLeft, ColumnHeadHeight);
+                }
                 
 				/* 如果需要重绘的区域与窗口内容框有重合，才需要重绘，否则超出了表格显示范围 */
 				if (rcFrameOnClient.IntersectsWith(rcClient))
@@ -392,6 +398,8 @@ namespace SOLVIZA.Windows.Forms
 					if (!rcClient.IsEmpty)
 					{
 						rcFrame = ClientRectToFrame(rcClient);
+						if (inHead)
+							rcFrame.Offset(0, -VScroller.Pos);
 						using (Graphics g = CreateGraphics())
 							g.DrawImage(Frame, rcClient, rcFrame, GraphicsUnit.Pixel);
 					}
@@ -686,7 +694,7 @@ namespace SOLVIZA.Windows.Forms
         {
             // Hit testing uses the current cursor position from Control.MousePosition, not the
             // coordinates carried in e.
-            Point ptClient = GetPositionInThisControl(this,Control.MousePosition);//POINTS
+            Point ptClient = PointToClient(Control.MousePosition);//POINTS
             Point ptFrame = ClientPointToFrame(ptClient);
 
             TableCell cell = GetCellFromFramePoint(ptFrame.X, ptFrame.Y);
@@ -810,7 +818,7 @@ namespace SOLVIZA.Windows.Forms
 		}
 		private bool ShouldSerializeDefaultRowHeight()
 		{
-			return defaultRowHeight != 24;
+			return defaultRowHeight != 30;
 		}
 
 		/// <summary>获取指定行的列框架的Y坐标</summary>
@@ -1260,6 +1268,8 @@ namespace SOLVIZA.Windows.Forms
 			}
 			Rows.Clear();
 			ColumnHead.Clear();
+			Frame = null;
+			++modifiedNumber;
 			HScroller.Pos = 0;
 			VScroller.Pos = 0;
 		}
@@ -1362,6 +1372,8 @@ namespace SOLVIZA.Windows.Forms
         protected override void OnMouseDown(MouseEventArgs e)
 		{
             Point ptFrame = ClientPointToFrame(new Point(e.X, e.Y));
+            if (ColumnHeadAlwaysVisible && e.Y < ScrollWindowTop)
+                ptFrame.Y -= VScroller.Pos;
             CurrentActiveCell = GetCellFromFramePoint(ptFrame.X, ptFrame.Y);
 
             // Only cells with a click handler get a pressed state. Just that cell is redrawn into
