@@ -499,6 +499,7 @@ namespace SOLVIZA.Windows.Forms
                     rectangle.Width - 4 > stringSize.Width ? stringSize.Width : rectangle.Width - 4, stringSize.Height);
 
                 cachedGraphics.DrawString(drawedString, font, brush, drawedRect, format);
+                brush.Dispose();
 
                 if (fontDisposeFlag) font.Dispose();
             }
