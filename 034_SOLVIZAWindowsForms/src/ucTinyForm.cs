@@ -131,13 +131,15 @@ namespace SOLVIZA.Windows.Forms
                 case WM.NCACTIVATE:
                 case WM.NCPAINT:              
 
-                    // A wParam of 1 paints the top strip in BorderColor, and any other value
-                    // paints it gray. The message is not passed on to the previous procedure.
+                    // For WM_NCACTIVATE a wParam of 1 paints the top strip in BorderColor, and any
+                    // other value paints it gray; for WM_NCPAINT the form's active state decides.
+                    // The message is not passed on to the previous procedure.
                     RECT rect = new RECT();
                     Native.GetWindowRect(hWnd, ref rect);
                     IntPtr dc = Native.GetWindowDC(hWnd);
                     Graphics g = Graphics.FromHdc(dc);
-                    Brush br = (int)wParam == 1 ? new SolidBrush(BorderColor) : new SolidBrush(Color.Gray);
+                    bool active = msg == WM.NCACTIVATE ? (int)wParam == 1 : Form.ActiveForm == this;
+                    Brush br = active ? new SolidBrush(BorderColor) : new SolidBrush(Color.Gray);
                     g.FillRectangle(br, new Rectangle(0, 0, Width, TITLEBAR_HEIGHT));
                     br.Dispose();
                     g.Dispose();
@@ -162,7 +164,7 @@ namespace SOLVIZA.Windows.Forms
                     g = Graphics.FromHdc(dc);
                     // Drawing uses the window DC, so (0,0) is the window's top-left corner, not
                     // the client area's. This also applies to the Graphics handed to OnPaint.
-                    g.Clip = new Region(new Rectangle(0, 0, wRect.Width, wRect.Height));
+                    using (Region clip = new Region(new Rectangle(0, 0, wRect.Width, wRect.Height))) g.Clip = clip;
                     g.Clear(BorderColor);
                     Brush cbrush = new SolidBrush(Color.Black);
                     // The whole window is cleared in BorderColor, then black is filled from (1,1),
@@ -179,7 +181,7 @@ namespace SOLVIZA.Windows.Forms
                     return IntPtr.Zero;
 
                 case WM.ACTIVATE:
-                    return IntPtr.Zero;
+                    return Native.CallWindowProc(prevWndProc, hWnd, msg, wParam, lParam);
 
                 case WM.ERASEBKGND:
                     return IntPtr.Zero;
