@@ -78,7 +78,7 @@ namespace SOLVIZA.Windows.Forms
 
         private bool ShouldSerializeFont()
         {
-            return !Font.Name.Equals("Lucida Sans Unicode") && Font.Size != 12 && Font.Style != System.Drawing.FontStyle.Regular;
+            return !Font.Name.Equals("Lucida Sans Unicode") || Font.Size != 16 || Font.Style != System.Drawing.FontStyle.Regular;
         }
         private bool ShouldSerializeForeColor()
         {
@@ -206,7 +206,7 @@ namespace SOLVIZA.Windows.Forms
         }
         private bool ShouldSerializeWidthInImageText()
         {
-            return false;
+            return WidthInImageText != 4;
         }
 
         protected override void OnMouseDown(MouseEventArgs e)
@@ -368,7 +368,7 @@ namespace SOLVIZA.Windows.Forms
             {
                 Pen pen = new Pen(BorderColor, 1);
                 Rectangle rectangle = new Rectangle(0, 0, Width - 1, Height - 1);
-                graphics.DrawRectangle(new Pen(BorderColor, 1), rectangle);
+                graphics.DrawRectangle(pen, rectangle);
                 pen.Dispose();
             }
             #endregion
@@ -418,6 +418,7 @@ namespace SOLVIZA.Windows.Forms
                         size = graphics.MeasureString(text, Font).ToSize();
                         font = Font;
                         isAdjustVerticalLine = false;
+                        isAdjusted = false;
                     }
                 }
 
