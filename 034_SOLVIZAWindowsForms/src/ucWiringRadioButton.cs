@@ -117,7 +117,7 @@ namespace SOLVIZA.Windows.Forms
         /// <summary>
         /// 对应的接线图的Y值
         /// </summary>
-        private bool ShouldSerializeWiringImagePositionX()
+        private bool ShouldSerializeWiringImagePositionY()
         {
             return _WiringImagePositionY != 100;
         }
