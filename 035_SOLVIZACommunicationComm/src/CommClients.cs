@@ -60,6 +60,7 @@ namespace SOLVIZA.Communication.Comm
                 }
                 catch (Exception ex)
                 {
+                    XmasCE.IO.Log.LogHelper.WriteInfo(typeof(CommClients), "Local: USB SerialClient attach/detach handling failed: " + ex.Message);
 
                 }
 
@@ -200,6 +201,8 @@ namespace SOLVIZA.Communication.Comm
         /// <param name="arrayValue"></param>
         private static void BLE_OnDataReceived(byte connection, ushort attribute, SOLVIZA.BGM111.ble_uint8array arrayValue)
         {
+            if (PowerManager.IsSleeped) return;
+            CommActived = true;
             bool isfind = false;
             int leftIndex = -1;
             bgmDataReceivedBytes.AddRange(arrayValue.data);
@@ -237,7 +240,7 @@ namespace SOLVIZA.Communication.Comm
                 lastBgmSearchedIndex = bgmDataReceivedBytes.Count;
             }
             else
-                lastBgmSearchedIndex = dataCount - 1;
+                lastBgmSearchedIndex = Math.Max(0, dataCount - 1);
         }
 
         /// <summary>
