@@ -1732,6 +1732,11 @@ namespace SOLVIZA.Resources.Themes
 
         public void Dispose()
         {
+            foreach (Font font in StaticFontList)
+            {
+                if (font != null)
+                    font.Dispose();
+            }
             
         }
         #region TextButton
