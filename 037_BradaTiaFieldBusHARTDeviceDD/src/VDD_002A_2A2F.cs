@@ -103,7 +103,7 @@ namespace BradaTia.FieldBus.HART.Device.DD
         };
         protected Dictionary<byte, string> supportSensorsmVb = new Dictionary<byte, string>()
         {
-            {128,"mV bipolar"},
+            {129,"mV bipolar"},
             {251,"None"}
         };
         protected Dictionary<byte, string> supportSensorsmVu = new Dictionary<byte, string>()
@@ -2140,7 +2140,7 @@ namespace BradaTia.FieldBus.HART.Device.DD
             }
             catch (Exception)
             {
-                ret = true;
+                ret = false;
             }
             return ret;
         }
