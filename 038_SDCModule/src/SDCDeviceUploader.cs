@@ -78,9 +78,10 @@ namespace SDCModule
 			}
 
 			bool result = false;
-			StreamWriter streamWriter = new StreamWriter(xmlFilePath, false, new UTF8Encoding(false));
+			StreamWriter streamWriter = null;
 			try
 			{
+				streamWriter = new StreamWriter(xmlFilePath, false, new UTF8Encoding(false));
 				xmlDoc.Save(streamWriter);
 				result = true;
 			}
@@ -90,7 +91,10 @@ namespace SDCModule
 			}
 			finally
 			{
-				streamWriter.Close();
+				if (streamWriter != null)
+				{
+					streamWriter.Close();
+				}
 			}
 			return result;
 		}
