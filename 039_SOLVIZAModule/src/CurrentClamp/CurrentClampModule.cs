@@ -78,14 +78,15 @@ namespace SOLVIZA.Module.CurrentClamp
             // The device is first asked to upload a reading every 100 ms, with 35 allowed
             // failures. If that command fails, this falls back to 3 failures at a 330 ms polling
             // interval.
+            this.IsBurst = true;
             if (!this.CClampCommands.SetAutoUpload(true, true, false, this._runnigPollingInterval))
             {
+                this.IsBurst = false;
                 this._retryCount = 3;
                 this._runnigPollingInterval = 330;
             }
-            // From here on GetLiveData reads the last burst telegram rather than sending a
-            // live-data request.
-            this.IsBurst = true;
+            // When auto-upload was accepted, GetLiveData reads the last burst telegram rather than
+            // sending a live-data request.
             this.Start();
             this.SetConfig(this.ProfileConfig);
 
@@ -211,6 +212,7 @@ namespace SOLVIZA.Module.CurrentClamp
                     value = base.TareFunc.GetTaredValue(value, this.InnerRange.Unit);
 
                 Common.TVar.SetValue(base.TaredVar, value, this.InnerRange.Unit);
+                this.stabilizingPoint = (float)value;
 
                 TXferFunction txfer = this.TxferFunc;
                 if (txfer != null)
@@ -223,13 +225,13 @@ namespace SOLVIZA.Module.CurrentClamp
                     Common.TVar.SetValue(base.ScaledVar, value, this.InnerRange.Unit);
                 }
 
-                // Statistics are always fed the tared value, even while a transfer function is
-                // active, so Max, Min and Average are in tared units.
+                // Statistics are fed the displayed value, which is the scaled value while a
+                // transfer function is active, so Max, Min and Average are in displayed units.
                 if (this.DataStatisticFunc.IsRunning)
-                    this.DataStatisticFunc.AddNewValue(base.TaredVar.Value);
+                    this.DataStatisticFunc.AddNewValue(value);
             }
 
-            base.TriggerOnTaredVarChanged(FilterVar);
+            base.TriggerOnTaredVarChanged(TaredVar);
             this.TriggerOnProcessValueChanged();
 
             return true;
