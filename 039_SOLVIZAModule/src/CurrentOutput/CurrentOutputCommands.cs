@@ -44,7 +44,7 @@ namespace SOLVIZA.Module.CurrentOutput
         public bool SetSourceItem(byte item, byte type, float target)
         {
             var block = new List<byte>();
-            block.Add(0x00);
+            block.Add(item);
             block.Add(type);
             block.AddRange(IBitConverter.GetBytes(target, false));
 
