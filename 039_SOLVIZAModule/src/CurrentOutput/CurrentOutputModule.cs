@@ -134,8 +134,8 @@ namespace SOLVIZA.Module.CurrentOutput
 			
 			Commands.GetDeviceType(out deviceType);
 
-			// Fixed 0–25 mA range with 6 digits. The process variables are rebuilt from it, and PV
-			// and SV share TaredVar.
+			// Fixed 0–25 mA range with 6 digits. The process variables are rebuilt from it, and TV,
+			// FV, PV and SV share TaredVar.
 			InnerRange = new Common.TRange("", 6, 0, 25, ElectricUnit.mA, string.Empty, 6);
 
 			this.Range = new Common.TRange(InnerRange);
@@ -144,7 +144,7 @@ namespace SOLVIZA.Module.CurrentOutput
 			this.FilterVar = new TVar(Range);
 			this.TaredVar = new TVar(Range);
             this.ScaledVar = new TVar(Range);
-			this.PV = this.SV = TaredVar;
+			this.TV = this.FV = this.PV = this.SV = TaredVar;
 			this.Name = InnerRange.RangeText;
 
 			ModuleStatus = ModuleStatus.Handshaked;
@@ -186,12 +186,13 @@ namespace SOLVIZA.Module.CurrentOutput
 			this._runnigPollingInterval = 100;
 			// These are the defaults when the module accepts auto upload: 15 retries and 100 ms
 			// polling. If it refuses, they fall back to 3 retries and 330 ms polling.
+			IsBurst = true;
 			if (!Commands.SetAutoUpload(true, true, 100))
 			{
 				this._retryCount = 3;
 				this._runnigPollingInterval = 330;
+				IsBurst = false;
 			}
-			IsBurst = true;
 			SetConfig(ProfileConfig); 
 			return true;
 		}
@@ -400,6 +401,7 @@ namespace SOLVIZA.Module.CurrentOutput
 		volatile bool bExitRunningThread = false;
 		int prePollingInterval = 200;
 		int pollingInterval = 200;
+		int _runFlag = 0;
 
 		public void TriggerOnProcessOutputStatusChanged(IOutputable output, OnTargetArrivalChangedEventHandler preAction, OnTargetArrivalChangedEventHandler currentAction)
 		{
@@ -891,7 +893,7 @@ namespace SOLVIZA.Module.CurrentOutput
 
         bool OnRunning()
         {
-            int runFlag = 0;
+            int runFlag = _runFlag;
             CurrentOutPutLiveData liveData;
             SourceType preSourceType = SourceType.SourceOff;
             byte preSlopeStage = 0;
@@ -921,7 +923,7 @@ namespace SOLVIZA.Module.CurrentOutput
                     this.BoardSlopeStateFresh_ResetEvent.Set();
                     os.OnModuleSlopeStatusChanged(LiveData.SourceType, LiveData.SlopeStage, LiveData.SlopeState, LiveData.SlopeCount);
                 }
-                runFlag = runFlag == 0 ? 1 : 0;
+                _runFlag = runFlag == 0 ? 1 : 0;
                 return true;
             }
             return false;
