@@ -245,6 +245,7 @@ namespace SOLVIZA.Module.Pressure
             // A second Start while the thread exists does nothing.
             if (tRunning == null)
             {
+                bExitRunningThread = false;
                 tRunning = new Thread(OnLiveDataRunning);
                 tRunning.IsBackground = true;
                 tRunning.Priority = ThreadPriority.AboveNormal;
