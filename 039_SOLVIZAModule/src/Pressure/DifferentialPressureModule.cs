@@ -742,7 +742,7 @@ namespace SOLVIZA.Module.Pressure
 
         private void UpdateSamplePoint()
         {
-            while (stabilizeUpdateThreadRunning)
+            while (stabilizeUpdateThreadRunning && Thread.CurrentThread == _stabilizingUpdateTask)
             {
                 if (IsStableRunning)
                     AddMeasureSampleData(stabilizingPoint);
