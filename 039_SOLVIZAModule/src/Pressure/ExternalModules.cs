@@ -748,7 +748,7 @@ namespace SOLVIZA.Module.Pressure
                     if (!AsciiResponse.IsNullOrNotNormalResponse(response))
                     {
                         verNew = response.Data;
-                        if ((verNew != null) && verNew.Contains(":")) verNew.Replace(':', '.');
+                        if ((verNew != null) && verNew.Contains(":")) verNew = verNew.Replace(':', '.');
 
                         iVersion verName = new iVersion(verNew);
                         if (verName.Category.IndexOf("MCC") != -1)    //电流夹
@@ -1442,6 +1442,14 @@ namespace SOLVIZA.Module.Pressure
                         client.Close();
                     }
                     foreach (iSerialClient client in NotPressureComClients)
+                    {
+                        client.Close();
+                    }
+                    foreach (iSerialCommClient client in comm115200Clients)
+                    {
+                        client.Close();
+                    }
+                    foreach (iSerialCommClient client in CurrentComClients)
                     {
                         client.Close();
                     }
