@@ -187,12 +187,12 @@ namespace SOLVIZA.SDCControls.BaseComponent
                 {
                     LogHelper.WriteFatal(this.GetType(), "SDCListItem count inconsist with Dic Count!!");
                 }
-                // Entries from the removed position onward are rewritten so that the i-th
-                // remaining key takes the Index of the i-th list item. Example: with five items,
-                // removing index 2 rewrites keys 2 and 3 and keeps keys 0 and 1.
-                for (int i = indexInSDCItemList; i < remainingSymbolIDs.Count; i++)
+                // Entries from the removed position onward are rewritten so that the key of the
+                // i-th list item takes that item's Index. Example: with five items, removing
+                // index 2 rewrites the keys of the items now at 2 and 3 and keeps 0 and 1.
+                for (int i = indexInSDCItemList; i < SDCItemList.Count; i++)
                 {
-                    uint remainingSymbolID = remainingSymbolIDs[i];
+                    uint remainingSymbolID = SDCItemList[i].ddDrawData.SymbolID;
                     if (SDCDrawBaseDic.ContainsKey(remainingSymbolID))
                     {
                         SDCDrawBaseDic[remainingSymbolID] = (uint)SDCItemList[i].Index;
@@ -263,7 +263,7 @@ namespace SOLVIZA.SDCControls.BaseComponent
             RemoveItem(obj);
             // The grid redraws only when the removed row's index lies on the current page, so
             // deleting an off-screen row does not repaint.
-            if (obj.Index > (CurrentPageIndex * ItemsPerPage) && obj.Index < ((CurrentPageIndex + 1) * ItemsPerPage))
+            if (obj.Index >= (CurrentPageIndex * ItemsPerPage) && obj.Index < ((CurrentPageIndex + 1) * ItemsPerPage))
             {
                 Refresh();
             }
