@@ -31,8 +31,8 @@ namespace SOLVIZA.SDCControls.DrawLayoutListItem
         private bool showSplashingPopupFlag = false;
 
         private System.Threading.Timer timer = null;
-        private byte timeCount = 0;
-        private bool fillSelfForTableFlag = false;
+        private volatile byte timeCount = 0;
+        private volatile bool fillSelfForTableFlag = false;
 
         protected SDCDrawTableListItem() { }
 
@@ -177,6 +177,11 @@ namespace SOLVIZA.SDCControls.DrawLayoutListItem
         {
             if (disposing)
             {
+                if (timer != null)
+                {
+                    timer.Dispose();
+                    timer = null;
+                }
                
             }
 
