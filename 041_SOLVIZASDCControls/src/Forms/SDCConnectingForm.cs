@@ -259,6 +259,7 @@ namespace SOLVIZA.SDCControls.Forms
                 this.IsUserCancel = true;
                 _title = SDCControlResourceManager.GetString("SDC_Disconnect_Title");
                 _message = SDCControlResourceManager.GetString("SDC_Disconnect_Message");
+                this.messages.Add(_message);
                 this.btnCancel.Enabled = false;
                 picMsgIcon.Image = global::SOLVIZA.Resources.ImagesManager.Message.Error;
                 picMsgIcon.Visible = true;
@@ -429,6 +430,12 @@ namespace SOLVIZA.SDCControls.Forms
 
             e.Graphics.DrawImage(bmp, 0, 0);
 
+            fontBrush.Dispose();
+            boardOutPen.Dispose();
+            boardFillBrush.Dispose();
+            boardOutPenLastLine.Dispose();
+            boardFillBrushLastLine.Dispose();
+            format.Dispose();
             g.Dispose();
             bmp.Dispose();
         }
@@ -466,6 +473,7 @@ namespace SOLVIZA.SDCControls.Forms
                             animationBox.Visible = false;
                             _title = SDCControlResourceManager.GetString("SDC_Start_Failed_Title");
                             _message = SDCControlResourceManager.GetSDCModuleErrorString(errorCode);
+                            this.messages.Add(_message);
                             buttonClickResult = System.Windows.Forms.DialogResult.Cancel;
                             btnCancel.LocalizableTextKeyword = "Done";
                             btnCancel.Enabled = true;
