@@ -579,14 +579,15 @@ namespace SOLVIZA.SDCControls.Forms
                 if (result == System.Windows.Forms.DialogResult.OK)
                 {
                     XmasCE.IO.Log.LogHelper.WriteDebug(this.GetType(), "send config...." + uploadVarDataInfoList.Count.ToString() + " ==========");
+                    sendFlag = true;
                     ThreadPool.QueueUserWorkItem(new WaitCallback(delegate(object state)
                     {
-                        byte index = 0;
-                        // The flag is raised inside the worker and cleared after the loop. Send
-                        // taps are ignored while it is set.
+                        int index = 0;
+                        // The flag is raised before the worker is queued and cleared after the
+                        // loop. Send taps are ignored while it is set.
                         sendFlag = true;
-                        byte readOkCount = 0;
-                        byte readTimeoutCnt = 0;
+                        int readOkCount = 0;
+                        int readTimeoutCnt = 0;
                         SOLVIZA.UI.Components.PopupForms.GlobalPopupManager.ShowSplashingProgressPopup(_UploadVarSplashingPopupID,
                                SOLVIZA.SDCControls.Resources.SDCControlResourceManager.GetString("SDC_Send_UploadVar..."),
                                SOLVIZA.SDCControls.Resources.SDCControlResourceManager.GetString("SDC_HART_Setup")
@@ -887,7 +888,7 @@ namespace SOLVIZA.SDCControls.Forms
         {
             // Clear empties the old list object before the field is replaced. A list handed to the
             // second constructor is therefore emptied as well.
-            uploadVarDataInfoList.Clear();
+            if (uploadVarDataInfoList != null) uploadVarDataInfoList.Clear();
             uploadVarDataInfoList = SDCUploadVarMenuSupport.LoadUploadVarMenuDataFileEx(fileName, ref uploadVarFileInfo);
             if (uploadVarDataInfoList == null || uploadVarDataInfoList.Count == 0)
             {
