@@ -117,7 +117,7 @@ namespace SOLVIZA.SDCControls.Forms
                         // A successful retrieval without image data also returns false.
                         if (img != null)
                         {
-                            using (MemoryStream ms = new MemoryStream(img) )
+                            MemoryStream ms = new MemoryStream(img);
                             {
                                 Image image = new Bitmap(ms);
                                 // Display image
@@ -130,7 +130,7 @@ namespace SOLVIZA.SDCControls.Forms
                                 double scaleFactor = Math.Max(wScale, hScale);
                                 if (scaleFactor > 1)
                                 {
-                                    sdcPictureBox.SizeMode = PictureBoxSizeMode.CenterImage;
+                                    sdcPictureBox.SizeMode = PictureBoxSizeMode.StretchImage;
                                 
                                     sdcPictureBox.Size = new Size((int)(image.Width / scaleFactor),
                                                                 (int)(image.Height / scaleFactor));
