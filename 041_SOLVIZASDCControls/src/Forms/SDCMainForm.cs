@@ -917,6 +917,11 @@ namespace SOLVIZA.SDCControls.Forms
                 updateTimer.Dispose();
                 updateTimer = null;
             }
+            if (timer != null)
+            {
+                timer.Dispose();
+                timer = null;
+            }
 
             if (disposing)
             {
@@ -940,7 +945,7 @@ namespace SOLVIZA.SDCControls.Forms
         protected List<IntPtr> SaveValueList { get { return updateVariableList; } }
         protected System.Windows.Forms.Timer updateTimer = new System.Windows.Forms.Timer();
         SDCDrawBase temp_subItems = null;
-        bool apiExcuteOKFlag = false;
+        volatile bool apiExcuteOKFlag = false;
         SDCDrawBase temp_uploadVarItems = null;
         SDCUploadMenu uploadMenu = null;
         Guid _UploadVarSplashingPopupID = Guid.NewGuid();
@@ -951,7 +956,7 @@ namespace SOLVIZA.SDCControls.Forms
         /// <summary>
         /// A byte is enough, since neither wait lets it pass 61.
         /// </summary>
-        private byte timeCount = 0;
+        private volatile byte timeCount = 0;
         /// <summary>
         /// The default is overwritten before each timed wait: 60 for the home menu and 3 for the
         /// exit check.
