@@ -372,6 +372,7 @@ namespace SOLVIZA.SDCControls.Forms {
             // YES_NO_TYPE shows only the information box and no list item.
             switch (this.CurrentMethodData.GetMethodDialogShowType()) {
                 case UI_DATA_TYPE.BLANK_TYPE:
+                    this.previousControlType = UI_DATA_TYPE.BLANK_TYPE;
                     break;
                 case UI_DATA_TYPE.YES_NO_TYPE:
                     {
@@ -468,9 +469,10 @@ namespace SOLVIZA.SDCControls.Forms {
         /// It is then resized to fit the wrapped text.
         /// </summary>
         protected void SetUpInformationBoxRect(ref string text) {
-            System.Drawing.Graphics myGraphics1 = this.CreateGraphics();
-            this.informationBox.Size = new Size(this.ucPanel1.Width, 55);
-            text = this.GetMultiText(myGraphics1, text, this.informationBox.Font, this.informationBox.ClientRectangle.Width);
+            using (System.Drawing.Graphics myGraphics1 = this.CreateGraphics()) {
+                this.informationBox.Size = new Size(this.ucPanel1.Width, 55);
+                text = this.GetMultiText(myGraphics1, text, this.informationBox.Font, this.informationBox.ClientRectangle.Width);
+            }
             this.informationBox.Size = Native.MeasureString(this.informationBox.Handle, text, this.informationBox.ClientRectangle, this.informationBox.Font);
         }
 
