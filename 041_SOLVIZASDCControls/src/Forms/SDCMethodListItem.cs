@@ -113,7 +113,7 @@ namespace SOLVIZA.SDCControls.Forms
                             {
                                 // Indexed selections are positions in selectionLabels. A selection
                                 // at or past the end leaves the head text unchanged.
-                                if (CurrentSelection < selectionLabels.Count)
+                                if (CurrentSelection >= 0 && CurrentSelection < selectionLabels.Count)
                                 {
                                     HeadText = selectionLabels[CurrentSelection];
                                     ItemStyle = ListItemStyle.NormalWithViewItem;
