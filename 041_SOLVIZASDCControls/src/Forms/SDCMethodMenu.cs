@@ -139,7 +139,7 @@ namespace SOLVIZA.SDCControls.Forms
 							item = new SDCListItemData();
 							if (item is not null)
 							{
-								item.Tag = (i - 1);
+								item.Tag = i;
                                 item.HeadText = configData[i];
 								item.ItemStyle = ListItemStyle.Radio;
 								menuBox.AddItem(item);
