@@ -56,6 +56,24 @@ namespace SOLVIZA.SDCControls.Forms
             // Printable ASCII 0x20 to 0x7E inclusive, so the space character counts as printable.
             return (c >= (char)0x20 && c <= (char)0x7e);
         }
+
+        /// <summary>
+        /// Maps a key to the character it types, or '\0' when the key types none.
+        /// </summary>
+        private static Char KeyDataToChar(Keys keyData)
+        {
+            Keys keyCode = keyData & Keys.KeyCode;
+            if (keyCode >= Keys.A && keyCode <= Keys.Z)
+            {
+                bool upper = ((keyData & Keys.Shift) == Keys.Shift) != Control.IsKeyLocked(Keys.CapsLock);
+                return upper ? (Char)keyCode : Char.ToLowerInvariant((Char)keyCode);
+            }
+            if ((keyCode >= Keys.D0 && keyCode <= Keys.D9) || keyCode == Keys.Space)
+                return (Char)keyCode;
+            if (keyCode >= Keys.NumPad0 && keyCode <= Keys.NumPad9)
+                return (Char)('0' + ((int)keyCode - (int)Keys.NumPad0));
+            return '\0';
+        }
         #endregion
 
         /// <summary>
@@ -72,9 +90,9 @@ namespace SOLVIZA.SDCControls.Forms
                     this.KeyBack();
                     return true;
                 default:
-                    // The cast keeps only the low 16 bits, dropping modifier flags: Shift+A,
-                    // 0x10041, becomes 'A', 0x41.
-                    Char c = (Char)keyData;
+                    // Only letter, digit and space keys yield a character; Shift and Caps Lock
+                    // select the letter case.
+                    Char c = KeyDataToChar(keyData);
                     if (TextControlIsValid(c))
                     {
                         // With no validator subscribed, no character is inserted.
