@@ -131,7 +131,7 @@ namespace SOLVIZA.SDCControls.Forms
         /// </summary>
         private bool ShouldSerializeDashBorder()
         {
-            return !_dashBorder;
+            return _dashBorder;
         }
 
         private int decimalLength = 2;
@@ -172,7 +172,7 @@ namespace SOLVIZA.SDCControls.Forms
 
         private bool ShouldSerializeMaxLength()
         {
-            return (maxLength != 12);
+            return (maxLength != 20);
         }
 
         private bool _isShowCaret = true;
@@ -845,6 +845,7 @@ namespace SOLVIZA.SDCControls.Forms
                 // The border is drawn as a 3-pixel bar along the bottom edge, which gives the
                 // underline look.
                 gImage.FillRectangle(brush, new Rectangle(0, this.Height - 3, this.Width, this.Height));
+                brush.Dispose();
                 mPen.Dispose();
             }
 
@@ -931,14 +932,14 @@ namespace SOLVIZA.SDCControls.Forms
             // Greedy wrap: each pass keeps the longest prefix whose measured width fits in width -
             // 12. cut is the last index that still fits, so cut + 1 characters go on the line and
             // the rest is measured again.
-            while (gImage.MeasureString(sValue, font).Width > textWith)
+            while (sValue.Length > 1 && gImage.MeasureString(sValue, font).Width > textWith)
             {
                 int cut = 0;
                 for (int i = 0; i < sValue.Length; i++)
                 {
                     if (gImage.MeasureString(sValue.Substring(0, i + 1), font).Width > textWith)
                     {
-                        cut = i - 1;
+                        cut = Math.Max(i - 1, 0);
                         break;
                     }
                 }
@@ -1003,7 +1004,7 @@ namespace SOLVIZA.SDCControls.Forms
                 {
                     SizeF endStrSize = gImage.MeasureString(endStr, font);
                  
-                    string multStr = GetMultiText(gImage, endStr, this.Font, this.Width);
+                    string multStr = GetMultiText(gImage, p.Substring(0, InputIndex + 1), this.Font, this.Width);
                     string[] resolve = multStr.Split(new char[] { '\n' });
                     float x = gImage.MeasureString(resolve[resolve.Length - 1], font).Width + textHead;
                     float y = gImage.MeasureString(resolve[0], font).Height * (resolve.Length-1)+textTop;
