@@ -89,7 +89,7 @@ namespace SOLVIZA.SDCControls.Forms
                         textEditPad.editBox.BoxStyle = BoxStyle.TextBox;
                         textEditPad.editBox.Style = editStyle;
 						textEditPad.editBox.IsPassword = isPassword;
-                        textEditPad.editBox.InputIndex = this.Text.Length - 1;
+                        textEditPad.editBox.InputIndex = textEditPad.editBox.Text.Length - 1;
                         textEditPad.editBox.TextSelected = true;
 					}
 					ret = true;
@@ -104,7 +104,7 @@ namespace SOLVIZA.SDCControls.Forms
                         textEditPad.editBox.MaxLength = 10;
                         textEditPad.editBox.DecimalLength = 1;
                         textEditPad.editBox.Text = originalString;
-                        textEditPad.editBox.InputIndex = this.Text.Length - 1;
+                        textEditPad.editBox.InputIndex = textEditPad.editBox.Text.Length - 1;
                         textEditPad.editBox.BoxStyle = BoxStyle.TextBox;
                         textEditPad.editBox.Style = editStyle = SDCTextType.DATE_DDMMMYYYY;
 						textEditPad.editBox.IsPassword = false;
