@@ -157,9 +157,11 @@ namespace SOLVIZA.SDCControls.Forms
                             this.buttonUploadData.Visible = true;
                             this.Controls.Add(this.buttonUploadData);
                         }
+                        buttonUploadData.Visible = true;
                     }
                     else
                     {
+                        buttonHelp.Visible = true;
                         if (buttonUploadData != null)
                         {
                             buttonUploadData.Visible = false;
