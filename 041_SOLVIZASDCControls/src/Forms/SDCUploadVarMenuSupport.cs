@@ -61,7 +61,7 @@ namespace SOLVIZA.SDCControls.Forms
                     using (StreamReader fileReader = new StreamReader(fullName))
                     {
                         string firstFileline = fileReader.ReadLine();
-                        string[] fileInfoArray = Regex.Split(firstFileline, dataDelimiter);
+                        string[] fileInfoArray = Regex.Split(firstFileline ?? string.Empty, dataDelimiter);
                         if (fileInfoArray.Length >= 5)
                         {
                             uploadVarFileInfo.name = fileInfoArray[0];
@@ -94,7 +94,8 @@ namespace SOLVIZA.SDCControls.Forms
         }
 
         /// <summary>
-        /// Reads only the first line. Returns null when the file does not exist.
+        /// Reads only the first line. Returns null when the file does not exist or that line has
+        /// fewer than five fields.
         /// </summary>
         public static UploadVarFileInfo GetUploadVarFileInfoByFileName(string path)
         {
@@ -104,10 +105,12 @@ namespace SOLVIZA.SDCControls.Forms
                 using (StreamReader fileReader = new StreamReader(path))
                 {
                     string firstFileline = fileReader.ReadLine();
-                    string[] fileInfoArray = Regex.Split(firstFileline, dataDelimiter);
+                    string[] fileInfoArray = Regex.Split(firstFileline ?? string.Empty, dataDelimiter);
                     if (fileInfoArray.Length >= 5)
                         LogHelper.WriteDebug(typeof(SDCUploadVarMenuSupport), "uploadVarFileInfo name:" + fileInfoArray[0] + " type:" +
                                     fileInfoArray[1] + " time:" + fileInfoArray[2] + " dd:" + fileInfoArray[3] + " notes:" + fileInfoArray[4]);
+                    if (fileInfoArray.Length < 5)
+                        return null;
                     uploadVarFileInfo.name = fileInfoArray[0];
                     uploadVarFileInfo.type = fileInfoArray[1];
                     uploadVarFileInfo.time = fileInfoArray[2];
@@ -446,15 +449,17 @@ namespace SOLVIZA.SDCControls.Forms
             using (StreamReader fileReader = new StreamReader(fileName))
             {
                 string firstFileline = fileReader.ReadLine();
-                string[] fileInfoArray = Regex.Split(firstFileline, dataDelimiter);
+                string[] fileInfoArray = Regex.Split(firstFileline ?? string.Empty, dataDelimiter);
                 if (fileInfoArray.Length >= 5)
+                {
                     LogHelper.WriteDebug(typeof(SDCUploadVarMenuSupport), "uploadVarFileInfo name:" + fileInfoArray[0] + " type:" +
                                 fileInfoArray[1] + " time:" + fileInfoArray[2] + " dd:" + fileInfoArray[3] + " notes:" + fileInfoArray[4]);
-                uploadVarFileInfo.name = fileInfoArray[0];
-                uploadVarFileInfo.type = fileInfoArray[1];
-                uploadVarFileInfo.time = fileInfoArray[2];
-                uploadVarFileInfo.ddInfo = fileInfoArray[3];
-                uploadVarFileInfo.notes = fileInfoArray[4];
+                    uploadVarFileInfo.name = fileInfoArray[0];
+                    uploadVarFileInfo.type = fileInfoArray[1];
+                    uploadVarFileInfo.time = fileInfoArray[2];
+                    uploadVarFileInfo.ddInfo = fileInfoArray[3];
+                    uploadVarFileInfo.notes = fileInfoArray[4];
+                }
                 //ignore second fileline----"id label type size value uint"
                 string secondFileline = fileReader.ReadLine();
                 while (!fileReader.EndOfStream)
@@ -492,15 +497,17 @@ namespace SOLVIZA.SDCControls.Forms
             using (StreamReader fileReader = new StreamReader(fileName))
             {
                 string firstFileline = fileReader.ReadLine();
-                string[] fileInfoArray = Regex.Split(firstFileline, dataDelimiter);
+                string[] fileInfoArray = Regex.Split(firstFileline ?? string.Empty, dataDelimiter);
                 if (fileInfoArray.Length >= 5)
+                {
                     LogHelper.WriteDebug(typeof(SDCUploadVarMenuSupport), "uploadVarFileInfo name:" + fileInfoArray[0] + " type:" +
                                 fileInfoArray[1] + " time:" + fileInfoArray[2] + " dd:" + fileInfoArray[3] + " notes:" + fileInfoArray[4]);
-                uploadVarFileInfo.name = fileInfoArray[0];
-                uploadVarFileInfo.type = fileInfoArray[1];
-                uploadVarFileInfo.time = fileInfoArray[2];
-                uploadVarFileInfo.ddInfo = fileInfoArray[3];
-                uploadVarFileInfo.notes = fileInfoArray[4];
+                    uploadVarFileInfo.name = fileInfoArray[0];
+                    uploadVarFileInfo.type = fileInfoArray[1];
+                    uploadVarFileInfo.time = fileInfoArray[2];
+                    uploadVarFileInfo.ddInfo = fileInfoArray[3];
+                    uploadVarFileInfo.notes = fileInfoArray[4];
+                }
                 //ignore second fileline----"id label type size value uint"
                 string secondFileline = fileReader.ReadLine();
                 while (!fileReader.EndOfStream)
