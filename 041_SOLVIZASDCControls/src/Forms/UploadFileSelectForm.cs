@@ -173,6 +173,7 @@ namespace SOLVIZA.SDCControls.Forms
                 g.DrawString(ShowName, fontName, gray68BufferBrash, new RectangleF(itemRect.Left + 5, itemRect.Top+itemH*3+gap*3, itemRect.Width-10, itemH),stringFormat);
                 ShowName = fullName.Substring((fullName.Length + 1) / 2);
                 g.DrawString(ShowName, fontName, gray68BufferBrash, new RectangleF(itemRect.Left + 5, itemRect.Top + itemH * 4+gap*4, itemRect.Width - 10, itemH), stringFormat);
+                stringFormat.Dispose();
             }
             else if (wordSize.Width * fullName.Length > binNameRect.Width)
             {
@@ -186,6 +187,7 @@ namespace SOLVIZA.SDCControls.Forms
                 g.DrawString(ShowName, fontName, gray68BufferBrash, new RectangleF(itemRect.Left + 5, itemRect.Top + itemH * 3 + gap * 3, itemRect.Width - 10, itemH), stringFormat);
                 ShowName = fullName.Substring(charCountPerLine);
                 g.DrawString(ShowName, fontName, gray68BufferBrash, new RectangleF(itemRect.Left + 5, itemRect.Top + itemH * 4 + gap * 4, itemRect.Width - 10, itemH), stringFormat);
+                stringFormat.Dispose();
             }
             else
             {
