@@ -112,7 +112,7 @@ namespace SOLVIZA.SDCControls.Forms {
             // to panel and sets the button text and state.
             init(fileName);
             if (fileInfo != null && !fileInfo.IsEmpty()) titleBar.Title = fileInfo.name;
-            if (SDCModule.SDCInstance.UploadVarMenuMode == UploadVarMenuMode.UploadVar)
+            if (fileInfo != null && SDCModule.SDCInstance.UploadVarMenuMode == UploadVarMenuMode.UploadVar)
             {
                 titleBar.Title = fileInfo.ddInfo;
             }
@@ -254,7 +254,7 @@ namespace SOLVIZA.SDCControls.Forms {
                     if (form.ShowDialog() == DialogResult.OK)
                     {
                         GlobalPopupManager.ShowMessagePopup(SDCControlResourceManager.GetString("SDC_Save_UploadVar_OK"),
-                               SDCControlResourceManager.GetString("SDC_HART_Setup"), MessageBoxButtons.OK, MessageBoxIcon.Error, 5000);
+                               SDCControlResourceManager.GetString("SDC_HART_Setup"), MessageBoxButtons.OK, MessageBoxIcon.Asterisk, 5000);
                         this.DialogResult = DialogResult.OK;
                     }
                     else
@@ -308,6 +308,7 @@ namespace SOLVIZA.SDCControls.Forms {
                             {
                                 File.Delete(fileName);
                             }
+                            uploadVarDataOriginalList = null;
                             HartOfflineFileUpdateFlag = true;
                             this.DialogResult = DialogResult.OK;
                         }
