@@ -50,6 +50,9 @@ namespace SOLVIZA.SDCControls.Forms
         {
             container.Add(this);
             InitializeComponent();
+
+            btnHeadImg.Image = ImagesManager.Control.CheckBox_UnChecked;
+            btnHeadImg.Tapped += new EventHandler(btnHeadImg_Tapped);
         }
 
         protected override void Dispose(bool disposing)
