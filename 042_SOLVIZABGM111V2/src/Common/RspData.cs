@@ -193,10 +193,10 @@ namespace SOLVIZA.BGM111V2.Common
             connection = (byte)data[0];
             characteristic = BitConverter.ToUInt16(data, 1);
             statusFlags = (CharacteristicStatusFlag)data[3];
-            // Both flag fields are one byte each, so client_config starts at 5 and needs a payload
-            // of at least 7 bytes.
-            clientConfigFlags = (ClientConfiguration)data[4];
-            client_config = BitConverter.ToUInt16(data, 5);
+            // status_flags is one byte and client_config_flags is two bytes, so client_config
+            // starts at 6 and needs a payload of at least 8 bytes.
+            clientConfigFlags = (ClientConfiguration)BitConverter.ToUInt16(data, 4);
+            client_config = BitConverter.ToUInt16(data, 6);
         }
     }
 }
