@@ -63,10 +63,11 @@ namespace SOLVIZA.BGM111V2.Gatt
         /// This command can be used to read the values of multiple characteristics from a remote GATT server.
         /// </summary>
         /// <param name="connection">Connection handle</param>
-        /// <param name="characteristic">Characteristic handle</param>
+        /// <param name="characteristicListLen">Length of the characteristic handle list in bytes</param>
+        /// <param name="characteristicList">List of uint16 characteristic handles, each in little endian format.</param>
         /// <returns></returns>
         [DllImport("Lib/SiliconLabsBleSDKCED.dll", EntryPoint = "sl_bt_gatt_read_multiple_characteristic_values")]
-        public static extern StatusCode ReadMultipleCharacteristicValues(byte connection, uint characteristic, ushort offset, ushort maxLen);
+        public static extern StatusCode ReadMultipleCharacteristicValues(byte connection, uint characteristicListLen, [MarshalAs(UnmanagedType.LPArray)] byte[] characteristicList);
 
         /// <summary>
         /// This command can be used to read the value of a characteristic from a remote GATT server when the UUID of the service but not the handle of the characteristic is known.
