@@ -37,7 +37,7 @@ namespace SOLVIZA.BGM111V2.Gatt
         // sl_bt_gatt_server_read_attribute_type
         [DllImport(NcpHostCommon.PATH, EntryPoint = "sl_bt_gatt_server_read_attribute_type")]
         public static extern StatusCode ReadAttributeType(UInt16 attribute, UInt32 maxTypeSize, ref UInt32 TypeLen
-                                    , [MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 3)] byte[] type);
+                                    , [MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 2)] byte[] type);
         // "sl_bt_gatt_server_write_attribute_value"
         [DllImport(NcpHostCommon.PATH, EntryPoint = "sl_bt_gatt_server_write_attribute_value")]
         public static extern StatusCode WriteAttributeValue(UInt16 attribute, UInt16 offset, UInt32 valueLen
