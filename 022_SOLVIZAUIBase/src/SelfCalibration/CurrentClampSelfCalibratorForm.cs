@@ -141,6 +141,7 @@ namespace SOLVIZA.UI.Base.SelfCalibration
                         }
                         tbProcess.Visible = false;
                         tbResult.Visible = true;
+                        lblTime.Visible = true;
                         // The stored record is read from the device each time the form enters
                         // Ready, including when the user steps back from the first point.
                         CC.CClampCommands.GetCalibrationData(Role, CalItemId, out historyCal);
