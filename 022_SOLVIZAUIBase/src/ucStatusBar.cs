@@ -537,7 +537,7 @@ namespace SOLVIZA.UI.Base
 				  else
 				  {
 					  ExtBOverrangeTimer.Enabled = false;
-					  lblExtBIndicator.Image = ImagesManager.StatusBar.ExtBSmallActive;
+					  lblExtBIndicator.Image = (ExternalModules.Entity.ExtB_Online_Type == FunctionType.EXT_CC_B ? ImagesManager.StatusBar.ExtBSmallActive_Clamp : ImagesManager.StatusBar.ExtBSmallActive);
 				  }
 			  }, delegate()
 				{
