@@ -294,6 +294,21 @@ namespace SOLVIZA.Tests
         }
 
         [Fact]
+        public void SwitchingTheFrequencyAmplitudeToRMSKeepsTheAmplitudeOutput()
+        {
+            var config = new SOLVIZA.Module.ChannelConfigs.ESFrequencyConfig(ElectricUnit.Hz, 10,
+                SOLVIZA.Module.ChannelConfigs.ESWaveShape.Sine, SOLVIZA.Module.ChannelConfigs.ESWaveShapeAmplitudeType.Vpp, 50);
+            using (var form = new SOLVIZA.UI.Base.SettingForms.ESFrequencySettingFrom(config, true))
+            {
+                // As the amplitude type's list sets it when RMS is tapped.
+                Field<ucListComboItem>(form, "liAmpType").SelectedIndex = 1;
+                form.GetType().GetMethod("liAmpType_OnOptionsSelectedChanged", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, EventArgs.Empty });
+                // The amplitude is kept in Vpp: only the row shows it as RMS.
+                Assert.Equal(10, form.ESFrequencyConfig.AmplitudeV);
+            }
+        }
+
+        [Fact]
         public void TheClampSelfCalibrationShowsTheClampsStoredCalibration()
         {
             var clamp = ExternalModules.Entity.ExtCCB;
