@@ -354,13 +354,15 @@ namespace BradaTia.FieldBus.HART.Device.DD
                     _iSensor_Unit_01.Value = rcvFrame.Data[4];
                     _iSensor_Unit_01.Status = HValueStatus.Good;
                     // The float offsets follow the fixed prefix: selector (1 byte) + serial (3) +
-                    // unit (1) = 5. The floats then sit at 5, 9 and 13, each 4 bytes long.
+                    // unit (1) = 5. The floats then sit at 5, 9, 13 and 17, each 4 bytes long.
                     _iSensor_Upper_Limit_01.Value = Hart.BytesToFloat(rcvFrame.Data, 5);
                     _iSensor_Upper_Limit_01.Status = HValueStatus.Good;
                     _iSensor_Lower_Limit_01.Value = Hart.BytesToFloat(rcvFrame.Data, 9);
                     _iSensor_Lower_Limit_01.Status = HValueStatus.Good;
                     _iSensor_Damping_01.Value = Hart.BytesToFloat(rcvFrame.Data, 13);
                     _iSensor_Damping_01.Status = HValueStatus.Good;
+                    _iSensor_Min_Span_01.Value = Hart.BytesToFloat(rcvFrame.Data, 17);
+                    _iSensor_Min_Span_01.Status = HValueStatus.Good;
                 }
                 else if (selectIn == 1)
                 {
