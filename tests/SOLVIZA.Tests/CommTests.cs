@@ -142,6 +142,37 @@ namespace SOLVIZA.Tests
         }
 
         [Fact]
+        public void BleCommandsKeepTheDeviceAwake()
+        {
+            WaitFor(() => _Devices.Ble.Advertising);
+            _Devices.Ble.Connect();
+            Assert.Equal("CODE?\r\n", _Devices.Ble.ReadNotification(5000));
+            _Devices.Ble.Write("@");
+            Native.ResetEvent(_Devices.CommActive);
+            Native.SetEvent(_Devices.CommInActive);
+            _Devices.Ble.Write("*OPC?\r\n");
+            Assert.Equal("1\r\n", ReadBleAnswer());
+            Assert.Equal(0u, Native.WaitForSingleObject(_Devices.CommActive, 0));
+            Assert.NotEqual(0u, Native.WaitForSingleObject(_Devices.CommInActive, 0));
+            _Devices.Ble.Disconnect();
+            WaitFor(() => _Devices.Ble.Advertising);
+        }
+
+        [Fact]
+        public void AnEmptyBleWriteLeavesTheLinkAnswering()
+        {
+            WaitFor(() => _Devices.Ble.Advertising);
+            _Devices.Ble.Connect();
+            Assert.Equal("CODE?\r\n", _Devices.Ble.ReadNotification(5000));
+            _Devices.Ble.Write("@");
+            _Devices.Ble.Write("");
+            _Devices.Ble.Write("*IDN?\r\n");
+            Assert.Equal(Identity + "\r\n", ReadBleAnswer());
+            _Devices.Ble.Disconnect();
+            WaitFor(() => _Devices.Ble.Advertising);
+        }
+
+        [Fact]
         public void ClientThatDoesNotHandshakeIsIgnoredAndDropped()
         {
             WaitFor(() => _Devices.Ble.Advertising);

@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using SOLVIZA.Core;
 using SOLVIZA.Core.DataManager;
 using SOLVIZA.Core.Settings;
@@ -58,6 +60,33 @@ namespace SOLVIZA.Tests
                 Assert.False(File.Exists(Path.Combine(FilePath.SnapshotHeaders, heads[0].ID + ".json")));
                 Assert.True(view.DeleteAllResult());
                 Assert.Equal(0, view.GetResultCount());
+            }
+            finally
+            {
+                Directory.Delete(FilePath.SDCard, true);
+            }
+        }
+
+        [Fact]
+        public void ACaptureUnselectedAfterTheListIsReadAgainStaysUnselected()
+        {
+            Directory.CreateDirectory(FilePath.SDCard);
+            try
+            {
+                Core.Snapshot.Entity.CopyScreen();
+                using (SnapshotMgrForm list = new SnapshotMgrForm())
+                {
+                    Func<string, object[], object> call = (name, args) => typeof(SnapshotMgrForm)
+                        .GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(list, args);
+                    Func<string, List<FileInfo>> field = name => (List<FileInfo>)typeof(SnapshotMgrForm)
+                        .GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(list);
+                    call("btnDelete_Tapped", new object[] { null, EventArgs.Empty });
+                    call("item_Click", new object[] { field("_fileInfos").Single() });
+                    // A snapshot taken meanwhile reads the list again.
+                    call("UpdateResults", new object[0]);
+                    call("item_Click", new object[] { field("_fileInfos").Single() });
+                    Assert.Empty(field("_selectedInfos"));
+                }
             }
             finally
             {
