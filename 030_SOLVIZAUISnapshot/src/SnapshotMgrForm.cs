@@ -483,7 +483,7 @@ namespace SOLVIZA.UI.Snapshot
                             _selectedInfos.Add(currentPageItems[i]);
                     } else {
                         if (_selectedInfos.Exists(x => x.Name == currentPageItems[i].Name))
-                            _selectedInfos.Remove(currentPageItems[i]);
+                            _selectedInfos.RemoveAll(x => x.Name == currentPageItems[i].Name);
                     }
                 }
                 titleBar.Title = String.Format("{0}{1}", StringsManager.GetString("Selected"), _selectedInfos.Count);
