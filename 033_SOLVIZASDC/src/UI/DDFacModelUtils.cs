@@ -113,7 +113,7 @@ namespace SOLVIZA.SDC.UI
         public List<string> GetFacList()
         {
             // Returns a copy, so callers cannot change the cached list.
-            return new List<string>(facList);
+            return new List<string>(facList ?? new List<string>());
         }
 
         public List<string> GetModelsList(string facCode)
