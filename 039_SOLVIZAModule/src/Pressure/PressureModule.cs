@@ -372,7 +372,7 @@ namespace SOLVIZA.Module.Pressure
         /// </summary>
         private void UpdateSamplePoint()
         {
-            while (stabilizeUpdateThreadRunning)
+            while (stabilizeUpdateThreadRunning && Thread.CurrentThread == _stabilizingUpdateTask)
             {
                 if (IsStableRunning)
                     AddMeasureSampleData(stabilizingPoint);
