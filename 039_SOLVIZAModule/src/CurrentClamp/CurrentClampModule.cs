@@ -290,7 +290,7 @@ namespace SOLVIZA.Module.CurrentClamp
         private void UpdateSamplePoint()
         {
 
-            while (stabilizeUpdateThreadRunning)
+            while (stabilizeUpdateThreadRunning && Thread.CurrentThread == _stabilizingUpdateTask)
             {
                 if (this.IsStableRunning)
                     this.AddMeasureSampleData(this.stabilizingPoint);
