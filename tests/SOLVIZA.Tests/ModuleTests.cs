@@ -253,6 +253,20 @@ namespace SOLVIZA.Tests
         }
 
         [Fact]
+        public void AStableClampReadingIsDetected()
+        {
+            PortB.Current = 12.5;
+            PortB.Kind = ModuleKind.CurrentClamp;
+            var clamp = ExternalModules.Entity.ExtCCB;
+            Assert.True(SourceBoardTests.WaitFor(() => clamp.ModuleStatus == ModuleStatus.Online, 15000), "status " + clamp.ModuleStatus);
+            clamp.ChannelSettings.StableConfig = new StableConfig(true, ElectricUnit.mA.Id, 1, 0.5);
+            Assert.True(SourceBoardTests.WaitFor(() => clamp.Stabled, 6000));
+            clamp.ChannelSettings.StableConfig = new StableConfig(false, ElectricUnit.mA.Id, 1, 0.5);
+            PortB.Kind = ModuleKind.None;
+            Assert.True(SourceBoardTests.WaitFor(() => clamp.ModuleStatus != ModuleStatus.Online, 10000));
+        }
+
+        [Fact]
         public void AnAutoStepWalksItsPointsOnTheCurrentOutputModule()
         {
             PortB.Kind = ModuleKind.CurrentOutput;
