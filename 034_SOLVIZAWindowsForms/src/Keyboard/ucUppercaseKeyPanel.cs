@@ -146,7 +146,7 @@ namespace SOLVIZA.Windows.Forms.Keyboard
             #region change language
             if (IsSupportLanguageChange)
             {
-                KeyButtons[4].RemoveAt(1);
+                KeyButtons[4].RemoveRange(1, 2);
                 KeyButtons[4].Insert(1, new ucKeyButton(ucKeyType.BackgroundFunction, ' ',
                                                         new Rectangle(124, 267, 154, 65)));
                 KeyButtons[4].Insert(2, new ucKeyButton(ucKeyType.Function, '\u0011',
