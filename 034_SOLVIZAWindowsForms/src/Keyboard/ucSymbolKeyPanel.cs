@@ -78,7 +78,7 @@ namespace SOLVIZA.Windows.Forms.Keyboard {
             ///基类. 表示是否是中文状态
             IsChineseInput = isChineseInput;
             if (IsSupportLanguageChange) {
-                KeyButtons[4].RemoveAt(1);
+                KeyButtons[4].RemoveRange(1, 2);
                 KeyButtons[4].Insert(1, new ucKeyButton(ucKeyType.BackgroundFunction, (char)KeyFunctionTypes.Space, new Rectangle(124, 267, 154, 65)));
                 KeyButtons[4].Insert(2, new ucKeyButton(ucKeyType.Function, (char)KeyFunctionTypes.CHINESE, new Rectangle(278, 267, 68, 65)));
             } else {
