@@ -47,9 +47,9 @@ namespace SOLVIZA.Windows.Forms
 			int range = this.Scroller.ScrollInfo.nMax - this.Scroller.ScrollInfo.nMin;
 			// A zero range is treated as 1 to avoid dividing by zero.
 			range = range == 0 ? 1 : range;
-			// The track length is nPage, not the control width. With nMin 0, nMax 400, nPage 100
-			// and nPos 200, the thumb starts at 50 and is 25 wide.
-			int width = this.Scroller.ScrollInfo.nPage;
+			// The track length is the control width. With width 296, nMin 0, nMax 400, nPage 100
+			// and nPos 200, the thumb starts at 148 and is 74 wide.
+			int width = this.Width;
 			int left = this.Scroller.ScrollInfo.nPos * width / range;
 			int boxWidth = this.Scroller.ScrollInfo.nPage * width / range;
 			g.FillRectangle( brush, new System.Drawing.Rectangle( left, (this.Scroller.SBWidth - this.Scroller.SBThumbWidth)/2, boxWidth, this.Scroller.SBThumbWidth ) );
