@@ -245,7 +245,7 @@ namespace SOLVIZA.Windows.Forms{
 
         private bool ShouldSerializeDefaultRowHeight()
         {
-            return (defaultRowHeight != 24);
+            return (defaultRowHeight != 30);
         }
 
         public int GetRowFrameY(int rowNumber){
