@@ -363,6 +363,9 @@ namespace SOLVIZA.Windows.Forms
                 this.Active = false;
 
                 base.OnMouseUp( e );
+
+                if ( this.ClientRectangle.Contains( e.X , e.Y ) )
+                    this._Click( this , EventArgs.Empty );
             }
         }
         /// <summary>
