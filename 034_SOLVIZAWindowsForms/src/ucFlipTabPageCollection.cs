@@ -108,12 +108,12 @@ namespace SOLVIZA.Windows.Forms
 		void System.Collections.IList.Insert(int index, object value)
 		{
 			var page = value as ucFlipTabPage;
-			if (page != null) _pages.Insert(index, page);
+			if (page != null) Insert(index, page);
 		}
 		void System.Collections.IList.Remove(object value)
 		{
 			var page = value as ucFlipTabPage;
-			if (page != null) _pages.Remove(page);
+			if (page != null) RemoveAt(_pages.IndexOf(page));
 		}
 
 		public int Count
