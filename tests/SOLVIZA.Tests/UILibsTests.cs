@@ -145,6 +145,26 @@ namespace SOLVIZA.Tests
         }
 
         [Fact]
+        public void AnIntegerNumericBoxTakesNoDecimalPoint()
+        {
+            using (NewNumericBox box = new NewNumericBox(0, 255) { Style = TextStyle.Integer })
+            {
+                box.StartPosition = FormStartPosition.Manual;
+                box.Location = Point.Empty;
+                box.Shown += delegate
+                {
+                    Pump(300);
+                    Type(box, "1.5");
+                    Tap(All<ucTitleBar>(box).First().RightButton);
+                    if (box.DialogResult == DialogResult.None)
+                        Tap(All<ucTitleBar>(box).First().LeftButton);
+                };
+                Assert.Equal(DialogResult.OK, box.ShowDialog());
+                Assert.Equal(15, box.Value);
+            }
+        }
+
+        [Fact]
         public void AMessagePopupOfTheGlobalPopupManagerClosesWithTheAnswerTapped()
         {
             // Started as Program.Main does. Its start signal is gone once a Stop has run in this
