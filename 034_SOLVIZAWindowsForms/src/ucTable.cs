@@ -696,6 +696,8 @@ namespace SOLVIZA.Windows.Forms
             // coordinates carried in e.
             Point ptClient = PointToClient(Control.MousePosition);//POINTS
             Point ptFrame = ClientPointToFrame(ptClient);
+            if (ColumnHeadAlwaysVisible && ptClient.Y < ScrollWindowTop)
+                ptFrame.Y -= VScroller.Pos;
 
             TableCell cell = GetCellFromFramePoint(ptFrame.X, ptFrame.Y);
             if (cell != null)
