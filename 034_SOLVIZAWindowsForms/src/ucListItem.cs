@@ -651,6 +651,7 @@ namespace SOLVIZA.Windows.Forms {
                 SolidBrush textSolidBrush = new SolidBrush(this.ForeColor);
                 g.DrawString(headStrValue, headFont, textSolidBrush, headTextRectangle, headFormat);
                 textSolidBrush.Dispose();
+                headFormat.Dispose();
 
                 if (fontHasNewed) {
                     headFont.Dispose();
@@ -789,6 +790,7 @@ namespace SOLVIZA.Windows.Forms {
                     txtFont = null;
                 }
             }
+            format.Dispose();
         }
         #endregion
         #region 方法以及事件重寫
