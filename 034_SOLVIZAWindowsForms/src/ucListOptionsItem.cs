@@ -810,9 +810,6 @@ namespace SOLVIZA.Windows.Forms
 
 					if( ! string.IsNullOrEmpty( text ) )
 					{
-						StringFormat textFormat = new StringFormat(); 
-						textFormat.Alignment = StringAlignment.Far;
-						textFormat.LineAlignment = StringAlignment.Center;
 						GraphicsHelper.DrawString( g, 
 							text, 
 							this.TextFont, 
@@ -917,6 +914,7 @@ namespace SOLVIZA.Windows.Forms
 					textRect,
 					textFormat );
 				brush.Dispose();
+				textFormat.Dispose();
 
 				if( ownFont )
 				{
@@ -934,10 +932,6 @@ namespace SOLVIZA.Windows.Forms
 		{
 			string[] optionTexts = this.OptionsTexts;
 
-			StringFormat sf = new StringFormat(); 
-			sf.Alignment = StringAlignment.Far;
-			sf.LineAlignment = StringAlignment.Center;
-			
 			for( int i = 0; i < this.OptionCount; i++ )
 			{
 				if( i != this.selectedIndex )
