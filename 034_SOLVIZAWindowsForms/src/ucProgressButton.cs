@@ -147,6 +147,7 @@ namespace SOLVIZA.Windows.Forms
             progressBackBrush.Dispose();
             progressTextBrush.Dispose();
             progressFont.Dispose();
+            progressFormat.Dispose();
 
 
 
@@ -219,6 +220,7 @@ namespace SOLVIZA.Windows.Forms
                     wSize.Height);
                 gp.DrawString(text, wFont, brush, wRect, format);
                 brush.Dispose();
+                format.Dispose();
                 if (isCreateFont)
                     wFont.Dispose();
             }
