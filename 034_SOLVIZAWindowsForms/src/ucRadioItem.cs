@@ -455,6 +455,7 @@ namespace SOLVIZA.Windows.Forms
                 SolidBrush brush = new SolidBrush(textClr);
                 gp.DrawString(text, Font, brush, strRect, format);
                 brush.Dispose();
+                format.Dispose();
             }
             // The selection frame is drawn last so it stays on top of the image, text and border
             // line.
