@@ -457,6 +457,7 @@ namespace SOLVIZA.Windows.Forms
 				SolidBrush textBrush = new SolidBrush(textDisplayColor);
 				displayGraphics.DrawString(textDisplay, this.Font, textBrush, textRect, format);
 				textBrush.Dispose();
+				format.Dispose();
 			}
 			
 			g.DrawImage(bitmapBuffer, 0 ,0); 
