@@ -211,6 +211,7 @@ namespace SOLVIZA.Windows.Forms
                 graph.DrawString(txt, font, sBrush, drawRct,
                                  strFmt);
                 sBrush.Dispose();
+                strFmt.Dispose();
                 if (isNewFont)
                     font.Dispose();
             }
