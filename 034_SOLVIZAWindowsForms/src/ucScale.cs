@@ -331,6 +331,7 @@ namespace SOLVIZA.Windows.Forms
             }
             selectBrush.Dispose();
             lineBrush.Dispose();
+            sf.Dispose();
             g.Dispose();
         }
         #endregion Privates
