@@ -259,6 +259,7 @@ namespace SOLVIZA.Windows.Forms {
 				SolidBrush brush = new SolidBrush(color);
 				cachedGraphics.DrawString(Text, font, brush, drawedRect, format);
 				brush.Dispose();
+				format.Dispose();
 				if (fontDisposeFlag) font.Dispose();
 			}
 
