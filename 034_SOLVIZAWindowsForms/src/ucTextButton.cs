@@ -500,6 +500,7 @@ namespace SOLVIZA.Windows.Forms
 
                 cachedGraphics.DrawString(drawedString, font, brush, drawedRect, format);
                 brush.Dispose();
+                format.Dispose();
 
                 if (fontDisposeFlag) font.Dispose();
             }
