@@ -523,6 +523,7 @@ namespace SOLVIZA.Windows.Forms
                 else
                     graphics.DrawString(text, font, brush, rtext, format);
                 brush.Dispose();
+                format.Dispose();
                 // Only fonts created by the adjustment are disposed; the control's own Font is
                 // left alone.
                 if (font != Font)
