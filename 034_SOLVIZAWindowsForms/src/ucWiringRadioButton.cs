@@ -540,6 +540,7 @@ namespace SOLVIZA.Windows.Forms
 
                 h.DrawString(text, Font, brushText, textRect, format);
                 brushText.Dispose();
+                format.Dispose();
             }
 
             //新控件的弱显示效果！！
