@@ -303,9 +303,9 @@ namespace SOLVIZA.Windows.Forms
 		{
 			get
 			{
-				// With keywords set, the texts are looked up again on every read, so a language
+				// With non-empty keywords set, the texts are looked up again on every read, so a language
 				// change shows on the next paint. OptionsCount is not touched here.
-				if (LocalizeableOptionsTextKeywords == null)
+				if (LocalizeableOptionsTextKeywords == null || LocalizeableOptionsTextKeywords.Length == 0)
 					return _OptionTexts;
 				else
 				{
