@@ -369,6 +369,7 @@ namespace SOLVIZA.Windows.Forms
                 SolidBrush txtBrush = new SolidBrush(TextColor);
                 g.DrawString(disp, Font, txtBrush, new Rectangle(ClientRectangle.Left + wid, ClientRectangle.Top + hig, sz.Width, sz.Height), sf);
                 txtBrush.Dispose();
+                sf.Dispose();
 
             }
 
