@@ -352,6 +352,7 @@ namespace SOLVIZA.Windows.Forms
                     drawStringSize.Height);
                 g.DrawString(drawString, drawFont, drawBrush, drawRect, drawFormat);//画文字
                 drawBrush.Dispose();
+                drawFormat.Dispose();
                 if (needToDispose)
                     drawFont.Dispose();
             }
