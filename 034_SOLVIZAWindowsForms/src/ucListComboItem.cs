@@ -173,7 +173,7 @@ namespace SOLVIZA.Windows.Forms
 
 		bool ShouldSerializeTextFont()
 		{
-			return !textFont.Name.Equals("Lucida Sans Unicode") && textFont.Size != 16 && textFont.Style != FontStyle.Bold;
+			return !textFont.Name.Equals("Lucida Sans Unicode") || textFont.Size != 16 || textFont.Style != FontStyle.Bold;
 		}
 
 		string headText = null;
