@@ -201,8 +201,8 @@ namespace SOLVIZA.Windows.Forms
 		}
 		private bool ShouldSerializeValueTextFont()
 		{
-			return !this.valueTextFont.Name.Equals( "Lucida Sans Unicode" ) && 
-				this.valueTextFont.Size != 16 &&
+			return !this.valueTextFont.Name.Equals( "Lucida Sans Unicode" ) || 
+				this.valueTextFont.Size != 16 ||
 				!(this.valueTextFont.Style == FontStyle.Bold);
 		}
 		public bool Active
