@@ -248,8 +248,8 @@ namespace SOLVIZA.Windows.Forms
 
         private bool ShouldSerializeTextFont()
         {
-            return !textFont.Name.Equals("Lucida Sans Unicode") &&
-                                                  textFont.Size != 16f &&
+            return !textFont.Name.Equals("Lucida Sans Unicode") ||
+                                                  textFont.Size != 16f ||
                                                   textFont.Style != FontStyle.Bold;
         }
 
