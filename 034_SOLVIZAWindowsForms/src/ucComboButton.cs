@@ -94,9 +94,9 @@ namespace SOLVIZA.Windows.Forms
 
     private bool ShouldSerializeFont()
     {
-      // True only when the name, size and style all differ from the font set in the constructor.
-      return (!Font.Name.Equals("Lucida Sans Unicode") &&
-          Font.Size != 16.0F &&
+      // True when the name, size or style differs from the font set in the constructor.
+      return (!Font.Name.Equals("Lucida Sans Unicode") ||
+          Font.Size != 16.0F ||
           Font.Style != FontStyle.Bold);
     }
 
@@ -138,8 +138,8 @@ namespace SOLVIZA.Windows.Forms
 
     private bool ShouldSerializeTextFont()
     {
-      return (!textFont.Name.Equals("Lucida Sans Unicode") &&
-          textFont.Size != 16.0F &&
+      return (!textFont.Name.Equals("Lucida Sans Unicode") ||
+          textFont.Size != 16.0F ||
           textFont.Style != FontStyle.Bold);
     }
 
