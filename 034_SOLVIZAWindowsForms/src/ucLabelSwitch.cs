@@ -137,7 +137,7 @@ namespace SOLVIZA.Windows.Forms
         private Font textFont = new Font("Lucida Sans Unicode", 16, FontStyle.Bold);
         private bool ShouldSerializeFont()
         {
-            return !Font.Name.Equals("Lucida Sans Unicode") && Font.Size != 16 && Font.Style != FontStyle.Bold;
+            return !Font.Name.Equals("Lucida Sans Unicode") || Font.Size != 16 || Font.Style != FontStyle.Bold;
         }
 
         #region TextFont
@@ -174,7 +174,7 @@ namespace SOLVIZA.Windows.Forms
         }
         private bool ShouldSerializeTextFont()
         {
-            return !textFont.Name.Equals("Lucida Sans Unicode") && textFont.Size != 16 && textFont.Style != FontStyle.Bold;
+            return !textFont.Name.Equals("Lucida Sans Unicode") || textFont.Size != 16 || textFont.Style != FontStyle.Bold;
         }
         #endregion
 
