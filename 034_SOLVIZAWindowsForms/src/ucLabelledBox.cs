@@ -338,7 +338,7 @@ namespace SOLVIZA.Windows.Forms
 
         private bool ShouldSerializeValueTextFont()
         {
-            return !valueTextFont.Name.Equals("Lucida Sans Unicode") && (valueTextFont.Size != 16) &&
+            return !valueTextFont.Name.Equals("Lucida Sans Unicode") || (valueTextFont.Size != 16) ||
                 (valueTextFont.Style != FontStyle.Bold);
         }
 
