@@ -248,7 +248,7 @@ namespace SOLVIZA.Windows.Forms
 		#region HeadImage
 		private bool ShouldSerializeTextFont()
 		{
-			return ! this.textFont.Name.Equals( "Lucida Sans Unicode" ) && this.textFont.Size != 15 && this.textFont.Style != FontStyle.Bold;
+			return ! this.textFont.Name.Equals( "Lucida Sans Unicode" ) || this.textFont.Size != 15 || this.textFont.Style != FontStyle.Bold;
 		}
 		private Image headImage = null;
 		/// <summary>
