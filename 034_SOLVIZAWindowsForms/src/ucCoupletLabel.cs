@@ -690,6 +690,7 @@ namespace SOLVIZA.Windows.Forms
                     drawTextRect = new Rectangle( textDestRect.Left + x , textDestRect.Top + y , drawTextRect.Width > textSize.Width ? textSize.Width : drawTextRect.Width , drawTextRect.Width > textSize.Width ? textSize.Height : drawTextRect.Height );
                     gImage.DrawString( text , textFont , sbTextBrush , drawTextRect , sFormat );
                     sbTextBrush.Dispose();
+                    sFormat.Dispose();
 
                     if ( isNewFont ) textFont.Dispose();
                 }
