@@ -245,6 +245,9 @@ namespace SOLVIZA.Windows.Forms
             {
                 this.Active = false;
                 base.OnMouseUp(e);
+
+                if (ClientRectangle.Contains(e.X, e.Y))
+                    _Click(this, EventArgs.Empty);
             }
         }
 
