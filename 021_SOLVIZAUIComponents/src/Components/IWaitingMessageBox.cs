@@ -229,6 +229,7 @@ namespace SOLVIZA.UI.Components.Components
 			g.DrawImage(bmp, 0, 0);
 			tmp.Dispose();
 			bmp.Dispose();
+			strFormat.Dispose();
 		}
 
 		protected override void OnPaintBackground(PaintEventArgs e)
