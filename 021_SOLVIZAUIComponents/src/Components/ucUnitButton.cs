@@ -215,6 +215,7 @@ namespace SOLVIZA.UI.Components.Components
 				if (needDispose)
 					fnt.Dispose();
 				myBrush.Dispose();
+				drawFormat.Dispose();
 			}
 
 			if (Selected)
