@@ -252,6 +252,7 @@ namespace SOLVIZA.UI.Components.Chart
                     }
                 }
                 brush.Dispose();
+                format.Dispose();
             }
             finally
             {
