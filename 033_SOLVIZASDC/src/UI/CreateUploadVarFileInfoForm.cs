@@ -154,6 +154,7 @@ namespace SOLVIZA.SDC.UI
                 int lineHeight = (int)g.MeasureString(" ", font).Height;
                 g.DrawString(obj.fileInfo.Name, font, solidBrush, new Rectangle(currentX, (itemRect.Height - lineHeight) / 2 + itemRect.Top, itemRect.Width - currentX - arrow.Width - 10, lineHeight), stringFormat);
                 solidBrush.Dispose();
+                stringFormat.Dispose();
 
                 // The arrow is drawn only while taps on files are allowed, which SetDDTappedEnable
                 // controls.
@@ -187,6 +188,7 @@ namespace SOLVIZA.SDC.UI
                 }
                 g.DrawString(obj.text, font, solidBrush, new Rectangle(itemRect.Left + 10, itemRect.Top + (itemRect.Height - renderSize.Height) / 2, itemRect.Width - 20, renderSize.Height), stringFormat);
                 solidBrush.Dispose();
+                stringFormat.Dispose();
             }
             font.Dispose();
         }
