@@ -187,6 +187,7 @@ namespace SOLVIZA.UI.Diagnosis
             textFont.Dispose();
             frmTextBrush.Dispose();
             textFont1.Dispose();
+            msgFormat.Dispose();
 
         }
 
@@ -273,6 +274,7 @@ namespace SOLVIZA.UI.Diagnosis
             textBrush.Dispose();
             textFont.Dispose();
             frmTextBrush.Dispose();
+            msgFormat.Dispose();
         }
 
         void DiagnosisCenterForm_Closing(object sender, System.ComponentModel.CancelEventArgs e)
