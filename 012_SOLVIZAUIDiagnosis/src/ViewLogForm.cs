@@ -170,6 +170,7 @@ namespace SOLVIZA.UI.Diagnosis
             g.DrawLine(linePen, itemRect.Left, itemRect.Bottom, itemRect.Left + itemRect.Width, itemRect.Bottom);
             textFont1.Dispose();
             linePen.Dispose();
+            msgFormat.Dispose();
         }
 
         List<string> pnlList_GetListPageData(int pageIndex)
