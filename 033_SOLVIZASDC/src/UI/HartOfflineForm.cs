@@ -358,6 +358,7 @@ namespace SOLVIZA.SDC.UI
                 g.DrawString(firstLine, boldFont, notesBrush, new RectangleF(itemRect.Left + 5, itemRect.Top + cellHeight * 3 + gap * 3, itemRect.Width - 10, cellHeight), sf);
                 string lastLine = notesStr.Substring((notesStr.Length + 1) / 2);
                 g.DrawString(lastLine, boldFont, notesBrush, new RectangleF(itemRect.Left + 5, itemRect.Top + cellHeight * 4 + gap * 4, itemRect.Width - 10, cellHeight), sf);
+                sf.Dispose();
             }
             else if (letterSize.Width * notesStr.Length > notesRect.Width)
             {               
@@ -372,6 +373,7 @@ namespace SOLVIZA.SDC.UI
                 g.DrawString(firstLine, boldFont, notesBrush, new RectangleF(itemRect.Left + 5, itemRect.Top + cellHeight * 3 + gap * 3, itemRect.Width - 10, cellHeight), sf);
                 string lastLine = notesStr.Substring(length);                
                 g.DrawString(lastLine, boldFont, notesBrush, new RectangleF(itemRect.Left + 5, itemRect.Top + cellHeight * 4 + gap * 4, itemRect.Width - 10, cellHeight), sf);
+                sf.Dispose();
             }
             else
             {
