@@ -134,6 +134,19 @@ namespace SOLVIZA.Tests
         }
 
         [Fact]
+        public void ClearedSamplesLeaveNoStatistics()
+        {
+            SampledData data = new SampledData(10);
+            data.Statistics = SampledData.CreateStatistics(data, 5);
+            for (int i = 1; i <= 10; i++)
+                data.Add(i);
+            Assert.Equal(40, data.Statistics.StatisticInfo.Sum);
+
+            data.Clear();
+            Assert.True(double.IsNaN(data.Statistics.StatisticInfo.Sum));
+        }
+
+        [Fact]
         public void LongWindowsAreKeptInSegments()
         {
             SampledData data = new SampledData(2000);
@@ -150,6 +163,13 @@ namespace SOLVIZA.Tests
 
             data.Add(double.NaN);
             Assert.True(double.IsNaN(data.Statistics.StatisticInfo.Sum));
+        }
+
+        [Fact]
+        public void TheExternalSerialPortStartsWithOneStopBit()
+        {
+            // A new profile has no StopBits: a port can't be opened with StopBits.None.
+            Assert.Equal(System.IO.Ports.StopBits.One, SerialClientConfig.StopBits);
         }
 
         [Fact]
