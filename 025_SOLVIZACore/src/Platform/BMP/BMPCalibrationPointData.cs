@@ -150,7 +150,7 @@ namespace SOLVIZA.Core.Platform.BMP
             //=0处为flag
             Flag = 0x00;
             Bytes[0] = Flag;
-            Crc8 = CRC8.Calculate(Bytes, Bytes.Length - 1);
+            Crc8 = CRC8.Calculate(Bytes, BYTES_SIZE - 1);
             Bytes[32] = Crc8;
         }
 
@@ -181,7 +181,7 @@ namespace SOLVIZA.Core.Platform.BMP
         {
             // Returns 0 for missing data, which can equal a real CRC value.
             if (caliData == null || caliData.Bytes == null) return 0;
-            return CRC8.Calculate(caliData.Bytes, caliData.Bytes.Length - 1);
+            return CRC8.Calculate(caliData.Bytes, BYTES_SIZE - 1);
         }
 
         /// <summary>
