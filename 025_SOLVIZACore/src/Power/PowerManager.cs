@@ -1293,8 +1293,9 @@ namespace SOLVIZA.Core.Power
                     BatteryInfo.IsACOnline = value;
                     SetPowerManagerEnabled(!value);
 
-                    if (_onBatteryStatusInfoChanged != null)
-                        _onBatteryStatusInfoChanged(null, BatteryInfo);
+                    OnBatteryStatusInfoChangedHandler handler = _onBatteryStatusInfoChanged;
+                    if (handler != null)
+                        handler(null, BatteryInfo);
 
                     if (OnACPowerStatusChanged != null)
                         OnACPowerStatusChanged(null, value);
@@ -1323,8 +1324,9 @@ namespace SOLVIZA.Core.Power
                     else
                         BatteryOnlineEvent.Reset();
 
-                    if (_onBatteryStatusInfoChanged != null)
-                        _onBatteryStatusInfoChanged(null, BatteryInfo);
+                    OnBatteryStatusInfoChangedHandler handler = _onBatteryStatusInfoChanged;
+                    if (handler != null)
+                        handler(null, BatteryInfo);
 
                     if (OnBatteryPowerStatusChanged != null)
                         OnBatteryPowerStatusChanged(null, value);
