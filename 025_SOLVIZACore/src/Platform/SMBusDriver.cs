@@ -32,14 +32,17 @@ namespace SOLVIZA.Core.Platform
         public static int Initialize()
         {
             // The handle is stored even when Init fails, and IsHandleValid keeps Read, Write and
-            // Uninitialize off it. On -2 to -4 it stays set, so Uninitialize still releases it.
+            // Uninitialize off it. On -2 to -4 it is released and cleared.
             Handle = i2c_imx7.Imx7I2c_Init("I2C2");
 
             if (!IsHandleValid)
                 return -1;
 
             if (!i2c_imx7.Imx7I2c_Open(Handle))
+            {
+                ReleaseHandle(false);
                 return -2;
+            }
 
             // If we got here, it means the SMBus device was successfully initialized
             bool sucess1 = TdxAllLibraries.i2c_imx7.Imx7I2c_SetConfigInt(Handle, "SlaveAddrSize", 7, TdxCommon.ParamStorageType.StoreVolatile);
@@ -50,12 +53,26 @@ namespace SOLVIZA.Core.Platform
             sucess1 &= TdxAllLibraries.i2c_imx7.Imx7I2c_SetConfigInt(Handle, "BitRateHz", 100000, TdxCommon.ParamStorageType.StoreVolatile);
             
             if (!sucess1)
+            {
+                ReleaseHandle(true);
                 return -3; // failed to configure the Imx7 i2c Line
+            }
 
             if (!TdxAllLibraries.i2c_imx7.Imx7I2c_SetConfigInt(Handle, "SlaveAddr", 11, TdxCommon.ParamStorageType.StoreVolatile))
+            {
+                ReleaseHandle(true);
                 return -4; // failed to set the i2c address
+            }
 
             return 0;
+        }
+
+        private static void ReleaseHandle(bool opened)
+        {
+            if (opened)
+                i2c_imx7.Imx7I2c_Close(Handle);
+            i2c_imx7.Imx7I2c_Deinit(Handle);
+            _Handle = IntPtr.Zero;
         }
 
         public static void Uninitialize()
