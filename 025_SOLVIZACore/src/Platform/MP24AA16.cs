@@ -42,6 +42,7 @@ namespace SOLVIZA.Core.Platform
 
             if (!i2c_imx7.Imx7I2c_Open(Handle))
             {
+                ReleaseHandle(false);
                 return -2;
             }
 
@@ -50,9 +51,22 @@ namespace SOLVIZA.Core.Platform
             result &= i2c_imx7.Imx7I2c_SetConfigInt(Handle, "BitRateHz", 100000, ParamStorageType.StoreVolatile);
 
             if (!result)
+            {
+                ReleaseHandle(true);
                 return -3;
+            }
             else
                 return 0;
+        }
+
+        private static void ReleaseHandle(bool opened)
+        {
+            if (opened)
+            {
+                i2c_imx7.Imx7I2c_Close(Handle);
+            }
+            i2c_imx7.Imx7I2c_Deinit(Handle);
+            Handle = IntPtr.Zero;
         }
 
         public static bool Write(UInt16 address, Byte[] buff)
