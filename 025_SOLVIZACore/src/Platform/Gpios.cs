@@ -46,8 +46,13 @@ namespace SOLVIZA.Core.Platform
                 if (IsHandleValid)
                     return true;
                 IntPtr handle = gpio.Gpio_Init(null);
-                if (handle == IntPtr.Zero || handle == Native.INVALID_HANDLE_VALUE || !gpio.Gpio_Open(handle))
+                if (handle == IntPtr.Zero || handle == Native.INVALID_HANDLE_VALUE)
                     return false;
+                if (!gpio.Gpio_Open(handle))
+                {
+                    gpio.Gpio_Deinit(handle);
+                    return false;
+                }
                 _Handle = handle;
                 foreach (uint pin in new[] { PIN_ADAPTER_ONLINE, PIN_POWER_ON, PIN_POWER_WILL_OFF, PIN_ES_MODULE_GOOD })
                 {
