@@ -986,10 +986,10 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI
         /// Static because SetParamValue and its helpers are static. These fields are shared by
         /// every SetupForm instance.
         /// </summary>
-        private static bool SetParamValueOkFlag = false;
+        private static volatile bool SetParamValueOkFlag = false;
         private static short result = -1;
         private static System.Threading.Timer timer = null;
-        private static byte timeCount = 0;
+        private static volatile byte timeCount = 0;
 
         private void TimeCallBackHandler(object sth)
         {
