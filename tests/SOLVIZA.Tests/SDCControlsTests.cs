@@ -12,6 +12,8 @@ using SOLVIZA.SDCControls.Forms;
 using SOLVIZA.SDC;
 using SOLVIZA.SDC.UI;
 using SOLVIZA.UI.Components;
+using SOLVIZA.UI.Components.PopupForms;
+using SOLVIZA.Windows.Forms;
 using Xunit;
 
 namespace SOLVIZA.Tests
@@ -127,6 +129,79 @@ namespace SOLVIZA.Tests
             }
             finally
             {
+                File.Delete(file);
+            }
+        }
+
+        /// <summary>A saved parameter set as the upload menu writes it, with one unmarked variable.</summary>
+        private static string SaveParameterSet(string name)
+        {
+            UploadVarFileInfo info = new UploadVarFileInfo(name, "Device", "2024-05-06 07:08:09", "000026_0012_05_01", "Line 3");
+            string file = SDCUploadVarMenuSupport.GetUploadVarFileName(info);
+            SDCUploadVarMenuSupport.SaveDataToFile(info, new List<UploadVarDataInfo> {
+                new UploadVarDataInfo(101, "Damping", "Float", 4, "0.40", "s", false, "", "", 0) }, file);
+            return file;
+        }
+
+        /// <summary>An empty file among the saved parameter sets (a save cut short) is left out of their list.</summary>
+        [Fact]
+        public void AnEmptyFileIsLeftOutOfTheSavedParameterSets()
+        {
+            string file = SaveParameterSet("Pump");
+            string empty = Path.Combine(Path.GetDirectoryName(file), "Empty.csv");
+            try
+            {
+                File.WriteAllText(empty, string.Empty);
+                Assert.Equal(new[] { "Pump" }, SDCUploadVarMenuSupport.GetUploadFileInfoList().Keys.Select(i => i.name));
+            }
+            finally
+            {
+                File.Delete(file);
+                File.Delete(empty);
+            }
+        }
+
+        /// <summary>
+        /// A saved parameter set opened offline, its variables marked and then deleted from its menu
+        /// (the question answered OK) stays deleted when its screen closes.
+        /// </summary>
+        [Fact]
+        public void AParameterSetDeletedFromItsMenuStaysDeleted()
+        {
+            SDCModule.SDCModule.SDCInstance.UploadVarMenuMode = UploadVarMenuMode.HartOffline;
+            SDCModule.SDCModule.SDCInstance.SendUploadVarFlag = 0;
+            string file = SaveParameterSet("Pump");
+            AutoResetEvent started = GlobalPopupManager.InitializedEvent;
+            GlobalPopupManager.Start();
+            Assert.True(started.WaitOne(5000));
+            try
+            {
+                new Thread(delegate()
+                {
+                    for (int i = 0; i < 300 && GlobalPopupManager.NoPopup; i++)
+                        Thread.Sleep(100);
+                    Thread.Sleep(500);
+                    Form popup = GlobalPopupManager.PopupDic.Values.First();
+                    ucButton ok = null;
+                    popup.Invoke((System.Windows.Forms.MethodInvoker)delegate { ok = UILibsTests.All<ucButton>(popup).First(b => b.Visible && b.Location == new Point(240, 240)); });
+                    UILibsTests.Tap(ok, false);
+                }) { IsBackground = true }.Start();
+                using (UploadVarDataInfoForm form = new UploadVarDataInfoForm(file))
+                {
+                    AppsTests.WhenShown<Form>("UploadVarDataInfoForm", shown =>
+                    {
+                        UILibsTests.Tap(UILibsTests.All<ucButton>(shown).First(b => b.Text == SOLVIZA.Resources.StringsManager.GetString("SDC_MarkAll")));
+                        UILibsTests.Tap(UILibsTests.All<ucTitleBar>(shown).First().RightButton);
+                        ucUploadVarDataInfoMenu menu = Application.OpenForms.OfType<ucUploadVarDataInfoMenu>().First(m => m.Visible);
+                        UILibsTests.Tap(UILibsTests.All<ucMenuItem>(menu).First(b => b.Text == SOLVIZA.Resources.StringsManager.GetString("Delete")));
+                    });
+                    form.ShowDialog();
+                }
+                Assert.False(File.Exists(file));
+            }
+            finally
+            {
+                GlobalPopupManager.Stop();
                 File.Delete(file);
             }
         }
