@@ -976,20 +976,6 @@ namespace SOLVIZA.Windows.Forms{
         
         #endregion 
         
-        private static Point GetPositionInThisControl(Control con, Point p){
-            if (con != null){
-                Point p2 = new Point(p.X - con.Location.X, p.Y - con.Location.Y);
-                if (con.Parent != null)
-                {
-                    return GetPositionInThisControl(con.Parent, p2);
-                }
-                else
-                    return p2;
-            }else{
-                return p;
-            }
-        }
-
         protected override void OnTap(GestureEventArgs e){
             // The cell is found from the current cursor position, converted from screen to
             // client coordinates.

@@ -350,10 +350,11 @@ namespace SOLVIZA.Windows.Forms
 			return new Point(x, y);
 		}
 		/// <summary>获取Frame点在窗口内容上的映射</summary>
+        /// <remarks>A point on a pinned header is not shifted by the vertical position.</remarks>
         public Point ClientPointToFrame(Point clientPt)
 		{
             int x = clientPt.X + HScroller.Pos - PaddingLeft;
-            int y = clientPt.Y + VScroller.Pos - PaddingTop;
+            int y = clientPt.Y + ((ColumnHeadAlwaysVisible && clientPt.Y < PaddingTop + ColumnHeadHeight) ? 0 : VScroller.Pos) - PaddingTop;
 			return new Point(x, y);
 		}
 		/// <summary>获取frame矩形在窗口控件上的映射</summary>
@@ -398,8 +399,6 @@ namespace SOLVIZA.Windows.Forms
 					if (!rcClient.IsEmpty)
 					{
 						rcFrame = ClientRectToFrame(rcClient);
-						if (inHead)
-							rcFrame.Offset(0, -VScroller.Pos);
 						using (Graphics g = CreateGraphics())
 							g.DrawImage(Frame, rcClient, rcFrame, GraphicsUnit.Pixel);
 					}
@@ -660,34 +659,6 @@ namespace SOLVIZA.Windows.Forms
         }
 		#endregion
 
-        #region 控件坐标换算
-
-        /// <summary>
-        /// This subtracts each control's Location on the way up to the top-level parent. For
-        /// example, a control at (10,20) in a parent at (100,50) turns (150,100) into (40,30).
-        /// </summary>
-        private static Point GetPositionInThisControl(Control con,Point p)
-        {
-            if (con !=null)
-            {
-                Point p2 = new Point(p.X - con.Location.X,p.Y - con.Location.Y);
-                if (con.Parent != null)
-                { 
-                    return GetPositionInThisControl(con.Parent,p2);
-                }
-                else
-                {
-                    return p2;
-                }
-            }
-            else
-            {
-                return p;
-            }
-        }
-
-        #endregion
-
         #region 函数与变量
 
         protected override void OnTap(GestureEventArgs e)
@@ -696,8 +667,6 @@ namespace SOLVIZA.Windows.Forms
             // coordinates carried in e.
             Point ptClient = PointToClient(Control.MousePosition);//POINTS
             Point ptFrame = ClientPointToFrame(ptClient);
-            if (ColumnHeadAlwaysVisible && ptClient.Y < ScrollWindowTop)
-                ptFrame.Y -= VScroller.Pos;
 
             TableCell cell = GetCellFromFramePoint(ptFrame.X, ptFrame.Y);
             if (cell != null)
@@ -1374,8 +1343,6 @@ namespace SOLVIZA.Windows.Forms
         protected override void OnMouseDown(MouseEventArgs e)
 		{
             Point ptFrame = ClientPointToFrame(new Point(e.X, e.Y));
-            if (ColumnHeadAlwaysVisible && e.Y < ScrollWindowTop)
-                ptFrame.Y -= VScroller.Pos;
             CurrentActiveCell = GetCellFromFramePoint(ptFrame.X, ptFrame.Y);
 
             // Only cells with a click handler get a pressed state. Just that cell is redrawn into

@@ -579,13 +579,12 @@ namespace SOLVIZA.SDCControls.Forms
                 if (result == System.Windows.Forms.DialogResult.OK)
                 {
                     XmasCE.IO.Log.LogHelper.WriteDebug(this.GetType(), "send config...." + uploadVarDataInfoList.Count.ToString() + " ==========");
+                    // The flag is raised before the worker is queued and cleared after the
+                    // loop. Send taps are ignored while it is set.
                     sendFlag = true;
                     ThreadPool.QueueUserWorkItem(new WaitCallback(delegate(object state)
                     {
                         int index = 0;
-                        // The flag is raised before the worker is queued and cleared after the
-                        // loop. Send taps are ignored while it is set.
-                        sendFlag = true;
                         int readOkCount = 0;
                         int readTimeoutCnt = 0;
                         SOLVIZA.UI.Components.PopupForms.GlobalPopupManager.ShowSplashingProgressPopup(_UploadVarSplashingPopupID,
