@@ -783,7 +783,7 @@ namespace SOLVIZA.SDCControls.Forms
             {
                 SDCModule.SDCModule tool = SDCModule.SDCModule.SDCInstance;
 
-                #region Issue 379,435. Method will send service many times when the symbol UpdateRequestAction is not NULL.
+                #region Method will send service many times when the symbol UpdateRequestAction is not NULL.
                 // While a method is running, DDDelete and MenuHotKeyUpdate notices are held back.
                 // Any other notice first replays the held ones in arrival order, then is handled
                 // itself. Held notices wait until the next notice arrives.
