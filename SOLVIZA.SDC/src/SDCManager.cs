@@ -379,7 +379,7 @@ namespace SOLVIZA.SDC
                 {
                     LogHelper.WriteDebug(this.GetType(), "-----ReadCriticalParams HostNoResponse Notify: " + statusCode.ToString());
                     Sound.Error();                    
-                    ((SDCMainForm)sdcMainForm).CloseAllForms();    
+                    sdcMainForm.CloseAllForms();    
                     SDCManager.ExitSdcMainFormFlag = true;
                 }));
             }
@@ -451,7 +451,7 @@ namespace SOLVIZA.SDC
                             if (!sdcMainForm.IsDisposed)
                             {
                                 GlobalPopupManager.ShowSplashingPopup(SDCBaseForm.CloseAllFormSplashingID, SDCControlResourceManager.GetString("SDC_Exiting"), SDCControlResourceManager.GetString("SDC_Host_No_Response_Title"));
-                                ((SDCMainForm)sdcMainForm).CloseAllForms();
+                                sdcMainForm.CloseAllForms();
                                 SDCManager.ExitSdcMainFormFlag = true;
                             }
                         }));
