@@ -1078,7 +1078,7 @@ namespace SOLVIZA.SDCControls.Forms
         private void PageList_OnDrawItem(Graphics g, SDCListItemData obj, Rectangle itemRect, Font textFont, Brush textBrush)
         {
             SDCUIHelper.DrawNormalItem(g,
-                itemRect, obj.HeadText, null, obj.UnitText, obj.TailText, obj.ItemStyle, false, obj.Checked, false, (itemRect.Bottom) <= (this.Height - (int)itemRect.Height));
+                itemRect, obj.HeadText, null, obj.UnitText, obj.TailText, obj.ItemStyle, false, obj.Checked, false, (itemRect.Bottom) <= (this.Height - itemRect.Height));
         }
 
         /// <summary>
@@ -1306,7 +1306,7 @@ namespace SOLVIZA.SDCControls.Forms
                     XmasCE.IO.Log.LogHelper.WriteDebug(this.GetType(), "EditNumericParam() ..." + numericBox.Style.ToString() + "," + numericBox.Value.ToString() + "," + numericBox.Title + "," + decimalLimit.ToString() + "," + showValue);
                     if (numericBox.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                     {
-                        var dValue = Math.Round(numericBox.Value, (int)decimalLimit);
+                        var dValue = Math.Round(numericBox.Value, decimalLimit);
                         // The "F" format pads to decimalLimit digits, so 3.1 with limit 2 gives
                         // "3.10".
                         string dValue1 = dValue.ToString("F" + decimalLimit);
@@ -1319,7 +1319,7 @@ namespace SOLVIZA.SDCControls.Forms
                                     // For these symbols on a device whose name contains this model
                                     // string, the integer written is the entered value times
                                     // 10000. For example, 1.5 gives "15000".
-                                    dValue = Math.Round(numericBox.Value * 10000, (int)decimalLimit);
+                                    dValue = Math.Round(numericBox.Value * 10000, decimalLimit);
                                     dValue1 = Convert.ToString(dValue * 0.0001);
                                 }
                             }

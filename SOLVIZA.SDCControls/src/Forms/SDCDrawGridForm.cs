@@ -72,8 +72,8 @@ namespace SOLVIZA.SDCControls.Forms
             : this()
         {
             drawGrid = mainDDItem;
-            ((ucBaseControl)sdcToolBar.ButtonHelp).Enabled = false;
-            ((ucBaseControl)sdcToolBar.ButtonHelp).Visible = false;
+            sdcToolBar.ButtonHelp.Enabled = false;
+            sdcToolBar.ButtonHelp.Visible = false;
         }
 
         #region functions
@@ -325,9 +325,9 @@ namespace SOLVIZA.SDCControls.Forms
         {
             if (!string.IsNullOrEmpty(drawGrid.GetHelp()))
             {
-                ((ucBaseControl)sdcToolBar.ButtonHelp).Enabled = true;
-                ((ucBaseControl)sdcToolBar.ButtonHelp).Visible = true;
-                ((ucBaseControl)sdcToolBar.ButtonHelp).Tapped += ButtonHelp_Tapped;
+                sdcToolBar.ButtonHelp.Enabled = true;
+                sdcToolBar.ButtonHelp.Visible = true;
+                sdcToolBar.ButtonHelp.Tapped += ButtonHelp_Tapped;
             }
         }
 

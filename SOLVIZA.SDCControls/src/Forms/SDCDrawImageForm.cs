@@ -177,7 +177,7 @@ namespace SOLVIZA.SDCControls.Forms
             // Taps are ignored once the draw item is disposed.
             if (mainDrawData != null && !mainDrawData.IsDisposed)
             {
-                SDCDrawImage imageLinkItem = mainDrawData as SDCDrawImage;
+                SDCDrawImage imageLinkItem = mainDrawData;
                 if (imageLinkItem != null)
                 {
                     if(imageLinkItem.IsImageLinkToString())

@@ -501,7 +501,7 @@ namespace SOLVIZA.SDCControls.Forms
                 // Invoke runs Rebuild on the thread that owns the form and blocks the caller until
                 // it returns. MethodInvoker is the delegate declared in this class.
                 MethodInvoker call = delegate() { this.Rebuild(); };
-                this.Invoke((Delegate)call);
+                this.Invoke(call);
             }
             else
             {

@@ -153,7 +153,7 @@ namespace SOLVIZA.SDCControls.Forms
 						}
 					}
 
-					((SDCModule.SDCDrawClass.SDCDrawDialog)this.CurrentMenuData).ExternButtonCount = i;
+					this.CurrentMenuData.ExternButtonCount = i;
 				}
 			}
 
