@@ -89,8 +89,7 @@ namespace SOLVIZA.SDCControls.Forms
             // The file name is the snapshot name, a dash, then ddInfo, e.g. name "A" with ddInfo
             // "x_y" gives "A-x_y.csv". Saving again with the same name and ddInfo overwrites that
             // file.
-            string fileName = uploadFolderPath + "/" + uploadVarFileInfo.name + "-" + uploadVarFileInfo.ddInfo + fileFormat;
-            return fileName;
+            return uploadFolderPath + "/" + uploadVarFileInfo.name + "-" + uploadVarFileInfo.ddInfo + fileFormat;
         }
 
         /// <summary>
@@ -159,8 +158,7 @@ namespace SOLVIZA.SDCControls.Forms
             // Example: manufacturer 0x26, device type 0x1234 under universal revision 5 and device
             // revision 3 gives "000026_0034_03.csv". Under universal revision 7 the type stays
             // "1234".
-            string fileName = uploadFolderPath + string.Format("/{0:X6}_{1:X4}_{2:X2}", deviceID.wManufacturer, type, deviceID.cDeviceRev) + fileFormat;
-            return fileName;
+            return uploadFolderPath + string.Format("/{0:X6}_{1:X4}_{2:X2}", deviceID.wManufacturer, type, deviceID.cDeviceRev) + fileFormat;
         }
 
         public static string GetUploadVarFileName(string tag, DeviceIdentity deviceID)
@@ -174,8 +172,7 @@ namespace SOLVIZA.SDCControls.Forms
             if (deviceID.cUniversalRev < 7 && deviceID.wDeviceType > 255) type &= 0xff; // mask to single byte for rev 5 and 6 codes
             // Uses the same layout, prefixed with the tag and a dash, e.g.
             // "TAG1-000026_0034_03.csv".
-            string fileName = uploadFolderPath + string.Format("/{0}-{1:X6}_{2:X4}_{3:X2}", tag, deviceID.wManufacturer, type, deviceID.cDeviceRev) + fileFormat;
-            return fileName;
+            return uploadFolderPath + string.Format("/{0}-{1:X6}_{2:X4}_{3:X2}", tag, deviceID.wManufacturer, type, deviceID.cDeviceRev) + fileFormat;
         }
 
         public static string GeDDInfoDisplayString(string ddInfo)
