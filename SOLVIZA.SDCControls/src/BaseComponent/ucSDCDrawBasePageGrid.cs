@@ -242,15 +242,12 @@ namespace SOLVIZA.SDCControls.BaseComponent
         /// </summary>
         protected bool UpdateListItem(UpdateType updateType, int symbolID)
         {
-            bool updated = false;
             SDCDrawBaseListItem obj = GetListItem(symbolID);
             if (obj == null)
             {
                 return false;
             }
-            updated = obj.Update(updateType, symbolID);
-
-            return updated;
+            return obj.Update(updateType, symbolID);
         }
 
         protected void DeleteElement(int symbolID)
