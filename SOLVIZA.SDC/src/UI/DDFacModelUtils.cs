@@ -169,13 +169,11 @@ namespace SOLVIZA.SDC.UI
             }
             else
             {
-                List<string> dirslist;
                 try
                 {
                     // Strips the parent path and one separator to leave the bare folder name, so
                     // path must not end with a separator.
-                    dirslist = (from i in Directory.GetDirectories(path) select i.Substring(path.Length + 1)).ToList();
-                    return dirslist;
+                    return (from i in Directory.GetDirectories(path) select i.Substring(path.Length + 1)).ToList();
                 }
                 catch (Exception ex)
                 {
