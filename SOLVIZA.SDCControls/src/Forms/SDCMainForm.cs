@@ -792,15 +792,15 @@ namespace SOLVIZA.SDCControls.Forms
                     MessageInfo msgInfo = new MessageInfo();
                     msgInfo.MessageID = messageID;
                     msgInfo.DDID = changedItem;
-                    methodMessageStack.Add(msgInfo);
+                    methodMessageQueue.Add(msgInfo);
                 }
                 else
                 {
-                    foreach (MessageInfo element in methodMessageStack)
+                    foreach (MessageInfo element in methodMessageQueue)
                     {
                         SendMessage(element.MessageID, element.DDID);
                     }
-                    methodMessageStack.Clear();
+                    methodMessageQueue.Clear();
 
                     SendMessage(messageID, changedItem);
                 }
@@ -809,9 +809,9 @@ namespace SOLVIZA.SDCControls.Forms
         }
 
         /// <summary>
-        /// Used first in, first out, despite the name.
+        /// Used first in, first out.
         /// </summary>
-        List<MessageInfo> methodMessageStack = new List<MessageInfo>();
+        List<MessageInfo> methodMessageQueue = new List<MessageInfo>();
 
         private void SendMessage(uint messageID, uint changedItem)
         {
