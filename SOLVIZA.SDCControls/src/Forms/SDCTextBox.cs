@@ -471,14 +471,14 @@ namespace SOLVIZA.SDCControls.Forms
             set
             {
                 base.Size=value;
-                float v = 12;
+                float fontSize = 12;
                 // Font size follows height: 55 or more gives 28, 45 or more gives 22, 35 or more
                 // gives 16, otherwise 12. A 50-pixel control gets size 22.
-                if (this.Height >= 55) v = 28;
-                else if (this.Height >= 45) v = 22;
-                else if (this.Height >= 35) v = 16;
+                if (this.Height >= 55) fontSize = 28;
+                else if (this.Height >= 45) fontSize = 22;
+                else if (this.Height >= 35) fontSize = 16;
 
-                this.Font = new Font("Bitstream Vera Sans Mono", v);//起始欲输入文字
+                this.Font = new Font("Bitstream Vera Sans Mono", fontSize);//起始欲输入文字
 
             }
         }
