@@ -1309,7 +1309,7 @@ namespace SOLVIZA.SDCControls.Forms
                         var dValue = Math.Round(numericBox.Value, decimalLimit);
                         // The "F" format pads to decimalLimit digits, so 3.1 with limit 2 gives
                         // "3.10".
-                        string dValue1 = dValue.ToString("F" + decimalLimit);
+                        string valueText = dValue.ToString("F" + decimalLimit);
                         if (style == SOLVIZA.Windows.Forms.TextStyle.Numeric)
                         {
                             if (SDCModule.SDCModule.SDCInstance.GetDeviceName().ToUpper().Contains("P628"))
@@ -1320,20 +1320,20 @@ namespace SOLVIZA.SDCControls.Forms
                                     // string, the integer written is the entered value times
                                     // 10000. For example, 1.5 gives "15000".
                                     dValue = Math.Round(numericBox.Value * 10000, decimalLimit);
-                                    dValue1 = Convert.ToString(dValue * 0.0001);
+                                    valueText = Convert.ToString(dValue * 0.0001);
                                 }
                             }
                             // In Numeric style the text is the rounded value cast to long, so the
                             // fraction is dropped. With decimalLimit 0, 41.6 rounds to 42 and the
                             // text is "42".
-                            dValue1 = ((long)dValue).ToString();
+                            valueText = ((long)dValue).ToString();
                         }
-                        XmasCE.IO.Log.LogHelper.WriteDebug(this.GetType(), "after Value: " + dValue1);
+                        XmasCE.IO.Log.LogHelper.WriteDebug(this.GetType(), "after Value: " + valueText);
                         // Pre- and post-edit actions run only online. Offline, only the set and
                         // restore happen.
                         if (SDCModule.SDCModule.SDCInstance.DeviceEditMode == DeviceEditMode.Online)
                             variableData.DoPreEditActions();
-                        int res = variableData.SetEditBoxValue(dValue1);
+                        int res = variableData.SetEditBoxValue(valueText);
 
                         if (res != 0)
                         {
@@ -1341,7 +1341,7 @@ namespace SOLVIZA.SDCControls.Forms
                         }
                         else
                         {
-                            obj.TailText = dValue1;
+                            obj.TailText = valueText;
                             varInfo.Value = obj.TailText;
                         }
 
@@ -1354,7 +1354,7 @@ namespace SOLVIZA.SDCControls.Forms
                             variableData.DoPostEditActions();
                         if (SDCModule.SDCModule.SDCInstance.IsVariablesChanged())
                         {
-                            XmasCE.IO.Log.LogHelper.WriteDebug(this.GetType(), "VariablesChanged, new " + dValue1 + ", oldValue:" + showValue);
+                            XmasCE.IO.Log.LogHelper.WriteDebug(this.GetType(), "VariablesChanged, new " + valueText + ", oldValue:" + showValue);
                         }
                         return true;
                     }
