@@ -95,11 +95,11 @@ namespace SOLVIZA.SDCControls.Forms
             // When the warning is declined, nothing is written and the pick is reverted.
             if (LoopWarningConfirm())
             {
-                int seldel = comboBox.GetRadioItemsValue();
+                int selectedValue = comboBox.GetRadioItemsValue();
                 // A value of -1 means no choice is selected, so the form closes without writing.
-                if (seldel != -1)
+                if (selectedValue != -1)
                 {                    
-                    int retval = mainVariable.SetComboBoxValue((uint)seldel);
+                    int retval = mainVariable.SetComboBoxValue((uint)selectedValue);
                     // After a failed write the user is told and the form stays open showing the
                     // stored value.
                     if(retval!=(int)RETURNCODE.SUCCESS)
