@@ -194,19 +194,19 @@ namespace SOLVIZA.SDCControls.Forms
                 // The notes fit in one row.
                 g.DrawString(obj.notes, fontName, gray68BufferBrash, new RectangleF(itemRect.Left + 5, itemRect.Top + itemH * 3 + gap * 3, itemRect.Width - 10, itemH));
             }
-            int temp = (int)Native.DrawTextFormatFlags.DT_WORDBREAK;
-            temp = temp  | (int)Native.DrawTextFormatFlags.DT_VCENTER;
-            Native.DrawText(g, obj.name, font24,Color.White, nameRect, temp);
+            int textFormat = (int)Native.DrawTextFormatFlags.DT_WORDBREAK;
+            textFormat = textFormat  | (int)Native.DrawTextFormatFlags.DT_VCENTER;
+            Native.DrawText(g, obj.name, font24,Color.White, nameRect, textFormat);
             Native.DrawText(g, SDCUploadVarMenuSupport.GeDDInfoDisplayString(obj.ddInfo), font24, Color.Gray, 
-                new Rectangle(itemRect.Left + 5, itemRect.Top + (itemH + gap) * 2, itemRect.Width - 60, itemH), temp);
+                new Rectangle(itemRect.Left + 5, itemRect.Top + (itemH + gap) * 2, itemRect.Width - 60, itemH), textFormat);
             Native.DrawText(g, obj.time, font24, Color.Gray, 
-                new Rectangle(itemRect.Left + 5, itemRect.Top + itemH + gap, itemRect.Width - 60, itemH), temp);
+                new Rectangle(itemRect.Left + 5, itemRect.Top + itemH + gap, itemRect.Width - 60, itemH), textFormat);
             
             // The type is right-aligned in a 100 px box near the right edge. The box is shifted 50
             // px further right unless the style is GAP_FLAT.
-            int temptype = (int)(Native.DrawTextFormatFlags.DT_VCENTER | Native.DrawTextFormatFlags.DT_RIGHT);
+            int typeFormat = (int)(Native.DrawTextFormatFlags.DT_VCENTER | Native.DrawTextFormatFlags.DT_RIGHT);
             Native.DrawText(g, obj.type, font24, Color.Blue,
-               new Rectangle(itemRect.Right - 150 + (this.pageGrid.ItemStyle == ListItemStyle.GAP_FLAT? 0 : 50), itemRect.Top, 100, itemH), temptype);
+               new Rectangle(itemRect.Right - 150 + (this.pageGrid.ItemStyle == ListItemStyle.GAP_FLAT? 0 : 50), itemRect.Top, 100, itemH), typeFormat);
 
             font24Underline.Dispose();
             gray68BufferBrash.Dispose();
