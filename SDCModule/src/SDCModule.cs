@@ -899,8 +899,8 @@ namespace SDCModule
         /// <summary>
         /// 定时器回调处理
         /// </summary>
-        /// <param name="sth">sth.</param>
-        private void TimeCallBackHandler(object sth)
+        /// <param name="state">The timer's state, unused.</param>
+        private void TimeCallBackHandler(object state)
         {
             timeCount++;
             // Fires only while a read is in progress (flag 1). The timer is stopped and the

@@ -166,7 +166,7 @@ namespace SOLVIZA.SDC.UI
             timer = new System.Threading.Timer(TimeCallBackHandler, null, -1, 1000);
         }
 
-        private void TimeCallBackHandler(object sth)
+        private void TimeCallBackHandler(object state)
         {
             timeCount++;
         }

@@ -55,7 +55,7 @@ namespace SOLVIZA.SDCControls.DrawLayoutListItem
         /// Runs on a thread-pool thread. Its only effect is on timeCount, which the wait loop in
         /// the tap handler reads.
         /// </summary>
-        private void TimeCallBackHandler(object sth)
+        private void TimeCallBackHandler(object state)
         {
             timeCount++;
         }

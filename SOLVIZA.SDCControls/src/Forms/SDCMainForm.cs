@@ -682,7 +682,7 @@ namespace SOLVIZA.SDCControls.Forms
 
         #region Auto-Development Bootup -> SDC Main Form -> Device Functions
         bool varChange = false;
-        private void TimeCallBackHandler(object sth)
+        private void TimeCallBackHandler(object state)
         {
             timeCount++;
         }
