@@ -469,9 +469,9 @@ namespace SOLVIZA.SDCControls.Forms {
         /// It is then resized to fit the wrapped text.
         /// </summary>
         protected void SetUpInformationBoxRect(ref string text) {
-            using (System.Drawing.Graphics myGraphics1 = this.CreateGraphics()) {
+            using (System.Drawing.Graphics graphics = this.CreateGraphics()) {
                 this.informationBox.Size = new Size(this.ucPanel1.Width, 55);
-                text = this.GetMultiText(myGraphics1, text, this.informationBox.Font, this.informationBox.ClientRectangle.Width);
+                text = this.GetMultiText(graphics, text, this.informationBox.Font, this.informationBox.ClientRectangle.Width);
             }
             this.informationBox.Size = Native.MeasureString(this.informationBox.Handle, text, this.informationBox.ClientRectangle, this.informationBox.Font);
         }
