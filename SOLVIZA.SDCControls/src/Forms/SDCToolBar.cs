@@ -31,7 +31,7 @@ namespace SOLVIZA.SDCControls.Forms
         static int timeCount = 0;
         static byte Count = 0;
         static object timelock=new object();
-        System.Windows.Forms.Timer timer1=null;
+        System.Windows.Forms.Timer flashTimer=null;
         private System.ComponentModel.IContainer components = null;
 
 
@@ -41,11 +41,11 @@ namespace SOLVIZA.SDCControls.Forms
         /// </summary>
         public void DisposeTimer()
         {
-            if (timer1 != null)
+            if (flashTimer != null)
             {
-                timer1.Enabled = false;
-                timer1.Dispose();
-                timer1 = null;
+                flashTimer.Enabled = false;
+                flashTimer.Dispose();
+                flashTimer = null;
                 if (Count>0)
                 Count--;
             }
@@ -101,9 +101,9 @@ namespace SOLVIZA.SDCControls.Forms
                 });
                 
             }
-            catch (Exception m)
+            catch (Exception ex)
             {
-                LogHelper.WriteDebug(typeof(SDCToolBar), "TimeCallBackHandler error: " + m.Message);
+                LogHelper.WriteDebug(typeof(SDCToolBar), "TimeCallBackHandler error: " + ex.Message);
             }
         }
 
@@ -114,10 +114,10 @@ namespace SOLVIZA.SDCControls.Forms
             this.Size = new Size(480, 60);
             // Raises the shared flash limit by MaxTimeCount for this instance.
             Count++;
-            this.timer1 = new System.Windows.Forms.Timer();
-            timer1.Interval = 1000;
-            timer1.Tick += TimerEventHandler;//有参数
-            timer1.Enabled = true;
+            this.flashTimer = new System.Windows.Forms.Timer();
+            flashTimer.Interval = 1000;
+            flashTimer.Tick += TimerEventHandler;//有参数
+            flashTimer.Enabled = true;
             // A toolbar created while a flash is under way (timeCount 1–19) joins it.
             if ((timeCount > 0) && (timeCount < 20)) {
                 startCountFlag = true;
