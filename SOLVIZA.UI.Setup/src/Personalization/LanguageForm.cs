@@ -26,8 +26,8 @@ namespace SOLVIZA.UI.Setup.Personalization
         {
             this.InitializeComponent();
             this.titleBar.Title = StringsManager.GetString("Language");
-            int num = 10;
-            int num2 = 5;
+            int topMargin = 10;
+            int rowGap = 5;
             int x = 0;
             base.SuspendLayout();
             ucFlipTabControl control = new ucFlipTabControl();
@@ -37,12 +37,12 @@ namespace SOLVIZA.UI.Setup.Personalization
             // The flip tab control covers the same area and is used instead of this panel.
             this.pnl.Visible = false;
             ucFlipTabPage page = null;
-            int num4 = 0;
+            int pageCount = 0;
             // SOLVIZAHost.Language is a comma-separated list of language names. Entries that fail
             // to load or load empty are skipped and not counted, so they leave no gap in the
             // layout.
             string[] strArray = SOLVIZAHost.Language.Split(new char[] { ',' });
-            int num5 = 0;
+            int languageCount = 0;
             for (int i = 0; i < strArray.Length; i++)
             {
                 StringResource input = StringResource.Empty;
@@ -53,18 +53,18 @@ namespace SOLVIZA.UI.Setup.Personalization
                     {
                         continue;
                     }
-                    num5++;
+                    languageCount++;
                 }
                 catch
                 {
                     continue;
                 }
                 // Eight languages per page, so a new page starts at the 1st, 9th, 17th and so on.
-                if ((num5 - 1) % 8 == 0)
+                if ((languageCount - 1) % 8 == 0)
                 {
                     page = new ucFlipTabPage();
                     page.Parent = control;
-                    num4++;
+                    pageCount++;
                 }
                 ucRadioButton button = new ucRadioButton
                 {
@@ -82,7 +82,7 @@ namespace SOLVIZA.UI.Setup.Personalization
                 }
                 // Row within the page, times 75 px (70 high plus a 5 px gap), plus a 10 px top
                 // margin. For example, the 10th language is row 1 on page 2, at y 85.
-                button.Location = new Point(x, ((num5 - 1 - ((num4 - 1) * 8)) * (button.Height + num2)) + num);
+                button.Location = new Point(x, ((languageCount - 1 - ((pageCount - 1) * 8)) * (button.Height + rowGap)) + topMargin);
                 // Tag keeps the raw name from the list. It is compared case-insensitively with the
                 // current language, both here and on tap.
                 button.Tag = strArray[i];
