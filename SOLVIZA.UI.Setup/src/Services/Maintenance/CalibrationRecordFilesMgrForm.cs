@@ -109,9 +109,9 @@ namespace SOLVIZA.UI.Setup.Services.Maintenance
                 box.Value = (double)(this._pageList.CurrentPageIndex + 1);
                 if (box.ShowDialog() == DialogResult.OK)
                 {
-                    int num = (int)box.Value;
-                    this.Indicator.SelectedPageIndex = num - 1;
-                    this._pageList.SetCurrentPage(num - 1);
+                    int pageNumber = (int)box.Value;
+                    this.Indicator.SelectedPageIndex = pageNumber - 1;
+                    this._pageList.SetCurrentPage(pageNumber - 1);
                 }
             }
         }
@@ -124,8 +124,8 @@ namespace SOLVIZA.UI.Setup.Services.Maintenance
             this._fileInfos.Clear();
             if (Directory.Exists(this.recordPath))
             {
-                DirectoryInfo info1 = new DirectoryInfo(this.recordPath);
-                this._fileInfos = (from x in info1.GetFiles().ToList<FileInfo>()
+                DirectoryInfo recordFolder = new DirectoryInfo(this.recordPath);
+                this._fileInfos = (from x in recordFolder.GetFiles().ToList<FileInfo>()
                                    orderby x.CreationTime descending
                                    select x).ToList<FileInfo>();
             }
@@ -196,11 +196,11 @@ namespace SOLVIZA.UI.Setup.Services.Maintenance
         {
             // The name fills the upper half of the item and the time the lower half. Both start 70
             // px in, past the folder icon drawn at +10.
-            int num = itemRect.Height / 2;
+            int halfHeight = itemRect.Height / 2;
             Font font = new Font("Arial", 16f, FontStyle.Regular);
             Font font2 = new Font("Arial", 14f, FontStyle.Regular);
             Brush defaultBrush = new SolidBrush(Color.White);
-            Brush brush3 = new SolidBrush(Color.White);
+            Brush timeBrush = new SolidBrush(Color.White);
 
             Image folderSmall = ImagesManager.General.FolderSmall;
             if (folderSmall != null)
@@ -208,15 +208,15 @@ namespace SOLVIZA.UI.Setup.Services.Maintenance
                 SOLVIZA.Windows.Forms.GraphicsHelper.DrawImageWithDefaultColorKey(g, folderSmall, new Rectangle(itemRect.Left + 10, itemRect.Top + 10, folderSmall.Width, folderSmall.Height), Alignment.MiddleLeft);
 
             }
-            this.GetItemInfo(obj.Name, out string name, out string str2);
-            g.DrawString(name, font, defaultBrush, new Rectangle(itemRect.Left + 70, itemRect.Top, itemRect.Width - 70, num), ucGenericPageList<string, string>.MiddleLeftFormat);
-            g.DrawString(XmasCE.Application.Core.DateTimeEx.ToDateTimeString(DateTime.Parse(str2), " "), textFont, brush3, new Rectangle(itemRect.Left + 70, itemRect.Top + num, itemRect.Width - 70, num), ucGenericPageList<string, string>.MiddleLeftFormat);
+            this.GetItemInfo(obj.Name, out string name, out string time);
+            g.DrawString(name, font, defaultBrush, new Rectangle(itemRect.Left + 70, itemRect.Top, itemRect.Width - 70, halfHeight), ucGenericPageList<string, string>.MiddleLeftFormat);
+            g.DrawString(XmasCE.Application.Core.DateTimeEx.ToDateTimeString(DateTime.Parse(time), " "), textFont, timeBrush, new Rectangle(itemRect.Left + 70, itemRect.Top + halfHeight, itemRect.Width - 70, halfHeight), ucGenericPageList<string, string>.MiddleLeftFormat);
             // These are created on every draw, so they are disposed here to avoid piling up per
             // item.
             font.Dispose();
             font2.Dispose();
             defaultBrush.Dispose();
-            brush3.Dispose();
+            timeBrush.Dispose();
         }
 
         /// <summary>
@@ -225,12 +225,12 @@ namespace SOLVIZA.UI.Setup.Services.Maintenance
         /// example, "03ABC0812_30_45" gives name "ABC" and time "12:30:45". A name not in this
         /// layout makes int.Parse or Substring throw.
         /// </summary>
-        private void GetItemInfo(string str, out string name, out string time)
+        private void GetItemInfo(string fileName, out string name, out string time)
         {
-            int startIndex = int.Parse(str.Substring(0, 2));
-            name = str.Substring(2, startIndex);
-            int num2 = int.Parse(str.Substring(startIndex + 2, 2));
-            time = str.Substring(startIndex + 4, num2).Replace('_', ':');
+            int nameLength = int.Parse(fileName.Substring(0, 2));
+            name = fileName.Substring(2, nameLength);
+            int timeLength = int.Parse(fileName.Substring(nameLength + 2, 2));
+            time = fileName.Substring(nameLength + 4, timeLength).Replace('_', ':');
         }
 
         /// <summary>
