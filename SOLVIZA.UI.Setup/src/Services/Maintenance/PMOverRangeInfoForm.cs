@@ -89,10 +89,10 @@ namespace SOLVIZA.UI.Setup.Services.Maintenance
                 nbox.Value = _pageList.CurrentPageIndex + 1;
                 if (nbox.ShowDialog() == DialogResult.OK)
                 {
-                    int num = (int)nbox.Value;
+                    int pageNumber = (int)nbox.Value;
                     // The indicator and the grid are each moved to the chosen zero-based page.
-                    Indicator.SelectedPageIndex = num - 1;
-                    _pageList.SetCurrentPage(num - 1);
+                    Indicator.SelectedPageIndex = pageNumber - 1;
+                    _pageList.SetCurrentPage(pageNumber - 1);
                 }
             }
         }
@@ -149,12 +149,12 @@ namespace SOLVIZA.UI.Setup.Services.Maintenance
             brush.Dispose();
         }
 
-        private void GetItemInfo(string str, out string name, out string time)
+        private void GetItemInfo(string fileName, out string name, out string time)
         {
-            Int32 ss = Int32.Parse(str.Substring(0, 2));
-            name = str.Substring(2, ss);
-            Int32 tt = Int32.Parse(str.Substring(ss + 2, 2));
-            time = str.Substring(ss + 4, tt).Replace('_', ':');
+            Int32 nameLength = Int32.Parse(fileName.Substring(0, 2));
+            name = fileName.Substring(2, nameLength);
+            Int32 timeLength = Int32.Parse(fileName.Substring(nameLength + 2, 2));
+            time = fileName.Substring(nameLength + 4, timeLength).Replace('_', ':');
         }
         //分页算法
         private List<OverPItem> pnlList_GetListPageData(Int32 pageIndex)
