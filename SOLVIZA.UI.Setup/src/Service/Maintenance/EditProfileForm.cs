@@ -282,29 +282,29 @@ namespace SOLVIZA.UI.Setup.Service.Maintenance
        [ObsoleteAttribute]
         private List<string> GetShortText(string text, string separator1, string separator2)
         {
-            int num = 0;
-            string str = string.Empty;
+            int pieceLength = 0;
+            string line = string.Empty;
             List<string> shortTextList = new List<string>();
-            while (str.Length + num <= this.charsPerLine)
+            while (line.Length + pieceLength <= this.charsPerLine)
             {
-                str = str + text.Substring(0, num);
-                text = text.Substring(num, text.Length - num);
-                num = text.IndexOf(separator1);
-                if (num == -1)
+                line = line + text.Substring(0, pieceLength);
+                text = text.Substring(pieceLength, text.Length - pieceLength);
+                pieceLength = text.IndexOf(separator1);
+                if (pieceLength == -1)
                 {
-                    if (str.Length + text.Length <= this.charsPerLine)
+                    if (line.Length + text.Length <= this.charsPerLine)
                     {
-                        shortTextList.Add(str + text);
+                        shortTextList.Add(line + text);
                         return shortTextList;
                     }
-                    shortTextList.Add(str);
+                    shortTextList.Add(line);
                     shortTextList.AddRange(this.GetShortText(text, separator2, separator1));
                     return shortTextList;
                 }
-                num++;
+                pieceLength++;
             }
-            shortTextList.Add(str);
-            if (num > this.charsPerLine)
+            shortTextList.Add(line);
+            if (pieceLength > this.charsPerLine)
             {
                 shortTextList.AddRange(this.GetShortText(text, separator2, separator1));
                 return shortTextList;
@@ -359,7 +359,7 @@ namespace SOLVIZA.UI.Setup.Service.Maintenance
         {
             currentPath = path;
             this.fileSystemInfoList.Clear();
-            DirectoryInfo info2;
+            DirectoryInfo directory;
             // At the UserData root, only the configured folders are listed again, not everything
             // in it.
             if (new DirectoryInfo(currentPath).FullName.Equals(new DirectoryInfo(FilePath.UserData).FullName))
@@ -372,8 +372,8 @@ namespace SOLVIZA.UI.Setup.Service.Maintenance
             }
             else
             {
-                info2 = new DirectoryInfo(path);
-                foreach (FileSystemInfo info in info2.GetFileSystemInfos())
+                directory = new DirectoryInfo(path);
+                foreach (FileSystemInfo info in directory.GetFileSystemInfos())
                 {
                     if (info is DirectoryInfo)
                     {
