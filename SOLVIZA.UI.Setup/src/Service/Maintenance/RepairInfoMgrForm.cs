@@ -126,20 +126,20 @@ namespace SOLVIZA.UI.Setup.Service.Maintenance
         {
             int recHeight = itemRect.Height / 3;
             Font font = new Font("Arial", 14, FontStyle.Regular);
-            Brush brush1 = new SolidBrush(Color.Green);
-            Brush brush2 = new SolidBrush(ThemesManager.Theme.MenuActiveBackClr);
-            Brush brush3 = new SolidBrush(ThemesManager.Theme.TitleBarForeClr);
+            Brush briefBrush = new SolidBrush(Color.Green);
+            Brush operatorBrush = new SolidBrush(ThemesManager.Theme.MenuActiveBackClr);
+            Brush dateBrush = new SolidBrush(ThemesManager.Theme.TitleBarForeClr);
            
-            g.DrawString(obj.BriefInfo, font, brush1, new Rectangle(itemRect.Left + 4, itemRect.Top, itemRect.Width, recHeight), ucGenericPageList<string, string>.MiddleLeftFormat);
-            g.DrawString(obj.Operator, font, brush2, new Rectangle(itemRect.Left, itemRect.Top + recHeight, itemRect.Width, recHeight), ucGenericPageList<string, string>.MiddleRightFormat);
-            g.DrawString(obj.RepairDate.ToString("yyyy" + DateTimeEx.DateSeparator + "MM" + DateTimeEx.DateSeparator + "dd"), textFont, brush3, new Rectangle(itemRect.Left, itemRect.Top + recHeight * 2, itemRect.Width, recHeight), ucGenericPageList<string, string>.MiddleRightFormat);
+            g.DrawString(obj.BriefInfo, font, briefBrush, new Rectangle(itemRect.Left + 4, itemRect.Top, itemRect.Width, recHeight), ucGenericPageList<string, string>.MiddleLeftFormat);
+            g.DrawString(obj.Operator, font, operatorBrush, new Rectangle(itemRect.Left, itemRect.Top + recHeight, itemRect.Width, recHeight), ucGenericPageList<string, string>.MiddleRightFormat);
+            g.DrawString(obj.RepairDate.ToString("yyyy" + DateTimeEx.DateSeparator + "MM" + DateTimeEx.DateSeparator + "dd"), textFont, dateBrush, new Rectangle(itemRect.Left, itemRect.Top + recHeight * 2, itemRect.Width, recHeight), ucGenericPageList<string, string>.MiddleRightFormat);
           
             // The font and brushes are created on every draw call, so they are disposed here to
             // avoid leaking GDI handles.
             font.Dispose();
-            brush1.Dispose();
-            brush2.Dispose();
-            brush3.Dispose();
+            briefBrush.Dispose();
+            operatorBrush.Dispose();
+            dateBrush.Dispose();
         }
 
         #region Form event handlers
@@ -171,8 +171,8 @@ namespace SOLVIZA.UI.Setup.Service.Maintenance
             {
                 // Number of items actually on this page: a full page, or the remainder on the last
                 // one.
-                int count1 = Math.Min(_allRepairInfos.Count - currentPage * _pnlList.ItemsPerPage, _pnlList.ItemsPerPage);
-                if (_pnlList.GetCurrentPageSelectedCount(_pnlList.CurrentPageIndex) < count1)
+                int itemsOnPage = Math.Min(_allRepairInfos.Count - currentPage * _pnlList.ItemsPerPage, _pnlList.ItemsPerPage);
+                if (_pnlList.GetCurrentPageSelectedCount(_pnlList.CurrentPageIndex) < itemsOnPage)
                 {
                     _selectedAll = false;
                     btnLeft.Image = ImagesManager.File.SelectAll;
