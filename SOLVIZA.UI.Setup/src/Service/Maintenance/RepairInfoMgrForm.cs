@@ -153,9 +153,7 @@ namespace SOLVIZA.UI.Setup.Service.Maintenance
         {
             int m = pageIndex * _pnlList.ItemsPerPage;
             int n = _allRepairInfos.Count - m;
-            List<RepairInfo> currentPagedata = _allRepairInfos.GetRange(m, n < _pnlList.ItemsPerPage ? n : _pnlList.ItemsPerPage);
-
-            return currentPagedata;
+            return _allRepairInfos.GetRange(m, n < _pnlList.ItemsPerPage ? n : _pnlList.ItemsPerPage);
 
         }
 
