@@ -217,9 +217,9 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI
         {
             // Example with 8 items per page and 19 devices: page 1 starts at 8 and gets 8 items;
             // page 2 starts at 16 and gets the remaining 3.
-            int count1 = pageIndex * this.pageList.ItemsPerPage;
-            int count2 = list.Count - count1;
-            return list.GetRange(pageIndex * this.pageList.ItemsPerPage, count2 > this.pageList.ItemsPerPage ? this.pageList.ItemsPerPage : count2 < 0 ? 0 : count2);
+            int startIndex = pageIndex * this.pageList.ItemsPerPage;
+            int remaining = list.Count - startIndex;
+            return list.GetRange(pageIndex * this.pageList.ItemsPerPage, remaining > this.pageList.ItemsPerPage ? this.pageList.ItemsPerPage : remaining < 0 ? 0 : remaining);
         }
 
         private void PageList_OnDrawItem(Graphics g, FieldbusSetDevice obj, System.Drawing.Rectangle itemRect, Font textFont, Brush textBrush)
