@@ -442,7 +442,7 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI
                 }
 
                 string value = null;
-                string value1 = null;
+                string unitValue = null;
                 string values = null;
 
                 // Process values always bypass the parameter buffer (readBufferFlag false), so
@@ -475,7 +475,7 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI
 
                 if (!string.IsNullOrEmpty(value))
                 {
-                    paramCommResult = FieldbusIpcApi.GetParamUnit(fieldbusType, FieldbusService.Entity.CurrentConnectDeviceAddr, info.Name, ref value1);
+                    paramCommResult = FieldbusIpcApi.GetParamUnit(fieldbusType, FieldbusService.Entity.CurrentConnectDeviceAddr, info.Name, ref unitValue);
                     if (paramCommResult != 0)
                     {
                         info.Unit = string.Empty;
@@ -492,9 +492,9 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI
                     List<string> unit = new List<string>();
 
                     value2List = new List<string>(value.Split(','));
-                    if (!string.IsNullOrEmpty(value1))
+                    if (!string.IsNullOrEmpty(unitValue))
                     {
-                        unit = new List<string>(value1.Split(','));
+                        unit = new List<string>(unitValue.Split(','));
                     }
 
                     byte result = FieldbusService.Entity.Decimals;       //Select the Decimals setting in App.config
@@ -511,7 +511,7 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI
                         // status comes from GetValueStatus(128).
                         info.Tag = FieldbusService.ParamRound(value2List[0], result);
 
-                        if (!string.IsNullOrEmpty(value1))
+                        if (!string.IsNullOrEmpty(unitValue))
                         {
                             string name = unit[0].Trim();
 
@@ -1176,16 +1176,16 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI
 
         private void InitPageAsyncCalls(int currentPageIndex)
         {
-            // For page index 1, with 8 items per page and 11 items, index is 8 and num is 3, so
+            // For page index 1, with 8 items per page and 11 items, index is 8 and itemCount is 3, so
             // items 8 to 10 are queued.
             int index = currentPageIndex * pageList.ItemsPerPage;
 
-            int num = list.Count - index;
+            int itemCount = list.Count - index;
 
-            if (num >= pageList.ItemsPerPage) num = pageList.ItemsPerPage;
-            else if (num <= 0) num = 0;
+            if (itemCount >= pageList.ItemsPerPage) itemCount = pageList.ItemsPerPage;
+            else if (itemCount <= 0) itemCount = 0;
 
-            for (int k = 0; k < num; k++)
+            for (int k = 0; k < itemCount; k++)
             {
                 FieldbusSetupItemInfo info = list[index + k];
                 if (info != null && info.Name != null)
@@ -1368,11 +1368,11 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI
         {
             int index = pageIndex * pageList.ItemsPerPage;
 
-            int num = list.Count - index;
+            int remaining = list.Count - index;
 
             // For 11 items, 8 per page, page index 1 gives GetRange(8, 3), so the last page
             // returns fewer rows.
-            return list.GetRange(pageIndex * pageList.ItemsPerPage, (num <= pageList.ItemsPerPage) ? ((num >= 0) ? num : 0) : pageList.ItemsPerPage);
+            return list.GetRange(pageIndex * pageList.ItemsPerPage, (remaining <= pageList.ItemsPerPage) ? ((remaining >= 0) ? remaining : 0) : pageList.ItemsPerPage);
         }
 
         private void PageList_OnDrawItem(Graphics g, FieldbusSetupItemInfo obj, Rectangle itemRect, Font textFont, Brush textBrush)
@@ -1457,9 +1457,9 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI
 
                 if (numbericBox.ShowDialog() == DialogResult.OK)
                 {
-                    int num = (int)numbericBox.Value;
-                    Indicator.SelectedPageIndex = num - 1;
-                    pageList.SetCurrentPage(num - 1);
+                    int pageNumber = (int)numbericBox.Value;
+                    Indicator.SelectedPageIndex = pageNumber - 1;
+                    pageList.SetCurrentPage(pageNumber - 1);
                 }
             }
         }
