@@ -498,13 +498,13 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI
                     if (rtn == (short)PROC_RESULTS.HCIDLIB_DDL_PARTIAL_DATA)
                     {
                         GlobalPopupManager.CloseSplashingPopup(_FieldbusConnectingPopupID);
-                        DialogResult result1 = GlobalPopupManager.ShowMessagePopup(StringsManager.GetString("SDC_DD_Generic_Enable_Notice"),
+                        DialogResult genericDDAnswer = GlobalPopupManager.ShowMessagePopup(StringsManager.GetString("SDC_DD_Generic_Enable_Notice"),
                                FieldbusService.ShowMessagePopupTitle,
                                MessageBoxButtons.OKCancel,
                                MessageBoxIcon.Question);
                         // Any answer other than Cancel accepts the generic DD, including closing
                         // the popup some other way.
-                        if (result1 != DialogResult.Cancel)
+                        if (genericDDAnswer != DialogResult.Cancel)
                         {
                             FieldbusService.LoadDefaultDDFlag = true;
                             GlobalPopupManager.ShowSplashingPopup(_FieldbusConnectingPopupID,
