@@ -138,13 +138,13 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI
                             break;
                         }
                     }
-                    foreach (EnumParam ep2 in checkedItem)
+                    foreach (EnumParam checkedParam in checkedItem)
                     {
                         foreach (EnumParam ep in curParam.enumItem)
                         {
                             // Checked items are matched to enum items by label and the first match
                             // is used; each checked item contributes at most once.
-                            if (ep.strLabel == ep2.strLabel)
+                            if (ep.strLabel == checkedParam.strLabel)
                             {
                                 if (type == 1)
                                 {
