@@ -554,10 +554,10 @@ namespace SOLVIZA.UI.Setup
             // previous buttons move these handlers from row to row.
             cell.OnTableCellClick += new EventHandler(targetCell_OnTableCellClick);
             cell.Image = ImagesManager.General.EditSmall;
-            TableCell cell2 = tbProcess[currentCalIndex][2];
-            tbProcess.SetCellText(cell2, cell2.Text, cell2.Font, ThemesManager.Theme.HighlightTextClr, TableCell.ActiveBackColor, true);
-            cell2.OnTableCellClick += new EventHandler(measureCell_OnTableCellClick);
-            cell2.Image = ImagesManager.General.EditSmall;
+            TableCell measureCell = tbProcess[currentCalIndex][2];
+            tbProcess.SetCellText(measureCell, measureCell.Text, measureCell.Font, ThemesManager.Theme.HighlightTextClr, TableCell.ActiveBackColor, true);
+            measureCell.OnTableCellClick += new EventHandler(measureCell_OnTableCellClick);
+            measureCell.Image = ImagesManager.General.EditSmall;
         }
 
         private void measureCell_OnTableCellClick(object sender, EventArgs e)
@@ -781,19 +781,19 @@ namespace SOLVIZA.UI.Setup
                     // Round to the display precision before comparing, so the colour matches the
                     // number shown.
                     EMValue = (float)Math.Round(electricity.CurrentChannel.SensorRawVar.Value, decimals);
-                    string str = string.Empty;
+                    string valueText = string.Empty;
                     // NaN or infinite readings show the "----" placeholder but are still coloured
                     // as exceeding by IsExceed.
                     if (double.IsNaN(EMValue) || double.IsInfinity(EMValue))
                     {
-                        str = nanStr;
+                        valueText = nanStr;
                     }
                     else
                     {
-                        str = TextConverter.Format(EMValue, decimals);
+                        valueText = TextConverter.Format(EMValue, decimals);
                     }
                     bool isExecced = IsExceed(EMValue, newCalData.CalibrationPoints[currentCalIndex]);
-                    tbProcess.SetCellText(cell, str, isExecced ? ThemesManager.Theme.AlarmTextClr : TableCell.ActiveForeColor);
+                    tbProcess.SetCellText(cell, valueText, isExecced ? ThemesManager.Theme.AlarmTextClr : TableCell.ActiveForeColor);
                 }
             });
         }
@@ -1144,11 +1144,11 @@ namespace SOLVIZA.UI.Setup
         {
             // The date is stamped at save time, not when calibration started.
             newCalData.CalibrationDate = DateTime.Now;
-            bool flag = false;
+            bool saved = false;
             if (ModuleType == ModuleType.ElectricM)
             {
-                flag = ElectricityM.Commands.SetCalibrationData(Role, newCalData);
-                if (flag)
+                saved = ElectricityM.Commands.SetCalibrationData(Role, newCalData);
+                if (saved)
                 {
                     // After the measure module accepts the data, it is zeroed before the local
                     // record is written.
@@ -1158,12 +1158,12 @@ namespace SOLVIZA.UI.Setup
             }
             else if (ModuleType == ModuleType.ElectricS)
             {
-                flag = ElectricityS.Commands.SetCalibrationData(Role, newCalData);
-                if (flag)
+                saved = ElectricityS.Commands.SetCalibrationData(Role, newCalData);
+                if (saved)
                     CalibrationRecordManager.SaveElectricSCaliRecord(Role, CaliItemInfo, newCalData);
             }
 
-            if (flag)
+            if (saved)
             {
                 // Unsubscribe before closing so the module entity no longer calls into this form.
                 ElectricityM.Entity.OnChannelProcessValueChanged -= new OnChannelProcessValueChangedEventHandler(EM_Entity_OnChannelProcessValueChanged);
