@@ -216,7 +216,7 @@ namespace SOLVIZA.UI.Setup.Calibration
                             // 0. Every step that changes the output below follows this same split.
                             for (int i = 0; i < 3; i++)
                             {
-                                TableCell table = tbProcess[currentCalIndex][i] as TableCell;
+                                TableCell table = tbProcess[currentCalIndex][i];
                                 tbProcess.SetCellText(table, table.Text, table.Font,
                                 TableCell.ActiveForeColor, TableCell.ActiveBackColor);
                             }
@@ -428,17 +428,17 @@ namespace SOLVIZA.UI.Setup.Calibration
 
             // Only the active row gets highlight colours, edit icons and tap handlers. Other rows
             // can't be edited.
-            TableCell table = tbProcess[currentCalIndex][0] as TableCell;
+            TableCell table = tbProcess[currentCalIndex][0];
             tbProcess.SetCellText(table, table.Text, table.Font,
                 TableCell.ActiveForeColor, TableCell.ActiveBackColor);
 
-            table = tbProcess[currentCalIndex][1] as TableCell;
+            table = tbProcess[currentCalIndex][1];
             tbProcess.SetCellText(table, table.Text, table.Font,
                 TableCell.ActiveForeColor, TableCell.ActiveBackColor);
             table.OnTableCellClick += new EventHandler(targetCell_OnTableCellClick);
             table.Image = ImagesManager.General.EditSmall;
 
-            table = tbProcess[currentCalIndex][2] as TableCell;
+            table = tbProcess[currentCalIndex][2];
             tbProcess.SetCellText(table, table.Text, table.Font,
                 ThemesManager.Theme.HighlightTextClr, TableCell.ActiveBackColor);
             table.OnTableCellClick += new EventHandler(measureCell_OnTableCellClick);
@@ -461,7 +461,7 @@ namespace SOLVIZA.UI.Setup.Calibration
             }
             for (int i = 0; i < pointsCount; i++)
             {
-                TableCell table = tbProcess[i][1] as TableCell;
+                TableCell table = tbProcess[i][1];
                 // Removing before adding keeps one subscription per cell when the table is rebuilt
                 // for the same cells.
                 table.OnTableCellClick -= TargetCellTappedHandler;
@@ -476,7 +476,7 @@ namespace SOLVIZA.UI.Setup.Calibration
         {
             for (int i = 0; i < tbProcess.Rows.Count; i++)
             {
-                TableCell table = tbProcess[i][1] as TableCell;
+                TableCell table = tbProcess[i][1];
                 table.OnTableCellClick -= TargetCellTappedHandler;
             }
         }
@@ -647,11 +647,11 @@ namespace SOLVIZA.UI.Setup.Calibration
                 else
                 {
                     TableCell table = null;
-                    table = tbProcess[currentCalIndex][0] as TableCell;
+                    table = tbProcess[currentCalIndex][0];
                     tbProcess.SetCellText(table, table.Text, table.Font,
                         TableCell.DefaultForeColor, TableCell.DefaultBackColor);
 
-                    table = tbProcess[currentCalIndex][1] as TableCell;
+                    table = tbProcess[currentCalIndex][1];
                     // The handlers are removed so that only the active row opens the editors. The
                     // next lines add them to the row being activated.
                     table.OnTableCellClick -= new EventHandler(targetCell_OnTableCellClick);
@@ -659,7 +659,7 @@ namespace SOLVIZA.UI.Setup.Calibration
                     tbProcess.SetCellText(table, table.Text, table.Font,
                         TableCell.DefaultForeColor, TableCell.DefaultBackColor);
 
-                    table = tbProcess[currentCalIndex][2] as TableCell;
+                    table = tbProcess[currentCalIndex][2];
                     table.OnTableCellClick -= new EventHandler(measureCell_OnTableCellClick);
                     table.Image = null;
                     tbProcess.SetCellText(table, table.Text, table.Font,
@@ -668,16 +668,16 @@ namespace SOLVIZA.UI.Setup.Calibration
 
                 currentCalIndex--;
 
-                TableCell cellTarget = tbProcess[currentCalIndex][0] as TableCell;
+                TableCell cellTarget = tbProcess[currentCalIndex][0];
                 tbProcess.SetCellText(cellTarget, cellTarget.Text, cellTarget.Font,
                     TableCell.ActiveForeColor, TableCell.ActiveBackColor);
-                cellTarget = tbProcess[currentCalIndex][1] as TableCell;
+                cellTarget = tbProcess[currentCalIndex][1];
                 cellTarget.Image = ImagesManager.General.EditSmall;
                 tbProcess.SetCellText(cellTarget, cellTarget.Text, cellTarget.Font,
                     TableCell.ActiveForeColor, TableCell.ActiveBackColor);
                 cellTarget.OnTableCellClick += new EventHandler(targetCell_OnTableCellClick);
 
-                TableCell cellMeasure = tbProcess[currentCalIndex][2] as TableCell;
+                TableCell cellMeasure = tbProcess[currentCalIndex][2];
                 cellMeasure.Image = ImagesManager.General.EditSmall;
                 tbProcess.SetCellText(cellMeasure, cellMeasure.Text, cellMeasure.Font,
                     ThemesManager.Theme.HighlightTextClr, TableCell.ActiveBackColor);
@@ -784,16 +784,16 @@ namespace SOLVIZA.UI.Setup.Calibration
                     }
                 }
 
-                TableCell targetTable = tbProcess[currentCalIndex][0] as TableCell;
+                TableCell targetTable = tbProcess[currentCalIndex][0];
                 tbProcess.SetCellText(targetTable, targetTable.Text, targetTable.Font,
                      TableCell.DefaultForeColor, TableCell.DefaultBackColor);
-                targetTable = tbProcess[currentCalIndex][1] as TableCell;
+                targetTable = tbProcess[currentCalIndex][1];
                 targetTable.OnTableCellClick -= new EventHandler(targetCell_OnTableCellClick);
                 targetTable.Image = null;
                 tbProcess.SetCellText(targetTable, targetTable.Text, targetTable.Font,
                      TableCell.DefaultForeColor, TableCell.DefaultBackColor);
 
-                targetTable = tbProcess[currentCalIndex][2] as TableCell;
+                targetTable = tbProcess[currentCalIndex][2];
                 targetTable.OnTableCellClick -= new EventHandler(measureCell_OnTableCellClick);
                 targetTable.Image = null;
                 tbProcess.SetCellText(targetTable, targetTable.Text, targetTable.Font,
@@ -815,16 +815,16 @@ namespace SOLVIZA.UI.Setup.Calibration
                 else
                 {
 
-                    TableCell cellTarget = tbProcess[currentCalIndex][0] as TableCell;
+                    TableCell cellTarget = tbProcess[currentCalIndex][0];
                     tbProcess.SetCellText(cellTarget, cellTarget.Text, cellTarget.Font,
                         TableCell.ActiveForeColor, TableCell.ActiveBackColor);
-                    cellTarget = tbProcess[currentCalIndex][1] as TableCell;
+                    cellTarget = tbProcess[currentCalIndex][1];
                     cellTarget.Image = ImagesManager.General.EditSmall;
                     tbProcess.SetCellText(cellTarget, cellTarget.Text, cellTarget.Font,
                         TableCell.ActiveForeColor, TableCell.ActiveBackColor);
                     cellTarget.OnTableCellClick += new EventHandler(targetCell_OnTableCellClick);
 
-                    TableCell cellMeasure = tbProcess[currentCalIndex][2] as TableCell;
+                    TableCell cellMeasure = tbProcess[currentCalIndex][2];
                     cellMeasure.Image = ImagesManager.General.EditSmall;
                     tbProcess.SetCellText(cellMeasure, cellMeasure.Text, cellMeasure.Font,
                         ThemesManager.Theme.HighlightTextClr, TableCell.ActiveBackColor);
