@@ -216,8 +216,8 @@ namespace SOLVIZA.UI.Setup.Calibration
                             // 0. Every step that changes the output below follows this same split.
                             for (int i = 0; i < 3; i++)
                             {
-                                TableCell table = tbProcess[currentCalIndex][i];
-                                tbProcess.SetCellText(table, table.Text, table.Font,
+                                TableCell cell = tbProcess[currentCalIndex][i];
+                                tbProcess.SetCellText(cell, cell.Text, cell.Font,
                                 TableCell.ActiveForeColor, TableCell.ActiveBackColor);
                             }
                             // Value refreshing is turned on only after the table and first row are
@@ -428,21 +428,21 @@ namespace SOLVIZA.UI.Setup.Calibration
 
             // Only the active row gets highlight colours, edit icons and tap handlers. Other rows
             // can't be edited.
-            TableCell table = tbProcess[currentCalIndex][0];
-            tbProcess.SetCellText(table, table.Text, table.Font,
+            TableCell cell = tbProcess[currentCalIndex][0];
+            tbProcess.SetCellText(cell, cell.Text, cell.Font,
                 TableCell.ActiveForeColor, TableCell.ActiveBackColor);
 
-            table = tbProcess[currentCalIndex][1];
-            tbProcess.SetCellText(table, table.Text, table.Font,
+            cell = tbProcess[currentCalIndex][1];
+            tbProcess.SetCellText(cell, cell.Text, cell.Font,
                 TableCell.ActiveForeColor, TableCell.ActiveBackColor);
-            table.OnTableCellClick += new EventHandler(targetCell_OnTableCellClick);
-            table.Image = ImagesManager.General.EditSmall;
+            cell.OnTableCellClick += new EventHandler(targetCell_OnTableCellClick);
+            cell.Image = ImagesManager.General.EditSmall;
 
-            table = tbProcess[currentCalIndex][2];
-            tbProcess.SetCellText(table, table.Text, table.Font,
+            cell = tbProcess[currentCalIndex][2];
+            tbProcess.SetCellText(cell, cell.Text, cell.Font,
                 ThemesManager.Theme.HighlightTextClr, TableCell.ActiveBackColor);
-            table.OnTableCellClick += new EventHandler(measureCell_OnTableCellClick);
-            table.Image = ImagesManager.General.EditSmall;
+            cell.OnTableCellClick += new EventHandler(measureCell_OnTableCellClick);
+            cell.Image = ImagesManager.General.EditSmall;
 
             tbProcess.Invalidate();
             Invalidate();
@@ -461,12 +461,12 @@ namespace SOLVIZA.UI.Setup.Calibration
             }
             for (int i = 0; i < pointsCount; i++)
             {
-                TableCell table = tbProcess[i][1];
+                TableCell cell = tbProcess[i][1];
                 // Removing before adding keeps one subscription per cell when the table is rebuilt
                 // for the same cells.
-                table.OnTableCellClick -= TargetCellTappedHandler;
-                table.OnTableCellClick += TargetCellTappedHandler;
-                table.Image = ImagesManager.General.EditSmall;
+                cell.OnTableCellClick -= TargetCellTappedHandler;
+                cell.OnTableCellClick += TargetCellTappedHandler;
+                cell.Image = ImagesManager.General.EditSmall;
             }
             tbProcess.Invalidate();
             Invalidate();
@@ -476,21 +476,21 @@ namespace SOLVIZA.UI.Setup.Calibration
         {
             for (int i = 0; i < tbProcess.Rows.Count; i++)
             {
-                TableCell table = tbProcess[i][1];
-                table.OnTableCellClick -= TargetCellTappedHandler;
+                TableCell cell = tbProcess[i][1];
+                cell.OnTableCellClick -= TargetCellTappedHandler;
             }
         }
         void measureCell_OnTableCellClick(object sender, EventArgs e)
         {
-            TableCell table = sender as TableCell;
-            int curcellnum = table.RowNumber;
+            TableCell cell = sender as TableCell;
+            int curcellnum = cell.RowNumber;
 
             using (NewNumericBox box = new NewNumericBox())
             {
                 box.Title = StringsManager.GetString(StringsManager.Keys.Calibration_AcutalValue);
                 try
                 {
-                    box.Value = double.Parse(table.Text);
+                    box.Value = double.Parse(cell.Text);
                 }
                 catch
                 {
@@ -510,8 +510,8 @@ namespace SOLVIZA.UI.Setup.Calibration
 
         void targetCell_OnTableCellClick(object sender, EventArgs e)
         {
-            TableCell table = sender as TableCell;
-            int curcellnum = table.RowNumber;
+            TableCell cell = sender as TableCell;
+            int curcellnum = cell.RowNumber;
 
             // The allowed range for this row comes from the per-row CalSTDLowLimits and
             // CalSTDHighLimits, so those arrays must have at least pointsCount entries. If the
@@ -524,7 +524,7 @@ namespace SOLVIZA.UI.Setup.Calibration
                 box.Title = StringsManager.GetString(StringsManager.Keys.Calibration_Reference);
                 try
                 {
-                    box.Value = double.Parse(table.Text);
+                    box.Value = double.Parse(cell.Text);
                 }
                 catch
                 {
@@ -574,15 +574,15 @@ namespace SOLVIZA.UI.Setup.Calibration
             // output.
             if (state == CalibrationState.Ready)
             {
-                TableCell table = sender as TableCell;
-                int curcellnum = table.RowNumber;
+                TableCell cell = sender as TableCell;
+                int curcellnum = cell.RowNumber;
 
                 using (NewNumericBox box = new NewNumericBox())
                 {
                     box.Title = StringsManager.GetString(StringsManager.Keys.Calibration_Reference);
                     try
                     {
-                        box.Value = double.Parse(table.Text);
+                        box.Value = double.Parse(cell.Text);
                     }
                     catch
                     {
@@ -646,23 +646,23 @@ namespace SOLVIZA.UI.Setup.Calibration
                 }
                 else
                 {
-                    TableCell table = null;
-                    table = tbProcess[currentCalIndex][0];
-                    tbProcess.SetCellText(table, table.Text, table.Font,
+                    TableCell cell = null;
+                    cell = tbProcess[currentCalIndex][0];
+                    tbProcess.SetCellText(cell, cell.Text, cell.Font,
                         TableCell.DefaultForeColor, TableCell.DefaultBackColor);
 
-                    table = tbProcess[currentCalIndex][1];
+                    cell = tbProcess[currentCalIndex][1];
                     // The handlers are removed so that only the active row opens the editors. The
                     // next lines add them to the row being activated.
-                    table.OnTableCellClick -= new EventHandler(targetCell_OnTableCellClick);
-                    table.Image = null;
-                    tbProcess.SetCellText(table, table.Text, table.Font,
+                    cell.OnTableCellClick -= new EventHandler(targetCell_OnTableCellClick);
+                    cell.Image = null;
+                    tbProcess.SetCellText(cell, cell.Text, cell.Font,
                         TableCell.DefaultForeColor, TableCell.DefaultBackColor);
 
-                    table = tbProcess[currentCalIndex][2];
-                    table.OnTableCellClick -= new EventHandler(measureCell_OnTableCellClick);
-                    table.Image = null;
-                    tbProcess.SetCellText(table, table.Text, table.Font,
+                    cell = tbProcess[currentCalIndex][2];
+                    cell.OnTableCellClick -= new EventHandler(measureCell_OnTableCellClick);
+                    cell.Image = null;
+                    tbProcess.SetCellText(cell, cell.Text, cell.Font,
                          TableCell.DefaultForeColor, TableCell.DefaultBackColor);
                 }
 
@@ -784,19 +784,19 @@ namespace SOLVIZA.UI.Setup.Calibration
                     }
                 }
 
-                TableCell targetTable = tbProcess[currentCalIndex][0];
-                tbProcess.SetCellText(targetTable, targetTable.Text, targetTable.Font,
+                TableCell cell = tbProcess[currentCalIndex][0];
+                tbProcess.SetCellText(cell, cell.Text, cell.Font,
                      TableCell.DefaultForeColor, TableCell.DefaultBackColor);
-                targetTable = tbProcess[currentCalIndex][1];
-                targetTable.OnTableCellClick -= new EventHandler(targetCell_OnTableCellClick);
-                targetTable.Image = null;
-                tbProcess.SetCellText(targetTable, targetTable.Text, targetTable.Font,
+                cell = tbProcess[currentCalIndex][1];
+                cell.OnTableCellClick -= new EventHandler(targetCell_OnTableCellClick);
+                cell.Image = null;
+                tbProcess.SetCellText(cell, cell.Text, cell.Font,
                      TableCell.DefaultForeColor, TableCell.DefaultBackColor);
 
-                targetTable = tbProcess[currentCalIndex][2];
-                targetTable.OnTableCellClick -= new EventHandler(measureCell_OnTableCellClick);
-                targetTable.Image = null;
-                tbProcess.SetCellText(targetTable, targetTable.Text, targetTable.Font,
+                cell = tbProcess[currentCalIndex][2];
+                cell.OnTableCellClick -= new EventHandler(measureCell_OnTableCellClick);
+                cell.Image = null;
+                tbProcess.SetCellText(cell, cell.Text, cell.Font,
                      TableCell.DefaultForeColor, TableCell.DefaultBackColor);
                
 
