@@ -422,8 +422,8 @@ namespace SOLVIZA.UI.Setup.Calibration
             // because the row at currentCalIndex is highlighted right after.
             for (int i = 0; i < pointsCount; i++)
             {
-                string str = TextConverter.Format(CalPoints[i], decimals, false);
-                tbProcess.AddRow(50, new string[] { str, str, str });
+                string pointText = TextConverter.Format(CalPoints[i], decimals, false);
+                tbProcess.AddRow(50, new string[] { pointText, pointText, pointText });
             }
 
             // Only the active row gets highlight colours, edit icons and tap handlers. Other rows
@@ -456,8 +456,8 @@ namespace SOLVIZA.UI.Setup.Calibration
 
             for (int i = 0; i < pointsCount; i++)
             {
-                string str = TextConverter.Format(CalPoints[i], decimals, false);
-                tbProcess.AddRow(50, new string[] { (i + 1).ToString(), str });
+                string pointText = TextConverter.Format(CalPoints[i], decimals, false);
+                tbProcess.AddRow(50, new string[] { (i + 1).ToString(), pointText });
             }
             for (int i = 0; i < pointsCount; i++)
             {
