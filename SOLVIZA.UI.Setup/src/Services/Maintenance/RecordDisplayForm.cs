@@ -115,7 +115,7 @@ namespace SOLVIZA.UI.Setup.Services.Maintenance
         /// </summary>
         private List<object> GetStringList(string path, int index, int count)
         {
-            string str = string.Empty;
+            string line = string.Empty;
             List<object> list = new List<object>();
 
             if (System.IO.File.Exists(path) == true)
@@ -133,8 +133,8 @@ namespace SOLVIZA.UI.Setup.Services.Maintenance
 
                         for (int i = 0; i < count; i++)
                         {
-                            str = sr.ReadLine();
-                            list.Add(str + "\r\n");
+                            line = sr.ReadLine();
+                            list.Add(line + "\r\n");
                         }
                     }
                 }
