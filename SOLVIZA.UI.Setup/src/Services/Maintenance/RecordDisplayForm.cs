@@ -81,7 +81,7 @@ namespace SOLVIZA.UI.Setup.Services.Maintenance
             // Lines are split on single spaces. Field 0 is drawn at x 45 and field 5, when
             // present, at x 225. Consecutive spaces create empty fields and shift later field
             // positions.
-            string[] strArray = text.Trim().Split(' ');
+            string[] fields = text.Trim().Split(' ');
 
             StringFormat strFormat = new StringFormat();
             strFormat.Alignment = StringAlignment.Near;
@@ -91,11 +91,11 @@ namespace SOLVIZA.UI.Setup.Services.Maintenance
             // method.
             System.Drawing.Brush brush = new System.Drawing.SolidBrush(RegUIResources.ThemesManager.Theme.LabelBoxValueTextForeClr);
 
-            g.DrawString(strArray[0], _font, brush, 45, lbItem.Rect.Top, strFormat);
+            g.DrawString(fields[0], _font, brush, 45, lbItem.Rect.Top, strFormat);
 
-            if (strArray.Length>5)
+            if (fields.Length>5)
             {
-                g.DrawString(strArray[5], _font, brush, 225, lbItem.Rect.Top, strFormat);
+                g.DrawString(fields[5], _font, brush, 225, lbItem.Rect.Top, strFormat);
             }
 
             strFormat.Dispose();
