@@ -41,14 +41,14 @@ namespace SOLVIZA.UI.Setup.Personalization
             // SOLVIZAHost.Language is a comma-separated list of language names. Entries that fail
             // to load or load empty are skipped and not counted, so they leave no gap in the
             // layout.
-            string[] strArray = SOLVIZAHost.Language.Split(new char[] { ',' });
+            string[] languageNames = SOLVIZAHost.Language.Split(new char[] { ',' });
             int languageCount = 0;
-            for (int i = 0; i < strArray.Length; i++)
+            for (int i = 0; i < languageNames.Length; i++)
             {
                 StringResource input = StringResource.Empty;
                 try
                 {
-                    input = StringsManager.LoadStringResourceInfo(strArray[i]);
+                    input = StringsManager.LoadStringResourceInfo(languageNames[i]);
                     if (StringResource.IsNullOrEmpty(input))
                     {
                         continue;
@@ -85,7 +85,7 @@ namespace SOLVIZA.UI.Setup.Personalization
                 button.Location = new Point(x, ((languageCount - 1 - ((pageCount - 1) * 8)) * (button.Height + rowGap)) + topMargin);
                 // Tag keeps the raw name from the list. It is compared case-insensitively with the
                 // current language, both here and on tap.
-                button.Tag = strArray[i];
+                button.Tag = languageNames[i];
                 button.Text = input.NativeName + " ( " + input.EnglishName + " )";
                 if (button.Tag.ToString().Equals(Helper.GetCurrentLanguageName(), StringComparison.OrdinalIgnoreCase))
                 {
