@@ -1296,14 +1296,14 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI
                 if (!string.IsNullOrEmpty(paramValue) && paramValue.IndexOf(',') > 0)
                 {
                     List<string> listvalue = new List<string>(paramValue.Split(new char[] { ',' }));
-                    foreach (string str in listvalue)
+                    foreach (string field in listvalue)
                     {
                         // 小数点个数多条件过滤
-                        if (str.IndexOf('.') > 0)
+                        if (field.IndexOf('.') > 0)
                         {
                             //小数位数小于 GlobalDecimals 不添加 0
-                            string newstr = FieldbusService.ParamRound(str, decimals, true);
-                            paramValue = paramValue.Replace(str, newstr);
+                            string newstr = FieldbusService.ParamRound(field, decimals, true);
+                            paramValue = paramValue.Replace(field, newstr);
                         }
                     }
                     item.Tag = paramValue;
