@@ -235,8 +235,8 @@ namespace SOLVIZA.UI.Setup.Services
             if (0 == nRet)//OK
             {
                 GlobalPopupManager.CloseSplashingPopup(_FieldbusUpdatePopupID);
-                string str = sAll + "\n" + sMain;
-                GlobalPopupManager.ShowMessagePopup(str, SOLVIZA.Resources.StringsManager.GetString("Fieldbus Current Version"), MessageBoxButtons.OK, MessageBoxIcon.Information);
+                string versionInfo = sAll + "\n" + sMain;
+                GlobalPopupManager.ShowMessagePopup(versionInfo, SOLVIZA.Resources.StringsManager.GetString("Fieldbus Current Version"), MessageBoxButtons.OK, MessageBoxIcon.Information);
             }
             else
             {
