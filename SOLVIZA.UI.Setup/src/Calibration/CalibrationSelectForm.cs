@@ -201,7 +201,7 @@ namespace SOLVIZA.UI.Setup.Calibration
             {
                 // This stays false for module types other than BGM110PT and BGM110S, so those
                 // always report failure.
-                bool b = false;
+                bool restored = false;
 
                 // If channel or calInfo is null, nothing happens after the user confirms, not even
                 // an error message.
@@ -210,15 +210,15 @@ namespace SOLVIZA.UI.Setup.Calibration
                     if (this.channel.ModuleType == ModuleType.BGM110PT)
                     {
                         // 如果是传导率模组，调用校准数据获取工具类中的方法清楚校准数据
-                        b = ElectricityM.Commands.ClearCalibrationData(this.Role, this.calInfo.ItemId);
+                        restored = ElectricityM.Commands.ClearCalibrationData(this.Role, this.calInfo.ItemId);
                     }
                     else if (this.channel.ModuleType == ModuleType.BGM110S)
                     {
                         // 如果是电导率模组，调用校准数据获取工具类中的方法清楚校准数据
-                        b = ElectricityS.Commands.ClearCalibrationData(this.Role, this.calInfo.ItemId);
+                        restored = ElectricityS.Commands.ClearCalibrationData(this.Role, this.calInfo.ItemId);
                     }
 
-                    if (b)
+                    if (restored)
                     {
                         GlobalPopupManager.ShowMessagePopup(StringsManager.GetString("Calibration_Msg_RestoreSucceed"),
                         StringsManager.GetString("Services_Calibration"), MessageBoxButtons.OK, MessageBoxIcon.Information);
