@@ -199,12 +199,12 @@ namespace SOLVIZA.UI.Setup
                     // If slot A is offline, index stays 1 and B is not shifted. Otherwise B's rows
                     // move down by A's range row bottom (175 + 70 = 245). Because this adds to B's
                     // current positions, it is only valid once, at form creation.
-                    int a = index == 1 ? 0 : this.ExtARangeInfo.Bottom;
-                    lbExtBInfo.Top += a;
-                    liExtBVersion.Top += a;
-                    ExtBSN.Top += a;
-                    ExtBModelType.Top += a;
-                    this.ExtBRangeInfo.Top += a;
+                    int extBOffset = index == 1 ? 0 : this.ExtARangeInfo.Bottom;
+                    lbExtBInfo.Top += extBOffset;
+                    liExtBVersion.Top += extBOffset;
+                    ExtBSN.Top += extBOffset;
+                    ExtBModelType.Top += extBOffset;
+                    this.ExtBRangeInfo.Top += extBOffset;
                     this.liExtBVersion.Visible = true;
                     this.lbExtBInfo.Visible = true;
                     this.ExtBSN.Visible = true;
@@ -480,14 +480,14 @@ namespace SOLVIZA.UI.Setup
                         // pressure gives the model type row (245 + 70 = 315), a bus module gives
                         // the SN row (105 + 70 = 175), any other type gives the range row (175 +
                         // 70 = 245), and 0 when A is offline.
-                        int a = index != 1 ? ((ExternalModules.Entity.ExtA_Online_Type == FunctionType.Pressure) ?
+                        int extBTop = index != 1 ? ((ExternalModules.Entity.ExtA_Online_Type == FunctionType.Pressure) ?
                             this.ExtAModelType.Bottom :
                             ((ExternalModules.Entity.ExtA_Online_Type != FunctionType.BusExtEx) ? this.ExtARangeInfo.Bottom : this.ExtASN.Bottom)) : 0;
 
                         // Positions are set absolutely, so repeated refreshes never drift. B's
-                        // order is header, version, SN, range, then model type. With a = 245,
+                        // order is header, version, SN, range, then model type. With extBTop = 245,
                         // these are 245, 279, 349, 419 and 489.
-                        this.lbExtBInfo.Top = a;
+                        this.lbExtBInfo.Top = extBTop;
                         this.liExtBVersion.Top = this.lbExtBInfo.Bottom;
                         this.ExtBSN.Top = this.liExtBVersion.Bottom;
                         this.ExtBRangeInfo.Top = this.ExtBSN.Bottom;
