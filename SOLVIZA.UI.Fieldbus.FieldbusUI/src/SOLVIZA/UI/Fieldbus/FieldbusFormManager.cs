@@ -16,14 +16,14 @@ namespace SOLVIZA.UI.Fieldbus
         /// </summary>
         public static object ShowFieldbusForms(FieldbusType fieldbusType, FieldbusFormType fieldbusFormType)
         {
-            object T = DialogResult.None;
+            object result = DialogResult.None;
             if (!SOLVIZAHost.FieldbusEnable)
             {
                 GlobalPopupManager.ShowMessagePopup(StringsManager.GetString("Fieldbus Disable"),
                                                        StringsManager.GetString("Fieldbus_FF_H1"),
                                                        MessageBoxButtons.OK,
                                                        MessageBoxIcon.Information);
-                return T;
+                return result;
             }
             if (!FieldbusService.Entity.FieldbusModuleIsOnline)
             {
@@ -31,7 +31,7 @@ namespace SOLVIZA.UI.Fieldbus
                                                        StringsManager.GetString("Fieldbus_FF_H1"),
                                                        MessageBoxButtons.OK,
                                                        MessageBoxIcon.Information);
-                return T;
+                return result;
             }
 
             // The offline tip counter is reset only once the module has been confirmed online.
@@ -65,26 +65,26 @@ namespace SOLVIZA.UI.Fieldbus
                 case FieldbusFormType.SEARCHING:
                     using (FieldbusUI.SearchingForm searchingForm = new FieldbusUI.SearchingForm(fieldbusType))
                     {
-                        T = searchingForm.ShowDialog();
+                        result = searchingForm.ShowDialog();
                     }
                     break;
                 case FieldbusFormType.PROCESS_MENU:
                     // The device address is passed as its decimal string.
                     using (FieldbusUI.MainMenuForm mainMenuForm = new FieldbusUI.MainMenuForm(fieldbusType, FieldbusService.Entity.CurrentConnectDeviceAddr.ToString(), TempTaginIdent,FieldbusUI.MenuType.ProcessMenu))
                     {
-                        T = mainMenuForm.ShowDialog();
+                        result = mainMenuForm.ShowDialog();
                     }
                     break;
                 case FieldbusFormType.DEVICE_BASIC_SETUP_MENU:
                     using (FieldbusUI.MainMenuForm mainMenuForm = new FieldbusUI.MainMenuForm(fieldbusType, FieldbusService.Entity.CurrentConnectDeviceAddr.ToString(), TempTaginIdent, FieldbusUI.MenuType.SetupMenu))
                     {
-                        T = mainMenuForm.ShowDialog();
+                        result = mainMenuForm.ShowDialog();
                     }
                     break;
                 case FieldbusFormType.SERVICE_MENU:
                     using (FieldbusUI.MainMenuForm mainMenuForm = new FieldbusUI.MainMenuForm(fieldbusType, FieldbusService.Entity.CurrentConnectDeviceAddr.ToString(), TempTaginIdent, FieldbusUI.MenuType.ServiceMenu))
                     {
-                        T = mainMenuForm.ShowDialog();
+                        result = mainMenuForm.ShowDialog();
                     }
                     break;
                 default:
@@ -92,7 +92,7 @@ namespace SOLVIZA.UI.Fieldbus
             }
 
             FieldbusService.CalibratorMenuFlag = false;
-            return T;
+            return result;
         }
     }
 }
