@@ -79,7 +79,7 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI
             //btnProcess
             //
             this.btnProcess.LocalizableTextKeyword = "HART_Process";
-            this.btnProcess.Location = new System.Drawing.Point((int)(5), (int)(0));
+            this.btnProcess.Location = new System.Drawing.Point(5, 0);
             this.btnProcess.Name = "btnProcess";
             this.btnProcess.Size = new System.Drawing.Size((int)((double)(155)), (int)((double)(80)));
             this.btnProcess.TabIndex = 2;
@@ -92,7 +92,7 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI
             //btnSetup
             //
             this.btnSetup.LocalizableTextKeyword = "Setup";
-            this.btnSetup.Location = new System.Drawing.Point((int)(165), (int)(0));
+            this.btnSetup.Location = new System.Drawing.Point(165, 0);
             this.btnSetup.Name = "btnSetup";
             this.btnSetup.Size = new System.Drawing.Size((int)((double)(150)), (int)((double)(80)));
             this.btnSetup.TabIndex = 0;
@@ -105,9 +105,9 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI
             //btnService
             //
             this.btnService.LocalizableTextKeyword = "Fieldbus_Service";
-            this.btnService.Location = new System.Drawing.Point((int)(320), (int)(0));
+            this.btnService.Location = new System.Drawing.Point(320, 0);
             this.btnService.Name = "btnService";
-            this.btnService.Size = new System.Drawing.Size((int)(155), (int)(80));
+            this.btnService.Size = new System.Drawing.Size(155, 80);
             this.btnService.TabIndex = 1;
             this.btnService.Text = "Service";
             this.btnService.TextHeight = 80;
@@ -117,7 +117,7 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI
             //
             //titleBar
             //
-            this.titleBar.Location = new System.Drawing.Point((int)(0), (int)(50));
+            this.titleBar.Location = new System.Drawing.Point(0, 50);
             this.titleBar.Name = "titleBar";
             titleBar.Style = TitleBarStyle.BackDisconnect;
             titleBar.RightButton.Image = SOLVIZA.Resources.ImagesManager.General.Disconnect;
@@ -125,8 +125,8 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI
             //
             //Indicator
             //
-            this.Indicator.Location = new System.Drawing.Point((int)(85), (int)680);
-            this.Indicator.Size = new System.Drawing.Size((int)(310), (int)(35));
+            this.Indicator.Location = new System.Drawing.Point(85, 680);
+            this.Indicator.Size = new System.Drawing.Size(310, 35);
             this.Indicator.OnBtnPageTapped += new System.EventHandler(this.lblPage_Tapped);
             this.Indicator.IndicatorPageChangeHander = new ucPageIndicator.OnPageIndexChangedHandler(this.IndicatorPageIndexChanged);
             this.Indicator.Visible = true;
@@ -229,10 +229,10 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI
                     btnService.Visible = false;
                     // Two buttons of width 210 at x=20 and x=250 fill the 480-pixel bar:
                     // 20+210+20+210+20.
-                    btnProcess.Location = new Point((int) 20, (int) 0);
-                    btnProcess.Size = new Size((int) 210, (int) 80);
-                    btnSetup.Location = new Point((int) 250, (int) 0);
-                    btnSetup.Size = new Size((int) 210, (int) 80);
+                    btnProcess.Location = new Point(20, 0);
+                    btnProcess.Size = new Size(210, 80);
+                    btnSetup.Location = new Point(250, 0);
+                    btnSetup.Size = new Size(210, 80);
                 }
             }
 
