@@ -471,7 +471,7 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI.MethodUI
                                 else if (TargetRefModule == _epmDiff)
                                 {
                                     _epmDiff.OnModuleStatusChanged += new OnModuleStatusChangedEventHandler(_pm_OnModuleStatusChanged);
-                                    _pm_OnModuleStatusChanged(_epmDiff, ((DifferentialPressureModule)_epmDiff).ModuleStatus);
+                                    _pm_OnModuleStatusChanged(_epmDiff, _epmDiff.ModuleStatus);
                                 }
                             }
                             break;
