@@ -374,7 +374,7 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI
                     if (result != (short)FieldbusModuleErrorID.RetErrorNone)
                     {
                         string info = null;
-                        byte errorId = (byte)FieldbusService.Entity.GetParamReadWriteErrorInfo(result, ref info);
+                        byte errorId = FieldbusService.Entity.GetParamReadWriteErrorInfo(result, ref info);
                         if (errorId == (byte)FieldbusModuleErrorID.ErrorReadWrite_RefreshConnect_Error)
                         {
                             UIHelper.UIThread(this, delegate { lblValue.Text = "------"; }, delegate { });
@@ -398,7 +398,7 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI
                         if (result != (short)FieldbusModuleErrorID.RetErrorNone)
                         {
                             string info = null;
-                            byte errorId = (byte)FieldbusService.Entity.GetParamReadWriteErrorInfo(result, ref info);
+                            byte errorId = FieldbusService.Entity.GetParamReadWriteErrorInfo(result, ref info);
                             if (errorId == (byte)FieldbusModuleErrorID.ErrorReadWrite_RefreshConnect_Error)
                             {
                                 UIHelper.UIThread(this, delegate { lblValue.Text = string.Empty; }, delegate { });
