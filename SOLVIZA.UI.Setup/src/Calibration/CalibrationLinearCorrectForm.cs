@@ -702,7 +702,7 @@ namespace SOLVIZA.UI.Setup.Calibration
                 // CalPoints is copied twice, once as the references and once as the actuals. Every
                 // actual value therefore starts equal to its reference until the user enters a
                 // reading. Later edits to CalPoints don't reach newCalData.
-                newCalData = new CalibrationData(CalItemId, (byte)Validity.VALID_WITH_USER_DATA, (byte)pointsCount,
+                newCalData = new CalibrationData(CalItemId, Validity.VALID_WITH_USER_DATA, (byte)pointsCount,
                     CalPoints.ToArray(), CalPoints.ToArray(), DateTime.Now);
 
                 StandarMeasureValue = CalPoints[0];
