@@ -65,8 +65,7 @@ namespace SOLVIZA.UI.Setup
             // 5 return 2 - 1 = 1 item.
             int itemCount = (index + count) > listCount ? listCount - index : count;
             List<SOLVIZA.Module.Base.IChannel> items = Items.GetRange(index, itemCount);
-            List<object> data = items.ConvertAll<object>(x => (object)x);
-            return data;
+            return items.ConvertAll<object>(x => (object)x);
         }
 
         private void OnDrawItem(Graphics g, LBItem lbItem)
