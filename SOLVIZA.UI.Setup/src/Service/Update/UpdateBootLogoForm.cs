@@ -76,8 +76,7 @@ namespace SOLVIZA.UI.Setup.Service.Update
             // start lies past the end of the list.
             int indexCount = pageIndex * _pnlList.ItemsPerPage;
             int lenght = imgNames.Count - indexCount;
-            List<string> range = imgNames.GetRange(indexCount, lenght);
-            return range;
+            return imgNames.GetRange(indexCount, lenght);
         }
 
         void pnlList_PageIndexChanged(int currentPage, int count)
