@@ -202,8 +202,7 @@ namespace SOLVIZA.UI.Setup.Service.Maintenance
                   count;
 
             List<FileSystemInfo> metadata = fileSystemInfoList.GetRange(index, number);
-            List<object> objectList = metadata.ConvertAll<object>(x => x);
-            return objectList;
+            return metadata.ConvertAll<object>(x => x);
         }
 
         private List<object> GetTxtListPageData(int index, int count)
@@ -212,8 +211,7 @@ namespace SOLVIZA.UI.Setup.Service.Maintenance
             int number = ((index + count) > total) ? total - index :
                   count;
             List<ComplexText> metadata = textList.GetRange(index, number);
-            List<object> objectList = metadata.ConvertAll<object>(x => x as object);
-            return objectList;
+            return metadata.ConvertAll<object>(x => x as object);
         }
 
         private void pnlList_OnItemClicked(LBItem lbItem)
