@@ -104,8 +104,7 @@ namespace SOLVIZA.UI.Setup.Services.Maintenance
 
         private List<object> GetData(int index, int count)
         {
-            List<object> touchCalList = GetStringList(_filePath, index, count);
-            return touchCalList;
+            return GetStringList(_filePath, index, count);
         }
 
         /// <summary>
