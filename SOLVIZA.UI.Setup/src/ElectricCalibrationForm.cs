@@ -166,9 +166,9 @@ namespace SOLVIZA.UI.Setup
                             // 70 and a Service or Qualified role hides type 85. New data is
                             // written as 85 under the Factory role and as 70 otherwise, so each
                             // role only sees records its own kind of role could have written.
-                            if (historyCal.DataType == 79
-                                || historyCal.DataType == 70 && Role == CalibrationRole.Factory //原厂校准不显示现场数据 
-                                || historyCal.DataType == 85 && (Role == CalibrationRole.Service || Role == CalibrationRole.Qualified)//现场校准不显示原厂值
+                            if (historyCal.DataType == (byte)CalibrationType.OEM
+                                || historyCal.DataType == (byte)CalibrationType.User && Role == CalibrationRole.Factory //原厂校准不显示现场数据 
+                                || historyCal.DataType == (byte)CalibrationType.Factory && (Role == CalibrationRole.Service || Role == CalibrationRole.Qualified)//现场校准不显示原厂值
                                 )
                                 historyCal = null;
                         }
@@ -423,7 +423,7 @@ namespace SOLVIZA.UI.Setup
             double[] actualPoints = new double[pointsCount];
             // Every actual starts at 0 and is replaced by the live reading when the user confirms
             // the point. The point count is cast to byte, so more than 255 points would wrap.
-            newCalData = new CalibrationData(CalItemId, (byte)(Role == CalibrationRole.Factory ? 85 : 70), (byte)pointsCount,
+            newCalData = new CalibrationData(CalItemId, (byte)(Role == CalibrationRole.Factory ? CalibrationType.Factory : CalibrationType.User), (byte)pointsCount,
                 CalPoints.ToArray(), actualPoints, DateTime.Now); 
 
             tbProcess.Clear();
@@ -898,7 +898,7 @@ namespace SOLVIZA.UI.Setup
                 CalPoints = CaliItemInfo.DefaultCalPoints.ToList();
 
                 // References and actuals start as separate copies of the default points.
-                newCalData = new CalibrationData(CalItemId, (byte)(Role == CalibrationRole.Factory ? 85 : 70), (byte)pointsCount,
+                newCalData = new CalibrationData(CalItemId, (byte)(Role == CalibrationRole.Factory ? CalibrationType.Factory : CalibrationType.User), (byte)pointsCount,
                     CalPoints.ToArray(), CalPoints.ToArray(), DateTime.Now);
                 StandarMeasureValue = CalPoints[0];
 
