@@ -592,7 +592,7 @@ namespace SOLVIZA.UI.Setup.Calibration.Calibration.ExtClamp
                 // The current cal points seed both the reference and the actual arrays. Actuals
                 // are then overwritten point by point as readings are taken. This must run before
                 // the Calibrating state, whose table reads newCalData.
-                newCalData = new CalibrationData(CalItemId, (byte)70, (byte)pointsCount, CalPoints.ToArray(), CalPoints.ToArray(), DateTime.Now);
+                newCalData = new CalibrationData(CalItemId, (byte)CalibrationType.User, (byte)pointsCount, CalPoints.ToArray(), CalPoints.ToArray(), DateTime.Now);
                 // Switches the clamp to the range for this item. OnClosing switches it back to
                 // CC.CurrentRange.
                 CC.CClampCommands.SetRange(_itemID);
