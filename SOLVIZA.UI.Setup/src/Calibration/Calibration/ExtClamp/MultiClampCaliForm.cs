@@ -384,7 +384,7 @@ namespace SOLVIZA.UI.Setup.Calibration.Calibration.ExtClamp
             double[] actualsPoints = new double[pointsCount];
 
             newCalData = new CalibrationData(CalItemId, 
-                (byte)((Role == CalibrationRole.DeviceCal) ? 85 : 70), 
+                (byte)((Role == CalibrationRole.DeviceCal) ? CALTYPE.Factory : CALTYPE.User), 
                 (byte)pointsCount,
                         CalPoints.ToArray(), actualsPoints, DateTime.Now);
 
