@@ -30,23 +30,23 @@ namespace SOLVIZA.UI.Setup.Service.Maintenance
             SuspendLayout();
             titleBar.Title = StringsManager.GetString("EditPIDVID");
 
-            ucRadioButton btn = new ucRadioButton();
-            btn.Location = new Point(20, 140);
-            btn.Text = string.Format("Microsoft: VID-{0} PID-{1}", ((ushort)0x45E).ToString("X4"), ((ushort)0xCE).ToString("X4"));
-            btn.Tapped += new EventHandler(btnItem_Click);
-            btn.Tag = 0;
-            btn.Parent = this;
-            btn.Size = new Size(440, 55);
-            items.Add(btn);
+            ucRadioButton microsoftButton = new ucRadioButton();
+            microsoftButton.Location = new Point(20, 140);
+            microsoftButton.Text = string.Format("Microsoft: VID-{0} PID-{1}", ((ushort)0x45E).ToString("X4"), ((ushort)0xCE).ToString("X4"));
+            microsoftButton.Tapped += new EventHandler(btnItem_Click);
+            microsoftButton.Tag = 0;
+            microsoftButton.Parent = this;
+            microsoftButton.Size = new Size(440, 55);
+            items.Add(microsoftButton);
 
-            ucRadioButton btn1 = new ucRadioButton();
-            btn1.Location = new Point(20, 200);
-            btn1.Text = string.Format("SOLVIZA: VID-{0} PID-{1}", ((ushort)0x2E19).ToString("X4"), ((ushort)0xDD).ToString("X4"));
-            btn1.Tapped += new EventHandler(btnItem_Click);
-            btn1.Tag = 1;
-            btn1.Parent = this;
-            btn1.Size = new Size(440, 55);
-            items.Add(btn1);
+            ucRadioButton solvizaButton = new ucRadioButton();
+            solvizaButton.Location = new Point(20, 200);
+            solvizaButton.Text = string.Format("SOLVIZA: VID-{0} PID-{1}", ((ushort)0x2E19).ToString("X4"), ((ushort)0xDD).ToString("X4"));
+            solvizaButton.Tapped += new EventHandler(btnItem_Click);
+            solvizaButton.Tag = 1;
+            solvizaButton.Parent = this;
+            solvizaButton.Size = new Size(440, 55);
+            items.Add(solvizaButton);
 
             if (vid == (ushort)(0x2E19))
                 selectItem = 1;
