@@ -28,13 +28,13 @@ namespace SOLVIZA.UI.Setup.Service.Maintenance
         /// </summary>
         private void Check(string filePath)
         {
-            bool isHaveChange = true;
+            bool isUnchanged = true;
             if (this.Data == null)
             {
                 Data = new List<T>();
-                isHaveChange = false;
+                isUnchanged = false;
             }
-            if (!isHaveChange)
+            if (!isUnchanged)
             {
                 TimeSpanJsonProfile<T>.SaveProfile(filePath, this);
             }
