@@ -153,12 +153,12 @@ namespace SOLVIZA.UI.Fieldbus.FieldbusUI
                                 }
                                 else
                                 {
-                                    uint q = 1;
+                                    uint bit = 1;
                                     // Bits are numbered from the most significant end: with size 1
                                     // (maxLength 7) value 0 sets 1<<7 = 128 and value 7 sets 1;
                                     // with size 2 (maxLength 15) value 0 sets 1<<15 = 32768.
-                                    uint w = maxLength - ep.valueLower;
-                                    writeParamValue += q << (int)w;
+                                    uint bitPosition = maxLength - ep.valueLower;
+                                    writeParamValue += bit << (int)bitPosition;
                                 }
                                 break;
                             }
