@@ -574,8 +574,8 @@ namespace SOLVIZA.UI.Setup.Calibration.Calibration.ExtClamp
 
                     // Rounded to decimals and stored as text. Save parses this text back, so the
                     // table text is what gets saved.
-                    string temp = (TextFormat.Format((float)bp.Value, decimals));
-                    tbProcess.SetCellText(cell, temp, tbProcess.ForeColor);
+                    string pointText = (TextFormat.Format((float)bp.Value, decimals));
+                    tbProcess.SetCellText(cell, pointText, tbProcess.ForeColor);
                 }
             }
         }
