@@ -84,7 +84,6 @@ namespace SOLVIZA.UI.Setup
                     // External B moves into A's slot so the visible rows stay contiguous.
                     liExtA.Visible = false;
 
-                    // XEM-768
                     // Don't show the second module on the first box
                     liExtB.Top = liExtA.Top;
                 }
@@ -96,7 +95,6 @@ namespace SOLVIZA.UI.Setup
                     {
                         liExtA.Visible = false;
 
-                        // XEM-768
                         // Don't show the second module on the first box
                         liExtB.Top = liExtA.Top;
                     }
@@ -241,7 +239,7 @@ namespace SOLVIZA.UI.Setup
                 return;
             }
 
-            /* XEM-273
+            /*
              * Stop the burst after entered the calibration function;
              * Start the burst it when exit the calibration function.
              */
@@ -357,7 +355,7 @@ namespace SOLVIZA.UI.Setup
             }
 
 
-            /* XEM-273
+            /*
              * Stop the burst after entered the calibration function;
              * Start the burst it when exit the calibration function.
              */
