@@ -104,7 +104,7 @@ namespace SOLVIZA.FieldBus.HART.DataLink
                 _ADDriverInstance.ReadBurst(out bu);
 
                 int start = Environment.TickCount;
-                bool flag13 = false;
+                bool hartReceiving = false;
                 int burst = 0;
                 // The timer starts before this pause, so these 50 ms count toward the timeout.
                 Thread.Sleep(50);
@@ -129,7 +129,7 @@ namespace SOLVIZA.FieldBus.HART.DataLink
                         )
                         burst++;
 
-                    flag13 = _ADDriverInstance.HartReceiving;
+                    hartReceiving = _ADDriverInstance.HartReceiving;
                     byte[] buffer;
                     int iResult = _ADDriverInstance.Read(out buffer);
                     if (iResult > 0)
@@ -143,18 +143,18 @@ namespace SOLVIZA.FieldBus.HART.DataLink
                         // arrived, the timer restarts, so the wait lasts as long as reception
                         // continues. From the second burst frame on, reception no longer holds the
                         // wait open.
-                        if (flag13 && burst < 2)
+                        if (hartReceiving && burst < 2)
                             start = Environment.TickCount;
                         int diff = Environment.TickCount - start;
                         if (diff < 0)
                         {
                             if ((diff + int.MaxValue - int.MinValue) > DriSendTimeout &&
-                                (!flag13 || burst >= 2)) break;
+                                (!hartReceiving || burst >= 2)) break;
                         }
                         else
                         {
                             if (diff > DriSendTimeout &&
-                                (!flag13 || burst >= 2)) break;
+                                (!hartReceiving || burst >= 2)) break;
                         }
                     }
                 }
@@ -198,7 +198,7 @@ namespace SOLVIZA.FieldBus.HART.DataLink
                 _ADDriverInstance.ReadBurst(out bu);
 
                 int start = Environment.TickCount;
-                bool flag13 = false;
+                bool hartReceiving = false;
                 int burst = 0;
                 Thread.Sleep(50);
 
@@ -223,7 +223,7 @@ namespace SOLVIZA.FieldBus.HART.DataLink
                         )
                         burst++;
 
-                    flag13 = _ADDriverInstance.HartReceiving;
+                    hartReceiving = _ADDriverInstance.HartReceiving;
                     byte[] buffer;
                     int iResult = _ADDriverInstance.Read(out buffer);
                     if (iResult > 0)
@@ -233,18 +233,18 @@ namespace SOLVIZA.FieldBus.HART.DataLink
                     }
                     else
                     {
-                        if (flag13 && burst < 2)
+                        if (hartReceiving && burst < 2)
                             start = Environment.TickCount;
                         int diff = Environment.TickCount - start;
                         if (diff < 0)
                         {
                             if ((diff + int.MaxValue - int.MinValue) > DriSendTimeout &&
-                                (!flag13 || burst >= 2)) break;
+                                (!hartReceiving || burst >= 2)) break;
                         }
                         else
                         {
                             if (diff > DriSendTimeout &&
-                                (!flag13 || burst >= 2))
+                                (!hartReceiving || burst >= 2))
                             {
                                 LogHelper.WriteDebug(this.GetType(), "SDC Frame Recv Timeout: " + responseBytes.Count.ToString());
                                 break;
@@ -318,7 +318,7 @@ namespace SOLVIZA.FieldBus.HART.DataLink
                 _ADDriverInstance.ReadBurst(out bu);
 
                 int start = Environment.TickCount;
-                bool flag13 = false;
+                bool hartReceiving = false;
                 int burst = 0;
                 Thread.Sleep(50);                
                 while (true)
@@ -328,7 +328,7 @@ namespace SOLVIZA.FieldBus.HART.DataLink
                     if (_ADDriverInstance.ReadBurst(out bu) > 0)
                         burst++;
 
-                    flag13 = _ADDriverInstance.HartReceiving;
+                    hartReceiving = _ADDriverInstance.HartReceiving;
                     byte[] buffer;
                     int iResult = _ADDriverInstance.Read(out buffer);
                     if (iResult > 0)
@@ -338,18 +338,18 @@ namespace SOLVIZA.FieldBus.HART.DataLink
                     }
                     else
                     {
-                        if (flag13 && burst < 2)
+                        if (hartReceiving && burst < 2)
                             start = Environment.TickCount;
                         int diff = Environment.TickCount - start;
                         if (diff < 0)
                         {
                             if ((diff + int.MaxValue - int.MinValue) > SendTimeout &&
-                                (!flag13 || burst >= 2)) break;
+                                (!hartReceiving || burst >= 2)) break;
                         }
                         else
                         {
                             if (diff > SendTimeout &&
-                                (!flag13 || burst >= 2)) break;
+                                (!hartReceiving || burst >= 2)) break;
                         }
                     }
                 }
