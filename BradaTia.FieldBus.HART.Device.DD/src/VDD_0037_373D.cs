@@ -1234,11 +1234,11 @@ namespace BradaTia.FieldBus.HART.Device.DD
             bool isSuss = false;
             trimInfo = null;
             HartError err = HartError.NoError;
-            float m_Upper_Max_Limit = (float)float.NaN;
-            float m_Upper_Min_Limit = (float)float.NaN;
-            float m_Lower_Max_Limit = (float)float.NaN;
-            float m_Lower_Min_Limit = (float)float.NaN;
-            float m_Min_Span = (float)float.NaN;
+            float m_Upper_Max_Limit = float.NaN;
+            float m_Upper_Min_Limit = float.NaN;
+            float m_Lower_Max_Limit = float.NaN;
+            float m_Lower_Min_Limit = float.NaN;
+            float m_Min_Span = float.NaN;
             byte m_Trim_Unit = 0;
             byte m_Sensor_Unit = 0;
             

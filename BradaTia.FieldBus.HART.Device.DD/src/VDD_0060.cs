@@ -33,7 +33,7 @@ namespace BradaTia.FieldBus.HART.Device.DD
                 // Five-byte request: byte 0 carries the primary variable unit code, bytes 1-4 the
                 // trim value from Hart.FloatToBytes.
                 var request = new byte[5];
-                request[0] = (byte)iPV_Unit_Code.Value;
+                request[0] = iPV_Unit_Code.Value;
                 Array.Copy(Hart.FloatToBytes(value), 0, request, 1, 4);
                 HartError ret = SendCommand(134, request);
                 // A null result counts as success; any other error aborts the setter with
@@ -48,7 +48,7 @@ namespace BradaTia.FieldBus.HART.Device.DD
             set
             {
                 var request = new byte[5];
-                request[0] = (byte)iPV_Unit_Code.Value;
+                request[0] = iPV_Unit_Code.Value;
                 Array.Copy(Hart.FloatToBytes(value), 0, request, 1, 4);
                 // Same layout as LowTrimPoint.
                 HartError ret = SendCommand(135, request);
