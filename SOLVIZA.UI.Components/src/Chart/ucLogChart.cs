@@ -121,7 +121,7 @@ namespace SOLVIZA.UI.Components.Chart
                 format.Alignment = StringAlignment.Center;
                 for (int i = 0; i <= this.XAxis.GridCount; i++)
                 {
-                    graphics.DrawLine(pen, (int)((i * XAxis.GridPixels)), chartRect.Bottom, (int)((i * XAxis.GridPixels)), 0);
+                    graphics.DrawLine(pen, i * XAxis.GridPixels, chartRect.Bottom, i * XAxis.GridPixels, 0);
                     // Each label box is one grid wide and starts half a grid left of its line, so
                     // centred text sits under the line. Example: GridPixels 94, Margins.Left 5, i
                     // = 1 gives a box from 52 to 146 with centre 99 = 94 + 5.
@@ -143,7 +143,7 @@ namespace SOLVIZA.UI.Components.Chart
                 {
                     leftAxisYForeBrush = new SolidBrush(LeftAxisYForeColor);
                     format.Alignment = StringAlignment.Far;
-                    graphics.DrawLine(pen, 0, (int)(i * this.YAxisLeft.GridPixels), GridArea.Width, (int)(i * this.YAxisLeft.GridPixels));
+                    graphics.DrawLine(pen, 0, i * this.YAxisLeft.GridPixels, GridArea.Width, i * this.YAxisLeft.GridPixels);
                     // Labels run from Upper at the top down to Lower. The top label is aligned to
                     // Margins.Top; the others are raised half a title height to centre on their
                     // line.
@@ -246,7 +246,7 @@ namespace SOLVIZA.UI.Components.Chart
                         string name = string.Format("{0} {1}",line.Name,"");
                         format.Alignment = StringAlignment.Far;
                         bitmap2.DrawString(name, font3, brush, new RectangleF((float)(xp), (float)(this.Margins.Top - 20), (float)(this.Margins.Left * 2), (float)titleHeight), format);
-                        graphics.DrawLine(linePen, xp, GridArea.Height, (int)(xp), 0);
+                        graphics.DrawLine(linePen, xp, GridArea.Height, xp, 0);
                         font3.Dispose();
                         linePen.Dispose();
                     }

@@ -221,16 +221,16 @@ namespace SOLVIZA.UI.Components.Components
             {                
                 for (int i = CoupletLabels.Count - 3; i <= CoupletLabels.Count - 1; i++)
                 {
-                    ((ucCoupletLabel)this.CoupletLabels[i]).Visible = true;
-                    ((ucCoupletLabel)this.CoupletLabels[i]).Refresh();
+                    this.CoupletLabels[i].Visible = true;
+                    this.CoupletLabels[i].Refresh();
                 }
             }
             else
             {
                 for (int i = 0; i < CoupletLabels.Count; i++)
                 {
-                    ((ucCoupletLabel)this.CoupletLabels[i]).Visible = true;
-                    ((ucCoupletLabel)this.CoupletLabels[i]).Refresh();
+                    this.CoupletLabels[i].Visible = true;
+                    this.CoupletLabels[i].Refresh();
                 }
             }
 
@@ -258,7 +258,7 @@ namespace SOLVIZA.UI.Components.Components
                 {
                     for (int i = 0; i < CoupletLabels.Count - 3; i++)
                     {
-                        ((ucCoupletLabel)this.CoupletLabels[i]).Visible = true;
+                        this.CoupletLabels[i].Visible = true;
                     }
 
                     SelectedIndex = 1;
@@ -267,7 +267,7 @@ namespace SOLVIZA.UI.Components.Components
                 {
                     for (int i = CoupletLabels.Count - 3; i < CoupletLabels.Count; i++)
                     {
-                        ((ucCoupletLabel)this.CoupletLabels[i]).Visible = true;
+                        this.CoupletLabels[i].Visible = true;
                     }
 
                     SelectedIndex = 0;
@@ -422,7 +422,7 @@ namespace SOLVIZA.UI.Components.Components
                     {
                         bool isChange = false;
                         // Direction is ignored: either way flips, since there are only two pages.
-                        int distance = (int)(gi.ptsLocation.X - _PanStartPt.X);//左小右大
+                        int distance = gi.ptsLocation.X - _PanStartPt.X;//左小右大
 
                         // Example: anchor X=50, pan to 160 gives distance 110, which flips. The
                         // anchor then moves to 160, so each further 100 px flips again.
