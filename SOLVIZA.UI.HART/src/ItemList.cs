@@ -105,12 +105,12 @@ namespace SOLVIZA.UI.HART
                     if (childMenu.Name == "BurstModeCode")
                     {
                         EnumParam output = (EnumParam)param;
-                        output.Value = (uint)((HartCommonDevice)HartService.Entity.HART.OnlineHartDDDevice).BurstModeCode;
+                        output.Value = (uint)HartService.Entity.HART.OnlineHartDDDevice.BurstModeCode;
                     }
                     else if (childMenu.Name == "BurstCommand")
                     {
                         UInt8Param output = (UInt8Param)param;
-                        output.Value = ((HartUniversalDevice)HartService.Entity.HART.OnlineHartDDDevice).iBurst_Command.Value;
+                        output.Value = HartService.Entity.HART.OnlineHartDDDevice.iBurst_Command.Value;
                     }
 
                     if (!param.IsGood)
@@ -215,10 +215,10 @@ namespace SOLVIZA.UI.HART
                 // For a temperature device, the sensor menu first repolls the device at its
                 // polling address. If nothing answers or a different identity answers, polling
                 // restarts and the settings form is not opened.
-                if (((HartCommonDevice)HartService.Entity.HART.OnlineHartDDDevice).IsTemperatureHart && itemMenu.Name.Equals("SensorMenu", StringComparison.OrdinalIgnoreCase))
+                if (HartService.Entity.HART.OnlineHartDDDevice.IsTemperatureHart && itemMenu.Name.Equals("SensorMenu", StringComparison.OrdinalIgnoreCase))
                 {
-                    HartUniversalDevice deviceIdentifier = HartService.Entity.HART.StartPolling(((HartUniversalDevice)HartService.Entity.HART.OnlineHartDDDevice).PollingAddress);
-                    if (deviceIdentifier == null || !deviceIdentifier.IdentifierInfo.IsEqual(((HartUniversalDevice)HartService.Entity.HART.OnlineHartDDDevice).IdentifierInfo))
+                    HartUniversalDevice deviceIdentifier = HartService.Entity.HART.StartPolling(HartService.Entity.HART.OnlineHartDDDevice.PollingAddress);
+                    if (deviceIdentifier == null || !deviceIdentifier.IdentifierInfo.IsEqual(HartService.Entity.HART.OnlineHartDDDevice.IdentifierInfo))
                     {
                         Sound.Error();
                         GlobalPopupManager.ShowMessagePopup(StringsManager.GetString("SDC_Device_Reconnect_Message"), StringsManager.GetString("SDC_Device_Reconnect_Title"), MessageBoxButtons.OK, MessageBoxIcon.Information);
@@ -356,7 +356,7 @@ namespace SOLVIZA.UI.HART
                 // After a write, a single no-response is enough to report the device offline,
                 // whereas background reads wait for two.
                 if(_HartNoResponse > 0)
-                    HartService.Entity.TriggerOnNotifyDeviceOfflineEventHandler(((HartUniversalDevice)HartService.Entity.HART.OnlineHartDDDevice).DeviceType);
+                    HartService.Entity.TriggerOnNotifyDeviceOfflineEventHandler(HartService.Entity.HART.OnlineHartDDDevice.DeviceType);
             }
             catch (Exception ex)
             {
@@ -432,7 +432,7 @@ namespace SOLVIZA.UI.HART
                     kbox.PadText = string.Empty;
 
                 // The keypad limits input to the parameter's declared size.
-                kbox.MaxLength = (int)param.Size;
+                kbox.MaxLength = param.Size;
                 if (kbox.ShowDialog() == DialogResult.OK)
                 {
                     if (SetParamValue(param, kbox.PadText))
@@ -487,7 +487,7 @@ namespace SOLVIZA.UI.HART
                 {
                     // Type4 devices use the unit radio list form; all other categories use the
                     // plain radio list.
-                    if (((HartUniversalDevice)HartService.Entity.HART.OnlineHartDDDevice).DeviceCategory == HDeviceCategory.Type4)
+                    if (HartService.Entity.HART.OnlineHartDDDevice.DeviceCategory == HDeviceCategory.Type4)
                     {
                         using (ucUnitRadioListForm list = new ucUnitRadioListForm(HartUtils.GetDDLabel(param.Label), strList.ToArray(), selectIndex))
                         {
@@ -774,7 +774,7 @@ namespace SOLVIZA.UI.HART
                                  // count to 3 and beyond without firing again until a success
                                  // resets it.
                                  if(_HartNoResponse == 2)
-                                     HartService.Entity.TriggerOnNotifyDeviceOfflineEventHandler(((HartUniversalDevice)HartService.Entity.HART.OnlineHartDDDevice).DeviceType);
+                                     HartService.Entity.TriggerOnNotifyDeviceOfflineEventHandler(HartService.Entity.HART.OnlineHartDDDevice.DeviceType);
                             }
                             else 
                             {

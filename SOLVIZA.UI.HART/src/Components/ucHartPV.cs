@@ -220,7 +220,7 @@ namespace SOLVIZA.UI.HART.Components
                         {
                             _HartNoResponse++;
                             if (_HartNoResponse == 2)
-                                HartService.Entity.TriggerOnNotifyDeviceOfflineEventHandler(((HartUniversalDevice)HartService.Entity.HART.OnlineHartDDDevice).DeviceType);
+                                HartService.Entity.TriggerOnNotifyDeviceOfflineEventHandler(HartService.Entity.HART.OnlineHartDDDevice.DeviceType);
                         }
                         else
                         {

@@ -175,7 +175,7 @@ namespace SOLVIZA.UI.HART.Components
 
             // Height is the number of rows. Example: 3 channels give ceil(3 / 2) = 2 rows, so 392
             // x 192.
-            base.Size = new Size((int)(2 * 196), (int)(Math.Ceiling((double)index / 2) * 96));
+            base.Size = new Size(2 * 196, (int)(Math.Ceiling((double)index / 2) * 96));
 
             this.IsMenuItemsFixed = false;
 

@@ -221,12 +221,12 @@ namespace SOLVIZA.UI.HART.Components
                 // A device whose PV unit is a pressure unit takes the pressure path whatever its
                 // category. Everything that is neither pressure nor flow goes to the temperature
                 // path.
-                if ((targetDevice as HartUniversalDevice).DeviceCategory == FieldBus.HART.Common.HDeviceCategory.Pressure || HartService.Entity.PVUnit is PressureUnit)
+                if (targetDevice.DeviceCategory == FieldBus.HART.Common.HDeviceCategory.Pressure || HartService.Entity.PVUnit is PressureUnit)
                 {
                     result = InitialPressureDeviceMainParam(trimInfo);
                 }
                 else
-                    if ((targetDevice as HartUniversalDevice).DeviceCategory == FieldBus.HART.Common.HDeviceCategory.Flow)
+                    if (targetDevice.DeviceCategory == FieldBus.HART.Common.HDeviceCategory.Flow)
                     {
                         result = InitialFlowDeviceMainParam(trimInfo);
                     }
@@ -474,7 +474,7 @@ namespace SOLVIZA.UI.HART.Components
                             break;
                     }
                 }
-                else if ((targetDevice as HartUniversalDevice).DeviceCategory == FieldBus.HART.Common.HDeviceCategory.Flow)
+                else if (targetDevice.DeviceCategory == FieldBus.HART.Common.HDeviceCategory.Flow)
                 {
                     //无信息
                 }
@@ -609,7 +609,7 @@ namespace SOLVIZA.UI.HART.Components
                         // count reaches exactly 3, so it fires once per run of misses, and a good
                         // reply is needed before it can fire again. Other errors neither reset nor
                         // advance the count.
-                        if (this._HartNoResponse == 3) Module.ElectricM.Hart.HartService.Entity.TriggerOnNotifyDeviceOfflineEventHandler((Module.ElectricM.Hart.HartService.Entity.HART.OnlineHartDDDevice as FieldBus.HART.Device.HartUniversalDevice).DeviceType);
+                        if (this._HartNoResponse == 3) Module.ElectricM.Hart.HartService.Entity.TriggerOnNotifyDeviceOfflineEventHandler(Module.ElectricM.Hart.HartService.Entity.HART.OnlineHartDDDevice.DeviceType);
                     }
                 }
             }

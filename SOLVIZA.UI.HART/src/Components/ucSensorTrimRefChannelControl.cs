@@ -34,9 +34,9 @@ namespace SOLVIZA.UI.HART.Components
         /// These references are taken once, when the control is constructed. The as casts give null
         /// when the external entity is of another type.
         /// </summary>
-        private PressureModule _epmA = ExternalModules.Entity.ExtPA as PressureModule;
-        private PressureModule _epmB = ExternalModules.Entity.ExtPB as PressureModule;
-        private DifferentialPressureModule _epmDiff = ExternalModules.Entity.ExtDiff as DifferentialPressureModule;
+        private PressureModule _epmA = ExternalModules.Entity.ExtPA;
+        private PressureModule _epmB = ExternalModules.Entity.ExtPB;
+        private DifferentialPressureModule _epmDiff = ExternalModules.Entity.ExtDiff;
 
         private ucPMeasureItemsMenu pMeasureMenu = null;
 

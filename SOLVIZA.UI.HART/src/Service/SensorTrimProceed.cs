@@ -615,7 +615,7 @@ namespace SOLVIZA.UI.HART.Service
             else
             {
                 //Check Universal hart
-                if (((SOLVIZA.FieldBus.HART.Device.HartUniversalDevice)targetDevice).DeviceCategory == HDeviceCategory.FlowCategory)
+                if (targetDevice.DeviceCategory == HDeviceCategory.FlowCategory)
                 {
                     // Flow devices trim at zero, so both trim-info entries are 0 formatted to the
                     // channel's decimals.
@@ -734,7 +734,7 @@ namespace SOLVIZA.UI.HART.Service
                                     // exception.
                                     HARTCommand resetCommand = this.targetDevice.FindCommand("ResetPVBias");
                                     if (resetCommand != null)
-                                        ((SOLVIZA.FieldBus.HART.Device.HartUniversalDevice)this.targetDevice).SendCommand((byte)resetCommand.Number, null);
+                                        this.targetDevice.SendCommand((byte)resetCommand.Number, null);
 
                                     error = HartService.Entity.HART.OnlineHartDDDevice.SendCommand(targetParam.WriteCommand, targetParam.WriteCommand.GetRequestData());
 
