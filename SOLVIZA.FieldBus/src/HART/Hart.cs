@@ -254,8 +254,7 @@ namespace SOLVIZA.FieldBus.HART
                         {
                             // A successful frame does not guarantee an entry. A missing key
                             // throws, and the catch turns that into null.
-                            HartUniversalDevice device = DataLink.ConnectedDevices[pollingAddress];
-                            return device;
+                            return DataLink.ConnectedDevices[pollingAddress];
                         }
                         catch
                         {
@@ -290,8 +289,7 @@ namespace SOLVIZA.FieldBus.HART
                     {
                         try
                         {
-                            HartUniversalDevice device = DataLink.ConnectedDevices[pollingAddress];
-                            return device;
+                            return DataLink.ConnectedDevices[pollingAddress];
                         }
                         catch
                         {
@@ -983,8 +981,7 @@ namespace SOLVIZA.FieldBus.HART
         {
             byte[] bytes = BitConverter.GetBytes(f);
             // Produces big-endian order. Example: 1.0f gives {0x3F, 0x80, 0x00, 0x00}.
-            byte[] bigEndianBytes = new byte[4] { bytes[3], bytes[2], bytes[1], bytes[0] };
-            return bigEndianBytes;
+            return new byte[4] { bytes[3], bytes[2], bytes[1], bytes[0] };
         }
 
         /// <summary>
