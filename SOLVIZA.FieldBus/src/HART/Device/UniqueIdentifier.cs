@@ -42,7 +42,7 @@ namespace SOLVIZA.FieldBus.HART.Device
             Hardware_Revision = (byte)(data[7] >> 3);
             Device_Func_Flags = data[8];
             Device_ID = (uint)((data[9] << 16) | (data[10] << 8) | data[11]);
-            Manufacture_ID = (Universal_Revision >= 7 && data.Length >= 19) ? (ushort)((data[17] << 8) | data[18]) : data[1];
+            Manufacture_ID = (Universal_Revision >= HARTRev.Version7 && data.Length >= 19) ? (ushort)((data[17] << 8) | data[18]) : data[1];
             UniqueAddress = new byte[] { (byte)(data[1] & 0x3F), data[2], data[9], data[10], data[11] };
         }
 
