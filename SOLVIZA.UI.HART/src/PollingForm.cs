@@ -736,7 +736,7 @@ namespace SOLVIZA.UI.HART
         /// <returns>当前窗体的对话框结果</returns>
         public static DialogResult ShowBox()
         {
-            return ShowBox((byte)0, (byte)15, 0);
+            return ShowBox(Hart.POLLING_ADDRESS_MIN, Hart.POLLING_ADDRESS_MAX, 0);
         }
 
         /// <summary>
@@ -746,7 +746,7 @@ namespace SOLVIZA.UI.HART
         /// <returns>当前窗体的对话框结果</returns>
         public static DialogResult ShowBox(int delayTime)
         {
-            return ShowBox((byte)0, (byte)15, delayTime);
+            return ShowBox(Hart.POLLING_ADDRESS_MIN, Hart.POLLING_ADDRESS_MAX, delayTime);
         }
 
         /// <summary>
