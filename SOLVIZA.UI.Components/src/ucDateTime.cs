@@ -70,13 +70,13 @@ namespace SOLVIZA.UI.Components
         }
 
         /// <summary>The first column is kept within its range, so a date of year 1 starts at MinYear.</summary>
-        private void Set(int a, int b, int c)
+        private void Set(int first, int second, int third)
         {
             int min, max;
             Range(0, out min, out max);
-            values[0] = Math.Max(min, Math.Min(max, a));
-            values[1] = b;
-            values[2] = c;
+            values[0] = Math.Max(min, Math.Min(max, first));
+            values[1] = second;
+            values[2] = third;
             Invalidate();
         }
 
