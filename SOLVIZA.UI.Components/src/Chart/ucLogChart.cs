@@ -101,11 +101,11 @@ namespace SOLVIZA.UI.Components.Chart
             // Everything is drawn into an off-screen bitmap and copied to the screen once.
             // Together with the empty OnPaintBackground this avoids flicker.
             var bitmap = new Bitmap(this.Width, this.Height);
-            var bitmap2 = Graphics.FromImage(bitmap);
-            bitmap2.Clear(this.BackColor);
+            var bitmapGraphics = Graphics.FromImage(bitmap);
+            bitmapGraphics.Clear(this.BackColor);
             var font = new Font("Lucida Sans Unicode", 14, FontStyle.Bold);
             var font2 = new Font("Lucida Sans Unicode", 11, FontStyle.Regular);
-            int titleHeight = (int)bitmap2.MeasureString("10", font).Height;
+            int titleHeight = (int)bitmapGraphics.MeasureString("10", font).Height;
             Rectangle chartRect = new Rectangle(Margins.Left, Margins.Top, this.Width - Margins.Left - Margins.Right, this.Height - Margins.Top - Margins.Bottom);
             // Two extra pixels so the border lines drawn at x = GridArea.Width and y =
             // GridArea.Height still land inside the image.
@@ -125,10 +125,10 @@ namespace SOLVIZA.UI.Components.Chart
                     // Each label box is one grid wide and starts half a grid left of its line, so
                     // centred text sits under the line. Example: GridPixels 94, Margins.Left 5, i
                     // = 1 gives a box from 52 to 146 with centre 99 = 94 + 5.
-                    if (i == XAxis.GridCount) bitmap2.DrawString(XAxis.Format(XAxis.Lower + i * XAxis.GridPixels * XAxis.Scale, _isTimeXAxis), font2, brush, new RectangleF((float)(i * XAxis.GridPixels + this.Margins.Left - XAxis.GridPixels / 2), (float)(this.Height - this.Margins.Bottom + 10), (float)(this.XAxis.GridPixels), (float)(this.Margins.Bottom)), format);
+                    if (i == XAxis.GridCount) bitmapGraphics.DrawString(XAxis.Format(XAxis.Lower + i * XAxis.GridPixels * XAxis.Scale, _isTimeXAxis), font2, brush, new RectangleF((float)(i * XAxis.GridPixels + this.Margins.Left - XAxis.GridPixels / 2), (float)(this.Height - this.Margins.Bottom + 10), (float)(this.XAxis.GridPixels), (float)(this.Margins.Bottom)), format);
                     else
                     {
-                        bitmap2.DrawString(XAxis.Format(XAxis.Lower + i * XAxis.GridPixels * XAxis.Scale, _isTimeXAxis), font2, brush, new RectangleF((float)(i * XAxis.GridPixels + this.Margins.Left - XAxis.GridPixels / 2), 
+                        bitmapGraphics.DrawString(XAxis.Format(XAxis.Lower + i * XAxis.GridPixels * XAxis.Scale, _isTimeXAxis), font2, brush, new RectangleF((float)(i * XAxis.GridPixels + this.Margins.Left - XAxis.GridPixels / 2), 
                             (float)(this.Height - this.Margins.Bottom + 10), (float)(this.XAxis.GridPixels), (float)(this.Margins.Bottom)), format);
                     }
                 }
@@ -136,7 +136,7 @@ namespace SOLVIZA.UI.Components.Chart
                 //left yaxis
                 format.Alignment = StringAlignment.Near;
                 Brush leftAxisYForeBrush = new SolidBrush(LeftAxisYForeColor);
-                bitmap2.DrawString(this.YAxisLeft.Title, font, leftAxisYForeBrush, new RectangleF((float)this.Margins.Left, 0, (float)(this.Margins.Left * 3), (float)titleHeight), format);
+                bitmapGraphics.DrawString(this.YAxisLeft.Title, font, leftAxisYForeBrush, new RectangleF((float)this.Margins.Left, 0, (float)(this.Margins.Left * 3), (float)titleHeight), format);
 
                 leftAxisYForeBrush.Dispose();
                 for (int i = 0; i <= this.YAxisLeft.GridCount; i++)
@@ -148,11 +148,11 @@ namespace SOLVIZA.UI.Components.Chart
                     // Margins.Top; the others are raised half a title height to centre on their
                     // line.
                     if (i == 0)
-                        bitmap2.DrawString(this.YAxisLeft.Format((this.YAxisLeft.Upper - i * YAxisLeft.GridPixels * YAxisLeft.Scale), false), font2, leftAxisYForeBrush, new RectangleF(0, (float)(this.Margins.Top), (float)(this.Margins.Left - 5), (float)(this.YAxisLeft.GridPixels)), format);
+                        bitmapGraphics.DrawString(this.YAxisLeft.Format((this.YAxisLeft.Upper - i * YAxisLeft.GridPixels * YAxisLeft.Scale), false), font2, leftAxisYForeBrush, new RectangleF(0, (float)(this.Margins.Top), (float)(this.Margins.Left - 5), (float)(this.YAxisLeft.GridPixels)), format);
                     else if (i == this.YAxisLeft.GridCount)
-                        bitmap2.DrawString(this.YAxisLeft.Format((this.YAxisLeft.Upper - i * YAxisLeft.GridPixels * YAxisLeft.Scale), false), font2, leftAxisYForeBrush, new RectangleF(0, (float)(i * this.YAxisLeft.GridPixels + this.Margins.Top - titleHeight / 2), (float)(this.Margins.Left - 5), (float)(this.YAxisLeft.GridPixels)), format);
+                        bitmapGraphics.DrawString(this.YAxisLeft.Format((this.YAxisLeft.Upper - i * YAxisLeft.GridPixels * YAxisLeft.Scale), false), font2, leftAxisYForeBrush, new RectangleF(0, (float)(i * this.YAxisLeft.GridPixels + this.Margins.Top - titleHeight / 2), (float)(this.Margins.Left - 5), (float)(this.YAxisLeft.GridPixels)), format);
                     else
-                        bitmap2.DrawString(this.YAxisLeft.Format((this.YAxisLeft.Upper - i * YAxisLeft.GridPixels * YAxisLeft.Scale), false), font2, leftAxisYForeBrush, new RectangleF(0, (float)(i * this.YAxisLeft.GridPixels + this.Margins.Top - titleHeight / 2), (float)(this.Margins.Left - 5), (float)(this.YAxisLeft.GridPixels)), format);
+                        bitmapGraphics.DrawString(this.YAxisLeft.Format((this.YAxisLeft.Upper - i * YAxisLeft.GridPixels * YAxisLeft.Scale), false), font2, leftAxisYForeBrush, new RectangleF(0, (float)(i * this.YAxisLeft.GridPixels + this.Margins.Top - titleHeight / 2), (float)(this.Margins.Left - 5), (float)(this.YAxisLeft.GridPixels)), format);
                     leftAxisYForeBrush.Dispose();
                 }
 
@@ -161,17 +161,17 @@ namespace SOLVIZA.UI.Components.Chart
                  {
                      Brush rightAxisYForeBrush = new SolidBrush(RightAxisYForeColor);
                      format.Alignment = StringAlignment.Center;
-                     bitmap2.DrawString(this.YAxisRight.Title, font, rightAxisYForeBrush, new RectangleF((float)(this.Width - this.Margins.Right * 2), 0, (float)(this.Margins.Right * 2), (float)titleHeight), format);
+                     bitmapGraphics.DrawString(this.YAxisRight.Title, font, rightAxisYForeBrush, new RectangleF((float)(this.Width - this.Margins.Right * 2), 0, (float)(this.Margins.Right * 2), (float)titleHeight), format);
 
                      for (int i = 0; i <= this.YAxisRight.GridCount; i++)
                      {
                          format.Alignment = StringAlignment.Near;
                          if (i == 0)
-                             bitmap2.DrawString(this.YAxisRight.Format((this.YAxisRight.Upper - i * YAxisRight.GridPixels * YAxisRight.Scale), false), font2, rightAxisYForeBrush, new RectangleF((float)(this.Width - this.Margins.Right + 2), (float)(this.Margins.Top), (float)(this.Margins.Right - 5), (float)(this.YAxisRight.GridPixels)), format);
+                             bitmapGraphics.DrawString(this.YAxisRight.Format((this.YAxisRight.Upper - i * YAxisRight.GridPixels * YAxisRight.Scale), false), font2, rightAxisYForeBrush, new RectangleF((float)(this.Width - this.Margins.Right + 2), (float)(this.Margins.Top), (float)(this.Margins.Right - 5), (float)(this.YAxisRight.GridPixels)), format);
                          else if (i == this.YAxisRight.GridCount)
-                             bitmap2.DrawString(this.YAxisRight.Format((this.YAxisRight.Upper - i * YAxisRight.GridPixels * YAxisRight.Scale), false), font2, rightAxisYForeBrush, new RectangleF((float)(this.Width - this.Margins.Right + 2), (float)(i * this.YAxisRight.GridPixels + this.Margins.Top - titleHeight), (float)(this.Margins.Right - 5), (float)(this.YAxisRight.GridPixels)), format);
+                             bitmapGraphics.DrawString(this.YAxisRight.Format((this.YAxisRight.Upper - i * YAxisRight.GridPixels * YAxisRight.Scale), false), font2, rightAxisYForeBrush, new RectangleF((float)(this.Width - this.Margins.Right + 2), (float)(i * this.YAxisRight.GridPixels + this.Margins.Top - titleHeight), (float)(this.Margins.Right - 5), (float)(this.YAxisRight.GridPixels)), format);
                          else
-                             bitmap2.DrawString(this.YAxisRight.Format((this.YAxisRight.Upper - i * YAxisRight.GridPixels * YAxisRight.Scale), false), font2, rightAxisYForeBrush, new RectangleF((float)(this.Width - this.Margins.Right + 2), (float)(i * this.YAxisRight.GridPixels + this.Margins.Top - titleHeight / 2), (float)(this.Margins.Right - 5), (float)(this.YAxisRight.GridPixels)), format);
+                             bitmapGraphics.DrawString(this.YAxisRight.Format((this.YAxisRight.Upper - i * YAxisRight.GridPixels * YAxisRight.Scale), false), font2, rightAxisYForeBrush, new RectangleF((float)(this.Width - this.Margins.Right + 2), (float)(i * this.YAxisRight.GridPixels + this.Margins.Top - titleHeight / 2), (float)(this.Margins.Right - 5), (float)(this.YAxisRight.GridPixels)), format);
                      }
                      rightAxisYForeBrush.Dispose();
                  }
@@ -245,7 +245,7 @@ namespace SOLVIZA.UI.Components.Chart
                         int xp = (int)(line.Location / XAxis.Scale);
                         string name = string.Format("{0} {1}",line.Name,"");
                         format.Alignment = StringAlignment.Far;
-                        bitmap2.DrawString(name, font3, brush, new RectangleF((float)(xp), (float)(this.Margins.Top - 20), (float)(this.Margins.Left * 2), (float)titleHeight), format);
+                        bitmapGraphics.DrawString(name, font3, brush, new RectangleF((float)(xp), (float)(this.Margins.Top - 20), (float)(this.Margins.Left * 2), (float)titleHeight), format);
                         graphics.DrawLine(linePen, xp, GridArea.Height, xp, 0);
                         font3.Dispose();
                         linePen.Dispose();
@@ -260,7 +260,7 @@ namespace SOLVIZA.UI.Components.Chart
             }
             // The grid image's origin is placed at the top-left margin, so grid coordinates are
             // offset by Margins.Left and Margins.Top in the final picture.
-            bitmap2.DrawImage(image, this.Margins.Left, this.Margins.Top);
+            bitmapGraphics.DrawImage(image, this.Margins.Left, this.Margins.Top);
             image.Dispose();
             pen.Dispose();
             pen2.Dispose();
@@ -274,7 +274,7 @@ namespace SOLVIZA.UI.Components.Chart
             // own most recent paint.
             _image = new Bitmap(bitmap);
             bitmap.Dispose();
-            bitmap2.Dispose();
+            bitmapGraphics.Dispose();
             font.Dispose();
             font2.Dispose();
         }
