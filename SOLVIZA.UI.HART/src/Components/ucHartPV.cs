@@ -102,8 +102,8 @@ namespace SOLVIZA.UI.HART.Components
                     // process name plus "Unit" (for example "PV" becomes "PVUnit").
                     if (string.IsNullOrEmpty(param.ConstantUnit))
                     {
-                        Param param1 = Param.Find(_hart.OnlineHartDDDevice.ParamList, hartProcessName + "Unit");
-                        XAsyncCall GetProcessValueUnitAsyncCall = new XAsyncCall(param1, GetProcessValueText, 1, lblUnit);
+                        Param unitParam = Param.Find(_hart.OnlineHartDDDevice.ParamList, hartProcessName + "Unit");
+                        XAsyncCall GetProcessValueUnitAsyncCall = new XAsyncCall(unitParam, GetProcessValueText, 1, lblUnit);
                         HartService.Entity.AsyncWorker.Add(GetProcessValueUnitAsyncCall);
                     }
                     else lblUnit.Text = param.ConstantUnit.Trim();

@@ -343,9 +343,9 @@ namespace SOLVIZA.UI.HART.Components
                 //判断是不是恒定单位
                 if (string.IsNullOrEmpty(param.ConstantUnit))
                 {
-                    Param param1 = SOLVIZA.FieldBus.HARTDD.Parser.Common.Param.Find(_hart.OnlineHartDDDevice.ParamList, "PVUnit");
-                    if (param1 == null) return false;
-                    XAsyncCall unitTask = new XAsyncCall(param1, GetProcessValueText, unitIndex, lblUnit);
+                    Param unitParam = SOLVIZA.FieldBus.HARTDD.Parser.Common.Param.Find(_hart.OnlineHartDDDevice.ParamList, "PVUnit");
+                    if (unitParam == null) return false;
+                    XAsyncCall unitTask = new XAsyncCall(unitParam, GetProcessValueText, unitIndex, lblUnit);
                     HartService.Entity.AsyncWorker.Add(unitTask);//单位任务添加到队列启动
                 }
                 else
@@ -366,23 +366,23 @@ namespace SOLVIZA.UI.HART.Components
             HartService.Entity.AsyncWorker.ClearList();
 
             Param param = SOLVIZA.FieldBus.HARTDD.Parser.Common.Param.Find(_hart.OnlineHartDDDevice.ParamList, "PV");
-            Param param1 = SOLVIZA.FieldBus.HARTDD.Parser.Common.Param.Find(_hart.OnlineHartDDDevice.ParamList, "PVUnit");
+            Param unitParam = SOLVIZA.FieldBus.HARTDD.Parser.Common.Param.Find(_hart.OnlineHartDDDevice.ParamList, "PVUnit");
             // Flow devices follow the process item selected in HartService, and PV is used for any
             // other item. Flow devices never get range info.
             if (HartService.Entity.ProccessItem == HartProcessItem.SV)
             {
                 param = SOLVIZA.FieldBus.HARTDD.Parser.Common.Param.Find(_hart.OnlineHartDDDevice.ParamList, "SV");
-                param1 = SOLVIZA.FieldBus.HARTDD.Parser.Common.Param.Find(_hart.OnlineHartDDDevice.ParamList, "SVUnit");
+                unitParam = SOLVIZA.FieldBus.HARTDD.Parser.Common.Param.Find(_hart.OnlineHartDDDevice.ParamList, "SVUnit");
             }
             else if (HartService.Entity.ProccessItem == HartProcessItem.TV)
             {
                 param = SOLVIZA.FieldBus.HARTDD.Parser.Common.Param.Find(_hart.OnlineHartDDDevice.ParamList, "TV");
-                param1 = SOLVIZA.FieldBus.HARTDD.Parser.Common.Param.Find(_hart.OnlineHartDDDevice.ParamList, "TVUnit");
+                unitParam = SOLVIZA.FieldBus.HARTDD.Parser.Common.Param.Find(_hart.OnlineHartDDDevice.ParamList, "TVUnit");
             }
             else if (HartService.Entity.ProccessItem == HartProcessItem.FV)
             {
                 param = SOLVIZA.FieldBus.HARTDD.Parser.Common.Param.Find(_hart.OnlineHartDDDevice.ParamList, "FV");
-                param1 = SOLVIZA.FieldBus.HARTDD.Parser.Common.Param.Find(_hart.OnlineHartDDDevice.ParamList, "FVUnit");
+                unitParam = SOLVIZA.FieldBus.HARTDD.Parser.Common.Param.Find(_hart.OnlineHartDDDevice.ParamList, "FVUnit");
             }
 
             if (param == null) return false;
@@ -396,8 +396,8 @@ namespace SOLVIZA.UI.HART.Components
                 {
                     // A missing unit parameter fails the setup only when there is no constant
                     // unit.
-                    if (param1 == null) return false;
-                    XAsyncCall unitTask = new XAsyncCall(param1, GetProcessValueText, 1, lblUnit);
+                    if (unitParam == null) return false;
+                    XAsyncCall unitTask = new XAsyncCall(unitParam, GetProcessValueText, 1, lblUnit);
                     HartService.Entity.AsyncWorker.Add(unitTask);//单位任务添加到队列启动
                 }
                 else
