@@ -318,7 +318,7 @@ namespace SOLVIZA.UI.HART.HartCommunicatorPreConnection
                         EMChannelProfile.HARTLoopPowerType = HartConnectWiringType.ValveMode;
                         if (hartChannel.Load(false, new EMmAConfig(false)))
                         {
-                            bool bo = ChannelManager.Entity.LoadChannel(FunctionType.MeasureA, null);
+                            ChannelManager.Entity.LoadChannel(FunctionType.MeasureA, null);
                             (ElectricityS.ChannelDic[FunctionType.MeasureA] as ESCurrentChannel).Mode = CurrentMode.Source;
                             if (_onlyChangeWiring)
                             {
