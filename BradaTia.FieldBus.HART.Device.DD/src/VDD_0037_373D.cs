@@ -56,7 +56,7 @@ namespace BradaTia.FieldBus.HART.Device.DD
             {0xf0,"Spcl RTD"},
             {0xf1,"Spcl T/C"}
         };
-        private Dictionary<byte, string> supportWires1 = new Dictionary<byte, string>()
+        private Dictionary<byte, string> supportWires = new Dictionary<byte, string>()
         {
             {2,"2Wire"},
             {3,"3Wire"},
@@ -1146,9 +1146,9 @@ namespace BradaTia.FieldBus.HART.Device.DD
 
         public override string GetWiresName(byte value)
         {
-            if (supportWires1.ContainsKey(value))
+            if (supportWires.ContainsKey(value))
             {
-                return supportWires1[value];
+                return supportWires[value];
             }
             else
             {
@@ -1159,14 +1159,14 @@ namespace BradaTia.FieldBus.HART.Device.DD
         public override Dictionary<byte, string> GetWiresNames()
         {
             // This returns the instance's own dictionary, not a copy.
-            return supportWires1;
+            return supportWires;
         }
 
         public override Dictionary<byte, string> Get2WireName()
         {
             var result = new Dictionary<byte, string>();
-            // A new dictionary holding only the 2-wire entry, taken from supportWires1.
-            result.Add(2, supportWires1[2]);
+            // A new dictionary holding only the 2-wire entry, taken from supportWires.
+            result.Add(2, supportWires[2]);
 
             return result;
         }
