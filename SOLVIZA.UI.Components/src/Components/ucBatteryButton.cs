@@ -88,18 +88,18 @@ namespace SOLVIZA.UI.Components.Components
             {
                 // A strip Button_Round_Diameter high is painted over the rounded top corners to
                 // make them square.
-                System.Drawing.SolidBrush b1 = new SolidBrush(fillingColor);
-                g.FillRectangle(b1, new Rectangle(0, 0, 
+                System.Drawing.SolidBrush fillBrush = new SolidBrush(fillingColor);
+                g.FillRectangle(fillBrush, new Rectangle(0, 0, 
 					this.Width, ThemesManager.Theme.Button_Round_Diameter));
-                b1.Dispose();
+                fillBrush.Dispose();
             }
             if (!IsDownRound)
             {
                 // The same is done at the bottom when the lower corners must be square.
-                SolidBrush b1 = new SolidBrush(fillingColor);
-                g.FillRectangle(b1, new Rectangle(0, this.Height - ThemesManager.Theme.Button_Round_Diameter,
+                SolidBrush fillBrush = new SolidBrush(fillingColor);
+                g.FillRectangle(fillBrush, new Rectangle(0, this.Height - ThemesManager.Theme.Button_Round_Diameter,
                     this.Width, ThemesManager.Theme.Button_Round_Diameter));
-                b1.Dispose();
+                fillBrush.Dispose();
             }
             //-画headerImae
             Rectangle rectangle =
