@@ -316,8 +316,8 @@ namespace SOLVIZA.FieldBus.HART
 
             // Both ends are clamped to 15 and then ordered. For example, (20, 3) becomes (15, 3)
             // and then scans 3..15.
-            if (startPollingAddress > 15) startPollingAddress = 15;
-            if (endPollingAddress > 15) endPollingAddress = 15;
+            if (startPollingAddress > POLLING_ADDRESS_MAX) startPollingAddress = POLLING_ADDRESS_MAX;
+            if (endPollingAddress > POLLING_ADDRESS_MAX) endPollingAddress = POLLING_ADDRESS_MAX;
 
             if (startPollingAddress > endPollingAddress)
             {
@@ -356,7 +356,7 @@ namespace SOLVIZA.FieldBus.HART
         /// </summary>
         public HartUniversalDevice[] StartPolling()
         {
-            return StartPolling(0, 15);
+            return StartPolling(POLLING_ADDRESS_MIN, POLLING_ADDRESS_MAX);
         }
         #endregion
 
