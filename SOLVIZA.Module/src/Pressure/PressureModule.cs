@@ -538,8 +538,7 @@ namespace SOLVIZA.Module.Pressure
                     return 3;
                 case PressureModelCategory.DPI400:
                     int rate;
-                    bool flag1 = PMCommands.GetMeasurementSpeed(out rate);
-                    if (flag1)
+                    if (PMCommands.GetMeasurementSpeed(out rate))
                     {
                         return rate;
                     }
