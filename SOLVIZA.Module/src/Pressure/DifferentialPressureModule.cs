@@ -859,8 +859,7 @@ namespace SOLVIZA.Module.Pressure
         {
             get
             {
-                bool ret = (this.ModuleStatus == ModuleStatus.Online);
-                return ret;
+                return (this.ModuleStatus == ModuleStatus.Online);
             }
             protected set
             {
