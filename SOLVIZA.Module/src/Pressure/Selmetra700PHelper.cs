@@ -110,8 +110,7 @@ namespace SOLVIZA.Module.Pressure
                 }
 
             }
-            double result = (v + B) * K;
-            return result;
+            return (v + B) * K;
         }
     }
 }
