@@ -117,8 +117,7 @@ namespace SOLVIZA.Module.ElectricS
         {
             get
             {
-                IChannel[] channels = new IChannel[1];
-                return channels;
+                return new IChannel[1];
             }
         }
 
