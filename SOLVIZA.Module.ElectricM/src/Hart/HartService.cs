@@ -739,7 +739,7 @@ namespace SOLVIZA.Module.ElectricM.Hart
                 dataItems.Add(new DataItem(cloneParam));
                 dataItems.Add(new DataItem(urvClone));
                 dataItems.Add(new DataItem(lrvClone));
-                HARTCommand crorCommand = new HARTCommand(cloneParam.WriteCommand as HARTCommand, dataItems);
+                HARTCommand crorCommand = new HARTCommand(cloneParam.WriteCommand, dataItems);
 
                 HartError hError = this.HART.OnlineHartDDDevice.SendCommand(crorCommand, crorCommand.GetRequestData());
                 if (hError.IsNoError)
@@ -1072,11 +1072,11 @@ namespace SOLVIZA.Module.ElectricM.Hart
 
                 if (hartProcessMenu != null)
                 {
-                    UniqueIdentifier id = ((HartUniversalDevice)this.HART.OnlineHartDDDevice).IdentifierInfo;
+                    UniqueIdentifier id = this.HART.OnlineHartDDDevice.IdentifierInfo;
                     // The cache key is built from the full identity in hex, including Device_ID,
                     // so two units of the same model get separate entries. Resolutions are worked
                     // out once per key for the life of the service.
-                    string devpath = string.Format("{0:x}_{1:x}_{2:x}_{3:x}_{4:x}_{5:x}_{6:x}", id.Manufacture_ID, id.Device_Type, (byte)id.Universal_Revision, id.Device_Revision, id.Software_Revision, id.Hardware_Revision, id.Device_ID);
+                    string devpath = string.Format("{0:x}_{1:x}_{2:x}_{3:x}_{4:x}_{5:x}_{6:x}", id.Manufacture_ID, id.Device_Type, id.Universal_Revision, id.Device_Revision, id.Software_Revision, id.Hardware_Revision, id.Device_ID);
                     if (DictDeviceResolution.ContainsKey(devpath))
                     {
                         DictProcessVariableResolution = DictDeviceResolution[devpath];
@@ -1772,13 +1772,13 @@ namespace SOLVIZA.Module.ElectricM.Hart
             {
                 deviceID.wManufacturer = device.IdentifierInfo.Manufacture_ID;
                 deviceID.wDeviceType = device.IdentifierInfo.Device_Type;
-                deviceID.cUniversalRev = (byte)device.IdentifierInfo.Universal_Revision;
-                deviceID.cDeviceRev = (byte)device.IdentifierInfo.Device_Revision;
-                deviceID.cSoftwareRev = (byte)device.IdentifierInfo.Software_Revision;
-                deviceID.cHardwareRev = (byte)device.IdentifierInfo.Hardware_Revision;
-                deviceID.cZeroFlags = (byte)device.IdentifierInfo.Device_Func_Flags;
-                deviceID.PollAddr = (byte)device.IdentifierInfo.Polling_Address;
-                deviceID.cRespPreambles = (byte)device.IdentifierInfo.Preambles;
+                deviceID.cUniversalRev = device.IdentifierInfo.Universal_Revision;
+                deviceID.cDeviceRev = device.IdentifierInfo.Device_Revision;
+                deviceID.cSoftwareRev = device.IdentifierInfo.Software_Revision;
+                deviceID.cHardwareRev = device.IdentifierInfo.Hardware_Revision;
+                deviceID.cZeroFlags = device.IdentifierInfo.Device_Func_Flags;
+                deviceID.PollAddr = device.IdentifierInfo.Polling_Address;
+                deviceID.cRespPreambles = device.IdentifierInfo.Preambles;
                 deviceID.dwDeviceId = device.IdentifierInfo.Device_ID;
                 deviceID.cReqPreambles = 0;
                 deviceID.cMaxDevVars = 0;
