@@ -583,7 +583,7 @@ namespace SOLVIZA.Module.CurrentClamp
                 if (_channelSettings == null)
                 {
                     this._channelSettings =
-                        CurrentClampChannelSettings.GetCurrentClampChSettings((CurrentClampChannel)this, SN);
+                        CurrentClampChannelSettings.GetCurrentClampChSettings(this, SN);
 
                     this._channelSettings.OnChannelFeatureSettingsChanged =
                         new OnChannelFeatureSettingsChangedEventHandler(ChannelSetting_OnChFuncItemConfigChanged);
@@ -679,7 +679,7 @@ namespace SOLVIZA.Module.CurrentClamp
                     // scaling is switched on or off.
                     if ((config2 != null) && config2.ScaleEnable)
                     {
-                        this._tXferFunction = (TXferFunction)new TStandardXferFunction(config2);
+                        this._tXferFunction = new TStandardXferFunction(config2);
 
                         Unit unit = Units.GetUnitById(config2.OutputUnitID);
                         if (unit is TextualUnit)
@@ -1065,9 +1065,9 @@ namespace SOLVIZA.Module.CurrentClamp
                 {
                     this.moduleStatus = value;
                     if (this.moduleStatus == ModuleStatus.Offline || this.moduleStatus == ModuleStatus.Disconnect)
-                        this.InnerRange = (Common.TRange)Common.TPressureRange.Empty;
+                        this.InnerRange = Common.TPressureRange.Empty;
                     if (this.OnModuleStatusChanged != null)
-                        this.OnModuleStatusChanged((IModule)this, value);
+                        this.OnModuleStatusChanged(this, value);
                 }
             }
         }
