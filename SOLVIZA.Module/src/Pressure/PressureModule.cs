@@ -658,7 +658,7 @@ namespace SOLVIZA.Module.Pressure
         {
             //存储的值要与检测模块的统一,因为要回传给计算模块和检测模块进行计算
             outputValue = new TValue(PV.Value, PV.Decimals);
-            outputUnit = PV.Unit as Unit;
+            outputUnit = PV.Unit;
             isAbsolutePressure = (PV as TPressureVar).PType == PressureType.Absolute;
         }
         /// <summary>
