@@ -526,27 +526,27 @@ namespace SOLVIZA.Module.CurrentOutput
 
 		public bool StartOutput(double tartgetValue)
 		{
-			return StartOutput(tartgetValue, (ChannelConfig)null, false);
+			return StartOutput(tartgetValue, null, false);
 		}
 
 		public bool StartOutput(double tartgetValue, int delaySec, OnTargetArrivalChangedEventHandler targetDelayArrivedTick)
 		{
-			return StartOutput(tartgetValue, delaySec, targetDelayArrivedTick, (ChannelConfig)null, false);
+			return StartOutput(tartgetValue, delaySec, targetDelayArrivedTick, null, false);
 		}
 
 		public bool StartOutput(double targetValue, Unit unit, int delaySec, OnTargetArrivalChangedEventHandler targetDelayArrivedTick)
 		{
-			return StartOutput(targetValue, unit, delaySec, targetDelayArrivedTick, (ChannelConfig)null, false);
+			return StartOutput(targetValue, unit, delaySec, targetDelayArrivedTick, null, false);
 		}
 
 		public bool StartOutput(double tartgetValue, bool isRawValue)
 		{
-			return StartOutput(tartgetValue, isRawValue, (ChannelConfig)null, false);
+			return StartOutput(tartgetValue, isRawValue, null, false);
 		}
 
 		public bool StartOutput(double targetValue, ChannelConfig config, bool noSave)
 		{
-			return StartOutput(targetValue, -1, (OnTargetArrivalChangedEventHandler)null, config, noSave);
+			return StartOutput(targetValue, -1, null, config, noSave);
 		}
 
 		public bool StartOutput(double targetValue, int delaySec, OnTargetArrivalChangedEventHandler targetDelayArrivedTick, ChannelConfig config, bool noSave)
@@ -579,7 +579,7 @@ namespace SOLVIZA.Module.CurrentOutput
 			{
 				// An illegal test point value repeats the current Target. The point's unit, dwell
 				// time and tick handler are still applied.
-				return StartOutput(testPoints.Point.IsIllegalValue ? Target : (double)testPoints.Point, testPoints.PointUnit, testPoints.DwellTimeSeconds, testPoints.TargetDelayArrivedTick, (ChannelConfig)null, false);
+				return StartOutput(testPoints.Point.IsIllegalValue ? Target : (double)testPoints.Point, testPoints.PointUnit, testPoints.DwellTimeSeconds, testPoints.TargetDelayArrivedTick, null, false);
 			}
 			return false;
 		}
@@ -606,7 +606,7 @@ namespace SOLVIZA.Module.CurrentOutput
 				// The old arrival handler is cleared and the timer stopped before the new value is
 				// sent, so a tick from the previous target cannot fire while the new one is being
 				// set. If the send fails, the timer stays cleared.
-				TargetArrivalTmr.Reset(-1, (OnTargetArrivalChangedEventHandler)null);
+				TargetArrivalTmr.Reset(-1, null);
 				TargetArrivalTmr.Stop();
 
 				double amplitude = 0;
@@ -641,7 +641,7 @@ namespace SOLVIZA.Module.CurrentOutput
 		{
 			lock (OutputLocker)
 			{
-				TargetArrivalTmr.Reset(-1, (OnTargetArrivalChangedEventHandler)null);
+				TargetArrivalTmr.Reset(-1, null);
                 if (OnProcessOutputStatusChanged != null)
                 {
                     OnProcessOutputStatusChanged(this, false);
@@ -655,7 +655,7 @@ namespace SOLVIZA.Module.CurrentOutput
 
 			lock (OutputLocker)
 			{
-				TargetArrivalTmr.Reset(-1, (OnTargetArrivalChangedEventHandler)null);
+				TargetArrivalTmr.Reset(-1, null);
 
 				// Target is zeroed before the command, so it reads 0 even if the module rejects
 				// the close.
@@ -679,7 +679,7 @@ namespace SOLVIZA.Module.CurrentOutput
 		{
 			lock (OutputLocker)
 			{
-				TargetArrivalTmr.Reset(-1, (OnTargetArrivalChangedEventHandler)null);
+				TargetArrivalTmr.Reset(-1, null);
 			}
 			return true;
 		}
