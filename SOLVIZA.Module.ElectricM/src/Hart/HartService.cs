@@ -1055,13 +1055,13 @@ namespace SOLVIZA.Module.ElectricM.Hart
                     }
                 }
 
-                Param param6 = this.HART.OnlineHartDDDevice.FindParam("LRV");
-                Param param7 = this.HART.OnlineHartDDDevice.FindParam("URV");
+                Param lrvParam = this.HART.OnlineHartDDDevice.FindParam("LRV");
+                Param urvParam = this.HART.OnlineHartDDDevice.FindParam("URV");
                 // If either LRV or URV is not good, only LRV's read command is sent, and no
                 // separate URV read is issued. The same applies to the sensor limits below.
-                if (!param6.IsGood || !param7.IsGood)
+                if (!lrvParam.IsGood || !urvParam.IsGood)
                 {
-                    HartError hErr = this.HART.OnlineHartDDDevice.SendCommand(param6.ReadCommand, null);
+                    HartError hErr = this.HART.OnlineHartDDDevice.SendCommand(lrvParam.ReadCommand, null);
                     if (!hErr.IsNoError)
                     {
                         return callResult;
@@ -1090,9 +1090,9 @@ namespace SOLVIZA.Module.ElectricM.Hart
                         // digit, and a bad URV keeps 4.
                         int Resolution = 4;
                         int count = 0;
-                        if (param7.IsGood)
+                        if (urvParam.IsGood)
                         {
-                            string resultStr = param7.ToString();
+                            string resultStr = urvParam.ToString();
                             if (!string.IsNullOrEmpty(resultStr))
                             {
                                 if (resultStr.Contains("."))
@@ -1123,11 +1123,11 @@ namespace SOLVIZA.Module.ElectricM.Hart
 
 
                 }
-                Param param8 = this.HART.OnlineHartDDDevice.FindParam("SensorLowerLimit");
-                Param param9 = this.HART.OnlineHartDDDevice.FindParam("SensorUpperLimit");
-                if (!param8.IsGood || !param9.IsGood)
+                Param sensorLowerLimitParam = this.HART.OnlineHartDDDevice.FindParam("SensorLowerLimit");
+                Param sensorUpperLimitParam = this.HART.OnlineHartDDDevice.FindParam("SensorUpperLimit");
+                if (!sensorLowerLimitParam.IsGood || !sensorUpperLimitParam.IsGood)
                 {
-                    HartError hErr = this.HART.OnlineHartDDDevice.SendCommand(param8.ReadCommand, null);
+                    HartError hErr = this.HART.OnlineHartDDDevice.SendCommand(sensorLowerLimitParam.ReadCommand, null);
                     if (!hErr.IsNoError)
                     {
                         return callResult;
