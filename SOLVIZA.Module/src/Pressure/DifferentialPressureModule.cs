@@ -570,14 +570,14 @@ namespace SOLVIZA.Module.Pressure
             _extA = Unit.Convert(extPAValue.Value, extPAValue.Unit, PRange.Unit);
             _extB = Unit.Convert(extPBValue.Value, extPBValue.Unit, PRange.Unit);
 
-            double a, b;
+            double paInkPa, pbInkPa;
 
-            a = Unit.Convert(extPAValue.Value, extPAValue.Unit, PressureUnit.kPa);
-            b = Unit.Convert(extPBValue.Value, extPBValue.Unit, PressureUnit.kPa);
+            paInkPa = Unit.Convert(extPAValue.Value, extPAValue.Unit, PressureUnit.kPa);
+            pbInkPa = Unit.Convert(extPBValue.Value, extPBValue.Unit, PressureUnit.kPa);
             
             // PA and PB are each passed twice to fill the array layout that SetProcessValues
             // reads. The main PV is converted to kPa and goes at index 4.
-            SetProcessValues(PType, a, a, b, b, Unit.Convert(BMP.Entity.PV.Value, BMP.Entity.PV.Unit, PressureUnit.kPa));
+            SetProcessValues(PType, paInkPa, paInkPa, pbInkPa, pbInkPa, Unit.Convert(BMP.Entity.PV.Value, BMP.Entity.PV.Unit, PressureUnit.kPa));
             TriggerOnProcessValueChanged();
 
             return true;
