@@ -870,8 +870,8 @@ namespace SOLVIZA.Module.ElectricS.Channels
                 // In valve mode, Output_mA_Value is set before the stop command is sent.
                 if (FunctionType == FunctionType.ValveCurrent)
                 {
-                    var es1 = ((ESCurrentChannel)this);
-                    if (es1.Mode == CurrentMode.Valve)
+                    var esCurrentChannel = ((ESCurrentChannel)this);
+                    if (esCurrentChannel.Mode == CurrentMode.Valve)
                     {
                         ((ESCurrentChannel)this).Output_mA_Value = 3.8;
                     }
