@@ -673,19 +673,19 @@ namespace SOLVIZA.Module.CurrentClamp
                     base.TriggerOnChannelFeatureStateChanged(item, base.IsStableRunning);
                     break;
                 case FeatureType.Scale:
-                    ScaleConfig config2 = this.ChannelSettings.ScaleConfig;
+                    ScaleConfig scaleConfig = this.ChannelSettings.ScaleConfig;
                     // A textual unit takes its displayed name from the scale config. In both
                     // branches the statistics are reset, because their values change meaning when
                     // scaling is switched on or off.
-                    if ((config2 != null) && config2.ScaleEnable)
+                    if ((scaleConfig != null) && scaleConfig.ScaleEnable)
                     {
-                        this._tXferFunction = new TStandardXferFunction(config2);
+                        this._tXferFunction = new TStandardXferFunction(scaleConfig);
 
-                        Unit unit = Units.GetUnitById(config2.OutputUnitID);
+                        Unit unit = Units.GetUnitById(scaleConfig.OutputUnitID);
                         if (unit is TextualUnit)
-                            unit.Name = config2.OutputUnitName;
+                            unit.Name = scaleConfig.OutputUnitName;
 
-                        Common.TVar.SetUnit(this.ScaledVar, unit, config2.OutputDigits, config2.OutputDecimals);
+                        Common.TVar.SetUnit(this.ScaledVar, unit, scaleConfig.OutputDigits, scaleConfig.OutputDecimals);
                         this.DataStatisticFunc.Reset();
                     }
                     else
