@@ -180,10 +180,10 @@ namespace SOLVIZA.Module.Functions
                     step = (this.RangeUpper - this.RangeLower) * this.StepPercent / 100;
                     int ptCount = (int)((this.RangeUpper - this.RangeLower) / step);
 
-                    double temp1 = this.RangeUpper - this.RangeLower;
-                    double temp2 = step * ptCount;
+                    double span = this.RangeUpper - this.RangeLower;
+                    double stepsSpan = step * ptCount;
 
-                    if (TextConverter.IsGreaterEqual(temp2, temp1))
+                    if (TextConverter.IsGreaterEqual(stepsSpan, span))
                         ptCount++;
                     else
                         ptCount += 2;
@@ -204,10 +204,10 @@ namespace SOLVIZA.Module.Functions
                     step = (this.RangeUpper - this.RangeLower) * this.StepPercent / 100;
                     int ptCount = (int)((this.RangeUpper - this.RangeLower) / step);
 
-                    double temp1 = this.RangeUpper - this.RangeLower;
-                    double temp2 = step * ptCount;
+                    double span = this.RangeUpper - this.RangeLower;
+                    double stepsSpan = step * ptCount;
 
-                    if (TextConverter.IsLessEqual(temp2, temp1))
+                    if (TextConverter.IsLessEqual(stepsSpan, span))
                         ptCount++;
                     else
                         ptCount += 2;
@@ -231,10 +231,10 @@ namespace SOLVIZA.Module.Functions
                     double absStepValue = Math.Abs(this.StepValue);
                     int ptCount = (int)((this.RangeUpper - this.RangeLower) / absStepValue);
 
-                    double temp1 = (ptCount * absStepValue);
-                    double temp2 = (this.RangeUpper - this.RangeLower);
+                    double stepsSpan = (ptCount * absStepValue);
+                    double span = (this.RangeUpper - this.RangeLower);
 
-                    if (TextConverter.IsGreaterEqual(temp1, temp2))
+                    if (TextConverter.IsGreaterEqual(stepsSpan, span))
                         ptCount++;
                     else
                         ptCount += 2;
@@ -255,10 +255,10 @@ namespace SOLVIZA.Module.Functions
                     double absStepValue = Math.Abs(this.StepValue);
                     int ptCount = (int)(Math.Abs(this.RangeUpper - this.RangeLower) / absStepValue);
 
-                    double temp1 = (ptCount * absStepValue);
-                    double temp2 = Math.Abs((this.RangeUpper - this.RangeLower));
+                    double stepsSpan = (ptCount * absStepValue);
+                    double span = Math.Abs((this.RangeUpper - this.RangeLower));
 
-                    if (TextConverter.IsLessEqual(temp1, temp2))
+                    if (TextConverter.IsLessEqual(stepsSpan, span))
                         ptCount++;
                     else
                         ptCount += 2;
