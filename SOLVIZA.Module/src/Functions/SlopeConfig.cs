@@ -209,11 +209,11 @@ namespace SOLVIZA.Module.Functions
             if (unit == null)
                 return false;
 
-            TRange t2 = new TRange(range);
-            if (!TRange.SetUnit(t2, unit))
+            TRange rangeInUnit = new TRange(range);
+            if (!TRange.SetUnit(rangeInUnit, unit))
                 return false;
 
-            if (double.IsNaN(config.Lower) || double.IsNaN(config.Upper) || double.IsNaN(t2.LRV) || double.IsNaN(t2.URV))
+            if (double.IsNaN(config.Lower) || double.IsNaN(config.Upper) || double.IsNaN(rangeInUnit.LRV) || double.IsNaN(rangeInUnit.URV))
             {
                 return false;
             }
