@@ -1013,7 +1013,7 @@ namespace SOLVIZA.Module.ElectricM
         }
         public bool Flag { get; set; }
 
-        private object obj = new object();
+        private object moduleStatusLocker = new object();
 
         private ModuleStatus moduleStatus = ModuleStatus.NULL;
         public ModuleStatus ModuleStatus
@@ -1030,7 +1030,7 @@ namespace SOLVIZA.Module.ElectricM
                 // Initializing does nothing.
                 if (moduleStatus != value)
                 {
-                    lock (obj)
+                    lock (moduleStatusLocker)
                     {
                        
                         moduleStatus = value;
