@@ -46,7 +46,7 @@ namespace SOLVIZA.Module.ElectricS
 
         public static uint RunningBaudRate = 115200;
 
-        object obj = new object();
+        object moduleStatusLocker = new object();
         ModuleStatus moduleStatus = ModuleStatus.Unknown;
 
         public XmasCE.Comm.Dispatcher.IDispatcher Dispatcher
@@ -80,7 +80,7 @@ namespace SOLVIZA.Module.ElectricS
                 if (moduleStatus == value)
                     return;
 
-                lock (obj)
+                lock (moduleStatusLocker)
                 {
                     moduleStatus = value;
                     if (ModuleStatus == ModuleStatus.Online)    //Suspend Initial thread, resume livedata thread
