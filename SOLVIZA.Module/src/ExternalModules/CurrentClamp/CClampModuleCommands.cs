@@ -28,7 +28,7 @@ namespace SOLVIZA.Module.ExternalModules.CurrentClamp
          /// The base class receives the fixed value 31 together with the module address.
          /// </summary>
          public CClampModuleCommands(iSerialCommClient serialCommClient, byte address)
-             :base(serialCommClient, (ushort)31, address)
+             :base(serialCommClient, SOLVIZA.Module.Common.Define.CLAMP_CUSTOM_COMMAND_LIST.GetLiveData, address)
          {
              this.Client = serialCommClient;
          }
