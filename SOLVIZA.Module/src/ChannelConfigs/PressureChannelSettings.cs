@@ -144,10 +144,10 @@ namespace SOLVIZA.Module.ChannelConfigs
         /// loaded half holds null feature configs, those fields stay null because the setters
         /// ignore null, and Check fills them afterwards.
         /// </summary>
-        private PressureChannelSettings(PressureChannel channel, PressureChannelSettingGeneral setting1,
-                    PressureChannelSettingAdvanced setting2)
+        private PressureChannelSettings(PressureChannel channel, PressureChannelSettingGeneral generalSetting,
+                    PressureChannelSettingAdvanced advancedSetting)
         {
-            if (setting1 == null)
+            if (generalSetting == null)
             {
                 UnitID = channel.PUnit.Id;
                 PType = channel.PType;
@@ -156,14 +156,14 @@ namespace SOLVIZA.Module.ChannelConfigs
             }
             else
             {
-                UnitID = setting1.UnitID;
-                PType = setting1.PType;
-                Digits = setting1.Digits;
-                PMReadingRate = setting1.PMReadingRate;
-                CanSetReadRate = setting1.canSetReadRate;
+                UnitID = generalSetting.UnitID;
+                PType = generalSetting.PType;
+                Digits = generalSetting.Digits;
+                PMReadingRate = generalSetting.PMReadingRate;
+                CanSetReadRate = generalSetting.canSetReadRate;
             }
 
-            if (setting2 == null)
+            if (advancedSetting == null)
             {
                 if (channel.FilterSupport)
                     FilterConfig = new FilterConfig(FilterType.Average);
@@ -176,10 +176,10 @@ namespace SOLVIZA.Module.ChannelConfigs
             }
             else
             {
-                FilterConfig = setting2.FilterConfig;
-                TareConfig = setting2.TareConfig;
-                StableConfig = setting2.StableConfig;
-                DataStatisticsConfig = setting2.DataStatisticsConfig;
+                FilterConfig = advancedSetting.FilterConfig;
+                TareConfig = advancedSetting.TareConfig;
+                StableConfig = advancedSetting.StableConfig;
+                DataStatisticsConfig = advancedSetting.DataStatisticsConfig;
             }
         }
 
@@ -243,14 +243,14 @@ namespace SOLVIZA.Module.ChannelConfigs
             config = new PressureChannelSettings( channel);
             try
             {
-                PressureChannelSettingGeneral setting1;
+                PressureChannelSettingGeneral generalSetting;
                 // Each sub-loader's out value is either defaults, a deserialized object, or null
                 // after an empty file. The merge constructor handles all three.
-                PressureChannelSettingGeneral.LoadProfile(channel, sn, out setting1);
-                PressureChannelSettingAdvanced setting2;
-                PressureChannelSettingAdvanced.LoadProfile(channel, sn, out setting2);
+                PressureChannelSettingGeneral.LoadProfile(channel, sn, out generalSetting);
+                PressureChannelSettingAdvanced advancedSetting;
+                PressureChannelSettingAdvanced.LoadProfile(channel, sn, out advancedSetting);
 
-                config = new PressureChannelSettings( channel, setting1, setting2);
+                config = new PressureChannelSettings( channel, generalSetting, advancedSetting);
                 if (config != null)
                     config.Check(channel, sn);
                 else
