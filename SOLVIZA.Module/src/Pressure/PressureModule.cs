@@ -478,17 +478,17 @@ namespace SOLVIZA.Module.Pressure
         {
             get
             {
-                bool ima = false;
+                bool matched = false;
                 if (!PRange.IsAbsolute)
                 {
-                    ima = true;
+                    matched = true;
                     double currVal = PressureUnit.ConverttoKPa(FilterVar.Value, FilterVar.Unit as PressureUnit);
                     if (Math.Abs(currVal) > PressureUnit.ConverttoKPa(InnerRange.MaxAbsValue * Settings.OverRangeProfile.ModuleZeroLimit, InnerRange.PUnit))
-                        ima = false;
+                        matched = false;
                     else
                         delta_kPa = currVal;
                 }
-                return ima;
+                return matched;
             }
         }
         /// <summary>
