@@ -267,10 +267,10 @@ namespace SOLVIZA.Module.ChannelConfigs
                 JsonSerializerSettings _settings = new JsonSerializerSettings();
                 _settings.TypeNameHandling = TypeNameHandling.All;
                 _settings.SerializationBinder = new ProfileTypeBinder();
-                StreamReader sw = new StreamReader(filepath, Encoding.UTF8);
-                string data = sw.ReadToEnd();
-                sw.Close();
-                sw.Dispose();
+                StreamReader sr = new StreamReader(filepath, Encoding.UTF8);
+                string data = sr.ReadToEnd();
+                sr.Close();
+                sr.Dispose();
                 config = JsonConvert.DeserializeObject(data, typeof(CurrentClampChannelSettingsAdvanced), _settings) as CurrentClampChannelSettingsAdvanced;
 
                 if (config == null) return false;
