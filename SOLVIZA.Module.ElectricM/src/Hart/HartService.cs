@@ -1088,7 +1088,7 @@ namespace SOLVIZA.Module.ElectricM.Hart
                         // budget. "100.5" has a dot at index 3, giving 6 - 3 = 3. "1234567" has no
                         // dot, so 7 is capped to 6, giving 0. A leading minus sign counts as a
                         // digit, and a bad URV keeps 4.
-                        int Resolution = 4;
+                        int Resolution = HartService.DefaultDecimals;
                         int count = 0;
                         if (urvParam.IsGood)
                         {
