@@ -873,8 +873,8 @@ namespace SOLVIZA.Module.Pressure
             PressureType initType = PressureType.DIFF;
             PressureUnit initunit = Units.GetUnitById(global::SOLVIZA.Core.Settings.DifferentialPressureModuleConfig.UnitID) as PressureUnit;
             // These are the displayed LRV and URV widened by 5%, so a URV of 200 becomes 210.
-            double lrv = global::SOLVIZA.Core.Settings.DifferentialPressureModuleConfig.LRV * 1.05f;
-            double urv = global::SOLVIZA.Core.Settings.DifferentialPressureModuleConfig.URV * 1.05f;
+            double lrv = global::SOLVIZA.Core.Settings.DifferentialPressureModuleConfig.LRV * Range_Limit_Ratio;
+            double urv = global::SOLVIZA.Core.Settings.DifferentialPressureModuleConfig.URV * Range_Limit_Ratio;
             // The integer digits of the larger bound set how many decimals remain within
             // Resolution. For example, bounds -100 and 350 with Resolution 6 and three integer
             // digits give Decs = 3. When IBits >= Resolution, Decs is 0.
