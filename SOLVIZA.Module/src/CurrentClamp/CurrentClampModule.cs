@@ -491,7 +491,7 @@ namespace SOLVIZA.Module.CurrentClamp
             this.swVersion = iVersion.Default;
             this.hwVersion = iVersion.Default;
             this.moduleStatus = ModuleStatus.Disconnect;
-            this.CClampCommands = new CClampModuleCommands(client, 0x01);
+            this.CClampCommands = new CClampModuleCommands(client, Address);
             this.SensorRawVar = new Common.TVar(ElectricUnit.mA, 4, 2);
             this.SensorTrimmedVar = new Common.TVar(ElectricUnit.mA, 4, 2);
             this.FilterVar = new Common.TVar(ElectricUnit.mA, 4, 2);
