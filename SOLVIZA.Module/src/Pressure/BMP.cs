@@ -191,7 +191,7 @@ namespace SOLVIZA.Module.Pressure
         public override bool SetConfig(ChannelConfig config)
         {
             bool result = false;
-            bool e = false;
+            bool saveAdvanceConfig = false;
 
             PressureConfig cf = config as PressureConfig;
             PressureChannelSettings ps = (PressureChannelSettings)ChannelSettings;
@@ -215,7 +215,7 @@ namespace SOLVIZA.Module.Pressure
 
                 TriggerOnChannelConfigChanged(CurrentConfig);
 
-                SaveChannelSettings(e);
+                SaveChannelSettings(saveAdvanceConfig);
 
                 result = true;
             }
