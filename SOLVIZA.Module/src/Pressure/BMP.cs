@@ -287,13 +287,13 @@ namespace SOLVIZA.Module.Pressure
             // Thirty failed reads in a row mark the module Disconnected, which is about 30 s at
             // 1000 ms. The count restarts after each success and after each report.
             int failerCount = 0;
-            BMPLiveData ls = new BMPLiveData();
+            BMPLiveData liveData = new BMPLiveData();
             while (!bExitRunningThread)
             {
-                if (GetLiveData(out ls))
+                if (GetLiveData(out liveData))
                 {
                     failerCount = 0;
-                    BMPLivedata = ls;
+                    BMPLivedata = liveData;
                     SetProcessValues(PType, new double[] { BMPLivedata.PressureRaw, BMPLivedata.PressureProduce, BMPLivedata.PressureMulti, BMPLivedata.PressureOffset, BMPLivedata.Pressure, BMPLivedata.Temperature });
                 }
                 else
