@@ -523,16 +523,16 @@ namespace SOLVIZA.Module.Pressure
                 case PressureModelCategory.DPI130:
                     return 3;
                 case PressureModelCategory.DPI150:
-                    int flag = 3;
+                    int defaultRate = 3;
                     if (SWVersion.Token[0] == 1)
                     {
-                        flag = 8;
+                        defaultRate = 8;
                     }
                     else if (SWVersion.Token[0] == 3 && SWVersion.Token[1] == 10)
                     {
-                        flag = 50;
+                        defaultRate = 50;
                     }
-                    return flag;
+                    return defaultRate;
                 case PressureModelCategory.DPS:
                 case PressureModelCategory.PMK:
                     return 3;
