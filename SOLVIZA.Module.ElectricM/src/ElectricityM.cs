@@ -396,14 +396,14 @@ namespace SOLVIZA.Module.ElectricM
             // Gives the unit 1 s after power-on before the first attempt.
             Thread.Sleep(1000);
 
-            bool flag = false;
+            bool initialized = false;
             int j = 0;
             int k = 0;
             while (true)
             {
                 if (Entity.Initialize() && Entity.StartBurst())
                 {
-                    flag = true;
+                    initialized = true;
                     break;
                 }
                 else
@@ -432,7 +432,7 @@ namespace SOLVIZA.Module.ElectricM
                     Thread.Sleep(1000);
                 }
             }
-            if (flag)
+            if (initialized)
             {
                 // Reloads the channel that was active before sleep, so the unit gets its
                 // configuration again after power-up.
@@ -538,14 +538,14 @@ namespace SOLVIZA.Module.ElectricM
 
                 Thread.Sleep(1000);
 
-                bool flag = false;
+                bool initialized = false;
                 int i = 0;
                 int j = 0;
                 while (true)
                 {
                     if (Entity.Initialize()&& Entity.StartBurst())
                     {
-                        flag = true;
+                        initialized = true;
                         break;
                     }
                     else
@@ -573,7 +573,7 @@ namespace SOLVIZA.Module.ElectricM
                         Thread.Sleep(1000);
                     }
                 }
-                if (flag)
+                if (initialized)
                 {
                     Entity.IntitialChannels(); //首次进行channel初始化                    
 
