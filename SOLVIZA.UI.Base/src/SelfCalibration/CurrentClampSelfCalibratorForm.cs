@@ -57,7 +57,7 @@ namespace SOLVIZA.UI.Base.SelfCalibration
         
         byte _itemID = 0;
         int decimals = 3;
-        CalibrationRole kj;
+        CalibrationRole role;
         bool refreshProcessValue = false;
         double CaltoStandarlimit = 0;
         int pointsCount = 5;
@@ -107,8 +107,8 @@ namespace SOLVIZA.UI.Base.SelfCalibration
         #region Properties
         private CalibrationRole Role
         {
-            get { return kj; }
-            set { kj = value; }
+            get { return role; }
+            set { role = value; }
 
         }
 
