@@ -17,8 +17,8 @@ namespace SOLVIZA.UI.Base.SettingForms
     public partial class Es2VUnitSettingForm : ucForm
     { 
 
-        private ESVUnitConfig eb;
-        public ESVUnitConfig Config { get => eb; set => eb = value; }
+        private ESVUnitConfig _config;
+        public ESVUnitConfig Config { get => _config; set => _config = value; }
 
         public Es2VUnitSettingForm(ESVUnitConfig config)
         {
