@@ -122,7 +122,7 @@ namespace  SOLVIZA.UI.Base.Channels
 
                             if (form.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                             {
-                                bool tmpflag = true;
+                                bool succeeded = true;
 
                                 int tmpIndex = form.GetMultiRangeIndex();
                                 // -1 means the user chose no multi-range entry, so the range
@@ -145,11 +145,11 @@ namespace  SOLVIZA.UI.Base.Channels
                                     // The bool &= always evaluates its right side, so SetConfig
                                     // below still runs when the rate fails, and the result is
                                     // false if either step fails.
-                                    tmpflag &= ((PressureModule)CurrentChannel).SetPMRate(form.Config.PMReadingRate);
+                                    succeeded &= ((PressureModule)CurrentChannel).SetPMRate(form.Config.PMReadingRate);
                                 }
 
-                                tmpflag &= CurrentChannel.SetConfig(form.Config);
-                                return tmpflag ;
+                                succeeded &= CurrentChannel.SetConfig(form.Config);
+                                return succeeded ;
                             }
                         }
                     }
@@ -180,9 +180,9 @@ namespace  SOLVIZA.UI.Base.Channels
 
                         if (form.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                         {
-                            bool tmpflag = true;
-                            tmpflag &= CurrentChannel.SetConfig(form.Config);
-                            return tmpflag ;
+                            bool succeeded = true;
+                            succeeded &= CurrentChannel.SetConfig(form.Config);
+                            return succeeded ;
                         }
                     }
                 }
