@@ -30,7 +30,7 @@ namespace SOLVIZA.UI.Base.CalDD
 
         }
 
-        private static object obj = new object();
+        private static object syncObject = new object();
 
         private static CalDDUtils _entity = null;
 
@@ -41,7 +41,7 @@ namespace SOLVIZA.UI.Base.CalDD
                 // The lock is taken only until the first instance exists.
                 if (_entity == null)
                 {
-                    lock (obj)
+                    lock (syncObject)
                     {
                         if (_entity == null)
                         {
@@ -162,12 +162,12 @@ namespace SOLVIZA.UI.Base.CalDD
 
                         if (ShowHartForms != null)
                         {
-                            var reture = ShowHartForms("ProcessForm");
+                            var returnValue = ShowHartForms("ProcessForm");
                             // A non-null result is taken as the chosen process item; a null result
                             // only restarts reading.
-                            if (reture != null)
+                            if (returnValue != null)
                             {
-                                response = reture as string;
+                                response = returnValue as string;
                                 HartService.Entity.SetProccessItem(response);
                             }
                             else
