@@ -156,10 +156,10 @@ namespace SOLVIZA.UI.Base.SettingForms
             liAmpType.SelectedIndex = (int)config.AmpType;
             liDutyCycle.Visible = isES2;
             int decimals;
-            double v, c;
-            // Only decimals is used here; v and c are the duty cycle range used in
+            double lowLimit, highLimit;
+            // Only decimals is used here; lowLimit and highLimit are the duty cycle range used in
             // liDutyCycle_Tapped.
-            ESFrequencyChannel.GetDutyCycleInfo(out decimals, out v, out c);
+            ESFrequencyChannel.GetDutyCycleInfo(out decimals, out lowLimit, out highLimit);
             liDutyCycle.TailText = TextConverter.Format(config.DutyCycle, decimals) + "%";
 
             // A square wave allows only Vpp: the amplitude type is locked to index 0 and the duty
@@ -288,11 +288,11 @@ namespace SOLVIZA.UI.Base.SettingForms
         private void liDutyCycle_Tapped(object sender, EventArgs e)
         {
             int decimals;
-            double v, c;
-            // v and c bound the entry dialog. decimals rounds the stored value, so it matches the
-            // text shown.
-            ESFrequencyChannel.GetDutyCycleInfo(out decimals, out v, out c);
-            using (NewNumericBox input = new NewNumericBox(v, c, decimals, "%"))//占空比数据和范围
+            double lowLimit, highLimit;
+            // lowLimit and highLimit bound the entry dialog. decimals rounds the stored value, so it
+            // matches the text shown.
+            ESFrequencyChannel.GetDutyCycleInfo(out decimals, out lowLimit, out highLimit);
+            using (NewNumericBox input = new NewNumericBox(lowLimit, highLimit, decimals, "%"))//占空比数据和范围
             {
                 input.Value = _ESFrequencyConfig.DutyCycle;
                 input.Title = StringsManager.GetString("DutyCycle");
