@@ -259,11 +259,11 @@ namespace SOLVIZA.UI.Base
             // RefreshPnl.
             for (var i = 0; i < buttons.Count; i++)
             {
-                IDataView n = buttons[i].BindingObject as IDataView;
-                if (n != null)
+                IDataView view = buttons[i].BindingObject as IDataView;
+                if (view != null)
                 {
-                    buttons[i].ProgressMax = n.DM_Max;
-                    buttons[i].ProgressValue = n.GetResultCount();
+                    buttons[i].ProgressMax = view.DM_Max;
+                    buttons[i].ProgressValue = view.GetResultCount();
                 }
             }
         }
