@@ -162,7 +162,7 @@ namespace SOLVIZA.UI.Diagnosis
             // The passed-in font is replaced by a local 14pt bold font. The caller's font is not
             // used for drawing.
             textFont = new Font("Lucida Sans Unicode", (float)14.0, FontStyle.Bold);
-            Font textFont1 = new Font("Lucida Sans Unicode", (float)12.0, FontStyle.Regular);
+            Font messageFont = new Font("Lucida Sans Unicode", (float)12.0, FontStyle.Regular);
             // The code line gets 1/6 of the item height and the message 5/6; zh-CN uses 1/3 and
             // 2/3. For example, a height of 84 gives 14 and 70, or 28 and 56 for zh-CN.
             int level1Width = itemRect.Height / 6;
@@ -181,12 +181,12 @@ namespace SOLVIZA.UI.Diagnosis
             // LineLimit draws only lines that fit fully in the rectangle, so a long message is cut
             // at the last whole line.
             msgFormat.FormatFlags = StringFormatFlags.LineLimit;
-            g.DrawString(obj.Message, textFont1, textBrush, new Rectangle(itemRect.Left + 4, itemRect.Top + level1Width, itemRect.Width, level2Width), msgFormat);
+            g.DrawString(obj.Message, messageFont, textBrush, new Rectangle(itemRect.Left + 4, itemRect.Top + level1Width, itemRect.Width, level2Width), msgFormat);
 
             textBrush.Dispose();
             textFont.Dispose();
             frmTextBrush.Dispose();
-            textFont1.Dispose();
+            messageFont.Dispose();
             msgFormat.Dispose();
 
         }

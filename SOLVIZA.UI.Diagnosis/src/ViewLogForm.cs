@@ -151,24 +151,24 @@ namespace SOLVIZA.UI.Diagnosis
             // The header row takes 1/5 of the item height and the message takes the other 4/5. For
             // example, a height of 95 gives 19 and 76.
             int itemHeight = itemRect.Height / 5;
-            Font textFont1 = new Font("Lucida Sans Unicode", (float)14.0, FontStyle.Bold);
+            Font lineFont = new Font("Lucida Sans Unicode", (float)14.0, FontStyle.Bold);
             // Each line must split on U+00A0 into at least three fields, because s[1] and s[2] are
             // indexed below. Field 0 is right-aligned in the right half, field 1 is blue at the
             // left, and field 2 is the message.
             string[] s = obj.Split('\u00A0');
-            g.DrawString(s[0], textFont1, textBrush, new Rectangle(itemRect.Left + itemRect.Width/2, itemRect.Top, itemRect.Width/2, itemHeight), ucPageList<string>.MiddleRightFormat);
-            g.DrawString(s[1], textFont1, new SolidBrush(Color.Blue), new Rectangle(itemRect.Left + 4, itemRect.Top, 50, itemHeight), ucPageList<string>.MiddleLeftFormat);
+            g.DrawString(s[0], lineFont, textBrush, new Rectangle(itemRect.Left + itemRect.Width/2, itemRect.Top, itemRect.Width/2, itemHeight), ucPageList<string>.MiddleRightFormat);
+            g.DrawString(s[1], lineFont, new SolidBrush(Color.Blue), new Rectangle(itemRect.Left + 4, itemRect.Top, 50, itemHeight), ucPageList<string>.MiddleLeftFormat);
 
             StringFormat msgFormat = new StringFormat();
             msgFormat.Alignment = StringAlignment.Near;
             msgFormat.LineAlignment = StringAlignment.Near;
             msgFormat.FormatFlags = StringFormatFlags.LineLimit;
 
-            g.DrawString(s[2], textFont1, textBrush, new Rectangle(itemRect.Left, itemRect.Top+itemHeight, itemRect.Width - itemHeight, itemHeight * 4), msgFormat);
+            g.DrawString(s[2], lineFont, textBrush, new Rectangle(itemRect.Left, itemRect.Top+itemHeight, itemRect.Width - itemHeight, itemHeight * 4), msgFormat);
             Pen linePen = new Pen(ThemesManager.Theme.LineClr);
             // A separator line is drawn along the item's bottom edge.
             g.DrawLine(linePen, itemRect.Left, itemRect.Bottom, itemRect.Left + itemRect.Width, itemRect.Bottom);
-            textFont1.Dispose();
+            lineFont.Dispose();
             linePen.Dispose();
             msgFormat.Dispose();
         }
