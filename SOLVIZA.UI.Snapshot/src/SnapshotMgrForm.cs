@@ -278,8 +278,8 @@ namespace SOLVIZA.UI.Snapshot
                 // This holds the number of items shown on the current page. With 23 files and 10
                 // per page, page 2 gives min(3, 10) = 3. The button switches to unselect only when
                 // every shown item is checked.
-                int currentPageIndex = Math.Min(_fileInfos.Count - _pnlList.CurrentPageIndex * _pnlList.ItemsPerPage, _pnlList.ItemsPerPage);
-                if (_pnlList.GetCurrentPageSelectedCount(_pnlList.CurrentPageIndex) < currentPageIndex) {
+                int shownCount = Math.Min(_fileInfos.Count - _pnlList.CurrentPageIndex * _pnlList.ItemsPerPage, _pnlList.ItemsPerPage);
+                if (_pnlList.GetCurrentPageSelectedCount(_pnlList.CurrentPageIndex) < shownCount) {
                     _selectedAll = false;
                     btnSelecteAll.Image = ImagesManager.BottomWhiteButton.AllSelect;
                 } else {
