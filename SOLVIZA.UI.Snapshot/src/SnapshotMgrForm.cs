@@ -125,8 +125,8 @@ namespace SOLVIZA.UI.Snapshot
                 string name, time;
                 // The record file has the capture's name minus its last four characters, the
                 // extension, so every capture name must be at least four characters long.
-                string Headerdir = string.Format(@"{0}/{1}.json", Core.FilePath.SnapshotHeaders, info.Name.Substring(0, info.Name.Length - 4));
-                if (!File.Exists(Headerdir)) {
+                string headerPath = string.Format(@"{0}/{1}.json", Core.FilePath.SnapshotHeaders, info.Name.Substring(0, info.Name.Length - 4));
+                if (!File.Exists(headerPath)) {
                     if (!Directory.Exists(Core.FilePath.SnapshotHeaders))
                         Directory.CreateDirectory(Core.FilePath.SnapshotHeaders);
                     Guid ID = Guid.NewGuid();
@@ -153,10 +153,10 @@ namespace SOLVIZA.UI.Snapshot
                     InfoDic.Add(ID.ToString() + ".png", string.Format("{0},{1}", Name, Time));
                     continue;
                 } else {
-                    StreamReader verFile = new StreamReader(Headerdir, Encoding.UTF8);
-                    String strHeader = verFile.ReadToEnd();  //读出JSON
-                    verFile.Close();                        //关闭
-                    verFile.Dispose();                      //释放
+                    StreamReader reader = new StreamReader(headerPath, Encoding.UTF8);
+                    String strHeader = reader.ReadToEnd();   //读出JSON
+                    reader.Close();                         //关闭
+                    reader.Dispose();                       //释放
                     Core.SnapshotHeader header = JsonConvert.DeserializeObject<Core.SnapshotHeader>(strHeader);
                     InfoDic.Add(info.Name, string.Format("{0},{1}", header.Name, header.Time));
                 }
@@ -423,9 +423,9 @@ namespace SOLVIZA.UI.Snapshot
                         foreach (var info in _selectedInfos) {
                             // The record path is built the same way as in GetFileInfos. The record
                             // is removed first, then the capture.
-                            string Headerdir = string.Format(@"{0}/{1}.json", Core.FilePath.SnapshotHeaders, info.Name.Substring(0, info.Name.Length - 4));
-                            if (File.Exists(Headerdir)) { 
-                                File.Delete(Headerdir);
+                            string headerPath = string.Format(@"{0}/{1}.json", Core.FilePath.SnapshotHeaders, info.Name.Substring(0, info.Name.Length - 4));
+                            if (File.Exists(headerPath)) { 
+                                File.Delete(headerPath);
                             }
                             File.Delete(info.FullName);
                         }
