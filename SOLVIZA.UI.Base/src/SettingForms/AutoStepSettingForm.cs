@@ -687,10 +687,10 @@ namespace SOLVIZA.UI.Base.SettingForms
             }
 
             List<double> list = new List<double>();
-            // num counts the whole steps that fit. The int cast truncates, so list[num] is the
-            // last point not past URV.
-            int num = Math.Abs((int)((_ShowRange.URV - _ShowRange.LRV) / stepValue));
-            for (int i = 0; i < num + 1; i++)
+            // stepCount counts the whole steps that fit. The int cast truncates, so list[stepCount]
+            // is the last point not past URV.
+            int stepCount = Math.Abs((int)((_ShowRange.URV - _ShowRange.LRV) / stepValue));
+            for (int i = 0; i < stepCount + 1; i++)
             {
                 list.Add(_ShowRange.LRV + i * stepValue);
             }
@@ -698,14 +698,14 @@ namespace SOLVIZA.UI.Base.SettingForms
             // to 9 by 3, adds no duplicate end point.
             if (TextConverter.IsGreaterEqual(_ShowRange.URV, _ShowRange.LRV))
             {
-                if (Math.Round(list[num], inputRange.Decimals) < Math.Round(_ShowRange.URV, inputRange.Decimals))
+                if (Math.Round(list[stepCount], inputRange.Decimals) < Math.Round(_ShowRange.URV, inputRange.Decimals))
                 {
                     list.Add(_ShowRange.URV);
                 }
             }
             else
             {
-                if (Math.Round(list[num], inputRange.Decimals) > Math.Round(_ShowRange.URV, inputRange.Decimals))
+                if (Math.Round(list[stepCount], inputRange.Decimals) > Math.Round(_ShowRange.URV, inputRange.Decimals))
                 {
                     list.Add(_ShowRange.URV);
                 }
