@@ -54,7 +54,7 @@ namespace SOLVIZA.UI.Base.CalDD
             this.lblItem.TextImageRelationStyle = SOLVIZA.Windows.Forms.TextImageRelationStyle.Image_BeforeText;
             this.lblItem.FormatTextAsRange = true;
             this.lblItem.OpenTextRectBackgroundBlock = true;
-            this.lblItem.Tapped += new System.EventHandler(this.HandlerTest);
+            this.lblItem.Tapped += new System.EventHandler(this.lblItem_Tapped);
             // 
             // lblValue
             // 

@@ -748,7 +748,7 @@ namespace SOLVIZA.UI.Base.CalDD
                         FieldbusService.Entity.StartToReadProcessInfo();
 
                         // A zero device address counts as "no device connected", the same test
-                        // HandlerTest uses. Reading starts only with a device present.
+                        // lblItem_Tapped uses. Reading starts only with a device present.
                         if (FieldbusService.Entity.CurrentConnectDeviceAddr > 0)
                         {
                             (CurrentChannel as FieldbusChannel).StartToRead();
@@ -806,7 +806,7 @@ namespace SOLVIZA.UI.Base.CalDD
             }));
         }
 
-        private void HandlerTest(object sender, EventArgs e)
+        private void lblItem_Tapped(object sender, EventArgs e)
         {
             // A tap on the item label opens process selection when a device is connected and the
             // device search otherwise. Other function types do nothing.

@@ -30,7 +30,7 @@ namespace SOLVIZA.UI.Base.Channels
             this.lblItem.Size = new System.Drawing.Size(158, 50);
             this.lblItem.TabIndex = 0;
             this.lblItem.TextImageRelationStyle = SOLVIZA.Windows.Forms.TextImageRelationStyle.TextCenter;
-            this.lblItem.Tapped += new System.EventHandler(this.HandlerTest);
+            this.lblItem.Tapped += new System.EventHandler(this.lblItem_Tapped);
             this.lblItem.FormatTextAsRange = true;
             this.lblItem.OpenTextRectBackgroundBlock = true;
             // 
@@ -153,7 +153,7 @@ namespace SOLVIZA.UI.Base.Channels
             this.lblItemImg.Size = new System.Drawing.Size(50, 50);
             this.lblItemImg.TabIndex = 0;
             this.lblItemImg.TextImageRelationStyle = SOLVIZA.Windows.Forms.TextImageRelationStyle.TextCenter;
-            this.lblItemImg.Tapped += new System.EventHandler(this.lblItem_Tapped);
+            this.lblItemImg.Tapped += new System.EventHandler(this.lblItemImg_Tapped);
             // 
             // ucManualSearch
             // 

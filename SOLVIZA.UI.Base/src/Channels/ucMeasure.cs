@@ -69,10 +69,10 @@ namespace SOLVIZA.UI.Base.Channels
             {
                 this.btnMenu.Visible = false;
                 this.lblItemImg.Enabled = false;
-                // The designer wires lblItem.Tapped to HandlerTest. In HART communicator mode it
+                // The designer wires lblItem.Tapped to lblItem_Tapped. In HART communicator mode it
                 // is removed, so tapping the range text does nothing. Removal works with a new
                 // delegate because delegates compare by target and method.
-                this.lblItem.Tapped -= new EventHandler(this.HandlerTest);
+                this.lblItem.Tapped -= new EventHandler(this.lblItem_Tapped);
             }
             else
             {
@@ -167,10 +167,10 @@ namespace SOLVIZA.UI.Base.Channels
         /// </summary>
         private void LayoutForAnologTransmitter()
         {
-            this.lblItem.Tapped -= new EventHandler(this.HandlerTest);
+            this.lblItem.Tapped -= new EventHandler(this.lblItem_Tapped);
             this.btnMenu.Tapped -= new EventHandler(this.btnMenu_Tapped);
             this.lblUnit.Tapped -= new EventHandler(lblUnit_Tapped);
-            this.lblItemImg.Tapped -= new EventHandler(lblItem_Tapped);
+            this.lblItemImg.Tapped -= new EventHandler(lblItemImg_Tapped);
             this.btnMenu.Visible = false;
             this.ucAnimationBox.Visible = false;
             this.btnZero.Visible = false;
@@ -188,8 +188,8 @@ namespace SOLVIZA.UI.Base.Channels
 
         private void LayoutForDataLogger()
         {
-            this.lblItem.Tapped -= new EventHandler(this.HandlerTest);
-            this.lblItemImg.Tapped -= new EventHandler(lblItem_Tapped);
+            this.lblItem.Tapped -= new EventHandler(this.lblItem_Tapped);
+            this.lblItemImg.Tapped -= new EventHandler(lblItemImg_Tapped);
             this.Size = new Size(480, 680);
 
             #region Location adjustment
@@ -1227,7 +1227,7 @@ namespace SOLVIZA.UI.Base.Channels
             }
         }
 
-        private void lblItem_Tapped(object sender, EventArgs e)
+        private void lblItemImg_Tapped(object sender, EventArgs e)
         {
             // The item menu pops up next to the channel icon, not the range text.
             this._itemMenu.Show(this.lblItemImg, MenuPopupDirection.RightBottom);
@@ -1239,7 +1239,7 @@ namespace SOLVIZA.UI.Base.Channels
         /// and the search otherwise. Other channels open the item menu, except in transmitter and
         /// data logger modes.
         /// </summary>
-        private void HandlerTest(object sender, EventArgs e)
+        private void lblItem_Tapped(object sender, EventArgs e)
         {
             if (this.CurrentChannel is CurrentClampChannel)
             {

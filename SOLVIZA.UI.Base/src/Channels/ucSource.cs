@@ -324,8 +324,8 @@ namespace SOLVIZA.UI.Base.Channels
 
             this.lblUnit.Tapped -= new EventHandler(lblUnit_Tapped);
             this.lblValue.Tapped -= new EventHandler(lblValue_Tapped);
-            this.lblItem.Tapped -= new EventHandler(HandlerTest);
-            this.lblItemImg.Tapped -= new EventHandler(lblItem_Tapped);
+            this.lblItem.Tapped -= new EventHandler(lblItem_Tapped);
+            this.lblItemImg.Tapped -= new EventHandler(lblItemImg_Tapped);
             this.lblTVValue.Visible = false;
             this.lblFVValue.Visible = false;
             this.lblFifVValue.Visible = false;
@@ -1066,7 +1066,7 @@ namespace SOLVIZA.UI.Base.Channels
                 this.RegisterModuleEvents(false);
             });
         }
-        private void lblItem_Tapped(object sender, EventArgs e)
+        private void lblItemImg_Tapped(object sender, EventArgs e)
         {
             // With a HART valve current on slot 0 and internal loop power, the source channel
             // cannot be changed, so an information popup replaces the channel menu.
@@ -1357,7 +1357,7 @@ namespace SOLVIZA.UI.Base.Channels
         }
 
 
-        private void HandlerTest(object sender, EventArgs e)
+        private void lblItem_Tapped(object sender, EventArgs e)
         {
 
             // HART process-variable and fixed-current sources refuse a channel change while an
