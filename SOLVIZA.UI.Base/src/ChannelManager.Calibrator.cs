@@ -113,7 +113,7 @@ namespace SOLVIZA.UI.Base
         /// </summary>
         void ChannelManager_OnGetSourceValue(out TValue outputValue, out Unit outputUnit, out bool isAbsolutePressure)
         {
-            TVar var = (TVar)(this._CurrentChannels[1].PV);
+            TVar var = this._CurrentChannels[1].PV;
             outputValue = new TValue(var.Value, var.Decimals);
             outputUnit = var.Unit;
             isAbsolutePressure = false;

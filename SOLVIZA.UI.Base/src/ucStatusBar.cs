@@ -143,7 +143,7 @@ namespace SOLVIZA.UI.Base
 
 			this.BackColor = SOLVIZA.Resources.ThemesManager.Theme.StatusBarBackClr;
 			this.ForeColor = SOLVIZA.Resources.ThemesManager.Theme.StatusBarForeClr;
-			((Control)this.batteryIndicator).BackColor = BackColor;
+			this.batteryIndicator.BackColor = BackColor;
 
 			this.lblBluetooth.Image = ImagesManager.StatusBar.Bluetooth;
 			this.lbl24V.Image = ImagesManager.ControlCenter.V24On;

@@ -284,7 +284,7 @@ namespace SOLVIZA.UI.Base.CalDD
             {
                 if (sender is PressureModule)
                 {
-                    lblItem.Text = ((PressureChannel)(sender as PressureModule)).GetPressureModuleDisplayRangeTextSupportMultiRange(true);
+                    lblItem.Text = (sender as PressureModule).GetPressureModuleDisplayRangeTextSupportMultiRange(true);
                 }
             }
             , new UIThreadDelegate(() =>
@@ -894,7 +894,7 @@ namespace SOLVIZA.UI.Base.CalDD
                         if (ChannelManager.Entity.Mode != ManagerMode.HARTCommunicator)
                         {
                             lblFieldBusDeviceType.Visible = true;
-                            lblFieldBusDeviceType.Text = (HartService.Entity.HART.OnlineHartDDDevice as FieldBus.HART.Device.HartUniversalDevice).DeviceType;
+                            lblFieldBusDeviceType.Text = HartService.Entity.HART.OnlineHartDDDevice.DeviceType;
                             btnIPIR.Visible = true;
                         }
 

@@ -397,13 +397,13 @@ namespace SOLVIZA.UI.Base.Channels
                 if (this.CurrentChannel.FunctionType == FunctionType.Pressure_Module)
                 {
                     SOLVIZA.Module.Pressure.ExternalModules.Entity.ExtPA.OnModuleStatusChanged -= new OnModuleStatusChangedEventHandler(this.ExtP_OnModuleStatusChanged);
-                    (SOLVIZA.Module.Pressure.ExternalModules.Entity.ExtPA as PressureChannel).OnAutoPressureRangeChanged -= new OnAutoPressureRangeChangedEventHandler(this.EPM_OnAutoPressureRangeChanged);
+                    SOLVIZA.Module.Pressure.ExternalModules.Entity.ExtPA.OnAutoPressureRangeChanged -= new OnAutoPressureRangeChangedEventHandler(this.EPM_OnAutoPressureRangeChanged);
                 }
 
                 if (this.CurrentChannel.FunctionType == FunctionType.Pressure_Module_Two)
                 {
                     SOLVIZA.Module.Pressure.ExternalModules.Entity.ExtPB.OnModuleStatusChanged -= new OnModuleStatusChangedEventHandler(this.ExtP_OnModuleStatusChanged);
-                    (SOLVIZA.Module.Pressure.ExternalModules.Entity.ExtPB as PressureChannel).OnAutoPressureRangeChanged -= new OnAutoPressureRangeChangedEventHandler(this.EPM_OnAutoPressureRangeChanged);
+                    SOLVIZA.Module.Pressure.ExternalModules.Entity.ExtPB.OnAutoPressureRangeChanged -= new OnAutoPressureRangeChangedEventHandler(this.EPM_OnAutoPressureRangeChanged);
                 }
 
                 if (this.CurrentChannel.FunctionType == FunctionType.DIFFERENTIAL_Pressure_Module)
@@ -514,14 +514,14 @@ namespace SOLVIZA.UI.Base.Channels
                     if (this.CurrentChannel.FunctionType == FunctionType.Pressure_Module)
                     { 
                         SOLVIZA.Module.Pressure.ExternalModules.Entity.ExtPA.OnModuleStatusChanged += new OnModuleStatusChangedEventHandler(this.ExtP_OnModuleStatusChanged);
-                        (SOLVIZA.Module.Pressure.ExternalModules.Entity.ExtPA as PressureChannel).OnAutoPressureRangeChanged += new OnAutoPressureRangeChangedEventHandler(this.EPM_OnAutoPressureRangeChanged);
+                        SOLVIZA.Module.Pressure.ExternalModules.Entity.ExtPA.OnAutoPressureRangeChanged += new OnAutoPressureRangeChangedEventHandler(this.EPM_OnAutoPressureRangeChanged);
                         this.EPM_OnAutoPressureRangeChanged(this.CurrentChannel as PressureChannel, (this.CurrentChannel as PressureChannel).AutoRangeManager);
                     }
 
                     if (this.CurrentChannel.FunctionType == FunctionType.Pressure_Module_Two)
                     {
                         SOLVIZA.Module.Pressure.ExternalModules.Entity.ExtPB.OnModuleStatusChanged += new OnModuleStatusChangedEventHandler(this.ExtP_OnModuleStatusChanged);
-                        (SOLVIZA.Module.Pressure.ExternalModules.Entity.ExtPB as PressureChannel).OnAutoPressureRangeChanged += new OnAutoPressureRangeChangedEventHandler(this.EPM_OnAutoPressureRangeChanged);
+                        SOLVIZA.Module.Pressure.ExternalModules.Entity.ExtPB.OnAutoPressureRangeChanged += new OnAutoPressureRangeChangedEventHandler(this.EPM_OnAutoPressureRangeChanged);
                         this.EPM_OnAutoPressureRangeChanged(this.CurrentChannel as PressureChannel, (this.CurrentChannel as PressureChannel).AutoRangeManager);
                     }
 

@@ -534,7 +534,7 @@ namespace SOLVIZA.UI.Base.Channels
 		{
 			FunctionType functiontype = (FunctionType)(sender as ucMenuItem).Tag;
 
-			if (!ChannelManager.Entity.LoadChannel(functiontype, (ChannelConfig)null))
+			if (!ChannelManager.Entity.LoadChannel(functiontype, null))
 			{
 				Sound.Error();
 			}
@@ -551,7 +551,7 @@ namespace SOLVIZA.UI.Base.Channels
 			}
 			else
 			{
-				if (!ChannelManager.Entity.LoadChannel(functiontype, (ChannelConfig)null))
+				if (!ChannelManager.Entity.LoadChannel(functiontype, null))
 				{
 					Sound.Error();
 				}

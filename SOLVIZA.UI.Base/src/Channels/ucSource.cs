@@ -576,13 +576,13 @@ namespace SOLVIZA.UI.Base.Channels
                 if (this.CurrentChannel.FunctionType == FunctionType.PressureModuleA)
                 {
                     ExternalModules.Entity.ExtPA.OnModuleStatusChanged -=new OnModuleStatusChangedEventHandler(ExtP_OnModuleStatusChanged);
-                    ((PressureChannel)ExternalModules.Entity.ExtPA).OnAutoPressureRangeChanged -= new OnAutoPressureRangeChangedEventHandler(EPM_OnAutoPressureRangeChanged);
+                    ExternalModules.Entity.ExtPA.OnAutoPressureRangeChanged -= new OnAutoPressureRangeChangedEventHandler(EPM_OnAutoPressureRangeChanged);
 
                 }
                 if (this.CurrentChannel.FunctionType == FunctionType.PressureModuleB)
                 {
                     ExternalModules.Entity.ExtPB.OnModuleStatusChanged -=new OnModuleStatusChangedEventHandler(ExtP_OnModuleStatusChanged);
-                    ((PressureChannel)ExternalModules.Entity.ExtPB).OnAutoPressureRangeChanged -= new OnAutoPressureRangeChangedEventHandler(EPM_OnAutoPressureRangeChanged);
+                    ExternalModules.Entity.ExtPB.OnAutoPressureRangeChanged -= new OnAutoPressureRangeChangedEventHandler(EPM_OnAutoPressureRangeChanged);
                 }
                 if (this.CurrentChannel.FunctionType == FunctionType.CurrentOutputA)
                 {
@@ -613,7 +613,7 @@ namespace SOLVIZA.UI.Base.Channels
                         if (this.CurrentChannel.FunctionType == FunctionType.PressureModuleA)
                         {
                             ExternalModules.Entity.ExtPA.OnModuleStatusChanged +=new OnModuleStatusChangedEventHandler(ExtP_OnModuleStatusChanged);
-                            ((PressureChannel)ExternalModules.Entity.ExtPA).OnAutoPressureRangeChanged += new OnAutoPressureRangeChangedEventHandler(EPM_OnAutoPressureRangeChanged);
+                            ExternalModules.Entity.ExtPA.OnAutoPressureRangeChanged += new OnAutoPressureRangeChangedEventHandler(EPM_OnAutoPressureRangeChanged);
                             // Replays the present auto-range state once so lblItem shows the range
                             // text without waiting for the next range change.
                             EPM_OnAutoPressureRangeChanged(CurrentChannel as PressureChannel, (CurrentChannel as PressureChannel).AutoRangeManager);
@@ -621,7 +621,7 @@ namespace SOLVIZA.UI.Base.Channels
                         if (this.CurrentChannel.FunctionType == FunctionType.PressureModuleB)
                         {
                             ExternalModules.Entity.ExtPB.OnModuleStatusChanged +=new OnModuleStatusChangedEventHandler(ExtP_OnModuleStatusChanged);
-                            ((PressureChannel)ExternalModules.Entity.ExtPB).OnAutoPressureRangeChanged += new OnAutoPressureRangeChangedEventHandler(EPM_OnAutoPressureRangeChanged);
+                            ExternalModules.Entity.ExtPB.OnAutoPressureRangeChanged += new OnAutoPressureRangeChangedEventHandler(EPM_OnAutoPressureRangeChanged);
                             EPM_OnAutoPressureRangeChanged(CurrentChannel as PressureChannel, (CurrentChannel as PressureChannel).AutoRangeManager);
                         }
                         if (this.CurrentChannel.FunctionType == FunctionType.PressureModuleDiff)

@@ -27,7 +27,7 @@ namespace SOLVIZA.UI.Base.SettingForms
             ucTitleBar.RightButton.Tapped += new EventHandler(RightButton_Tapped);
             // The channel must be an ElectricMChannel. The option index equals the number of
             // decimals, e.g. 2 selects "0.01", so only 0 to 4 match an option.
-            this.Decimals = ((BaseChannel)(this.channel as ElectricMChannel)).Decimals;
+            this.Decimals = (this.channel as ElectricMChannel).Decimals;
             ResolutionItem.SelectedIndex = this.Decimals;
 
             this.FilterSignal = (this.channel as ElectricMChannel).FilterSignal;
