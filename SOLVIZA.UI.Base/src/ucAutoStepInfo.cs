@@ -383,14 +383,14 @@ namespace SOLVIZA.UI.Base
                     // The width leaves room for the arrow plus a 5 px margin on the right, so long
                     // text does not run under it.
                     GraphicsHelper.DrawString(g, _PointText, this.Font, ThemesManager.Theme.LabelBoxValueTextForeClr,
-                        new Rectangle(startPoint, 0, this.Width- _UpArrow.Width - startPoint - 5, this.Height / 2),
+                        new Rectangle(startPoint, 0, this.Width- _UpArrow.Width - startPoint - Right_Padding, this.Height / 2),
                         Alignment.VCenter_Left, true, true);
                 }
 
                 if (!string.IsNullOrEmpty(_RepeatText))
                 {
                     GraphicsHelper.DrawString(g, _RepeatText, this.Font, Color.FromArgb(0, 182, 63),
-                        new Rectangle(startPoint, this.Height / 2, this.Width - _UpArrow.Width - startPoint - 5, this.Height / 2),
+                        new Rectangle(startPoint, this.Height / 2, this.Width - _UpArrow.Width - startPoint - Right_Padding, this.Height / 2),
                         Alignment.VCenter_Left, true);
                 }
 
@@ -402,14 +402,14 @@ namespace SOLVIZA.UI.Base
                         {
                             // The arrow sits in the top half, vertically centred there and 5 px
                             // from the right edge.
-                            GraphicsHelper.DrawImageWithDefaultColorKey(g, _UpArrow, new Rectangle(Width - _UpArrow.Width - 5,
+                            GraphicsHelper.DrawImageWithDefaultColorKey(g, _UpArrow, new Rectangle(Width - _UpArrow.Width - Right_Padding,
                                (this.Height / 2 - _UpArrow.Height) / 2, _UpArrow.Width, _UpArrow.Height));
                         }
                         break;
                     case 1:
                         if (_DownArrow != null)
                         {
-                            GraphicsHelper.DrawImageWithDefaultColorKey(g, _DownArrow, new Rectangle(Width - _DownArrow.Width - 5,
+                            GraphicsHelper.DrawImageWithDefaultColorKey(g, _DownArrow, new Rectangle(Width - _DownArrow.Width - Right_Padding,
                              (this.Height / 2 - _DownArrow.Height) / 2, _DownArrow.Width, _DownArrow.Height));
                         }
                         break;
