@@ -315,7 +315,7 @@ namespace SOLVIZA.UI.Base
 			// Serial modules report through this B-side handler, but SerialClientConfig.IsA
 			// decides whether the A or the B label shows them. That branch returns early so the
 			// final line cannot overwrite the B label's visibility for a module drawn on A.
-			UIHelper.UIThread(this, (UIThreadDelegate)delegate()
+			UIHelper.UIThread(this, delegate()
 				{
 					if (status == ModuleStatus.ONLINE)
 					{
@@ -390,7 +390,7 @@ namespace SOLVIZA.UI.Base
 		/// <param name="status"></param>
 		private void Entity_OnExtAOnlineStatusChanged(IModule sender, ModuleStatus status)
 		{
-			UIHelper.UIThread(this, (UIThreadDelegate)delegate()
+			UIHelper.UIThread(this, delegate()
 				{
 					if (status == ModuleStatus.ONLINE)
 					{
@@ -440,7 +440,7 @@ namespace SOLVIZA.UI.Base
 		/// <returns></returns>
 		void SystemClock_OnDateTimeChanged(object sender, DateTimeEx dateTimeEx)
 		{
-			UIHelper.UIThread(this, (UIThreadDelegate)delegate()
+			UIHelper.UIThread(this, delegate()
 			  {
 				  this.lblTime.Text = dateTimeEx.ToTimeString();
 			  }, delegate()
@@ -451,7 +451,7 @@ namespace SOLVIZA.UI.Base
 
 		void PowerManager_OnBatteryStatusInfoChanged(object sender, BatteryStatusInfo batteryStatus)
 		{
-			UIHelper.UIThread(this, (UIThreadDelegate)delegate()
+			UIHelper.UIThread(this, delegate()
 			  {
 				  this.batteryIndicator.BatteryStatus = batteryStatus;
 			  }, delegate()
@@ -462,7 +462,7 @@ namespace SOLVIZA.UI.Base
 
 		void Entity_OnLoopPowerEnabledChanged(ElectricityM electricity, bool enabled)
 		{
-			UIHelper.UIThread(this, (UIThreadDelegate)delegate()
+			UIHelper.UIThread(this, delegate()
 			  {
 				  this.lbl24V.Image = enabled ? ImagesManager.ControlCenter.V24On : ImagesManager.StatusBar.V24Off;
 			  }, delegate()
@@ -479,7 +479,7 @@ namespace SOLVIZA.UI.Base
 		/// <param name="preStatus"></param>
 		private void Entity_OnBLEStateChanged(BLEServiceStatus curStatus, BLEServiceStatus preStatus)
 		{
-			UIHelper.UIThread(this, (UIThreadDelegate)delegate()
+			UIHelper.UIThread(this, delegate()
 			  {
 				  this.lblBluetooth.Visible = true;
 				  if (curStatus == BLEServiceStatus.Advertising) this.lblBluetooth.Image = ImagesManager.StatusBar.Bluetooth;
@@ -507,7 +507,7 @@ namespace SOLVIZA.UI.Base
 
 		private void EPMA_OnOverpressureChanged(IChannel sender, bool isOverrange)
 		{
-			UIHelper.UIThread(this, (UIThreadDelegate)delegate()
+			UIHelper.UIThread(this, delegate()
 			  {
 				  if (isOverrange)
 				  {
@@ -528,7 +528,7 @@ namespace SOLVIZA.UI.Base
 
 		private void EPMB_OnOverpressureChanged(IChannel sender, bool isOverrange)
 		{
-			UIHelper.UIThread(this, (UIThreadDelegate)delegate()
+			UIHelper.UIThread(this, delegate()
 			  {
 				  if (isOverrange)
 				  {
@@ -547,7 +547,7 @@ namespace SOLVIZA.UI.Base
 
 		private void ExceptionDiagnosingStatusChanged(bool diagnosed)
 		{
-			UIHelper.UIThread(this, (UIThreadDelegate)delegate()
+			UIHelper.UIThread(this, delegate()
 			{
 				if (diagnosed)
 				{
@@ -575,7 +575,7 @@ namespace SOLVIZA.UI.Base
 
 		private void Entity_OnSnapshotStateChanged(bool succeed, string message, bool isSDC)
 		{
-			UIHelper.UIThread(this, (UIThreadDelegate)delegate()
+			UIHelper.UIThread(this, delegate()
 			{
 				//显示画面快照时可能会对菜单产生依赖，导致对象disposed异常
 				if (succeed)
@@ -628,7 +628,7 @@ namespace SOLVIZA.UI.Base
 			Utils.TouchingSound();
 			this._ScreenLockPromptTimer.Enabled = false;
 			bool isSDCUse = (sender as ucStatusBar).IsSDCStatusBar;
-			UIHelper.UIThread((isSDCUse ? ucStatusBar.SDCEntity : ucStatusBar.Entity),(UIThreadDelegate)delegate()
+			UIHelper.UIThread((isSDCUse ? ucStatusBar.SDCEntity : ucStatusBar.Entity),delegate()
 			{	try
 				{
 					// The flag blocks a second control centre from opening while the modal dialog
@@ -694,7 +694,7 @@ namespace SOLVIZA.UI.Base
 		/// </summary>
 		private void Entity_OnScreenLockChanged(bool locked)
 		{
-			UIHelper.UIThread(this, (UIThreadDelegate)delegate()
+			UIHelper.UIThread(this, delegate()
 			{
 				try
 				{
@@ -748,7 +748,7 @@ namespace SOLVIZA.UI.Base
 		/// </summary>
 		void _ScreenLockPromptTimer_Tick(object sender, EventArgs e)
 		{
-			UIHelper.UIThread(this, (UIThreadDelegate)delegate()
+			UIHelper.UIThread(this, delegate()
 			{
 				try
 				{
