@@ -95,7 +95,7 @@ namespace SOLVIZA.UI.Base.SettingForms
         public void UpdateFrequencyDecimals(double value)
         {
             int currentDecimals;
-            frequencyDecimals = ESFrequencyChannel.GetDynamicDecimals(value, (Unit)ElectricUnit.Hz, out currentDecimals);
+            frequencyDecimals = ESFrequencyChannel.GetDynamicDecimals(value, ElectricUnit.Hz, out currentDecimals);
         }
 
         private void liWave_OnOptionsSelectedChanged(object sender, EventArgs e)

@@ -26,14 +26,14 @@ namespace SOLVIZA.UI.Base.SettingForms
             titleBar.Title = StringsManager.GetString("Setup");
             titleBar.RightButton.Tapped += new EventHandler(RightButton_Tapped);
             // Option 0 is V and 1 is mV, matching OptionsTexts; any unit other than V opens on mV.
-            liUnit.SelectedIndex = config.Unit == (Unit)ElectricUnit.V ? 0 : 1;
+            liUnit.SelectedIndex = config.Unit == ElectricUnit.V ? 0 : 1;
         }
 
         private void RightButton_Tapped(object sender, EventArgs e)
         { 
             // Config is assigned only here, so it changes only when OK is tapped; a dismissed
             // dialog leaves it as it was.
-            Config = new ESVUnitConfig((Unit)(liUnit.SelectedIndex == 0 ? ElectricUnit.V : ElectricUnit.mV));
+            Config = new ESVUnitConfig(liUnit.SelectedIndex == 0 ? ElectricUnit.V : ElectricUnit.mV);
             this.DialogResult = DialogResult.OK;
         }
 
