@@ -889,12 +889,10 @@ namespace SOLVIZA.BGM111
         {
             if (!HandShaked || Status != BLEServiceStatus.Connected)
                 return false;
-            var isUpLoad2 = isUpLoad;
-            var timeIntervalMillisecond2 = timeIntervalMillisecond;
             try
             {
-                if (isUpLoad2 && Status == BLEServiceStatus.Connected)
-                    StartLiveDataSendTimer(timeIntervalMillisecond2);
+                if (isUpLoad && Status == BLEServiceStatus.Connected)
+                    StartLiveDataSendTimer(timeIntervalMillisecond);
                 else
                     StopLiveDataSendTimer();
                 return true;
