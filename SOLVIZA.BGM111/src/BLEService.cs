@@ -540,7 +540,7 @@ namespace SOLVIZA.BGM111
         {
             switch (eventMessage.GetEventId())
             {
-                case 0x0100A0:
+                case EventId.sl_bt_evt_system_boot_id:
                     Status = BLEServiceStatus.Booted;
                     BGM111DllV2.ble_getAddress(out byte[] address, out int size);
                     MACAddressBytes = address;
@@ -561,14 +561,14 @@ namespace SOLVIZA.BGM111
                     var ok = _SerialComm.Open();
                     Status = BLEServiceStatus.Initialized;
                     break;
-                case 0x0600A0:
+                case EventId.sl_bt_evt_connection_opened_id:
                     sl_bt_evt_connection_opened_t connectionopened_evt = new sl_bt_evt_connection_opened_t();
                     connectionopened_evt.FromByteArray(eventMessage.data);
                     this.ConnectionHandle = connectionopened_evt.connection;
                     Status = BLEServiceStatus.Connected;
                     StartHandshakeTimeout(10000);
                     break;
-                case 0x010600A0:
+                case EventId.sl_bt_evt_connection_closed_id:
                     StopHandshakeTimeout();
                     StopLiveDataSendTimer();
                     if (Enabled)
@@ -577,7 +577,7 @@ namespace SOLVIZA.BGM111
                         Operation = BLEOperation.StartBroadcasting;
                     }
                     break;
-                case 0x030A00A0:
+                case EventId.sl_bt_evt_gatt_server_characteristic_status_id:
                     sl_bt_evt_gatt_server_characteristic_status_t statuscharacteristics_evt = new sl_bt_evt_gatt_server_characteristic_status_t();
                     statuscharacteristics_evt.FromByteArray(eventMessage.data);
                     this.Attribute = statuscharacteristics_evt.characteristic;
@@ -587,12 +587,12 @@ namespace SOLVIZA.BGM111
                         SendData(this.ConnectionHandle, this.Attribute, "CODE?\r\n");
                     }
                     break;
-                case 0x0900A0:
+                case EventId.sl_bt_evt_gatt_mtu_exchanged_id:
                     sl_bt_evt_gatt_mtu_exchanged_t exchanged_evt = new sl_bt_evt_gatt_mtu_exchanged_t();
                     exchanged_evt.FromByteArray(eventMessage.data);
                     MaxPackLength = exchanged_evt.mtu - 3;
                     break;
-                case 0x0A00A0:
+                case EventId.sl_bt_evt_gatt_server_attribute_value_id:
                     sl_bt_evt_gatt_server_attribute_value_t valuechanged_evt = new sl_bt_evt_gatt_server_attribute_value_t();
                     valuechanged_evt.FromByteArray(eventMessage.data);
                     if (valuechanged_evt.attribute == this.Attribute)
