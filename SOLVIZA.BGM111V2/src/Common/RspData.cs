@@ -13,7 +13,7 @@ namespace SOLVIZA.BGM111V2.Common
 
         public void FromByteArray(byte[] data)
         {
-            connection = (byte)data[0];
+            connection = data[0];
             features.FromByteArray(data, 1);
         }
     }
@@ -25,7 +25,7 @@ namespace SOLVIZA.BGM111V2.Common
 
         public void FromByteArray(byte[] data)
         {
-            connection = (byte)data[0];
+            connection = data[0];
             // BitConverter reads in host byte order, so on x86 and x64 hosts these fields decode
             // as little endian. A payload shorter than 3 bytes makes this throw ArgumentException.
             mtu = BitConverter.ToUInt16(data, 1);
@@ -40,7 +40,7 @@ namespace SOLVIZA.BGM111V2.Common
 
         public void FromByteArray(byte[] data)
         {
-            connection = (byte)data[0];
+            connection = data[0];
             service = BitConverter.ToUInt32(data, 1);
             // service takes four bytes at offset 1, so the UUID begins at offset 1 + 4 = 5.
             uuid.FromByteArray(data, 5);
@@ -56,7 +56,7 @@ namespace SOLVIZA.BGM111V2.Common
 
         public void FromByteArray(byte[] data)
         {
-            connection = (byte)data[0];
+            connection = data[0];
             characteristic = BitConverter.ToUInt16(data, 1);
             properties = data[3];
             // The layout is connection (1) + characteristic (2) + properties (1), so the UUID
@@ -75,7 +75,7 @@ namespace SOLVIZA.BGM111V2.Common
 
         public void FromByteArray(byte[] data)
         {
-            connection = (byte)data[0];
+            connection = data[0];
             characteristic = BitConverter.ToUInt16(data, 1);
             this.attOpcode = (attOpcode)data[3];
             offset = BitConverter.ToUInt16(data, 4);
@@ -93,7 +93,7 @@ namespace SOLVIZA.BGM111V2.Common
 
         public void FromByteArray(byte[] data)
         {
-            connection = (byte)data[0];
+            connection = data[0];
             descriptor = BitConverter.ToUInt16(data, 1);
             uuid.FromByteArray(data, 3);
         }
@@ -108,7 +108,7 @@ namespace SOLVIZA.BGM111V2.Common
 
         public void FromByteArray(byte[] data)
         {
-            connection = (byte)data[0];
+            connection = data[0];
             descriptor = BitConverter.ToUInt16(data, 1);
             offset = BitConverter.ToUInt16(data, 3);
             // There is no opcode byte here, so offset sits at 3 and the value starts at 5.
@@ -123,7 +123,7 @@ namespace SOLVIZA.BGM111V2.Common
 
         public void FromByteArray(byte[] data)
         {
-            connection = (byte)data[0];
+            connection = data[0];
             result = BitConverter.ToUInt16(data, 1);
         }
     }
@@ -138,7 +138,7 @@ namespace SOLVIZA.BGM111V2.Common
 
         public void FromByteArray(byte[] data)
         {
-            connection = (byte)data[0];
+            connection = data[0];
             attribute = BitConverter.ToUInt16(data, 1);
             this.attOpcode = (attOpcode)data[3];
             offset = BitConverter.ToUInt16(data, 4);
@@ -155,7 +155,7 @@ namespace SOLVIZA.BGM111V2.Common
 
         public void FromByteArray(byte[] data)
         {
-            connection = (byte)data[0];
+            connection = data[0];
             characteristic = BitConverter.ToUInt16(data, 1);
             this.attOpcode = (attOpcode)data[3];
             offset = BitConverter.ToUInt16(data, 4);
@@ -172,7 +172,7 @@ namespace SOLVIZA.BGM111V2.Common
 
         public void FromByteArray(byte[] data)
         {
-            connection = (byte)data[0];
+            connection = data[0];
             characteristic = BitConverter.ToUInt16(data, 1);
             this.attOpcode = (attOpcode)data[3];
             offset = BitConverter.ToUInt16(data, 4);
@@ -190,7 +190,7 @@ namespace SOLVIZA.BGM111V2.Common
 
         public void FromByteArray(byte[] data)
         {
-            connection = (byte)data[0];
+            connection = data[0];
             characteristic = BitConverter.ToUInt16(data, 1);
             statusFlags = (CharacteristicStatusFlag)data[3];
             // status_flags is one byte and client_config_flags is two bytes, so client_config
