@@ -80,9 +80,9 @@ namespace SOLVIZA.Communication.Comm
             if (null == commTimer)
                 commTimer = new Timer(new TimerCallback(CommTimeoutCallback), null, Timeout.Infinite, 0);
             if (IntPtr.Zero == hEventCommActive)
-                hEventCommActive = (IntPtr)XmasCE.OS.Native.OpenEvent((uint)XmasCE.OS.Native.EVENT_ACCESS.EVENT_ALL_ACCESS, false, "PowerManager/CommActivity_Active");
+                hEventCommActive = XmasCE.OS.Native.OpenEvent((uint)XmasCE.OS.Native.EVENT_ACCESS.EVENT_ALL_ACCESS, false, "PowerManager/CommActivity_Active");
             if (IntPtr.Zero == hEventCommInActive)
-                hEventCommInActive = (IntPtr)XmasCE.OS.Native.OpenEvent((uint)XmasCE.OS.Native.EVENT_ACCESS.EVENT_ALL_ACCESS, false, "PowerManager/CommActivity_InActive");
+                hEventCommInActive = XmasCE.OS.Native.OpenEvent((uint)XmasCE.OS.Native.EVENT_ACCESS.EVENT_ALL_ACCESS, false, "PowerManager/CommActivity_InActive");
             StartCommTimeout();
         }
 
