@@ -65,7 +65,7 @@ namespace SOLVIZA.Core.Platform
             ushort x = GetWaveOutVolume();
             // Example with VolumeMax 0xFFFF: raw 45875 gives (45875 - 26214) * 100 / 39321, about
             // 50.
-            double rawPercent = Math.Round((((double)x - Multimedia.WAV_VOLUME_MIN) * 100.0) / (uint)(SOLVIZAConfiguration.VolumeMax - Multimedia.WAV_VOLUME_MIN), 0);
+            double rawPercent = Math.Round((((double)x - Multimedia.WAV_VOLUME_MIN) * 100.0) / (SOLVIZAConfiguration.VolumeMax - Multimedia.WAV_VOLUME_MIN), 0);
             uint percent = rawPercent < 0 ? 0 : (uint)rawPercent;
             return percent > 100 ? 100 : percent;
         }
@@ -73,14 +73,14 @@ namespace SOLVIZA.Core.Platform
         public static bool SetWaveOutVolumePercent(float percentValue)
         {
             //原為 65535 / 100；現為（65535 - 26214） / 100。
-            ushort wavVol = (ushort)(percentValue * (uint)(SOLVIZAConfiguration.VolumeMax - WAV_VOLUME_MIN) / 100f + WAV_VOLUME_MIN);
+            ushort wavVol = (ushort)(percentValue * (SOLVIZAConfiguration.VolumeMax - WAV_VOLUME_MIN) / 100f + WAV_VOLUME_MIN);
             return SetWaveOutVolume(wavVol);
         }
 
         public static void RefreshAudioRegister(float percentValue)
         {
             //原為 65535 / 100；現為（65535 - 26214） / 100。
-            ushort wavVol = (ushort)(percentValue * (uint)(SOLVIZAConfiguration.VolumeMax - WAV_VOLUME_MIN) / 100f + WAV_VOLUME_MIN);
+            ushort wavVol = (ushort)(percentValue * (SOLVIZAConfiguration.VolumeMax - WAV_VOLUME_MIN) / 100f + WAV_VOLUME_MIN);
             RefreshAudioRegister(wavVol);
         }
 
