@@ -1,6 +1,6 @@
 namespace SOLVIZA.Core
 {
-    /// <summary>The member of Helper that SOLVIZA.Windows.Forms calls (joined by the lead).</summary>
+    /// <summary>The member of Helper that SOLVIZA.Windows.Forms calls.</summary>
     public static partial class Helper
     {
         /// <summary>Seconds as "mm:ss", or "h:mm:ss" from an hour on.</summary>

@@ -2,7 +2,7 @@ namespace SOLVIZA.Core
 {
     using SOLVIZA.Resources;
 
-    /// <summary>The member of Helper that the HART and fieldbus trim screens call (joined by the lead).</summary>
+    /// <summary>The member of Helper that the HART and fieldbus trim screens call.</summary>
     public static partial class Helper
     {
         /// <summary>The message shown when a reference channel could not be set up.</summary>
