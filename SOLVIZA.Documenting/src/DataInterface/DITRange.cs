@@ -114,8 +114,8 @@ namespace SOLVIZA.Documenting.DataInterface
 
             if (diInfo is DIPressureRange)
             {
-                DIPressureRange d1 = diInfo as DIPressureRange;
-                return new TPressureRange(d1.Name, d1.Digits, d1.LRV, d1.URV, (PressureUnit)((Unit)d1.Unit), d1.Accuracy, d1.LrvLimit, d1.UrvLimit, 7, d1.PType);
+                DIPressureRange diPressureRange = diInfo as DIPressureRange;
+                return new TPressureRange(diPressureRange.Name, diPressureRange.Digits, diPressureRange.LRV, diPressureRange.URV, (PressureUnit)((Unit)diPressureRange.Unit), diPressureRange.Accuracy, diPressureRange.LrvLimit, diPressureRange.UrvLimit, 7, diPressureRange.PType);
             }
 
             return new TRange(diInfo.Name, diInfo.Digits, diInfo.LRV, diInfo.URV, (Unit)diInfo.Unit, diInfo.Accuracy, diInfo.LrvLimit, diInfo.UrvLimit, 7);
@@ -132,8 +132,8 @@ namespace SOLVIZA.Documenting.DataInterface
 
             if (info is TPressureRange)
             {
-                TPressureRange t1 = info as TPressureRange;
-                return new DIPressureRange(t1.Name, t1.Digits, t1.LRV, t1.URV, t1.LrvLimit, t1.UrvLimit, (DIUnit)t1.Unit, t1.Accuracy, t1.PType);
+                TPressureRange pressureRange = info as TPressureRange;
+                return new DIPressureRange(pressureRange.Name, pressureRange.Digits, pressureRange.LRV, pressureRange.URV, pressureRange.LrvLimit, pressureRange.UrvLimit, (DIUnit)pressureRange.Unit, pressureRange.Accuracy, pressureRange.PType);
             }
 
             return new DITRange(info.Name, info.Digits, info.LRV, info.URV, info.LrvLimit, info.UrvLimit, (DIUnit)info.Unit, info.Accuracy);
