@@ -112,13 +112,13 @@ namespace SOLVIZA.Core.Module
                     sensor.BindingSensorInfo = rtdcvdSensor;
                     break;
                 case SensorType.SPRT:
-                    SPRTSensor sensorInfo1 = sensorInfo as SPRTSensor;
+                    SPRTSensor sprtSensor = sensorInfo as SPRTSensor;
                     sensor = new SPRT(sensorInfo.Id.ToString(), sensorInfo.SN, sensorInfo.Name, sensorInfo.Name,
-                                      sensorInfo1.TemperatureUnitId, sensorInfo1.TMin, sensorInfo1.TMax, sensorInfo1.Rtp,
-                                      sensorInfo1.W660_323, sensorInfo1.a, sensorInfo1.b, sensorInfo1.c, sensorInfo1.d,
-                                      sensorInfo1.a4, sensorInfo1.b4, (SPRT_LR_Type)(int)sensorInfo1.LRType,
-                                      (SRPT_HR_Type)(int)sensorInfo1.HRType);
-                    sensor.BindingSensorInfo = sensorInfo1;
+                                      sprtSensor.TemperatureUnitId, sprtSensor.TMin, sprtSensor.TMax, sprtSensor.Rtp,
+                                      sprtSensor.W660_323, sprtSensor.a, sprtSensor.b, sprtSensor.c, sprtSensor.d,
+                                      sprtSensor.a4, sprtSensor.b4, (SPRT_LR_Type)(int)sprtSensor.LRType,
+                                      (SRPT_HR_Type)(int)sprtSensor.HRType);
+                    sensor.BindingSensorInfo = sprtSensor;
                     break;
                 case SensorType.Smart:
                     RTDSensor rtdSensor = sensorInfo as RTDSensor;
