@@ -188,15 +188,15 @@ namespace SOLVIZA.Documenting.Instruments
         {
             // The switch settings change only when the source is a LimitSwitch. base.Edit runs for
             // every source.
-            LimitSwitch f = srcInstrument as LimitSwitch;
-            if (f != null)
+            LimitSwitch srcSwitch = srcInstrument as LimitSwitch;
+            if (srcSwitch != null)
             {
-                this.SetPoint = f.SetPoint;
-                this.SetActionType = f.SetActionType;
-                this.SwitchCategory = f.SwitchCategory;
-                this.DeadbandMin = f.DeadbandMin;
-                this.DeadbandMax = f.DeadbandMax;
-                this.TestTime = f.TestTime;
+                this.SetPoint = srcSwitch.SetPoint;
+                this.SetActionType = srcSwitch.SetActionType;
+                this.SwitchCategory = srcSwitch.SwitchCategory;
+                this.DeadbandMin = srcSwitch.DeadbandMin;
+                this.DeadbandMax = srcSwitch.DeadbandMax;
+                this.TestTime = srcSwitch.TestTime;
             }
             base.Edit(srcInstrument);
         }

@@ -136,11 +136,11 @@ namespace SOLVIZA.Documenting.Instruments.Valve
             // The transmitter settings are taken only when the source is also a ValveOpening. Any
             // other instrument still goes to base.Edit, so its shared settings change while
             // TransmitterType and HartProcessType stay as they were.
-            ValveOpening f = srcInstrument as ValveOpening;
-            if (f != null)
+            ValveOpening srcValve = srcInstrument as ValveOpening;
+            if (srcValve != null)
             {
-                this.TransmitterType = f.TransmitterType;
-                this.HartProcessType = f.HartProcessType;
+                this.TransmitterType = srcValve.TransmitterType;
+                this.HartProcessType = srcValve.HartProcessType;
             }
             base.Edit(srcInstrument);
         }
