@@ -280,8 +280,7 @@ namespace SOLVIZA.Documenting.Helper
             if (!isAsc)
                 stringCommand.Append(" DESC");
 
-            DataSet table = SQLiteHelper.ExecuteDataSet(connection, stringCommand.ToString(), null);
-            return table;
+            return SQLiteHelper.ExecuteDataSet(connection, stringCommand.ToString(), null);
         }
 
         /// <summary>
@@ -297,8 +296,7 @@ namespace SOLVIZA.Documenting.Helper
             stringCommand.AppendFormat(CultureInfo.InvariantCulture, "SELECT {0} FROM {1} WHERE {2} = '{3}' order by rowid desc",
                 columns, tableName, conditionStr, EscapeSqlValue(value));
 
-            DataSet table = SQLiteHelper.ExecuteDataSet(connection, stringCommand.ToString(), null);
-            return table;
+            return SQLiteHelper.ExecuteDataSet(connection, stringCommand.ToString(), null);
         }
 
         public static DataSet Get(string tableName, string columnName, string value)
@@ -317,8 +315,7 @@ namespace SOLVIZA.Documenting.Helper
             stringCommand.AppendFormat(CultureInfo.InvariantCulture, "SELECT {0} FROM {1} WHERE {2} = '{3}' order by rowid desc limit {4} offset {5}",
                 columns, tableName, conditionStr, EscapeSqlValue(conditionValue), count, offset);
 
-            DataSet table = SQLiteHelper.ExecuteDataSet(connection, stringCommand.ToString(), null);
-            return table;
+            return SQLiteHelper.ExecuteDataSet(connection, stringCommand.ToString(), null);
         }
 
         public static DataSet GetPage(string tableName, string columns, int offset, int count)
@@ -332,14 +329,12 @@ namespace SOLVIZA.Documenting.Helper
             stringCommand.AppendFormat(CultureInfo.InvariantCulture, "SELECT {0} FROM {1} order by rowid desc limit {2} offset {3}",
                 columns, tableName, count, offset);
 
-            DataSet table = SQLiteHelper.ExecuteDataSet(connection, stringCommand.ToString(), null);
-            return table;
+            return SQLiteHelper.ExecuteDataSet(connection, stringCommand.ToString(), null);
         }
 
         public static DataSet GetPage(string command)
         {
-            DataSet table = SQLiteHelper.ExecuteDataSet(connection, command, null);
-            return table;
+            return SQLiteHelper.ExecuteDataSet(connection, command, null);
         }
 
         #endregion
