@@ -51,13 +51,11 @@ namespace SOLVIZA.Documenting.DataInterface.XFerFunction
         }
         public static implicit operator TFormulaXferFunction(DIFormulaXferFunction diInfo)
         {
-            TFormulaXferFunction info = new TFormulaXferFunction();
-            return info;
+            return new TFormulaXferFunction();
         }
         public static implicit operator DIFormulaXferFunction(TFormulaXferFunction info)
         {
-            DIFormulaXferFunction diInfo = new DIFormulaXferFunction();
-            return diInfo;
+            return new DIFormulaXferFunction();
         }
 
     }
