@@ -42,8 +42,7 @@ namespace SOLVIZA.RemoteLink.Serialization
         {
             using (MemoryStream ms = new MemoryStream(bytes))
             {
-                 T instance = ProtoBuf.Serializer.Deserialize<T>(ms);
-                return instance;
+                return ProtoBuf.Serializer.Deserialize<T>(ms);
             }
         }
         
