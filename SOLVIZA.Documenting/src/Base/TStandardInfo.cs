@@ -99,7 +99,7 @@ namespace SOLVIZA.Documenting.Base
                 {
                     PressureModule pm = channel as PressureModule;
                     ret = new TStandardInfo(SOLVIZAHost.Model, SOLVIZAHost.SerialNumber, SOLVIZAHost.AppVersion.ToString(),
-                            pm.Model.ToString(), pm.SN, ((BaseChannel)pm).RangeText, ((BaseChannel)pm).Accuracy.ToString(), pm.HWVersion.ToString(), String.Empty);
+                            pm.Model.ToString(), pm.SN, pm.RangeText, pm.Accuracy.ToString(), pm.HWVersion.ToString(), String.Empty);
                 }
                 else if (channel is BaseChannel)
                 {
