@@ -121,7 +121,7 @@ namespace SOLVIZA.Documenting.DataInterface.Instruments
         /// CJCType is Fixed, and it stays 0.0 otherwise.
         /// </summary>
         public DITemperatureInstrument(TemperatureInstrument instrument)
-            : base((Instrument)instrument)
+            : base(instrument)
         {
             IsTC = instrument.IsTC;
             TSensorName = instrument.TSensorName;
