@@ -409,11 +409,11 @@ namespace SOLVIZA.Documenting.Helper
         /// </summary>
         /// <param name="tableName">表名</param>
         /// <param name="column">字段名</param>
-        /// <param name="obj">字段值</param>
+        /// <param name="values">字段值</param>
         /// <returns></returns>
-        public static int Delete(string tableName, string column, List<string> obj)
+        public static int Delete(string tableName, string column, List<string> values)
         {
-            return SQLiteHelper.Delete(connection, tableName, column, obj.ToArray());
+            return SQLiteHelper.Delete(connection, tableName, column, values.ToArray());
         }
 
         /// <summary>
