@@ -24,7 +24,7 @@ namespace SOLVIZA.Core.Settings
         private static StopBits stopBits = StopBits.One;
         private static bool isA = true;//默认串口为调试串口 //使用标志管理端的默认值(true)，因为eviukit默认值是false，想与管理端统一，通过修改代码产生新的eviukit太麻烦，故在此修改默认值
 
-        private static object obj = new Object();
+        private static object syncObject = new Object();
         private static iProfile _profile = null;
 
         public static iProfile Profile
@@ -34,7 +34,7 @@ namespace SOLVIZA.Core.Settings
                 if (_profile == null)
                 {
                     // Double-checked lock, so concurrent first access builds only one iProfile.
-                    lock (obj)
+                    lock (syncObject)
                     {
                         if (_profile == null)
                         {
