@@ -565,16 +565,16 @@ namespace SOLVIZA.Documenting.DataAccess
             StringBuilder condition = new StringBuilder();
 
             condition.AppendFormat(CultureInfo.InvariantCulture, "select id from {0}", tableName);
-            // Here the flag means the opposite of its name: it turns true once " where " has been
-            // written. Later conditions are then joined with " and ".
-            bool isFirstCondition = false;
+            // The flag turns true once " where " has been written. Later conditions are then
+            // joined with " and ".
+            bool hasWhereClause = false;
 
             if (condication.Categorys.Count > 0)
             {
-                if (!isFirstCondition)
+                if (!hasWhereClause)
                 {
                     condition.Append(" where ");
-                    isFirstCondition = true;
+                    hasWhereClause = true;
                 }
                 else
                     condition.Append(" and ");
@@ -589,10 +589,10 @@ namespace SOLVIZA.Documenting.DataAccess
 
             if (condication.StartCreateTimeEnable)
             {
-                if (!isFirstCondition)
+                if (!hasWhereClause)
                 {
                     condition.Append(" where ");
-                    isFirstCondition = true;
+                    hasWhereClause = true;
                 }
                 else
                     condition.Append(" and ");
@@ -604,10 +604,10 @@ namespace SOLVIZA.Documenting.DataAccess
             }
             if (condication.EndCreateTimeEnable)
             {
-                if (!isFirstCondition)
+                if (!hasWhereClause)
                 {
                     condition.Append(" where ");
-                    isFirstCondition = true;
+                    hasWhereClause = true;
                 }
                 else
                     condition.Append(" and ");
@@ -618,10 +618,10 @@ namespace SOLVIZA.Documenting.DataAccess
 
             if (condication.StartUpdateTimeEnable)
             {
-                if (!isFirstCondition)
+                if (!hasWhereClause)
                 {
                     condition.Append(" where ");
-                    isFirstCondition = true;
+                    hasWhereClause = true;
                 }
                 else
                     condition.Append(" and ");
@@ -631,10 +631,10 @@ namespace SOLVIZA.Documenting.DataAccess
             }
             if (condication.EndUpdateTimeEnable)
             {
-                if (!isFirstCondition)
+                if (!hasWhereClause)
                 {
                     condition.Append(" where ");
-                    isFirstCondition = true;
+                    hasWhereClause = true;
                 }
                 else
                     condition.Append(" and ");
@@ -645,10 +645,10 @@ namespace SOLVIZA.Documenting.DataAccess
 
             if (condication.CreationFlagEnable)
             {
-                if (!isFirstCondition)
+                if (!hasWhereClause)
                 {
                     condition.Append(" where ");
-                    isFirstCondition = true;
+                    hasWhereClause = true;
                 }
                 else
                     condition.Append(" and ");
@@ -662,10 +662,10 @@ namespace SOLVIZA.Documenting.DataAccess
 
             if (condication.GroupIdFlagEnable)
             {
-                if (!isFirstCondition)
+                if (!hasWhereClause)
                 {
                     condition.Append(" where ");
-                    isFirstCondition = true;
+                    hasWhereClause = true;
                 }
                 else
                     condition.Append(" and ");
@@ -686,14 +686,14 @@ namespace SOLVIZA.Documenting.DataAccess
             StringBuilder condition = new StringBuilder();
 
             condition.AppendFormat(CultureInfo.InvariantCulture, string.Format("SELECT {0} FROM {1}", columsStr, tableName));
-            bool isFirstCondition = false;
+            bool hasWhereClause = false;
 
             if (condication.Categorys.Count > 0)
             {
-                if (!isFirstCondition)
+                if (!hasWhereClause)
                 {
                     condition.Append(" where ");
-                    isFirstCondition = true;
+                    hasWhereClause = true;
                 }
                 else
                     condition.Append(" and ");
@@ -706,10 +706,10 @@ namespace SOLVIZA.Documenting.DataAccess
 
             if (condication.StartCreateTimeEnable)
             {
-                if (!isFirstCondition)
+                if (!hasWhereClause)
                 {
                     condition.Append(" where ");
-                    isFirstCondition = true;
+                    hasWhereClause = true;
                 }
                 else
                     condition.Append(" and ");
@@ -719,10 +719,10 @@ namespace SOLVIZA.Documenting.DataAccess
             }
             if (condication.EndCreateTimeEnable)
             {
-                if (!isFirstCondition)
+                if (!hasWhereClause)
                 {
                     condition.Append(" where ");
-                    isFirstCondition = true;
+                    hasWhereClause = true;
                 }
                 else
                     condition.Append(" and ");
@@ -733,10 +733,10 @@ namespace SOLVIZA.Documenting.DataAccess
 
             if (condication.StartUpdateTimeEnable)
             {
-                if (!isFirstCondition)
+                if (!hasWhereClause)
                 {
                     condition.Append(" where ");
-                    isFirstCondition = true;
+                    hasWhereClause = true;
                 }
                 else
                     condition.Append(" and ");
@@ -746,10 +746,10 @@ namespace SOLVIZA.Documenting.DataAccess
             }
             if (condication.EndUpdateTimeEnable)
             {
-                if (!isFirstCondition)
+                if (!hasWhereClause)
                 {
                     condition.Append(" where ");
-                    isFirstCondition = true;
+                    hasWhereClause = true;
                 }
                 else
                     condition.Append(" and ");
@@ -760,10 +760,10 @@ namespace SOLVIZA.Documenting.DataAccess
 
             if (condication.CreationFlagEnable)
             {
-                if (!isFirstCondition)
+                if (!hasWhereClause)
                 {
                     condition.Append(" where ");
-                    isFirstCondition = true;
+                    hasWhereClause = true;
                 }
                 else
                     condition.Append(" and ");
@@ -774,10 +774,10 @@ namespace SOLVIZA.Documenting.DataAccess
 
             if (condication.GroupIdFlagEnable)
             {
-                if (!isFirstCondition)
+                if (!hasWhereClause)
                 {
                     condition.Append(" where ");
-                    isFirstCondition = true;
+                    hasWhereClause = true;
                 }
                 else
                     condition.Append(" and ");
