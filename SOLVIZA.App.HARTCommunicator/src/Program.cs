@@ -20,8 +20,8 @@ using System.Windows.Forms;
 namespace SOLVIZA.App.HARTCommunicator
 {
     /// <summary>
-    /// Declares no members. The flow shown starts in HARTCommunicatorApp.Open, which Form1 calls
-    /// once the HART channel has loaded.
+    /// Declares no members. The flow shown starts in HARTCommunicatorApp.Open, which
+    /// HARTCommunicatorLauncherForm calls once the HART channel has loaded.
     /// </summary>
     internal class Program
     {

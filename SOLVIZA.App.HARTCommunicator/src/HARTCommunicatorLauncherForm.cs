@@ -18,9 +18,9 @@ using SOLVIZA.UI.Calibrator;
 namespace SOLVIZA.App.HARTCommunicator
 {
     /// <summary>
-    /// Summary description for Form1.
+    /// Summary description for HARTCommunicatorLauncherForm.
     /// </summary>
-    public class Form1 : ucForm
+    public class HARTCommunicatorLauncherForm : ucForm
     {
         private ucButton button;
         HARTCommunicatorApp app;
@@ -56,7 +56,7 @@ namespace SOLVIZA.App.HARTCommunicator
         #endregion
 
         private System.ComponentModel.IContainer components = null;
-        public Form1()
+        public HARTCommunicatorLauncherForm()
         {
             //
             // Required for Windows Form Designer support
