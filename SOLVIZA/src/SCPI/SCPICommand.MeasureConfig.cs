@@ -304,8 +304,7 @@ namespace SOLVIZA.SCPI
 
 						// A false result from LoadChannel is returned without adding an entry to
 						// the error queue.
-						var r = UI.Base.ChannelManager.Entity.LoadChannel(channel.FunctionType, en);
-						return r;
+						return UI.Base.ChannelManager.Entity.LoadChannel(channel.FunctionType, en);
 					}
 					catch (System.Exception ex)
 					{
@@ -418,8 +417,7 @@ namespace SOLVIZA.SCPI
 							TUnit = sensor.IsTemperatureConvertible ? tUnit as TemperatureUnit : config.TUnit,
 							Wire = wireType
 						};
-						var r = UI.Base.ChannelManager.Entity.LoadChannel(FunctionType.RTD, en);
-						return r;
+						return UI.Base.ChannelManager.Entity.LoadChannel(FunctionType.RTD, en);
 					}
 				}
 				catch (System.Exception ex)
@@ -500,8 +498,7 @@ namespace SOLVIZA.SCPI
 					if (channel.ZeroEnable)
 					{
 						//设置并使能零点校准
-						var bl = channel.Zero();
-						return bl;
+						return channel.Zero();
 					}
 					else
 					{
@@ -528,8 +525,7 @@ namespace SOLVIZA.SCPI
 				var channel = UI.Base.ChannelManager.Entity.CurrentChannels[0];
 				if (channel.ZeroEnable)
 				{
-					var bl = channel.CancelZero();
-					return bl;
+					return channel.CancelZero();
 				}
 				else
 				{

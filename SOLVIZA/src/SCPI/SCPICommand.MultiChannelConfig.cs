@@ -201,8 +201,7 @@ namespace SOLVIZA.SCPI
                             ExtCJCSensor = extCjcSensor,
                             CjcWire = cjcWire,
                         };
-                        bool loadSuccess = ChannelManager.Entity.LoadChannel(channel.FunctionType, config);
-                        return loadSuccess;
+                        return ChannelManager.Entity.LoadChannel(channel.FunctionType, config);
                     }
                     catch (Exception e)
                     {
@@ -327,8 +326,7 @@ namespace SOLVIZA.SCPI
                             TUnit = rtd.IsTemperatureConvertible ? tUnit as TemperatureUnit : current.TUnit,
                             Wire = wire,
                         };
-                        bool loadSuccess = ChannelManager.Entity.LoadChannel(FunctionType.RTDM, config);
-                        return loadSuccess;
+                        return ChannelManager.Entity.LoadChannel(FunctionType.RTDM, config);
                     }
                 }
                 catch (Exception)
@@ -489,8 +487,7 @@ namespace SOLVIZA.SCPI
                             ExtCJCSensor = extCjcSensor,
                             CjcWire = cjcWire,
                         };
-                        bool loadSuccess = ChannelManager.Entity.LoadChannel(channel.FunctionType, config);
-                        return loadSuccess;
+                        return ChannelManager.Entity.LoadChannel(channel.FunctionType, config);
                     }
                     catch (Exception e)
                     {
@@ -604,8 +601,7 @@ namespace SOLVIZA.SCPI
                             AutoRTD = autoRtd
 
                         };
-                        bool loadSuccess = ChannelManager.Entity.LoadChannel(FunctionType.RTDS, config);
-                        return loadSuccess;
+                        return ChannelManager.Entity.LoadChannel(FunctionType.RTDS, config);
                     }
                 }
                 catch (Exception)

@@ -414,8 +414,7 @@ namespace SOLVIZA.SCPI
                             }
                         }
 
-                        bool res = pulseChannel.SetConfig(pulseConfing);
-                        return res;
+                        return pulseChannel.SetConfig(pulseConfing);
                     }
                 }
                 catch (Exception)
@@ -545,8 +544,7 @@ namespace SOLVIZA.SCPI
                             fConfing.DutyCycle = dutyCycle;
                         }
 
-                        bool res = fChannel.SetConfig(fConfing);
-                        return res;
+                        return fChannel.SetConfig(fConfing);
                     }
                 }
                 catch (Exception ex)

@@ -623,8 +623,7 @@ namespace SOLVIZA.SCPI
                 return false;
             }
             // This is true once the extraction thread has been started.
-            bool result = true;
-            return result;
+            return true;
         }
         #endregion
         #region LowPowerCheck
