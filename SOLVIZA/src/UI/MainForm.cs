@@ -230,7 +230,7 @@ namespace SOLVIZA.UI
                 {
                     using (SDCHartPreConnectionForm sdcConnectionForm = new SDCHartPreConnectionForm(true))
                     {
-                        if (((DialogResult)System.Windows.Forms.DialogResult.OK) != ((DialogResult)sdcConnectionForm.ShowDialog()))
+                        if (System.Windows.Forms.DialogResult.OK != sdcConnectionForm.ShowDialog())
                         {
                             if ((ElectricityM.Entity.CurrentChannel as BaseChannel).FunctionType == FunctionType.HartCurrentChannel)
                                 hart.StartToReadHartProcessInfo();
@@ -290,7 +290,7 @@ namespace SOLVIZA.UI
 					Thread.Sleep(100);
                     using (var form = new HartPreConnectionForm(true))
                     {
-                        if (((DialogResult)System.Windows.Forms.DialogResult.OK) != ((DialogResult)form.ShowDialog()))
+                        if (System.Windows.Forms.DialogResult.OK != form.ShowDialog())
                         {
                             if ((ElectricityM.Entity.CurrentChannel as BaseChannel).FunctionType == FunctionType.HartCurrentChannel)
                                 hart.StartToReadHartProcessInfo();
@@ -303,7 +303,7 @@ namespace SOLVIZA.UI
                 // A missing DD only warns. Cancel aborts, and OK continues without it.
                 if (!HartService.Entity.IsSDCDDExists(out iconTemp, out promptTemp))
                 {
-                    if (((DialogResult)System.Windows.Forms.DialogResult.Cancel) == GlobalPopupManager.ShowMessagePopup(promptTemp, iconTemp, MessageBoxButtons.OKCancel, MessageBoxIcon.Question))
+                    if (System.Windows.Forms.DialogResult.Cancel == GlobalPopupManager.ShowMessagePopup(promptTemp, iconTemp, MessageBoxButtons.OKCancel, MessageBoxIcon.Question))
                     {
                         return;
                     }
