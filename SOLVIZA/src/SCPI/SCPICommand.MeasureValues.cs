@@ -466,9 +466,9 @@ namespace SOLVIZA.SCPI
         static bool GetPressureRange(CommandInfo commandInfo)
         {
             PressureChannel pChannel = null;
-            string arg1 = commandInfo.ParamInfo[0].Value;
-            string arg2 = commandInfo.ParamInfo[1].Value;
-            switch (arg1)
+            string channelName = commandInfo.ParamInfo[0].Value;
+            string rangeType = commandInfo.ParamInfo[1].Value;
+            switch (channelName)
             {
                 case "EXTA": pChannel = ExternalModules.Entity.ExtPA; break;
                 case "EXTB": pChannel = ExternalModules.Entity.ExtPB; break;
@@ -481,7 +481,7 @@ namespace SOLVIZA.SCPI
                 AddMessageToErrorQueue(ExecutionError.COMMAND_EXEC_ERROR, commandInfo);
                 return false;
             }
-            if (arg2.Equals("0"))
+            if (rangeType.Equals("0"))
             {
                 ScpiListener.Entity.WriteToOutBuffer(string.Format("{0},{1},{2},{3}", pChannel.InnerRange.LRV, pChannel.InnerRange.URV, pChannel.InnerRange.Unit.Id, pChannel.InnerRange.PType));
             }
