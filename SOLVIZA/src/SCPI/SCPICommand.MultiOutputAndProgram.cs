@@ -540,7 +540,7 @@ namespace SOLVIZA.SCPI
                 AddMessageToErrorQueue(CustomError.Execution_Error, commandInfo);
                 return false;
             }
-            string result2 = "";
+            string reply = "";
             if (data != null)
             {
                 StringBuilder sb = new StringBuilder();
@@ -579,13 +579,13 @@ namespace SOLVIZA.SCPI
                 }
                 string calDate = string.Format(",{0},{1},{2}", data.CalibrationDate.Year.ToString(), data.CalibrationDate.Month.ToString(), data.CalibrationDate.Day.ToString());    // 日期 year,month,day
                 sb.Append(calDate);
-                result2 = sb.ToString();
+                reply = sb.ToString();
             }
             else  //默认值
             {
-                result2 = NOCalibrateDataResponse;
+                reply = NOCalibrateDataResponse;
             }
-            ScpiListener.Entity.WriteToOutBuffer(result2);
+            ScpiListener.Entity.WriteToOutBuffer(reply);
             return true;
         }
 
