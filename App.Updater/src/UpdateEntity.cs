@@ -228,10 +228,10 @@ namespace App.Updater
             // Modal and topmost, so this call blocks until the dialog is closed.
             if (updateInfo.Options.ShowResult)
             {
-                UpdateInfomationNew updateInfo2 = new UpdateInfomationNew(updateInfo);
-                updateInfo2.TopMost = true;
-                updateInfo2.ShowDialog();
-                updateInfo2.Dispose();
+                UpdateInfomationNew updateInfoForm = new UpdateInfomationNew(updateInfo);
+                updateInfoForm.TopMost = true;
+                updateInfoForm.ShowDialog();
+                updateInfoForm.Dispose();
             }
         }
 
