@@ -665,7 +665,7 @@ namespace SOLVIZA.SCPI
                     // not.
                     commModuleResetFlag = false;
                     FieldbusService.Entity.FieldbusModuleIsUpdate = false;
-                    fieldbusUpdateTimer.Change(-1, 2000);
+                    fieldbusUpdateTimer.Change(System.Threading.Timeout.Infinite, 2000);
                 }
                 // Types other than 1 to 3 reply "0" after the setup steps, without sending
                 // anything.

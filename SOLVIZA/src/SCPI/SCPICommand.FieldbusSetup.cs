@@ -298,7 +298,7 @@ namespace SOLVIZA.SCPI
                     // step succeeded.
                     commModuleResetFlag = false;
                     FieldbusService.Entity.FieldbusModuleIsUpdate = false;
-                    fieldbusUpdateTimer.Change(-1, 2000);
+                    fieldbusUpdateTimer.Change(System.Threading.Timeout.Infinite, 2000);
                 }
                 #endregion
                 // Replies with the module's result code. A step other than 1, 2 or 3 calls nothing
@@ -767,7 +767,7 @@ namespace SOLVIZA.SCPI
             TimeOutCount++;
             if (TimeOutCount > 5)
             {
-                fieldbusUpdateTimer.Change(-1, 2000);
+                fieldbusUpdateTimer.Change(System.Threading.Timeout.Infinite, 2000);
                 FieldbusService.Entity.FieldbusModuleIsUpdate = false;
                 commModuleResetFlag = false;
                 TimeOutCount = 0;

@@ -36,6 +36,6 @@ namespace SOLVIZA.SCPI
         /// <summary>Ticks of fieldbusUpdateTimer without a download chunk.</summary>
         private static int TimeOutCount = 0;
         /// <summary>Watchdog of a fieldbus firmware download (TimerHandle); stopped until a download starts.</summary>
-        private static System.Threading.Timer fieldbusUpdateTimer = new System.Threading.Timer(TimerHandle, null, -1, 2000);
+        private static System.Threading.Timer fieldbusUpdateTimer = new System.Threading.Timer(TimerHandle, null, System.Threading.Timeout.Infinite, 2000);
     }
 }
