@@ -759,7 +759,7 @@ namespace SOLVIZA.SCPI
 
         #region Private Methods
 
-        private static void TimerHandle(object sth)
+        private static void TimerHandle(object state)
         {
             // Watchdog for a firmware download that stops arriving. The sixth tick without a
             // download command (count 6 > 5) stops the timer, clears the update flag and resets
