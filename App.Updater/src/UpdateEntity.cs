@@ -40,8 +40,8 @@ namespace App.Updater
             if (window != IntPtr.Zero)
             {
                 string s = "EXIT_SOLVIZA_EXE_NOTIFY";
-                Encoding aNSI = Encoding.ASCII;
-                byte[] buf = aNSI.GetBytes(s);
+                Encoding ascii = Encoding.ASCII;
+                byte[] buf = ascii.GetBytes(s);
                 int length = buf.Length;
                 // WM_COPYDATA carries a pointer, so the tag is copied to unmanaged memory.
                 // SendMessage returns only after the target has handled the message, which is why
