@@ -122,13 +122,13 @@ namespace SOLVIZA.App.HARTCommunicator
                                 // cleanup after the catch and ends with the error tone.
                                 if (hartService.HART.OnlineHartDDDevice != null)
                                 {
-                                    var dealsDevice = hartService.HART.StartPolling(hartService.HART.OnlineHartDDDevice.PollingAddress);
+                                    var polledDevice = hartService.HART.StartPolling(hartService.HART.OnlineHartDDDevice.PollingAddress);
 
                                     // A null reply, or a different identifier at the stored
                                     // polling address, means the expected device is not there.
                                     // Parameter status is cleared, polling and reading restart,
                                     // and Open returns.
-                                    if (dealsDevice == null || !dealsDevice.IdentifierInfo.IsEqual(hartService.HART.OnlineHartDDDevice.IdentifierInfo))
+                                    if (polledDevice == null || !polledDevice.IdentifierInfo.IsEqual(hartService.HART.OnlineHartDDDevice.IdentifierInfo))
                                     {
                                         Sound.Error();
                                         GlobalPopupManager.ShowMessagePopup(StringsManager.GetString("SDC_Device_Reconnect_Message"), StringsManager.GetString("SDC_Device_Reconnect_Title"), MessageBoxButtons.OK, MessageBoxIcon.Information);
