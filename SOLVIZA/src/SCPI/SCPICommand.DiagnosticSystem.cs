@@ -593,8 +593,8 @@ namespace SOLVIZA.SCPI
                                 case "R:MRMD":
                                     ScpiListener.Entity.WriteToOutBuffer(string.Format("{0}:F:MRMD:{1}:KPA",
                                         address.ToString("D3"),
-                                        Units.Convert(((PressureModule)BMP.Entity).PV.Value,
-                                                            ((PressureModule)BMP.Entity).PUnit,
+                                        Units.Convert(BMP.Entity.PV.Value,
+                                                            BMP.Entity.PUnit,
                                                             PressureUnit.kPa)));
                                     break;
                                 case "R:OVER":
@@ -605,7 +605,7 @@ namespace SOLVIZA.SCPI
                                     break;
 
                                 case "R:OTYPE":
-                                    ScpiListener.Entity.WriteToOutBuffer(string.Format("{0}:F:OTYPE:{1}", address.ToString("D3"), ((PressureModule)BMP.Entity).SN));
+                                    ScpiListener.Entity.WriteToOutBuffer(string.Format("{0}:F:OTYPE:{1}", address.ToString("D3"), BMP.Entity.SN));
                                     break;
 
                                 case "W:OTYPE":

@@ -99,7 +99,7 @@ namespace SOLVIZA.SCPI
                             }
                         }
 
-                        if (commandInfo.ParamInfo.Length >= 4 && !string.IsNullOrEmpty(commandInfo.ParamInfo[3].Value) && (pulse as ESPulseChannel).isES2)
+                        if (commandInfo.ParamInfo.Length >= 4 && !string.IsNullOrEmpty(commandInfo.ParamInfo[3].Value) && pulse.isES2)
                         {
                             int tempVal = int.Parse(commandInfo.ParamInfo[3].Value);
                             if (tempVal >= 0 && tempVal <= 1)

@@ -372,7 +372,7 @@ namespace SOLVIZA.SCPI
                         ElectricSChannel current_channel = (ElectricSChannel)currentChannel;
                         data = string.Format("{0},{1},{2}",
                                         current_channel.FunctionType.ToString(),
-                                        (current_channel as ElectricSChannel).TargetInDisplayUnit,
+                                        current_channel.TargetInDisplayUnit,
                                         current_channel.Unit.Id);
                         break;
 
@@ -380,7 +380,7 @@ namespace SOLVIZA.SCPI
                         ElectricSChannel voltage_channel = (ElectricSChannel)currentChannel;
                         data = string.Format("{0},{1}",
                                         voltage_channel.FunctionType.ToString(),
-                                        (voltage_channel as ElectricSChannel).TargetInDisplayUnit);
+                                        voltage_channel.TargetInDisplayUnit);
                         break;
 
                     case FunctionType.GenerateResistanceSimulate:
