@@ -195,7 +195,7 @@ namespace SOLVIZA.UI
                 // Opening the communicator requires that the measurement module finished
                 // initializing without error and that the active channel is the HART current
                 // channel.
-                if (!(StartConnectHartDeviceProcess() && (ElectricityM.Entity.CurrentChannel as BaseChannel).FunctionType == FunctionType.HartCurrentChannel))
+                if (!(StartConnectHartDeviceProcess() && ElectricityM.Entity.CurrentChannel.FunctionType == FunctionType.HartCurrentChannel))
                 {
                     Sound.Error();
                     UIHelper.UIThread(this, new UIThreadDelegate(delegate()
@@ -232,7 +232,7 @@ namespace SOLVIZA.UI
                     {
                         if (System.Windows.Forms.DialogResult.OK != sdcConnectionForm.ShowDialog())
                         {
-                            if ((ElectricityM.Entity.CurrentChannel as BaseChannel).FunctionType == FunctionType.HartCurrentChannel)
+                            if (ElectricityM.Entity.CurrentChannel.FunctionType == FunctionType.HartCurrentChannel)
                                 hart.StartToReadHartProcessInfo();
                             ChannelManager.Entity.Mode = ChannelManager.Entity.preMode;
                             _HartCommunicatorEntryFlag = false;
@@ -270,7 +270,7 @@ namespace SOLVIZA.UI
             var hart = HartService.Entity;
             try
             {
-                if (!(StartConnectHartDeviceProcess() && (ElectricityM.Entity.CurrentChannel as BaseChannel).FunctionType == FunctionType.HartCurrentChannel))
+                if (!(StartConnectHartDeviceProcess() && ElectricityM.Entity.CurrentChannel.FunctionType == FunctionType.HartCurrentChannel))
                 {
                     Sound.Error();
                     UIHelper.UIThread(this, new UIThreadDelegate(delegate()
@@ -292,7 +292,7 @@ namespace SOLVIZA.UI
                     {
                         if (System.Windows.Forms.DialogResult.OK != form.ShowDialog())
                         {
-                            if ((ElectricityM.Entity.CurrentChannel as BaseChannel).FunctionType == FunctionType.HartCurrentChannel)
+                            if (ElectricityM.Entity.CurrentChannel.FunctionType == FunctionType.HartCurrentChannel)
                                 hart.StartToReadHartProcessInfo();
                             return;
                         }
@@ -574,7 +574,7 @@ namespace SOLVIZA.UI
 
                     ucMeasureMenu.ShowHartForms = HartFormManager.ShowHartForms;
                     ucMeasureMenu.ShowFFPAForms = FieldbusFormManager.ShowFieldbusForms;
-                    if ((ElectricityM.Entity.CurrentChannel as BaseChannel).FunctionType == FunctionType.HartCurrentChannel)
+                    if (ElectricityM.Entity.CurrentChannel.FunctionType == FunctionType.HartCurrentChannel)
                         HartService.Entity.StartToReadHartProcessInfo();
                     frm.ShowDialog();
 
