@@ -24,10 +24,10 @@ namespace SOLVIZA.Windows.Forms.ListView
                 _Draw = value;
             }
         }
-        private ucListView ep;
-        public ucListView ListView { get => ep; private set => ep = value; }
-        private System.Drawing.Rectangle eq;
-        public System.Drawing.Rectangle Rect { get => eq; internal set => eq = value; }
+        private ucListView _ListView;
+        public ucListView ListView { get => _ListView; private set => _ListView = value; }
+        private System.Drawing.Rectangle _Rect;
+        public System.Drawing.Rectangle Rect { get => _Rect; internal set => _Rect = value; }
         public int X {
             get {
                 return Rect.X;
@@ -49,14 +49,14 @@ namespace SOLVIZA.Windows.Forms.ListView
             }
         }
         
-        private int er;
-        public int RowIndex { get => er; internal set => er = value; }
-        private System.Drawing.Brush es;
-        internal Brush BackBrush { get => es; set => es = value; }
-        private System.Drawing.Color et;
-        private System.Drawing.Color ForeColor { get => et; set => et = value; }
-        private object eu;
-        public object BindingData { get => eu; set => eu = value; }
+        private int _RowIndex;
+        public int RowIndex { get => _RowIndex; internal set => _RowIndex = value; }
+        private System.Drawing.Brush _BackBrush;
+        internal Brush BackBrush { get => _BackBrush; set => _BackBrush = value; }
+        private System.Drawing.Color _ForeColor;
+        private System.Drawing.Color ForeColor { get => _ForeColor; set => _ForeColor = value; }
+        private object _BindingData;
+        public object BindingData { get => _BindingData; set => _BindingData = value; }
         #endregion 
         bool disposed = false;
 
