@@ -19,9 +19,9 @@ namespace SOLVIZA.Windows.Forms
         public delegate void OnTableCellClickedEventHandler(ucTable table, TableCell cell);
         public event OnTableCellClickedEventHandler OnTableCellClicked
         {
-            // Handlers are kept in the ct field through explicit combine and remove.
-            add { ct = (OnTableCellClickedEventHandler)Delegate.Combine(ct, value); }
-            remove { ct = (OnTableCellClickedEventHandler)Delegate.Remove(ct, value); }
+            // Handlers are kept in the _OnTableCellClicked field through explicit combine and remove.
+            add { _OnTableCellClicked = (OnTableCellClickedEventHandler)Delegate.Combine(_OnTableCellClicked, value); }
+            remove { _OnTableCellClicked = (OnTableCellClickedEventHandler)Delegate.Remove(_OnTableCellClicked, value); }
         }
 
         #endregion
@@ -1309,7 +1309,7 @@ namespace SOLVIZA.Windows.Forms
 
         #region 内容
 
-        private ucTable.OnTableCellClickedEventHandler ct = null;
+        private ucTable.OnTableCellClickedEventHandler _OnTableCellClicked = null;
 
         private TableColumnHead _ColumnHead = null;
         /// <summary>列头属性</summary>
