@@ -299,16 +299,16 @@ namespace SOLVIZA.Windows.Forms
         }
 
         //Label Bk color with blue
-        private bool fc = false;
+        private bool openColorBlock = false;
         public bool OpenColorBlock
         {
             get
             {
-                return fc;
+                return openColorBlock;
             }
             set
             {
-                fc = value;
+                openColorBlock = value;
             }
         }
         #endregion
