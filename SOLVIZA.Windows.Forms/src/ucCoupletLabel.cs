@@ -604,32 +604,32 @@ namespace SOLVIZA.Windows.Forms
                 // the alignment. The offsets computed below do not apply to it.
                 if ( this.isEllipsis )
                 {
-                    int frombit = 0x00048800;
+                    int format = 0x00048800;
                     if ( ha == HorizontalAlignment.Center )
                     {
-                        frombit = frombit | 0x00000001;                        
+                        format = format | 0x00000001;                        
                     }
                     else if ( ha == HorizontalAlignment.Right )
                     {
-                        frombit = frombit | 0x00000002;
+                        format = format | 0x00000002;
                     }
                     else
                     {
-                        frombit = frombit | 0x00000000;
+                        format = format | 0x00000000;
                     }  
                     if ( va == VerticalAlignment.Middle)
                     {
-                        frombit = frombit | 0x00000004;
+                        format = format | 0x00000004;
                     }
                     else if(va==VerticalAlignment.Top)
                     { 
                     }
                     else
                     {
-                        frombit = frombit | 0x00000008;
+                        format = format | 0x00000008;
                     }
 
-                    XmasCE.OS.Native.DrawText( gImage , text , textFont , textColor , drawTextRect , frombit );
+                    XmasCE.OS.Native.DrawText( gImage , text , textFont , textColor , drawTextRect , format );
 
                     if ( isNewFont ) textFont.Dispose();
                 }
