@@ -607,26 +607,26 @@ namespace SOLVIZA.Windows.Forms
                     int format = 0x00048800;
                     if ( ha == HorizontalAlignment.Center )
                     {
-                        format = format | 0x00000001;                        
+                        format = format | (int)DTFlags.DT_CENTER;                        
                     }
                     else if ( ha == HorizontalAlignment.Right )
                     {
-                        format = format | 0x00000002;
+                        format = format | (int)DTFlags.DT_RIGHT;
                     }
                     else
                     {
-                        format = format | 0x00000000;
+                        format = format | (int)DTFlags.DT_LEFT;
                     }  
                     if ( va == VerticalAlignment.Middle)
                     {
-                        format = format | 0x00000004;
+                        format = format | (int)DTFlags.DT_VCENTER;
                     }
                     else if(va==VerticalAlignment.Top)
                     { 
                     }
                     else
                     {
-                        format = format | 0x00000008;
+                        format = format | (int)DTFlags.DT_BOTTOM;
                     }
 
                     XmasCE.OS.Native.DrawText( gImage , text , textFont , textColor , drawTextRect , format );
