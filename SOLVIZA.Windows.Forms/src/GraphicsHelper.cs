@@ -295,21 +295,21 @@ namespace SOLVIZA.Windows.Forms
                 //根據水平繪圖位置判斷對齊樣式。
                 if (hAlign == HorizontalAlignment.Center)
                 {
-                    nTextFormatFlags = nTextFormatFlags | 0x1;
+                    nTextFormatFlags = nTextFormatFlags | (int)DTFlags.DT_CENTER;
                 }
                 else if (hAlign == HorizontalAlignment.Right)
                 {
-                    nTextFormatFlags = nTextFormatFlags | 0x2;
+                    nTextFormatFlags = nTextFormatFlags | (int)DTFlags.DT_RIGHT;
                 }
 
                 //根據垂直繪圖位置判斷對齊樣式。
                 if (vAlign == VerticalAlignment.Middle)
                 {
-                    nTextFormatFlags = nTextFormatFlags | 0x4;
+                    nTextFormatFlags = nTextFormatFlags | (int)DTFlags.DT_VCENTER;
                 }
                 else if (vAlign != VerticalAlignment.Top)
                 {
-                    nTextFormatFlags = nTextFormatFlags | 0x8;
+                    nTextFormatFlags = nTextFormatFlags | (int)DTFlags.DT_BOTTOM;
                 }
 
                 // The ellipsis path draws into the whole rectangle, not the computed text box, and
@@ -468,7 +468,7 @@ namespace SOLVIZA.Windows.Forms
                 // The centring bit is added only when the text fits with at least one pixel each
                 // side. Wider text is drawn from x=1 instead.
                 if (x >= 1)
-                    textFormatFlags |= 0x1;
+                    textFormatFlags |= (int)DTFlags.DT_CENTER;
             }
             else if (hAlign == HorizontalAlignment.Left)
             {
@@ -483,7 +483,7 @@ namespace SOLVIZA.Windows.Forms
                 x = rc.Width - textSize.Width - 2;
 
                 // Right-aligned text always gets this bit, even when the offset is clamped to 1.
-                textFormatFlags |= 0x2;
+                textFormatFlags |= (int)DTFlags.DT_RIGHT;
             }
 
             //如果文字寬度大於矩形則使用矩形寬度。
