@@ -143,9 +143,9 @@ namespace SOLVIZA.Windows.Forms
                         {
                             HorizontalAlignment h = GraphicsHelper.HorizonAlign(align);
                             VerticalAlignment v = GraphicsHelper.VerticalAlign(align);
-                            Native.DrawText(g, text, Font, color, r, 0x10 | 0x800
-                                | (h == HorizontalAlignment.Center ? 0x1 : h == HorizontalAlignment.Right ? 0x2 : 0)
-                                | (v == VerticalAlignment.Middle ? 0x4 : v == VerticalAlignment.Bottom ? 0x8 : 0));
+                            Native.DrawText(g, text, Font, color, r, (int)DTFlags.DT_WORDBREAK | (int)DTFlags.DT_NOPREFIX
+                                | (h == HorizontalAlignment.Center ? (int)DTFlags.DT_CENTER : h == HorizontalAlignment.Right ? (int)DTFlags.DT_RIGHT : 0)
+                                | (v == VerticalAlignment.Middle ? (int)DTFlags.DT_VCENTER : v == VerticalAlignment.Bottom ? (int)DTFlags.DT_BOTTOM : 0));
                         }
                         else
                             GraphicsHelper.DrawString(g, text, Font, color, r, align, AutoAdjustmentFont);
