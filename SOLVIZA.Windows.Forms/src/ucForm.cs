@@ -1336,7 +1336,7 @@ namespace SOLVIZA.Windows.Forms
                                 }
                                 else
                                 {
-                                    Native.PostMessage(form.Handle, 0x10, IntPtr.Zero, IntPtr.Zero);
+                                    Native.PostMessage(form.Handle, (int)WM.CLOSE, IntPtr.Zero, IntPtr.Zero);
                                 }
                             }
                         }
@@ -1387,7 +1387,7 @@ namespace SOLVIZA.Windows.Forms
                                 }
                                 else
                                 {
-                                    Native.PostMessage(form.Handle, 0x10, IntPtr.Zero, IntPtr.Zero);
+                                    Native.PostMessage(form.Handle, (int)WM.CLOSE, IntPtr.Zero, IntPtr.Zero);
 
                                 }
                             }
@@ -1407,7 +1407,7 @@ namespace SOLVIZA.Windows.Forms
                                     Native.PostMessage(form.Handle, (UInt32)WM.KEYUP, (IntPtr)Keys.F7, IntPtr.Zero);
                                     break;
                                 }
-                                Native.PostMessage(form.Handle, 0x10, IntPtr.Zero, IntPtr.Zero);
+                                Native.PostMessage(form.Handle, (int)WM.CLOSE, IntPtr.Zero, IntPtr.Zero);
                             }
                         }
 
