@@ -172,7 +172,7 @@ namespace SOLVIZA.Windows
             // cbSize must be the marshalled size of the structure.
             stuInfo.cbSize = Marshal.SizeOf(stuInfo);
             stuInfo.dwFlags = 0x05;
-            stuInfo.dwID = 0x0A;
+            stuInfo.dwID = GID.TAP;
             POINTS pt = new POINTS();
             // Coordinates outside the short range wrap around.
             pt.X = (short)x;
