@@ -34,13 +34,13 @@ namespace SOLVIZA.Windows.Forms.Keyboard
                new ucKeyButton(ucKeyType.Alpha,'j',new Rectangle(310,109,44,65)),new ucKeyButton(ucKeyType.Alpha,'k',new Rectangle(356,109,44,65)),
                new ucKeyButton(ucKeyType.Alpha,'l',new Rectangle(402,109,44,65))
                }},
-               {3,new List<ucKeyButton>(){new ucKeyButton(ucKeyType.Function,(char)15,new Rectangle(10,188,68,65)),
+               {3,new List<ucKeyButton>(){new ucKeyButton(ucKeyType.Function,(char)KeyFunctionTypes.CAPS,new Rectangle(10,188,68,65)),
                new ucKeyButton(ucKeyType.Alpha,'z',new Rectangle(80,188,44,65)),new ucKeyButton(ucKeyType.Alpha,'x',new Rectangle(126,188,44,65)),new ucKeyButton(ucKeyType.Alpha,'c',new Rectangle(172,188,44,65)),
                new ucKeyButton(ucKeyType.Alpha,'v',new Rectangle(218,188,44,65)),new ucKeyButton(ucKeyType.Alpha,'b',new Rectangle(264,188,44,65)),
                new ucKeyButton(ucKeyType.Alpha,'n',new Rectangle(310,188,44,65)),new ucKeyButton(ucKeyType.Alpha,'m',new Rectangle(356,188,44,65)),
-               new ucKeyButton(ucKeyType.BackgroundFunction,(char)8,new Rectangle(402,188,68,65))
+               new ucKeyButton(ucKeyType.BackgroundFunction,(char)KeyFunctionTypes.Backspace,new Rectangle(402,188,68,65))
                }},
-                {4,new List<ucKeyButton>(){ new ucKeyButton(ucKeyType.Function,(char)19,new Rectangle(10,267,112,65)),
+                {4,new List<ucKeyButton>(){ new ucKeyButton(ucKeyType.Function,(char)KeyFunctionTypes.SYM,new Rectangle(10,267,112,65)),
                 new ucKeyButton(ucKeyType.BackgroundFunction,' ',new Rectangle(124,267,224,65)),
                 new ucKeyButton(ucKeyType.BackgroundFunction,'\r',new Rectangle(350,267,112,65))
             }}};
@@ -51,7 +51,7 @@ namespace SOLVIZA.Windows.Forms.Keyboard
             {
                 KeyButtons[4].RemoveAt(1);
                 KeyButtons[4].Insert(1,new ucKeyButton(ucKeyType.BackgroundFunction, ' ', new Rectangle(124, 267, 154, 65)));
-                KeyButtons[4].Insert(2, new ucKeyButton(ucKeyType.Function, (char)17, new Rectangle(278, 267, 68, 65)));
+                KeyButtons[4].Insert(2, new ucKeyButton(ucKeyType.Function, (char)KeyFunctionTypes.CHINESE, new Rectangle(278, 267, 68, 65)));
             }
         }
 
@@ -66,7 +66,7 @@ namespace SOLVIZA.Windows.Forms.Keyboard
             {
                 KeyButtons[4].RemoveAt(1);
                 KeyButtons[4].Insert(1, new ucKeyButton(ucKeyType.BackgroundFunction, ' ', new Rectangle(124, 267, 154, 65)));
-                KeyButtons[4][2] = new ucKeyButton(ucKeyType.Function, (char)17, new Rectangle(278, 267, 68, 65));
+                KeyButtons[4][2] = new ucKeyButton(ucKeyType.Function, (char)KeyFunctionTypes.CHINESE, new Rectangle(278, 267, 68, 65));
             }
             else
             {
