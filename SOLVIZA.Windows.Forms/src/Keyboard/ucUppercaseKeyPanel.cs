@@ -84,7 +84,7 @@ namespace SOLVIZA.Windows.Forms.Keyboard
 			                                        {3, new List<ucKeyButton>{
 			                                            #region 3 line 9 key
 
-			                         new ucKeyButton(ucKeyType.Function,'\u000F',
+			                         new ucKeyButton(ucKeyType.Function,(char)KeyFunctionTypes.CAPS,
 			                                        new Rectangle( 10, 188,68,65)),
 			                         new ucKeyButton(ucKeyType.Alpha,'Z',
 			                                         new Rectangle( 80, 188,44,65)),
@@ -100,7 +100,7 @@ namespace SOLVIZA.Windows.Forms.Keyboard
 			                                        new Rectangle(310, 188,44,65)),
 			                         new ucKeyButton(ucKeyType.Alpha,'M',
 			                                        new Rectangle(356, 188,44,65)),
-			                         new ucKeyButton(ucKeyType.BackgroundFunction,'\u0008',
+			                         new ucKeyButton(ucKeyType.BackgroundFunction,(char)KeyFunctionTypes.Backspace,
 			                                        new Rectangle(402, 188,68,65)),
 			                            #endregion
 			                                        }
@@ -109,7 +109,7 @@ namespace SOLVIZA.Windows.Forms.Keyboard
 			               #region line4
 			                                        {4, new List<ucKeyButton>{
 			                                            #region 4 line 3 key
-			                              new ucKeyButton(ucKeyType.Function,'\u0013',
+			                              new ucKeyButton(ucKeyType.Function,(char)KeyFunctionTypes.SYM,
 			                                new Rectangle( 10,267,112,65)),
 			                              new ucKeyButton(ucKeyType.BackgroundFunction,' ',
 			                                new Rectangle(124,267,224,65)),
@@ -130,7 +130,7 @@ namespace SOLVIZA.Windows.Forms.Keyboard
                 KeyButtons[4].RemoveAt(1);
                 KeyButtons[4].Insert(1, new ucKeyButton(ucKeyType.BackgroundFunction, ' ',
                                                         new Rectangle(124, 267, 154, 65)));
-                KeyButtons[4].Insert(2, new ucKeyButton(ucKeyType.Function, '\u0011',
+                KeyButtons[4].Insert(2, new ucKeyButton(ucKeyType.Function, (char)KeyFunctionTypes.CHINESE,
                                                         new Rectangle(278, 267, 68, 65)));
             }
 	        #endregion
@@ -149,7 +149,7 @@ namespace SOLVIZA.Windows.Forms.Keyboard
                 KeyButtons[4].RemoveRange(1, 2);
                 KeyButtons[4].Insert(1, new ucKeyButton(ucKeyType.BackgroundFunction, ' ',
                                                         new Rectangle(124, 267, 154, 65)));
-                KeyButtons[4].Insert(2, new ucKeyButton(ucKeyType.Function, '\u0011',
+                KeyButtons[4].Insert(2, new ucKeyButton(ucKeyType.Function, (char)KeyFunctionTypes.CHINESE,
                                                         new Rectangle(278, 267, 68, 65)));
             }
             else
