@@ -78,7 +78,7 @@ namespace SOLVIZA.Windows.Forms.Keyboard
                 // 346, ahead of Enter at 350.
                 KeyButtons[4].RemoveAt(1);
                 KeyButtons[4].Insert(1, new ucKeyButton(ucKeyType.BackgroundFunction, ' ', new Rectangle(124, 267, 154, 65)));
-                KeyButtons[4].Insert(2, new ucKeyButton(ucKeyType.Function, '\u0011',new Rectangle(278, 267, 68, 65)));//Kbdlang2 輸入法切換
+                KeyButtons[4].Insert(2, new ucKeyButton(ucKeyType.Function, (char)KeyFunctionTypes.CHINESE,new Rectangle(278, 267, 68, 65)));//Kbdlang2 輸入法切換
             }
         }
 
