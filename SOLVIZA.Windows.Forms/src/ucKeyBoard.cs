@@ -177,7 +177,7 @@ namespace SOLVIZA.Windows.Forms
             {
                 _tempChar = value;
                 // Backspace
-                if (_tempChar == (char)0x8)
+                if (_tempChar == (char)KeyFunctionTypes.Backspace)
                 {
                     if (!string.IsNullOrEmpty(InputText) && InputText.Length > 0)
                     {
@@ -197,7 +197,7 @@ namespace SOLVIZA.Windows.Forms
                             _onCandidateClick(_tempChar.ToString());
                     }
                 }
-                else if (_tempChar == (char)0xd)
+                else if (_tempChar == (char)KeyFunctionTypes.Enter)
                 {
                     if (_onCandidateClick != null)
                     {
@@ -210,7 +210,7 @@ namespace SOLVIZA.Windows.Forms
                     }
                     ImeResetContext();
                 }
-                else if (_tempChar == (char)32)         // 如果按下的(字母)键位为空格（按下空格输入了词）
+                else if (_tempChar == (char)KeyFunctionTypes.Space)         // 如果按下的(字母)键位为空格（按下空格输入了词）
                 {
                     if (!string.IsNullOrEmpty(InputText) && candidates.Count > 0)
                     {
