@@ -1470,7 +1470,7 @@ namespace SOLVIZA.Windows.Forms
             // Reading Handle creates the window handle if there is none yet.
             if (form != null && form.Handle != IntPtr.Zero)
             {
-                result = Native.SetForegroundWindow((IntPtr)form.Handle);
+                result = Native.SetForegroundWindow(form.Handle);
             }
 
             return result;
