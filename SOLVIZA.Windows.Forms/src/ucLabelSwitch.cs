@@ -551,7 +551,7 @@ namespace SOLVIZA.Windows.Forms
                         // Enter taps the top-left corner of SwitchRect, which Contains counts as
                         // inside. It toggles under the same Enabled and Locked rules as a tap. The
                         // key is reported handled even when nothing toggled.
-                        OnTap(new GestureEventArgs((int)SwitchRect.X, (int)SwitchRect.Y));
+                        OnTap(new GestureEventArgs(SwitchRect.X, SwitchRect.Y));
                         result = true;
                         break;
                     }
