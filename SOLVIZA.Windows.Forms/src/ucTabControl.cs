@@ -543,7 +543,7 @@ namespace SOLVIZA.Windows.Forms
                     Brush brush = new SolidBrush(tabFocusedBackColor);
                     // Widening by 2 px covers the separator at the right edge of the tab before
                     // it. The next tab, drawn later, paints over the extra 2 px on the right.
-                    tabArea.Inflate((int)(2), 0);
+                    tabArea.Inflate(2, 0);
                     g.FillRectangle(brush, tabArea);
                     brush.Dispose();
                 }
