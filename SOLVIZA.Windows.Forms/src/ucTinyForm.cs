@@ -125,7 +125,7 @@ namespace SOLVIZA.Windows.Forms
                     // WM_DESTROY still reaches it.
                     IntPtr previous = prevWndProc;
                     Unsubclass();
-                    return (IntPtr)(Native.CallWindowProc(previous, hWnd, msg, wParam, lParam));
+                    return Native.CallWindowProc(previous, hWnd, msg, wParam, lParam);
 
                 /* WM_NCACTIVATE */
                 case WM.NCACTIVATE:
