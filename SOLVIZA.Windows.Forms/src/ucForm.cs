@@ -328,8 +328,7 @@ namespace SOLVIZA.Windows.Forms
             // Packs row into the upper 16 bits and col into the lower 16. For example, row 2, col
             // 3 gives 0x20003 = 131075. Distinct cells get distinct keys only while col stays
             // within 0..65535.
-            Int32 key = (row << 16) | col;
-            return key;
+            return (row << 16) | col;
         }
         public void Add(ISelectable selection)
         {
