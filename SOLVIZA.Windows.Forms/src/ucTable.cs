@@ -810,8 +810,7 @@ namespace SOLVIZA.Windows.Forms
 			get
 			{
                 //宽度为列头的宽度
-                int width = ColumnHead.Width;
-                return width;
+                return ColumnHead.Width;
 			}
 		}
 		/// <summary>获取表格内容的高度</summary>
