@@ -106,7 +106,7 @@ namespace SOLVIZA.Windows.Forms
 				System.Drawing.Rectangle drawRect = System.Drawing.Rectangle.Empty;
 				// The whole source image is always used. Only the destination depends on SizeMode,
 				// and Normal draws at native size from the top-left.
-				System.Drawing.Rectangle persen = new System.Drawing.Rectangle(0, 0, this.Image.Width, Image.Height);
+				System.Drawing.Rectangle srcRect = new System.Drawing.Rectangle(0, 0, this.Image.Width, Image.Height);
 				switch (SizeMode)
 				{
 					case System.Windows.Forms.PictureBoxSizeMode.StretchImage:
@@ -119,7 +119,7 @@ namespace SOLVIZA.Windows.Forms
 						break;
 					case System.Windows.Forms.PictureBoxSizeMode.Normal:
 					default:
-						drawRect = persen;
+						drawRect = srcRect;
 						break;
 				}
 				switch (ImageDrawingMode)
@@ -129,15 +129,15 @@ namespace SOLVIZA.Windows.Forms
 						// Low and high key are the same, so only pixels exactly equal to KeyColor
 						// become transparent.
 						imageAttributes.SetColorKey(keyColor, this.KeyColor);
-						g.DrawImage(this.image, drawRect, persen.Left, persen.Top, persen.Width, persen.Height, System.Drawing.GraphicsUnit.Pixel, imageAttributes);
+						g.DrawImage(this.image, drawRect, srcRect.Left, srcRect.Top, srcRect.Width, srcRect.Height, System.Drawing.GraphicsUnit.Pixel, imageAttributes);
 						imageAttributes.Dispose();
 						break;
 					case ImageDrawingMode.DefaultKeyColor:
-						GraphicsHelper.DrawImageWithDefaultColorKey(g, Image, drawRect, persen);
+						GraphicsHelper.DrawImageWithDefaultColorKey(g, Image, drawRect, srcRect);
 						break;
 					case ImageDrawingMode.Normal:
 					default:
-						g.DrawImage(Image, drawRect, persen, System.Drawing.GraphicsUnit.Pixel);
+						g.DrawImage(Image, drawRect, srcRect, System.Drawing.GraphicsUnit.Pixel);
 						break;
 				}
 			}
