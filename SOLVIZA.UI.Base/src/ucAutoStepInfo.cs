@@ -247,7 +247,6 @@ namespace SOLVIZA.UI.Base
             RegisterAutoStepEvent(false);
             RegisterEvent(false);
             currentChannel = electricity.CurrentChannel;
-            _outputManager = electricity.CurrentChannel.OutputManagerEntity;
             RegisterEvent(true);
             RegisterAutoStepEvent(true);
         }

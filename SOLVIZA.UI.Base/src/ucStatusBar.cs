@@ -35,7 +35,6 @@ namespace SOLVIZA.UI.Base
 	/// </summary>
 	public class ucStatusBar : ucUserControl
 	{
-		private BLEServiceStatus BLEstate;
 		public bool IsSDCStatusBar
 		{
 			get
@@ -227,7 +226,7 @@ namespace SOLVIZA.UI.Base
 				if (SOLVIZAHost.BTEnable)
 				{
 					BLEService.Instance.OnStatusChanged += new BLEService.OnStatusChangedHandle(Entity_OnBLEStateChanged);
-					Entity_OnBLEStateChanged(BLEService.Instance.Status, this.BLEstate);
+					Entity_OnBLEStateChanged(BLEService.Instance.Status, BLEService.Instance.Status);
 				}
 
 				ExceptionManager.OnExceptionDiagnosingStatusChanged += ExceptionDiagnosingStatusChanged;

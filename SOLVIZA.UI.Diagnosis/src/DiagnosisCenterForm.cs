@@ -174,7 +174,7 @@ namespace SOLVIZA.UI.Diagnosis
             }
             Brush frmTextBrush = new SolidBrush(ThemesManager.Theme.AlarmTextClr);
             // The error code is drawn in red in a fixed box 50 pixels wide at the item's top left.
-            g.DrawString(obj.ErrorCode.ToString(), textFont, new SolidBrush(Color.Red), new Rectangle(itemRect.Left + 4, itemRect.Top, 50, level1Width), ucPageList<TException>.MiddleLeftFormat);
+            g.DrawString(obj.ErrorCode.ToString(), textFont, Brushes.Red, new Rectangle(itemRect.Left + 4, itemRect.Top, 50, level1Width), ucPageList<TException>.MiddleLeftFormat);
             StringFormat msgFormat = new StringFormat();
             msgFormat.Alignment = StringAlignment.Near;
             msgFormat.LineAlignment = StringAlignment.Near;
@@ -265,7 +265,7 @@ namespace SOLVIZA.UI.Diagnosis
                 level2Width = level1Width * 2;
             }
             Brush frmTextBrush = new SolidBrush(ThemesManager.Theme.AlarmTextClr);
-            g.DrawString(ex.ErrorCode.ToString(), textFont, new SolidBrush(Color.Red), new Rectangle(rect.Left + 4, rect.Top, 50, level1Width), ucPageList<TException>.MiddleLeftFormat);
+            g.DrawString(ex.ErrorCode.ToString(), textFont, Brushes.Red, new Rectangle(rect.Left + 4, rect.Top, 50, level1Width), ucPageList<TException>.MiddleLeftFormat);
             StringFormat msgFormat = new StringFormat();
             msgFormat.Alignment = StringAlignment.Near;
             msgFormat.LineAlignment = StringAlignment.Near;

@@ -157,7 +157,7 @@ namespace SOLVIZA.UI.Diagnosis
             // left, and field 2 is the message.
             string[] s = obj.Split('\u00A0');
             g.DrawString(s[0], lineFont, textBrush, new Rectangle(itemRect.Left + itemRect.Width/2, itemRect.Top, itemRect.Width/2, itemHeight), ucPageList<string>.MiddleRightFormat);
-            g.DrawString(s[1], lineFont, new SolidBrush(Color.Blue), new Rectangle(itemRect.Left + 4, itemRect.Top, 50, itemHeight), ucPageList<string>.MiddleLeftFormat);
+            g.DrawString(s[1], lineFont, Brushes.Blue, new Rectangle(itemRect.Left + 4, itemRect.Top, 50, itemHeight), ucPageList<string>.MiddleLeftFormat);
 
             StringFormat msgFormat = new StringFormat();
             msgFormat.Alignment = StringAlignment.Near;

@@ -108,6 +108,7 @@ namespace SOLVIZA.UI.Snapshot
             Image shownImage = flipPanel.Image;
             if (shownImage != null)
             {
+                flipPanel.Image = null;
                 shownImage.Dispose();
             }
             File.Delete(fileInfos[currentIndex].FullName);

@@ -16,7 +16,6 @@ namespace SOLVIZA.UI.WireHelper
     public partial class WireDisplayNewForm : ucForm
     {
         private ucFlipTabNewControl tabControl;
-        private List<Pair> showList = null;
 
         /// <summary>
         /// Builds one flip page per entry, each with a stretched picture and its caption;
@@ -25,9 +24,6 @@ namespace SOLVIZA.UI.WireHelper
         public WireDisplayNewForm(List<Pair> imageList, int startIndex)
         {
             InitializeComponent();
-            // This copy only gives the page count for the page-number dialog and holds one entry per
-            // page added; pages are built from imageList.
-            showList = new List<Pair>();
             // Any failure while building is logged with its message and stack trace, and the form
             // still opens with the pages added so far.
             try
@@ -47,7 +43,6 @@ namespace SOLVIZA.UI.WireHelper
                     tabPage.Location = new System.Drawing.Point(0, 0);
                     tabPage.Size = new System.Drawing.Size(480, 620);
                     tabPage.Parent = tabControl;
-                    showList.Add(imageList[i]);
 
                     ucPictureBox picBox = new ucPictureBox();
                     picBox.KeyColor = Color.Empty;
@@ -85,7 +80,7 @@ namespace SOLVIZA.UI.WireHelper
 
         void tabControl_OnBtnPageTapped(object sender, EventArgs e)
         {
-            using (NewNumericBox numBox = new NewNumericBox(1, showList.Count, 0, null))
+            using (NewNumericBox numBox = new NewNumericBox(1, tabControl.TabpageCount, 0, null))
             {
                 numBox.Style = TextStyle.Hidden;
                 // The dialog counts pages from 1 and the tab control from 0, so entering 3 selects

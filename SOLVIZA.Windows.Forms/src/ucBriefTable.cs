@@ -224,7 +224,7 @@ namespace SOLVIZA.Windows.Forms{
                     Graphics g = Graphics.FromImage(Frame);
                     Rectangle rect = cell.SetText(g, Handle, text, null, textColor, Color.Empty);
                     g.Dispose();
-                    if (ColumnHeadAlwaysVisible) Invalidate(); else InvalidateFrame(rect);
+                    InvalidateFrame(rect);
                 }
                 else cell.SetText(null, IntPtr.Zero, text, null, textColor, Color.Empty);
             }
@@ -401,7 +401,10 @@ namespace SOLVIZA.Windows.Forms{
         }
 
         public void RemoveRow(int rowNum){
+            TableRow row = rows[rowNum];
             rows.RemoveAt(rowNum);
+            if (row != null)
+                row.Dispose();
 
             // No repaint is requested here; the frame is rebuilt on the next paint.
             modifiedNumber++;
@@ -685,7 +688,7 @@ namespace SOLVIZA.Windows.Forms{
         /// </summary>
         public Point ClientPointToFrame(Point clientPt){
             int x = clientPt.X + HScroller.Pos - PaddingLeft;
-            int y = clientPt.Y + ((ColumnHeadAlwaysVisible && clientPt.Y < PaddingTop + ColumnHeadHeight) ? 0 : VScroller.Pos) - PaddingTop;
+            int y = clientPt.Y + ((ColumnHeadAlwaysVisible && clientPt.Y < ScrollWindowTop) ? 0 : VScroller.Pos) - PaddingTop;
             return new Point(x, y);
         }
 
@@ -705,10 +708,16 @@ namespace SOLVIZA.Windows.Forms{
                 // Paints the changed area straight to the screen from Frame instead of queueing a
                 // paint. It is clipped to the area below a pinned header, so cell updates cannot
                 // overwrite the fixed header strip. For example, with PaddingTop 2 and a pinned 36
-                // px header, only client rows from 38 down are touched.
+                // px header, only client rows from 38 down are touched. A change in the pinned
+                // header itself is painted in that strip, which does not scroll.
                 Rectangle rcClient = FrameRectToClient(rcFrame);
                 int curBottom = PaddingTop + (ColumnHeadAlwaysVisible ? ColumnHeadHeight : 0);
                 Rectangle visibleClientSize = new Rectangle(PaddingLeft, curBottom, this.Width - PaddingLeft, this.Height - curBottom);
+                if (ColumnHeadAlwaysVisible && rcFrame.Y < ColumnHeadHeight)
+                {
+                    rcClient.Offset(0, VScroller.Pos);
+                    visibleClientSize = new Rectangle(PaddingLeft, PaddingTop, this.Width - PaddingLeft, ColumnHeadHeight);
+                }
                 if (visibleClientSize.IntersectsWith(rcClient))
                 {
                     rcClient.Intersect(visibleClientSize);

@@ -89,7 +89,7 @@ namespace SOLVIZA.Windows.Forms
 			if (page != null)
 			{
 				Add(page);
-				return _pages.Count - 1;
+				return _pages.IndexOf(page);
 			}
 			return -1;
 		}

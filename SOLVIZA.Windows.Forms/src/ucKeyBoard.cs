@@ -694,11 +694,8 @@ namespace SOLVIZA.Windows.Forms
                 inputFont.Dispose();
                 inputFont = null;
             }
-            if (frame != null)
-            {
-                frame.Dispose();
-                frame = null;
-            }
+            if (disposing)
+                Frame = null;
             base.Dispose(disposing);
         }
         #endregion

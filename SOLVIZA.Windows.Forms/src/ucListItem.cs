@@ -185,7 +185,7 @@ namespace SOLVIZA.Windows.Forms {
         }
 
         private Boolean ShouldSerializeTextFont() {
-            return (!this.textFont.Name.Equals("Lucida Sans Unicode") || this.textFont.Size != 13 || this.textFont.Style != FontStyle.Bold);
+            return (!this.textFont.Name.Equals("Lucida Sans Unicode") || this.textFont.Size != 14 || this.textFont.Style != FontStyle.Bold);
         }
 
         #endregion

@@ -258,7 +258,7 @@ namespace SOLVIZA.Windows.Forms
 				{
 					// For example, with the last point (10,10) inside a 470x65 control and a new
 					// point (480,10), the two Contains results differ, so Active becomes false;
-					// moving back inside sets it true again.
+					// moving back inside with a button held sets it true again.
 					if (this.ClientRectangle.Contains(e.X, e.Y) && e.Button != MouseButtons.None)
 						this.Active = true;
 					else

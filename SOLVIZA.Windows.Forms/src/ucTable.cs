@@ -343,7 +343,8 @@ namespace SOLVIZA.Windows.Forms
 		/// <summary>获取窗口内容在Frame的映射坐标</summary>
 		public Point FramePointToClient(Point framePt)
 		{
-            // Client = frame - scroll position + padding, and ClientPointToFrame is the inverse.
+            // Client = frame - scroll position + padding, and ClientPointToFrame is the inverse
+            // (but for a point on a pinned header, which does not scroll).
             // For example, frame y 100, VScroller.Pos 40 and PaddingTop 2 give client y 62.
             int x = framePt.X - HScroller.Pos + PaddingLeft;
             int y = framePt.Y - VScroller.Pos + PaddingTop;
@@ -354,7 +355,7 @@ namespace SOLVIZA.Windows.Forms
         public Point ClientPointToFrame(Point clientPt)
 		{
             int x = clientPt.X + HScroller.Pos - PaddingLeft;
-            int y = clientPt.Y + ((ColumnHeadAlwaysVisible && clientPt.Y < PaddingTop + ColumnHeadHeight) ? 0 : VScroller.Pos) - PaddingTop;
+            int y = clientPt.Y + ((ColumnHeadAlwaysVisible && clientPt.Y < ScrollWindowTop) ? 0 : VScroller.Pos) - PaddingTop;
 			return new Point(x, y);
 		}
 		/// <summary>获取frame矩形在窗口控件上的映射</summary>

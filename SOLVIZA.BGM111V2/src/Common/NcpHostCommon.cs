@@ -116,13 +116,8 @@ namespace SOLVIZA.BGM111V2.Common
         // Command 'system'-endpoint 'random_data'
         // sl_bt_system_get_random_data
         [DllImport(PATH, EntryPoint = "sl_bt_system_get_random_data")]
-        private static extern StatusCode GetRandomDataNative(byte length, UInt32 max_data_size, ref UInt32 data_len,
+        public static extern StatusCode GetRandomData(byte length, UInt32 max_data_size, ref UInt32 data_len,
         [MarshalAs(UnmanagedType.LPArray), Out] byte[] data);
-        public static StatusCode GetRandomData(byte length, UInt32 max_data_size, ref UInt32 data_len,
-        ref byte[] data)
-        {
-            return GetRandomDataNative(length, max_data_size, ref data_len, data);
-        }
         // --------------------------
         // Command 'system'-endpoint 'data_buffer'
         // sl_bt_system_data_buffer_write

@@ -136,13 +136,8 @@ namespace SOLVIZA.BGM111V2.Connection
         /// <param name="channelMapLen">The number of bytes in the channel_map.</param>
         /// <param name="channel_map">A sequence of 5 octets of channel map.</param>
         /// <returns></returns>
-        public static StatusCode ReadChannelMap(byte connection, UInt32 maxChannelMapSize, ref UInt32 channelMapLen, ref byte[] channel_map)
-        {
-            return ReadChannelMapNative(connection, maxChannelMapSize, ref channelMapLen, channel_map);
-        }
-
         [DllImport("Lib/SiliconLabsBleSDKCED.dll", EntryPoint = "sl_bt_connection_read_channel_map")]
-        private static extern StatusCode ReadChannelMapNative(byte connection, UInt32 maxChannelMapSize, ref UInt32 channelMapLen, [Out, MarshalAs(UnmanagedType.LPArray, SizeConst = 5)] byte[] channel_map);
+        public static extern StatusCode ReadChannelMap(byte connection, UInt32 maxChannelMapSize, ref UInt32 channelMapLen, [Out, MarshalAs(UnmanagedType.LPArray, SizeConst = 5)] byte[] channel_map);
 
         /// <summary>
         /// This command can be used to set whether the device reports RSSI level

@@ -40,7 +40,8 @@ namespace SOLVIZA.Core.Platform
 
             if (!i2c_imx7.Imx7I2c_Open(Handle))
             {
-                ReleaseHandle(false);
+                i2c_imx7.Imx7I2c_Deinit(Handle);
+                _Handle = IntPtr.Zero;
                 return -2;
             }
 
@@ -54,25 +55,17 @@ namespace SOLVIZA.Core.Platform
             
             if (!sucess1)
             {
-                ReleaseHandle(true);
+                Uninitialize();
                 return -3; // failed to configure the Imx7 i2c Line
             }
 
             if (!TdxAllLibraries.i2c_imx7.Imx7I2c_SetConfigInt(Handle, "SlaveAddr", 11, TdxCommon.ParamStorageType.StoreVolatile))
             {
-                ReleaseHandle(true);
+                Uninitialize();
                 return -4; // failed to set the i2c address
             }
 
             return 0;
-        }
-
-        private static void ReleaseHandle(bool opened)
-        {
-            if (opened)
-                i2c_imx7.Imx7I2c_Close(Handle);
-            i2c_imx7.Imx7I2c_Deinit(Handle);
-            _Handle = IntPtr.Zero;
         }
 
         public static void Uninitialize()

@@ -76,7 +76,7 @@ namespace SOLVIZA.SDC.UI
                 string ddFacPath = Path.Combine(SDCUploadVarMenuSupport.ddLibraryFolderPath, facList[i]);
                 List<string> modelStrList = getDirFiles(ddFacPath);
                 // Models are sorted so GetModelsList returns them in string order.
-                List<string> filteredDir = (from j in (modelStrList ?? new List<string>()) orderby j select j).ToList();
+                List<string> filteredDir = (from j in modelStrList orderby j select j).ToList();
 
                 if (filteredDir == null || filteredDir.Count == 0)
                     continue;
@@ -113,7 +113,7 @@ namespace SOLVIZA.SDC.UI
         public List<string> GetFacList()
         {
             // Returns a copy, so callers cannot change the cached list.
-            return new List<string>(facList ?? new List<string>());
+            return new List<string>(facList);
         }
 
         public List<string> GetModelsList(string facCode)
@@ -181,9 +181,8 @@ namespace SOLVIZA.SDC.UI
                 }
 
             }
-            // A missing folder gives an empty list. Null is returned only when listing the folder
-            // throws.
-            return null;
+            // A missing folder, or one that can't be listed, gives an empty list.
+            return new List<string>();
         }
         private List<FileInfo> FilterAndSortDDFiles(string directoryPath)
         {

@@ -311,7 +311,6 @@ namespace SOLVIZA.SDC.UI
                     this.pageGrid.TotalItemCount = this.Filteredinfos.Count;
                     this.pageGrid.UpdateCurrentPage();
                     Indicator.Visible = false;
-                    titleBar.Title = string.Format("{0}{1}", StringsManager.GetString("Selected"), _selectedInfos.Count);
                     DeleteMode = false;
                 }
             }

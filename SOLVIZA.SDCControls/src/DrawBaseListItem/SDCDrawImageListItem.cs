@@ -59,7 +59,7 @@ namespace SOLVIZA.SDCControls.DrawBaseListItem
                 {
                     ItemStyle = SOLVIZA.Windows.Forms.ListItemStyle.DetailArrow;
                     // An image without its own label falls back to the label of its linked item.
-                    if (string.IsNullOrEmpty(HeadText) && (imageData.GetImageLinkItem() != null))
+                    if (string.IsNullOrEmpty(HeadText) && HasLinkItem)
                     {
                         HeadText = imageData.GetImageLinkItem().GetLabel();
                     }

@@ -372,7 +372,6 @@ namespace SOLVIZA.SDCControls.Forms {
             // YES_NO_TYPE shows only the information box and no list item.
             switch (this.CurrentMethodData.GetMethodDialogShowType()) {
                 case UI_DATA_TYPE.BLANK_TYPE:
-                    this.previousControlType = UI_DATA_TYPE.BLANK_TYPE;
                     break;
                 case UI_DATA_TYPE.YES_NO_TYPE:
                     {
@@ -490,7 +489,7 @@ namespace SOLVIZA.SDCControls.Forms {
                 int index = 0;
                 for (int i = 0; i < tempString.Length; i++) {
                     if (gImage.MeasureString(tempString.Substring(0, i + 1), font).Width > rectWidth) {
-                        index = i - 1;
+                        index = Math.Max(i - 1, 0);
                         break;
                     }
                 }
@@ -578,6 +577,8 @@ namespace SOLVIZA.SDCControls.Forms {
                 default:
                     break;
             }
+            // Nothing of the last step is left: a step that builds no controls leaves nothing to remove.
+            this.previousControlType = UI_DATA_TYPE.BLANK_TYPE;
         }
 
         /// <summary>

@@ -47,12 +47,9 @@ namespace SOLVIZA.SDCControls.Forms
         /// </summary>
         /// <param name="container"></param>
         public ucListItemWithHeadSelectButton(System.ComponentModel.IContainer container)
+            : this()
         {
             container.Add(this);
-            InitializeComponent();
-
-            btnHeadImg.Image = ImagesManager.Control.CheckBox_UnChecked;
-            btnHeadImg.Tapped += new EventHandler(btnHeadImg_Tapped);
         }
 
         protected override void Dispose(bool disposing)

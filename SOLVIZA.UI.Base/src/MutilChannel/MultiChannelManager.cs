@@ -390,7 +390,7 @@ namespace SOLVIZA.UI.Base.MutilChannel
         /// </summary>
         public void RecordThread(object status)
         {
-            int run = status is int ? (int)status : runId;
+            int run = (int)status;
             if (setPoints.Count > 0 && clockChannel != null)
             {
 
@@ -405,8 +405,8 @@ namespace SOLVIZA.UI.Base.MutilChannel
                 double point = setPoints[recordIndex];
                 double value = clockChannel.PV.Value;
 
-                // The first check uses <=, so a clock already past the first point records it at
-                // once. Fractions are floored: a point of 5.7 fires once the clock reads 5.
+                // As every check, this uses <=, so a clock already past the first point records it
+                // at once. Fractions are floored: a point of 5.7 fires once the clock reads 5.
                 if (Math.Floor(point) <= Math.Floor(value))
                 {
                     SaveTimeData();

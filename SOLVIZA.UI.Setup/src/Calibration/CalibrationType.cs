@@ -3,7 +3,7 @@ namespace SOLVIZA.UI.Setup
     /// <summary>
     /// The data type of a stored calibration (CalibrationData.DataType), under the names the
     /// calibration forms give it (CALTYPE, DataPurpose): 70 the user's, 85 the maker's, 79 data
-    /// that no role is shown, as ElectricCalibrationForm writes and tests the numbers.
+    /// that no role is shown, as ElectricCalibrationForm writes and tests them.
     /// </summary>
     public enum CalibrationType : byte
     {

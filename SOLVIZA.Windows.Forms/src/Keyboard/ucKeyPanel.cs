@@ -147,8 +147,9 @@ namespace SOLVIZA.Windows.Forms.Keyboard
         }
 
         /// <summary>
-        /// Returns 0 unless the release lands inside the key that was pressed, so sliding off a key
-        /// cancels it. The key is always redrawn in its normal state and then forgotten.
+        /// Returns 0 unless the release lands inside the key that was pressed and that key is
+        /// enabled, so sliding off a key cancels it. An enabled key is redrawn in its normal state, and
+        /// the key is then forgotten.
         /// </summary>
         public virtual int OnMouseUp(Graphics g, int x, int y)
         {

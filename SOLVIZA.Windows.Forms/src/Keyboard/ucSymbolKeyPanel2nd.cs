@@ -91,7 +91,7 @@ namespace SOLVIZA.Windows.Forms.Keyboard
             {
                 KeyButtons[4].RemoveRange(1, 2);
                 KeyButtons[4].Insert(1, new ucKeyButton(ucKeyType.BackgroundFunction, ' ', new Rectangle(124, 267, 154, 65)));
-                KeyButtons[4].Insert(2, new ucKeyButton(ucKeyType.Function, '\u0011', new Rectangle(278, 267, 68, 65)));
+                KeyButtons[4].Insert(2, new ucKeyButton(ucKeyType.Function, (char)KeyFunctionTypes.CHINESE, new Rectangle(278, 267, 68, 65)));
             }
             else
             {

@@ -150,7 +150,7 @@ namespace SOLVIZA.Core.Platform.BMP
             //=0处为flag
             Flag = 0x00;
             Bytes[0] = Flag;
-            Crc8 = CRC8.Calculate(Bytes, BYTES_SIZE - 1);
+            Crc8 = CalculateCRC8(this);
             Bytes[32] = Crc8;
         }
 

@@ -142,7 +142,7 @@ namespace SOLVIZA.Core.Platform.BMP {
         public void SetFlagFalse() {
             this.Flag = 0x00;
             this.Bytes[24] = this.Flag;
-            this.Crc8 = CRC8.Calculate(this.Bytes, BYTES_SIZE - 1);
+            this.Crc8 = CalculateCRC8(this);
             this.Bytes[25] = this.Crc8;
         }
 

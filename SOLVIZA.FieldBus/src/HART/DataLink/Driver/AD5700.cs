@@ -173,7 +173,11 @@ namespace SOLVIZA.Fieldbus.HART.DataLink.Driver
                 return -1;
             }
 
-			if (!gDrv.Gpio_Open(hGPIO)) return -2;
+			if (!gDrv.Gpio_Open(hGPIO))
+			{
+				gDrv.Gpio_Deinit(hGPIO);
+				return -2;
+			}
 			
 			//INT-OCD
 			gDrv.Gpio_ConfigureAsGpio(hGPIO, AD5700_OCD_INT);
