@@ -398,6 +398,41 @@ namespace SOLVIZA.Tests
         }
 
         /// <summary>
+        /// The loop test's PV display opens its entry on a tap only once tapping is on: one left at
+        /// its default (CanTap false) ignores a tap.
+        /// </summary>
+        [Fact]
+        public void TheHartPVOpensItsEntryOnATapOnlyOnceTappingIsOn()
+        {
+            List<Form> opened = new List<Form>();
+            System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer { Interval = 100 };
+            closer.Tick += delegate
+            {
+                foreach (NewNumericBox box in Application.OpenForms.OfType<NewNumericBox>().Where(f => f.Visible && !opened.Contains(f)).ToList())
+                {
+                    opened.Add(box);
+                    box.DialogResult = DialogResult.Cancel;
+                }
+            };
+            closer.Start();
+            try
+            {
+                using (ucHartPV pv = new ucHartPV())
+                {
+                    Touch(pv.lblValue);
+                    int whileOff = opened.Count;
+                    pv.CanTap = true;
+                    Touch(pv.lblValue);
+                    Assert.Equal(new[] { 0, 1 }, new[] { whileOff, opened.Count });
+                }
+            }
+            finally
+            {
+                closer.Dispose();
+            }
+        }
+
+        /// <summary>
         /// Each D/A trim holds the loop at its point (4 or 20 mA) and sends the current measured
         /// there: 0.2 mA more than flows lowers the output by 0.2; the current then measured at 20 mA
         /// corrects the gain.

@@ -147,6 +147,7 @@ namespace SOLVIZA.UI.HART.Components
         public ucHartPV()
         {
             InitializeComponent();
+            RegisterlblValueTapEvent();
 
             SuspendLayout();
 
@@ -163,6 +164,7 @@ namespace SOLVIZA.UI.HART.Components
         public ucHartPV(EMHartChannel channel)
         {
             InitializeComponent();
+            RegisterlblValueTapEvent();
 
             SuspendLayout();
             Border = false;
