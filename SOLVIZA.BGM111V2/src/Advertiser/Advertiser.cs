@@ -132,7 +132,7 @@ namespace SOLVIZA.BGM111V2.Advertiser
         ///     * SL_STATUS_BT_CTRL_COMMAND_DISALLOWED   - Operation not possible at this time due to conflicting configuration, e.g. Legacy and extended advertising set in the same set, or configuring too high TX power in combination with other advertising sets
         /// </returns>
         [DllImport("Lib/SiliconLabsBleSDKCED.dll", EntryPoint = "sl_bt_advertiser_set_tx_power")]
-        public static extern StatusCode SetTxPower(byte handle, ushort power, ref ushort set_power);
+        public static extern StatusCode SetTxPower(byte handle, short power, ref short set_power);
 
         /// <summary>
         /// This will allow report scan request to application. This must be enable
