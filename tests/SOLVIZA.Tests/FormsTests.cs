@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
@@ -41,15 +42,15 @@ namespace SOLVIZA.Tests
             }
         }
 
-        /// <summary>Presses at from, moves to to in steps, releases there.</summary>
-        private static void Drag(Point from, Point to, int steps = 0)
+        /// <summary>Presses at from, moves to to in steps, releases there (after hold ms where it does not move).</summary>
+        private static void Drag(Point from, Point to, int steps = 0, int hold = 50)
         {
             if (display == IntPtr.Zero)
                 display = XOpenDisplay(null);
             XTestFakeMotionEvent(display, -1, from.X, from.Y, UIntPtr.Zero);
             XTestFakeButtonEvent(display, 1, true, UIntPtr.Zero);
             XFlush(display);
-            Pump(50);
+            Pump(hold);
             for (int i = 1; i <= steps; i++)
             {
                 XTestFakeMotionEvent(display, -1, from.X + (to.X - from.X) * i / steps, from.Y + (to.Y - from.Y) * i / steps, UIntPtr.Zero);
@@ -114,6 +115,24 @@ namespace SOLVIZA.Tests
                 Click(KeyOf(pad, '7'));
                 Click(KeyOf(pad, '8'));
                 Assert.Equal("1.57", box.Text);
+            }
+        }
+
+        [Fact]
+        public void AKeyOfTheKeyboardHeldInTheLowerPartOfItsRowOrOnTheBottomRowRepeats()
+        {
+            ucKeypad pad = new ucKeypad { Location = new Point(0, 40), Size = new Size(480, 350) };
+            System.Text.StringBuilder typed = new System.Text.StringBuilder();
+            pad.OnFullKeyboardClick += c => typed.Append(c);
+            using (ShowForm(pad))
+            {
+                // The lower part of q (row 1 spans y 30 to 95) and the space key (row 4, y 267 to
+                // 332), each held a second: it repeats from 500 ms every 200 ms, then once more on release.
+                Drag(pad.PointToScreen(new Point(32, 85)), pad.PointToScreen(new Point(32, 85)), 0, 1000);
+                Assert.Matches("^q{3,}$", typed.ToString());
+                typed.Length = 0;
+                Drag(pad.PointToScreen(new Point(236, 300)), pad.PointToScreen(new Point(236, 300)), 0, 1000);
+                Assert.Matches("^ {3,}$", typed.ToString());
             }
         }
 

@@ -186,17 +186,17 @@ namespace SOLVIZA.Windows.Forms.Keyboard
         }
 
         /// <summary>
-        /// Hit test without drawing or remembering a key. It uses rows 65 px high starting at y =
-        /// 0, with no V_MARGIN. For y = 130 the row is 130 / 65 + 1 = 3. Rows above 4 are capped at
-        /// 4.
+        /// Hit test without drawing or remembering a key. It finds the row as OnMouseDown does, so
+        /// for y = 130 the row is 100 / 79 + 1 = 2.
         /// </summary>
         public virtual int GetKeycode(int x, int y)
         {
             int keyCode = 0;
-            if (y < 5 || y > 245)
+            if (y < V_MARGIN || y > 332)
                 return keyCode;
 
-            int nRow = y / (BTN_HEIGHT) + 1 > 4 ? 4 : y / (BTN_HEIGHT) + 1;
+            int nRow = (y - V_MARGIN) / (BTN_HEIGHT) + 1 > 4 ? 4 :
+                (y - V_MARGIN) / (BTN_HEIGHT + KEY_H_MARGIN) + 1;
 
             for (int i = 0; i < this.KeyButtons[nRow].Count; i++)
             {

@@ -29,7 +29,7 @@ namespace SOLVIZA.Windows.Forms.Keyboard
 
         /// <summary>
         /// These hide the base constants of the same names. The base GetKeycode, which is not
-        /// overridden, still uses 65-px rows.
+        /// overridden, still uses the base sizes.
         /// </summary>
         private const int H_MARGIN = 12;
         private const int V_MARGIN = 11;
