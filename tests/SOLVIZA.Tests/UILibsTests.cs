@@ -271,6 +271,17 @@ namespace SOLVIZA.Tests
             }
         }
         [Fact]
+        public void AnInfoListOfMoreRowsThanTheScreenHoldsPutsEachRowUnderTheLastOne()
+        {
+            List<List<string>> infos = Enumerable.Range(0, 12).Select(i => new List<string> { "Row " + i }).ToList();
+            using (InfoListForm<List<string>, string> form = new InfoListForm<List<string>, string>(infos))
+            {
+                // 70 px rows from y 120: the eleventh goes on at 820, where the form scrolls to.
+                Assert.Equal(Enumerable.Range(0, 12).Select(i => 120 + 70 * i), infos.Select(r => form.Controls[r[0]].Top));
+            }
+        }
+
+        [Fact]
         public void ARadioListClosesWithTheOptionTapped()
         {
             using (RadioListForm form = new RadioListForm("Filter", new[] { "Off", "Low", "High" }, 0))

@@ -62,12 +62,7 @@ namespace SOLVIZA.UI.Components.Components
                     col++;
                 }
                 row++;
-                // Rows wrap to the top once the next row would pass y = 800. With 70 px rows, the
-                // 11th row goes back to y = 120.
-                if (row * ItemHeight + 120 > 800)
-                {
-                    row = 0;
-                }
+                // Rows past y = 800 go on below the screen, where the form scrolls to them.
 
             }
             
