@@ -21,7 +21,7 @@ namespace SOLVIZA.Windows.Forms
             Height = height;
         }
 
-        public int Number { get; protected set; }
+        public int Number { get; internal set; }
         public int X { get; set; }
         public int Y { get; set; }
         public int Height { get; set; }

@@ -405,6 +405,11 @@ namespace SOLVIZA.Windows.Forms{
             rows.RemoveAt(rowNum);
             if (row != null)
                 row.Dispose();
+            // The rows below move up into its place and take their new numbers.
+            for (int i = rowNum; i < rows.Count; i++){
+                rows[i].Y = GetRowFrameY(i);
+                rows[i].Number = i;
+            }
 
             // No repaint is requested here; the frame is rebuilt on the next paint.
             modifiedNumber++;

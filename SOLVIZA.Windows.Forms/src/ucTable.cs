@@ -1113,6 +1113,12 @@ namespace SOLVIZA.Windows.Forms
 			TableRow chk = rows[rowNum];
 			rows.RemoveAt(rowNum);
 			chk.Dispose();
+			// The rows below move up into its place and take their new numbers.
+			for (int i = rowNum; i < rows.Count; ++i)
+			{
+				rows[i].Y = GetRowFrameY(i);
+				rows[i].Number = i;
+			}
 			// Nothing is repainted immediately; the counter makes the next OnPaint rebuild the
 			// buffer.
 			++modifiedNumber;

@@ -137,6 +137,31 @@ namespace SOLVIZA.Tests
         }
 
         [Fact]
+        public void ARowRemovedFromATableLeavesNoGapAndTheRowsBelowTakeItsPlace()
+        {
+            ucTable table = new ucTable { Size = new Size(480, 300) };
+            ucBriefTable brief = new ucBriefTable { Size = new Size(480, 300) };
+            table.AddColumn("Name", 240);
+            brief.AddColumn("Name", 240);
+            foreach (string text in new[] { "a", "b", "c" })
+            {
+                table.AddRow(text);
+                brief.AddRow(text);
+            }
+            table.RemoveRow(0);
+            brief.RemoveRow(0);
+            foreach (System.Collections.Generic.List<TableRow> rows in new[] { table.Rows, brief.Rows })
+            {
+                // Under the 36 px header, 30 px each, numbered as they now stand.
+                Assert.Equal(new[] { "b", "c" }, rows.Select(r => r[0].Text));
+                Assert.Equal(new[] { 36, 66 }, rows.Select(r => r.Y));
+                Assert.Equal(new[] { 0, 1 }, rows.Select(r => r[0].RowNumber));
+            }
+            table.Dispose();
+            brief.Dispose();
+        }
+
+        [Fact]
         public void AFormShownAsADialogClosesWithTheResultOfTheButtonTapped()
         {
             ucForm form = new ucForm { StartPosition = FormStartPosition.Manual, Location = new Point(0, 0), Size = new Size(480, 400) };
