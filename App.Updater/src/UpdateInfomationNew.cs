@@ -226,27 +226,31 @@ namespace App.Updater
             if (serviceInfo.IsEMInfoShow)
             {
                 table.AddRow(rowHeight, StrResources.GetString("AppUpdate_Electricity_Measure"),
-                    string.IsNullOrEmpty(ServiceVersionInfo.LocalEMModuleFWVersion) ? "N/A" : ServiceVersionInfo.LocalEMModuleFWVersion,
-                    serviceInfo.IsEMModuleUpdate ? serviceInfo.EMModuleFWVersion : "N/A");
+                    serviceInfo.IsEMModuleUpdate ? serviceInfo.EMModuleFWVersion
+                    : (string.IsNullOrEmpty(ServiceVersionInfo.LocalEMModuleFWVersion) ? "N/A" : ServiceVersionInfo.LocalEMModuleFWVersion),
+                    GetResult(updateInfo.EMModuleResult));
             }
             if (serviceInfo.IsESInfoShow)
             {
                 table.AddRow(rowHeight, StrResources.GetString("AppUpdate_Electricity_Source"),
-                    string.IsNullOrEmpty(ServiceVersionInfo.LocalESModuleFWVersion) ? "N/A" : ServiceVersionInfo.LocalESModuleFWVersion,
-                    serviceInfo.IsESModuleUpdate ? serviceInfo.ESModuleFWVersion : "N/A");
+                    serviceInfo.IsESModuleUpdate ? serviceInfo.ESModuleFWVersion
+                    : (string.IsNullOrEmpty(ServiceVersionInfo.LocalESModuleFWVersion) ? "N/A" : ServiceVersionInfo.LocalESModuleFWVersion),
+                    GetResult(updateInfo.ESModuleResult));
             }
 
             if (serviceInfo.IsTMSInfoShow)
             {
                 table.AddRow(rowHeight, StrResources.GetString("AppUpdate_TMSModule"),
-                    string.IsNullOrEmpty(ServiceVersionInfo.LocalTMSModuleFWVersion) ? "N/A" : ServiceVersionInfo.LocalTMSModuleFWVersion,
-                    serviceInfo.IsTMSModuleUpdate ? serviceInfo.TMSModuleFWVersion : "N/A");
+                    serviceInfo.IsTMSModuleUpdate ? serviceInfo.TMSModuleFWVersion
+                    : (string.IsNullOrEmpty(ServiceVersionInfo.LocalTMSModuleFWVersion) ? "N/A" : ServiceVersionInfo.LocalTMSModuleFWVersion),
+                    GetResult(updateInfo.TMSModuleResult));
             }
             if (serviceInfo.IsACMInfoShow)
             {
                 table.AddRow(rowHeight, StrResources.GetString("AppUpdate_ACMModule"),
-                    string.IsNullOrEmpty(ServiceVersionInfo.LocalACMModuleFWVersion) ? "N/A" : ServiceVersionInfo.LocalACMModuleFWVersion,
-                    serviceInfo.IsACMModuleUpdate ? serviceInfo.ACMModuleFWVersion : "N/A");
+                    serviceInfo.IsACMModuleUpdate ? serviceInfo.ACMModuleFWVersion
+                    : (string.IsNullOrEmpty(ServiceVersionInfo.LocalACMModuleFWVersion) ? "N/A" : ServiceVersionInfo.LocalACMModuleFWVersion),
+                    GetResult(updateInfo.ACMModuleResult));
             }
             if (serviceInfo.IsCDPAModuleUpdate)
             {

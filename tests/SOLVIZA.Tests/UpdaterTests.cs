@@ -116,15 +116,30 @@ namespace SOLVIZA.Tests
                 File.WriteAllBytes(Path.Combine(package, "ES.bin"), image);
 
                 string root = Root("SN1");
-                OnUpdaterThread(() => UpdateHelper.Update(new UpdateInfo(string.Format(
-                    "ServicePath={0};RootPath={1};ShowResult=False;ESModuleResetType=0;ESModuleFWVersion=ES-EX V1.00.00.00;ESModuleHWVersion=V1.0",
-                    package, root))));
+                string shown = null;
+                OnUpdaterThread(() => shown = UpdateShowingResult(string.Format(
+                    "ServicePath={0};RootPath={1};ShowResult=True;ESModuleResetType=0;ESModuleFWVersion=ES-EX V1.00.00.00;ESModuleHWVersion=V1.0",
+                    package, root), "AppUpdate_Electricity_Source"));
 
                 Assert.True(board.Reset);
                 Assert.Equal(image, board.Flash.Take(image.Length).ToArray());
                 Assert.True(board.Completed);
                 Assert.True(board.Exited);
+                Assert.Equal("ES-EX V1.01.00.00 √", shown);
             }
+        }
+
+        [Fact]
+        public void AModuleUpdateThatNoBoardTakesIsShownAsFailed()
+        {
+            // No temperature module answers its loader on COM4.
+            string package = Package("{\"LinkStart\": true}", "application");
+            File.WriteAllBytes(Path.Combine(package, "TMS.bin"), System.Text.Encoding.ASCII.GetBytes("TMS-EX V1.01.00.00 TMS-EX V1.0"));
+            string shown = null;
+            OnUpdaterThread(() => shown = UpdateShowingResult(string.Format(
+                "ServicePath={0};RootPath={1};ShowResult=True;TMSModuleResetType=1;TMSModuleFWVersion=TMS-EX V1.00.00.00;TMSModuleHWVersion=V1.0",
+                package, Root("SN1")), "AppUpdate_TMSModule"));
+            Assert.Equal("TMS-EX V1.01.00.00 ×", shown);
         }
 
         [Fact]
@@ -170,6 +185,27 @@ namespace SOLVIZA.Tests
                         program.Kill();
                 }
             }
+        }
+
+        /// <summary>Updates with the arguments given; returns the version and the result that the result view shows in the row named.</summary>
+        private static string UpdateShowingResult(string arguments, string rowName)
+        {
+            string shown = null;
+            Timer reader = new Timer { Interval = 300 };
+            reader.Tick += delegate
+            {
+                UpdateInfomationNew view = Application.OpenForms.OfType<UpdateInfomationNew>().FirstOrDefault();
+                if (view == null)
+                    return;
+                reader.Stop();
+                TableRow row = Field<ucTable>(view, "table", null).Rows.First(r => r[0].Text == StrResources.GetString(rowName));
+                shown = row[1].Text + " " + row[2].Text;
+                view.DialogResult = DialogResult.Cancel;
+            };
+            reader.Start();
+            UpdateHelper.Update(new UpdateInfo(arguments));
+            reader.Stop();
+            return shown;
         }
 
         /// <summary>Starts the updater without arguments and taps OK, package B, OK as the screens come; returns the taps.</summary>
