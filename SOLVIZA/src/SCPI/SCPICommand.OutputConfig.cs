@@ -787,12 +787,11 @@ namespace SOLVIZA.SCPI
                     }
                     var inputChannel = UI.Base.ChannelManager.Entity.CurrentChannels[1];
                     PressureType _ptype = PressureType.Gauge;
-                    // The match is exact and case-sensitive. "A" selects Absolute and "D" selects
-                    // Differential. Any other text, including "G", lowercase "a" or an empty
-                    // string, falls back to Gauge rather than being rejected.
-                    if (commandInfo.ParamInfo[0].Value.Equals("A"))
+                    // The parser takes only G, A or D, in either case. "A" selects Absolute, "D"
+                    // selects Differential and "G" Gauge.
+                    if (commandInfo.ParamInfo[0].Value.Equals("A", StringComparison.OrdinalIgnoreCase))
                         _ptype = PressureType.Absolute;
-                    else if (commandInfo.ParamInfo[0].Value.Equals("D"))
+                    else if (commandInfo.ParamInfo[0].Value.Equals("D", StringComparison.OrdinalIgnoreCase))
                         _ptype = PressureType.Differential;
                     if (inputChannel.FunctionType == Module.Base.FunctionType.PressureDMeasurement_HM
                         || inputChannel.FunctionType == Module.Base.FunctionType.PressureGMeasurement_HM

@@ -737,11 +737,11 @@ namespace SOLVIZA.SCPI
                     // flag off, the client gets SettingsConflict even for a non-pressure module.
                     BaseChannel module = ChannelManager.Entity.CurrentChannels[0]; //Test module.
                     PressureType pType = PressureType.Gauge;
-                    // "A" selects absolute and "D" selects differential. Any other value,
-                    // including lower case, selects gauge without an error.
-                    if (commandInfo.ParamInfo[0].Value.Equals("A"))
+                    // The parser takes only G, A or D, in either case. "A" selects absolute, "D"
+                    // selects differential and "G" gauge.
+                    if (commandInfo.ParamInfo[0].Value.Equals("A", StringComparison.OrdinalIgnoreCase))
                         pType = PressureType.Absolute;
-                    else if (commandInfo.ParamInfo[0].Value.Equals("D"))
+                    else if (commandInfo.ParamInfo[0].Value.Equals("D", StringComparison.OrdinalIgnoreCase))
                         pType = PressureType.Differential;
                     if (module.FunctionType == FunctionType.PM_Gauge || module.FunctionType == FunctionType.PM_Absolute
                         || module.FunctionType == FunctionType.PM_Vacuum)
