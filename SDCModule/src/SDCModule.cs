@@ -1624,7 +1624,7 @@ namespace SDCModule
             if (MethodSupport != null)
             {
                 isMethodReadyToClose = IsMethodReadyToClose();
-                result &= (!isMethodReadyToClose);
+                result &= isMethodReadyToClose;
             }
 
             return result;

@@ -513,7 +513,7 @@ EXPORT int SDChCddbDeviceUpload(Device *d, int retries, UploadProgressFn progres
 }
 
 EXPORT int SDChCddbDeviceIsMethodExecuting(Device *d) { (void)d; return methodExecuting; }
-EXPORT int SDChCddbDeviceIsMethodReadyToClose(Device *d) { (void)d; return methodExecuting; }
+EXPORT int SDChCddbDeviceIsMethodReadyToClose(Device *d) { (void)d; return !methodExecuting; }
 
 /* extended device status: bit labels of the command 48 status byte */
 EXPORT int SDChCddbDeviceGetExtendDeviceStatus(Device *d, int index, const char **label, int *value)

@@ -134,6 +134,21 @@ namespace SOLVIZA.Tests
             Assert.Equal(SDCModuleOperatingState.Closed, module.SDCModuleState);
         }
 
+        /// <summary>With the method support set and no method running, closing does not wait for the method.</summary>
+        [Fact]
+        public void ClosingWithNoMethodRunningDoesNotWaitForIt()
+        {
+            SDCModule.SDCModule module = SDCModule.SDCModule.SDCInstance;
+            module.MethodSupport = new SOLVIZA.SDCControls.Forms.SDCMethodSupport();
+            module.WaitSDCModuleReadyToCloseTimeInMS = 20000;
+            Start();
+            Assert.False(module.IsMethodExcuting());
+
+            DateTime begin = DateTime.Now;
+            module.CloseSDCModule();
+            Assert.True((DateTime.Now - begin).TotalSeconds < 10);
+        }
+
         [Fact]
         public void ADeviceThatDoesNotAnswerEndsTheStartWithTheEngineError()
         {
