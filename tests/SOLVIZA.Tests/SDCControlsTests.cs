@@ -206,6 +206,20 @@ namespace SOLVIZA.Tests
             }
         }
 
+        /// <summary>An update form whose variables are added as the grid form adds its cells'.</summary>
+        private class UpdateForm : SDCBaseUpdateForm
+        {
+            public UpdateForm(IntPtr variable) { updateVariableList.Add(variable); }
+        }
+
+        /// <summary>The variables an update form adds are the ones its base counts and sends on activation.</summary>
+        [Fact]
+        public void AnUpdateFormsVariablesAreTheOnesItsBaseCounts()
+        {
+            using (UpdateForm form = new UpdateForm(new IntPtr(1001)))
+                Assert.Equal(1, form.GetUpdateVariableListCount());
+        }
+
         [Fact]
         public void TheDDLibraryIndexAndFoldersArePreloadedAndNameManufacturersModelsAndFiles()
         {

@@ -20,7 +20,6 @@ namespace SOLVIZA.SDCControls.Forms {
         public delegate void MethodInvoker();
         private StaleVariableMethodInvoker registerDispatcher = null;
         private MethodInvoker unregisterDispatcher = null;
-        protected List<System.IntPtr> updateVariableList = null;
 
         /// <summary>
         /// Add and remove are synchronized, so handlers attached from different threads do not
