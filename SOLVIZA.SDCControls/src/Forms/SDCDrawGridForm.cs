@@ -149,10 +149,11 @@ namespace SOLVIZA.SDCControls.Forms
                     gridBox.AddRow(55, cellTexts);
                 }
 
+                // Taken before UpdateGrid recolours any cell's text.
+                originalColor = gridBox.Rows[0][0].ForeColor;
                 // A symbol ID of -1 refreshes every cell along with the title and the enabled
                 // state.
                 UpdateGrid(UpdateType.java_all, -1);
-                originalColor = gridBox.Rows[0][0].BackColor;
 
                 retVal = true;
 
