@@ -131,6 +131,29 @@ namespace SOLVIZA.Tests
         }
 
         [Fact]
+        public void AScaledSourceKeepsTheBoardsReadingInItsRangesUnit()
+        {
+            Assert.True(Started.Value, "ES status " + ElectricityS.Entity.ModuleStatus);
+            Assert.True(ElectricityS.Entity.LoadChannel(FunctionType.ElectricS_Current));
+            ElectricSChannel channel = ElectricityS.Entity.CurrentChannel;
+            ScaleConfig kept = channel.ChannelSettings.ScaleConfig;
+            try
+            {
+                // 4~20 mA onto 0.004~0.02 A: the raw and tared values stay in mA.
+                channel.ChannelSettings.ScaleConfig = new ScaleConfig(kept) { ScaleEnable = true, InputLrv = 4, InputUrv = 20, OutputLrv = 0.004, OutputUrv = 0.02, OutputUnitID = ElectricUnit.A.Id };
+                Assert.Equal(ElectricUnit.A, channel.PV.Unit);
+                Assert.True(channel.StartOutput(12.5));
+                Assert.True(WaitFor(() => Math.Abs(channel.PV.Value - 0.0125) < 1e-9, 5000), "PV " + channel.PV.Value);
+                Assert.Equal(12.5, channel.SensorRawVar.Value, 6);
+                Assert.Equal(12.5, channel.TaredVar.Value, 6);
+            }
+            finally
+            {
+                channel.ChannelSettings.ScaleConfig = kept;
+            }
+        }
+
+        [Fact]
         public void AVoltageUnitPickedInTheSettingsStaysSavedThroughAChannelCalibration()
         {
             Assert.True(Started.Value, "ES status " + ElectricityS.Entity.ModuleStatus);

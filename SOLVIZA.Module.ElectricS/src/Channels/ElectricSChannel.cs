@@ -288,21 +288,21 @@ namespace SOLVIZA.Module.ElectricS.Channels
         }
 
         /// <summary>
-        /// Only processValues[0] is read, so an empty array throws. The same value fills the raw,
-        /// trimmed, filtered and tared variables; only Scale changes it.
+        /// Only processValues[0] is read, so an empty array throws. The same value, in the range's
+        /// unit, fills the raw, trimmed, filtered and tared variables; only Scale changes it.
         /// </summary>
         public virtual bool SetProcessValues(params double[] processValues)
         {
             if (SensorRawVar != null)
-                TVar.SetValue(SensorRawVar, processValues[0], this.Unit);
+                TVar.SetValue(SensorRawVar, processValues[0], Range.Unit);
 
             if (SensorTrimmedVar != null)
-                TVar.SetValue(SensorTrimmedVar, processValues[0], this.Unit);
+                TVar.SetValue(SensorTrimmedVar, processValues[0], Range.Unit);
 
             double result = processValues[0];
-            TVar.SetValue(FilterVar, result, Unit);
+            TVar.SetValue(FilterVar, result, Range.Unit);
 
-            TVar.SetValue(TaredVar, result, Unit);
+            TVar.SetValue(TaredVar, result, Range.Unit);
 
             var xFunc = TxferFunc;
             if (xFunc != null)
