@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Threading;
@@ -149,6 +150,32 @@ namespace SOLVIZA.Tests
             }
             finally
             {
+                channel.ChannelSettings.ScaleConfig = kept;
+            }
+        }
+
+        [Fact]
+        public void AScaledSourceMapsATargetInTheScalesUnitAndPutsOutAnAutoStepsPointAsItIs()
+        {
+            Assert.True(Started.Value, "ES status " + ElectricityS.Entity.ModuleStatus);
+            Assert.True(ElectricityS.Entity.LoadChannel(FunctionType.ElectricS_Current));
+            ElectricSChannel channel = ElectricityS.Entity.CurrentChannel;
+            ScaleConfig kept = channel.ChannelSettings.ScaleConfig;
+            try
+            {
+                // 4~20 mA onto its own unit's 0~100: 50 in the PV's unit is 12 mA.
+                channel.ChannelSettings.ScaleConfig = new ScaleConfig(kept) { ScaleEnable = true, InputLrv = 4, InputUrv = 20 };
+                Assert.True(channel.StartOutput(50, channel.PV.Unit, -1, null));
+                Assert.Equal(12f, Board.Outputs.Last().Target);
+
+                // The auto step's points are in its settings' unit, the range's mA.
+                StepConfig step = new StepConfig(channel.Range) { DwellTimeSeconds = 60 };
+                Assert.True(channel.OutputManagerEntity.SetAutoStepManager(step, new List<double> { 6.25, 12.5 }, channel));
+                Assert.Equal(6.25f, Board.Outputs.Last().Target);
+            }
+            finally
+            {
+                channel.StopAllOutputs();
                 channel.ChannelSettings.ScaleConfig = kept;
             }
         }

@@ -604,12 +604,14 @@ namespace SOLVIZA.Module.ElectricS.Channels
             ChannelConfig config, bool noSave)
         {
             double outVal = 0;
-            // The scaled value is first mapped back to a nominal input, and only then converted
-            // from the given unit to Range.Unit. If that conversion fails, nothing is sent and the
-            // method returns false.
-            if (_tXferFunction != null)
+            // A value in the scale's unit (or with no unit) is mapped back to a nominal input,
+            // which is already in Range.Unit. A value in another unit, such as an auto step's
+            // point in its settings' unit, is converted from that unit to Range.Unit. If that
+            // conversion fails, nothing is sent and the method returns false.
+            if (_tXferFunction != null && (unit == null || unit == ScaledVar.Unit))
             {
                 targetValue = _tXferFunction.GetNominalInput(targetValue);
+                unit = null;
             }
             if (unit == null)
             {
