@@ -10,6 +10,7 @@ using SOLVIZA.Module.Common;
 using SOLVIZA.Module.ElectricS;
 using SOLVIZA.Module.ElectricS.Channels;
 using SOLVIZA.Module.Functions;
+using SOLVIZA.Module.Testing;
 using XmasCE.Application.Core;
 using Xunit;
 
@@ -178,6 +179,46 @@ namespace SOLVIZA.Tests
                 channel.StopAllOutputs();
                 channel.ChannelSettings.ScaleConfig = kept;
             }
+        }
+
+        [Fact]
+        public void ATestPointWithoutAValuePutsOutTheLastTargetAgain()
+        {
+            Assert.True(Started.Value, "ES status " + ElectricityS.Entity.ModuleStatus);
+            Assert.True(ElectricityS.Entity.LoadChannel(FunctionType.ElectricS_Current));
+            ElectricSChannel channel = ElectricityS.Entity.CurrentChannel;
+            ScaleConfig kept = channel.ChannelSettings.ScaleConfig;
+            try
+            {
+                channel.ChannelSettings.ScaleConfig = new ScaleConfig(kept) { ScaleEnable = true, InputLrv = 4, InputUrv = 20 };
+                Assert.True(channel.StartOutput(50, channel.PV.Unit, -1, null));
+                Assert.True(channel.StartOutput(Point(double.NaN, channel.PV.Unit)));
+                Assert.Equal(12f, Board.Outputs.Last().Target);
+            }
+            finally
+            {
+                channel.ChannelSettings.ScaleConfig = kept;
+            }
+
+            // A voltage shown in mV whose auto step was set in V, as an auto step's delay point.
+            Assert.True(ElectricityS.Entity.LoadChannel(FunctionType.ElectricS_SmallSpanVoltage));
+            channel = ElectricityS.Entity.CurrentChannel;
+            try
+            {
+                Assert.True(channel.SetConfig(new ESVUnitConfig(ElectricUnit.mV)));
+                Assert.True(channel.StartOutput(500));
+                Assert.True(channel.StartOutput(Point(double.NaN, ElectricUnit.V)));
+                Assert.Equal(0.5f, Board.Outputs.Last().Target);
+            }
+            finally
+            {
+                channel.SetConfig(new ESVUnitConfig(ElectricUnit.V));
+            }
+        }
+
+        private static TestingPoint Point(double value, Unit unit)
+        {
+            return new TestingPoint(new TValue(value), unit, 0, 1, 0, 1, -1, true, Stroke.NUp, new TValue(double.NaN), new TValue(double.NaN), null);
         }
 
         [Fact]

@@ -644,8 +644,11 @@ namespace SOLVIZA.Module.ElectricS.Channels
         {
             if (testPoints != null)
             {
-                // A test point with an illegal value repeats the last target in display units.
-                return StartOutput(testPoints.Point.IsIllegalValue ? TargetInDisplayUnit : (double)testPoints.Point,
+                // A test point with an illegal value repeats the last target as it was sent, already
+                // in Range.Unit, so neither the scale nor the point's unit applies to it again.
+                return testPoints.Point.IsIllegalValue
+                    ? StartOutput(TargetInDisplayUnit, testPoints.DwellTimeSeconds, testPoints.TargetDelayArrivedTick, null, false)
+                    : StartOutput((double)testPoints.Point,
                     testPoints.PointUnit, testPoints.DwellTimeSeconds, testPoints.TargetDelayArrivedTick, null, false);
             }
             else
