@@ -216,6 +216,30 @@ namespace SOLVIZA.Tests
             }
         }
 
+        [Fact]
+        public void AScaledSourceGivesItsTargetInTheScalesUnitToASwitchTest()
+        {
+            Assert.True(Started.Value, "ES status " + ElectricityS.Entity.ModuleStatus);
+            Assert.True(ElectricityS.Entity.LoadChannel(FunctionType.ElectricS_Current));
+            ElectricSChannel channel = ElectricityS.Entity.CurrentChannel;
+            ScaleConfig kept = channel.ChannelSettings.ScaleConfig;
+            try
+            {
+                channel.ChannelSettings.ScaleConfig = new ScaleConfig(kept) { ScaleEnable = true, InputLrv = 4, InputUrv = 20 };
+                Assert.True(channel.StartOutput(50, channel.PV.Unit, -1, null));
+                TValue value;
+                Unit unit;
+                bool isAbsolute;
+                channel.GetSourceValue(out value, out unit, out isAbsolute);
+                Assert.Equal(50, (double)value, 6);
+                Assert.Equal(channel.PV.Unit, unit);
+            }
+            finally
+            {
+                channel.ChannelSettings.ScaleConfig = kept;
+            }
+        }
+
         private static TestingPoint Point(double value, Unit unit)
         {
             return new TestingPoint(new TValue(value), unit, 0, 1, 0, 1, -1, true, Stroke.NUp, new TValue(double.NaN), new TValue(double.NaN), null);

@@ -891,14 +891,15 @@ namespace SOLVIZA.Module.ElectricS.Channels
         public void GetSourceValue(out TValue outputValue, out Unit outputUnit, out bool isAbsolutePressure)
         {
             // During a slope, and always for E2VoltDC, the live value is reported; otherwise the
-            // requested target is. The unit is always PV's unit.
+            // requested target is, mapped through the scale when one is on. The unit is always
+            // PV's unit.
             if (OutputManagerEntity.IsSlopeOutput || FunctionType == FunctionType.E2VoltDC)
             {
                 outputValue = new TValue(PV.Value, PV.Decimals);
             }
             else
             {
-                outputValue = new TValue(TargetInDisplayUnit, PV.Decimals);
+                outputValue = new TValue(_tXferFunction != null ? _tXferFunction.GetNominalOutput(TargetInDisplayUnit) : TargetInDisplayUnit, PV.Decimals);
             }
             outputUnit = PV.Unit;
             isAbsolutePressure = false;
