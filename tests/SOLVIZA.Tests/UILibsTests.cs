@@ -270,6 +270,7 @@ namespace SOLVIZA.Tests
                 File.Delete(log);
             }
         }
+
         [Fact]
         public void AnInfoListOfMoreRowsThanTheScreenHoldsPutsEachRowUnderTheLastOne()
         {
