@@ -520,6 +520,15 @@ namespace SOLVIZA.Tests
         }
 
         [Fact]
+        public void TheBarometersProductionCalibrationOfThreePointsIsWrittenAndReadBack()
+        {
+            // As the start does on a device with the barometer (ATM).
+            SOLVIZA.Core.Platform.BMP.BMP388.Initialize();
+            Send("CALibration:BARosensor:DATA 3721,2,\"1000,1010,1020\",\"1001,1011,1021\",2026,12,20");
+            Assert.Equal("1000,1001,1010,1011,1020,1021,0,0,0", Send("CALibration:BARosensor:DATA? 3721,2"));
+        }
+
+        [Fact]
         public void AnUpdatePackageDownloadedUnderItsDefaultNameIsHandedToTheUpdater()
         {
             // The package holds an App.Updater.exe that writes down its arguments (the registry

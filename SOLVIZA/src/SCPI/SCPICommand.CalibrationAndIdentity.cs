@@ -343,7 +343,7 @@ namespace SOLVIZA.SCPI
                     else
                         proData = new BMPCalibrationProducePointData(refList[0], calList[0], refList[1], calList[1], refList[2], calList[2]);
 
-                    if (refList.Count <= 2)
+                    if (refList.Count <= 3)
                     {
                         if (BMP388.WriteProduceCalibrationData(proData))
                         {
