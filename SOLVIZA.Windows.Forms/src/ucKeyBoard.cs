@@ -824,7 +824,7 @@ namespace SOLVIZA.Windows.Forms
                             e.Handled = true;
                             Refresh();
                         }
-                        else if (SelectedIndex == candidate_count_each_line || (SelectedIndex < candidates.Count && candidates[SelectedIndex].CandidateRowIndex > 0))
+                        else if (SelectedIndex == candidate_count_each_line || SelectedIndex == candidates.Count || (SelectedIndex < candidates.Count && candidates[SelectedIndex].CandidateRowIndex > 0))
                         {
                             e.Handled = true;
                             if (candidates.Count > candidate_count_each_line)

@@ -203,6 +203,23 @@ namespace SOLVIZA.Tests
         }
 
         [Fact]
+        public void RightOnTheLastCandidateOfAShortStripMovesToItsCloseButton()
+        {
+            ucCondidate strip = new ucCondidate();
+            // The input method stand-in offers no candidates: three, as a word library gives them.
+            var candidates = (System.Collections.Generic.List<Candidate>)typeof(ucCondidate)
+                .GetField("candidates", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(strip);
+            for (int i = 0; i < 3; i++)
+                candidates.Add(new Candidate(i, 0, "c" + i, new Rectangle(90 * i, 0, 90, 40)));
+            strip.Selected = true;
+            for (int i = 0; i < 3; i++)
+                Assert.True(strip.ProcessKeyUp(new XKeyEventArgs((int)Keys.Right, 0)));
+            // The close button's index.
+            Assert.Equal(1001, strip.SelectedIndex);
+            strip.Dispose();
+        }
+
+        [Fact]
         public void TheHomeKeyReachesTheHomeHandlerThroughTheKeyboardHookAndTheForm()
         {
             int homes = 0;
