@@ -141,7 +141,7 @@ namespace SDCModule
 
         [DllImport("SDCDll.dll", EntryPoint = "RegisterNotifyErrorResponseCodeSyncEventHandler")]
         protected static extern bool RegisterNotifyErrorResponseCodeSyncEventHandler(
-            [MarshalAs(UnmanagedType.FunctionPtr)] SDCSupportModule.NotifyCommErrorResponseCodeSyncEventHandler notifyCommErrorResponseCodeSyncEvent);
+            [MarshalAs(UnmanagedType.FunctionPtr)] SDCSupportModule.NotifyErrorResponseCodeSyncEventHandler notifyErrorResponseCodeSyncEvent);
 
         [DllImport("SDCDll.dll", EntryPoint = "RegisterNotifyHostNoResponseSyncEventHandler")]
         protected static extern bool RegisterNotifyHostNoResponseSyncEventHandler(
@@ -1824,8 +1824,8 @@ namespace SDCModule
                 delegateGCHandleList.Add(GCHandle.Alloc(CommunicationSupport.NotifyCommErrorResponseCodeSyncEvent, GCHandleType.Normal));
                 isRegisOk &= RegisterNotifyCommErrorResponseCodeSyncEventHandler(CommunicationSupport.NotifyCommErrorResponseCodeSyncEvent);
 
-                delegateGCHandleList.Add(GCHandle.Alloc(CommunicationSupport.NotifyCommErrorResponseCodeSyncEvent, GCHandleType.Normal));
-                isRegisOk &= RegisterNotifyErrorResponseCodeSyncEventHandler(CommunicationSupport.NotifyCommErrorResponseCodeSyncEvent);
+                delegateGCHandleList.Add(GCHandle.Alloc(CommunicationSupport.NotifyErrorResponseCodeSyncEvent, GCHandleType.Normal));
+                isRegisOk &= RegisterNotifyErrorResponseCodeSyncEventHandler(CommunicationSupport.NotifyErrorResponseCodeSyncEvent);
 
                 delegateGCHandleList.Add(GCHandle.Alloc(CommunicationSupport.NotifyHostNoResponseSyncEvent, GCHandleType.Normal));
                 isRegisOk &= RegisterNotifyHostNoResponseSyncEventHandler(CommunicationSupport.NotifyHostNoResponseSyncEvent);

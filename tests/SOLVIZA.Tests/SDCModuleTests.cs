@@ -241,6 +241,20 @@ namespace SOLVIZA.Tests
         }
 
         [Fact]
+        public void ADevicesErrorResponseGoesToTheErrorResponseHandler()
+        {
+            List<string> errors = new List<string>();
+            device.NotifyErrorResponseCodeSyncEvent = delegate(IntPtr text) { errors.Add(Marshal.PtrToStringUni(text)); };
+            SDCModule.SDCModule module = Start();
+            SDCDrawMainTable root = RootMenu();
+            device.Field.WriteProtected = true;
+            new SDCVariable(root.DrawList[3].GetItem()).SetEditBoxValue("2.5");
+
+            Assert.False(module.WriteVarValue(root.DrawList[3]));
+            Assert.Equal("Command 34: response code 7", Assert.Single(errors));
+        }
+
+        [Fact]
         public void AnOfflineSessionShowsTheDescriptionsDefaultsWithoutTheDevice()
         {
             SDCModule.SDCModule.SDCInstance.DeviceEditMode = DeviceEditMode.Offline;
