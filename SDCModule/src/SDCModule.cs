@@ -930,6 +930,7 @@ namespace SDCModule
             this.onNotifyDeviceUploadProcessEvent = onNotifyDeviceUploadProcessEventHandler;
 
             int saveIndex = 0;
+            isUserCancel = false;
             LogHelper.WriteDebug(this.GetType(), "uploadVar read begin ----------");
 
             if (timer != null)

@@ -255,6 +255,18 @@ namespace SOLVIZA.Tests
         }
 
         [Fact]
+        public void AReadOfTheUploadVariablesAfterACancelledOneReadsThemAll()
+        {
+            SDCModule.SDCModule module = Start();
+            SDCDrawMainTable root = RootMenu();
+            Assert.False(module.GetDeviceUploadVarMenuData(root, delegate(float progress, ref bool cancel) { cancel = true; }));
+
+            List<float> progress = new List<float>();
+            Assert.True(module.GetDeviceUploadVarMenuData(root, delegate(float p, ref bool cancel) { progress.Add(p); }));
+            Assert.Equal(5, progress.Count);
+        }
+
+        [Fact]
         public void AnOfflineSessionShowsTheDescriptionsDefaultsWithoutTheDevice()
         {
             SDCModule.SDCModule.SDCInstance.DeviceEditMode = DeviceEditMode.Offline;
