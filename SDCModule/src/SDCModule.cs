@@ -943,7 +943,7 @@ namespace SDCModule
             // when progress reaches 100 or the timeout fires.
             saveUploadVarFlag = 1;
 
-            int total = uploadVarItems.DrawList.Count;
+            int total = uploadVarItems.DrawList.FindAll(delegate(SDCDrawBase drawItem) { return drawItem.IsVariable(); }).Count;
             foreach (SDCDrawBase item in uploadVarItems.DrawList)
             {
                 // The field is set by the progress handler through the ref argument further down.
@@ -987,8 +987,8 @@ namespace SDCModule
                     if (onNotifyDeviceUploadProcessEvent != null)
                     {
                         // Integer arithmetic before conversion to float. Example: with 3 items the
-                        // steps are 33, 66 and 100. saveIndex counts only variable items, while
-                        // total counts every entry in DrawList.
+                        // steps are 33, 66 and 100. saveIndex and total both count only variable
+                        // items.
                         float saveRate = saveIndex * 100 / total;
                         if (saveRate >= 100)
                         {

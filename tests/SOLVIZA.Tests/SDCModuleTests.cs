@@ -267,6 +267,16 @@ namespace SOLVIZA.Tests
         }
 
         [Fact]
+        public void AReadOfUploadVariablesBesideMenusAndMethodsEndsAtAHundred()
+        {
+            SDCModule.SDCModule module = Start();
+            List<float> progress = new List<float>();
+
+            Assert.True(module.GetDeviceUploadVarMenuData(RootMenu(), delegate(float p, ref bool cancel) { progress.Add(p); }));
+            Assert.Equal(new float[] { 20, 40, 60, 80, 100 }, progress);
+        }
+
+        [Fact]
         public void AnOfflineSessionShowsTheDescriptionsDefaultsWithoutTheDevice()
         {
             SDCModule.SDCModule.SDCInstance.DeviceEditMode = DeviceEditMode.Offline;
