@@ -255,24 +255,14 @@ namespace SOLVIZA.Tests
         }
 
         [Fact]
-        public void AReadOfTheUploadVariablesAfterACancelledOneReadsThemAll()
+        public void AReadOfUploadVariablesBesideMenusAfterACancelledOneReadsThemAllToAHundred()
         {
             SDCModule.SDCModule module = Start();
             SDCDrawMainTable root = RootMenu();
-            Assert.False(module.GetDeviceUploadVarMenuData(root, delegate(float progress, ref bool cancel) { cancel = true; }));
+            Assert.False(module.GetDeviceUploadVarMenuData(root, delegate(float p, ref bool cancel) { cancel = true; }));
 
             List<float> progress = new List<float>();
             Assert.True(module.GetDeviceUploadVarMenuData(root, delegate(float p, ref bool cancel) { progress.Add(p); }));
-            Assert.Equal(5, progress.Count);
-        }
-
-        [Fact]
-        public void AReadOfUploadVariablesBesideMenusAndMethodsEndsAtAHundred()
-        {
-            SDCModule.SDCModule module = Start();
-            List<float> progress = new List<float>();
-
-            Assert.True(module.GetDeviceUploadVarMenuData(RootMenu(), delegate(float p, ref bool cancel) { progress.Add(p); }));
             Assert.Equal(new float[] { 20, 40, 60, 80, 100 }, progress);
         }
 
