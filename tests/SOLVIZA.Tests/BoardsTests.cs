@@ -113,8 +113,8 @@ namespace SOLVIZA.Tests
             Assert.Equal(25, ESChannelProfile.DutyCycle);
         }
 
-        [Fact]
-        public void AScaleSetOnASourceChannelIsReadBackFromItsProfile()
+        /// <summary>Runs a case on the current source channel under the scale given, then puts its own scale back.</summary>
+        private static void WithScale(Func<ScaleConfig, ScaleConfig> scale, Action<ElectricSChannel> test)
         {
             Assert.True(Started.Value, "ES status " + ElectricityS.Entity.ModuleStatus);
             Assert.True(ElectricityS.Entity.LoadChannel(FunctionType.ElectricS_Current));
@@ -122,57 +122,8 @@ namespace SOLVIZA.Tests
             ScaleConfig kept = channel.ChannelSettings.ScaleConfig;
             try
             {
-                channel.ChannelSettings.ScaleConfig = new ScaleConfig(kept) { InputLrv = 4, InputUrv = 20, OutputUrv = 250 };
-                ScaleConfig read = ElectricSChannelSettings.GetElectricChSettings(channel).ScaleConfig;
-                Assert.Equal(new double[] { 4, 20, 250 }, new[] { read.InputLrv, read.InputUrv, read.OutputUrv });
-            }
-            finally
-            {
-                channel.ChannelSettings.ScaleConfig = kept;
-            }
-        }
-
-        [Fact]
-        public void AScaledSourceKeepsTheBoardsReadingInItsRangesUnit()
-        {
-            Assert.True(Started.Value, "ES status " + ElectricityS.Entity.ModuleStatus);
-            Assert.True(ElectricityS.Entity.LoadChannel(FunctionType.ElectricS_Current));
-            ElectricSChannel channel = ElectricityS.Entity.CurrentChannel;
-            ScaleConfig kept = channel.ChannelSettings.ScaleConfig;
-            try
-            {
-                // 4~20 mA onto 0.004~0.02 A: the raw and tared values stay in mA.
-                channel.ChannelSettings.ScaleConfig = new ScaleConfig(kept) { ScaleEnable = true, InputLrv = 4, InputUrv = 20, OutputLrv = 0.004, OutputUrv = 0.02, OutputUnitID = ElectricUnit.A.Id };
-                Assert.Equal(ElectricUnit.A, channel.PV.Unit);
-                Assert.True(channel.StartOutput(12.5));
-                Assert.True(WaitFor(() => Math.Abs(channel.PV.Value - 0.0125) < 1e-9, 5000), "PV " + channel.PV.Value);
-                Assert.Equal(12.5, channel.SensorRawVar.Value, 6);
-                Assert.Equal(12.5, channel.TaredVar.Value, 6);
-            }
-            finally
-            {
-                channel.ChannelSettings.ScaleConfig = kept;
-            }
-        }
-
-        [Fact]
-        public void AScaledSourceMapsATargetInTheScalesUnitAndPutsOutAnAutoStepsPointAsItIs()
-        {
-            Assert.True(Started.Value, "ES status " + ElectricityS.Entity.ModuleStatus);
-            Assert.True(ElectricityS.Entity.LoadChannel(FunctionType.ElectricS_Current));
-            ElectricSChannel channel = ElectricityS.Entity.CurrentChannel;
-            ScaleConfig kept = channel.ChannelSettings.ScaleConfig;
-            try
-            {
-                // 4~20 mA onto its own unit's 0~100: 50 in the PV's unit is 12 mA.
-                channel.ChannelSettings.ScaleConfig = new ScaleConfig(kept) { ScaleEnable = true, InputLrv = 4, InputUrv = 20 };
-                Assert.True(channel.StartOutput(50, channel.PV.Unit, -1, null));
-                Assert.Equal(12f, Board.Outputs.Last().Target);
-
-                // The auto step's points are in its settings' unit, the range's mA.
-                StepConfig step = new StepConfig(channel.Range) { DwellTimeSeconds = 60 };
-                Assert.True(channel.OutputManagerEntity.SetAutoStepManager(step, new List<double> { 6.25, 12.5 }, channel));
-                Assert.Equal(6.25f, Board.Outputs.Last().Target);
+                channel.ChannelSettings.ScaleConfig = scale(kept);
+                test(channel);
             }
             finally
             {
@@ -182,50 +133,76 @@ namespace SOLVIZA.Tests
         }
 
         [Fact]
+        public void AScaleSetOnASourceChannelIsReadBackFromItsProfile()
+        {
+            WithScale(kept => new ScaleConfig(kept) { InputLrv = 4, InputUrv = 20, OutputUrv = 250 }, channel =>
+            {
+                ScaleConfig read = ElectricSChannelSettings.GetElectricChSettings(channel).ScaleConfig;
+                Assert.Equal(new double[] { 4, 20, 250 }, new[] { read.InputLrv, read.InputUrv, read.OutputUrv });
+            });
+        }
+
+        [Fact]
+        public void AScaledSourceKeepsTheBoardsReadingInItsRangesUnit()
+        {
+            // 4~20 mA onto 0.004~0.02 A: the raw and tared values stay in mA.
+            WithScale(kept => new ScaleConfig(kept) { ScaleEnable = true, InputLrv = 4, InputUrv = 20, OutputLrv = 0.004, OutputUrv = 0.02, OutputUnitID = ElectricUnit.A.Id }, channel =>
+            {
+                Assert.Equal(ElectricUnit.A, channel.PV.Unit);
+                Assert.True(channel.StartOutput(12.5));
+                Assert.True(WaitFor(() => Math.Abs(channel.PV.Value - 0.0125) < 1e-9, 5000), "PV " + channel.PV.Value);
+                Assert.Equal(12.5, channel.SensorRawVar.Value, 6);
+                Assert.Equal(12.5, channel.TaredVar.Value, 6);
+            });
+        }
+
+        [Fact]
+        public void AScaledSourceMapsATargetInTheScalesUnitAndPutsOutAnAutoStepsPointAsItIs()
+        {
+            // 4~20 mA onto its own unit's 0~100: 50 in the PV's unit is 12 mA.
+            WithScale(kept => new ScaleConfig(kept) { ScaleEnable = true, InputLrv = 4, InputUrv = 20 }, channel =>
+            {
+                Assert.True(channel.StartOutput(50, channel.PV.Unit, -1, null));
+                Assert.Equal(12f, Board.Outputs.Last().Target);
+
+                // The auto step's points are in its settings' unit, the range's mA.
+                StepConfig step = new StepConfig(channel.Range) { DwellTimeSeconds = 60 };
+                Assert.True(channel.OutputManagerEntity.SetAutoStepManager(step, new List<double> { 6.25, 12.5 }, channel));
+                Assert.Equal(6.25f, Board.Outputs.Last().Target);
+            });
+        }
+
+        [Fact]
         public void ATestPointWithoutAValuePutsOutTheLastTargetAgain()
         {
-            Assert.True(Started.Value, "ES status " + ElectricityS.Entity.ModuleStatus);
-            Assert.True(ElectricityS.Entity.LoadChannel(FunctionType.ElectricS_Current));
-            ElectricSChannel channel = ElectricityS.Entity.CurrentChannel;
-            ScaleConfig kept = channel.ChannelSettings.ScaleConfig;
-            try
+            WithScale(kept => new ScaleConfig(kept) { ScaleEnable = true, InputLrv = 4, InputUrv = 20 }, channel =>
             {
-                channel.ChannelSettings.ScaleConfig = new ScaleConfig(kept) { ScaleEnable = true, InputLrv = 4, InputUrv = 20 };
                 Assert.True(channel.StartOutput(50, channel.PV.Unit, -1, null));
                 Assert.True(channel.StartOutput(Point(double.NaN, channel.PV.Unit)));
                 Assert.Equal(12f, Board.Outputs.Last().Target);
-            }
-            finally
-            {
-                channel.ChannelSettings.ScaleConfig = kept;
-            }
+            });
 
             // A voltage shown in mV whose auto step was set in V, as an auto step's delay point.
             Assert.True(ElectricityS.Entity.LoadChannel(FunctionType.ElectricS_SmallSpanVoltage));
-            channel = ElectricityS.Entity.CurrentChannel;
+            ElectricSChannel voltage = ElectricityS.Entity.CurrentChannel;
             try
             {
-                Assert.True(channel.SetConfig(new ESVUnitConfig(ElectricUnit.mV)));
-                Assert.True(channel.StartOutput(500));
-                Assert.True(channel.StartOutput(Point(double.NaN, ElectricUnit.V)));
+                Assert.True(voltage.SetConfig(new ESVUnitConfig(ElectricUnit.mV)));
+                Assert.True(voltage.StartOutput(500));
+                Assert.True(voltage.StartOutput(Point(double.NaN, ElectricUnit.V)));
                 Assert.Equal(0.5f, Board.Outputs.Last().Target);
             }
             finally
             {
-                channel.SetConfig(new ESVUnitConfig(ElectricUnit.V));
+                voltage.SetConfig(new ESVUnitConfig(ElectricUnit.V));
             }
         }
 
         [Fact]
         public void AScaledSourceGivesItsTargetInTheScalesUnitToASwitchTest()
         {
-            Assert.True(Started.Value, "ES status " + ElectricityS.Entity.ModuleStatus);
-            Assert.True(ElectricityS.Entity.LoadChannel(FunctionType.ElectricS_Current));
-            ElectricSChannel channel = ElectricityS.Entity.CurrentChannel;
-            ScaleConfig kept = channel.ChannelSettings.ScaleConfig;
-            try
+            WithScale(kept => new ScaleConfig(kept) { ScaleEnable = true, InputLrv = 4, InputUrv = 20 }, channel =>
             {
-                channel.ChannelSettings.ScaleConfig = new ScaleConfig(kept) { ScaleEnable = true, InputLrv = 4, InputUrv = 20 };
                 Assert.True(channel.StartOutput(50, channel.PV.Unit, -1, null));
                 TValue value;
                 Unit unit;
@@ -233,11 +210,7 @@ namespace SOLVIZA.Tests
                 channel.GetSourceValue(out value, out unit, out isAbsolute);
                 Assert.Equal(50, (double)value, 6);
                 Assert.Equal(channel.PV.Unit, unit);
-            }
-            finally
-            {
-                channel.ChannelSettings.ScaleConfig = kept;
-            }
+            });
         }
 
         private static TestingPoint Point(double value, Unit unit)
